@@ -1,0 +1,14 @@
+namespace DorneRix.Akin.WCFSharedContracts
+{
+    public enum BuiltInTopics
+    {
+        /// <summary>
+        /// Built-in Topic to hold website pages
+        /// </summary>
+        Websites,
+        /// <summary>
+        /// Built-in Topic to hold Evernote objects
+        /// </summary>
+        Evernote,
+    }
+}

@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.ServiceModel;
+using DorneRix.Akin.CommonTypes;
+
+namespace DorneRix.Akin.WCFSharedContracts
+{
+    public interface IDataAccess
+    {
+        ScanStatus GetScanStatus();
+        ProcessSyncType GetProcessSyncType();
+        void PauseScanProcessing();
+        void ResumeScanProcessing();
+        void BeginBatchFileRename();
+        void EndBatchFileRename();
+        bool GetDeserializedRelationsExist();
+        void PopulateRelationsForObject(uint infoObjectId, string contextPath, uint contextRelationId, bool getAllChildRelationsExplicit, bool isUserRequestingData);
+        ClientServiceResponse OpenOutlookItemForViewing(string entryId);
+        DateTime? GetModifiedDateOfItem(uint infoObjectId, uint parentContextRelationId, bool isUserRequestingData);
+        void CreateContactItem(ContactComplete grpContact);
+        ICollection<string> GetTermsFromContentIndexByHashIds(ICollection<int> hashIds);
+        void AddObjectToStickySurfaceAtLocation(InfoObjectAkin objectToAdd, int xLocation, int yLocation);
+        void ClearDragSurface();
+        int GetMaxToDoPriority();
+        int GetMaxToDoPriorityGrouped();
+        void ShowAkin();
+        void OpenItemInAkin(InfoObjectAkin itemToOpen);
+        void AddRecentObject(InfoObjectAkin recentObject, bool isUserRequestingData);
+        void ClearRecentObjects(ICollection<int> indexesToRemove);
+        void CreateCompositeDocument(ICollection<InfoObjectAkin> docParts);
+        ICollection<InfoObjectAkin> GetAncestorsOfObject(InfoObjectAkin infoObject);
+        Relation GetContextRelationForObject(uint infoObjectId, uint contextRelationId, bool isUserRequestingData);
+        ICollection<Item> GetItemsBasedOnIdList(ICollection<uint> infoObjectIds, uint parentContextRelationId, InformationTypesSpecification excludedItemTypes, bool tryPopulateRelations, bool isUserRequestingData);
+        ICollection<InfoObjectAkin> GetAllAddressesForPersonOrOrg(InfoObjectAkin personOrOrg, bool isUserRequestingData);
+        ICollection<InfoObjectAkin> GetAllEmailAddressesForPersonOrOrg(InfoObjectAkin personOrOrg, bool isUserRequestingData);
+        ICollection<InfoObjectAkin> GetAllPhoneNumbersForPersonOrOrg(InfoObjectAkin personOrOrg, bool isUserRequestingData);
+        LocationItem CreateNewLocationItem(string locNameAddrOrGPS, InfoObjectAkin parentItem, bool isUserRequestingData);
+        PhoneNumberItem CreateNewPhoneNumberItem(string phoneNumber, InfoObjectAkin parentItem, bool isUserRequestingData);
+        EmailAddressItem CreateNewEmailAddressItem(string emailAddress, InfoObjectAkin parentItem, bool isUserRequestingData);
+        OrganizationItem ConvertPersonToOrganization(PersonItem person, bool isUserRequestingData);
+        PersonItem ConvertOrganizationToPerson(OrganizationItem organization, bool isUserRequestingData);
+        PersonItem CreateNewPersonItemObject(string personName);
+        OrganizationItem CreateNewOrganizationItemObject(string orgName);
+        EmailItemAkin GetOutlookEmailItem(string entryId, string storeId);
+        void SetSelectedOutlookItemInFolder(string folderEntryId, string itemEntryId);
+        ContactComplete GetOutlookContactComplete(string entryId, string storeId);
+        TaskItem GetOutlookTaskItem(string entryId, string storeId);
+        NoteItem GetOutlookNoteItem(string entryId, string storeId);
+        EventItem GetOutlookCalendarItem(string entryId, string storeId);
+        ICollection<InfoObjectAkin> GetAllPeopleOrganizations(bool getPeopleOnly, bool getOrgsOnly, bool getPartnersOnly, bool getStakeholdersOnly, bool getCustomersOnly);
+        AssociateMoveObjectResult AssociateObject(InfoObjectAkin sourceObject, InfoObjectAkin targetObject, bool doMove, bool isLinked, bool associateChildren, bool isUserRequestingData);
+        AssociateMoveObjectResult MoveObject(InfoObjectAkin sourceObject, InfoObjectAkin targetObject, bool isLinked, bool isUserRequestingData);
+        AssociateMoveObjectResult ValidateAssociateMoveObject(InfoObjectAkin sourceObject, InfoObjectAkin targetObject, bool doMove, bool associatingChildren, bool isLinking, bool isUserRequestingData);
+        DeleteRelationResult DeleteRelation(Relation relationToDelete, bool deleteDescendants, bool isUserRequestingData);
+        void DeleteItemFromTopic(Item itemToDelete, bool isUserRequestingData);
+        AddInfoObjectResult AddInfoObject(InfoObjectAkin infoObject);
+        ICollection<InfoObjectAkin> GetAllPeopleDataPage(long startRow, long endRow);
+        bool GetIsFirstNameUSA(string name);
+        InfoObjectAkin GetObjectByKeyOrId(uint id, string lookupKey, uint contextRelationId, bool isTopicOnly, bool isUserRequestingData);
+        InfoObjectAkin GetObjectByContextPath(string contextPath, bool isUserRequestingData);
+        InfoObjectAkin GetObjectByContextPath(uint objectOrParentInfoObjectId, string contextPath, bool isUserRequestingData);
+        InfoObjectAkin GetTopicById(uint infoObjectId, uint contextRelationId, uint parentContextRelationId, bool isTargetOfRelation, bool tryPopulateRelations, bool isUserRequestingData);
+        Item GetItemById(uint itemId, uint parentContextRelationId, bool isUserRequestingData);
+        Relation GetFirstRelationForObject(uint infoObjectId, bool isUserRequestingData);
+        ICollection<Relation> GetAllRelationsForObject(uint infoObjectId, bool isUserRequestingData);
+        ICollection<InfoObjectAkin> GetSummaryItemsForTopic(uint parentContextRelationId);
+        ICollection<InfoObjectAkin> GetChildTopics(uint parentContextRelationId, bool useCustomOrder, string contextPath, bool isUserRequestingData);
+        InfoObjectAkin GetRootTopicByName(string topicName, bool isUserRequestingData);
+        InfoObjectAkin GetRootTopic(Relation relation, bool isUserRequestingData);
+        InfoObjectAkin RefreshTopic(InfoObjectAkin topic, bool isUserRequestingData);
+        InfoObjectAkin CopyTopic(InfoObjectAkin topicToCopy);
+        IEnumerable<InfoObjectAkin> GetTopicsFiltered(ICollection<uint> idFilterList, bool rootTopicsOnly, bool isUserRequestingData);
+        ICollection<InfoObjectAkin> GetAllMembersOfTopic(InfoObjectAkin topic, bool getCustomOrdering, bool itemsOnly, bool addTopicItemHybridAsSelfMember, out InfoObjectAkin newTopicInst, bool isUserRequestingData);
+        ICollection<InfoObjectAkin> GetNonCategorizedItems();
+        long AddRelationUnique(RelationTypes relationType, string contextPath, InfoObjectAkin sourceObject, uint targetId, bool isSummaryItem, bool isTopicRelation, uint parentContextRelationId, bool isLinked, uint linkedContextRelationId, bool isUserRequestingData);
+        ICollection<Relation> GetToDoItemRelations(InfoObjectAkin topicFilter, bool orderByTopicPriority, ToDoDeadlineTypes todoType);
+        void UpdateObjectsContextSpecificProperties(InfoObjectAkin infoObject);
+        UpdateInfoObjectResult UpdateInfoObject(InfoObjectAkin objToUpdate, ToDoDeadlineTypes todoType, bool updateName, bool isItemToTopic, bool updateKeyWords, bool isUserRequestingData);
+        ICollection<InfoObjectSearchCompareResult> SearchTopicsAndItemsCombinedResult(string searchText, SearchFilter excludeFilter, SearchFilter includeFilter, bool onlyFilterItems, bool searchTopics, bool searchItems, bool onlyGetFirstInstanceOfItems);
+        ICollection<SearchResultGeneric> SearchTopicsAndItems(string searchText, bool searchKeywordIndex, SearchFilter excludeFilter, SearchFilter includeFilter, bool onlyFilterItems, bool searchTopics, bool searchItems);
+    }
+}

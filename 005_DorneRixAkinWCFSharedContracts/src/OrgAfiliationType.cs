@@ -1,0 +1,12 @@
+namespace DorneRix.Akin.WCFSharedContracts
+{
+    public enum OrgAfiliationType
+    {
+        Employed = 0,
+        Partner = 1,
+        Customer = 2,
+        Investor = 3,
+        ConsultantOrContractor = 4,
+        Donor = 5
+    }
+}

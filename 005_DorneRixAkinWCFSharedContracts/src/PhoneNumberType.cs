@@ -1,0 +1,14 @@
+namespace DorneRix.Akin.WCFSharedContracts
+{
+    public enum PhoneNumberType
+    {
+        HomePhone = 3,
+        BusinessPhone = 4,
+        WorkPhone = 5,
+        MobilePhone = 6,
+        HomeFax = 7,
+        BusinessFax = 8,
+        CarPhone = 9,
+        Pager = 10
+    }
+}

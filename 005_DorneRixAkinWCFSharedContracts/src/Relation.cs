@@ -1,0 +1,31 @@
+using System.Runtime.Serialization;
+using DorneRix.Akin.CommonTypes;
+
+namespace DorneRix.Akin.WCFSharedContracts
+{
+    [DataContract(IsReference=true)]
+    [KnownType(typeof(RelationMemberOfTopic))]
+    public abstract class Relation
+    {
+        [DataMember]
+        public abstract uint RelationId { get; set; }
+        public abstract bool IsDeleted { get; set; }
+        [DataMember]
+        public abstract RelationTypes RelationType { get; set; }
+        [DataMember]
+        public abstract string ContextPath { get; set; }
+        [DataMember]
+        public abstract InfoObjectAkin Source { get; set; }
+        [DataMember]
+        public abstract InfoObjectAkin Target { get; set; }
+        [DataMember]
+        public abstract uint ParentContextRelationId { get; set; }
+        [DataMember]
+        public abstract uint LinkedContextRelationId { get; set; }
+        [DataMember]
+        public abstract bool IsFirstRelation { get; set; }
+        [DataMember]
+        public abstract byte GenerationSourceType { get; set; }
+
+    }
+}

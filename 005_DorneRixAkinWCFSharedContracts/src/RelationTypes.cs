@@ -1,0 +1,11 @@
+using System.Runtime.Serialization;
+
+namespace DorneRix.Akin.WCFSharedContracts
+{
+    [DataContract]
+    public enum RelationTypes
+    {
+        [EnumMember]
+        MemberOfTopic
+    }
+}

@@ -1,0 +1,12 @@
+namespace DorneRix.Akin.WCFSharedContracts
+{
+    public enum ScanReceiveModes
+    {
+        NotReceiving,
+        ReceivingOutlookEmail,
+        ReceivingOutlookContacts,
+        ReceivingOutlookTasks,
+        ReceivingOutlookNotes,
+        ReceivingOutlookCalendarItems
+    }
+}

@@ -1,0 +1,4 @@
+namespace DorneRix.Akin.WCFSharedContracts
+{
+    public delegate void SetSelectedAkinObjectDelegate(InfoObjectAkin selectedObject);
+}

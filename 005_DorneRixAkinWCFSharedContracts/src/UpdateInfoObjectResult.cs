@@ -1,0 +1,13 @@
+using System.Runtime.Serialization;
+
+namespace DorneRix.Akin.WCFSharedContracts
+{
+    [DataContract(IsReference=true)]
+    public class UpdateInfoObjectResult
+    {
+        [DataMember]
+        public bool Success { get; set; }
+        [DataMember]
+        public string Message { get; set; }
+    }
+}

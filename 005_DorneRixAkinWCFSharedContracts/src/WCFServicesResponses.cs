@@ -1,0 +1,15 @@
+using System.Runtime.Serialization;
+
+namespace DorneRix.Akin.WCFSharedContracts
+{
+    [DataContract]
+    public enum WCFServicesResponses
+    {
+        [EnumMember]
+        Available,
+        [EnumMember]
+        ServerBusy,
+        [EnumMember]
+        ServerError
+    }
+}

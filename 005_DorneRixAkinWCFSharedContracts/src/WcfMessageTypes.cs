@@ -1,0 +1,7 @@
+namespace DorneRix.Akin.WCFSharedContracts
+{
+    public enum WcfMessageTypes
+    {
+        NewEmailFileToIndex
+    }
+}

@@ -1,0 +1,42 @@
+/*
+ * Shared enumerations for operation result kinds, comparison operators, pause and continue
+ * control, cloud sync providers and locale filters; only ProcessSyncType is marked for
+ * DataContract serialization.
+ */
+using System;
+using System.Runtime.Serialization;
+
+namespace DorneRix.Ralvotro.CommonTypes
+{
+    public enum OperationOutputTypes
+    {
+        NoneOrNull, Boolean, String, Integer, Float, Double, AttributeValue, AttributeValueCollection,
+        StringCollection, BooleanCollection, IntegerCollection, FloatCollection, DoubleCollection, ObjectCollection
+    }
+
+    public enum Operators
+    {
+        EqualTo, NotEqualTo, LessThan, GreaterThan
+    }
+
+    /// <summary>
+    /// Members carry EnumMember, so they serialize by name, and renaming one breaks exchange of
+    /// existing values.
+    /// </summary>
+    [DataContract]
+    public enum ProcessSyncType 
+    {
+        [EnumMember]
+        ContinueProcessing,
+        [EnumMember]
+        PauseProcessing 
+    }
+
+    public enum SyncServiceProviderTypes { Dropbox, GoogleDrive, MSOneDrive, AmazonCloudDrive }
+
+    public enum ThreeLetterISOCountryRegion { AnyAllGeneric, USA }
+
+    public enum ThreeLetterISOLanguage { AnyAllGeneric, Eng }
+
+    public enum TwoLetterStateProvince { AnyAllGeneric }
+}

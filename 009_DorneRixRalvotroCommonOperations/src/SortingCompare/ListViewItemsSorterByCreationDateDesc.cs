@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using DorneRix.Ralvotro.CommonTypes;
+
+namespace DorneRix.Ralvotro.CommonOperationsAndControls.SortingCompare
+{
+    /// <summary>
+    /// Ordering precedence: non-content results first, then items marked "[" + specifier + ":",
+    /// then newest creation date first. A null or empty specifier skips the middle step.
+    /// </summary>
+    public class ListViewItemsSorterByCreationDateDesc : IComparer<ListViewItem>
+    {
+       private string emailReceivedOrSentSpecifier;
+        
+        public ListViewItemsSorterByCreationDateDesc(string setEmailReceivedOrSentSpecifier)
+       {
+          emailReceivedOrSentSpecifier = setEmailReceivedOrSentSpecifier;
+       }
+       
+       public int Compare(ListViewItem x, ListViewItem y)
+       {
+            WCFSharedContracts.InfoObjectRalvotro infoX = (WCFSharedContracts.InfoObjectRalvotro)x.Tag;
+            WCFSharedContracts.InfoObjectRalvotro infoY = (WCFSharedContracts.InfoObjectRalvotro)y.Tag;
+
+            if (!infoX.IsContentSearchResult && infoY.IsContentSearchResult)
+            {
+                return -1;
+            }
+            else if (infoX.IsContentSearchResult && !infoY.IsContentSearchResult)
+            {
+                 return 1;
+            }
+
+            // This item was either sent or received by the specifier.
+            if (!string.IsNullOrEmpty(emailReceivedOrSentSpecifier))
+            {
+                // The specifier is a single upper-case letter taken from "/R" or "/S" when the
+                // search text was parsed.
+                if (((InfoValueString)infoX).CurrentValue.Contains("[" + emailReceivedOrSentSpecifier + ":") && !((InfoValueString)infoY).CurrentValue.Contains("[" + emailReceivedOrSentSpecifier + ":"))
+                {
+                    return -1;
+                }
+                else if (!((InfoValueString)infoX).CurrentValue.Contains("[" + emailReceivedOrSentSpecifier + ":") && ((InfoValueString)infoY).CurrentValue.Contains("[" + emailReceivedOrSentSpecifier + ":"))
+                {
+                    return 1;
+                }
+            }
+
+            // The null checks test ModifiedDateTime, but the comparison below reads
+            // CreateDateTime.Value. That read throws if CreateDateTime is null while
+            // ModifiedDateTime is set.
+            if (infoX.ModifiedDateTime == null)
+            {
+                return 1;
+            }
+
+            if (infoY.ModifiedDateTime == null)
+            {
+                return -1;
+            }
+
+            // Returning 1 when x was created earlier puts the newest items first.
+            if (DateTime.Compare(infoX.CreateDateTime.Value, infoY.CreateDateTime.Value) == -1)
+            {
+                return 1;
+            }
+            else if (DateTime.Compare(infoX.CreateDateTime.Value, infoY.CreateDateTime.Value) == 1)
+            {
+                return -1;
+            }
+
+            return 0;
+        }
+
+    }
+}

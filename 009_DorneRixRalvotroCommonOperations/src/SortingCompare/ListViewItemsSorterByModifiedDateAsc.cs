@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using DorneRix.Ralvotro.CommonTypes;
+
+namespace DorneRix.Ralvotro.CommonOperationsAndControls.SortingCompare
+{
+    /// <summary>
+    /// Ordering precedence: non-content results first, then items marked "[" + specifier + ":",
+    /// then oldest modified date first. A null or empty specifier skips the middle step.
+    /// </summary>
+    public class ListViewItemsSorterByModifiedDateAsc : IComparer<ListViewItem>
+    {
+        private string emailReceivedOrSentSpecifier;
+
+        public ListViewItemsSorterByModifiedDateAsc(string setEmailReceivedOrSentSpecifier)
+        {
+            emailReceivedOrSentSpecifier = setEmailReceivedOrSentSpecifier;
+        }
+
+        #region IComparer<ListViewItem> Members
+
+        public int Compare(ListViewItem x, ListViewItem y)
+        {
+            WCFSharedContracts.InfoObjectRalvotro infoX = (WCFSharedContracts.InfoObjectRalvotro)x.Tag;
+            WCFSharedContracts.InfoObjectRalvotro infoY = (WCFSharedContracts.InfoObjectRalvotro)y.Tag;
+
+            if (!infoX.IsContentSearchResult && infoY.IsContentSearchResult)
+            {
+                return -1;
+            }
+            else if (infoX.IsContentSearchResult && !infoY.IsContentSearchResult)
+            {
+                return 1;
+            }
+
+            // This item was either sent or received by the specifier.
+            if (!string.IsNullOrEmpty(emailReceivedOrSentSpecifier))
+            {
+                // The specifier is a single upper-case letter taken from "/R" or "/S" when the
+                // search text was parsed.
+                if (((InfoValueString)infoX).CurrentValue.Contains("[" + emailReceivedOrSentSpecifier + ":") && !((InfoValueString)infoY).CurrentValue.Contains("[" + emailReceivedOrSentSpecifier + ":"))
+                {
+                    return -1;
+                }
+                else if (!((InfoValueString)infoX).CurrentValue.Contains("[" + emailReceivedOrSentSpecifier + ":") && ((InfoValueString)infoY).CurrentValue.Contains("[" + emailReceivedOrSentSpecifier + ":"))
+                {
+                    return 1;
+                }
+            }
+
+            // Undated items go last. With two null dates, both argument orders return 1.
+            if (infoX.ModifiedDateTime == null)
+            {
+                return 1;
+            }
+
+            if (infoY.ModifiedDateTime == null)
+            {
+                return -1;
+            }
+
+            // Returning 1 when x is later puts the oldest items first.
+            if (DateTime.Compare(infoX.ModifiedDateTime.Value, infoY.ModifiedDateTime.Value) == 1)
+            {
+                return 1;
+            }
+            else if (DateTime.Compare(infoX.ModifiedDateTime.Value, infoY.ModifiedDateTime.Value) == -1)
+            {
+                return -1;
+            }
+
+            return 0;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,7 @@
+namespace DorneRix.Akin.CommonTypes
+{
+    public interface ICompareResult
+    {
+        float Similarity { get; set; }
+    }
+}

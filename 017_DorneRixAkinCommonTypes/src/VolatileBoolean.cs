@@ -1,0 +1,8 @@
+namespace DorneRix.Akin.CommonTypes
+{
+    public struct VolatileBoolean
+    {
+        public volatile bool Value;
+    }
+
+}

@@ -1,0 +1,6 @@
+namespace DorneRix.Akin.CommonAnalytics.Compare
+{
+    public class AttributeCompareResult 
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Akin = DorneRix.Akin;
+
+namespace DorneRix.Transformers
+{
+    /// <summary>
+    /// Empty holder class; nothing in these files reads from it.
+    /// </summary>
+    public class Constants
+    {
+    }
+}

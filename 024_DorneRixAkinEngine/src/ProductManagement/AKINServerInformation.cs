@@ -1,0 +1,188 @@
+using DorneRix.Akin.CommonTypes;
+using DorneRix.Akin.WCFSharedContracts;
+using System;
+using System.IO;
+using System.Net;
+using System.Reflection;
+using System.Text;
+using System.Xml;
+
+namespace DorneRix.Akin.Engine.ProductManagement
+{
+    public class AKINServerInformation
+    {
+        private const string Delimiter = @"&";
+
+        /// <summary>
+        /// Reads the four settings in document order; each ReadToFollowing moves forward only, so
+        /// an element placed before the previous one is not found.
+        /// </summary>
+        public static ServerSettings GetServerInformation(string sURL)
+        {
+            if (string.IsNullOrEmpty(sURL))
+            {
+                throw new ArgumentNullException("sURL");
+            }
+
+            ServerSettings sSettings = new ServerSettings();
+            WebClient myWebClient = new WebClient();
+            myWebClient.Credentials = CredentialCache.DefaultCredentials;
+            myWebClient.UseDefaultCredentials = true;
+            Stream myStream = myWebClient.OpenRead(sURL);
+
+            StreamReader reader = new StreamReader(myStream);
+            string fileXML = reader.ReadToEnd();
+            var settings = new XmlReaderSettings();
+            // DTDs are parsed and validated, but with a null resolver no external DTD or entity is
+            // fetched.
+            settings.DtdProcessing = DtdProcessing.Parse;
+            settings.ValidationType = ValidationType.DTD;
+            settings.XmlResolver = null;
+            using (XmlReader xmlContent = XmlReader.Create(new StringReader(fileXML), settings))
+            {
+                xmlContent.ReadToFollowing("systemTime");
+                string serverTime = xmlContent.ReadElementContentAsString();
+                // Parsed with the current culture, so the server's date format must match the
+                // client's locale.
+                DateTime systemTime = Convert.ToDateTime(serverTime);
+                sSettings.SystemTime = systemTime;
+
+                xmlContent.ReadToFollowing("updaterVersion");
+                string updaterVersion = xmlContent.ReadElementContentAsString();
+                Version versionInfo = new Version(updaterVersion);
+                sSettings.UpdateVersion = versionInfo;
+
+                xmlContent.ReadToFollowing("downloadLocation");
+                string downloadLocation = xmlContent.ReadElementContentAsString();
+                sSettings.DownloadLocation = downloadLocation;
+
+                xmlContent.ReadToFollowing("newDocumentLocation");
+                string newDocLocation = xmlContent.ReadElementContentAsString();
+                sSettings.NewDocumentLocation = newDocLocation;
+            }
+
+            reader.Close();
+            myStream.Close();
+            myWebClient.Dispose();
+            return sSettings;
+        }
+
+        /// <summary>
+        /// Sends the registration as a form body; a missing or empty macAddress is still sent, as
+        /// an empty value.
+        /// </summary>
+        public static void PostClientInformation(string sURL, string userID, string productCode, string skuCode, string version,
+            string seqNumber, string macAddress)
+        {
+            if (string.IsNullOrEmpty(sURL))
+            {
+                throw new ArgumentNullException("sURL");
+            }
+
+            if (string.IsNullOrEmpty(userID))
+            {
+                throw new ArgumentNullException("userID");
+            }
+
+            if (string.IsNullOrEmpty(productCode))
+            {
+                throw new ArgumentNullException("productCode");
+            }
+
+            if (string.IsNullOrEmpty(skuCode))
+            {
+                throw new ArgumentNullException("skuCode");
+            }
+
+            if (string.IsNullOrEmpty(version))
+            {
+                throw new ArgumentNullException("version");
+            }
+
+            if (string.IsNullOrEmpty(seqNumber))
+            {
+                throw new ArgumentNullException("seqNumber");
+            }
+
+            //send the data to the server
+            string sData = @"userID=" + userID + Delimiter;
+            sData += @"productCode=" + productCode + Delimiter;
+            sData += @"skuCode=" + skuCode + Delimiter;
+            sData += @"version=" + version + Delimiter;
+            sData += @"seqNumber=" + seqNumber + Delimiter;
+            sData += @"macAddress=" + macAddress;
+
+            HttpWebRequest hwr = (HttpWebRequest)WebRequest.Create(sURL);
+            hwr.Method = "POST";
+            // Counts characters, not bytes; this equals the UTF-8 body length only while all
+            // values are ASCII.
+            hwr.ContentLength = sData.Length;
+            hwr.ContentType = "application/x-www-form-urlencoded";
+            StreamWriter stOut = null;
+            stOut = new StreamWriter(hwr.GetRequestStream());
+            stOut.Write(sData);
+            stOut.Close();
+            // Only errors while reading the response are traced and swallowed; failures while
+            // sending the request reach the caller.
+            try
+            {
+                WebResponse webresponse = hwr.GetResponse();
+                Stream stream = webresponse.GetResponseStream();
+                StreamReader stIn = new StreamReader(stream);
+                stIn.ReadToEnd();
+            }
+            catch (Exception ex)
+            {
+                FileOperationsCommon.TraceException(ex, MethodBase.GetCurrentMethod().Name, "Get response from server.", true, GlobalsAkin.ProductVersion);
+            }
+        }
+
+        /// <summary>
+        /// Returns an empty string on any failure or empty reply, so callers must handle that case.
+        /// </summary>
+        public static string GetPingSchedule(string sURL)
+        {
+            string retVal = string.Empty;
+
+            try
+            {
+                WebRequest request = WebRequest.Create(sURL);
+                request.Method = "POST";
+
+                string postData = "Ping";
+
+                byte[] byteArray = Encoding.UTF8.GetBytes(postData);
+                request.ContentType = "application/x-www-form-urlencoded";
+                request.ContentLength = byteArray.Length;
+                Stream dataStream = request.GetRequestStream();
+
+                dataStream.Write(byteArray, 0, byteArray.Length);
+                dataStream.Close();
+                WebResponse response = request.GetResponse();
+                Console.WriteLine(((HttpWebResponse)response).StatusDescription);
+                Stream stream = response.GetResponseStream();
+                StreamReader stIn = new StreamReader(stream);
+                string responseData = stIn.ReadToEnd();
+                if (!string.IsNullOrEmpty(responseData))
+                {
+                    int schedule = responseData.IndexOf("<CheckSchedule>");
+                    // 15 is the length of "<CheckSchedule>", so the start moves to the first
+                    // character after the tag.
+                    schedule += 15;
+                    // Takes exactly six characters after the tag. If the tag is absent, IndexOf
+                    // gives -1 and the start becomes 14. A short reply makes Substring throw, and
+                    // the catch turns that into an empty result.
+                    retVal = responseData.Substring(schedule, 6);
+                }
+
+                stIn.Close();
+                response.Close();
+            }
+            catch (Exception)
+            {
+            }
+
+            return retVal;
+        }
+    }
+}

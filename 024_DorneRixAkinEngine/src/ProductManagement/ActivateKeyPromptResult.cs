@@ -1,0 +1,13 @@
+/*
+ * Carries a key prompt dialog's outcome together with the entered activation key.
+ */
+using System.Windows.Forms;
+
+namespace DorneRix.Akin.Engine.ProductManagement
+{
+    public class ActivateKeyPromptResult
+    {
+        public DialogResult DiagResult { get; set; }
+        public string ActivationKey { get; set; }
+    }
+}

@@ -5,12 +5,12 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.ServiceModel;
-using DorneRix.Akin.WCFSharedContracts;
-using DorneRix.Akin.CommonTypes;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonTypes;
 using Office = Microsoft.Office.Interop.Outlook;
 
 
-namespace DorneRix.Akin.WCFOutlookService
+namespace DorneRix.Ralvotro.WCFOutlookService
 {
     [ServiceBehavior(InstanceContextMode=InstanceContextMode.Single)]
     public class QueryService : IQueryService, IClientService
@@ -323,7 +323,7 @@ namespace DorneRix.Akin.WCFOutlookService
         {
         }
 
-        public void SetSelectedAkinTopic(InfoObjectAkin akinTopic)
+        public void SetSelectedAkinTopic(InfoObjectRalvotro akinTopic)
         {
             if (this.selectedAkinTopicSelectionHandler != null)
             {
@@ -331,7 +331,7 @@ namespace DorneRix.Akin.WCFOutlookService
             }
         }
 
-        public void SetSelectedAkinItem(InfoObjectAkin akinItem)
+        public void SetSelectedAkinItem(InfoObjectRalvotro akinItem)
         {
             if (this.selectedAkinItemSelectionHandler != null)
             {
@@ -339,7 +339,7 @@ namespace DorneRix.Akin.WCFOutlookService
             }
         }
 
-        public void UpdateItemContext(InfoObjectAkin item)
+        public void UpdateItemContext(InfoObjectRalvotro item)
         {
             if (this.updateItemContextHandler != null)
             {

@@ -185,6 +185,13 @@ namespace DorneRix.Ralvotro.Client
                 this.isRegistering = false;
                 return null;
             }
+            // Mono connects in CreateChannel and throws the SocketException that .NET wraps in an
+            // EndpointNotFoundException.
+            catch (System.Net.Sockets.SocketException)
+            {
+                this.isRegistering = false;
+                return null;
+            }
             catch (CommunicationObjectFaultedException)
             {
                 this.isRegistering = false;
@@ -289,7 +296,9 @@ namespace DorneRix.Ralvotro.Client
                 // method returns.
                 if (!isRalvotroRunning)
                 {
-                    DorneRix.Ralvotro.ProcessManagement.ProcessStarter.StartProcess("Ralvotro");
+                    // Mono finds no program by its bare name; it is started from the folder the add-in runs from.
+                    if (!DorneRix.Ralvotro.ProcessManagement.ProcessStarter.StartProcess("Ralvotro"))
+                        DorneRix.Ralvotro.ProcessManagement.ProcessStarter.StartProcess(AppDomain.CurrentDomain.BaseDirectory + "Ralvotro.exe");
                     Thread.Sleep(TimeSpan.FromSeconds(3));
                 }
                 if (isRalvotroRunning)
@@ -704,6 +713,25 @@ namespace DorneRix.Ralvotro.Client
                 connectionFailed = true;
             }
         }
+
+        public void NotifyNewEmailCacheFileReady()
+        {
+            try
+            {
+                bool isRalvotroRunning = DorneRix.Ralvotro.ProcessManagement.ProcessStarter.IsProcessRunning("Ralvotro");
+
+                if (isRalvotroRunning)
+                {
+                    CheckAndClearFaults();
+
+                    this.pipeQueryServiceProxy.NotifyNewEmailCacheFileReady();
+                }
+            }
+            catch
+            {
+                connectionFailed = true;
+            }
+        }
         #endregion
 
         public void AddRecentObject(InfoObjectRalvotro recentObject)
@@ -1014,6 +1042,9 @@ namespace DorneRix.Ralvotro.Client
                     {
                         string quotedSearchText = (searchText ?? string.Empty).Replace("\"", "\\\"");
                         bool result = DorneRix.Ralvotro.ProcessManagement.ProcessStarter.StartProcess("Ralvotro", "/InitialSearch \"" + quotedSearchText + "\" /NEWLOC \"" + newLocationX + "," + newLocationY + "\"");
+                        // Mono finds no program by its bare name; it is started from the folder the add-in runs from.
+                        if (!result)
+                            result = DorneRix.Ralvotro.ProcessManagement.ProcessStarter.StartProcess(AppDomain.CurrentDomain.BaseDirectory + "Ralvotro.exe", "/InitialSearch \"" + quotedSearchText + "\" /NEWLOC \"" + newLocationX + "," + newLocationY + "\"");
                     }
                     catch (Exception ex)
                     {

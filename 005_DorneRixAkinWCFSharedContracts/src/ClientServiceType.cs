@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 
-namespace DorneRix.Akin.WCFSharedContracts
+namespace DorneRix.Ralvotro.WCFSharedContracts
 {
     [DataContract]
     public enum ClientServiceType
@@ -14,6 +14,11 @@ namespace DorneRix.Akin.WCFSharedContracts
         [EnumMember]
         Excel,
         [EnumMember]
-        PowerPoint
+        PowerPoint,
+        // The Outlook add-in is the Outlook-available desktop helper
+        [EnumMember]
+        OutlookAddin = Outlook,
+        [EnumMember]
+        OutlookAvailableDesktopHelper = Outlook
     }
 }

@@ -1,8 +1,8 @@
 using System.IO;
 using System.Runtime.Serialization;
-using DorneRix.Akin.CommonTypes;
+using DorneRix.Ralvotro.CommonTypes;
 using System;
-namespace DorneRix.Akin.WCFSharedContracts
+namespace DorneRix.Ralvotro.WCFSharedContracts
 {	
   /// <summary>
   ///   Various details about Email such as the subject, from and the content of

@@ -1,6 +1,6 @@
 using System.ServiceModel;
 
-namespace DorneRix.Akin.WCFSharedContracts
+namespace DorneRix.Ralvotro.WCFSharedContracts
 {
     [ServiceContract()]
     public interface IClientService
@@ -10,10 +10,10 @@ namespace DorneRix.Akin.WCFSharedContracts
         [OperationContract]
         QueryServiceStatus GetServiceStatus();
         [OperationContract]
-        void SetSelectedAkinTopic(InfoObjectAkin akinTopic);
+        void SetSelectedAkinTopic(InfoObjectRalvotro akinTopic);
         [OperationContract]
-        void SetSelectedAkinItem(InfoObjectAkin akinItem);
+        void SetSelectedAkinItem(InfoObjectRalvotro akinItem);
         [OperationContract]
-        void UpdateItemContext(InfoObjectAkin item);
+        void UpdateItemContext(InfoObjectRalvotro item);
     }
 }

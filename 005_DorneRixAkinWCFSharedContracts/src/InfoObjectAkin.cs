@@ -4,9 +4,9 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.Runtime.Serialization;
-using DorneRix.Akin.CommonTypes;
+using DorneRix.Ralvotro.CommonTypes;
 
-namespace DorneRix.Akin.WCFSharedContracts
+namespace DorneRix.Ralvotro.WCFSharedContracts
 {
     [KnownType(typeof(InfoValueString))]
     [KnownType(typeof(InfoObjectTextBase))]
@@ -14,7 +14,7 @@ namespace DorneRix.Akin.WCFSharedContracts
     [KnownType(typeof(Item))]
     [DataContract(IsReference = true)]
     [KnownType(typeof(InformationTypesSpecification))]
-    public class InfoObjectAkin : InfoObjectTextBase
+    public class InfoObjectRalvotro : InfoObjectTextBase
     {
         public bool IsDeleted
         {
@@ -76,7 +76,7 @@ namespace DorneRix.Akin.WCFSharedContracts
             {
                 if (generalItemTypes == null)
                 {
-                    generalItemTypes = new DorneRix.Akin.CommonTypes.InformationTypesSpecification(GlobalsAkin.InfoTypesMap);
+                    generalItemTypes = new DorneRix.Ralvotro.CommonTypes.InformationTypesSpecification(GlobalsAkin.InfoTypesMap);
                 }
                 return generalItemTypes; 
             }
@@ -330,7 +330,7 @@ namespace DorneRix.Akin.WCFSharedContracts
                 filePath = value;
             }
         }
-        DorneRix.Akin.CommonTypes.InformationTypesSpecification generalItemTypes = new DorneRix.Akin.CommonTypes.InformationTypesSpecification(GlobalsAkin.InfoTypesMap);
+        DorneRix.Ralvotro.CommonTypes.InformationTypesSpecification generalItemTypes = new DorneRix.Ralvotro.CommonTypes.InformationTypesSpecification(GlobalsAkin.InfoTypesMap);
         string fileExtension = string.Empty;
 
         [DataMember(Order = 1)]
@@ -347,9 +347,9 @@ namespace DorneRix.Akin.WCFSharedContracts
                         IsWebSite = true;
                     }
                     InitializeItemTypes();
-                    DorneRix.Akin.CommonTypes.InformationTypesSpecification infoTypeSpecTmp = generalItemTypes; //Save
+                    DorneRix.Ralvotro.CommonTypes.InformationTypesSpecification infoTypeSpecTmp = generalItemTypes; //Save
                     generalItemTypes = GlobalsAkin.GetGeneralItemTypeByExtension(fileExtension);
-                    if (generalItemTypes.ContainsAnyTypes(new DorneRix.Akin.CommonTypes.InformationTypesSpecification(GlobalsAkin.InfoTypesMap)))
+                    if (generalItemTypes.ContainsAnyTypes(new DorneRix.Ralvotro.CommonTypes.InformationTypesSpecification(GlobalsAkin.InfoTypesMap)))
                     {
                         generalItemTypes = infoTypeSpecTmp;
                     }
@@ -937,7 +937,7 @@ namespace DorneRix.Akin.WCFSharedContracts
         {
             if (generalItemTypes == null)
             {
-                generalItemTypes = new DorneRix.Akin.CommonTypes.InformationTypesSpecification(GlobalsAkin.InfoTypesMap);
+                generalItemTypes = new DorneRix.Ralvotro.CommonTypes.InformationTypesSpecification(GlobalsAkin.InfoTypesMap);
 
             }
         }
@@ -950,9 +950,9 @@ namespace DorneRix.Akin.WCFSharedContracts
         /// <remarks></remarks>
         public ICollection<Relation> Relations { get; set; }
 
-        public InfoObjectAkin(uint setInfoObjectId, string setName, string setDescription, string setKeyWords, string setContextPath, InfoObjectTypes setInfoObjectType) : base(setInfoObjectId)
+        public InfoObjectRalvotro(uint setInfoObjectId, string setName, string setDescription, string setKeyWords, string setContextPath, InfoObjectTypes setInfoObjectType) : base(setInfoObjectId)
         {
-            generalItemTypes = new DorneRix.Akin.CommonTypes.InformationTypesSpecification(GlobalsAkin.InfoTypesMap);
+            generalItemTypes = new DorneRix.Ralvotro.CommonTypes.InformationTypesSpecification(GlobalsAkin.InfoTypesMap);
             if (setInfoObjectType == InfoObjectTypes.Item || setInfoObjectType == InfoObjectTypes.Email || setInfoObjectType == InfoObjectTypes.EmailAddress || setInfoObjectType == InfoObjectTypes.Event || setInfoObjectType == InfoObjectTypes.Location || setInfoObjectType == InfoObjectTypes.Note || setInfoObjectType == InfoObjectTypes.Organization || setInfoObjectType == InfoObjectTypes.Person || setInfoObjectType == InfoObjectTypes.PhoneNumber || setInfoObjectType == InfoObjectTypes.Task)
             {
                 IsItem = true;
@@ -1144,7 +1144,7 @@ namespace DorneRix.Akin.WCFSharedContracts
     [KnownType(typeof(PersonItem))]
     [KnownType(typeof(OrganizationItem))]
     [DataContract(IsReference = true)]
-    public class Item : InfoObjectAkin
+    public class Item : InfoObjectRalvotro
     {
         bool hasAttachements;
         [DataMember]

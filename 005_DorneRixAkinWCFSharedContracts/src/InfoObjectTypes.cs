@@ -1,4 +1,4 @@
-namespace DorneRix.Akin.WCFSharedContracts
+namespace DorneRix.Ralvotro.WCFSharedContracts
 {
     public enum InfoObjectTypes
     {
@@ -14,5 +14,16 @@ namespace DorneRix.Akin.WCFSharedContracts
         Task = 9,
         Note = 10,
         Event = 11,
+        // Names the callers use for the same kinds of object
+        None = Unspecified,
+        NotSet = Unspecified,
+        TopicObject = Topic,
+        SearchFacet = Topic,
+        PackagedPhysicalFile = Topic,
+        Informational = Topic,
+        ItemObject = Item,
+        ItemKeyPhrase = Item,
+        ActionItem = Item,
+        Todo = Task,
     }
 }

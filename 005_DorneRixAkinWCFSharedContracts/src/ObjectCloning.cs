@@ -1,7 +1,7 @@
-using DorneRix.Akin.CommonTypes;
+using DorneRix.Ralvotro.CommonTypes;
 using System.Collections.Generic;
 
-namespace DorneRix.Akin.WCFSharedContracts
+namespace DorneRix.Ralvotro.WCFSharedContracts
 {
   /// <summary>
 	/// This class used during serialization 
@@ -55,7 +55,7 @@ namespace DorneRix.Akin.WCFSharedContracts
     /// </summary>
     /// <param name="objToCopy"></param>
     /// <returns></returns>
-    public static InfoObjectAkin CopyInfoObject(InfoObjectAkin objToCopy)
+    public static InfoObjectRalvotro CopyInfoObject(InfoObjectRalvotro objToCopy)
     {
       if (objToCopy != null)
       {
@@ -73,7 +73,7 @@ namespace DorneRix.Akin.WCFSharedContracts
     /// </summary>
     /// <param name="topicToCopy"></param>
     /// <returns></returns>
-    public static InfoObjectAkin CopyTopic(InfoObjectAkin topicToCopy)
+    public static InfoObjectRalvotro CopyTopic(InfoObjectRalvotro topicToCopy)
     {
       if (topicToCopy == null)
         return null;
@@ -83,7 +83,7 @@ namespace DorneRix.Akin.WCFSharedContracts
         return CopyItem((Item)topicToCopy);
       }
 
-      InfoObjectAkin tmpTopic = new InfoObjectAkin(topicToCopy.InfoObjectId
+      InfoObjectRalvotro tmpTopic = new InfoObjectRalvotro(topicToCopy.InfoObjectId
                                                              ,topicToCopy.CurrentValue, topicToCopy.Description
                                                              , topicToCopy.KeyWords, topicToCopy.ContextPath
                                                              , InfoObjectTypes.Topic)

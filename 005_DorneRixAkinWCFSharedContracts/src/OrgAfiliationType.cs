@@ -1,4 +1,4 @@
-namespace DorneRix.Akin.WCFSharedContracts
+namespace DorneRix.Ralvotro.WCFSharedContracts
 {
     public enum OrgAfiliationType
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace DorneRix.Akin.WCFSharedContracts
+namespace DorneRix.Ralvotro.WCFSharedContracts
 {
     [DataContract, Flags]
     public enum OutlookFullTextItemTypes
@@ -18,5 +18,24 @@ namespace DorneRix.Akin.WCFSharedContracts
         Appointment = 5,
         [EnumMember]
         Meeting = 6,
+        // Names the callers use for the same item types
+        [EnumMember]
+        Mail = Email,
+        [EnumMember]
+        MailItem = Email,
+        [EnumMember]
+        NoteItem = Note,
+        [EnumMember]
+        TaskItem = Task,
+        [EnumMember]
+        AppointmentItem = Appointment,
+        [EnumMember]
+        CalendarEvent = Appointment,
+        [EnumMember]
+        Event = Appointment,
+        [EnumMember]
+        MeetingItem = Meeting,
+        [EnumMember]
+        CalendarMeeting = Meeting,
     }
 }

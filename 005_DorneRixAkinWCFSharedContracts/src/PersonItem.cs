@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using DorneRix.Akin.CommonTypes;
+using DorneRix.Ralvotro.CommonTypes;
 
-namespace DorneRix.Akin.WCFSharedContracts
+namespace DorneRix.Ralvotro.WCFSharedContracts
 {
 	[DataContract(IsReference = true)]
   public class PersonItem : Item
@@ -23,6 +23,11 @@ namespace DorneRix.Akin.WCFSharedContracts
 		#endregion
 
 		#region Constructors    
+    public PersonItem(uint setInfoObjectId, string setName)
+        : this(setInfoObjectId, setName, string.Empty, string.Empty)
+    {
+    }
+
     /// <summary>
     /// Constructor;
 		/// intializes all of the relations 

@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 
-namespace DorneRix.Akin.WCFSharedContracts
+namespace DorneRix.Ralvotro.WCFSharedContracts
 {
     [DataContract]
     public enum QueryServiceStatus
@@ -13,5 +13,10 @@ namespace DorneRix.Akin.WCFSharedContracts
         Busy,
         [EnumMember]
         Error,
+        // Names the callers use for the same states
+        [EnumMember]
+        Running = Listening,
+        [EnumMember]
+        Ok = AvailableForQuery,
     }
 }

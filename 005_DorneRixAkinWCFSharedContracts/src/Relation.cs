@@ -1,7 +1,7 @@
 using System.Runtime.Serialization;
-using DorneRix.Akin.CommonTypes;
+using DorneRix.Ralvotro.CommonTypes;
 
-namespace DorneRix.Akin.WCFSharedContracts
+namespace DorneRix.Ralvotro.WCFSharedContracts
 {
     [DataContract(IsReference=true)]
     [KnownType(typeof(RelationMemberOfTopic))]
@@ -15,9 +15,9 @@ namespace DorneRix.Akin.WCFSharedContracts
         [DataMember]
         public abstract string ContextPath { get; set; }
         [DataMember]
-        public abstract InfoObjectAkin Source { get; set; }
+        public abstract InfoObjectRalvotro Source { get; set; }
         [DataMember]
-        public abstract InfoObjectAkin Target { get; set; }
+        public abstract InfoObjectRalvotro Target { get; set; }
         [DataMember]
         public abstract uint ParentContextRelationId { get; set; }
         [DataMember]

@@ -1,16 +1,16 @@
 using System;
 using System.Runtime.Serialization;
-using DorneRix.Akin.CommonTypes;
+using DorneRix.Ralvotro.CommonTypes;
 
-namespace DorneRix.Akin.WCFSharedContracts
+namespace DorneRix.Ralvotro.WCFSharedContracts
 {
     [DataContract(IsReference = true)]
     public class RelationMemberOfTopic : Relation
     {
         private RelationTypes relationType = new RelationTypes();
         private uint relationId = 0;
-        private InfoObjectAkin source;
-        private InfoObjectAkin target;
+        private InfoObjectRalvotro source;
+        private InfoObjectRalvotro target;
         private string contextPath = string.Empty;
         private bool isSummaryItem = false;
         private bool isTopicRelation = false;
@@ -130,7 +130,7 @@ namespace DorneRix.Akin.WCFSharedContracts
             }
         }
         [DataMember]
-        public override InfoObjectAkin Source
+        public override InfoObjectRalvotro Source
         {
             get
             {
@@ -142,7 +142,7 @@ namespace DorneRix.Akin.WCFSharedContracts
             }
         }
         [DataMember]
-        public override InfoObjectAkin Target
+        public override InfoObjectRalvotro Target
         {
             get
             {
@@ -153,7 +153,7 @@ namespace DorneRix.Akin.WCFSharedContracts
                 target = value;
             }
         }
-        public RelationMemberOfTopic(uint setRelationId, RelationTypes setRelationType, InfoObjectAkin setSource, InfoObjectAkin setTarget, string setContextPath, bool setIsSummaryItem, bool setIsTopicRelation, uint setParentContextRelationId)
+        public RelationMemberOfTopic(uint setRelationId, RelationTypes setRelationType, InfoObjectRalvotro setSource, InfoObjectRalvotro setTarget, string setContextPath, bool setIsSummaryItem, bool setIsTopicRelation, uint setParentContextRelationId)
         {
             relationId = setRelationId;
             relationType = setRelationType;

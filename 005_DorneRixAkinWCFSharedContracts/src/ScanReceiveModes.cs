@@ -1,4 +1,4 @@
-namespace DorneRix.Akin.WCFSharedContracts
+namespace DorneRix.Ralvotro.WCFSharedContracts
 {
     public enum ScanReceiveModes
     {
@@ -7,6 +7,13 @@ namespace DorneRix.Akin.WCFSharedContracts
         ReceivingOutlookContacts,
         ReceivingOutlookTasks,
         ReceivingOutlookNotes,
-        ReceivingOutlookCalendarItems
+        ReceivingOutlookCalendarItems,
+        // The query service's names for the same modes: while a type is received, its items are queued.
+        LocalToServer = NotReceiving,
+        LocalEmailsToQueue = ReceivingOutlookEmail,
+        LocalContactsToQueue = ReceivingOutlookContacts,
+        LocalTasksToQueue = ReceivingOutlookTasks,
+        LocalNotesToQueue = ReceivingOutlookNotes,
+        LocalCalendarEventsToQueue = ReceivingOutlookCalendarItems
     }
 }

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using DorneRix.Akin.CommonTypes;
+using DorneRix.Ralvotro.CommonTypes;
 
-namespace DorneRix.Akin.WCFSharedContracts
+namespace DorneRix.Ralvotro.WCFSharedContracts
 {
 	[DataContract(IsReference = true)]
 	[KnownType(typeof(EmailSearchResult))]
@@ -14,16 +14,16 @@ namespace DorneRix.Akin.WCFSharedContracts
     public abstract double SimilarityScore		{ get; set; }
 		
     [DataMember]
-    public abstract InfoObjectAkin ResultInfoObject { get; set; }		
+    public abstract InfoObjectRalvotro ResultInfoObject { get; set; }		
 	}
 
 	[DataContract(IsReference = true)]
 	public class EmailSearchResult : InfoObjectSearchResult
 	{
 		private double similarityScore;
-		private InfoObjectAkin resultInfoObject;
+		private InfoObjectRalvotro resultInfoObject;
 
-    public EmailSearchResult(InfoObjectAkin setInfoObject, double setSimilarityScore)
+    public EmailSearchResult(InfoObjectRalvotro setInfoObject, double setSimilarityScore)
 		{
 			this.similarityScore = setSimilarityScore;
 			this.resultInfoObject = setInfoObject;
@@ -37,7 +37,7 @@ namespace DorneRix.Akin.WCFSharedContracts
 		}
 
     [DataMember]
-    public override InfoObjectAkin ResultInfoObject 
+    public override InfoObjectRalvotro ResultInfoObject 
 		{
 			get { return resultInfoObject; }
 			set { resultInfoObject = value; }
@@ -56,9 +56,9 @@ namespace DorneRix.Akin.WCFSharedContracts
     private ICollection<string> secondaryTermsFound;
     private double relevanceScore;
     private int relevanceGroup = 1000;
-    private InfoObjectAkin resultInfoObject;
+    private InfoObjectRalvotro resultInfoObject;
 
-    public InfoObjectSearchCompareResult(InfoObjectAkin setInfoObject, double setSimilarityScore)
+    public InfoObjectSearchCompareResult(InfoObjectRalvotro setInfoObject, double setSimilarityScore)
     {
       this.similarityScore = setSimilarityScore;
       this.resultInfoObject = setInfoObject;
@@ -126,7 +126,7 @@ namespace DorneRix.Akin.WCFSharedContracts
     }
 
     [DataMember]
-    public override InfoObjectAkin ResultInfoObject
+    public override InfoObjectRalvotro ResultInfoObject
     {
       get { return resultInfoObject; }
       set { resultInfoObject = value; }

@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 
-namespace DorneRix.Akin.WCFSharedContracts
+namespace DorneRix.Ralvotro.WCFSharedContracts
 {
     [DataContract]
     public enum SubScanTypes
@@ -17,5 +17,40 @@ namespace DorneRix.Akin.WCFSharedContracts
         OutlookNotes,
         [EnumMember]
         OutlookCalendarItems,
+        // Names the callers use for the same sub scans
+        [EnumMember]
+        AllItems = All,
+        [EnumMember]
+        Email = OutlookEmail,
+        [EnumMember]
+        EmailItems = OutlookEmail,
+        [EnumMember]
+        EmailScan = OutlookEmail,
+        [EnumMember]
+        Contact = OutlookContacts,
+        [EnumMember]
+        Contacts = OutlookContacts,
+        [EnumMember]
+        ContactScan = OutlookContacts,
+        [EnumMember]
+        Task = OutlookTasks,
+        [EnumMember]
+        Tasks = OutlookTasks,
+        [EnumMember]
+        TaskScan = OutlookTasks,
+        [EnumMember]
+        Note = OutlookNotes,
+        [EnumMember]
+        Notes = OutlookNotes,
+        [EnumMember]
+        NotesScan = OutlookNotes,
+        [EnumMember]
+        Calendar = OutlookCalendarItems,
+        [EnumMember]
+        CalendarEvents = OutlookCalendarItems,
+        [EnumMember]
+        CalendarScan = OutlookCalendarItems,
+        [EnumMember]
+        ContentFileProduction = 6,
     }
 }

@@ -1,12 +1,12 @@
 using System.Runtime.Serialization;
 
-namespace DorneRix.Akin.WCFSharedContracts
+namespace DorneRix.Ralvotro.WCFSharedContracts
 {
     [DataContract(IsReference=true)]
     public class TopicSearchResult : InfoObjectSearchResult
     {
         private double similarityScore;
-        private InfoObjectAkin resultInfoObject;
+        private InfoObjectRalvotro resultInfoObject;
         [DataMember]
         public override double SimilarityScore
         {
@@ -20,7 +20,7 @@ namespace DorneRix.Akin.WCFSharedContracts
             }
         }
         [DataMember]
-        public override InfoObjectAkin ResultInfoObject
+        public override InfoObjectRalvotro ResultInfoObject
         {
             get
             {
@@ -31,7 +31,7 @@ namespace DorneRix.Akin.WCFSharedContracts
                 resultInfoObject = value;
             }
         }
-        public TopicSearchResult(InfoObjectAkin setInfoObject, double setSimilarityScore)
+        public TopicSearchResult(InfoObjectRalvotro setInfoObject, double setSimilarityScore)
         {
             similarityScore = setSimilarityScore;
             resultInfoObject = setInfoObject;

@@ -1,4 +1,4 @@
-namespace DorneRix.Akin.WCFSharedContracts
+namespace DorneRix.Ralvotro.WCFSharedContracts
 {
     public delegate string TransformStringDelegate_K(string aString, string altDirectory = "");
 }

@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 
-namespace DorneRix.Akin.WCFSharedContracts
+namespace DorneRix.Ralvotro.WCFSharedContracts
 {
     [DataContract(IsReference=true)]
     public class UpdateInfoObjectResult

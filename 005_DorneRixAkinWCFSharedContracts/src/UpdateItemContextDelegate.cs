@@ -1,4 +1,4 @@
-namespace DorneRix.Akin.WCFSharedContracts
+namespace DorneRix.Ralvotro.WCFSharedContracts
 {
-    public delegate void UpdateItemContextDelegate(InfoObjectAkin item);
+    public delegate void UpdateItemContextDelegate(InfoObjectRalvotro item);
 }

@@ -2,14 +2,14 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 
-namespace DorneRix.Akin.WCFSharedContracts
+namespace DorneRix.Ralvotro.WCFSharedContracts
 {
     [DataContract]
     public class WcfMessageClientServer
     {
         private string messageId = string.Empty;
         private IEnumerable<KeyValuePair<string, string>> content;
-        private IEnumerable<InfoObjectAkin> infoObjects;
+        private IEnumerable<InfoObjectRalvotro> infoObjects;
         public WcfMessageClientServer()
         {
             content = new List<KeyValuePair<string, string>>();
@@ -27,7 +27,7 @@ namespace DorneRix.Akin.WCFSharedContracts
             }
         }
         [DataMember]
-        public IEnumerable<InfoObjectAkin> InfoObjects
+        public IEnumerable<InfoObjectRalvotro> InfoObjects
         {
             get
             {

@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 
-namespace DorneRix.Akin.WCFSharedContracts
+namespace DorneRix.Ralvotro.WCFSharedContracts
 {
     [DataContract]
     public enum WCFServiceJobs
@@ -10,6 +10,15 @@ namespace DorneRix.Akin.WCFSharedContracts
         [EnumMember]
         BuildingFile,
         [EnumMember]
-        ScanJob
+        ScanJob,
+        // Names the callers use for the same jobs
+        [EnumMember]
+        Contents = BuildingFile,
+        [EnumMember]
+        IndexSingleOutlookFolder = BuildingFile,
+        [EnumMember]
+        Indexing = ScanJob,
+        [EnumMember]
+        IndexOutlookEmail = ScanJob
     }
 }

@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 
-namespace DorneRix.Akin.WCFSharedContracts
+namespace DorneRix.Ralvotro.WCFSharedContracts
 {
     [DataContract]
     public enum WCFServicesResponses
@@ -10,6 +10,11 @@ namespace DorneRix.Akin.WCFSharedContracts
         [EnumMember]
         ServerBusy,
         [EnumMember]
-        ServerError
+        ServerError,
+        // Names the callers use for the same responses
+        [EnumMember]
+        ServiceBusy = ServerBusy,
+        [EnumMember]
+        OperationFailed = ServerError
     }
 }

@@ -281,7 +281,7 @@ namespace DorneRix.Ralvotro.CommonAnalytics
 
 
 
-		public static string ChangeNameInContextPath(string newName, string contextPath, bool replaceParent, string origName)
+		public static string ChangeNameInContextPath(string newName, string contextPath, bool replaceParent = false, string origName = null)
 		{
 			char[] slashChars = { '\\' };
 

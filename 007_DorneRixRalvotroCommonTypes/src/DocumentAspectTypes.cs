@@ -27,6 +27,24 @@ namespace DorneRix.Ralvotro.CommonTypes
         HyperLinkText,
         BlankLine,
         Slide,
-        WorkSheet
+        WorkSheet,
+
+        // Names the full-text indexer gives the same states (GetXMLTagType returns the ones above).
+        NON = Unknown,
+        WordContentStart = ParagraphStart,
+        WordContentEnd = ParagraphEnd,
+        OpenXMLTag = TextInParagraphStart,
+        CloseXMLTag = TextInParagraphEnd,
+        CloseXMLTagCommitText = TextStyleChangeAreaEnd,
+        BoldTextText = Bold,
+        ItalicText = Italic,
+        HighlightedText = Highlighted,
+        SpecialColorText = ForeColorChange,
+
+        // States only the indexer sets.
+        XMLTag = WorkSheet + 1,
+        NonIndexedRawTextNode,
+        PresentationNotes,
+        PresentationNotesEnd
     }
 }

@@ -26,7 +26,7 @@ namespace DorneRix.Ralvotro.CommonTypes
 
         public int RelevanceGroup { get; set; }
 
-        public ICollection<DocumentSearchResultTokenPhrase> TokensPhrasesFound { get; set; }
+        public IList<DocumentSearchResultTokenPhrase> TokensPhrasesFound { get; set; }
         public string ProximityTextBlock { get; set; }
 
         #endregion Properties

@@ -78,4 +78,19 @@ namespace DorneRix.Ralvotro.CommonTypes
 
         #endregion Constructors
     }
+
+    /// <summary>
+    /// An entity is defined by its attribute definitions; EntityRecord makes one attribute record
+    /// for each of them.
+    /// </summary>
+    [Serializable()]
+    public class EntityDefinition : EntityDefinitionPart
+    {
+        public ICollection<AttributeDefinition> Attributes { get; set; }
+
+        public EntityDefinition()
+        {
+            Attributes = new List<AttributeDefinition>();
+        }
+    }
 }

@@ -29,14 +29,25 @@ namespace DorneRix.Ralvotro.CommonTypes
         [EnumMember]
         ContinueProcessing,
         [EnumMember]
-        PauseProcessing 
+        PauseProcessing,
+
+        // The names callers use for the same two states: processing runs (or has just resumed) ...
+        Idle = ContinueProcessing, Continue = ContinueProcessing, ProcessNormally = ContinueProcessing,
+        Processing = ContinueProcessing, Process = ContinueProcessing, Receive = ContinueProcessing,
+        PowerChanged = ContinueProcessing, Ready = ContinueProcessing, NoSync = ContinueProcessing,
+        Explicit = ContinueProcessing,
+        // ... or processing is paused.
+        Paused = PauseProcessing, Pause = PauseProcessing, Pausing = PauseProcessing,
+        PauseWriterProcess = PauseProcessing, PauseAndCancel = PauseProcessing, PauseResume = PauseProcessing,
+        PauseOthers = PauseProcessing, Send = PauseProcessing, Normal = PauseProcessing,
+        WaitSecondsAndThrowInterrupt = PauseProcessing, Fetch = PauseProcessing, Client = PauseProcessing
     }
 
     public enum SyncServiceProviderTypes { Dropbox, GoogleDrive, MSOneDrive, AmazonCloudDrive }
 
-    public enum ThreeLetterISOCountryRegion { AnyAllGeneric, USA }
+    public enum ThreeLetterISOCountryRegion { AnyAllGeneric, USA, usa = USA }
 
-    public enum ThreeLetterISOLanguage { AnyAllGeneric, Eng }
+    public enum ThreeLetterISOLanguage { AnyAllGeneric, Eng, eng = Eng }
 
-    public enum TwoLetterStateProvince { AnyAllGeneric }
+    public enum TwoLetterStateProvince { AnyAllGeneric, NotSet = AnyAllGeneric }
 }

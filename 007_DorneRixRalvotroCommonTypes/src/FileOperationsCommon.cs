@@ -135,7 +135,7 @@ namespace DorneRix.Ralvotro.CommonTypes
         /// Line breaks and tabs inside fields are flattened so each exception stays on one trace
         /// line.
         /// </summary>
-        public static void TraceException(Exception ex, string contextInfo, string friendlyMessage, bool flushNow, string productVersion)
+        public static void TraceException(Exception ex, string contextInfo, string friendlyMessage = null, bool flushNow = true, string productVersion = null)
         {
             var errMessage = DateTime.Now.ToString();
             errMessage += "\tVersion:" + productVersion;
@@ -156,7 +156,7 @@ namespace DorneRix.Ralvotro.CommonTypes
                 Trace.Flush();
         }
 
-        public static void TraceOperation(DateTime timeStamp, string opMessage, bool flushNow)
+        public static void TraceOperation(DateTime timeStamp, string opMessage, bool flushNow = true)
         {
             Trace.WriteLine(timeStamp.ToString() + "\t" + opMessage);
             if (flushNow)

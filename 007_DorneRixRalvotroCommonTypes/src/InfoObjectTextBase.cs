@@ -64,6 +64,12 @@ namespace DorneRix.Ralvotro.CommonTypes
             get => infoObjectId;
             set => infoObjectId = value;
         }
+
+        public virtual CompositIdentity Identity
+        {
+            get => identity;
+            set => identity = value;
+        }
         [DataMember]
         public virtual string ContextPath { get; set; }
 

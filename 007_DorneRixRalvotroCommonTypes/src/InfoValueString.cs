@@ -73,6 +73,11 @@ namespace DorneRix.Ralvotro.CommonTypes
 
         #endregion
 
+        protected override object GetStartOrPreviousValue() { return this.StartOrPreviousValue; }
+        protected override void SetStartOrPreviousValue(object value) { this.StartOrPreviousValue = (string)value; }
+        protected override object GetCurrentValue() { return this.CurrentValue; }
+        protected override void SetCurrentValue(object value) { this.CurrentValue = (string)value; }
+
         /// <summary>
         /// Clearing also nulls DataTypePrimitive, so a cleared instance no longer reports a String
         /// type; EntityRecord's string check would then treat it as not a string.

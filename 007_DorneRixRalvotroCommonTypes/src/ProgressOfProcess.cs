@@ -151,7 +151,7 @@ namespace DorneRix.Ralvotro.CommonTypes
         /// While a batch is open, completed steps count toward the batch only. Once the batch count
         /// reaches its total, the batch is reset.
         /// </summary>
-        public void AddStepsComplete(int stepsCompletedToAdd)
+        public void AddStepsComplete(int stepsCompletedToAdd = 1)
         {
             if (cancelled)
                 return;

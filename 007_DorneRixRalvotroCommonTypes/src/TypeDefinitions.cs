@@ -2,7 +2,6 @@
  * Callback delegate types for progress, text and indexed-content updates, plus a wrapper for a
  * flag shared across threads.
  */
-using DorneRix.DynamicProcessing.Operators;
 
 namespace DorneRix.Ralvotro.CommonTypes
 {

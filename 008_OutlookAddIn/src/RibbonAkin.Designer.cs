@@ -85,16 +85,16 @@ namespace OutlookAddIn
 		}
 		private void button1_Click(object sender, RibbonControlEventArgs e)
 		{
-			bool AkinProcessRunning = DorneRix.Akin.ProcessManagement.ProcessStarter.IsProcessRunning("Akin");
+			bool AkinProcessRunning = DorneRix.Ralvotro.ProcessManagement.ProcessStarter.IsProcessRunning("Ralvotro");
 			if(AkinProcessRunning == false)
 			{
 				try
 				{
-					DorneRix.Akin.ProcessManagement.ProcessStarter.StartProcess("Akin");
+					DorneRix.Ralvotro.ProcessManagement.ProcessStarter.StartProcess("Ralvotro");
 				}
 				catch(System.Exception Ex)
 				{
-					DorneRix.Akin.CommonOperationsAndControls.UserMessage Usr = new DorneRix.Akin.CommonOperationsAndControls.UserMessage("AKIN could not start", "Could not start AKIN service. " + Ex.Message + " " + Ex.StackTrace.ToString(), true, false);
+					DorneRix.Ralvotro.CommonOperationsAndControls.UserMessage Usr = new DorneRix.Ralvotro.CommonOperationsAndControls.UserMessage("AKIN could not start", "Could not start AKIN service. " + Ex.Message + " " + Ex.StackTrace.ToString(), true, false);
 				}
 			}
 			else
@@ -104,7 +104,7 @@ namespace OutlookAddIn
 		}
 		private void btnShowSearch_Click(object sender, RibbonControlEventArgs e)
 		{
-			Globals.ThisAddIn.ShowAkinTopTaskPane();
+			Globals.ThisAddIn.ShowRalvotroTopTaskPane();
 		}
 		private void btnSearch_Click(object sender, RibbonControlEventArgs e)
 		{
@@ -189,7 +189,7 @@ namespace OutlookAddIn
 				string Success = Globals.ThisAddIn.AkinClient.SendSearchQueryToAkinUI(SearchString, p.X, p.Y);
 				if(!string.IsNullOrEmpty(Success))
 				{
-					DorneRix.Akin.CommonOperationsAndControls.UserMessage Usr = new DorneRix.Akin.CommonOperationsAndControls.UserMessage("AKIN Outlook Addin Error", Success, true, false);
+					DorneRix.Ralvotro.CommonOperationsAndControls.UserMessage Usr = new DorneRix.Ralvotro.CommonOperationsAndControls.UserMessage("AKIN Outlook Addin Error", Success, true, false);
 				}
 			}
 		}

@@ -20,14 +20,14 @@ using Microsoft.Win32;
 
 using System.ServiceModel;
 
-using DorneRix.Akin.Client;
-using DorneRix.Akin.ProcessManagement;
-using DorneRix.Akin.WCFSharedContracts;
-using DorneRix.Akin.WCFOutlookService;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.CommonAnalytics;
+using DorneRix.Ralvotro.Client;
+using DorneRix.Ralvotro.ProcessManagement;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using DorneRix.Ralvotro.WCFOutlookService;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.CommonAnalytics;
 
-using DorneRix.Akin.CommonOperationsAndControls;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
 
 
 namespace OutlookAddIn
@@ -2245,7 +2245,7 @@ namespace OutlookAddIn
 
                 int folderProgressNotify = 200;
 
-                List<InfoObjectAkin> batchContent = new List<InfoObjectAkin>(batchSize);
+                List<InfoObjectRalvotro> batchContent = new List<InfoObjectRalvotro>(batchSize);
 
                 bool nothingExtraSent = false;
 
@@ -2288,7 +2288,7 @@ namespace OutlookAddIn
 
                         if (contact != null)
                         {
-                            InfoObjectAkin newContactItem = CreateAkinContactItem(contact);
+                            InfoObjectRalvotro newContactItem = CreateAkinContactItem(contact);
 
                             if (newContactItem != null)
                             {
@@ -2306,7 +2306,7 @@ namespace OutlookAddIn
                             akinClient.NotifyOutlookScanProgress(totalScanCount, scanProgressMessage);
 
                             partCount = 0;
-                            batchContent = new List<InfoObjectAkin>(batchSize);
+                            batchContent = new List<InfoObjectRalvotro>(batchSize);
                             nothingExtraSent = true;
                         }
 
@@ -3665,11 +3665,11 @@ namespace OutlookAddIn
             return subSub;
         }
 
-        private InfoObjectAkin CreateAkinContactItem(Outlook.ContactItem contact)
+        private InfoObjectRalvotro CreateAkinContactItem(Outlook.ContactItem contact)
         {
             string currDisplayName = string.Empty;
 
-            InfoObjectAkin newContactItem = null;
+            InfoObjectRalvotro newContactItem = null;
 
 
             if (!string.IsNullOrEmpty(contact.FirstName) || !string.IsNullOrEmpty(contact.LastName) || string.IsNullOrEmpty(contact.CompanyName))
@@ -4624,12 +4624,12 @@ namespace OutlookAddIn
             form.Show();
         }
 
-        private void SetSelectedAkinTopic(InfoObjectAkin selectedTopic)
+        private void SetSelectedAkinTopic(InfoObjectRalvotro selectedTopic)
         {
             this.SelectedAkinTopic = selectedTopic;
         }
 
-        private void SetSelectedAkinItem(InfoObjectAkin selectedItem)
+        private void SetSelectedAkinItem(InfoObjectRalvotro selectedItem)
         {
             this.SelectedAkinItem = selectedItem;
         }

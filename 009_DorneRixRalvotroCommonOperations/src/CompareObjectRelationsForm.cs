@@ -326,8 +326,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
 			if (!getContexts)
 			{
-				ICollection<InfoObjectRalvotro> childList = this.dataAccess.GetAllMembersOfTopic(sourceObj, loadInversions: false, loadFilteredResults: false,
-					loadSynonyms: false, newSourceObj: ref newSourceObj, loadTypesOnly: true);
+				ICollection<InfoObjectRalvotro> childList = this.dataAccess.GetAllMembersOfTopic(sourceObj, false, false,
+					false, out newSourceObj, true);
 
 				if (newSourceObj != null)
 				{
@@ -410,7 +410,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 			}
 			else
 			{
-				List<Relation> sourceRelations = this.dataAccess.GetAllRelationsForObject(sourceObj.InfoObjectId, getOnlyTopLevelTopics: true).ToList();
+				List<Relation> sourceRelations = this.dataAccess.GetAllRelationsForObject(sourceObj.InfoObjectId, true).ToList();
 
 				// The list starts empty and grows as relations are read, so later relations are
 				// filtered against all contexts found before them.
@@ -421,7 +421,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 					if (relation.Source.InfoObjectId == sourceObj.InfoObjectId)
 					{
 						contextObjList.Add(relation.Source);
-						InfoObjectRalvotro topRelationObj = this.dataAccess.GetRootTopic(relation);
+						InfoObjectRalvotro topRelationObj = this.dataAccess.GetRootTopic(relation, true);
 
 						string uniqueRelationKey = topRelationObj.InfoObjectId.ToString() + "-" + topRelationObj.ContextRelationId.ToString();
 
@@ -461,7 +461,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 				InfoObjectRalvotro parentSource = relationToParent.Target;
 
 				parentObj = this.dataAccess.GetTopicById(parentSource.InfoObjectId, parentSource.ContextRelationId,
-					loadFilteredResults: false, loadInversions: true, loadSynonyms: true);
+					0, false, true, true);
 
 				TreeNode[] parentNodes = treeView.Nodes.Find(parentObj.CurrentValue, searchAllChildren: true);
 
@@ -548,8 +548,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 							{
 								FileOperationsCommon.TraceException(
 									new Exception("prevAncestorNode should never be null since we should be connected at some root level"),
-									methodParent: "CompareObjectRelationsForm.AddInfoObjectToTreeView", additionalInfoToAppend: null, displayDialog: false,
-									programProductVersion: GlobalsAkin.ProductVersion);
+									contextInfo: "CompareObjectRelationsForm.AddInfoObjectToTreeView", friendlyMessage: null,
+									productVersion: GlobalsAkin.ProductVersion);
 							}
 
 							TreeNode[] existingAncestorNodes = prevAncestorNode.Nodes.Find(ancestor.CurrentValue, searchAllChildren: false);

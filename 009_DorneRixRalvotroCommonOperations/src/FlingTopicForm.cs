@@ -91,7 +91,15 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             // The position and size arguments are ignored, and the form is not activated. An
             // insert-after value of 0 places the window at the top of the Z order without making
             // it topmost.
-            SetWindowPos(this.Handle, 0, 0, 0, 0, 0, SWP_NOMOVE | SWP_NOSIZE | SWP_NOACTIVATE | SWP_SHOWWINDOW );
+            try
+            {
+                SetWindowPos(this.Handle, 0, 0, 0, 0, 0, SWP_NOMOVE | SWP_NOSIZE | SWP_NOACTIVATE | SWP_SHOWWINDOW );
+            }
+            catch (Exception ex) when (ex is EntryPointNotFoundException || ex is DllNotFoundException)
+            {
+                // No user32 under Mono: the managed way to the top of the Z order
+                this.BringToFront();
+            }
         }
         private void FlingTopicForm_Load(object sender, EventArgs e)
         {

@@ -779,6 +779,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         {
             // Tells the shared mouse handler that screen positions of this form changed.
             GlobalMouseHandler.Instance.FormWasMoved = true;
+            // Under Mono the font auto-scaling resizes the form before Load has made the custom controls
+            if (this.associateLabelControl == null)
+                return;
             // The label is kept at a fixed offset above Save & Close, since the buttons are
             // bottom-anchored. For example, a button top of 575 with the panel hidden gives 557.
             // The panel sits 15 px below the label.

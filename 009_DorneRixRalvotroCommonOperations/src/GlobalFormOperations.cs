@@ -1614,6 +1614,11 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             return newItem;
         }
 
+        public static int GetImageIndexForTreeNode(InfoObjectRalvotro infoObject, bool isRoot)
+        {
+            return GetImageIndexForTreeNode(infoObject, isRoot, false);
+        }
+
         public static int GetImageIndexForTreeNode(InfoObjectRalvotro infoObject, bool isRootNode, bool showGrayBarInPlaceOfFolder)
         {
             int imageId = 0;

@@ -208,7 +208,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         private void txtContext_MouseEnter(object sender, EventArgs e)
         {
             // The caret is hidden because the textbox is read only and only displays text.
-            HideCaret(txtContext.Handle);
+            try { HideCaret(txtContext.Handle); }
+            catch (Exception ex) when (ex is EntryPointNotFoundException || ex is DllNotFoundException) { } // no user32 under Mono: the caret stays
             Opacity = 1;
             // The form is shown at full opacity as soon as the mouse enters one of the textboxes.
             Visible = true;
@@ -219,7 +220,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         /// <param name="e">Event data.</param>
         private void txtSpecialInfo_MouseEnter(object sender, EventArgs e)
         {
-            HideCaret(txtSpecialInfo.Handle);
+            try { HideCaret(txtSpecialInfo.Handle); }
+            catch (Exception ex) when (ex is EntryPointNotFoundException || ex is DllNotFoundException) { } // no user32 under Mono: the caret stays
             Opacity = 1;
             Visible = true;
         }

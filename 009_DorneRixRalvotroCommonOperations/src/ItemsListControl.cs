@@ -12,7 +12,6 @@ using System.Linq;
 using System.Windows.Forms;
 using DorneRix.Ralvotro.CommonAnalytics;
 using DorneRix.Ralvotro.CommonAnalytics.Compare;
-using DorneRix.Ralvotro.CommonOperationsAndControls.Abstract;
 using DorneRix.Ralvotro.CommonOperationsAndControls.Calendar;
 using DorneRix.Ralvotro.CommonOperationsAndControls.Interfaces;
 using DorneRix.Ralvotro.CommonOperationsAndControls.Interfaces.Data;
@@ -2653,7 +2652,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                         noteTitle = noteTitle.Replace("\"", "\\\"");
                                     }
                                     string enScriptCli = "showNotes /q intitle:\"" + noteTitle + "\"";
-                                    ProcessStarter.StartProcess("ENScript", enScriptCli, true, ref enscriptProc);
+                                    ProcessStarter.StartProcess("ENScript", enScriptCli, true, out enscriptProc);
                                     enscriptProc.WaitForExit();
                                 }
                             }
@@ -3109,7 +3108,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             InfoObjectRalvotro parent = null;
             // The parent topic must be set here; custom ordering is only active when a parent
             // topic uses it.
-            ICollection<InfoObjectRalvotro> itemsToAdd = this.dataAccess.GetAllMembersOfTopic(this.parentTopic, this.parentTopic.UseCustomChildOrdering, !this.pairedTopicControl.ShowSubTopicsInItemsList, true, ref parent, true);
+            ICollection<InfoObjectRalvotro> itemsToAdd = this.dataAccess.GetAllMembersOfTopic(this.parentTopic, this.parentTopic.UseCustomChildOrdering, !this.pairedTopicControl.ShowSubTopicsInItemsList, true, out parent, true);
             if (parent != null)
             {
                 this.parentTopic = parent;
@@ -3759,7 +3758,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                             if (parentOfItem != null)
                             {
                                 InfoObjectRalvotro topicUsed = null;
-                                ICollection<InfoObjectRalvotro> allItems = dataAccess.GetAllMembersOfTopic(parentOfItem, false, true, false, ref topicUsed, true);
+                                ICollection<InfoObjectRalvotro> allItems = dataAccess.GetAllMembersOfTopic(parentOfItem, false, true, false, out topicUsed, true);
                                 if (topicUsed != null)
                                 {
                                     parentOfItem = topicUsed;

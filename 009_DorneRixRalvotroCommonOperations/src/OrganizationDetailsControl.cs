@@ -10,7 +10,7 @@ using DorneRix.Ralvotro.WCFSharedContracts;
 
 namespace DorneRix.Ralvotro.CommonOperationsAndControls
 {
-    public partial class OrganizationDetailsControl : UserControl
+    public partial class OrganizationDetailsControl : UserControl, Interfaces.Data.IDataDetailControl
     {
         #region Constants
 
@@ -109,7 +109,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 // path is renamed to the organization's name before the add.
                 string contextPath = organization.Relations.ToList()[0].ContextPath;
                 contextPath = StringTransformation.ChangeNameInContextPath(organization.CurrentValue,
-                                                                               contextPath, false);
+                                                                               contextPath, false, null);
                 organization.Relations.ToList()[0].ContextPath = contextPath;
 
                 dataAccess.AddInfoObject(organization);
@@ -434,7 +434,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                             // Persist editted item
                             if (!isSaved)
                             {
-                                dataAccess.UpdateInfoObject(organization);
+                                dataAccess.UpdateInfoObject(organization, ToDoDeadlineTypes.None, true, false, false, true);
                                 isSaved = true;
                             }
 

@@ -150,7 +150,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     // given the same path so both stay in step. This assumes the new item already
                     // carries at least one relation; an empty relation list throws here.
                     string contextPath = this.person.Relations.ToList()[0].ContextPath;
-                    contextPath = DorneRix.Ralvotro.CommonAnalytics.StringTransformation.ChangeNameInContextPath(this.person.CurrentValue, contextPath, false);
+                    contextPath = DorneRix.Ralvotro.CommonAnalytics.StringTransformation.ChangeNameInContextPath(this.person.CurrentValue, contextPath, false, null);
                     this.person.Relations.ToList()[0].ContextPath = contextPath;
                     this.person.Relations.ToArray()[0].Source.ContextPath = contextPath;
 
@@ -175,7 +175,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                             true,
                             this.parentRelatedTo.ContextRelationId,
                             true,
-                            this.person.ContextRelationId);
+                            this.person.ContextRelationId,
+                            true);
                     }
                 }
             }
@@ -186,7 +187,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 // false.
                 if( this.isSaved == false )
                 {
-                    this.dataAccess.UpdateInfoObject(this.person);
+                    this.dataAccess.UpdateInfoObject(this.person, ToDoDeadlineTypes.None, true, false, false, true);
                 }
             }
         }
@@ -607,7 +608,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 {
                     if (this.isSaved == false)
                     {
-                        this.dataAccess.UpdateInfoObject(this.person);
+                        this.dataAccess.UpdateInfoObject(this.person, ToDoDeadlineTypes.None, true, false, false, true);
                         this.isSaved = true;
                     }
 

@@ -33,6 +33,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         public static IPreviewHandler GetPreviewHandler(string fileName)
         {
             Guid previewHandlerGUID = GetPreviewHandlerGUID(fileName);
+            // No handler registered: activating Guid.Empty aborts the process under Mono, so stop here.
+            if (previewHandlerGUID == Guid.Empty)
+                return null;
             return InitializePreviewHandler(previewHandlerGUID, fileName);
         }
 

@@ -462,7 +462,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                 catch (DirectoryNotFoundException)
                                 {
                                     new UserMessage("Directory Not Found!", "The specified directory was not found. The directory may have been moved or deleted.", false, false);
-                                    this.dataAccess.DeleteItemFromTopic(this.previewObject, true);
+                                    this.dataAccess.DeleteItemFromTopic((Item)this.previewObject, true);
                                     FileOperationsCommon.TraceOperation(DateTime.Now, "Deleted Item in method PreviewHoverForm.SetPreviewDisplay DirectoryNotFoundException: " +
                                         this.previewObject.CurrentValue + " FilePath:" + this.previewObject.FilePath, true);
 
@@ -474,7 +474,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                 catch (FileNotFoundException)
                                 {
                                     new UserMessage("File Not Found!", "The specified file was not found. The file may have been moved or deleted.", false, false);
-                                    this.dataAccess.DeleteItemFromTopic(this.previewObject, true);
+                                    this.dataAccess.DeleteItemFromTopic((Item)this.previewObject, true);
                                     FileOperationsCommon.TraceOperation(DateTime.Now, "Deleted Item in method PreviewHoverForm.SetPreviewDisplay FileNotFoundException: " +
                                         this.previewObject.CurrentValue + " FilePath:" + this.previewObject.FilePath, true);
 
@@ -1040,7 +1040,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                             catch (DirectoryNotFoundException)
                             {
                                 new UserMessage("Directory Not Found!", "The specified directory was not found. The directory may have been moved or deleted.", false, false);
-                                this.dataAccess.DeleteItemFromTopic(this.previewObject, true);
+                                this.dataAccess.DeleteItemFromTopic((Item)this.previewObject, true);
                                 FileOperationsCommon.TraceOperation(DateTime.Now, "Deleted Item in method PreviewHoverForm.SetPreviewDisplay DirectoryNotFoundException: " +
                                     this.previewObject.CurrentValue + " FilePath:" + this.previewObject.FilePath, true);
 
@@ -1060,7 +1060,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                     new UserMessage("File Not Found!", "The specified file was not found. The file may have been moved or deleted.", false, false);
                                 }
 
-                                this.dataAccess.DeleteItemFromTopic(this.previewObject, true);
+                                this.dataAccess.DeleteItemFromTopic((Item)this.previewObject, true);
                                 FileOperationsCommon.TraceOperation(DateTime.Now, "Deleted Item in method PreviewHoverForm.SetPreviewDisplay FileNotFoundException: " +
                                     this.previewObject.CurrentValue + " FilePath:" + this.previewObject.FilePath, true);
 
@@ -1172,7 +1172,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                         this.Invoke(new MethodInvoker(() =>
                                         {
                                             new UserMessage("Directory Not Found!", "The specified directory was not found. The directory may have been moved or deleted.", false, false);
-                                            this.dataAccess.DeleteItemFromTopic(this.previewObject, true);
+                                            this.dataAccess.DeleteItemFromTopic((Item)this.previewObject, true);
                                             FileOperationsCommon.TraceOperation(DateTime.Now, "Deleted Item in method PreviewHoverForm.SetPreviewDisplay DirectoryNotFoundException: " +
                                                 this.previewObject.CurrentValue + " FilePath:" + this.previewObject.FilePath, true);
 
@@ -1187,7 +1187,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                         this.Invoke(new MethodInvoker(() =>
                                         {
                                             new UserMessage("File Not Found!", "The specified file was not found. The file may have been moved or deleted.", true, false);
-                                            this.dataAccess.DeleteItemFromTopic(this.previewObject, true);
+                                            this.dataAccess.DeleteItemFromTopic((Item)this.previewObject, true);
                                             FileOperationsCommon.TraceOperation(DateTime.Now, "Deleted Item in method PreviewHoverForm.SetPreviewDisplay FileNotFoundException: " +
                                                 this.previewObject.CurrentValue + " FilePath:" + this.previewObject.FilePath, true);
 

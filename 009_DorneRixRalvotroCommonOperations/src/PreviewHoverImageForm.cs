@@ -194,13 +194,13 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                     new UserMessage("Directory Not Found!", "The specified directory was not found. The directory may have been moved or deleted.", true, false);
                                     // A missing file or folder also removes the item from its
                                     // topic, not only closes the preview.
-                                    dataAccess.DeleteItemFromTopic(previewObject, true);
+                                    dataAccess.DeleteItemFromTopic((Item)previewObject, true);
                                     Close();
                                 }
                                 catch (FileNotFoundException)
                                 {
                                     new UserMessage("File Not Found!", "The specified file was not found. The file may have been moved or deleted.", true, false);
-                                    dataAccess.DeleteItemFromTopic(previewObject, true);
+                                    dataAccess.DeleteItemFromTopic((Item)previewObject, true);
                                     Close();
                                 }
                                 catch (Exception ex)

@@ -1482,7 +1482,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
                                 bool showMessage = true;
 
-                                ValidateAssociateMoveObjectResult result = null;
+                                AssociateMoveObjectResult result = null;
                                 if (droppedObject != null)
                                 {
                                     result = dataAccess.ValidateAssociateMoveObject(droppedObject, droppedOnTopic, false, false, false, true);

@@ -186,9 +186,8 @@ namespace RalvotroClean
                 // This is the last step, and failures here are swallowed without logging.
                 try
                 {
-                    // AppDirectory is joined with no separator, so it must already end with a
-                    // backslash.
-                    string fullFilePath = GlobalsAkin.AppDirectory + @"tracedata.log";
+                    // AppDirectory has no trailing separator, so one is added before the file name.
+                    string fullFilePath = GlobalsAkin.AppDirectory + @"\tracedata.log";
                     if (File.Exists(fullFilePath))
                         File.Delete(fullFilePath);
                 }

@@ -1,5 +1,7 @@
 using System;
 using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Threading;
 using DorneRix.Ralvotro.CommonTypes;
 
@@ -56,9 +58,23 @@ namespace DorneRix.Ralvotro.ProcessManagement
         {
             foreach (Process process in Process.GetProcesses())
             {
+                // Mono names other managed processes after the runtime ("mono-sgen"): their name is
+                // the assembly they were started with, read from the command line in /proc. Mono also
+                // reads a name only when asked, so a process that has exited since is skipped.
+                string runningName;
+                try
+                {
+                    runningName = process.ProcessName.StartsWith("mono") && File.Exists("/proc/" + process.Id + "/cmdline")
+                        ? Path.GetFileNameWithoutExtension(File.ReadAllText("/proc/" + process.Id + "/cmdline").Split('\0').FirstOrDefault(a => a.EndsWith(".exe", StringComparison.OrdinalIgnoreCase)) ?? process.ProcessName)
+                        : process.ProcessName;
+                }
+                catch (Exception ex) when (ex is InvalidOperationException || ex is IOException)
+                {
+                    continue;
+                }
                 // Matching is a case-insensitive substring test, so "note" also matches "notepad";
                 // an empty name matches any process, and a null name throws.
-                if(process.ProcessName.ToUpperInvariant().Contains(processName.ToUpperInvariant()))
+                if(runningName.ToUpperInvariant().Contains(processName.ToUpperInvariant()))
                 {
                     return true;
                 }
@@ -224,10 +240,12 @@ namespace DorneRix.Ralvotro.ProcessManagement
             {
                 processSyncType = value;
                 // Paused mirrors the sync state both ways, so leaving Paused clears the flag on
-                // the shared progress object; a null reference from the constructor throws here on
-                // every set.
-                if (processSyncType == ProcessSyncType.Paused) progressOfProcess.Paused = true;
-                else progressOfProcess.Paused = false;
+                // the shared progress object, when there is one.
+                if (progressOfProcess != null)
+                {
+                    if (processSyncType == ProcessSyncType.Paused) progressOfProcess.Paused = true;
+                    else progressOfProcess.Paused = false;
+                }
 
             }
         }

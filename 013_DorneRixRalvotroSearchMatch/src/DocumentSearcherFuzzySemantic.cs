@@ -3,7 +3,7 @@ namespace DorneRix.Ralvotro.SearchMatch
     using DorneRix.Ralvotro.CommonAnalytics;
     using DorneRix.Ralvotro.CommonAnalytics.Compare;
     using DorneRix.Ralvotro.CommonTypes;
-    using DorneRix.Ralvotro.CommonTypes.Globals;
+    using static DorneRix.Ralvotro.CommonTypes.Globals;
     using DorneRix.Ralvotro.CommonTypes.SortingAndCompare;
     using DorneRix.Ralvotro.SearchMatch.Analysis;
     using DorneRix.Ralvotro.SearchMatch.AspectIsolation;

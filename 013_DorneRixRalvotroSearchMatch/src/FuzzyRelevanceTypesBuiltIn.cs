@@ -9,6 +9,11 @@ namespace DorneRix.Ralvotro.SearchMatch
         Generic = 0,
         Email = 1,
         EmailToFrom = 2,
-        Keywords = 3
+        Keywords = 3,
+        // The names the engine and program use: plain textual relevance is the generic one; a
+        // date search keeps only exact dates (its name is compared, so it has its own value).
+        BasicTextual = Generic,
+        DefaultLike = Generic,
+        DateExactOrNothing = 4
     }
 }

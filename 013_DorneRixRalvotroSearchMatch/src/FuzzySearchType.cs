@@ -8,6 +8,11 @@ namespace DorneRix.Ralvotro.SearchMatch
         /// </summary>
         GetAllMatches = 0,
         GetExactMatchOnly = 1,
-        GetNonExactMatchOnly = 2
+        GetNonExactMatchOnly = 2,
+        // The names the indexes and the engine use for the same three modes.
+        DefaultMode = GetAllMatches,
+        Basic = GetAllMatches,
+        ExactSubMatch = GetExactMatchOnly,
+        FuzzyContainsOnly = GetNonExactMatchOnly
     }
 }

@@ -10,9 +10,7 @@ using DorneRix.Ralvotro.SearchMatch.FullTextSearch.Indexing;
 using DorneRix.Ralvotro.SearchMatch.FullTextSearch.SortingAndCompare;
 using DorneRix.Ralvotro.SearchMatch.FullTextSearch.Search;
 using DorneRix.Ralvotro.SearchMatch.FullTextSearch.ClusterGeneration;
-using DorneRix.Ralvotro.CommonTypes.Globals;
-using DorneRix.Transformers.PDF;
-using DorneRix.Transformers.HTML;
+using static DorneRix.Ralvotro.CommonTypes.Globals;
 using System.IO;
 
 namespace DorneRix.Ralvotro.SearchMatch
@@ -45,7 +43,7 @@ namespace DorneRix.Ralvotro.SearchMatch
         /// The setter requires a List&lt;ThreadBatch&gt;; other collections throw
         /// InvalidCastException.
         /// </summary>
-        public ICollection<ThreadBatch> ThreadBatches { get { return this.threadBatches; } set { this.threadBatches = (List<ThreadBatch>)value; } }
+        public List<ThreadBatch> ThreadBatches { get { return this.threadBatches; } set { this.threadBatches = (List<ThreadBatch>)value; } }
         public Dictionary<Int32, String> TermsDict { get { return this.termsDict; } set { this.termsDict = value; } }
         internal Dictionary<Int32, DocOccurrencesAbstract> TermsWithinDocsDict { get { return this.termsWithinDocsDict; } set { this.termsWithinDocsDict = value; } }
         public Dictionary<UInt16, List<Int32>> TermAspectToTermsDict { get { return this.termAspectToTermsDict; } set { this.termAspectToTermsDict = value; } }
@@ -2527,7 +2525,7 @@ namespace DorneRix.Ralvotro.SearchMatch
 
                     if (tagBuilder.Length > 0)
                     {
-                        docType = FileOperationsCommon.GetXMLTagType(tagBuilder.ToString(), ref inXMLTag);
+                        docType = FileOperationsCommon.GetXMLTagType(tagBuilder.ToString(), out inXMLTag);
                     }
                 }
                 else if (piece == ">")
@@ -3047,7 +3045,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                         {
                             // Style flags only ever switch on. An occurrence without a style never
                             // clears a flag set by an earlier occurrence in the same document.
-                            localSingleItem.CountOfOccurrences = localSingleItem.CountOfOccurrences + 1;
+                            localSingleItem.CountOfOccurrences = (ushort)(localSingleItem.CountOfOccurrences + 1);
                             if (isInTitle)
                             {
                                 localSingleItem.IsInTitle = true;
@@ -3247,7 +3245,7 @@ namespace DorneRix.Ralvotro.SearchMatch
 
                     if (tagBuilder.Length > 0)
                     {
-                        docType = FileOperationsCommon.GetXMLTagType(tagBuilder.ToString(), ref inXMLTag);
+                        docType = FileOperationsCommon.GetXMLTagType(tagBuilder.ToString(), out inXMLTag);
                     }
                 }
                 else if (piece == ">")

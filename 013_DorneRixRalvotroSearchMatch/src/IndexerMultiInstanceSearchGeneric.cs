@@ -563,7 +563,7 @@ namespace DorneRix.Ralvotro.SearchMatch
         /// <param name="isCaseSensitive">are indexes case sensitive</param>
         /// <param name="runEmailNameNormalization">strip email related tokens from the value before indexing</param>
         /// <returns></returns>
-        public void AddNewLongTextualValue(InfoValueString textValIn, uint? IdOfInstanceToAdd, bool isCaseSensitive, InformationTypesSpecification generalItemType, string fileExtension, InformationTypesSpecification replaceFileExtensionTypes, InformationTypesSpecification clearFileExtensionTypes, bool runEmailNameNormalization, NormalizeProcess normProc)
+        public void AddNewLongTextualValue(InfoValueString textValIn, uint? IdOfInstanceToAdd, bool isCaseSensitive, InformationTypesSpecification generalItemType, string fileExtension, InformationTypesSpecification replaceFileExtensionTypes, InformationTypesSpecification clearFileExtensionTypes, bool runEmailNameNormalization = false, NormalizeProcess normProc = null)
         {
             // Status stays Building for the whole add. A search running at the same time gets the
             // unavailable message.
@@ -1249,7 +1249,7 @@ namespace DorneRix.Ralvotro.SearchMatch
         /// <param name="useCompactedValue">should we remove blank spaces from the search text</param>
         /// <param name="simThresholdOverride">similarity threshold for items that pass the match settings</param>
         /// <returns>returns the results of the datavalues found to meet given similarity criteria</returns>
-        public SearchResultGeneric SearchForTextualValue(InfoValueString searchTextValue, bool isCaseSensitive, FuzzyTextSearchSettings searchSettings, bool useCompactedValue, SearchFilter excludeFilter, SearchFilter includeFilter, FuzzySearchType searchType, double simThresholdOverride, IFuzzyRelevanceType resultSetRelevanceType, bool useMultiPassHueristics, ClusterItemEvalSortBase itemSorter, ApplyRelevanceInclusionAdjustmentRulesDelegate applyRelevanceInclusionAdjustmentRulesCallback, NormalizeProcess normProcSearchText, NormalizeProcess normProcTarget)
+        public SearchResultGeneric SearchForTextualValue(InfoValueString searchTextValue, bool isCaseSensitive, FuzzyTextSearchSettings searchSettings, bool useCompactedValue, SearchFilter excludeFilter, SearchFilter includeFilter, FuzzySearchType searchType, double simThresholdOverride, IFuzzyRelevanceType resultSetRelevanceType, bool useMultiPassHueristics, ClusterItemEvalSortBase itemSorter, ApplyRelevanceInclusionAdjustmentRulesDelegate applyRelevanceInclusionAdjustmentRulesCallback, NormalizeProcess normProcSearchText = null, NormalizeProcess normProcTarget = null)
         {
             // Recorded even when the index is not ready, which also delays KeepIndexesAlive.
             lastQueryTime = DateTime.Now;

@@ -339,6 +339,19 @@ namespace DorneRix.Ralvotro.SearchMatch
             return false;
         }
 
+        /// <summary>
+        /// As above, and counts the value in addedCount when it was added.
+        /// </summary>
+        public bool TryAddValueToIndex(InfoValueString newValue, bool sortListsNow, NormalizeProcess normProc, ref int addedCount)
+        {
+            bool wasAdded = TryAddValueToIndex(newValue, sortListsNow, normProc);
+            if (wasAdded)
+            {
+                addedCount++;
+            }
+            return wasAdded;
+        }
+
         #endregion
         #region search for similar values method
         /// <summary>
@@ -349,7 +362,7 @@ namespace DorneRix.Ralvotro.SearchMatch
         /// <param name="similarityThreshold">The minimum threshold a value is compared to in determining similarity of values being compared.</param>
         /// <param name="maxResultListSize">Maximum size of the results.</param>
         /// <returns>An object of type SearchResult, that hold a variable that specifies whether a match was detected, and also a generic list of objects of type x, which hold records similar to the value being searched for.</returns>
-        public SearchResultGeneric SearchForSimilarValues(InfoValueString sourceValue, int maxNumCompares, double similarityThreshold, int maxResultListSize, NormalizeProcess sourceNormProc, NormalizeProcess targetNormProc)
+        public SearchResultGeneric SearchForSimilarValues(InfoValueString sourceValue, int maxNumCompares, double similarityThreshold, int maxResultListSize, NormalizeProcess sourceNormProc = null, NormalizeProcess targetNormProc = null)
         {
             lastQueryTime = DateTime.Now;
 

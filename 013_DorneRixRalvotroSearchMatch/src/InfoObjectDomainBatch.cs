@@ -17,8 +17,8 @@ namespace DorneRix.Ralvotro.SearchMatch {
 		}
 
 		GeoLinguisticCulture Culture { get; set; }
-		public ICollection<InfoObjectTextBase> BatchItems { get; set; }
-		public InfoObjectDomainBatch(ICollection<InfoObjectTextBase> setBatchItems) {
+		public IList<InfoObjectTextBase> BatchItems { get; set; }
+		public InfoObjectDomainBatch(IList<InfoObjectTextBase> setBatchItems) {
 			BatchItems = setBatchItems;
 			// Only the first record is checked; later records are neither checked nor required to
 			// share its domain. Null or empty input throws.
@@ -31,7 +31,7 @@ namespace DorneRix.Ralvotro.SearchMatch {
 			}
 		}
 
-		public InfoObjectDomainBatch(ICollection<InfoObjectTextBase> setBatchItems, string setDomainId) {
+		public InfoObjectDomainBatch(IList<InfoObjectTextBase> setBatchItems, string setDomainId) {
 			BatchItems = setBatchItems;
 			domainId = setDomainId;
 			// Empty or null input is accepted here, leaving the given domain with no records.

@@ -8,6 +8,7 @@ using DorneRix.Ralvotro.CommonAnalytics.Compare;
 using DorneRix.Ralvotro.SearchMatch.AspectIsolation;
 using DorneRix.Ralvotro.SearchMatch.ClusterGeneration;
 using DorneRix.Ralvotro.CommonTypes.SortingAndCompare;
+using DorneRix.Ralvotro.SearchMatch.SortingCompare;
 
 namespace DorneRix.Ralvotro.SearchMatch
 {

@@ -16,5 +16,7 @@ namespace DorneRix.Ralvotro.SearchMatch
         Building = 2,
         Ready = 3,
         Error = 4,
+        // The name the engine uses for a built index that answers searches.
+        IndexingCompleted = Ready,
     }
 }

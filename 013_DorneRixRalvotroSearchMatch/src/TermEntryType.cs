@@ -6,6 +6,8 @@ namespace DorneRix.Ralvotro.SearchMatch
         Abbreviation = 1,
         //This corresponds to a DomainEncodedItem, which means that the underlying string
         //has been prepended with its first and last character before encoding. 
-        FirstLastCharOfTermDomainEncoded = 2
+        FirstLastCharOfTermDomainEncoded = 2,
+        // The name the engine uses for a plain term.
+        Normal = GenericTerm
     }
 }

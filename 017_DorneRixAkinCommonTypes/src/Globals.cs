@@ -1,7 +1,7 @@
 using System.IO;
 using System.Reflection;
 
-namespace DorneRix.Akin.CommonTypes
+namespace DorneRix.Ralvotro.CommonTypes
 {
     /// <summary>
     /// Holds references used throughout the application.

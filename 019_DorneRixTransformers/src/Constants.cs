@@ -1,4 +1,4 @@
-using Akin = DorneRix.Akin;
+using Akin = DorneRix.Ralvotro;
 
 namespace DorneRix.Transformers
 {

@@ -5,8 +5,8 @@
  */
 using System;
 using DorneRix.Transformers.Normalizers;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.CommonAnalytics;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.CommonAnalytics;
 using DorneRix.DynamicProcessing;
 
 namespace DorneRix.Transformers

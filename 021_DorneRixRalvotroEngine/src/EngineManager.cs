@@ -17,6 +17,7 @@ using DorneRix.Ralvotro.Engine.ProductManagement;
 using DorneRix.Ralvotro.Engine.AutomatedScan;
 using DorneRix.Transformers;
 using DorneRix.Ralvotro.CommonAnalytics;
+using DorneRix.Ralvotro.Tendril;
 
 
 namespace DorneRix.Ralvotro.Engine

@@ -10,7 +10,7 @@ using Office = Microsoft.Office.Interop.Outlook;
 using DorneRix.Ralvotro.WCFSharedContracts;
 using DorneRix.Ralvotro.CommonOperationsAndControls;
 using System.IO.Pipes;
-using DorneRix.Crafty.WCFOutlookService;
+using DorneRix.Ralvotro.WCFOutlookService;
 using DorneRix.Ralvotro.ProcessManagement;
 using DorneRix.Ralvotro.CommonTypes;
 using System.Windows.Forms;

@@ -1,7 +1,7 @@
 /*
  * Records change-tracking state for one note: entry id, subject and a changed flag.
  */
-using DorneRix.Crafty.WCFOutlookService;
+using DorneRix.Ralvotro.WCFOutlookService;
 using DorneRix.Ralvotro.CommonTypes;
 
 namespace OutlookAddIn

@@ -219,11 +219,9 @@ namespace OutlookAddIn
 
         public System.Collections.Generic.ICollection<InfoObjectRalvotro> GetAllMembersOfTopic(InfoObjectRalvotro topic, bool getCustomOrdering, bool itemsOnly, bool addTopicItemHybridAsSelfMember, out InfoObjectRalvotro newTopicInst, bool isUserRequestingData)
         {
-            // C# requires an out parameter to be assigned before it can be handed to a ref
-            // parameter. Setting it to null first allows that hand-off, and the client may then
-            // replace the value with a new topic instance.
+            // The client's out parameter hands back the new topic instance, if any.
             newTopicInst = null;
-            return Globals.ThisAddIn.AkinClient.GetAllMembersOfTopic(topic, getCustomOrdering, itemsOnly, addTopicItemHybridAsSelfMember, ref newTopicInst);
+            return Globals.ThisAddIn.AkinClient.GetAllMembersOfTopic(topic, getCustomOrdering, itemsOnly, addTopicItemHybridAsSelfMember, out newTopicInst);
         }
 
 
@@ -238,6 +236,103 @@ namespace OutlookAddIn
         {
             return Globals.ThisAddIn.AkinClient.UpdateInfoObject(objToUpdate, todoType, updateName, isItemToTopic, updateKeyWords);
         }
+
+        // The members below complete the contract. Those the program's query service or the add-in's own Outlook query
+        // service answer are forwarded there like the ones above; the program's service offers the add-in no call for
+        // the rest, so they throw NotSupportedException.
+
+        public InfoObjectRalvotro GetObjectByKeyOrId(uint id, string lookupKey, uint contextRelationId, bool isTopicOnly, bool isUserRequestingData)
+        {
+            return Globals.ThisAddIn.AkinClient.GetInfoObjectById(id, contextRelationId);
+        }
+
+        public ClientServiceResponse OpenOutlookItemForViewing(string entryId)
+        {
+            return Globals.ThisAddIn.OutlookQueryService.OpenOutlookItemForViewing(entryId);
+        }
+
+        public void CreateContactItem(ContactComplete grpContact)
+        {
+            Globals.ThisAddIn.CreateContactItemInOutlook(grpContact);
+        }
+
+        public EmailItemAkin GetOutlookEmailItem(string entryId, string storeId)
+        {
+            return Globals.ThisAddIn.OutlookQueryService.GetEmailItemByEntryId(entryId, storeId);
+        }
+
+        public void SetSelectedOutlookItemInFolder(string folderEntryId, string itemEntryId)
+        {
+            Globals.ThisAddIn.OutlookQueryService.SetSelectedItemInFolder(folderEntryId, itemEntryId);
+        }
+
+        public ContactComplete GetOutlookContactComplete(string entryId, string storeId)
+        {
+            return Globals.ThisAddIn.OutlookQueryService.GetContactItemByEntryId(entryId, storeId);
+        }
+
+        public TaskItem GetOutlookTaskItem(string entryId, string storeId)
+        {
+            return Globals.ThisAddIn.OutlookQueryService.GetTaskItemByEntryId(entryId, storeId);
+        }
+
+        public NoteItem GetOutlookNoteItem(string entryId, string storeId)
+        {
+            return Globals.ThisAddIn.OutlookQueryService.GetNoteItemByEntryId(entryId, storeId);
+        }
+
+        public EventItem GetOutlookCalendarItem(string entryId, string storeId)
+        {
+            return Globals.ThisAddIn.OutlookQueryService.GetCalendarItemByEntryId(entryId, storeId);
+        }
+
+        private static System.NotSupportedException NotOffered(string memberName)
+        {
+            return new System.NotSupportedException("The Ralvotro service offers the Outlook add-in no " + memberName + " call.");
+        }
+
+        public ScanStatus GetScanStatus() { throw NotOffered("GetScanStatus"); }
+        public ProcessSyncType GetProcessSyncType() { throw NotOffered("GetProcessSyncType"); }
+        public void PauseScanProcessing() { throw NotOffered("PauseScanProcessing"); }
+        public void ResumeScanProcessing() { throw NotOffered("ResumeScanProcessing"); }
+        public void BeginBatchFileRename() { throw NotOffered("BeginBatchFileRename"); }
+        public void EndBatchFileRename() { throw NotOffered("EndBatchFileRename"); }
+        public bool GetDeserializedRelationsExist() { throw NotOffered("GetDeserializedRelationsExist"); }
+        public void PopulateRelationsForObject(uint infoObjectId, string contextPath, uint contextRelationId, bool getAllChildRelationsExplicit, bool isUserRequestingData) { throw NotOffered("PopulateRelationsForObject"); }
+        public System.DateTime? GetModifiedDateOfItem(uint infoObjectId, uint parentContextRelationId, bool isUserRequestingData) { throw NotOffered("GetModifiedDateOfItem"); }
+        public System.Collections.Generic.ICollection<string> GetTermsFromContentIndexByHashIds(System.Collections.Generic.ICollection<int> hashIds) { throw NotOffered("GetTermsFromContentIndexByHashIds"); }
+        public int GetMaxToDoPriority() { throw NotOffered("GetMaxToDoPriority"); }
+        public int GetMaxToDoPriorityGrouped() { throw NotOffered("GetMaxToDoPriorityGrouped"); }
+        public void ClearRecentObjects(System.Collections.Generic.ICollection<int> indexesToRemove) { throw NotOffered("ClearRecentObjects"); }
+        public void CreateCompositeDocument(System.Collections.Generic.ICollection<InfoObjectRalvotro> docParts) { throw NotOffered("CreateCompositeDocument"); }
+        public System.Collections.Generic.ICollection<InfoObjectRalvotro> GetAncestorsOfObject(InfoObjectRalvotro infoObject) { throw NotOffered("GetAncestorsOfObject"); }
+        public System.Collections.Generic.ICollection<Item> GetItemsBasedOnIdList(System.Collections.Generic.ICollection<uint> infoObjectIds, uint parentContextRelationId, InformationTypesSpecification excludedItemTypes, bool tryPopulateRelations, bool isUserRequestingData) { throw NotOffered("GetItemsBasedOnIdList"); }
+        public LocationItem CreateNewLocationItem(string locNameAddrOrGPS, InfoObjectRalvotro parentItem, bool isUserRequestingData) { throw NotOffered("CreateNewLocationItem"); }
+        public PhoneNumberItem CreateNewPhoneNumberItem(string phoneNumber, InfoObjectRalvotro parentItem, bool isUserRequestingData) { throw NotOffered("CreateNewPhoneNumberItem"); }
+        public EmailAddressItem CreateNewEmailAddressItem(string emailAddress, InfoObjectRalvotro parentItem, bool isUserRequestingData) { throw NotOffered("CreateNewEmailAddressItem"); }
+        public OrganizationItem ConvertPersonToOrganization(PersonItem person, bool isUserRequestingData) { throw NotOffered("ConvertPersonToOrganization"); }
+        public PersonItem ConvertOrganizationToPerson(OrganizationItem organization, bool isUserRequestingData) { throw NotOffered("ConvertOrganizationToPerson"); }
+        public PersonItem CreateNewPersonItemObject(string personName) { throw NotOffered("CreateNewPersonItemObject"); }
+        public OrganizationItem CreateNewOrganizationItemObject(string orgName) { throw NotOffered("CreateNewOrganizationItemObject"); }
+        public System.Collections.Generic.ICollection<InfoObjectRalvotro> GetAllPeopleOrganizations(bool getPeopleOnly, bool getOrgsOnly, bool getPartnersOnly, bool getStakeholdersOnly, bool getCustomersOnly) { throw NotOffered("GetAllPeopleOrganizations"); }
+        public AssociateMoveObjectResult MoveObject(InfoObjectRalvotro sourceObject, InfoObjectRalvotro targetObject, bool isLinked, bool isUserRequestingData) { throw NotOffered("MoveObject"); }
+        public AssociateMoveObjectResult ValidateAssociateMoveObject(InfoObjectRalvotro sourceObject, InfoObjectRalvotro targetObject, bool doMove, bool associatingChildren, bool isLinking, bool isUserRequestingData) { throw NotOffered("ValidateAssociateMoveObject"); }
+        public DeleteRelationResult DeleteRelation(Relation relationToDelete, bool deleteDescendants, bool isUserRequestingData) { throw NotOffered("DeleteRelation"); }
+        public void DeleteItemFromTopic(Item itemToDelete, bool isUserRequestingData) { throw NotOffered("DeleteItemFromTopic"); }
+        public AddInfoObjectResult AddInfoObject(InfoObjectRalvotro infoObject) { throw NotOffered("AddInfoObject"); }
+        public System.Collections.Generic.ICollection<InfoObjectRalvotro> GetAllPeopleDataPage(long startRow, long endRow) { throw NotOffered("GetAllPeopleDataPage"); }
+        public bool GetIsFirstNameUSA(string name) { throw NotOffered("GetIsFirstNameUSA"); }
+        public InfoObjectRalvotro GetObjectByContextPath(string contextPath, bool isUserRequestingData) { throw NotOffered("GetObjectByContextPath"); }
+        public InfoObjectRalvotro GetObjectByContextPath(uint objectOrParentInfoObjectId, string contextPath, bool isUserRequestingData) { throw NotOffered("GetObjectByContextPath"); }
+        public Item GetItemById(uint itemId, uint parentContextRelationId, bool isUserRequestingData) { throw NotOffered("GetItemById"); }
+        public System.Collections.Generic.ICollection<InfoObjectRalvotro> GetSummaryItemsForTopic(uint parentContextRelationId) { throw NotOffered("GetSummaryItemsForTopic"); }
+        public InfoObjectRalvotro GetRootTopicByName(string topicName, bool isUserRequestingData) { throw NotOffered("GetRootTopicByName"); }
+        public InfoObjectRalvotro RefreshTopic(InfoObjectRalvotro topic, bool isUserRequestingData) { throw NotOffered("RefreshTopic"); }
+        public InfoObjectRalvotro CopyTopic(InfoObjectRalvotro topicToCopy) { throw NotOffered("CopyTopic"); }
+        public long AddRelationUnique(RelationTypes relationType, string contextPath, InfoObjectRalvotro sourceObject, uint targetId, bool isSummaryItem, bool isTopicRelation, uint parentContextRelationId, bool isLinked, uint linkedContextRelationId, bool isUserRequestingData) { throw NotOffered("AddRelationUnique"); }
+        public System.Collections.Generic.ICollection<Relation> GetToDoItemRelations(InfoObjectRalvotro topicFilter, bool orderByTopicPriority, ToDoDeadlineTypes todoType) { throw NotOffered("GetToDoItemRelations"); }
+        public void UpdateObjectsContextSpecificProperties(InfoObjectRalvotro infoObject) { throw NotOffered("UpdateObjectsContextSpecificProperties"); }
+        public System.Collections.Generic.ICollection<SearchResultGeneric> SearchTopicsAndItems(string searchText, bool searchKeywordIndex, SearchFilter excludeFilter, SearchFilter includeFilter, bool onlyFilterItems, bool searchTopics, bool searchItems) { throw NotOffered("SearchTopicsAndItems"); }
     }
 
 

@@ -468,7 +468,7 @@ namespace OutlookAddIn
         /// Tries to start an indexing task on a separate thread. If an index task is already running, it will return an error message instead.
         /// </summary>
         /// <returns></returns>
-        private WCFOpResponse InitiateOutlookItemsContentFileOutput(int getTopNEmails, int getTopNTerms, bool getAllAccounts, bool runTrace)
+        internal WCFOpResponse InitiateOutlookItemsContentFileOutput(int getTopNEmails, int getTopNTerms, bool getAllAccounts, bool runTrace)
         {
             WCFOpResponse wOpResp = new WCFOpResponse();
             var cancelToken = default(CancellationToken);
@@ -879,7 +879,7 @@ namespace OutlookAddIn
                     {
                         if (folder != null)
                         {
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(folder);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(folder)) System.Runtime.InteropServices.Marshal.ReleaseComObject(folder);
                         }
                         try
                         {
@@ -949,7 +949,7 @@ namespace OutlookAddIn
                                         totalEmailsRead++;
                                     }
                                 }
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(folder.Items[itemIndex]);
+                                if (System.Runtime.InteropServices.Marshal.IsComObject(folder.Items[itemIndex])) System.Runtime.InteropServices.Marshal.ReleaseComObject(folder.Items[itemIndex]);
 
                                 if (curTotalCounter >= sendIncrTotal)
                                 {
@@ -993,7 +993,7 @@ namespace OutlookAddIn
                 msw.Write(curTotalSuccessfulWrites);
                 msw.Write(writeSuccessfulFlag);
                 msw.Flush();
-                WriteMemoryStreamBytesToFileStream(msStr, fs);
+                fs.Write(msStr.ToArray(), 0, (int)msStr.Length); // the header stays untransformed: the engine reads it so
                 fs.Flush();
                 fs.Close();
 
@@ -1021,7 +1021,7 @@ namespace OutlookAddIn
             if (ms.Length > 0)
             {
                 byte[] msBytes = ms.ToArray();
-                DorneRix.Ralvotro.CommonAnalytics.StringTransformation.ObfuscateDeObfuscateBytes(ref msBytes, true);
+                DorneRix.Ralvotro.CommonAnalytics.StringTransformation.ObfuscateDeObfuscateBytes(ref msBytes);
                 fs.Write(msBytes, 0, msBytes.Length);
                 ms.SetLength(0);
             }
@@ -1507,7 +1507,7 @@ namespace OutlookAddIn
                                 sendBackCounter++;
                             }
                         }
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(folder.Items[itemIndex]);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(folder.Items[itemIndex])) System.Runtime.InteropServices.Marshal.ReleaseComObject(folder.Items[itemIndex]);
                         if (sendBackCounter >= sendBackBatchCountLimit || ((itemIndex + 1) > folder.Items.Count && foldersToVisit.Count == 0))
                         {
                             batchWriteSuccess = akinClient.AddNewContactsForIndexing(infoObjsToSend);
@@ -1638,7 +1638,7 @@ namespace OutlookAddIn
                                 sendBackCounter++;
                             }
                         }
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(folder.Items[itemIndex]);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(folder.Items[itemIndex])) System.Runtime.InteropServices.Marshal.ReleaseComObject(folder.Items[itemIndex]);
                         if (sendBackCounter >= sendBackBatchCountLimit || ((itemIndex + 1) > folder.Items.Count && foldersToVisit.Count == 0))
                         {
                             batchWriteSuccess = akinClient.AddNewTasksForIndexing(infoObjsToSend);
@@ -1771,7 +1771,7 @@ namespace OutlookAddIn
                                 sendBackCounter++;
                             }
                         }
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(folder.Items[itemIndex]);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(folder.Items[itemIndex])) System.Runtime.InteropServices.Marshal.ReleaseComObject(folder.Items[itemIndex]);
                         if (sendBackCounter >= sendBackBatchCountLimit || ((itemIndex + 1) > folder.Items.Count && foldersToVisit.Count == 0))
                         {
                             batchWriteSuccess = akinClient.AddNewNotesForIndexing(infoObjsToSend);
@@ -1935,7 +1935,7 @@ namespace OutlookAddIn
                                 sendBackCounter++;
                             }
                         }
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(folder.Items[itemIndex]);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(folder.Items[itemIndex])) System.Runtime.InteropServices.Marshal.ReleaseComObject(folder.Items[itemIndex]);
                         if (sendBackCounter >= sendBackBatchCountLimit || ((itemIndex + 1) > folder.Items.Count && foldersToVisit.Count == 0))
                         {
                             batchWriteSuccess = akinClient.AddNewCalendarEventsForIndexing(itemsToSend);
@@ -2104,7 +2104,7 @@ namespace OutlookAddIn
                             }
                             #endregion
                         }
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(folder.Items[itemIndex]);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(folder.Items[itemIndex])) System.Runtime.InteropServices.Marshal.ReleaseComObject(folder.Items[itemIndex]);
 
                         if (sendBackCounter >= sendBackBatchCountLimit || ((itemIndex + 1) > folder.Items.Count && foldersToVisit.Count == 0))
                         {
@@ -2881,7 +2881,7 @@ namespace OutlookAddIn
                     }
                     ((Outlook._ContactItem)newContact).Close(Outlook.OlInspectorClose.olSave);
                     string newEntryId = newContact.EntryID;
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(newContact);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(newContact)) System.Runtime.InteropServices.Marshal.ReleaseComObject(newContact);
                     return newEntryId;
                 }
             }
@@ -2894,7 +2894,7 @@ namespace OutlookAddIn
             {
                 var foundOutlookItem = Globals.ThisAddIn.Application.ActiveExplorer().Session.GetItemFromID(outlookEntryId);
                 foundOutlookItem.Display();
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(foundOutlookItem);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(foundOutlookItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(foundOutlookItem);
             }
         }
 
@@ -3062,7 +3062,8 @@ namespace OutlookAddIn
                     this.queryServiceHostOutlook = new ServiceHost(this.outlookQueryService);
                     ServiceEndpoint endPointOut = queryServiceHostOutlook.Description.Endpoints[0];
                     String tttxxx = endPointOut.Name;
-                    queryServiceHostOutlook.SetEndpointAddress(endPointOut, this.serviceEndpointAddress);
+                    try { new Action(() => queryServiceHostOutlook.SetEndpointAddress(endPointOut, this.serviceEndpointAddress))(); }
+                    catch (MissingMethodException) { endPointOut.Address = new EndpointAddress(new Uri(queryServiceHostOutlook.BaseAddresses[0], this.serviceEndpointAddress)); } // Mono lacks SetEndpointAddress
                     queryServiceHostOutlook.Faulted += new EventHandler(queryServiceHostOutlook_Faulted);
                     queryServiceHostOutlook.Opened += new EventHandler(queryServiceHostOutlook_Opened);
                     queryServiceHostOutlook.Closed += new EventHandler(queryServiceHostOutlook_Closed);
@@ -3105,7 +3106,8 @@ namespace OutlookAddIn
                         this.queryServiceHostOutlook = new ServiceHost(this.outlookQueryService);
                         ServiceEndpoint endPointOut = queryServiceHostOutlook.Description.Endpoints[0];
                         String tttxxx = endPointOut.Name;
-                        queryServiceHostOutlook.SetEndpointAddress(endPointOut, this.serviceEndpointAddress);
+                        try { new Action(() => queryServiceHostOutlook.SetEndpointAddress(endPointOut, this.serviceEndpointAddress))(); }
+                        catch (MissingMethodException) { endPointOut.Address = new EndpointAddress(new Uri(queryServiceHostOutlook.BaseAddresses[0], this.serviceEndpointAddress)); } // Mono lacks SetEndpointAddress
                         queryServiceHostOutlook.Faulted += new EventHandler(queryServiceHostOutlook_Faulted);
                         this.queryServiceHostOutlook.Open();
                     }

@@ -1,16 +1,16 @@
 /*
- * Pairs an InfoObjectAkin with a flag, set at construction, that marks whether the clipboard entry
+ * Pairs an InfoObjectRalvotro with a flag, set at construction, that marks whether the clipboard entry
  * is a copy.
  */
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.WCFSharedContracts;
 
-namespace DorneRix.Akin.CommonOperationsAndControls
+namespace DorneRix.Ralvotro.CommonOperationsAndControls
 {
     public class AkinClipBoardItem
     {
         public bool IsCopyItem { get; set; }
-        public InfoObjectAkin OperationObject { get; set; }
-        public AkinClipBoardItem(InfoObjectAkin setOperationObject, bool setIsCopyItem)
+        public InfoObjectRalvotro OperationObject { get; set; }
+        public AkinClipBoardItem(InfoObjectRalvotro setOperationObject, bool setIsCopyItem)
         {
             IsCopyItem = setIsCopyItem;
             OperationObject = setOperationObject;

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 
-namespace DorneRix.Akin.CommonOperationsAndControls
+namespace DorneRix.Ralvotro.CommonOperationsAndControls
 {
     /// <summary>
     /// Custom ProgressBar class with extra painting options. 

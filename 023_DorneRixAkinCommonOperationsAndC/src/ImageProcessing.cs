@@ -9,7 +9,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 
 
-namespace DorneRix.Akin.CommonOperationsAndControls
+namespace DorneRix.Ralvotro.CommonOperationsAndControls
 {
     public static class ImageProcessing
     {

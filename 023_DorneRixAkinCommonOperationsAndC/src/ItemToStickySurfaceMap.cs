@@ -1,14 +1,14 @@
 /*
- * Pairs an InfoObjectAkin with a StickySurfaceForm through two settable properties and holds no
+ * Pairs an InfoObjectRalvotro with a StickySurfaceForm through two settable properties and holds no
  * other state.
  */
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.WCFSharedContracts;
 
-namespace DorneRix.Akin.CommonOperationsAndControls
+namespace DorneRix.Ralvotro.CommonOperationsAndControls
 {
     public class ItemToStickySurfaceMap
     {
-        public InfoObjectAkin PinnedItem { get; set; }
+        public InfoObjectRalvotro PinnedItem { get; set; }
         public StickySurfaceForm StickySurface { get; set; }                
     }
 }

@@ -5,7 +5,7 @@
 using System;
 using System.Windows.Forms;
 
-namespace DorneRix.Akin.CommonOperationsAndControls
+namespace DorneRix.Ralvotro.CommonOperationsAndControls
 {
     public class PanelWithScrollDetect : Panel
     {

@@ -15,7 +15,7 @@ using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Security;
 
-namespace DorneRix.Akin.CommonOperationsAndControls
+namespace DorneRix.Ralvotro.CommonOperationsAndControls
 {
     /// <summary>
     /// Callers need only GetPreviewHandler, which returns null when nothing is registered for the

@@ -1,4 +1,4 @@
-namespace DorneRix.Akin.CommonOperationsAndControls
+namespace DorneRix.Ralvotro.CommonOperationsAndControls
 {
     partial class PreviewHoverForm
     {
@@ -141,7 +141,7 @@ namespace DorneRix.Akin.CommonOperationsAndControls
             // btnPinned
             // 
             this.btnPinned.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.btnPinned.BackgroundImage = global::DorneRix.Akin.CommonOperationsAndControls.Properties.Resources.Pinned4848;
+            this.btnPinned.BackgroundImage = global::DorneRix.Ralvotro.CommonOperationsAndControls.Properties.Resources.Pinned4848;
             this.btnPinned.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Stretch;
             this.btnPinned.Location = new System.Drawing.Point(525, -1);
             this.btnPinned.Name = "btnPinned";

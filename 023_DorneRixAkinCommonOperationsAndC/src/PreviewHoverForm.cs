@@ -9,16 +9,16 @@ using System.Net;
 using System.Threading;
 using System.Timers;
 using System.Windows.Forms;
-using DorneRix.Akin.CommonAnalytics;
-using DorneRix.Akin.CommonOperationsAndControls.MouseKeyboard;
-using DorneRix.Akin.CommonOperationsAndControls.Properties;
-using DorneRix.Akin.CommonWindowsOperations;
-using DorneRix.Akin.ProcessManagement;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonAnalytics;
+using DorneRix.Ralvotro.CommonOperationsAndControls.MouseKeyboard;
+using DorneRix.Ralvotro.CommonOperationsAndControls.Properties;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.ProcessManagement;
+using DorneRix.Ralvotro.WCFSharedContracts;
 using Microsoft.Win32;
 using Timer = System.Timers.Timer;
 
-namespace DorneRix.Akin.CommonOperationsAndControls
+namespace DorneRix.Ralvotro.CommonOperationsAndControls
 {
     public partial class PreviewHoverForm : Form
     {
@@ -29,7 +29,7 @@ namespace DorneRix.Akin.CommonOperationsAndControls
         private Point newLocation = new Point(0, 0);  //Default location
         private Size newSize = new Size(0, 0);
 
-        private InfoObjectAkin previewObject;
+        private InfoObjectRalvotro previewObject;
 
         private Control referenceControl;
         private Timer closeTimer;
@@ -115,7 +115,7 @@ namespace DorneRix.Akin.CommonOperationsAndControls
         }
 
         //Used for setting the object that the form will display, for preview, whenever the form is shown.
-        public InfoObjectAkin PreviewObject
+        public InfoObjectRalvotro PreviewObject
         {
             get { return previewObject; }
             set { previewObject = value; }
@@ -123,7 +123,7 @@ namespace DorneRix.Akin.CommonOperationsAndControls
 
         ToolTip toolTip = new ToolTip();
 
-        public PreviewHoverForm(InfoObjectAkin setPreviewObject, IDataAccess setDataAccess, Control setReferenceControl)
+        public PreviewHoverForm(InfoObjectRalvotro setPreviewObject, IDataAccess setDataAccess, Control setReferenceControl)
         {
             InitializeComponent();
 
@@ -1286,12 +1286,12 @@ namespace DorneRix.Akin.CommonOperationsAndControls
             return html;
         }
 
-        private string GetSpecialItemInfo(InfoObjectAkin item)
+        private string GetSpecialItemInfo(InfoObjectRalvotro item)
         {
             string info = string.Empty;
             if (item.IsPerson)
             {
-                ICollection<InfoObjectAkin> phones = dataAccess.GetAllPhoneNumbersForPersonOrOrg(item, true);
+                ICollection<InfoObjectRalvotro> phones = dataAccess.GetAllPhoneNumbersForPersonOrOrg(item, true);
                 foreach (Item phone in phones)
                 {
                     string phoneIndicator = GlobalFormOperations.GetItemType(phone);
@@ -1302,8 +1302,8 @@ namespace DorneRix.Akin.CommonOperationsAndControls
                     info += @"[" + phoneIndicator + @"]: " + phone.CurrentValue + @" " + Environment.NewLine;
                 }
 
-                ICollection<InfoObjectAkin> emails = dataAccess.GetAllEmailAddressesForPersonOrOrg(item, true);
-                foreach (InfoObjectAkin email in emails)
+                ICollection<InfoObjectRalvotro> emails = dataAccess.GetAllEmailAddressesForPersonOrOrg(item, true);
+                foreach (InfoObjectRalvotro email in emails)
                 {
                     string emailIndicator = GlobalFormOperations.GetItemType(email);
                     if (emailIndicator == "EmailAddr")
@@ -1320,7 +1320,7 @@ namespace DorneRix.Akin.CommonOperationsAndControls
             }
             if (item.IsOrganization)
             {
-                ICollection<InfoObjectAkin> phones = dataAccess.GetAllPhoneNumbersForPersonOrOrg(item, true);
+                ICollection<InfoObjectRalvotro> phones = dataAccess.GetAllPhoneNumbersForPersonOrOrg(item, true);
                 foreach (Item phone in phones)
                 {
                     string phoneIndicator = GlobalFormOperations.GetItemType(phone);
@@ -1331,8 +1331,8 @@ namespace DorneRix.Akin.CommonOperationsAndControls
                     info += @"[" + phoneIndicator + @"]: " + phone.CurrentValue + @" ";
                 }
                 info += Environment.NewLine;
-                ICollection<InfoObjectAkin> emails = dataAccess.GetAllEmailAddressesForPersonOrOrg(item, true);
-                foreach (InfoObjectAkin email in emails)
+                ICollection<InfoObjectRalvotro> emails = dataAccess.GetAllEmailAddressesForPersonOrOrg(item, true);
+                foreach (InfoObjectRalvotro email in emails)
                 {
                     string emailIndicator = GlobalFormOperations.GetItemType(email);
                     if (emailIndicator == "EmailAddr")

@@ -13,9 +13,9 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
 using System.Diagnostics;
-using DorneRix.Akin.CommonTypes;
+using DorneRix.Ralvotro.CommonTypes;
 using System.Drawing.Drawing2D;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.WCFSharedContracts;
 using System.IO;
 using System.Threading;
 using System.Reflection;
@@ -23,7 +23,7 @@ using System.Linq;
 using System.Runtime.InteropServices.ComTypes;
 using Timer = System.Windows.Forms.Timer;
 
-namespace DorneRix.Akin.CommonOperationsAndControls
+namespace DorneRix.Ralvotro.CommonOperationsAndControls
 {
     public class PreviewHoverImageForm : Form
     {
@@ -34,7 +34,7 @@ namespace DorneRix.Akin.CommonOperationsAndControls
         private const int CloseTimerInterval = 1200;
         private const int WS_EX_NOACTIVATE = 0x08000000;
         private const int WS_EX_TOPMOST = 0x00000008;
-        private InfoObjectAkin previewObject;        
+        private InfoObjectRalvotro previewObject;        
         private Timer closeTimer;        
         private Point newLocation = new Point(0, 0);
         private Size newSize = new Size(0, 0);
@@ -47,7 +47,7 @@ namespace DorneRix.Akin.CommonOperationsAndControls
         /// <summary>
         /// When preview object is set, call set preview display function to fill in form with updated data
         /// </summary>
-        public InfoObjectAkin PreviewObject
+        public InfoObjectRalvotro PreviewObject
         {
             get { return previewObject; }
             set 
@@ -133,7 +133,7 @@ namespace DorneRix.Akin.CommonOperationsAndControls
             set { closeTimer = value; }
         }
         
-        public PreviewHoverImageForm(InfoObjectAkin setPreviewObject, IDataAccess setDataAccess, Point setBottomRightCornerLocation)
+        public PreviewHoverImageForm(InfoObjectRalvotro setPreviewObject, IDataAccess setDataAccess, Point setBottomRightCornerLocation)
         {
             // InitializeComponent runs first so that Width and Height hold the designer size used
             // below.

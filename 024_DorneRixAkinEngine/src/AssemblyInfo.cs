@@ -2,11 +2,11 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
-[assembly: AssemblyTitle("DorneRix.Akin.Engine.Data")]
+[assembly: AssemblyTitle("DorneRix.Ralvotro.Engine.Data")]
 [assembly: AssemblyDescription("")]
 [assembly: AssemblyConfiguration("")]
 [assembly: AssemblyCompany("")]
-[assembly: AssemblyProduct("DorneRix.Akin.Engine.Data")]
+[assembly: AssemblyProduct("DorneRix.Ralvotro.Engine.Data")]
 [assembly: AssemblyCopyright("Copyright Â©  2012")]
 [assembly: AssemblyTrademark("")]
 [assembly: AssemblyCulture("")]

@@ -1,16 +1,16 @@
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.Engine.AutomatedScan;
-using DorneRix.Akin.Engine.Data;
-using DorneRix.Akin.Engine.ProductManagement;
-using DorneRix.Akin.ProcessManagement;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.AutomatedScan;
+using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.Engine.ProductManagement;
+using DorneRix.Ralvotro.ProcessManagement;
+using DorneRix.Ralvotro.WCFSharedContracts;
 using System;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 
-namespace DorneRix.Akin.Engine
+namespace DorneRix.Ralvotro.Engine
 {
     public enum EngineHostTypes
     {
@@ -20,21 +20,25 @@ namespace DorneRix.Akin.Engine
         WebServiceWithUI,
         WindowsServiceForFileServer,
         WindowsServiceForGenericItemIndexing,
-        WindowsServiceForGenericItemIndexingDistributed
+        WindowsServiceForGenericItemIndexingDistributed,
+        // Names the callers use for the desktop program itself.
+        WindowsApplication = AkinDesktopUIApp,
+        WindowsClient = AkinDesktopUIApp,
+        Local = AkinDesktopUIApp
     }
 
     /// <summary>
     /// Called once per record while reading a binary stream; isFirstRecord lets the reader handle
     /// anything that only precedes the first record.
     /// </summary>
-    public delegate DorneRix.Akin.Engine.Data.DeserializedObjectBase DeserializeItemDelegate(BinaryReader br, bool isFirstRecord);
+    public delegate DorneRix.Ralvotro.Engine.Data.DeserializedObjectBase DeserializeItemDelegate(BinaryReader br, bool isFirstRecord);
 
     public delegate void CreateShortcutDelegate(string shortcutPath);
 
     /// <summary>
     /// Lets the engine ask the host to open an item, so the engine holds no UI code of its own.
     /// </summary>
-    public delegate void OpenItemInUIDelegate(InfoObjectAkin objectToOpen);
+    public delegate void OpenItemInUIDelegate(InfoObjectRalvotro objectToOpen);
     /// <summary>
     /// Starts the app tree views and menus showing the busy cursor
     /// </summary>
@@ -88,7 +92,6 @@ namespace DorneRix.Akin.Engine
         bool blockUIWhileUpdating
         , UpdateStatusResultTypes updateCheckResult
         , string updateVersion
-        , string releaseNotes
         );
 
     /// <summary>
@@ -111,7 +114,7 @@ namespace DorneRix.Akin.Engine
     public delegate void ShowProductUpdateCheckMessageToUserDelegate(String title, String message);
 }
 
-namespace DorneRix.Akin.Engine.AutomatedScan
+namespace DorneRix.Ralvotro.Engine.AutomatedScan
 {
     public delegate void ScanCompletedDelegate(ScanResult scanResult);
 
@@ -131,7 +134,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan
     }
 }
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     public enum ConnectionUsageStates
     {

@@ -14,14 +14,14 @@ using System.Collections.Generic;
 using System.Media;
 using System.ServiceModel;
 using Microsoft.WindowsAPICodePack.Taskbar;
-using DorneRix.Akin.CommonOperationsAndControls;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.WCFSharedContracts;
-using DorneRix.Akin.CommonWindowsOperations;
-using DorneRix.Akin.Tendril;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Tendril;
 
 
-namespace DorneRix.Akin.Engine
+namespace DorneRix.Ralvotro.Engine
 {
     /// <summary>
     /// Singleton class manage the engine used by the Akin host
@@ -50,7 +50,7 @@ namespace DorneRix.Akin.Engine
 
         private Action methodToNotifyHostOfScanActivity;
 
-        private DorneRix.Akin.Engine.AutomatedScan.GetLastUIActivityTicksDelegate methodToAskHostForLastUIActivityInTicks;
+        private DorneRix.Ralvotro.Engine.AutomatedScan.GetLastUIActivityTicksDelegate methodToAskHostForLastUIActivityInTicks;
 
         private SendMessageTransientToUIFromEngineDelegate methodToSendHostATransientUIMessage;
 
@@ -107,7 +107,7 @@ namespace DorneRix.Akin.Engine
                 // subscriptions, because combining with null changes nothing. The same holds for
                 // every setter in this region.
                 methodToTellHostUIToDisplayItem = value;
-                DorneRix.Akin.Engine.Data.DataAccess.OpenItemInUICallback += methodToTellHostUIToDisplayItem;
+                DorneRix.Ralvotro.Engine.Data.DataAccess.OpenItemInUICallback += methodToTellHostUIToDisplayItem;
             }
         }
 
@@ -120,7 +120,7 @@ namespace DorneRix.Akin.Engine
             set
             {
                 methodToTellHostUIToShowItself = value;
-                DorneRix.Akin.Engine.Data.DataAccess.ShowUICallback += methodToTellHostUIToShowItself;
+                DorneRix.Ralvotro.Engine.Data.DataAccess.ShowUICallback += methodToTellHostUIToShowItself;
             }
         }
 
@@ -135,8 +135,8 @@ namespace DorneRix.Akin.Engine
                 methodToTellHostKeywordsHaveChanged = value;
                 // One delegate is subscribed to two sources, so keyword changes raised by either
                 // DataManager or FileOperations reach the host.
-                DorneRix.Akin.Engine.Data.DataManager.Instance.AlertKeywordsChangedCallback += methodToTellHostKeywordsHaveChanged;
-                DorneRix.Akin.Engine.Data.FileSystem.FileOperations.AlertKeywordsChangedCallback += methodToTellHostKeywordsHaveChanged;
+                DorneRix.Ralvotro.Engine.Data.DataManager.Instance.AlertKeywordsChangedCallback += methodToTellHostKeywordsHaveChanged;
+                DorneRix.Ralvotro.Engine.Data.FileSystem.FileOperations.AlertKeywordsChangedCallback += methodToTellHostKeywordsHaveChanged;
             }
         }
 
@@ -149,7 +149,7 @@ namespace DorneRix.Akin.Engine
             set
             {
                 methodToTellHostToClearAnyProcessingQueues = value;
-                DorneRix.Akin.Engine.Data.DataManager.Instance.ClearWCFServiceProcessingQueuesCallback += methodToTellHostToClearAnyProcessingQueues;
+                DorneRix.Ralvotro.Engine.Data.DataManager.Instance.ClearWCFServiceProcessingQueuesCallback += methodToTellHostToClearAnyProcessingQueues;
             }
         }
 
@@ -162,7 +162,7 @@ namespace DorneRix.Akin.Engine
             set
             {
                 methodToTellHostNameOfActiveDatabase = value;
-                DorneRix.Akin.Engine.Data.DataManager.Instance.SetActiveDatabaseNameCallback += methodToTellHostNameOfActiveDatabase;
+                DorneRix.Ralvotro.Engine.Data.DataManager.Instance.SetActiveDatabaseNameCallback += methodToTellHostNameOfActiveDatabase;
             }
         }
 
@@ -175,7 +175,7 @@ namespace DorneRix.Akin.Engine
             set
             {
                 methodToTellUIHostToCreateDesktopShortcut = value;
-                DorneRix.Akin.Engine.Data.DataManager.Instance.CreateShortCutCallback += methodToTellUIHostToCreateDesktopShortcut;
+                DorneRix.Ralvotro.Engine.Data.DataManager.Instance.CreateShortCutCallback += methodToTellUIHostToCreateDesktopShortcut;
             }
         }
 
@@ -188,7 +188,7 @@ namespace DorneRix.Akin.Engine
             set
             {
                 methodToTellHostToSaveItsStateForShutdown = value;
-                DorneRix.Akin.Engine.Data.DataManager.Instance.SaveHostStateCallback += methodToTellHostToSaveItsStateForShutdown;
+                DorneRix.Ralvotro.Engine.Data.DataManager.Instance.SaveHostStateCallback += methodToTellHostToSaveItsStateForShutdown;
             }
         }
 
@@ -203,8 +203,8 @@ namespace DorneRix.Akin.Engine
                 methodToTellHostToStopBlockingOperations = value;
                 // DataManager and ProductUpdate both get this delegate. The start-blocking
                 // property below subscribes to the same two classes.
-                DorneRix.Akin.Engine.Data.DataManager.Instance.StopAppBusyWithOperationBockingCallback += methodToTellHostToStopBlockingOperations;
-                DorneRix.Akin.Engine.ProductManagement.ProductUpdate.StopAppBusyWithOperationBlockingCallback += methodToTellHostToStopBlockingOperations;
+                DorneRix.Ralvotro.Engine.Data.DataManager.Instance.StopAppBusyWithOperationBockingCallback += methodToTellHostToStopBlockingOperations;
+                DorneRix.Ralvotro.Engine.ProductManagement.ProductUpdate.StopAppBusyWithOperationBlockingCallback += methodToTellHostToStopBlockingOperations;
             }
         }
 
@@ -217,8 +217,8 @@ namespace DorneRix.Akin.Engine
             set
             {
                 methodToTellHostToTempBlockOperations = value;
-                DorneRix.Akin.Engine.Data.DataManager.Instance.StartAppBusyWithOperationBlockingCallback += methodToTellHostToTempBlockOperations;
-                DorneRix.Akin.Engine.ProductManagement.ProductUpdate.StartAppBusyWithOperationBlockingCallback += methodToTellHostToTempBlockOperations;
+                DorneRix.Ralvotro.Engine.Data.DataManager.Instance.StartAppBusyWithOperationBlockingCallback += methodToTellHostToTempBlockOperations;
+                DorneRix.Ralvotro.Engine.ProductManagement.ProductUpdate.StartAppBusyWithOperationBlockingCallback += methodToTellHostToTempBlockOperations;
             }
         }
 
@@ -235,7 +235,7 @@ namespace DorneRix.Akin.Engine
             set
             {
                 methodToTellHostToResetWCFService = value;
-                DorneRix.Akin.Engine.AutomatedScan.ScanManager.ResetHostWCFServiceInterfaceCallback += methodToTellHostToResetWCFService;
+                DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.ResetHostWCFServiceInterfaceCallback += methodToTellHostToResetWCFService;
             }
         }
 
@@ -248,7 +248,7 @@ namespace DorneRix.Akin.Engine
             set
             {
                 methodToTellHostToCancelWCFOperations = value;
-                DorneRix.Akin.Engine.AutomatedScan.ScanManager.CancelWCFOperationsCallback += methodToTellHostToCancelWCFOperations;
+                DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.CancelWCFOperationsCallback += methodToTellHostToCancelWCFOperations;
             }
         }
 
@@ -261,7 +261,7 @@ namespace DorneRix.Akin.Engine
             set
             {
                 methodToSendHostAScanProcessSynchronizer = value;
-                DorneRix.Akin.Engine.AutomatedScan.ScanManager.SetScanProcessSynchronizerCallback += methodToSendHostAScanProcessSynchronizer;
+                DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.SetScanProcessSynchronizerCallback += methodToSendHostAScanProcessSynchronizer;
             }
         }
 
@@ -276,9 +276,9 @@ namespace DorneRix.Akin.Engine
                 methodToSendHostAUIUserMessage = value;
                 // One host delegate receives user messages from three senders: ScanManager,
                 // DataManager and OutlookClientProxy.
-                DorneRix.Akin.Engine.AutomatedScan.ScanManager.SendUIMessageToUserCallback += methodToSendHostAUIUserMessage;
-                DorneRix.Akin.Engine.Data.DataManager.Instance.SendUIMessageToUserCallback += methodToSendHostAUIUserMessage;
-                DorneRix.Akin.Engine.SatelliteClients.OfficeClients.OutlookClientProxy.SendUIMessageToUserFromEngineCallback += methodToSendHostAUIUserMessage;
+                DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.SendUIMessageToUserCallback += methodToSendHostAUIUserMessage;
+                DorneRix.Ralvotro.Engine.Data.DataManager.Instance.SendUIMessageToUserCallback += methodToSendHostAUIUserMessage;
+                DorneRix.Ralvotro.Engine.SatelliteClients.OfficeClients.OutlookClientProxy.SendUIMessageToUserFromEngineCallback += methodToSendHostAUIUserMessage;
             }
         }
 
@@ -291,7 +291,7 @@ namespace DorneRix.Akin.Engine
             set
             {
                 methodToSendHostUIFileDirChangeDetected = value;
-                DorneRix.Akin.Engine.Data.DataManager.Instance.SendUIFileDirChangeLogEventCallback += methodToSendHostUIFileDirChangeDetected;
+                DorneRix.Ralvotro.Engine.Data.DataManager.Instance.SendUIFileDirChangeLogEventCallback += methodToSendHostUIFileDirChangeDetected;
             }
         }
 
@@ -304,11 +304,11 @@ namespace DorneRix.Akin.Engine
             set
             {
                 methodToSendHostATransientUIMessage = value;
-                DorneRix.Akin.Engine.AutomatedScan.ScanManager.SendMessageTransientToUICallback += methodToSendHostATransientUIMessage;
+                DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.SendMessageTransientToUICallback += methodToSendHostATransientUIMessage;
             }
         }
 
-        public DorneRix.Akin.Engine.AutomatedScan.GetLastUIActivityTicksDelegate MethodToAskHostForLastUIActivityInTicks
+        public DorneRix.Ralvotro.Engine.AutomatedScan.GetLastUIActivityTicksDelegate MethodToAskHostForLastUIActivityInTicks
         {
             get
             {
@@ -317,7 +317,7 @@ namespace DorneRix.Akin.Engine
             set
             {
                 methodToAskHostForLastUIActivityInTicks = value;
-                DorneRix.Akin.Engine.AutomatedScan.ScanManager.GetLastUIActivityTicksCallback += methodToAskHostForLastUIActivityInTicks;
+                DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.GetLastUIActivityTicksCallback += methodToAskHostForLastUIActivityInTicks;
             }
         }
 
@@ -330,7 +330,7 @@ namespace DorneRix.Akin.Engine
             set
             {
                 methodToNotifyHostOfScanActivity = value;
-                DorneRix.Akin.Engine.AutomatedScan.ScanManager.NotifyScanActivityCallback += methodToNotifyHostOfScanActivity;
+                DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.NotifyScanActivityCallback += methodToNotifyHostOfScanActivity;
             }
         }
 
@@ -346,7 +346,7 @@ namespace DorneRix.Akin.Engine
                 // Unlike the callbacks, this is a plain assignment to the static
                 // ContentItemFeeder.rtfBox. A later value replaces the earlier box instead of
                 // being added to it.
-                DorneRix.Akin.Engine.Data.FileSystem.ContentItemFeeder.rtfBox = richTextboxToUseForRtfTranslate;
+                DorneRix.Ralvotro.Engine.Data.FileSystem.ContentItemFeeder.rtfBox = richTextboxToUseForRtfTranslate;
             }
         }
 
@@ -438,16 +438,16 @@ namespace DorneRix.Akin.Engine
                 GlobalsAkin.DefaultUserDatabaseName = @"AkinDb";
             }
 
-            var dataManager = DorneRix.Akin.Engine.Data.DataManager.Instance;
+            var dataManager = DorneRix.Ralvotro.Engine.Data.DataManager.Instance;
 
             // These are += subscriptions, so calling InitializeEngine more than once attaches each
             // handler again. The status broadcaster fans out to ScanManager, FileOperations and
             // GlobalFormOperations in the order they are added.
-            GlobalsAkin.TransformString_K += DorneRix.Akin.Tendril.AKINTransformer.Transform;
-            GlobalsAkin.InvertString_K += DorneRix.Akin.Tendril.AKINTransformer.Invert;
-            GlobalsAkin.NotifyStatCodeChangeBroadcaster_K += DorneRix.Akin.Engine.AutomatedScan.ScanManager.StatChanged_K;
-            GlobalsAkin.NotifyStatCodeChangeBroadcaster_K += DorneRix.Akin.Engine.Data.FileSystem.FileOperations.StatChanged_K;
-            GlobalsAkin.NotifyStatCodeChangeBroadcaster_K += DorneRix.Akin.CommonOperationsAndControls.GlobalFormOperations.StatChanged_K;
+            GlobalsAkin.TransformString_K += DorneRix.Ralvotro.Tendril.AKINTransformer.Transform;
+            GlobalsAkin.InvertString_K += DorneRix.Ralvotro.Tendril.AKINTransformer.Invert;
+            GlobalsAkin.NotifyStatCodeChangeBroadcaster_K += DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.StatChanged_K;
+            GlobalsAkin.NotifyStatCodeChangeBroadcaster_K += DorneRix.Ralvotro.Engine.Data.FileSystem.FileOperations.StatChanged_K;
+            GlobalsAkin.NotifyStatCodeChangeBroadcaster_K += DorneRix.Ralvotro.CommonOperationsAndControls.GlobalFormOperations.StatChanged_K;
             
             var shouldUseHardwareBasedSecuritySalt = false;
 
@@ -455,9 +455,9 @@ namespace DorneRix.Akin.Engine
             // and the default settings list is built only when it returns true. When
             // Globals.SyncAnalysisPool is set, the check is skipped, two other Globals flags are
             // set, the result is forced to true and the list is built.
-            if (!DorneRix.Akin.CommonTypes.Globals.SyncAnalysisPool)
+            if (!DorneRix.Ralvotro.CommonTypes.Globals.SyncAnalysisPool)
             {
-                var aProductAcquirer = DorneRix.Akin.Engine.ProductManagement.ProductActivation.Instance;
+                var aProductAcquirer = DorneRix.Ralvotro.Engine.ProductManagement.ProductActivation.Instance;
                 shouldUseHardwareBasedSecuritySalt = aProductAcquirer.DoActivationCheck();
                 if (shouldUseHardwareBasedSecuritySalt)
                 {
@@ -483,7 +483,7 @@ namespace DorneRix.Akin.Engine
         }
 
         public void HookupEngine(RichTextBox setRichTextboxToUseForRtfTranslate, Action setMethodToNotifyHostOfScanActivity,
-            DorneRix.Akin.Engine.AutomatedScan.GetLastUIActivityTicksDelegate
+            DorneRix.Ralvotro.Engine.AutomatedScan.GetLastUIActivityTicksDelegate
             setMethodToAskHostForLastUIActivityInTicks, SendMessageTransientToUIFromEngineDelegate
             setMethodToSendHostATransientMessage, SendUIMessageToUserFromEngineDelegate
             setMethodToSendHostAUIUserMessage, SendUIFileDirChangeLogEvent
@@ -524,11 +524,11 @@ namespace DorneRix.Akin.Engine
         /// <summary>
         /// Public method to initialize data even if we wanted to wait for hook to provide functionality
         /// </summary>
-        public DorneRix.Akin.Engine.Data.DataInitializationResult InitializeData()
+        public DorneRix.Ralvotro.Engine.Data.DataInitializationResult InitializeData()
         {
             // Returns DataManager's result unchanged and checks neither Activating nor Activated
             // first.
-            return DorneRix.Akin.Engine.Data.DataManager.Instance.InitializeDataManager();
+            return DorneRix.Ralvotro.Engine.Data.DataManager.Instance.InitializeDataManager();
         }
 
         public bool GetHostHasUI()

@@ -8,7 +8,7 @@ namespace DorneRix.Ralvotro.CommonAnalytics.Compare
 	public static class RalvotroStringComparer
 	{
 		public static GenericStringCompareResult GetGenericStringSimilarity(
-			CompareReferenceSetAttributeValueString refSetToCompare, GenericStringCompareResult reUsableCompareResultObj)
+			CompareReferenceSetAttributeValueString refSetToCompare, GenericStringCompareResult reUsableCompareResultObj = null)
 		{
 			return genericCompare.RunSimilarityCompare(refSetToCompare, reUsableCompareResultObj);
 		}

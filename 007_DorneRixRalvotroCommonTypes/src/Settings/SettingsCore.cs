@@ -193,6 +193,7 @@ namespace DorneRix.Ralvotro.CommonTypes.Settings
             dirSettingVideos.AddSelfToDictionary(this.ScanDirectoriesLookup);
 
             string favoritesDir = Environment.GetFolderPath(Environment.SpecialFolder.Favorites);
+            if (favoritesDir.Length == 0) favoritesDir = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + @"\Favorites"; // Mono has no Favorites folder
             ScanDirSetting dirSettingFavs = new ScanDirSetting(null, null);
             dirSettingFavs.DirectoryPath = favoritesDir;
             dirSettingFavs.Enabled = true;

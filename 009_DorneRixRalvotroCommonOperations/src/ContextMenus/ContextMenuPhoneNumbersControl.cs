@@ -127,12 +127,12 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
             // to attach to.
             if (itemsListControl.ParentTopic != null && itemsListControl.ParentTopic.ContextRelationId > 0)
             {
-                var newPhoneNumber = dataAccess.CreateNewPhoneNumberItem(phoneNumberText, itemsListControl.ParentTopic, setAsPrimary: true);
+                var newPhoneNumber = dataAccess.CreateNewPhoneNumberItem(phoneNumberText, itemsListControl.ParentTopic, true);
                 // The number is split into its parts before it is stored, so the saved object
                 // already carries them.
                 DataCompositionAndParsing.ParsePhoneParts(newPhoneNumber);
                 dataAccess.AddInfoObject(newPhoneNumber);
-                itemsListControl.AddItemToListView(newPhoneNumber, updateGraph: false, addSelection: true, select: false, textColor: Color.Black, bold: false);
+                itemsListControl.AddItemToListView(newPhoneNumber, false, true, false, Color.Black, false);
             }
             else
             {
@@ -168,7 +168,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                     var phoneItem = (PhoneNumberItem)((ListViewItem)item).Tag;
                     phoneItem.StatusWithinContextCode = status;
                     phoneItem.TypeWithinContextCode = emailAddrType;
-                    dataAccess.UpdateInfoObject(phoneItem, noItemAlert: true);
+                    dataAccess.UpdateInfoObject(phoneItem, ToDoDeadlineTypes.None, false, false, false, true);
                     itemsListControl.RefreshObjectInView(phoneItem);
                 }
             }
@@ -226,7 +226,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                 {
                     var phoneItem = (PhoneNumberItem)((ListViewItem)item).Tag;
                     phoneItem.StatusWithinContextCode = (int)PhoneNumberItem.PhoneNumberStatus.Old;
-                    dataAccess.UpdateInfoObject(phoneItem, noItemAlert: true);
+                    dataAccess.UpdateInfoObject(phoneItem, ToDoDeadlineTypes.None, false, false, false, true);
                     itemsListControl.RefreshObjectInView(phoneItem);
                 }
             }

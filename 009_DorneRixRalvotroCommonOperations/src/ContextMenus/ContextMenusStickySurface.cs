@@ -405,7 +405,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                 
                 // The association passed back by ref replaces the topic, but only after members
                 // have already been fetched for the topic that was passed in.
-                var members = dataAccess.GetAllMembersOfTopic(topic, false, false, false, ref resultingAssociation, true);
+                var members = dataAccess.GetAllMembersOfTopic(topic, false, false, false, out resultingAssociation, true);
                 if (resultingAssociation != null)
                 {
                     topic = resultingAssociation;

@@ -1021,7 +1021,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
         {
             InfoObjectRalvotro updatedTopicObject = null;
             TreeNode selectTopic = topicControl.GetTreeViewTopics().SelectedNode;
-            ICollection<InfoObjectRalvotro> items = dataAccess.GetAllMembersOfTopic((InfoObjectRalvotro) selectTopic.Tag, useCustomOrder, !topicControl.ShowSubTopicsInItemsList, true, out updatedTopicObject);
+            ICollection<InfoObjectRalvotro> items = dataAccess.GetAllMembersOfTopic((InfoObjectRalvotro) selectTopic.Tag, useCustomOrder, !topicControl.ShowSubTopicsInItemsList, true, out updatedTopicObject, true);
 
             if (updatedTopicObject != null)
             {

@@ -31,11 +31,11 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.SortingCompare
             {
                 return 1;
             }
-            if (x.ProximityScoreTotal > y.ProximityScoreTotal)
+            if (x.ProximityScore > y.ProximityScore)
             {
                 return -1;
             }
-            if (x.ProximityScoreTotal < y.ProximityScoreTotal)
+            if (x.ProximityScore < y.ProximityScore)
             {
                 return 1;
             }

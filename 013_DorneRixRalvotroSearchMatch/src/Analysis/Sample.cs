@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using DorneRix.Ralvotro.CommonTypes.Globals;
+using static DorneRix.Ralvotro.CommonTypes.Globals;
 
 namespace DorneRix.Ralvotro.SearchMatch.Analysis
 {
@@ -22,7 +22,7 @@ namespace DorneRix.Ralvotro.SearchMatch.Analysis
             set;
         }
 
-        public ICollection<long> Occurrences
+        public List<long> Occurrences
         {
             get;
             set;

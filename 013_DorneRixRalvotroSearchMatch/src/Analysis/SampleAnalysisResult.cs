@@ -7,19 +7,19 @@ namespace DorneRix.Ralvotro.SearchMatch.Analysis
     /// </summary>
     public class SampleAnalysisResult
     {
-        public ICollection<Sample> HighFrequencyLongTextSamples
+        public List<Sample> HighFrequencyLongTextSamples
         {
             get;
             set;
         }
 
-        public ICollection<Sample> LowFrequencyShortTextSamples
+        public List<Sample> LowFrequencyShortTextSamples
         {
             get;
             set;
         }
 
-        public ICollection<Sample> AdditionalSuspectSamples
+        public List<Sample> AdditionalSuspectSamples
         {
             get;
             set;

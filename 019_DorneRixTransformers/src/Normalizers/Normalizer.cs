@@ -8,7 +8,7 @@
 using System;
 using DorneRix.DynamicProcessing;
 using DorneRix.DynamicProcessing.Rules;
-using DorneRix.Akin.CommonTypes;
+using DorneRix.Ralvotro.CommonTypes;
 
 namespace DorneRix.Transformers.Normalizers
 {

@@ -1,11 +1,11 @@
 using System;
 using dp = DorneRix.DynamicProcessing;
-using at = DorneRix.Akin.CommonTypes;
+using at = DorneRix.Ralvotro.CommonTypes;
 
 namespace DorneRix.Transformers.Normalizers
 {
     [Serializable]
-    public class NormalizerCaseUpperStringAttributeValue : dp.Normalizer
+    public class NormalizerCaseUpperStringAttributeValue : Normalizer
     {
         public NormalizerCaseUpperStringAttributeValue(dp.Operation setParentOperation) : base (setParentOperation)
         {

@@ -1,12 +1,12 @@
 using System;
 using dp = DorneRix.DynamicProcessing;
-using cc = DorneRix.Akin.CommonAnalytics.Compare;
-using at = DorneRix.Akin.CommonTypes;
+using cc = DorneRix.Ralvotro.CommonAnalytics.Compare;
+using at = DorneRix.Ralvotro.CommonTypes;
 
 namespace DorneRix.Transformers.Normalizers
 {
     [Serializable]
-    public class NormalizerCaseUpperStringAttributeValueCompareSet : dp.Normalizer
+    public class NormalizerCaseUpperStringAttributeValueCompareSet : Normalizer
     {
         public NormalizerCaseUpperStringAttributeValueCompareSet(dp.Operation setParentOperation) : base (setParentOperation)
         {

@@ -13,10 +13,7 @@ using System.Linq;
 using System.ServiceModel;
 using System.Data.SqlClient;
 using DorneRix.Ralvotro.CommonTypes;
-using DorneRix.Ralvotro.Engine.Data.BusinessLogic;
-using DorneRix.Ralvotro.Engine.Data.BusinessLogic.AnalyticsOperations;
 using DorneRix.Ralvotro.Engine.Data.FileSystem;
-using DorneRix.Ralvotro.Engine.Data.Persistence;
 using DorneRix.Ralvotro.Engine.SearchIndexes;
 using DorneRix.Ralvotro.Engine.SatelliteClients.OfficeClients;
 using DorneRix.Ralvotro.WCFOutlookService;
@@ -25,8 +22,6 @@ using Microsoft.WindowsAPICodePack.Shell;
 using DorneRix.Ralvotro.Engine.AutomatedScan;
 using DorneRix.Ralvotro.SearchMatch;
 using DorneRix.Ralvotro.CommonOperationsAndControls;
-using DorneRix.Ralvotro.CommonOperationsAndControls.DragSurfaces;
-using DorneRix.Ralvotro.CommonOperationsAndControls.DocGeneration;
 
 namespace DorneRix.Ralvotro.Engine.Data
 {
@@ -182,7 +177,7 @@ namespace DorneRix.Ralvotro.Engine.Data
         /// </summary>
         public ClientServiceResponse OpenOutlookItemForViewing(string entryId)
         {
-            return OutlookClientProxy.OpenOutlookItemForViewing(entryId);
+            return OutlookClientProxy.OpenOutlookItemForViewing(entryId, 0);
         }
 
         /// <summary>
@@ -191,7 +186,7 @@ namespace DorneRix.Ralvotro.Engine.Data
         /// </summary>
         public void CreateContactItem(ContactComplete grpContact)
         {
-            OutlookClientProxy.SendContactToOutlook(grpContact);
+            OutlookClientProxy.SendContactToOutlook(grpContact, 0);
         }
 
         public ICollection<InfoObjectRalvotro> GetAncestorsOfObject(InfoObjectRalvotro infoObject)
@@ -325,32 +320,32 @@ namespace DorneRix.Ralvotro.Engine.Data
         /// </summary>
         public EmailItemAkin GetOutlookEmailItem(string entryId, string storeId)
         {
-            return OutlookClientProxy.GetOutlookEmailItem(entryId, storeId);
+            return OutlookClientProxy.GetOutlookEmailItem(entryId, storeId, 0);
         }
 
         public void SetSelectedOutlookItemInFolder(string folderEntryId, string itemEntryId)
         {
-            OutlookClientProxy.SetSelectedFolder(folderEntryId, itemEntryId);
+            OutlookClientProxy.SetSelectedFolder(folderEntryId, itemEntryId, 0);
         }
 
         public ContactComplete GetOutlookContactComplete(string entryId, string storeId)
         {
-            return OutlookClientProxy.GetContactItemByEntryId(entryId, storeId);
+            return OutlookClientProxy.GetContactItemByEntryId(entryId, storeId, 0);
         }
 
         public TaskItem GetOutlookTaskItem(string entryId, string storeId)
         {
-            return OutlookClientProxy.GetTaskItemByEntryId(entryId, storeId);
+            return OutlookClientProxy.GetTaskItemByEntryId(entryId, storeId, 0);
         }
 
         public NoteItem GetOutlookNoteItem(string entryId, string storeId)
         {
-            return OutlookClientProxy.GetNoteItemByEntryId(entryId, storeId);
+            return OutlookClientProxy.GetNoteItemByEntryId(entryId, storeId, 0);
         }
 
         public EventItem GetOutlookCalendarItem(string entryId, string storeId)
         {
-            return OutlookClientProxy.GetCalendarItemByEntryId(entryId, storeId);
+            return OutlookClientProxy.GetCalendarItemByEntryId(entryId, storeId, 0);
         }
 
         /// <summary>

@@ -319,10 +319,10 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
                     //Check Version and then download file
                     bool download = true;
                     string systemDrive = Environment.GetEnvironmentVariable("SystemDrive");
-                    // The download folder is built from SystemDrive and the user name rather than
-                    // from a special folder; InstallProductUpdate builds the same string and
-                    // launches the updater from it, so both must stay in step.
-                    string downLoadfilePath = systemDrive + @"\Users\" + Environment.UserName + @"\Downloads\RalvotroDownLoads\";
+                    // The download folder is the user profile's Downloads folder (SystemDrive is not
+                    // set under Mono); InstallProductUpdate builds the same string and launches the
+                    // updater from it, so both must stay in step.
+                    string downLoadfilePath = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + @"\Downloads\RalvotroDownLoads\";
                     if (!Directory.Exists(downLoadfilePath))
                     {
                         Directory.CreateDirectory(downLoadfilePath);
@@ -626,7 +626,7 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
                 #region INSTALL UPDATE
 
                 string systemDrive = Environment.GetEnvironmentVariable("SystemDrive");
-                string downLoadfilePath = systemDrive + @"\Users\" + Environment.UserName + @"\Downloads\RalvotroDownLoads\";
+                string downLoadfilePath = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + @"\Downloads\RalvotroDownLoads\";
 
                 //To the install on next app reload, simply write last post time as null. 
                 //That is not read by current version run. 

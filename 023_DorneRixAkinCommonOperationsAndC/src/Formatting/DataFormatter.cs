@@ -1,13 +1,13 @@
 using System.Drawing;
 using System.Windows.Forms;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.WCFSharedContracts;
 
-namespace DorneRix.Akin.CommonOperationsAndControls.Formatting
+namespace DorneRix.Ralvotro.CommonOperationsAndControls.Formatting
 {
     public static class DataFormatter
     {
-        public static void ListViewItemTypeFormat(InfoObjectAkin dataObject, ListViewItem listViewItem)
+        public static void ListViewItemTypeFormat(InfoObjectRalvotro dataObject, ListViewItem listViewItem)
         {
             listViewItem.UseItemStyleForSubItems = false;
             var type = listViewItem.SubItems.Add(GlobalFormOperations.GetItemTypeByExtension(((InfoObjectTextBase) dataObject).FileExtension));

@@ -4,10 +4,10 @@
  * call order. Only the parsed record has behaviour, a reset back to the state of a new instance.
  */
 using System;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.WCFSharedContracts;
 
 
-namespace DorneRix.Akin.Engine.AutomatedScan
+namespace DorneRix.Ralvotro.Engine.AutomatedScan
 {
     
         public class EmailCacheFileInfo

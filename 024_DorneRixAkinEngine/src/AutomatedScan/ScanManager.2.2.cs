@@ -5,14 +5,14 @@ using System.Linq;
 using System.Security.Principal;
 using Microsoft.Win32;
 using System.Timers;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.Engine.Data;
-using DorneRix.Akin.WCFSharedContracts;
-using DorneRix.Akin.Engine.Data.FileSystem;
-using DorneRix.Akin.Engine.SearchIndexes;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using DorneRix.Ralvotro.Engine.Data.FileSystem;
+using DorneRix.Ralvotro.Engine.SearchIndexes;
 using System.Globalization;
 
-namespace DorneRix.Akin.Engine.AutomatedScan
+namespace DorneRix.Ralvotro.Engine.AutomatedScan
 {
     public sealed partial class ScanManager
     {
@@ -308,7 +308,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan
                 #region Admin - Scan HostType is Local(Outlook)
                 // Browser, contacts, address list, email and Evernote flags are only loaded for a
                 // Local host, so on any other host those sources are never scheduled below.
-                if (EngineManager.Instance.HostType == HostTypes.Local)
+                if (EngineManager.Instance.HostType == EngineHostTypes.Local)
                 {
                     aDatabaseAcctSetting = DataManager.Instance.GetFirstDatabaseSettingsForKey("IExplorerScanSelected");
                     scanIExplorer = Convert.ToBoolean(aDatabaseAcctSetting.Value);
@@ -587,7 +587,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan
 				// A Local host takes all five default folders under the single MyDocuments flag.
 				// Other hosts map each OptDirN flag to the folder one position lower: OptDir1 to
 				// My Documents, OptDir2 to Desktop, and so on up to OptDir5 to MyVideos.
-				if (EngineManager.Instance.HostType == HostTypes.Local)
+				if (EngineManager.Instance.HostType == EngineHostTypes.Local)
 				{
 					if (scanMyDocuments == true)
 					{
@@ -759,7 +759,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan
 						}
 					}
 
-					if (EngineManager.Instance.HostType == HostTypes.Local)
+					if (EngineManager.Instance.HostType == EngineHostTypes.Local)
 					{
 						if (scanIExplorer == true)
 						{
@@ -1075,7 +1075,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan
 					}
 
 
-					if (EngineManager.Instance.HostType == HostTypes.Local)
+					if (EngineManager.Instance.HostType == EngineHostTypes.Local)
 					{
 						if (lastFullIExplorerScan == null)
 						{

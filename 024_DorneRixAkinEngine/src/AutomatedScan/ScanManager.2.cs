@@ -14,25 +14,25 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.WCFSharedContracts;
 using System.IO;
 using System.Windows.Forms;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.Engine.Data;
-using DorneRix.Akin.ProcessManagement;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.ProcessManagement;
 using System.Threading;
-using DorneRix.Akin.Engine.Data.InfrastructureAbstractions;
-using DorneRix.Akin.Engine.Data.FileSystem;
-using DorneRix.Akin.Engine.SearchIndexes;
+using DorneRix.Ralvotro.Engine.Data.InfrastructureAbstractions;
+using DorneRix.Ralvotro.Engine.Data.FileSystem;
+using DorneRix.Ralvotro.Engine.SearchIndexes;
 using System.Windows.Threading;
 using System.ServiceModel;
-using DorneRix.Akin.WCFOutlookService;
+using DorneRix.Ralvotro.WCFOutlookService;
 using System.IO.Compression;
-using DorneRix.Akin.CommonWindowsOperations;
-using DorneRix.Akin.CommonAnalytics;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.CommonAnalytics;
 
 
-namespace DorneRix.Akin.Engine.AutomatedScan
+namespace DorneRix.Ralvotro.Engine.AutomatedScan
 {
     public sealed partial class ScanManager
     {

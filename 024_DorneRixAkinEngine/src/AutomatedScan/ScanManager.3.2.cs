@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.Engine.Data.SortingCompare;
-using DorneRix.Akin.Engine.SatelliteClients.OfficeClients;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.Data.SortingCompare;
+using DorneRix.Ralvotro.Engine.SatelliteClients.OfficeClients;
+using DorneRix.Ralvotro.WCFSharedContracts;
 
-namespace DorneRix.Akin.Engine.AutomatedScan
+namespace DorneRix.Ralvotro.Engine.AutomatedScan
 {
     public sealed partial class ScanManager
     {

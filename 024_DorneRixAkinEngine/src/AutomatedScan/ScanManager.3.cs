@@ -7,20 +7,12 @@
  * scanStatus, listeningForOutlookData and scanCancelTokenSource to report Outlook progress, cancel
  * a scan and wait until the scanner is Available again.
  */
-namespace DorneRix.Akin.Engine.AutomatedScan {
-	using DorneRix.Akin.CommonOperationsAndControls.Common.Enums;
-	using DorneRix.Akin.CommonTypes;
-	using DorneRix.Akin.CommonTypes.Conversions;
-	using DorneRix.Akin.CommonTypes.Exceptions;
-	using DorneRix.Akin.Engine.Data;
-	using DorneRix.Akin.Engine.Data.CustomData;
-	using DorneRix.Akin.Engine.Data.FileScanning;
-	using DorneRix.Akin.Engine.Data.SortingCompare;
-	using DorneRix.Akin.Engine.Data.TendrilFiles;
-	using DorneRix.Akin.Engine.Enumerations;
-	using DorneRix.Akin.Engine.FileOperations;
-	using DorneRix.Akin.Engine.SatelliteClients.OfficeClients;
-	using DorneRix.Akin.WCFSharedContracts;
+namespace DorneRix.Ralvotro.Engine.AutomatedScan {
+	using DorneRix.Ralvotro.CommonTypes;
+	using DorneRix.Ralvotro.Engine.Data;
+	using DorneRix.Ralvotro.Engine.Data.SortingCompare;
+	using DorneRix.Ralvotro.Engine.SatelliteClients.OfficeClients;
+	using DorneRix.Ralvotro.WCFSharedContracts;
 	using System;
 	using System.Collections.Generic;
 	using System.Linq;
@@ -48,7 +40,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan {
 		/// </summary>
 		public void AddQueuedScanJob(QueuedScanJob newScanJob) {
 			if (newScanJob != null) {
-				if (newScanJob.ScanSettings.ScanType == ScanType.FullIncremental || newScanJob.ScanSettings.ScanType == ScanType.Full) { //If the scanjob is a full scan, it supersedes all other full scans already in the queue and should be the only one
+				if (newScanJob.ScanSettings.ScanType == ScanType.FullIncremental || newScanJob.ScanSettings.ScanType == ScanType.FullIndexRebuild) { //If the scanjob is a full scan, it supersedes all other full scans already in the queue and should be the only one
 					List<QueuedScanJob> allScanJobs = null;
 					lock (queuedScanJobs) {
 						// Takes a snapshot under the lock so the loop below does not hold the lock
@@ -65,7 +57,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan {
 							scanJobsToDelete.Add(scanJob);
 						}
 
-						if (newScanJob.ScanSettings.ScanType == ScanType.Full && scanJob.ScanSettings.ScanType == ScanType.Full) {
+						if (newScanJob.ScanSettings.ScanType == ScanType.FullIndexRebuild && scanJob.ScanSettings.ScanType == ScanType.FullIndexRebuild) {
 							scanJobsToDelete.Add(scanJob);
 						}
 					}

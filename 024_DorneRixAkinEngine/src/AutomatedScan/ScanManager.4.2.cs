@@ -1,30 +1,30 @@
-using DorneRix.Akin.CommonAnalytics.Analytics;
-using DorneRix.Akin.CommonOperationsAndControls.EmailProvider;
-using DorneRix.Akin.CommonTypes.SearchMatch;
-using DorneRix.Akin.WCFSharedContracts;
-using DorneRix.Akin.WCFSharedContracts.DataObjectsAkin;
-using DorneRix.Akin.CommonTypes;
+using DorneRix.Ralvotro.CommonAnalytics.Analytics;
+using DorneRix.Ralvotro.CommonOperationsAndControls.EmailProvider;
+using DorneRix.Ralvotro.CommonTypes.SearchMatch;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using DorneRix.Ralvotro.WCFSharedContracts.DataObjectsAkin;
+using DorneRix.Ralvotro.CommonTypes;
 using System;
 using System.IO;
 using System.IO.Compression;
 using System.Threading;
 using System.Reflection;
-using DorneRix.Akin.ProcessManagement;
-using DorneRix.Akin.Engine.Data;
+using DorneRix.Ralvotro.ProcessManagement;
+using DorneRix.Ralvotro.Engine.Data;
 using DorneRix.Transformers;
-using DorneRix.Akin.Engine.SearchIndexes;
-using DorneRix.Akin.SearchMatch.FullTextSearch.Indexing;
-using DorneRix.Akin.Engine.CommonCode;
-using DorneRix.Akin.Engine.DataAccess;
+using DorneRix.Ralvotro.Engine.SearchIndexes;
+using DorneRix.Ralvotro.SearchMatch.FullTextSearch.Indexing;
+using DorneRix.Ralvotro.Engine.CommonCode;
+using DorneRix.Ralvotro.Engine.DataAccess;
 using System.Collections.Concurrent;
-using DorneRix.Akin.CommonTypes.Standard;
-using DorneRix.Akin.CommonAnalytics;
+using DorneRix.Ralvotro.CommonTypes.Standard;
+using DorneRix.Ralvotro.CommonAnalytics;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using DorneRix.Akin.CommonOperationsAndControls.Interfaces;
+using DorneRix.Ralvotro.CommonOperationsAndControls.Interfaces;
 using System.Text;
 
-namespace DorneRix.Akin.Engine.AutomatedScan
+namespace DorneRix.Ralvotro.Engine.AutomatedScan
 {
     public sealed partial class ScanManager
     {
@@ -342,7 +342,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan
 
                             if (recStartDetected && recEndDetected)
                             {
-                                InfoObjectAkin itemAdding = null;
+                                InfoObjectRalvotro itemAdding = null;
                                 // The deleted-items check is a plain substring match on the folder
                                 // path.
                                 if (!scanSettings.ScanDeletedEmail && recToFill.ContextPath.Contains("Deleted Items"))

@@ -16,20 +16,18 @@ using System.Threading;
 using System.ServiceModel;
 using System.Windows.Forms;
 using System.IO;
-using DorneRix.Akin.ProcessManagement;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.CommonAnalytics;
-using DorneRix.Akin.CommonOperationsAndControls;
-using DorneRix.Akin.WCFSharedContracts;
-using DorneRix.Akin.SearchMatch.FullTextSearch.Parsing;
-using DorneRix.Akin.SearchMatch.FullTextSearch.Indexing;
-using DorneRix.Akin.CommonWindowsOperations;
-using DorneRix.Akin.Engine.SearchIndexes;
-using DorneRix.Akin.Engine.Data;
-using DorneRix.Akin.Tendril;
+using DorneRix.Ralvotro.ProcessManagement;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.CommonAnalytics;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using DorneRix.Ralvotro.SearchMatch.FullTextSearch.Indexing;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.SearchIndexes;
+using DorneRix.Ralvotro.Engine.Data;
 
 
-namespace DorneRix.Akin.Engine.AutomatedScan
+namespace DorneRix.Ralvotro.Engine.AutomatedScan
 {
     public sealed partial class ScanManager 
     {   
@@ -483,7 +481,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan
                                     // not recorded in that set.
                                     if (this.emailsAlreadyAddedHashset.Contains(outlookCacheFileRecord.EntryId) == false && skipRecord == false)
                                     {
-                                        InfoObjectAkin newItem = null;
+                                        InfoObjectRalvotro newItem = null;
 
                                         // Emails carry folder id, folder index and attachment
                                         // flag; tasks and notes get their own types, and both
@@ -545,7 +543,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan
                                             if (outlookCacheFileRecord.ItemType == OutlookFullTextItemTypes.Email)
                                             {
                                                 DataManager.Instance.EntryIdOfLastOutlookEmailFolderRead = ((EmailItemAkin)newItem).OutlookFolderEntryId;
-                                                DataManager.Instance.EntryIdOfLastOutlookEmailRead = ((InfoObjectAkin)newItem).OutlookEntryId;
+                                                DataManager.Instance.EntryIdOfLastOutlookEmailRead = ((InfoObjectRalvotro)newItem).OutlookEntryId;
                                                 DataManager.Instance.IndexOfLastOutlookEmailRead = ((EmailItemAkin)newItem).OutlookFolderItemIndex;
                                                 numProcessedSuccess++;
                                             }

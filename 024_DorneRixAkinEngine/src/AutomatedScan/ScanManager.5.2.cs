@@ -2,15 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
-using DorneRix.Akin.WCFSharedContracts;
-using DorneRix.Akin.Engine.SatelliteClients.OfficeClients;
-using DorneRix.Akin.Engine.Data;
-using DorneRix.Akin.Engine.Data.FileSystem;
-using DorneRix.Akin.CommonTypes;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using DorneRix.Ralvotro.Engine.SatelliteClients.OfficeClients;
+using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.Engine.Data.FileSystem;
+using DorneRix.Ralvotro.CommonTypes;
 using System.Reflection;
-using DorneRix.Akin.ProcessManagement;
+using DorneRix.Ralvotro.ProcessManagement;
 
-namespace DorneRix.Akin.Engine.AutomatedScan
+namespace DorneRix.Ralvotro.Engine.AutomatedScan
 {
     public sealed partial class ScanManager
     {
@@ -285,7 +285,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan
         /// OrganizationItem is stored too, but the method still returns false. Any other type is
         /// ignored.
         /// </summary>
-        public bool AddNewContactForIndexing(InfoObjectAkin contact)
+        public bool AddNewContactForIndexing(InfoObjectRalvotro contact)
         {
             bool returnValue = false;
 
@@ -336,7 +336,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan
         /// duplicate set is null when an item is reached. After cancellation, the remaining items
         /// are skipped and the method still returns true.
         /// </summary>
-        public bool AddNewBatchOfContactsForIndexing(ICollection<InfoObjectAkin> contacts, CancellationToken cancelToken)
+        public bool AddNewBatchOfContactsForIndexing(ICollection<InfoObjectRalvotro> contacts, CancellationToken cancelToken)
         {
             bool addSucceeded = false;
 
@@ -359,7 +359,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan
                 scanProgress.AddBatchSteps(contacts.Count);
                 scanProgress.BatchProcessName = "Getting Outlook Contacts";
 
-                foreach (InfoObjectAkin contact in contacts)
+                foreach (InfoObjectRalvotro contact in contacts)
                 {
                     if (scanProcessSynchronizer.ProcessSyncType == ProcessSyncType.Normal)
                     {
@@ -821,7 +821,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan
             // cancellation here.
             cancelToken.ThrowIfCancellationRequested();
             scanProgress.UpdateMessage = "Scanning Favorites...";
-            InfoObjectAkin favoritesTopic = DataManager.Instance.GetTopicObjectByNameContainingContext("Websites", "Websites");
+            InfoObjectRalvotro favoritesTopic = DataManager.Instance.GetTopicObjectByNameContainingContext("Websites", "Websites");
 
             FileOperations.GetTopicsAndItemsForDirectory(IEFavoriteDir,
                                                                     false,

@@ -14,17 +14,17 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.IO;
 using System.Threading;
-using DorneRix.Akin.WCFSharedContracts;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.ProcessManagement;
-using DorneRix.Akin.CommonWindowsOperations;
-using DorneRix.Akin.SearchMatch;
-using DorneRix.Akin.Engine.Data;
-using DorneRix.Akin.Engine.SatelliteClients.OfficeClients;
-using DorneRix.Akin.Engine.Data.FileSystem;
-using DorneRix.Akin.CommonAnalytics;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.ProcessManagement;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.SearchMatch;
+using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.Engine.SatelliteClients.OfficeClients;
+using DorneRix.Ralvotro.Engine.Data.FileSystem;
+using DorneRix.Ralvotro.CommonAnalytics;
 
-namespace DorneRix.Akin.Engine.AutomatedScan
+namespace DorneRix.Ralvotro.Engine.AutomatedScan
 {
     public sealed partial class ScanManager
     {
@@ -202,13 +202,13 @@ namespace DorneRix.Akin.Engine.AutomatedScan
                 ds = null;
                 // Any exception from the setting lookup or from the integer conversion lands in
                 // the catch below.
-                ds = DataManager.Instance.GetDatabaseSettingHavingValueOrSecondaryKey("OutlookCommTimeout");
+                ds = DataManager.Instance.GetDatabaseSettingHavingValueOrSecondaryKey("OutlookCommTimeout", null, null);
                 // If the timeout reads but the attempts setting fails, the timeout from the
                 // database is kept and attempts stays at 5. A failure here is only traced and
                 // never returned.
                 timeoutSeconds = Convert.ToInt32(ds.Value);
 
-                ds = DataManager.Instance.GetDatabaseSettingHavingValueOrSecondaryKey("OutlookCommAttempts");
+                ds = DataManager.Instance.GetDatabaseSettingHavingValueOrSecondaryKey("OutlookCommAttempts", null, null);
                 attempts = Convert.ToInt32(ds.Value);
             }
             catch
@@ -311,7 +311,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan
         /// marked as coming from a scan, and it is passed to DataManager. A contact of any other
         /// type is ignored. Unlike the batch method, there is no duplicate check.
         /// </summary>
-        public bool AddNewContactForIndexing(InfoObjectAkin contact)
+        public bool AddNewContactForIndexing(InfoObjectRalvotro contact)
         {
             bool result = false;
 
@@ -363,7 +363,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan
         /// example, in a batch of three where the second id is already in the set, two items are
         /// added, yet totalItemsScanned and the progress steps both rise by three.
         /// </summary>
-        public bool AddNewBatchOfContactsForIndexing(ICollection<InfoObjectAkin> contacts, CancellationToken cancelToken)
+        public bool AddNewBatchOfContactsForIndexing(ICollection<InfoObjectRalvotro> contacts, CancellationToken cancelToken)
         {
             bool result = false;
             OrganizationItem contactOrg = null;
@@ -386,7 +386,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan
                 scanProgress.AddBatchSteps(contacts.Count);
                 scanProgress.BatchProcessName = "Getting Outlook Contacts";
 
-                foreach (InfoObjectAkin contact in contacts)
+                foreach (InfoObjectRalvotro contact in contacts)
                 {
                     if (scanProcessSynchronizer.ProcessSyncType == ProcessSyncType.Send)
                     {
@@ -836,7 +836,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan
 
             scanProgress.UpdateMessage = "Scanning Favorites...";
 
-            InfoObjectAkin topicContainerWebsites = DataManager.Instance.GetTopicObjectByNameContainingContext("Websites", 
+            InfoObjectRalvotro topicContainerWebsites = DataManager.Instance.GetTopicObjectByNameContainingContext("Websites", 
                                                                                                                "Websites", 
                                                                                                                false, 
                                                                                                                false);

@@ -9,13 +9,13 @@
  */
 #region Using Directives
 
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.CommonAnalytics;
-using DorneRix.Akin.CommonOperationsAndControls;
-using DorneRix.Akin.WCFSharedContracts;
-using DorneRix.Akin.ProcessManagement;
-using DorneRix.Akin.WCFOutlookService;
-using DorneRix.Akin.Engine.Data;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.CommonAnalytics;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using DorneRix.Ralvotro.ProcessManagement;
+using DorneRix.Ralvotro.WCFOutlookService;
+using DorneRix.Ralvotro.Engine.Data;
 
 using System;
 using System.Collections.Generic;
@@ -27,7 +27,7 @@ using System.IO;
 
 #endregion
 
-namespace DorneRix.Akin.Engine.AutomatedScan
+namespace DorneRix.Ralvotro.Engine.AutomatedScan
 {
     public sealed partial class ScanManager	
     {
@@ -145,16 +145,16 @@ namespace DorneRix.Akin.Engine.AutomatedScan
                 {
                     this.tasksAlreadyAddedHashset.Add(entryId);
 
-                    InfoObjectAkin todoCategory = DataManager.Instance.GetRootTopicByName("ToDo", false);
+                    InfoObjectRalvotro todoCategory = DataManager.Instance.GetRootTopicByName("ToDo", false);
 
-                    List<InfoObjectAkin> tagTopics = new List<InfoObjectAkin>(tagStrArr.Length);
+                    List<InfoObjectRalvotro> tagTopics = new List<InfoObjectRalvotro>(tagStrArr.Length);
 
                     foreach (string ts in tagStrArr)
                     {
                         if (!String.IsNullOrEmpty(ts.Trim()))
                         {
-                            InfoObjectAkin newTopic = DataManager.Instance.CreateNewTopicObject(StringNormalization.NormalizeToTitleCaseLongString(ts.Trim(),
-                                true), todoCategory);
+                            InfoObjectRalvotro newTopic = DataManager.Instance.CreateNewTopicObject(StringNormalization.NormalizeToTitleCaseLongString(ts.Trim()
+                                ), todoCategory);
 
                             DataManager.Instance.AddInfoObject(newTopic);
                             tagTopics.Add(newTopic);
@@ -214,7 +214,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan
                     {
                         for (int j = 1; j < tagTopics.Count; j++)
                         {
-                            InfoObjectAkin tagTopic = tagTopics[j];
+                            InfoObjectRalvotro tagTopic = tagTopics[j];
                             DataManager.Instance.AssociateObject(outlookTaskObj, tagTopic, false, true, false, false);
                         }
                     }

@@ -1,20 +1,20 @@
 using System;
 using System.Diagnostics;
 using System.Threading;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.Engine.Data;
-using DorneRix.Akin.CommonOperationsAndControls;
-using DorneRix.Akin.CommonAnalytics;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
+using DorneRix.Ralvotro.CommonAnalytics;
 using System.Data.SQLite;
 using System.IO;
 using System.Globalization;
 using System.Timers;
-using DorneRix.Akin.WCFSharedContracts;
-using DorneRix.Akin.ProcessManagement;
-using DorneRix.Akin.SearchMatch;
-using DorneRix.Akin.WCFOutlookService;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using DorneRix.Ralvotro.ProcessManagement;
+using DorneRix.Ralvotro.SearchMatch;
+using DorneRix.Ralvotro.WCFOutlookService;
 
-namespace DorneRix.Akin.Engine.AutomatedScan
+namespace DorneRix.Ralvotro.Engine.AutomatedScan
 {
 	public sealed partial class ScanManager
 	{

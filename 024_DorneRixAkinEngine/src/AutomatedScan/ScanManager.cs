@@ -24,16 +24,16 @@ using System.Windows.Forms;
 
 using Microsoft.Win32;
 
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.CommonWindowsOperations;
-using DorneRix.Akin.Engine.Data;
-using DorneRix.Akin.Engine.Data.FileSystem;
-using DorneRix.Akin.WCFSharedContracts;
-using DorneRix.Akin.ProcessManagement;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.Engine.Data.FileSystem;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using DorneRix.Ralvotro.ProcessManagement;
 
-using FileOperationsCommon = DorneRix.Akin.CommonWindowsOperations.FileOperationsCommon;
+using FileOperationsCommon = DorneRix.Ralvotro.CommonTypes.FileOperationsCommon;
 
-namespace DorneRix.Akin.Engine.AutomatedScan
+namespace DorneRix.Ralvotro.Engine.AutomatedScan
 {
     public sealed partial class ScanManager
     {
@@ -532,14 +532,14 @@ namespace DorneRix.Akin.Engine.AutomatedScan
             {
                 // Tries the per-user add-in key, then the machine key, then the machine key under
                 // the 32-bit registry view, and stops at the first one that opens.
-                outlookAddinKey = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Office\Outlook\Addins\DorneRix.Akin.OutlookAddIn", false);
+                outlookAddinKey = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Office\Outlook\Addins\DorneRix.Ralvotro.OutlookAddIn", false);
                 if (outlookAddinKey == null)
                 {
-                    outlookAddinKey = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Office\Outlook\Addins\DorneRix.Akin.OutlookAddIn", false);
+                    outlookAddinKey = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Office\Outlook\Addins\DorneRix.Ralvotro.OutlookAddIn", false);
                 }
                 if (outlookAddinKey == null)
                 {
-                    outlookAddinKey = Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node\Microsoft\Office\Outlook\Addins\DorneRix.Akin.OutlookAddIn", false);
+                    outlookAddinKey = Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node\Microsoft\Office\Outlook\Addins\DorneRix.Ralvotro.OutlookAddIn", false);
                 }
 
                 // These flags are only ever set to true here and never cleared, so a later call

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 #endregion
 
-namespace DorneRix.Akin.Engine.AutomatedScan
+namespace DorneRix.Ralvotro.Engine.AutomatedScan
 {
     public class ScanResult
     {

@@ -9,11 +9,11 @@
 using System.Collections.Generic;
 using System.Threading;
 
-using DorneRix.Akin.CommonAnalytics;
+using DorneRix.Ralvotro.CommonAnalytics;
 
 #endregion
 
-namespace DorneRix.Akin.Engine.AutomatedScan
+namespace DorneRix.Ralvotro.Engine.AutomatedScan
 {
     public class ScanSettings
     {

@@ -1,4 +1,4 @@
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     /// <summary>
     /// Holds a relation id and a flag on how the result was set.

@@ -1,6 +1,6 @@
 using System;
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     /// <summary>
     /// Wraps a string so it can be compared and hashed by its text.

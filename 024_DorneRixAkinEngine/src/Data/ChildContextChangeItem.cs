@@ -1,4 +1,4 @@
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
 
     /// <summary>

@@ -5,7 +5,7 @@
  */
 using System.Collections.Generic;
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     /// <summary>
     /// Sorts topic relations first, then by the fewest back slashes

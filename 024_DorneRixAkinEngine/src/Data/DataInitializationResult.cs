@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 #endregion Imports
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
 	#region Class DataInitializationResult
 

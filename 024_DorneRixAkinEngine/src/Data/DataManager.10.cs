@@ -5,26 +5,19 @@ using System.Data.SQLite;
 using System.IO;
 using System.ServiceModel;
 using System.Timers;
-using DorneRix.Akin.CommonAnalytics;
-using DorneRix.Akin.Common;
-using DorneRix.Akin.Engine.DataPresentation;
-using DorneRix.Akin.Engine.Exceptions;
-using DorneRix.Akin.Engine.ManageFile;
-using DorneRix.Akin.Engine.ManageInfo;
-using DorneRix.Akin.Engine.DataProcessing;
-using DorneRix.Akin.Engine.Managing;
-using DorneRix.Akin.SearchMatch;
+using DorneRix.Ralvotro.CommonAnalytics;
+using DorneRix.Ralvotro.SearchMatch;
 using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
-using DorneRix.Akin.WCFOutlookService;
+using DorneRix.Ralvotro.WCFOutlookService;
 using System.Windows.Forms;
 using System.Linq;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.WCFSharedContracts;
 using System.Collections;
-using DorneRix.Akin.CommonTypes;
+using DorneRix.Ralvotro.CommonTypes;
 
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
 	public sealed partial class DataManager
 	{
@@ -1077,7 +1070,7 @@ namespace DorneRix.Akin.Engine.Data
         /// relation pointing at the object as its target in the same context gets a fresh copy of
         /// it.
         /// </summary>
-        private void UpdateRelationsTablePropertiesForObject(InfoObjectAkin objectToUpdateFrom, 
+        private void UpdateRelationsTablePropertiesForObject(InfoObjectRalvotro objectToUpdateFrom, 
             bool dictionariesUpdated, bool updateTopicDirPaths)
         {
             // Keywords are normalised, deduplicated and sorted, before anything is copied, so that
@@ -1108,7 +1101,7 @@ namespace DorneRix.Akin.Engine.Data
                             // twice.
                             if (!dictionariesUpdated)
                             {
-                                this.UpdateOrDeleteRelationInDictionaries(x);
+                                this.UpdateOrDeleteRelationInDictionaries(x, false, null);
                             }
                         }
                         else
@@ -1160,7 +1153,7 @@ namespace DorneRix.Akin.Engine.Data
         /// Copies the relation-level fields from the object onto its relation, then replaces the
         /// relation's Source with a fresh copy of the object.
         /// </summary>
-        private void UpdateInMemoryRelationUsingObject(RelationMemberOfTopic relation, InfoObjectAkin objectToUpdateFrom)
+        private void UpdateInMemoryRelationUsingObject(RelationMemberOfTopic relation, InfoObjectRalvotro objectToUpdateFrom)
         {
             // A mismatched source is traced but the update still goes ahead, so the relation is
             // overwritten either way.

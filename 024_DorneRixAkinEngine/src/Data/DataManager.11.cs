@@ -3,18 +3,18 @@ using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Linq;
 using System.Windows.Forms;
-using DorneRix.Akin.CommonAnalytics;
-using DorneRix.Akin.CommonOperationsAndControls;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.Engine.SearchIndexes;
-using DorneRix.Akin.WCFOutlookService;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonAnalytics;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.SearchIndexes;
+using DorneRix.Ralvotro.WCFOutlookService;
+using DorneRix.Ralvotro.WCFSharedContracts;
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
 	public sealed partial class DataManager
 	{
-		private void UpdateItemContextPathsWhereItemIsSource(InfoObjectAkin itemToUpdate)
+		private void UpdateItemContextPathsWhereItemIsSource(InfoObjectRalvotro itemToUpdate)
 		{
 			// The item's own path is renamed first. Relations where the item is the source then
 			// get the rename applied to their own path, and that result is written to both the
@@ -39,7 +39,7 @@ namespace DorneRix.Akin.Engine.Data
 				FileOperationsCommon.TraceException(new Exception("The data reference was not found when it should be."), "DataManager.UpdateItemContextPathsWhereItemIsSource", null, false, GlobalsAkin.ProductVersion);
 		}
 
-		private void UpdateIntrinsicPropertiesForObject(InfoObjectAkin objToUpdate, InfoObjectAkin originalObject, 
+		private void UpdateIntrinsicPropertiesForObject(InfoObjectRalvotro objToUpdate, InfoObjectRalvotro originalObject, 
 			bool dictionariesUpdated, bool updateKeyWords, bool keyWordsUpdated, bool isUserRequestingData)
 		{
 			if (objToUpdate != null)
@@ -140,7 +140,7 @@ namespace DorneRix.Akin.Engine.Data
 		}
 
 		// If isItemToTopic is true, the functionality of CreateTopicFromItem is performed, where the item becomes a topic but remains an item as well.
-		private void UpdateItemSpecificIntrinsicProperties(InfoObjectAkin objToUpdate, InfoObjectAkin originalObject, 
+		private void UpdateItemSpecificIntrinsicProperties(InfoObjectRalvotro objToUpdate, InfoObjectRalvotro originalObject, 
 			bool updateName, bool isItemToTopic, bool updateKeyWords, bool isUserRequestingData)
 		{
 			if (!string.IsNullOrEmpty(objToUpdate.KeyWords))
@@ -268,13 +268,13 @@ namespace DorneRix.Akin.Engine.Data
 				FileOperationsCommon.TraceException(new Exception("The data reference was not found when it should be."), "DataManager.UpdateItemSpecificIntrinsicProperties", null, false, GlobalsAkin.ProductVersion);
 		}
 
-		private void UpdateExtendedItemPropertiesTables(InfoObjectAkin objToUpdate, bool updateName)
+		private void UpdateExtendedItemPropertiesTables(InfoObjectRalvotro objToUpdate, bool updateName)
 		{
 		}
 
 		// No name field for these, so don't require updating in updateSource (which is really the "original" copy of the item being updated).
 		// updateSource contains the source of the desired updated database column values.
-		private void UpdateExtendedItemTypeProperties(InfoObjectAkin updateSource, InfoObjectAkin itemToUpdate)
+		private void UpdateExtendedItemTypeProperties(InfoObjectRalvotro updateSource, InfoObjectRalvotro itemToUpdate)
 		{
             if (updateSource.IsPerson && itemToUpdate.IsPerson)
             {

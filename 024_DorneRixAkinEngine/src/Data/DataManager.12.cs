@@ -2,16 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using DorneRix.Akin.CommonAnalytics;
-using DorneRix.Akin.CommonOperationsAndControls;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.Engine.Enums;
-using DorneRix.Akin.Engine.ItemTypes;
-using DorneRix.Akin.Engine.SearchIndexes;
-using DorneRix.Akin.ProcessManagement;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonAnalytics;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.SearchIndexes;
+using DorneRix.Ralvotro.ProcessManagement;
+using DorneRix.Ralvotro.WCFSharedContracts;
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     /// <summary>
     /// This class is the main interface for the Data service and will handle query the Data Repository and search indexes.
@@ -831,12 +829,12 @@ namespace DorneRix.Akin.Engine.Data
         /// Depth-first deletion. Each child topic's descendants are removed before the child itself
         /// is removed from the indexes and dictionaries.
         /// </summary>
-        private void DeleteDescendants(InfoObjectAkin parentTopic, DeleteRelationResult result, bool allowFileTopicItemDeletion, string topicDirectoryPath, bool isUserRequestingData)
+        private void DeleteDescendants(InfoObjectRalvotro parentTopic, DeleteRelationResult result, bool allowFileTopicItemDeletion, string topicDirectoryPath, bool isUserRequestingData)
         {
             //NOTE: since the DataManager's member variables do not hold data relating to where all TextInfoString objects are used,
             //these could be any type of object including TopicDictionaryItem objects when it gets here
-            InfoObjectAkin checkCurrentRelationId = null;
-            ICollection<InfoObjectAkin> children = GetAllMembersOfTopic(parentTopic, false, false, false, out checkCurrentRelationId, isUserRequestingData);
+            InfoObjectRalvotro checkCurrentRelationId = null;
+            ICollection<InfoObjectRalvotro> children = GetAllMembersOfTopic(parentTopic, false, false, false, out checkCurrentRelationId, isUserRequestingData);
 
             if (checkCurrentRelationId != null)
             {
@@ -850,7 +848,7 @@ namespace DorneRix.Akin.Engine.Data
                 WaitForDatabaseSaveToComplete();
             }
 
-            foreach (InfoObjectAkin info in children)
+            foreach (InfoObjectRalvotro info in children)
             {
 
                 if (this.savingDatabase)
@@ -1018,7 +1016,7 @@ namespace DorneRix.Akin.Engine.Data
             bool result = false;
 
             // The object is fetched before the disk check, and its ContextPath is read below.
-            InfoObjectAkin infoObj = GetObjectByKeyOrId(infoObjectId, null, 0u, false, isUserRequestingData);
+            InfoObjectRalvotro infoObj = GetObjectByKeyOrId(infoObjectId, null, 0u, false, isUserRequestingData);
             if (isItem)
             {
                 isOriginalItem = File.Exists(filePath);

@@ -3,22 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using Microsoft.WindowsAPICodePack.Shell;
-using DorneRix.Akin.CommonAnalytics;
-using DorneRix.Akin.CommonOperationsAndControls;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.WCFOutlookServiceEndPoints;
-using DorneRix.Akin.WCFOutlookServiceEndPointsContracts;
-using DorneRix.Akin.WCFSharedContracts;
-using DorneRix.Akin.Engine.Configuration;
-using DorneRix.Akin.Engine.ContinuousProcessing;
-using DorneRix.Akin.Engine.FileSystemWatcherService;
-using DorneRix.Akin.Engine.SearchIndexes;
+using DorneRix.Ralvotro.CommonAnalytics;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using DorneRix.Ralvotro.Engine.SearchIndexes;
 using System.Collections;
-using DorneRix.Akin.Engine.Subscription;
-using DorneRix.Akin.Engine.Syncing;
-using DorneRix.Akin.Engine.Data.Syncing;
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     public sealed partial class DataManager
     {
@@ -516,26 +508,26 @@ namespace DorneRix.Akin.Engine.Data
             return entryIdsHash;
         }
 
-        public ICollection<InfoObjectAkin> GetAllAddressesForPersonOrOrg(InfoObjectAkin personOrOrg, bool isUserRequestingData)
+        public ICollection<InfoObjectRalvotro> GetAllAddressesForPersonOrOrg(InfoObjectRalvotro personOrOrg, bool isUserRequestingData)
         {
             return GetContactInfoUnderPersonOrg(personOrOrg, "Addresses", isUserRequestingData);
         }
 
-        public ICollection<InfoObjectAkin> GetAllEmailAddressesForPersonOrOrg(InfoObjectAkin personOrOrg, bool isUserRequestingData)
+        public ICollection<InfoObjectRalvotro> GetAllEmailAddressesForPersonOrOrg(InfoObjectRalvotro personOrOrg, bool isUserRequestingData)
         {
             return GetContactInfoUnderPersonOrg(personOrOrg, "EmailAddresses", isUserRequestingData);
         }
 
-        public ICollection<InfoObjectAkin> GetAllPhoneNumbersForPersonOrOrg(InfoObjectAkin personOrOrg, bool isUserRequestingData)
+        public ICollection<InfoObjectRalvotro> GetAllPhoneNumbersForPersonOrOrg(InfoObjectRalvotro personOrOrg, bool isUserRequestingData)
         {
             return GetContactInfoUnderPersonOrg(personOrOrg, "PhoneNumbers", isUserRequestingData);
         }
 
-        ICollection<InfoObjectAkin> GetContactInfoUnderPersonOrg(InfoObjectAkin personOrOrg, string specialItemsClassName, bool isUserRequestingData)
+        ICollection<InfoObjectRalvotro> GetContactInfoUnderPersonOrg(InfoObjectRalvotro personOrOrg, string specialItemsClassName, bool isUserRequestingData)
         {
-            ICollection<InfoObjectAkin> infoObjects = new List<InfoObjectAkin>();
-            InfoObjectAkin specifcItemsClass = null;
-            InfoObjectAkin contactInfoClass = null;
+            ICollection<InfoObjectRalvotro> infoObjects = new List<InfoObjectRalvotro>();
+            InfoObjectRalvotro specifcItemsClass = null;
+            InfoObjectRalvotro contactInfoClass = null;
             uint parentRelId = personOrOrg.LinkedContextRelationId;
             // The linked relation id is preferred when set; zero means none, so the object's own
             // context relation is used.
@@ -567,7 +559,7 @@ namespace DorneRix.Akin.Engine.Data
                 }
                 if (specifcItemsClass != null)
                 {
-                    InfoObjectAkin allTopics = null;
+                    InfoObjectRalvotro allTopics = null;
                     infoObjects = GetAllMembersOfTopic(specifcItemsClass, false, false, false, out allTopics, isUserRequestingData);
                 }
             }
@@ -604,10 +596,10 @@ namespace DorneRix.Akin.Engine.Data
             return false;
         }
 
-        public ICollection<InfoObjectAkin> GetAllPeopleOrganizations(
+        public ICollection<InfoObjectRalvotro> GetAllPeopleOrganizations(
             bool getPeopleOnly, bool getOrgsOnly, bool getPartnersOnly, bool getStakeholdersOnly, bool getCustomersOnly)
         {
-            var returnList = new List<InfoObjectAkin>(100);
+            var returnList = new List<InfoObjectRalvotro>(100);
 
             if (deletingData)
                 WaitForDataDeleteToFinish();
@@ -633,7 +625,7 @@ namespace DorneRix.Akin.Engine.Data
                         // person and an organization to be kept.
                         if (hasToAdd)
                         {
-                            var tempItem = (InfoObjectAkin) dataRef.AsItem(0, 0, false); //Performanced killer - takes eighty seconds
+                            var tempItem = (InfoObjectRalvotro) dataRef.AsItem(0, 0, false); //Performanced killer - takes eighty seconds
                             returnList.Add(tempItem);
                         }
                     }
@@ -650,19 +642,19 @@ namespace DorneRix.Akin.Engine.Data
             return returnList;
         }
 
-        public ICollection<InfoObjectAkin> GetAllPeopleDataPage(long startRow, long endRow)
+        public ICollection<InfoObjectRalvotro> GetAllPeopleDataPage(long startRow, long endRow)
         {
             var howMany = Convert.ToInt32(endRow - startRow);
-            var returnList = new List<InfoObjectAkin>(howMany);
+            var returnList = new List<InfoObjectRalvotro>(howMany);
 
             return returnList;
         }
 
         #endregion
 
-        public InfoObjectAkin GetAkinItem(string filePath, string outlookEntryId, bool isUserRequestingData)
+        public InfoObjectRalvotro GetAkinItem(string filePath, string outlookEntryId, bool isUserRequestingData)
         {
-            InfoObjectAkin retInfoObject = null;
+            InfoObjectRalvotro retInfoObject = null;
             var lookupKey = String.Empty;
 
             // At least one of the two keys is required; a file path takes precedence when both are
@@ -707,19 +699,19 @@ namespace DorneRix.Akin.Engine.Data
             return retInfoObject;
         }
 
-        public ICollection<Relation> GetToDoItemRelations(InfoObjectAkin topicFilter, bool orderByTopicPriority, ToDoDeadlineTypes todoType)
+        public ICollection<Relation> GetToDoItemRelations(InfoObjectRalvotro topicFilter, bool orderByTopicPriority, ToDoDeadlineTypes todoType)
         {
             var lookupKey = String.Empty;
             ICollection<Relation> returnCollection = new List<Relation>(10);
             return returnCollection;
         }
 
-        public InfoObjectAkin CreateNewTopicObject(string topicName, InfoObjectAkin topicParent)
+        public InfoObjectRalvotro CreateNewTopicObject(string topicName, InfoObjectRalvotro topicParent)
         {
             // A child topic's path is the parent's path, a backslash and its own name; without a
             // parent the name alone is the path.
             var topicContextPath = topicParent != null ? topicParent.ContextPath + "\\" + topicName : topicName;
-            var infoObject = new InfoObjectAkin(0, topicName, string.Empty, string.Empty, topicContextPath, InfoObjectTypes.PackagedPhysicalFile | InfoObjectTypes.Informational);
+            var infoObject = new InfoObjectRalvotro(0, topicName, string.Empty, string.Empty, topicContextPath, InfoObjectTypes.PackagedPhysicalFile | InfoObjectTypes.Informational);
             if (topicParent != null)
             {
                 var rel = new RelationMemberOfTopic(0, RelationTypes.Regular, infoObject, topicParent, topicParent.ContextPath + "\\" + topicName, false, true, topicParent.ContextRelationId);
@@ -728,9 +720,9 @@ namespace DorneRix.Akin.Engine.Data
             return infoObject;
         }
 
-        public InfoObjectAkin GetRootTopicByName(string topicName, bool isUserRequestingData)
+        public InfoObjectRalvotro GetRootTopicByName(string topicName, bool isUserRequestingData)
         {
-            InfoObjectAkin retObject = null;
+            InfoObjectRalvotro retObject = null;
             DataReference dataRef = null;
             // Root topics are keyed by the upper-cased name followed by TopicIdentifier, so the
             // lookup must build the same form.
@@ -739,7 +731,7 @@ namespace DorneRix.Akin.Engine.Data
             return retObject;
         }
 
-        public ICollection<InfoObjectAkin> GetAncestorsOfObject(InfoObjectAkin infoObject)
+        public ICollection<InfoObjectRalvotro> GetAncestorsOfObject(InfoObjectRalvotro infoObject)
         {
             // The object must carry a ContextPath and at most one relation, because the walk
             // starts from that single relation; an object with no relations still fails at the
@@ -756,12 +748,12 @@ namespace DorneRix.Akin.Engine.Data
                 // built.
                 if(relation.Source.InfoObjectId == relation.Target.InfoObjectId && relation.ParentContextRelationId == 0) //This sucks becasuse we waste CPU, but the actual item comes first in the result
                 {
-                    return new List<InfoObjectAkin>() { relation.Source };
+                    return new List<InfoObjectRalvotro>() { relation.Source };
                 }
 
                 // Ancestors are found walking upward from the object, so they are pushed onto a
                 // stack and popped later to give a root-first order.
-                var retList = new Stack<InfoObjectAkin>(3);
+                var retList = new Stack<InfoObjectRalvotro>(3);
 
                 DataReference dataRef = null;
                 var nextLevelUp = true;
@@ -819,7 +811,7 @@ namespace DorneRix.Akin.Engine.Data
 
                 // Popping the stack reverses the upward walk, so the nearest-to-root ancestor
                 // comes first.
-                var retFinalList = new List<InfoObjectAkin>(retList.Count);
+                var retFinalList = new List<InfoObjectRalvotro>(retList.Count);
                 while(retList.Count > 0)
                 {
                     retFinalList.Add(retList.Pop());

@@ -1,24 +1,23 @@
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     using System;
     using System.Collections.Generic;
     using System.Linq;
     using System.Reflection;
     using System.Threading;
-    using DorneRix.Akin.CommonAnalytics;
-    using DorneRix.Akin.CommonOperationsAndControls.SortingCompare;
-    using DorneRix.Akin.CommonTypes;
-    using DorneRix.Akin.WCFSharedContracts;
-    using DorneRix.Akin.WCFSharedContracts.ConfigurationFile;
+    using DorneRix.Ralvotro.CommonAnalytics;
+    using DorneRix.Ralvotro.CommonOperationsAndControls.SortingCompare;
+    using DorneRix.Ralvotro.CommonTypes;
+    using DorneRix.Ralvotro.WCFSharedContracts;
     using DorneRix.Transformers;
 
     public sealed partial class DataManager
     {
-        public InfoObjectAkin GetRootTopic(Relation relation, bool isUserRequestingData) //TT2
+        public InfoObjectRalvotro GetRootTopic(Relation relation, bool isUserRequestingData) //TT2
         {
             //ASSUMES THAT SOURCE CURRENTVALUE == THE FILE AND DIR NAME HOPEFULLY ORG NAME, AND THAT THE CURRENTVALUE
             //IS IN THE CONTEXT PATH!
-            InfoObjectAkin infoObj = null;
+            InfoObjectRalvotro infoObj = null;
             bool ppFillingInRelations = false;
             if (relation.Source.ContextPath != relation.ContextPath)
             {
@@ -279,11 +278,11 @@ namespace DorneRix.Akin.Engine.Data
             }
         }
 
-        public ICollection<InfoObjectAkin> GetTopicsFiltered(ICollection<UInt32> idFilterList, bool rootTopicsOnly, bool isUserRequestingData)
+        public ICollection<InfoObjectRalvotro> GetTopicsFiltered(ICollection<UInt32> idFilterList, bool rootTopicsOnly, bool isUserRequestingData)
         {
-            List<InfoObjectAkin> infoObjects = new List<InfoObjectAkin>(1000);
+            List<InfoObjectRalvotro> infoObjects = new List<InfoObjectRalvotro>(1000);
             DataReference dataRef = null;
-            InfoObjectAkin infoObj = null;
+            InfoObjectRalvotro infoObj = null;
             if (!string.IsNullOrEmpty(StatCode_K))
             {
                 //Compares if the two strings have equal
@@ -339,10 +338,10 @@ namespace DorneRix.Akin.Engine.Data
                                             foreach (string myDir in infoObj.TopicDirectoryPaths.ToList())
                                             {
                                                 //we only match ROOT topics
-                                                if (!FileOperationsCommon.GetFileDirPathExists(myDir))
+                                                if (!FileOperationsCommon.GetFileDirPathExists(myDir, false))
                                                 {
                                                     //We should add this directory path on the scan status table to scan
-                                                    AddExistingAncestorDirectoryToScanJob(myDir);
+                                                    AddExistingAncestorDirectoryToScanJob(myDir, false);
                                                     DeleteTopicDirectoryPathFromRelation(myDir, infoObj.InfoObjectId, isUserRequestingData);
                                                     if (infoObj.TopicDirectoryPaths != null) infoObj.TopicDirectoryPaths.Remove(myDir); //for UI display?
                                                 }
@@ -415,10 +414,10 @@ namespace DorneRix.Akin.Engine.Data
                                                 foreach (string myDir in infoObj.TopicDirectoryPaths.ToList())
                                                 {
                                                     //we only match ROOT topics
-                                                    if (!FileOperationsCommon.GetFileDirPathExists(myDir))
+                                                    if (!FileOperationsCommon.GetFileDirPathExists(myDir, false))
                                                     {
                                                         //We should add this directory path on the scan status table to scan
-                                                        AddExistingAncestorDirectoryToScanJob(myDir);
+                                                        AddExistingAncestorDirectoryToScanJob(myDir, false);
                                                         DeleteTopicDirectoryPathFromRelation(myDir, infoObj.InfoObjectId, isUserRequestingData);
                                                         if (infoObj.TopicDirectoryPaths != null) infoObj.TopicDirectoryPaths.Remove(myDir);//for ui as well...
                                                     }
@@ -445,16 +444,16 @@ namespace DorneRix.Akin.Engine.Data
             return infoObjects;
         }
 
-        public ICollection<InfoObjectAkin> GetSummaryItemsForTopic(UInt32 parentContextRelationId)
+        public ICollection<InfoObjectRalvotro> GetSummaryItemsForTopic(UInt32 parentContextRelationId)
         {
-            List<InfoObjectAkin> infoObjects = new List<InfoObjectAkin>(10);
+            List<InfoObjectRalvotro> infoObjects = new List<InfoObjectRalvotro>(10);
             ICollection<Relation> relations = null;
             if (relationsByParentContextIdDict.TryGetValue(parentContextRelationId, out relations))
             {
                 if (deletingData) WaitForDataDeleteToFinish();
                 if (relations != null)
                 {
-                    InfoObjectAkin infoObj = null;
+                    InfoObjectRalvotro infoObj = null;
                     foreach (Relation relation in relations.ToList())
                     {
                         // Only summary items are returned. A copy without relations gets a copy of
@@ -475,9 +474,9 @@ namespace DorneRix.Akin.Engine.Data
             return infoObjects;
         }
 
-        public ICollection<InfoObjectAkin> GetChildTopics(UInt32 parentContextRelationId, bool useCustomOrder, string contextPath, bool isUserRequestingData)
+        public ICollection<InfoObjectRalvotro> GetChildTopics(UInt32 parentContextRelationId, bool useCustomOrder, string contextPath, bool isUserRequestingData)
         {
-            List<InfoObjectAkin> infoObjects = new List<InfoObjectAkin>(10);
+            List<InfoObjectRalvotro> infoObjects = new List<InfoObjectRalvotro>(10);
             UInt32 targetInfoObjectId = 0;
             ICollection<Relation> relations = null;
             ICollection<DeserializedRelation> deserializedRelations = null;
@@ -560,7 +559,7 @@ namespace DorneRix.Akin.Engine.Data
                 if (deletingData) WaitForDataDeleteToFinish();
                 if (relations != null)
                 {
-                    InfoObjectAkin infoObj;
+                    InfoObjectRalvotro infoObj;
                     //TEST ONLY: //AZDX
                     foreach (Relation rel in relations.ToList())
                     {
@@ -587,7 +586,7 @@ namespace DorneRix.Akin.Engine.Data
                     }
                     if (deletingData) WaitForDataDeleteToFinish();
                     //END TEST AZDX
-                    List<InfoObjectAkin> sortList = new List<InfoObjectAkin>(10);
+                    List<InfoObjectRalvotro> sortList = new List<InfoObjectRalvotro>(10);
                     foreach (Relation rel in relations.ToList())
                     {
                         // Every other child topic is copied, so the sort and the caller never
@@ -618,7 +617,7 @@ namespace DorneRix.Akin.Engine.Data
                     {
                         sortList.Sort(new SortInfoObjectByNameAsc());
                     }
-                    foreach (InfoObjectAkin infoObjSorted in sortList)
+                    foreach (InfoObjectRalvotro infoObjSorted in sortList)
                     {
                         infoObjects.Add(infoObjSorted);
                     }
@@ -719,7 +718,7 @@ namespace DorneRix.Akin.Engine.Data
                     // return the object with just that relation first.
                     PopulateRelationsForDataReferenceOrObject(dataRef, 0, null, false, contextRelationId, false, isUserRequestingData);
                 }
-                InfoObjectAkin infoObj = dataRef.AsInfoObject(contextRelationId, 0, false, isUserRequestingData);
+                InfoObjectRalvotro infoObj = dataRef.AsInfoObject(contextRelationId, 0, false, isUserRequestingData);
                 if (infoObj != null && infoObj.Relations != null && infoObj.Relations.Count > 0)
                 {
                     relation = infoObj.Relations.ToList()[0];
@@ -766,14 +765,14 @@ namespace DorneRix.Akin.Engine.Data
                 // A scanned file missing from disk is removed from the cache when seen here: its
                 // folder is queued for rescan, keywords are checked for transfer, and the item is
                 // deleted. Passing ignoreFileNotExists skips all of this.
-                if (item != null && item.IsScannedFile && !ignoreFileNotExists && !FileOperationsCommon.GetFileDirPathExists(item.FilePath, typeCheck: true))
+                if (item != null && item.IsScannedFile && !ignoreFileNotExists && !FileOperationsCommon.GetFileDirPathExists(item.FilePath, isForFile: true))
                 {
                     AddExistingAncestorDirectoryToScanJob(item.FilePath, true);
 
                     //POSSIBLY CHECK FOR KEYWORD FILES HERE, OR DELETE FILES, ETC ON RUNNING SCAN CYCLE!
-                    CheckObjectForKeywordsToTransferAndAutoRepair(item);
+                    CheckObjectForKeywordsToTransferAndAutoRepair(item, null);
 
-                    DeleteItemFully(GetDataRefDictionaryLookupKeyName(item), isUserRequestingData);
+                    DeleteItemFully(GetDataRefDictionaryLookupKeyName(item, null), isUserRequestingData);
                     FileOperationsCommon.TraceOperation(DateTime.Now, "Deleted file because not exists in DataManager.GetItemBasedOnFilePath: "
                         + item.CurrentValue + " FilePath:" + item.FilePath);
                     item = null;
@@ -789,10 +788,10 @@ namespace DorneRix.Akin.Engine.Data
 
             // A single-id filter. File contents are loaded, and all info types from the global map
             // are included. If several items match, only the first is returned.
-            ICollection<Item> items = GetItemsBasedOnIdList(idFilterList: infoObjIds, 
-                                                            parentContextId: parentContextRelationId, 
-                                                            infoTypesSpecInc: new InformationTypesSpecification(GlobalsAkin.InfoTypesMap), 
-                                                            populateFileContentsToo: true, 
+            ICollection<Item> items = GetItemsBasedOnIdList(infoObjectIds: infoObjIds, 
+                                                            parentContextRelationId: parentContextRelationId, 
+                                                            excludedItemTypes: new InformationTypesSpecification(GlobalsAkin.InfoTypesMap), 
+                                                            tryPopulateRelations: true, 
                                                             isUserRequestingData);
             if (items != null && items.Count > 0)
             {

@@ -6,19 +6,18 @@ using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
-using DorneRix.Akin.CommonAnalytics;
-using DorneRix.Akin.CommonOperationsAndControls;
-using DorneRix.Akin.CommonOperationsAndControls.Serialization;
-using DorneRix.Akin.CommonOperationsAndControls.SortingCompare;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.ProcessManagement;
-using DorneRix.Akin.SearchMatch;
-using DorneRix.Akin.WCFSharedContracts;
-using DorneRix.Akin.WCFOutlookService;
+using DorneRix.Ralvotro.CommonAnalytics;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
+using DorneRix.Ralvotro.CommonOperationsAndControls.SortingCompare;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.ProcessManagement;
+using DorneRix.Ralvotro.SearchMatch;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using DorneRix.Ralvotro.WCFOutlookService;
 
 #endregion
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     public sealed partial class DataManager
     {
@@ -33,10 +32,10 @@ namespace DorneRix.Akin.Engine.Data
         /// Returns the cached topic or item for the id, or null when the id is unknown or a scanned
         /// directory turns out to have no existing paths on disk.
         /// </summary>
-        public InfoObjectAkin GetTopicById(uint infoObjectId, uint contextRelationId, uint parentContextRelationId,
+        public InfoObjectRalvotro GetTopicById(uint infoObjectId, uint contextRelationId, uint parentContextRelationId,
             bool isTargetOfRelation, bool tryPopulateRelations, bool isUserRequestingData)
         {
-            InfoObjectAkin infoObject = null;
+            InfoObjectRalvotro infoObject = null;
             bool deleteRelationDoNotScanFolder = false;
 
             DataReference dataRef = null;
@@ -283,9 +282,9 @@ namespace DorneRix.Akin.Engine.Data
         /// <summary>
         /// Returns plain root items such as files; the list starts with room for 100 entries.
         /// </summary>
-        public ICollection<InfoObjectAkin> GetNonCategorizedItems()
+        public ICollection<InfoObjectRalvotro> GetNonCategorizedItems()
         {
-            var returnList = new List<InfoObjectAkin>(100);
+            var returnList = new List<InfoObjectRalvotro>(100);
 
             if (deletingData)
             {
@@ -322,10 +321,10 @@ namespace DorneRix.Akin.Engine.Data
         /// Returns the members of the topic in its current context; newTopicInst is non-null only
         /// when a fresh topic instance was fetched.
         /// </summary>
-        public ICollection<InfoObjectAkin> GetAllMembersOfTopic(InfoObjectAkin topic, bool getCustomOrdering, bool itemsOnly,
-            bool addTopicItemHybridAsSelfMember, out InfoObjectAkin newTopicInst, bool isUserRequestingData)
+        public ICollection<InfoObjectRalvotro> GetAllMembersOfTopic(InfoObjectRalvotro topic, bool getCustomOrdering, bool itemsOnly,
+            bool addTopicItemHybridAsSelfMember, out InfoObjectRalvotro newTopicInst, bool isUserRequestingData)
         {
-            var returnList = new List<InfoObjectAkin>(100);
+            var returnList = new List<InfoObjectRalvotro>(100);
             newTopicInst = null;
 
             if (isUserRequestingData)
@@ -396,13 +395,13 @@ namespace DorneRix.Akin.Engine.Data
             {
                 if (addTopicItemHybridAsSelfMember)
                 {
-                    InfoObjectAkin item = topicDataRef.AsItem(0, topic.ParentContextRelationId, false);
+                    InfoObjectRalvotro item = topicDataRef.AsItem(0, topic.ParentContextRelationId, false);
                     returnList.Add(item);
                 }
             }
 
-            var tempList = new List<InfoObjectAkin>(100);
-            var tempList2 = new List<InfoObjectAkin>(100);
+            var tempList = new List<InfoObjectRalvotro>(100);
+            var tempList2 = new List<InfoObjectRalvotro>(100);
 
             ICollection<Relation> childRelations = null;
 
@@ -497,13 +496,13 @@ namespace DorneRix.Akin.Engine.Data
             // entries.
             if (tempList.Count > 0)
             {
-                foreach (InfoObjectAkin infoObject in tempList)
+                foreach (InfoObjectRalvotro infoObject in tempList)
                 {
                     returnList.Add(infoObject);
                 }
             }
 
-            foreach (InfoObjectAkin infoObject in tempList2)
+            foreach (InfoObjectRalvotro infoObject in tempList2)
             {
                 returnList.Add(infoObject);
             }
@@ -520,7 +519,7 @@ namespace DorneRix.Akin.Engine.Data
         /// Returns a copy of the topic that owns exactly this directory path, or null. An empty
         /// path throws.
         /// </summary>
-        public InfoObjectAkin GetTopicBasedOnDirectoryPath(string directoryPath, bool isUserRequestingData)
+        public InfoObjectRalvotro GetTopicBasedOnDirectoryPath(string directoryPath, bool isUserRequestingData)
         {
             if (String.IsNullOrEmpty(directoryPath))
             {
@@ -533,7 +532,7 @@ namespace DorneRix.Akin.Engine.Data
             string pathNameNorm = StringNormalization.NormalizeToTitleCaseLongString(pathName);
             string lookupKey = GetDataRefDictionaryLookupKeyName(pathNameNorm, true);
 
-            InfoObjectAkin infoObject = null;
+            InfoObjectRalvotro infoObject = null;
             DataReference topicDataRef = null;
 
             // The name key leads to a single DataReference; the exact directory path then chooses
@@ -628,10 +627,10 @@ namespace DorneRix.Akin.Engine.Data
         /// <summary>
         /// An id of 0 or an empty key skips that lookup; null is returned when nothing matches.
         /// </summary>
-        public InfoObjectAkin GetObjectByKeyOrId(uint id, string lookupKey, uint contextRelationId, bool isTopicOnly,
+        public InfoObjectRalvotro GetObjectByKeyOrId(uint id, string lookupKey, uint contextRelationId, bool isTopicOnly,
             bool isUserRequestingData)
         {
-            InfoObjectAkin infoObject = null;
+            InfoObjectRalvotro infoObject = null;
             DataReference dataRef = null;
 
             if (id > 0)
@@ -676,10 +675,10 @@ namespace DorneRix.Akin.Engine.Data
         /// Finds the object whose relation has exactly this context path, starting from the given
         /// object's DataReference. An id below 1 or an empty path throws.
         /// </summary>
-        public InfoObjectAkin GetObjectByContextPath(uint objectOrParentInfoObjectId, string contextPath,
+        public InfoObjectRalvotro GetObjectByContextPath(uint objectOrParentInfoObjectId, string contextPath,
             bool isUserRequestingData)
         {
-            InfoObjectAkin infoObject = null;
+            InfoObjectRalvotro infoObject = null;
             DataReference dataRef = null;
 
             if (objectOrParentInfoObjectId < 1)
@@ -786,9 +785,9 @@ namespace DorneRix.Akin.Engine.Data
         /// <summary>
         /// Search over the whole cache; a concurrent delete restarts it after a one-second pause.
         /// </summary>
-        public InfoObjectAkin GetObjectByContextPath(string contextPath, bool isUserRequestingData)
+        public InfoObjectRalvotro GetObjectByContextPath(string contextPath, bool isUserRequestingData)
         {
-            InfoObjectAkin infoObject = null;
+            InfoObjectRalvotro infoObject = null;
 
             if (String.IsNullOrEmpty(contextPath))
             {
@@ -857,10 +856,10 @@ namespace DorneRix.Akin.Engine.Data
         /// <summary>
         /// Returns the topic whose context path contains subContext, or null.
         /// </summary>
-        public InfoObjectAkin GetTopicObjectByNameContainingContext(string name, string subContext,
+        public InfoObjectRalvotro GetTopicObjectByNameContainingContext(string name, string subContext,
             bool tryPopulateRelations, bool isUserRequestingData)
         {
-            InfoObjectAkin infoObject = null;
+            InfoObjectRalvotro infoObject = null;
             DataReference dataRef = null;
 
             if (deletingData)

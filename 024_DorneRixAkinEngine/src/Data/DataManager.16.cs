@@ -4,17 +4,15 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Data.SQLite;
 using System.IO;
-using DorneRix.Akin.Engine.DataSearch;
-using DorneRix.Akin.SearchMatch;
-using DorneRix.Akin.WCFSharedContracts;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.Engine.AutomatedScan;
-using DorneRix.Akin.Engine.AutomatedMaintainence;
-using DorneRix.Akin.ProcessManagement;
-using DorneRix.Akin.CommonAnalytics;
+using DorneRix.Ralvotro.SearchMatch;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.AutomatedScan;
+using DorneRix.Ralvotro.ProcessManagement;
+using DorneRix.Ralvotro.CommonAnalytics;
 
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     public sealed partial class DataManager
     {
@@ -23,7 +21,7 @@ namespace DorneRix.Akin.Engine.Data
         /// it returns a number item with id 0 whose only relation is a MemberOf to the PhoneNumbers
         /// folder; the number itself is not passed to AddInfoObject here.
         /// </summary>
-        public PhoneNumberItem CreateNewPhoneNumberItem(string phoneNumber, InfoObjectAkin parentItem, bool isUserRequestingData)
+        public PhoneNumberItem CreateNewPhoneNumberItem(string phoneNumber, InfoObjectRalvotro parentItem, bool isUserRequestingData)
         {
             // Artificial object for remote telephone number - If we decide that these numbers are useful to track,
             // we can create them here.
@@ -38,7 +36,7 @@ namespace DorneRix.Akin.Engine.Data
                 //      -- check that the contact item has contact info listed, if not we'll add the contact info object
                 //      -- check that the contact item has PhoneNumber, if not we'll add the phone numbers object
                 //      -- associate the name object with the contact info object and contact info object with the phone numbers object
-                InfoObjectAkin topTopicObject = parentItem;
+                InfoObjectRalvotro topTopicObject = parentItem;
 
                 if (parentItem.LinkedContextRelationId > 0)
                 {
@@ -49,13 +47,13 @@ namespace DorneRix.Akin.Engine.Data
                         0, false, true, isUserRequestingData);
                 }
 
-                List<InfoObjectAkin> childObjects = this.GetChildTopics(topTopicObject.ContextRelationId,
-                    false, topTopicObject.ContextPath, isUserRequestingData).ToList<InfoObjectAkin>();
+                List<InfoObjectRalvotro> childObjects = this.GetChildTopics(topTopicObject.ContextRelationId,
+                    false, topTopicObject.ContextPath, isUserRequestingData).ToList<InfoObjectRalvotro>();
 
                 // Folders are matched by exact, case-sensitive value, so an existing folder named
                 // differently (for example "contactinfo") is not found and a second "ContactInfo"
                 // folder is created beside it.
-                InfoObjectAkin contactInfoObj = childObjects.Find(item => item.CurrentValue == "ContactInfo");
+                InfoObjectRalvotro contactInfoObj = childObjects.Find(item => item.CurrentValue == "ContactInfo");
                 bool contactInfoObjNew = false;
                 if (contactInfoObj == null)
                 {
@@ -64,7 +62,7 @@ namespace DorneRix.Akin.Engine.Data
                     // Id 0 marks an object not yet stored; AddInfoObject is expected to give it
                     // its real id and ContextRelationId before that value is used as the parent id
                     // below.
-                    contactInfoObj = new InfoObjectAkin(0, "ContactInfo", string.Empty, string.Empty, path, InfoObjectTypes.Topic);
+                    contactInfoObj = new InfoObjectRalvotro(0, "ContactInfo", string.Empty, string.Empty, path, InfoObjectTypes.Topic);
                     contactInfoObj.IsBuiltInObject = true;
                     RelationMemberOfTopic relation = new RelationMemberOfTopic(0, RelationTypes.MemberOf, contactInfoObj,
                         topTopicObject, path, false, true, topTopicObject.ContextRelationId);
@@ -74,13 +72,13 @@ namespace DorneRix.Akin.Engine.Data
                 }
 
                 //Now we try to associate the phone number with the ContactInfo object
-                InfoObjectAkin phoneNumberObj = null;
+                InfoObjectRalvotro phoneNumberObj = null;
                 // A ContactInfo folder made just now cannot have children yet, so the second child
                 // query is skipped and PhoneNumbers is always created in that case.
                 if (!contactInfoObjNew)
                 {
                     // It exists, so we want to look if it has the PhoneNumbers object
-                    childObjects = GetChildTopics(contactInfoObj.ContextRelationId, false, contactInfoObj.ContextPath, isUserRequestingData).ToList<InfoObjectAkin>();
+                    childObjects = GetChildTopics(contactInfoObj.ContextRelationId, false, contactInfoObj.ContextPath, isUserRequestingData).ToList<InfoObjectRalvotro>();
                     phoneNumberObj = childObjects.Find(item => item.CurrentValue == "PhoneNumbers");
                 }
                 if (phoneNumberObj == null)
@@ -89,7 +87,7 @@ namespace DorneRix.Akin.Engine.Data
                     // the object came back from GetChildTopics or was created above with its path
                     // set.
                     string path = contactInfoObj.ContextPath + "\\PhoneNumbers";
-                    phoneNumberObj = new InfoObjectAkin(0, "PhoneNumbers", string.Empty, string.Empty, path, InfoObjectTypes.Topic);
+                    phoneNumberObj = new InfoObjectRalvotro(0, "PhoneNumbers", string.Empty, string.Empty, path, InfoObjectTypes.Topic);
                     phoneNumberObj.IsBuiltInObject = true;
                     RelationMemberOfTopic personRelation = new RelationMemberOfTopic(0, RelationTypes.MemberOf, phoneNumberObj,
                         contactInfoObj, path, false, true, contactInfoObj.ContextRelationId);
@@ -123,7 +121,7 @@ namespace DorneRix.Akin.Engine.Data
         /// <param name="emailAddress">The email address for the EmailAddressItem</param>
         /// <param name="parentItem">Typically the person or organization to link the email address to.</param>
         /// <returns></returns>
-        public EmailAddressItem CreateNewEmailAddressItem(string emailAddress, InfoObjectAkin parentItem, bool isUserRequestingData)
+        public EmailAddressItem CreateNewEmailAddressItem(string emailAddress, InfoObjectRalvotro parentItem, bool isUserRequestingData)
         {
             // Same flow as CreateNewPhoneNumberItem, but under ContactInfo\EmailAddresses. Returns
             // null for any parent that is not a person or organization.
@@ -136,7 +134,7 @@ namespace DorneRix.Akin.Engine.Data
             //      -- associate the name object with the email addresses object
             if (parentItem.IsPerson || parentItem.IsOrganization)
             {
-                InfoObjectAkin topTopicObject = parentItem;
+                InfoObjectRalvotro topTopicObject = parentItem;
 
                 if (parentItem.LinkedContextRelationId > 0)
                 {
@@ -146,16 +144,16 @@ namespace DorneRix.Akin.Engine.Data
                         0, false, true, isUserRequestingData);
                 }
 
-                List<InfoObjectAkin> childObjects = this.GetChildTopics(topTopicObject.ContextRelationId,
-                    false, topTopicObject.ContextPath, isUserRequestingData).ToList<InfoObjectAkin>();
+                List<InfoObjectRalvotro> childObjects = this.GetChildTopics(topTopicObject.ContextRelationId,
+                    false, topTopicObject.ContextPath, isUserRequestingData).ToList<InfoObjectRalvotro>();
 
-                InfoObjectAkin contactInfoObj = childObjects.Find(item => item.CurrentValue == "ContactInfo");
+                InfoObjectRalvotro contactInfoObj = childObjects.Find(item => item.CurrentValue == "ContactInfo");
                 bool contactInfoObjNew = false;
                 if (contactInfoObj == null)
                 {
                     //Its new, so we better construct it and its relations
                     string path = topTopicObject.ContextPath + "\\ContactInfo";
-                    contactInfoObj = new InfoObjectAkin(0, "ContactInfo", string.Empty, string.Empty, path, InfoObjectTypes.Topic);
+                    contactInfoObj = new InfoObjectRalvotro(0, "ContactInfo", string.Empty, string.Empty, path, InfoObjectTypes.Topic);
                     contactInfoObj.IsBuiltInObject = true;
                     RelationMemberOfTopic relation = new RelationMemberOfTopic(0, RelationTypes.MemberOf, contactInfoObj,
                         topTopicObject, path, false, true, topTopicObject.ContextRelationId);
@@ -165,20 +163,20 @@ namespace DorneRix.Akin.Engine.Data
                 }
 
                 //Now we try to associate the email address with the ContactInfo object
-                InfoObjectAkin emailAddressesObj = null;
+                InfoObjectRalvotro emailAddressesObj = null;
                 // If ContactInfo was created in this call it has no children, so EmailAddresses is
                 // created without a query.
                 if (!contactInfoObjNew)
                 {
                     // It exists, so we want to look if it has the EmailAddresses object
-                    childObjects = GetChildTopics(contactInfoObj.ContextRelationId, false, contactInfoObj.ContextPath, isUserRequestingData).ToList<InfoObjectAkin>();
+                    childObjects = GetChildTopics(contactInfoObj.ContextRelationId, false, contactInfoObj.ContextPath, isUserRequestingData).ToList<InfoObjectRalvotro>();
                     // The value is matched exactly, so a differently cased folder is not reused.
                     emailAddressesObj = childObjects.Find(item => item.CurrentValue == "EmailAddresses");
                 }
                 if (emailAddressesObj == null)
                 {
                     string path = contactInfoObj.ContextPath + "\\EmailAddresses";
-                    emailAddressesObj = new InfoObjectAkin(0, "EmailAddresses", string.Empty, string.Empty, path, InfoObjectTypes.Topic);
+                    emailAddressesObj = new InfoObjectRalvotro(0, "EmailAddresses", string.Empty, string.Empty, path, InfoObjectTypes.Topic);
                     emailAddressesObj.IsBuiltInObject = true;
                     RelationMemberOfTopic personRelation = new RelationMemberOfTopic(0, RelationTypes.MemberOf, emailAddressesObj,
                         contactInfoObj, path, false, true, contactInfoObj.ContextRelationId);
@@ -202,6 +200,122 @@ namespace DorneRix.Akin.Engine.Data
             }
 
             return emailItem;
+        }
+
+        /// <summary>
+        /// Creates a location item for a person or organization. Same flow as
+        /// CreateNewEmailAddressItem, but under ContactInfo\Addresses; a second relation names the
+        /// person or organization itself, which the caller links after adding the item. Returns
+        /// null for any parent that is not a person or organization.
+        /// </summary>
+        public LocationItem CreateNewLocationItem(string locNameAddrOrGPS, InfoObjectRalvotro parentItem, bool isUserRequestingData)
+        {
+            LocationItem locationItem = new LocationItem(0, locNameAddrOrGPS, string.Empty, string.Empty);
+
+            if (parentItem.IsPerson || parentItem.IsOrganization)
+            {
+                InfoObjectRalvotro topTopicObject = parentItem;
+
+                if (parentItem.LinkedContextRelationId > 0)
+                {
+                    topTopicObject = GetTopicById(parentItem.InfoObjectId, parentItem.LinkedContextRelationId,
+                        0, false, true, isUserRequestingData);
+                }
+
+                List<InfoObjectRalvotro> childObjects = this.GetChildTopics(topTopicObject.ContextRelationId,
+                    false, topTopicObject.ContextPath, isUserRequestingData).ToList<InfoObjectRalvotro>();
+
+                InfoObjectRalvotro contactInfoObj = childObjects.Find(item => item.CurrentValue == "ContactInfo");
+                bool contactInfoObjNew = false;
+                if (contactInfoObj == null)
+                {
+                    string path = topTopicObject.ContextPath + "\\ContactInfo";
+                    contactInfoObj = new InfoObjectRalvotro(0, "ContactInfo", string.Empty, string.Empty, path, InfoObjectTypes.Topic);
+                    contactInfoObj.IsBuiltInObject = true;
+                    RelationMemberOfTopic relation = new RelationMemberOfTopic(0, RelationTypes.MemberOf, contactInfoObj,
+                        topTopicObject, path, false, true, topTopicObject.ContextRelationId);
+                    contactInfoObj.Relations.Add(relation);
+                    AddInfoObject(contactInfoObj);
+                    contactInfoObjNew = true;
+                }
+
+                InfoObjectRalvotro addressesObj = null;
+                if (!contactInfoObjNew)
+                {
+                    childObjects = GetChildTopics(contactInfoObj.ContextRelationId, false, contactInfoObj.ContextPath, isUserRequestingData).ToList<InfoObjectRalvotro>();
+                    addressesObj = childObjects.Find(item => item.CurrentValue == "Addresses");
+                }
+                if (addressesObj == null)
+                {
+                    string path = contactInfoObj.ContextPath + "\\Addresses";
+                    addressesObj = new InfoObjectRalvotro(0, "Addresses", string.Empty, string.Empty, path, InfoObjectTypes.Topic);
+                    addressesObj.IsBuiltInObject = true;
+                    RelationMemberOfTopic personRelation = new RelationMemberOfTopic(0, RelationTypes.MemberOf, addressesObj,
+                        contactInfoObj, path, false, true, contactInfoObj.ContextRelationId);
+                    addressesObj.Relations.Add(personRelation);
+                    AddInfoObject(addressesObj);
+                }
+
+                RelationMemberOfTopic relationToAdd = new RelationMemberOfTopic(0, RelationTypes.MemberOf, locationItem, addressesObj,
+                    addressesObj.ContextPath + "\\" + locNameAddrOrGPS, false, false, addressesObj.ContextRelationId);
+                locationItem.Relations.Add(relationToAdd);
+                RelationMemberOfTopic relationToParent = new RelationMemberOfTopic(0, RelationTypes.MemberOf, locationItem, topTopicObject,
+                    topTopicObject.ContextPath + "\\" + locNameAddrOrGPS, false, false, topTopicObject.ContextRelationId);
+                locationItem.Relations.Add(relationToParent);
+            }
+            else
+            {
+                return null;
+            }
+
+            return locationItem;
+        }
+
+        /// <summary>
+        /// Handlers of the query service for Outlook items the add-in reports as changed: each
+        /// updates the stored copy that has the same Outlook entry id.
+        /// </summary>
+        public bool UpdateIndexedContact(InfoObjectRalvotro contact)
+        {
+            return UpdateIndexedOutlookItem(contact);
+        }
+
+        public bool UpdateIndexedTask(TaskItem task)
+        {
+            return UpdateIndexedOutlookItem(task);
+        }
+
+        public bool UpdateIndexedNote(NoteItem note)
+        {
+            return UpdateIndexedOutlookItem(note);
+        }
+
+        public bool UpdateIndexedCalendarEvent(EventItem calendarEvent)
+        {
+            return UpdateIndexedOutlookItem(calendarEvent);
+        }
+
+        /// <summary>
+        /// Returns false when the item has no Outlook entry id or no stored item has it.
+        /// </summary>
+        private bool UpdateIndexedOutlookItem(InfoObjectRalvotro outlookItem)
+        {
+            if (string.IsNullOrEmpty(outlookItem.OutlookEntryId))
+            {
+                return false;
+            }
+            InfoObjectRalvotro storedItem = GetAkinItem(null, outlookItem.OutlookEntryId, false);
+            if (storedItem == null)
+            {
+                return false;
+            }
+            outlookItem.InfoObjectId = storedItem.InfoObjectId;
+            outlookItem.ContextPath = storedItem.ContextPath;
+            outlookItem.ContextRelationId = storedItem.ContextRelationId;
+            outlookItem.ParentContextRelationId = storedItem.ParentContextRelationId;
+            outlookItem.Relations = storedItem.Relations;
+            bool nameChanged = storedItem.CurrentValue != outlookItem.CurrentValue;
+            return UpdateInfoObject(outlookItem, ToDoDeadlineTypes.None, nameChanged, false, false, false).Success;
         }
 
 
@@ -268,7 +382,7 @@ namespace DorneRix.Akin.Engine.Data
             //Setup the new object
             OrganizationItem newOrg = CreateNewOrganizationItemObject(person.CurrentValue);
             // GetAllMembersOfTopic sets this to the real item when a linked item is passed in.
-            InfoObjectAkin outInfoObj = null;
+            InfoObjectRalvotro outInfoObj = null;
             // The Outlook entry id and creation time are carried over so the new item keeps the
             // identity of the old one. The type set is then replaced so the item is typed only as
             // an organization.
@@ -281,7 +395,7 @@ namespace DorneRix.Akin.Engine.Data
             // since members are attached to it in the loop below.
             AddInfoObject(newOrg); //Add the object to the Data Manager
 
-            IEnumerable<InfoObjectAkin> associatedObjects = GetAllMembersOfTopic
+            IEnumerable<InfoObjectRalvotro> associatedObjects = GetAllMembersOfTopic
                 (person, false, false, false, out outInfoObj, isUserRequestingData);
 
             if (outInfoObj != null)
@@ -293,7 +407,7 @@ namespace DorneRix.Akin.Engine.Data
 
             // Each member is associated with the new organization. Nothing here removes the
             // members from the person; that happens when the person's relations are deleted below.
-            foreach (InfoObjectAkin contextObject in associatedObjects)
+            foreach (InfoObjectRalvotro contextObject in associatedObjects)
             {
                 //If they were visible in the person context, they should remain visible for the org context
                 AssociateObject(contextObject, newOrg, true, false, true, isUserRequestingData);
@@ -338,7 +452,7 @@ namespace DorneRix.Akin.Engine.Data
             PersonItem newPerson = CreateNewPersonItemObject(organization.CurrentValue);
             // This mirrors ConvertPersonToOrganization. The name goes through person
             // normalization, so any digits and punctuation in the organization's name are dropped.
-            InfoObjectAkin outInfoObj = null;
+            InfoObjectRalvotro outInfoObj = null;
             newPerson.OutlookEntryId = organization.OutlookEntryId;
             newPerson.CreateDateTime = organization.CreateDateTime;
             InformationTypesSpecification typeSpec = new InformationTypesSpecification(GlobalsAkin.InfoTypesMap);
@@ -347,7 +461,7 @@ namespace DorneRix.Akin.Engine.Data
             AddInfoObject(newPerson); //Add the object to the Data Manager
 
 
-            IEnumerable<InfoObjectAkin> associatedObjects = GetAllMembersOfTopic
+            IEnumerable<InfoObjectRalvotro> associatedObjects = GetAllMembersOfTopic
                 (organization, false, false, false, out outInfoObj, isUserRequestingData);
 
             if (outInfoObj != null)
@@ -359,7 +473,7 @@ namespace DorneRix.Akin.Engine.Data
 
             // Members must be moved to the new person before the organization's relations are
             // deleted below.
-            foreach (InfoObjectAkin contextObject in associatedObjects)
+            foreach (InfoObjectRalvotro contextObject in associatedObjects)
             {
                 //If they were visible in the org context, they should remain visible for the person context
                 AssociateObject(contextObject, newPerson, true, false, true, isUserRequestingData);
@@ -449,7 +563,7 @@ namespace DorneRix.Akin.Engine.Data
             return parentFolderPath;
         }
 
-        private void CheckObjectForKeywordsToTransferAndAutoRepair(InfoObjectAkin infoObject, string topicDirPath)
+        private void CheckObjectForKeywordsToTransferAndAutoRepair(InfoObjectRalvotro infoObject, string topicDirPath)
         {
             //This function takes an info object, and checks to see if it has keywords. If so the keywords will be
             // added to the Repair Queue List, and to a cache file - to be added later

@@ -2,32 +2,24 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using DorneRix.Akin.Common;
-using DorneRix.Akin.Engine.Data.SortingCompare;
-using DorneRix.Akin.Engine.Persistence;
-using DorneRix.Akin.Engine.Persistence.KeyWord;
-using DorneRix.Akin.Engine.SearchIndexes;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.Engine.Data.SortingCompare;
+using DorneRix.Ralvotro.Engine.SearchIndexes;
+using DorneRix.Ralvotro.WCFSharedContracts;
 using System.Linq;
 using System.Runtime;
 using System.Timers;
 using System.Windows.Forms;
-using DorneRix.Akin.AirBagSerializer;
-using DorneRix.Akin.CommonAnalytics;
-using DorneRix.Akin.CommonAnalytics.Compare;
-using DorneRix.Akin.CommonOperationsAndControls.WorkingSetContentManagement;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.Engine.AutomatedScan;
-using DorneRix.Akin.Engine.DomainModel.Common;
-using DorneRix.Akin.Engine.Persistence.Search;
-using DorneRix.Akin.SearchMatch;
-using DorneRix.Transformers.DataStructures;
+using DorneRix.Ralvotro.CommonAnalytics;
+using DorneRix.Ralvotro.CommonAnalytics.Compare;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.AutomatedScan;
+using DorneRix.Ralvotro.SearchMatch;
 #if ISWINDOWS
 using Microsoft.WindowsAPICodePack.Shell;
 #endif
 
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     public sealed partial class DataManager
     {
@@ -230,13 +222,13 @@ namespace DorneRix.Akin.Engine.Data
                                     changeTargetItemName = StringNormalization.NormalizeToTitleCaseLongString(changeTargetItemName);
 
                                     searchResult =
-                                        SearchIndexManager.SearchForTopics(changeTargetItemName, false, null, null, FuzzySearchType.ExactSubMatch);
+                                        SearchIndexManager.SearchForTopics(changeTargetItemName, false, null, null, FuzzySearchType.ExactSubMatch, -1);
                                 }
 
                                 if (searchResult == null || searchResult.ResultItems == null || searchResult.ResultItems.Count == 0)
                                 {
                                     searchResult =
-                                        SearchIndexManager.SearchForTopics(item.Name, false, null, null, FuzzySearchType.ExactSubMatch);
+                                        SearchIndexManager.SearchForTopics(item.Name, false, null, null, FuzzySearchType.ExactSubMatch, -1);
                                 }
                             }
                             else
@@ -247,13 +239,13 @@ namespace DorneRix.Akin.Engine.Data
                                         StringParsing.ParseFileExtensionFromItemName(
                                             StringParsing.ParseLastElementNameFromFileOrContextPath(lastChange.NewPath), false, false);
                                     searchResult =
-                                        SearchIndexManager.SearchForItems(changeTargetItemName, false, null, null, FuzzySearchType.ExactSubMatch);
+                                        SearchIndexManager.SearchForItems(changeTargetItemName, false, null, null, FuzzySearchType.ExactSubMatch, -1);
                                 }
 
                                 if (searchResult == null || searchResult.ResultItems == null || searchResult.ResultItems.Count == 0)
                                 {
                                     searchResult =
-                                        SearchIndexManager.SearchForItems(item.Name, false, null, null, FuzzySearchType.ExactSubMatch);
+                                        SearchIndexManager.SearchForItems(item.Name, false, null, null, FuzzySearchType.ExactSubMatch, -1);
                                 }
                             }
 
@@ -332,7 +324,7 @@ namespace DorneRix.Akin.Engine.Data
 
                                                                 foreach (var path in rel.Source.TopicDirectoryPaths)
                                                                 {
-                                                                    DirectoryInfo dirInfo = FileOperationsCommon.GetPathExistsInfo(path) as DirectoryInfo;
+                                                                    DirectoryInfo dirInfo = FileOperationsCommon.GetPathExistsInfo(path, false) as DirectoryInfo;
                                                                     if (dirInfo != null && dirInfo.Exists)
                                                                     {
                                                                         var lastWriteTime = dirInfo.LastWriteTime;
@@ -345,7 +337,7 @@ namespace DorneRix.Akin.Engine.Data
                                                                             compareRef.Target.StartOrPreviousValue = StringParsing.ParseParentDirectoryFromFileOrDirPath(path).Replace("\\", " ").ToUpperInvariant();
 
                                                                             GenericStringCompareResult compareResult =
-                                                                                AkinStringComparer.GetGenericStringSimilarity(compareRef);
+                                                                                RalvotroStringComparer.GetGenericStringSimilarity(compareRef);
 
                                                                             KeywordRepairCandidate candidate = new KeywordRepairCandidate();
                                                                             candidate.CandidateDataRef = dataRef;
@@ -395,7 +387,7 @@ namespace DorneRix.Akin.Engine.Data
                                                                         compareRef.Target.StartOrPreviousValue = StringParsing.ParseParentDirectoryFromFileOrDirPath(rel.Source.FilePath).Replace("\\", " ").ToUpperInvariant();
 
                                                                         GenericStringCompareResult compareResult =
-                                                                            AkinStringComparer.GetGenericStringSimilarity(compareRef);
+                                                                            RalvotroStringComparer.GetGenericStringSimilarity(compareRef);
 
                                                                         KeywordRepairCandidate candidate = new KeywordRepairCandidate();
                                                                         candidate.CandidateDataRef = dataRef;
@@ -660,7 +652,7 @@ namespace DorneRix.Akin.Engine.Data
             }
         }
 
-        private string GetDataRefDictionaryLookupKeyName(InfoObjectAkin topicObj, DataReference topicRef)
+        private string GetDataRefDictionaryLookupKeyName(InfoObjectRalvotro topicObj, DataReference topicRef)
         {
             string keyName = null;
 
@@ -713,8 +705,8 @@ namespace DorneRix.Akin.Engine.Data
 
         private void CreateBuiltInTopic(string topicName)
         {
-            InfoObjectAkin imBuiltInTopic =
-                new InfoObjectAkin(0, topicName, String.Empty, String.Empty, topicName, InfoObjectTypes.Topic);
+            InfoObjectRalvotro imBuiltInTopic =
+                new InfoObjectRalvotro(0, topicName, String.Empty, String.Empty, topicName, InfoObjectTypes.Topic);
             imBuiltInTopic.IsBuiltInObject = true;
 
             RelationMemberOfTopic selfReferentialRel =
@@ -725,7 +717,7 @@ namespace DorneRix.Akin.Engine.Data
             this.AddInfoObject(imBuiltInTopic);
         }
 
-        private void ProcessExtendedItemType(InfoObjectAkin infoObject)
+        private void ProcessExtendedItemType(InfoObjectRalvotro infoObject)
         {
         }
 

@@ -1,12 +1,6 @@
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.Engine.Data.FileSystem;
-using DorneRix.Akin.Engine.Data.FileSystem.EmailWriter;
-using DorneRix.Akin.Engine.Data.FileSystem.ExcelWriter;
-using DorneRix.Akin.Engine.Data.FileSystem.PowerPointWriter;
-using DorneRix.Akin.Engine.Data.FileSystem.WordWriter;
-using DorneRix.Akin.Engine.Data.Network;
-using DorneRix.Akin.Engine.MasterFileSystem;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.Data.FileSystem;
+using DorneRix.Ralvotro.WCFSharedContracts;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -14,7 +8,7 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Text;
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     public sealed partial class DataManager
     {
@@ -24,7 +18,7 @@ namespace DorneRix.Akin.Engine.Data
         /// subfolder by the first matching type flag in the order below, and writes both the path
         /// and the extension back onto the item.
         /// </summary>
-        public void CreateFilePathForNewItem(InfoObjectAkin infoObject, bool createUniqueInstance, AddInfoObjectResult rslt, bool isUserRequestingData)
+        public void CreateFilePathForNewItem(InfoObjectRalvotro infoObject, bool createUniqueInstance, AddInfoObjectResult rslt, bool isUserRequestingData)
         {
             var userName = System.Environment.UserName;
             string filePath = myDocumentsDir + @"\AkinData\AkinItemFiles\";
@@ -190,7 +184,7 @@ namespace DorneRix.Akin.Engine.Data
         /// Copies an in-memory item into a reference record. Emails get a generated RTF preview in
         /// place of their stored one, and people and organizations get their extra property lists.
         /// </summary>
-        private DataReference GetDataReferenceFromInfoObject(InfoObjectAkin infoObject)
+        private DataReference GetDataReferenceFromInfoObject(InfoObjectRalvotro infoObject)
         {
             DataReference dataRef = null;
 
@@ -265,7 +259,7 @@ namespace DorneRix.Akin.Engine.Data
             return dataRef;
         }
 
-        private void GetExtendedItemDataFromInfoObject(DataReference dataRef, InfoObjectAkin infoObject)
+        private void GetExtendedItemDataFromInfoObject(DataReference dataRef, InfoObjectRalvotro infoObject)
         {
             if (infoObject.IsPerson)
             {
@@ -307,7 +301,7 @@ namespace DorneRix.Akin.Engine.Data
             dataRef.OrganizationProperties.Add(CreateKeyValuePair("IndustryCode3", org.IndustryCode3));
         }
 
-        private void GetHeaderEmailInfoForDataRef(InfoObjectAkin infoObject, DataReference dataRef)
+        private void GetHeaderEmailInfoForDataRef(InfoObjectRalvotro infoObject, DataReference dataRef)
         {
             string objPreview = GetObjPreviewTextForEmail((EmailItemAkin)infoObject);
             dataRef.ObjPreview = objPreview;
@@ -519,7 +513,7 @@ namespace DorneRix.Akin.Engine.Data
                 {
                     if (!sourceDataRef.IsDeleted)
                     {
-                        InfoObjectAkin sourceObject = GetInfoObjectFromDataReference(sourceDataRef, dsRel.Id, dsRel.ParentContextRelationId, false, tryPopulateRelations, isUserRequestingData);
+                        InfoObjectRalvotro sourceObject = GetInfoObjectFromDataReference(sourceDataRef, dsRel.Id, dsRel.ParentContextRelationId, false, tryPopulateRelations, isUserRequestingData);
                         // A source without a context keeps this relation's id as its context.
                         if (sourceObject.ContextRelationId == 0)
                         {
@@ -569,7 +563,7 @@ namespace DorneRix.Akin.Engine.Data
 
                         sourceObject.TopicDirectoryPaths = dsRel.TopicDirectoryPaths;
 
-                        InfoObjectAkin targetObject = null;
+                        InfoObjectRalvotro targetObject = null;
                         // Resolves a separate target unless the relation points from an object to
                         // itself with no parent context. The target lookup result is not checked,
                         // so a missing target id reaches GetInfoObjectFromDataReference as null.
@@ -621,9 +615,9 @@ namespace DorneRix.Akin.Engine.Data
         /// <summary>
         /// Topics that are not items become topics, and everything else becomes an item.
         /// </summary>
-        private InfoObjectAkin GetInfoObjectFromDataReference(DataReference dataRef, uint contextRelationId, uint parentContextRelationId, bool isTargetOfRelation, bool tryPopulateRelations, bool isUserRequestingData)
+        private InfoObjectRalvotro GetInfoObjectFromDataReference(DataReference dataRef, uint contextRelationId, uint parentContextRelationId, bool isTargetOfRelation, bool tryPopulateRelations, bool isUserRequestingData)
         {
-            InfoObjectAkin infoObject = null;
+            InfoObjectRalvotro infoObject = null;
             if (dataRef.IsTopic && !dataRef.IsItem)
             {
                 // A topic with no context of its own but with a parent context is built in that

@@ -1,18 +1,14 @@
-using DorneRix.Akin.CommonAnalytics;
-using DorneRix.Akin.CommonOperationsAndControls;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.CommonTypes.LocationParsing;
-using DorneRix.Akin.Engine.Common;
-using DorneRix.Akin.Engine.SearchMatch;
-using DorneRix.Akin.Engine.Utilities;
-using DorneRix.Akin.SearchMatch;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonAnalytics;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.SearchMatch;
+using DorneRix.Ralvotro.WCFSharedContracts;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     public sealed partial class DataManager
     {
@@ -44,7 +40,7 @@ namespace DorneRix.Akin.Engine.Data
         /// </summary>
         /// <param name="infoObject"></param>
         /// <returns></returns>
-        string GetInfoObjectBasicPropertiesSqlValues(InfoObjectAkin infoObject)
+        string GetInfoObjectBasicPropertiesSqlValues(InfoObjectRalvotro infoObject)
         {
             if (infoObject == null)
             {
@@ -159,7 +155,7 @@ namespace DorneRix.Akin.Engine.Data
 
             // The source item supplies the extra to-do and classification columns appended after
             // the relation's own fields.
-            InfoObjectAkin sourceObject = relation.Source;
+            InfoObjectRalvotro sourceObject = relation.Source;
 
             StringBuilder relationSqlValues = new StringBuilder(200);
             relationSqlValues.Append(((int)relation.RelationType).ToString() + ",");
@@ -320,7 +316,7 @@ namespace DorneRix.Akin.Engine.Data
         /// Builds the column values taken from the relation's source item; the order must match the
         /// relation table columns that follow ParentContextRelationId.
         /// </summary>
-        string GetObjectPropertyValuesForRelationSql(InfoObjectAkin sourceObject)
+        string GetObjectPropertyValuesForRelationSql(InfoObjectRalvotro sourceObject)
         {
             StringBuilder relTableSqlString = new StringBuilder(200);
             string tempString = string.Empty;

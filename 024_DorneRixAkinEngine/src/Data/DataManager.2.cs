@@ -3,15 +3,13 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using DorneRix.Akin.CommonAnalytics;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.WCFSharedContracts;
-using ProcessManagement;
-using SearchMatch;
+using DorneRix.Ralvotro.CommonAnalytics;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.WCFSharedContracts;
 using System.Threading;
 using System.Reflection;
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     public sealed partial class DataManager
     {
@@ -280,7 +278,7 @@ namespace DorneRix.Akin.Engine.Data
                         // Only topics that are not also items are keyed by name; items are keyed
                         // by file path. This keeps name lookups pointing at directory-like topics.
                         if (dr.IsTopic && !dr.IsItem) // root topics and sub topics are dirs. Items only point to dirs, so no point in having non-topic items in the Topic dictionary
-                            dataRefsByNameOrPathDict.Add(new AkinString(GetDataRefDictionaryLookupKeyName(dataRefInfoObject: null, dataRef: dr)), dr);
+                            dataRefsByNameOrPathDict.Add(new AkinString(GetDataRefDictionaryLookupKeyName(topicObj: null, topicRef: dr)), dr);
                         else if (dr.IsItem) // just because an item has no children, it could still be an item that serves as a destination for inversions and we want THAT dictionary to be populated even if this one doesn't return a result for a file name lookup
                             dataRefsByNameOrPathDict.Add(new AkinString(dr.FilePath), dr);
                     }
@@ -774,11 +772,11 @@ namespace DorneRix.Akin.Engine.Data
         /// under the growing path. For example, X\Y\Z is handled as X, then X\Y, then X\Y\Z. Paths
         /// without a backslash return null.
         /// </summary>
-        private InfoObjectAkin PopulateRelationsForAncestors(string contextPath, bool rootOnly, bool isUserRequestingData)
+        private InfoObjectRalvotro PopulateRelationsForAncestors(string contextPath, bool rootOnly, bool isUserRequestingData)
         {
             if (string.IsNullOrEmpty(contextPath) || !contextPath.Contains(@"\"))
                 return null;
-            InfoObjectAkin rootTopic = null;
+            InfoObjectRalvotro rootTopic = null;
             DataReference dataRef = null;
             if (relationsByParentContextIdDict == null)
                 relationsByParentContextIdDict = new Dictionary<uint, ICollection<Relation>>(InitialInfoObjDictSize); 
@@ -796,7 +794,7 @@ namespace DorneRix.Akin.Engine.Data
                         // Each segment is looked up by name as a topic, through the same key
                         // builder used to fill dataRefsByNameOrPathDict at load. A segment with no
                         // topic entry is skipped without stopping the walk.
-                        var lookupKey = GetDataRefDictionaryLookupKeyName(token, forceTopic: true);
+                        var lookupKey = GetDataRefDictionaryLookupKeyName(token, isTopic: true);
                         if (dataRefsByNameOrPathDict.TryGetValue(new AkinString(lookupKey), out dataRef))
                         {
                             if (!dataRef.RelationsArePopulated)
@@ -808,10 +806,10 @@ namespace DorneRix.Akin.Engine.Data
                                 // populated, so the caller's checks skip repopulating it.
                                 populatedParentRelationContextPaths.Add(baseContext.ToUpperInvariant());
                                 if (rootOnly)
-                                    rootTopic = dataRef.AsTopic(0, hasParent: false, forceAsShellNode:false, isUserRequestingData:isUserRequestingData);
+                                    rootTopic = dataRef.AsTopic(0, getTargetOfRelation: false, tryPopulateRelations:false, isUserRequestingData:isUserRequestingData);
                             }
                             else
-                                rootTopic = dataRef.AsTopic(0, hasParent: false, forceAsShellNode:false, isUserRequestingData:isUserRequestingData);
+                                rootTopic = dataRef.AsTopic(0, getTargetOfRelation: false, tryPopulateRelations:false, isUserRequestingData:isUserRequestingData);
                         }
                         // With rootOnly, only the first non-empty segment is handled, and its
                         // topic is returned whether or not a dictionary entry was found.

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.ProcessManagement;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.ProcessManagement;
+using DorneRix.Ralvotro.WCFSharedContracts;
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     public sealed partial class DataManager
     {

@@ -7,17 +7,15 @@ using System.IO;
 using System.Management;
 using System.Threading;
 using System.Timers;
-using DorneRix.Akin.CommonAnalytics;
-using DorneRix.Akin.Engine.Properties;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.Engine.Data.Email;
-using DorneRix.Akin.Engine.Data.FileSystem;
-using DorneRix.Akin.Engine.SearchIndexes;
-using DorneRix.Akin.WCFSharedContracts;
-using DorneRix.Akin.CommonOperationsAndControls;
+using DorneRix.Ralvotro.CommonAnalytics;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.Data.FileSystem;
+using DorneRix.Ralvotro.Engine.SearchIndexes;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
 using DorneRix.Transformers;
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     public sealed partial class DataManager
     {

@@ -8,24 +8,21 @@ using System.Collections;
 using System.Data.SQLite;
 using System.Security.Cryptography;
 using System.Threading;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.ProcessManagement;
-using DorneRix.Akin.Engine.ProcessManagement;
-using DorneRix.Akin.SearchMatch;
-using DorneRix.Akin.Engine.WCFService;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.ProcessManagement;
+using DorneRix.Ralvotro.SearchMatch;
+using DorneRix.Ralvotro.WCFSharedContracts;
 using System.Timers;
 using System.Windows.Forms;
 using System.Data.SqlClient;
-using DorneRix.Akin.CommonAnalytics;
-using DorneRix.Akin.Engine.Data.Outlook;
-using DorneRix.Akin.CommonOperationsAndControls;
-using DorneRix.Akin.Engine.SearchIndexes;
+using DorneRix.Ralvotro.CommonAnalytics;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
+using DorneRix.Ralvotro.Engine.SearchIndexes;
 using DorneRix.Transformers;
 
 #endregion using directives
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     /// <summary>
     /// This is the primary content repository for Akin. It is responsible for all reads and writes of user data, and it holds an in-memory cache of all user information.
@@ -493,12 +490,12 @@ namespace DorneRix.Akin.Engine.Data
             LoadAllInfoObjectsIntoMemory();
             dataSuccessfullyLoadedIntoMemory = true;
 
-            DorneRix.Akin.Engine.Data.FileSystem.FileOperations.FilesAlreadyAddedHashSet = GetFilesAlreadyAddedAsHashSet();
+            DorneRix.Ralvotro.Engine.Data.FileSystem.FileOperations.FilesAlreadyAddedHashSet = GetFilesAlreadyAddedAsHashSet();
             for (int i = 0; i < monitoredFileDirectories.Count; i++)
             {
-                DorneRix.Akin.Engine.Data.FileSystem.FileOperations.StartFileSystemWatcher(monitoredFileDirectories.ToList()[i], i);
+                DorneRix.Ralvotro.Engine.Data.FileSystem.FileOperations.StartFileSystemWatcher(monitoredFileDirectories.ToList()[i], i);
             }
-            DorneRix.Akin.Engine.Data.FileSystem.FileOperations.FuzzyContentDirs = fuzzyContentDirs;
+            DorneRix.Ralvotro.Engine.Data.FileSystem.FileOperations.FuzzyContentDirs = fuzzyContentDirs;
 
             keywordRepairTimer = new System.Timers.Timer();
             keywordRepairTimer.Interval = KeywordRepairTimerInterval;
@@ -652,12 +649,12 @@ namespace DorneRix.Akin.Engine.Data
         /// </summary>
         public void DeployAkinDatabase()
         {
-            if (DorneRix.Akin.Engine.AutomatedScan.ScanManager.Instance.ScanStatus != null)
+            if (DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.Instance.ScanStatus != null)
             {
-                if (DorneRix.Akin.Engine.AutomatedScan.ScanManager.Instance.ScanStatus.StatusType == DorneRix.Akin.WCFSharedContracts.ScanStatusTypes.PendingScan ||
-                    DorneRix.Akin.Engine.AutomatedScan.ScanManager.Instance.ScanStatus.StatusType == DorneRix.Akin.WCFSharedContracts.ScanStatusTypes.PreviewScan)
+                if (DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.Instance.ScanStatus.StatusType == DorneRix.Ralvotro.WCFSharedContracts.ScanStatusTypes.PendingScan ||
+                    DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.Instance.ScanStatus.StatusType == DorneRix.Ralvotro.WCFSharedContracts.ScanStatusTypes.PreviewScan)
                 {
-                    DorneRix.Akin.Engine.AutomatedScan.ScanManager.Instance.InterruptScan();
+                    DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.Instance.InterruptScan();
                     Thread.Sleep(TimeSpan.FromSeconds(3));
                 }
             }

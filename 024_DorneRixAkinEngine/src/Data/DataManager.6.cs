@@ -2,30 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data.SQLite;
-using DorneRix.Akin.Engine.AutomatedScan;
-using DorneRix.Akin.Engine.Transformations;
-using DorneRix.Akin.Util;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.WCFSharedContracts;
-using DorneRix.Akin.WCFSharedContracts.Operations;
-using DorneRix.Akin.WCFSharedContracts.Indexes;
-using DorneRix.Akin.Common.Operations;
-using DorneRix.Akin.CommonOperationsAndControls;
-using DorneRix.Akin.Engine.LogicalContract;
-using DorneRix.Akin.Engine.IO;
-using DorneRix.Akin.Engine.Operations;
-using DorneRix.Akin.Engine.BackUpRestore;
-using DorneRix.Akin.Engine.SearchIndexes;
+using DorneRix.Ralvotro.Engine.AutomatedScan;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
+using DorneRix.Ralvotro.Engine.SearchIndexes;
 using System.IO.Pipes;
 
-using DorneRix.Akin.Util.ProcessManagement;
-using DorneRix.Akin.CommonTypes.ProcessManagement;
 using DorneRix.Transformers;
 using System.Globalization;
-using DorneRix.Akin.Engine.LicenseEngine;
-using DorneRix.Akin.CommonAnalytics;
+using DorneRix.Ralvotro.CommonAnalytics;
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     public sealed partial class DataManager
     {

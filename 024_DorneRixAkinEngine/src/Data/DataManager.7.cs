@@ -3,15 +3,15 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Text;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.WCFSharedContracts;
 using Microsoft.Win32;
-using DorneRix.Akin.Engine.SearchIndexes;
-using DorneRix.Akin.CommonOperationsAndControls;
+using DorneRix.Ralvotro.Engine.SearchIndexes;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
 using System.Data.SqlClient;
-using DorneRix.Akin.Engine.Data.FileSystem;
+using DorneRix.Ralvotro.Engine.Data.FileSystem;
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     public sealed partial class DataManager
     {
@@ -293,7 +293,7 @@ namespace DorneRix.Akin.Engine.Data
             dataRefsByNameOrPathDict = null;
             relationsByParentContextIdDict = null;
 
-            List<InfoObjectAkin> allInfoObjects = new List<InfoObjectAkin>(100);
+            List<InfoObjectRalvotro> allInfoObjects = new List<InfoObjectRalvotro>(100);
 
             bool allDataReferencesRead = DeserializeInfoObjectDataReferencesToDictionaries();
 
@@ -705,10 +705,10 @@ namespace DorneRix.Akin.Engine.Data
         #endregion DbSettings Methods
 
         #region Recent Objects Methods
-        public void AddRecentObject(InfoObjectAkin infoObject, bool isUserRequestingData)
+        public void AddRecentObject(InfoObjectRalvotro infoObject, bool isUserRequestingData)
         {
             //do not use recursive method to load objects to prevent stack overflow. we are insetad using a stack (last in first out)
-            Stack<InfoObjectAkin> objectsToAdd = new Stack<InfoObjectAkin>(50);
+            Stack<InfoObjectRalvotro> objectsToAdd = new Stack<InfoObjectRalvotro>(50);
 
             if (infoObject != null)
             {
@@ -747,7 +747,7 @@ namespace DorneRix.Akin.Engine.Data
 
                 // Popping the stack restores the oldest-to-newest order, so the most recent object
                 // is again at the end of the list.
-                recentObjects = new List<InfoObjectAkin>(50);
+                recentObjects = new List<InfoObjectRalvotro>(50);
 
                 // If TerminateAllProcessing is set during the copy, the rebuilt list keeps only
                 // the entries popped so far and the rest are dropped.
@@ -770,14 +770,14 @@ namespace DorneRix.Akin.Engine.Data
                 // All items are collected by index before any are removed, so the indexes still
                 // refer to the list as it was before this call. Duplicate or out-of-range indexes
                 // are not filtered here.
-                List<InfoObjectAkin> objectsToRemove = new List<InfoObjectAkin>(indexesToRemove.Count);
+                List<InfoObjectRalvotro> objectsToRemove = new List<InfoObjectRalvotro>(indexesToRemove.Count);
 
                 foreach (int index in indexesToRemove)
                 {
                     objectsToRemove.Add(recentObjects[index]);
                 }
 
-                foreach (InfoObjectAkin item in objectsToRemove)
+                foreach (InfoObjectRalvotro item in objectsToRemove)
                 {
                     // Remove drops only the first matching reference, so an object stored twice is
                     // removed only as often as its index was passed.
@@ -786,9 +786,9 @@ namespace DorneRix.Akin.Engine.Data
             }
         }
 
-        public ICollection<InfoObjectAkin> GetRecentObjects()
+        public ICollection<InfoObjectRalvotro> GetRecentObjects()
         {
-            List<InfoObjectAkin> results = new List<InfoObjectAkin>();
+            List<InfoObjectRalvotro> results = new List<InfoObjectRalvotro>();
 
             if (recentObjects.Count > 0)
             {

@@ -1,17 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.Engine.SatelliteClients;
-using DorneRix.Akin.WCFSharedContracts;
-using Item = DorneRix.Akin.WCFSharedContracts.Item;
-using ObjectCloning = DorneRix.Akin.WCFSharedContracts.ObjectCloning;
-using DorneRix.Akin.Engine.Database;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.SatelliteClients;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using Item = DorneRix.Ralvotro.WCFSharedContracts.Item;
+using ObjectCloning = DorneRix.Ralvotro.WCFSharedContracts.ObjectCloning;
 using System.Timers;
-using DorneRix.Akin.CommonOperationsAndControls;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
 using DocumentFormat.OpenXml;
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     public sealed partial class DataManager
     {
@@ -21,13 +20,13 @@ namespace DorneRix.Akin.Engine.Data
         /// context relation id. A relation counts as equal only when source id, target id and
         /// context path all match within the same parent context.
         /// </summary>
-        public uint AddRelationUnique(RelationTypes relationType, string contextPath, InfoObjectAkin sourceObject, uint targetId,
+        public uint AddRelationUnique(RelationTypes relationType, string contextPath, InfoObjectRalvotro sourceObject, uint targetId,
             bool isSummaryItem, bool isTopicRelation, uint parentContextRelationId, bool isLinked, uint linkedContextRelationId, bool isFirstRelation, bool isUserRequestingData)
         {
             uint contextRelationId = 0;
-            InfoObjectAkin associatedSourceObject = null;
-            InfoObjectAkin tmpObject = sourceObject;
-            InfoObjectAkin targetObject = null;
+            InfoObjectRalvotro associatedSourceObject = null;
+            InfoObjectRalvotro tmpObject = sourceObject;
+            InfoObjectRalvotro targetObject = null;
             Item tmpItem = sourceObject as Item;
             Item copiedItem = null;
 
@@ -105,9 +104,9 @@ namespace DorneRix.Akin.Engine.Data
 
                 DataReference tmpSource = null;
                 DataReference tmpTarget = null;
-                InfoObjectAkin possibleRootTopic = null;
+                InfoObjectRalvotro possibleRootTopic = null;
                 RelationMemberOfTopic relationMemberOfTopic = null;
-                InfoObjectAkin tmpAssociatedSourceObject = null;
+                InfoObjectRalvotro tmpAssociatedSourceObject = null;
                 bool rootTopicWasUpdated = false;
 
                 // When the source id is missing from dataRefsByIdDict, no relation is built. The
@@ -248,7 +247,7 @@ namespace DorneRix.Akin.Engine.Data
         /// makes the source its own root. With doMove the old first relation is deleted. Topics
         /// also carry their descendants along when associateChildren or doMove is set.
         /// </summary>
-        public AssociateMoveObjectResult AssociateObject(InfoObjectAkin sourceObject, InfoObjectAkin targetObject, bool doMove, bool isLinked, bool associateChildren, bool isUserRequestingData)
+        public AssociateMoveObjectResult AssociateObject(InfoObjectRalvotro sourceObject, InfoObjectRalvotro targetObject, bool doMove, bool isLinked, bool associateChildren, bool isUserRequestingData)
         {
             AssociateMoveObjectResult result = new AssociateMoveObjectResult();
 
@@ -282,7 +281,7 @@ namespace DorneRix.Akin.Engine.Data
             {
                 // Validation and fromRelation below read Relations[0], so missing relations are
                 // reloaded first.
-                InfoObjectAkin tmp = GetObjectByKeyOrId(sourceObject.InfoObjectId, null, sourceObject.ContextRelationId, false, isUserRequestingData);
+                InfoObjectRalvotro tmp = GetObjectByKeyOrId(sourceObject.InfoObjectId, null, sourceObject.ContextRelationId, false, isUserRequestingData);
                 sourceObject.Relations = tmp.Relations;
             }
 
@@ -389,7 +388,7 @@ namespace DorneRix.Akin.Engine.Data
         /// linking a built-in, moving into an own descendant, dropping on a context-less inversion
         /// root, or moving a built-in person. DisplayMessage=false marks rejections not to show.
         /// </summary>
-        public AssociateMoveObjectResult ValidateAssociateMoveObject(InfoObjectAkin sourceObject, InfoObjectAkin targetObject, bool doMove, 
+        public AssociateMoveObjectResult ValidateAssociateMoveObject(InfoObjectRalvotro sourceObject, InfoObjectRalvotro targetObject, bool doMove, 
             bool associatingChildren, bool isLinking, bool isUserRequestingData)
         {
             AssociateMoveObjectResult result = new AssociateMoveObjectResult();
@@ -468,7 +467,7 @@ namespace DorneRix.Akin.Engine.Data
         /// example "A\B" against "A\B\C". Because only prefixes are compared, "A\B" also matches
         /// "A\BC". Empty paths never match.
         /// </summary>
-        private bool GetIsAncestorOf(InfoObjectAkin objectToCheck, InfoObjectAkin possibleAncestor)
+        private bool GetIsAncestorOf(InfoObjectRalvotro objectToCheck, InfoObjectRalvotro possibleAncestor)
         {
             if (!String.IsNullOrEmpty(objectToCheck.ContextPath) && !String.IsNullOrEmpty(possibleAncestor.ContextPath) &&
                 possibleAncestor.ContextPath != objectToCheck.ContextPath && possibleAncestor.ContextPath.Length <= objectToCheck.ContextPath.Length &&
@@ -484,17 +483,17 @@ namespace DorneRix.Akin.Engine.Data
         /// Recreates the whole subtree under the new parent relation one level at a time, recursing
         /// with each child's new relation id and path.
         /// </summary>
-        private void AddRelationsForDescendants(InfoObjectAkin parentTopic, string newParentContext, uint parentNewRelationId, 
+        private void AddRelationsForDescendants(InfoObjectRalvotro parentTopic, string newParentContext, uint parentNewRelationId, 
             bool isLinked, bool doMove, bool isUserRequestingData)
         {
-            InfoObjectAkin updatedParentTopic = null;
-            ICollection<InfoObjectAkin> existingChildrenAndDecendants = GetAllMembersOfTopic(parentTopic, false, false, false, out updatedParentTopic, isUserRequestingData);
+            InfoObjectRalvotro updatedParentTopic = null;
+            ICollection<InfoObjectRalvotro> existingChildrenAndDecendants = GetAllMembersOfTopic(parentTopic, false, false, false, out updatedParentTopic, isUserRequestingData);
             if (updatedParentTopic != null)
             {
                 parentTopic = updatedParentTopic;
             }
 
-            foreach (InfoObjectAkin infoObject in existingChildrenAndDecendants)
+            foreach (InfoObjectRalvotro infoObject in existingChildrenAndDecendants)
             {
                 //This first check excludes any weird topics that contain themselves as children for whatever reason.
                 if (infoObject.InfoObjectId != parentTopic.InfoObjectId || infoObject.ContextRelationId <= 0 || infoObject.ContextRelationId != parentTopic.ContextRelationId)
@@ -528,7 +527,7 @@ namespace DorneRix.Akin.Engine.Data
 
                     if (relationId > 0)
                     {
-                        InfoObjectAkin tmp = infoObject;
+                        InfoObjectRalvotro tmp = infoObject;
                         if (tmp != null)
                         {
                             // Recursion uses the child as it was before the move. The child's old
@@ -544,7 +543,7 @@ namespace DorneRix.Akin.Engine.Data
         /// Copies context-specific fields from infoObject onto the stored relation whose id equals
         /// its ContextRelationId. Relations targeting the object only get the to-do priority.
         /// </summary>
-        public void UpdateObjectsContextSpecificProperties(InfoObjectAkin infoObject)
+        public void UpdateObjectsContextSpecificProperties(InfoObjectRalvotro infoObject)
         {
             if (infoObject.IsToDo && infoObject.ToDoPriority < 1 && infoObject.ParentContextRelationId > 0)
             {

@@ -4,38 +4,24 @@ using System.Linq;
 using System.Security.Principal;
 using System.ServiceModel;
 using System.Xml.Serialization;
-using DorneRix.Akin.CommonAnalytics;
-using DorneRix.Akin.CommonOperationsAndControls;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.CommonTypes.Helpers.Exceptions;
-using DorneRix.Akin.Engine.Actions;
-using DorneRix.Akin.Engine.Analytics;
-using DorneRix.Akin.Engine.Archive;
-using DorneRix.Akin.Engine.Archive.ObjectData;
-using DorneRix.Akin.Engine.Data;
-using DorneRix.Akin.Engine.Data.ExternalData;
-using DorneRix.Akin.Engine.Data.FileSystem;
-using DorneRix.Akin.Engine.Data.ScanningAndIndexing;
-using DorneRix.Akin.Engine.Data.ServiceLogic;
-using DorneRix.Akin.Engine.Data.StorageHelpers;
-using DorneRix.Akin.Engine.Helpers.AppSettings;
-using DorneRix.Akin.Engine.Helpers.TextParsing;
-using DorneRix.Akin.Engine.Search;
-using DorneRix.Akin.Engine.Search.SearchResults;
-using DorneRix.Akin.Engine.Test;
-using DorneRix.Akin.ProcessManagement;
-using DorneRix.Akin.SearchMatch;
-using DorneRix.Akin.WCFOutlookService;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonAnalytics;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.Engine.Data.FileSystem;
+using DorneRix.Ralvotro.ProcessManagement;
+using DorneRix.Ralvotro.SearchMatch;
+using DorneRix.Ralvotro.WCFOutlookService;
+using DorneRix.Ralvotro.WCFSharedContracts;
 using System.Windows;
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     public sealed partial class DataManager
     {
         #region Public
 
-        public UpdateInfoObjectResult UpdateInfoObject(InfoObjectAkin objToUpdate, ToDoDeadlineTypes todoType, bool updateName, bool isItemToTopic, bool updateKeyWords, bool isUserRequestingData)
+        public UpdateInfoObjectResult UpdateInfoObject(InfoObjectRalvotro objToUpdate, ToDoDeadlineTypes todoType, bool updateName, bool isItemToTopic, bool updateKeyWords, bool isUserRequestingData)
         {
             UpdateInfoObjectResult result = new UpdateInfoObjectResult();
             // Ids at or above 2000000000 are never updated here; the call returns a result with
@@ -52,7 +38,7 @@ namespace DorneRix.Akin.Engine.Data
             string originalObjectContextPath = objToUpdate.ContextPath;
 
 
-            InfoObjectAkin originalObject = null;
+            InfoObjectRalvotro originalObject = null;
 
             // Rename collisions are checked before any database or disk change, so a clash cancels
             // the whole update with nothing touched. Directories and files are checked with
@@ -219,7 +205,7 @@ namespace DorneRix.Akin.Engine.Data
             return result;
         }
 
-        public void SetCustomOrderForMembersOfTopic(InfoObjectAkin topic) {
+        public void SetCustomOrderForMembersOfTopic(InfoObjectRalvotro topic) {
             
         }
         #endregion

@@ -20,19 +20,17 @@ using System.Collections.Concurrent;
 using System.Text;
 using System.Timers;
 
-using DorneRix.Akin.ProcessManagement;
-using DorneRix.Akin.WCFSharedContracts;
-using DorneRix.Akin.CommonOperationsAndControls;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.CommonTypes.Settings;
-using DorneRix.Akin.ProcessManagement.Client;
-using DorneRix.Akin.ProcessManagement.InterProcessMessages;
-using DorneRix.Akin.Engine.SearchIndexes;
-using DorneRix.Akin.Engine.AutomatedScan;
-using DorneRix.Akin.SearchMatch;
+using DorneRix.Ralvotro.ProcessManagement;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.CommonTypes.Settings;
+using DorneRix.Ralvotro.Engine.SearchIndexes;
+using DorneRix.Ralvotro.Engine.AutomatedScan;
+using DorneRix.Ralvotro.SearchMatch;
 
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     public sealed partial class DataManager
     {
@@ -288,7 +286,7 @@ namespace DorneRix.Akin.Engine.Data
             set { this.threadWritingDataID = value; }
         }
 
-        public DorneRix.Akin.CommonTypes.Settings.SettingsCore CoreSettings
+        public DorneRix.Ralvotro.CommonTypes.Settings.SettingsCore CoreSettings
         {
             get { return this.coreSettings; }
             set { this.coreSettings = value; }
@@ -355,7 +353,7 @@ namespace DorneRix.Akin.Engine.Data
             
             // SaveDatabaseSettings is passed as a method group, so the settings object can trigger
             // a write of the database settings file.
-            this.coreSettings = new Akin.CommonTypes.Settings.SettingsCore(filterIndexBools, this.SaveDatabaseSettings);
+            this.coreSettings = new Ralvotro.CommonTypes.Settings.SettingsCore(filterIndexBools, this.SaveDatabaseSettings);
 
             InitializeDefaultDbSettingsList();
 
@@ -365,7 +363,7 @@ namespace DorneRix.Akin.Engine.Data
             {
                 Exception ex = new Exception("GlobalsAkin.AkinDataDirectoryPath cannot be null or empty! DataManager load has stopped!");
 
-                Akin.CommonTypes.FileOperationsCommon.TraceException(ex, MethodBase.GetCurrentMethod().Name, null, true, GlobalsAkin.ProductVersion);
+                Ralvotro.CommonTypes.FileOperationsCommon.TraceException(ex, MethodBase.GetCurrentMethod().Name, null, true, GlobalsAkin.ProductVersion);
 
                 throw ex;
             }
@@ -374,7 +372,7 @@ namespace DorneRix.Akin.Engine.Data
             {
                 Exception ex = new Exception("GlobalsAkin.AkinConfigDirectoryPath cannot be null or empty! DataManager load has stopped!");
 
-                Akin.CommonTypes.FileOperationsCommon.TraceException(ex, MethodBase.GetCurrentMethod().Name, null, true, GlobalsAkin.ProductVersion);
+                Ralvotro.CommonTypes.FileOperationsCommon.TraceException(ex, MethodBase.GetCurrentMethod().Name, null, true, GlobalsAkin.ProductVersion);
 
                 throw ex;
             }
@@ -411,9 +409,9 @@ namespace DorneRix.Akin.Engine.Data
                 }
             }
 
-            // Environment.GetEnvironmentVariable returns null when the variable is not set, so
-            // systemDrive can be null here.
-            this.systemDrive = Environment.GetEnvironmentVariable(DataManager.SettingKeySystemDrive);
+            // Environment.GetEnvironmentVariable returns null when the variable is not set (Mono),
+            // and then the root of the user's profile path stands for the system drive.
+            this.systemDrive = Environment.GetEnvironmentVariable(DataManager.SettingKeySystemDrive) ?? Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile));
             
            
             // These are base names without extensions. For example, a data directory D:\Data and a
@@ -432,7 +430,7 @@ namespace DorneRix.Akin.Engine.Data
                 }
                 catch (Exception ex)
                 {
-                    Akin.CommonTypes.FileOperationsCommon.TraceException(ex, MethodBase.GetCurrentMethod().Name, @"GlobalsAkin.AkinDataDirectoryPath=" + GlobalsAkin.AkinDataDirectoryPath, true, GlobalsAkin.ProductVersion);
+                    Ralvotro.CommonTypes.FileOperationsCommon.TraceException(ex, MethodBase.GetCurrentMethod().Name, @"GlobalsAkin.AkinDataDirectoryPath=" + GlobalsAkin.AkinDataDirectoryPath, true, GlobalsAkin.ProductVersion);
 
                     throw ex;
                 }
@@ -544,7 +542,7 @@ namespace DorneRix.Akin.Engine.Data
                
         private HashSet<uint> deletedContentItems = new HashSet<uint>();
 
-        private List<InfoObjectAkin> recentObjects = new List<InfoObjectAkin>(50);
+        private List<InfoObjectRalvotro> recentObjects = new List<InfoObjectRalvotro>(50);
 
         private DeserializedRelation desRelation;
 
@@ -576,7 +574,7 @@ namespace DorneRix.Akin.Engine.Data
 
         private string myDocumentsDir = String.Empty;
 
-        private DorneRix.Akin.CommonTypes.Settings.SettingsCore coreSettings = null;
+        private DorneRix.Ralvotro.CommonTypes.Settings.SettingsCore coreSettings = null;
              
         private bool showAppInTaskBar = false;
 
@@ -1019,7 +1017,7 @@ namespace DorneRix.Akin.Engine.Data
                         fileStream.Close();
                     }
 
-                    Akin.CommonTypes.FileOperationsCommon.TraceException(ex, "Trapped in SaveDatabase method", null, true, GlobalsAkin.ProductVersion);
+                    Ralvotro.CommonTypes.FileOperationsCommon.TraceException(ex, "Trapped in SaveDatabase method", null, true, GlobalsAkin.ProductVersion);
                 }
                 finally
                 {
@@ -1149,7 +1147,7 @@ namespace DorneRix.Akin.Engine.Data
                 }
                 catch (Exception moveEx)
                 {
-                    Akin.CommonTypes.FileOperationsCommon.TraceException(moveEx, "Trapped in SaveDatabaseSettings method when trying to rename temp file. " + this.dbSettingsTmpFileUser, null, true, GlobalsAkin.ProductVersion);
+                    Ralvotro.CommonTypes.FileOperationsCommon.TraceException(moveEx, "Trapped in SaveDatabaseSettings method when trying to rename temp file. " + this.dbSettingsTmpFileUser, null, true, GlobalsAkin.ProductVersion);
 
                 }
 
@@ -1170,7 +1168,7 @@ namespace DorneRix.Akin.Engine.Data
                     fs.Close();
                 }
 
-                Akin.CommonTypes.FileOperationsCommon.TraceException(ex, "Trapped in SaveDatabaseSettings method. " + this.dbSettingsTmpFileUser, null, true, GlobalsAkin.ProductVersion);
+                Ralvotro.CommonTypes.FileOperationsCommon.TraceException(ex, "Trapped in SaveDatabaseSettings method. " + this.dbSettingsTmpFileUser, null, true, GlobalsAkin.ProductVersion);
             }
 
             // The marker is released only by the call that claimed it, so a call running inside

@@ -2,16 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using DorneRix.Akin.CommonAnalytics;
-using DorneRix.Akin.CommonOperationsAndControls;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.Engine.AutomatedScan;
-using DorneRix.Akin.Engine.SearchIndexes;
-using DorneRix.Akin.ProcessManagement;
-using DorneRix.Akin.SearchMatch;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonAnalytics;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.AutomatedScan;
+using DorneRix.Ralvotro.Engine.SearchIndexes;
+using DorneRix.Ralvotro.ProcessManagement;
+using DorneRix.Ralvotro.SearchMatch;
+using DorneRix.Ralvotro.WCFSharedContracts;
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     public sealed partial class DataManager
     {
@@ -21,7 +21,7 @@ namespace DorneRix.Akin.Engine.Data
         /// key name or file path) already exists is not stored twice: it reuses the existing record
         /// and its id, merges flags and keywords, and only gets a new relation.
         /// </summary>
-        public AddInfoObjectResult AddInfoObject(InfoObjectAkin infoObjectToAdd)
+        public AddInfoObjectResult AddInfoObject(InfoObjectRalvotro infoObjectToAdd)
         {
             //BLOCK (saving database) - don't need to wait here for backup to complete
             //AKIN_ENCRYPTION code should never get called in here, should only be saved once every minute.
@@ -124,7 +124,7 @@ namespace DorneRix.Akin.Engine.Data
             if (infoObjectToAdd.IsTopic && !infoObjectToAdd.IsItem)
             {
                 //Topic
-                dataRefName = GetDataRefDictionaryLookupKeyName(infoObjectToAdd);
+                dataRefName = GetDataRefDictionaryLookupKeyName(infoObjectToAdd, null);
             }
             else if (infoObjectToAdd.IsItem)
             {
@@ -134,7 +134,7 @@ namespace DorneRix.Akin.Engine.Data
                 if (String.IsNullOrEmpty(infoObjectToAdd.FilePath))
                 {
                     var uniqueInstance = GetShouldCreateUniqueInstance(infoObjectToAdd);
-                    CreateFilePathForNewItem(infoObjectToAdd, uniqueInstance, retVal);
+                    CreateFilePathForNewItem(infoObjectToAdd, uniqueInstance, retVal, false);
                 }
 
                 dataRefName = infoObjectToAdd.FilePath;
@@ -224,7 +224,7 @@ namespace DorneRix.Akin.Engine.Data
                 }
                 catch (Exception ex)
                 {
-                    ex.TraceException("Trapped in DataManager.AddInfoObject DataRefsByIdDict.Add(newItemId, dataRef)", "Error adding to dictionary");
+                    FileOperationsCommon.TraceException(ex, "Trapped in DataManager.AddInfoObject DataRefsByIdDict.Add(newItemId, dataRef)", "Error adding to dictionary");
                     return null;
                 }
 
@@ -387,7 +387,7 @@ namespace DorneRix.Akin.Engine.Data
 
                 if (infoObjectToAdd.Relations.Count > 1)
                 {
-                    new Exception("There should only be one relation!").TraceException("DataManager.AddInfoObject");
+                    FileOperationsCommon.TraceException(new Exception("There should only be one relation!"), "DataManager.AddInfoObject");
                 }
 
                 if (foundDataRef != null)
@@ -455,7 +455,7 @@ namespace DorneRix.Akin.Engine.Data
                                     WaitForDatabaseSaveToComplete();
                                 }
 
-                                dataRefTargetName = GetDataRefDictionaryLookupKeyName(rel.Target);
+                                dataRefTargetName = GetDataRefDictionaryLookupKeyName(rel.Target, null);
                             }
 
                             //BLOCK (saving database) - don't need to wait here for backup to complete
@@ -697,7 +697,7 @@ namespace DorneRix.Akin.Engine.Data
                 }
                 else
                 {
-                    new Exception("objFound should not be null!").TraceException("DataManager.AddInfoObject");
+                    FileOperationsCommon.TraceException(new Exception("objFound should not be null!"), "DataManager.AddInfoObject");
                 }
             }
 
@@ -734,7 +734,7 @@ namespace DorneRix.Akin.Engine.Data
         /// objects with exactly one relation, a parent context id above 0, and a context id
         /// different from the target's.
         /// </summary>
-        public bool SetContextProperties(InfoObjectAkin infoObject)
+        public bool SetContextProperties(InfoObjectRalvotro infoObject)
         {
             var retVal = false;
 
@@ -934,10 +934,10 @@ namespace DorneRix.Akin.Engine.Data
         /// only when the parent itself has a grouped rank above 0. Otherwise the rank is left as it
         /// was.
         /// </summary>
-        private void GetToDoPriorityGroupedBasedOnParent(InfoObjectAkin infoObj)
+        private void GetToDoPriorityGroupedBasedOnParent(InfoObjectRalvotro infoObj)
         {
             //Get the highest level of this topic (todoGroupedPriority)
-            InfoObjectAkin infoObjRoot = null;
+            InfoObjectRalvotro infoObjRoot = null;
 
             if (deletingData)
             {
@@ -961,7 +961,7 @@ namespace DorneRix.Akin.Engine.Data
                 infoObjRoot.ContextRelationId,
                 0,
                 false,
-                true);
+                true, false);
 
             {
                 if (infoObjRoot.ToDoPriorityGrouped > 0)
@@ -1002,7 +1002,7 @@ namespace DorneRix.Akin.Engine.Data
         /// Returns false only for the listed contact and media types, so those items are created
         /// without a unique instance. All others, and so all other items, get a unique one.
         /// </summary>
-        private bool GetShouldCreateUniqueInstance(InfoObjectAkin infoObject)
+        private bool GetShouldCreateUniqueInstance(InfoObjectRalvotro infoObject)
         {
             var retVal = true;
 

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.Engine.SearchIndexes;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.SearchIndexes;
+using DorneRix.Ralvotro.WCFSharedContracts;
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     public partial class DataManager
     {

@@ -2,11 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.Engine.SearchIndexes;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.SearchIndexes;
+using DorneRix.Ralvotro.WCFSharedContracts;
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     public partial class DataManager
     {
@@ -468,7 +468,7 @@ namespace DorneRix.Akin.Engine.Data
         /// Only the merge loop in SerializeKeyWords reads these tail pairs; DeserializeKeyWords
         /// stops after the counted ones.
         /// </summary>
-        public void AppendChangeToKeyWordsFile(InfoObjectAkin infoObj)
+        public void AppendChangeToKeyWordsFile(InfoObjectRalvotro infoObj)
         {
             if (keywordsFileInUse)
             {
@@ -558,7 +558,7 @@ namespace DorneRix.Akin.Engine.Data
                             {
                                 //N.B. the following is very similar to the LoadSingleObjectXmlFileDeserialized method
 
-                                InfoObjectAkin iobj = dataRef.AsInfoObject();
+                                InfoObjectRalvotro iobj = dataRef.AsInfoObject(0, 0, false, false);
                                 
                                 //do ensure there are no duplicates, then sort - (but the string transformation
                                 //function will not work on a StringBuilder, so use a simple string)
@@ -605,13 +605,13 @@ namespace DorneRix.Akin.Engine.Data
                                     // the old index entries are the ones deleted. An object that
                                     // is both an item and a topic is re-indexed in both branches.
                                     SearchIndexManager.DeleteObjectFromKeyWordSearchIndex(iobj.InfoObjectId, iobj.KeyWords, iobj.IsTopic, iobj.IsItem);
-                                    SearchIndexManager.AddItemToKeyWordSearchIndex(dataRef.AsItem());
+                                    SearchIndexManager.AddItemToKeyWordSearchIndex(dataRef.AsItem(0, 0, false));
                                 }
 
                                 if (dataRef.IsTopic)
                                 {
                                     SearchIndexManager.DeleteObjectFromKeyWordSearchIndex(iobj.InfoObjectId, iobj.KeyWords, iobj.IsTopic, iobj.IsItem);
-                                    SearchIndexManager.AddItemToKeyWordSearchIndex(dataRef.AsTopic());
+                                    SearchIndexManager.AddItemToKeyWordSearchIndex(dataRef.AsTopic(0, false, false, false));
                                 }
                             }
                         }

@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DorneRix.Akin.WCFSharedContracts;
-using Ctm = DorneRix.Akin.CommonTypes.FileOperationsCommon;
-using Gda = DorneRix.Akin.WCFSharedContracts.GlobalsAkin;
-using Csa = DorneRix.Akin.CommonAnalytics.StringTransformation;
-using Cob = DorneRix.Akin.WCFSharedContracts.ObjectCloning;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using Ctm = DorneRix.Ralvotro.CommonTypes.FileOperationsCommon;
+using Gda = DorneRix.Ralvotro.WCFSharedContracts.GlobalsAkin;
+using Csa = DorneRix.Ralvotro.CommonAnalytics.StringTransformation;
+using Cob = DorneRix.Ralvotro.WCFSharedContracts.ObjectCloning;
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     /// <summary>
     /// DataReference is a structured data format mainly used to store data in memory and in a local sqlite database.
@@ -528,10 +528,10 @@ namespace DorneRix.Akin.Engine.Data
             }
         }
 
-        public InfoObjectAkin AsTopic(uint contextRelationId, bool getTargetOfRelation, bool tryPopulateRelations, bool isUserRequestingData)
+        public InfoObjectRalvotro AsTopic(uint contextRelationId, bool getTargetOfRelation, bool tryPopulateRelations, bool isUserRequestingData)
         {
 
-            InfoObjectAkin topic = null;
+            InfoObjectRalvotro topic = null;
 
             // Requests made by the user raise a shared counter, and background requests wait until
             // that counter drops. Every exit from AsTopic must lower the counter again for user
@@ -551,7 +551,7 @@ namespace DorneRix.Akin.Engine.Data
             // only traced, and the method returns null.
             if(this.IsTopic)
             {
-                topic = new InfoObjectAkin(this.infoObjectId, this.name, this.Description, this.KeyWords, string.Empty, InfoObjectTypes.Topic);
+                topic = new InfoObjectRalvotro(this.infoObjectId, this.name, this.Description, this.KeyWords, string.Empty, InfoObjectTypes.Topic);
 
                   if (this.RelationsArePopulated)
                   {
@@ -784,7 +784,7 @@ namespace DorneRix.Akin.Engine.Data
                             // null.
                             if (topic == null)
                             {
-                                topic = new InfoObjectAkin(this.infoObjectId, this.name, this.Description, this.KeyWords, string.Empty, InfoObjectTypes.Topic);
+                                topic = new InfoObjectRalvotro(this.infoObjectId, this.name, this.Description, this.KeyWords, string.Empty, InfoObjectTypes.Topic);
                                 if (this.RelationsArePopulated == true)
                                 {
                                     topic.RelationsArePopulated = true;
@@ -1461,9 +1461,9 @@ namespace DorneRix.Akin.Engine.Data
         /// isItem decides the result. Any DataReference that is not an item is built as a topic,
         /// and the item path never populates relations.
         /// </summary>
-        public InfoObjectAkin AsInfoObject(uint topicContextRelationId, uint itemParentContextRelationId, bool tryPopulateRelations, bool isUserRequestingData)
+        public InfoObjectRalvotro AsInfoObject(uint topicContextRelationId, uint itemParentContextRelationId, bool tryPopulateRelations, bool isUserRequestingData)
         {
-            InfoObjectAkin infoObject = null;
+            InfoObjectRalvotro infoObject = null;
 
             if (this.isItem)
             {

@@ -4,7 +4,7 @@ using System;
 
 #endregion Imports
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
 	#region Class DatabaseSetting
 

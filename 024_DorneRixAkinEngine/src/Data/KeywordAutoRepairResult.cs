@@ -2,7 +2,7 @@
  * Carries three counters from a keyword repair run, one for each level of fix: confident, probable
  * and possible. All start at zero.
  */
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     /// <summary>
     /// Returns data from the keyword auto-repair job

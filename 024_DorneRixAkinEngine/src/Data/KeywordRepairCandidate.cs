@@ -3,7 +3,7 @@
  * to, and name, path and combined similarity scores. The combined score orders candidates best
  * first in the score sorter.
  */
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     public class KeywordRepairCandidate
     {

@@ -5,7 +5,7 @@
  */
 using System;
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     /// <summary>
     /// An item or topic whose keywords are considered for repair

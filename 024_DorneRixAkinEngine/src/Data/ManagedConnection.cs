@@ -4,7 +4,7 @@
  */
 using System.Data.SqlClient;
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     public class ManagedConnection
     {

@@ -9,7 +9,7 @@ using System;
 using System.Linq;
 using System.IO;
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     /// <summary>
     /// Deserializes a Akin data references' Relations file

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.WCFSharedContracts;
 
-namespace DorneRix.Akin.Engine.Data
+namespace DorneRix.Ralvotro.Engine.Data
 {
     /// <summary>
     /// Shared base for deserialized records.

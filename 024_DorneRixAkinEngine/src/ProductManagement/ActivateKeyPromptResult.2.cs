@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 
-namespace DorneRix.Akin.Engine.ProductManagement
+namespace DorneRix.Ralvotro.Engine.ProductManagement
 {
     /// <summary>
     /// Pairs the button the user closed the activation-key dialog with and the key they typed.

@@ -3,7 +3,7 @@
  */
 using System.Windows.Forms;
 
-namespace DorneRix.Akin.Engine.ProductManagement
+namespace DorneRix.Ralvotro.Engine.ProductManagement
 {
     public class ActivateKeyPromptResult
     {

@@ -1,16 +1,16 @@
 using System.Security.Cryptography;
 using System.Windows;
 using System.Windows.Forms;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.Engine.Data;
-using DorneRix.Akin.ProcessManagement;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.ProcessManagement;
+using DorneRix.Ralvotro.WCFSharedContracts;
 using Form = System.Windows.Forms.Form;
 using RegistryHive = Microsoft.Win32.RegistryHive;
 using RegistryKey = Microsoft.Win32.RegistryKey;
 using RegistryView = Microsoft.Win32.RegistryView;
 
-namespace DorneRix.Akin.Engine.ProductManagement
+namespace DorneRix.Ralvotro.Engine.ProductManagement
 {
     public enum ActivationStatus
     {
@@ -21,7 +21,8 @@ namespace DorneRix.Akin.Engine.ProductManagement
         /// A key the engine had accepted before but that is no longer valid, which differs from
         /// NotActivated.
         /// </summary>
-        DeactivatedKey
+        DeactivatedKey,
+        UpgradeIsActivated
     }
 
     public enum RequestResult
@@ -37,6 +38,7 @@ namespace DorneRix.Akin.Engine.ProductManagement
         /// never rely on an exception.
         /// </summary>
         FileCorrupted,
+        NoOperation,
     }
 
     public enum ProductStatus
@@ -61,5 +63,6 @@ namespace DorneRix.Akin.Engine.ProductManagement
         FileCorrupted,
         WebConnectionError,
         GenericError,
+        RequestSentWithErrors,
     }
 }

@@ -1,5 +1,5 @@
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.WCFSharedContracts;
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -9,7 +9,7 @@ using System.Reflection;
 using System.Security.Cryptography;
 using System.Threading;
 
-namespace DorneRix.Akin.Engine.ProductManagement
+namespace DorneRix.Ralvotro.Engine.ProductManagement
 {
     public static class ProductUpdate
     {

@@ -13,12 +13,12 @@ using System.IO;
 using System.Linq;
 using System.Management;
 using System.Threading;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.CommonWindowsOperations;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.WCFSharedContracts;
 using System.Net;
 using System.Security.Cryptography;
-namespace DorneRix.Akin.Engine.ProductManagement
+namespace DorneRix.Ralvotro.Engine.ProductManagement
 {
     public static class ProductUpdate
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace DorneRix.Akin.Engine.ProductManagement
+namespace DorneRix.Ralvotro.Engine.ProductManagement
 {
     public class SystemInfo
     {

@@ -1,8 +1,8 @@
-using DorneRix.Akin.Engine.SatelliteClients.OfficeClients;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.Engine.SatelliteClients.OfficeClients;
+using DorneRix.Ralvotro.WCFSharedContracts;
 using System.Threading;
 
-namespace DorneRix.Akin.Engine.SatelliteClients
+namespace DorneRix.Ralvotro.Engine.SatelliteClients
 {
     /// <summary>
     /// Engine-side entry point that sends notifications to satellite clients off the calling
@@ -23,7 +23,7 @@ namespace DorneRix.Akin.Engine.SatelliteClients
             }) { IsBackground = true }.Start();
             
         }
-        public static void NotifyClientsOfAkinTopicSelection(InfoObjectAkin topic)
+        public static void NotifyClientsOfAkinTopicSelection(InfoObjectRalvotro topic)
         {
             new Thread(delegate () {
                 // The inner thread does the work and the outer one only starts it. Background
@@ -34,7 +34,7 @@ namespace DorneRix.Akin.Engine.SatelliteClients
                 }) { IsBackground = true }.Start();
             }) { IsBackground = true }.Start();
         }
-        public static void NotifyClientsOfAkinItemSelection(InfoObjectAkin item)
+        public static void NotifyClientsOfAkinItemSelection(InfoObjectRalvotro item)
         {
             new Thread(delegate () {
                 new Thread(delegate () {
@@ -42,7 +42,7 @@ namespace DorneRix.Akin.Engine.SatelliteClients
                 }) { IsBackground = true }.Start();
             }) { IsBackground = true }.Start();
         }
-        public static void NotifyClientsOfItemContextChange(InfoObjectAkin item)
+        public static void NotifyClientsOfItemContextChange(InfoObjectRalvotro item)
         {
             new Thread(delegate () {
                 new Thread(delegate () {

@@ -1,4 +1,4 @@
-namespace DorneRix.Akin.Engine.SearchIndexes
+namespace DorneRix.Ralvotro.Engine.SearchIndexes
 {
     /// <summary>
     /// Process-wide content indexing options, read and written directly as static fields, with no

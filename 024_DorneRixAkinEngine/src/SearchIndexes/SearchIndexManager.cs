@@ -6,27 +6,19 @@ using System.Threading;
 using System.Runtime.Serialization.Json;
 using System.IO;
 using System.Data.SQLite;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.CommonTypes.InfoValues;
-using DorneRix.Akin.CommonTypes.Contracts;
-using DorneRix.Akin.CommonTypes.SortingAndCompare;
-using DorneRix.Akin.CommonOperationsAndControls;
-using DorneRix.Akin.CommonOperationsAndControls.Components;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.CommonTypes.SortingAndCompare;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
 using DorneRix.Transformers;
-using DorneRix.Akin.CommonOperations;
-using DorneRix.Akin.CommonOperationsAndControls.Components.RelationalItemData;
-using DorneRix.Akin.WCFSharedContracts;
-using DorneRix.Akin.Engine.Data;
-using DorneRix.Akin.CommonAnalytics;
-using DorneRix.Akin.ProcessManagement;
-using DorneRix.Akin.ProcessManagement.DataTransfer;
-using DorneRix.Akin.Engine.SearchIndexes;
-using DorneRix.Akin.SearchMatch;
-using DorneRix.Akin.SearchMatch.FullTextSearch.Analyzers;
-using DorneRix.Akin.SearchMatch.FullTextSearch.Data;
-using DorneRix.Akin.SearchMatch.FullTextSearch.Indexing;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.CommonAnalytics;
+using DorneRix.Ralvotro.ProcessManagement;
+using DorneRix.Ralvotro.Engine.SearchIndexes;
+using DorneRix.Ralvotro.SearchMatch;
+using DorneRix.Ralvotro.SearchMatch.FullTextSearch.Indexing;
 
-namespace DorneRix.Akin.Engine.SearchIndexes
+namespace DorneRix.Ralvotro.Engine.SearchIndexes
 {
     public static class SearchIndexManager
     {
@@ -65,14 +57,14 @@ namespace DorneRix.Akin.Engine.SearchIndexes
 
         #endregion Private text search modules
 
-        public static ClusterItemEvalsSortComputerScan searchRsltSorter = new ClusterItemEvalsSortComputerScan(ClusterItemEvalsSortComputerScan.SortOrder.Descending, true);
+        public static ClusterItemEvalsSortComputerScan searchRsltSorter = new ClusterItemEvalsSortComputerScan(0, true);
         public static InformationTypesSpecification ClearFileExtensionTypes = new InformationTypesSpecification(GlobalsAkin.InfoTypesMap);
 
         #endregion Static fields
 
         #region Methods
 
-        public static void AddObjectsToSearchIndex(InfoObjectAkin infoObject)
+        public static void AddObjectsToSearchIndex(InfoObjectRalvotro infoObject)
         {
         }
 
@@ -259,7 +251,7 @@ namespace DorneRix.Akin.Engine.SearchIndexes
             }
         }
 
-        static void SerializeIndex(IIndexer index, string filePath, string timeStamp)
+        static void SerializeIndex(IValueLookupIndex index, string filePath, string timeStamp)
         {
             long st = DateTime.Now.Ticks;
 
@@ -285,7 +277,7 @@ namespace DorneRix.Akin.Engine.SearchIndexes
             File.Move(filePath + ".tmp", filePath + IndexFileExtension);
         }
 
-        static bool DeserializeIndex(IIndexer index, string filePath, HashSet<uint> deletedItems)
+        static bool DeserializeIndex(IValueLookupIndex index, string filePath, HashSet<uint> deletedItems)
         {
             bool isOkToLoadIndex = false;
 
@@ -541,8 +533,8 @@ namespace DorneRix.Akin.Engine.SearchIndexes
                     // sorter orders by similarity.
                     evaluatedItem.CompareResult.Similarity = evaluatedItem.CompareResult.Similarity + 1.0f;
                 }
-                else if (evaluatedItem.CompareResult.TokensContainedPartialOrExact >= 2 &&
-                    evaluatedItem.CompareResult.SourceTokenCount == evaluatedItem.CompareResult.TokensContainedPartialOrExact && bigLen >= 10 && evaluatedItem.CompareResult.Containment == 1.0F)
+                else if (evaluatedItem.CompareResult.TokensContainedExact >= 2 &&
+                    evaluatedItem.CompareResult.SourceTokenCount == evaluatedItem.CompareResult.TokensContainedExact && bigLen >= 10 && evaluatedItem.CompareResult.Containment == 1.0F)
                 {
                     //At least 2 partial or exact matches and every search part is in the item
                     evaluatedItem.CompareResult.RelevanceGroup = 0;
@@ -550,7 +542,7 @@ namespace DorneRix.Akin.Engine.SearchIndexes
                 }
                 else if (evaluatedItem.CompareResult.Similarity >= 0.7 ||
                     ((evaluatedItem.ItemType.GetIsType(GlobalsAkin.Person) || evaluatedItem.ItemType.GetIsType(GlobalsAkin.Organization)) &&
-                    evaluatedItem.CompareResult.TokensContainedPartialOrExact >= evaluatedItem.CompareResult.SourceTokenCount - .25))
+                    evaluatedItem.CompareResult.TokensContainedExact >= evaluatedItem.CompareResult.SourceTokenCount - .25))
                 {
                     //Anything with a high similarity or is a Person or Org item and almost all of the search parts are contained
                     evaluatedItem.CompareResult.RelevanceGroup = 1;
@@ -589,7 +581,7 @@ namespace DorneRix.Akin.Engine.SearchIndexes
                 }
                 else if (bigLen >= 15 && evaluatedItem.CompareResult.SourceTokenCount >= 2 &&
                             evaluatedItem.CompareResult.Containment > 0.7 &&
-                            evaluatedItem.CompareResult.TokensContainedPartialOrExact > 1.3)
+                            evaluatedItem.CompareResult.TokensContainedExact > 1.3)
                 {
                     //Multiple search words in a longer text that is mostly contained
                     evaluatedItem.CompareResult.RelevanceGroup = 1;
@@ -606,7 +598,7 @@ namespace DorneRix.Akin.Engine.SearchIndexes
                     evaluatedItem.CompareResult.RelevanceGroup = 1;
                 }
                 else if (bigLen > 8 && evaluatedItem.CompareResult.SourceTokenCount >= 2 &&
-                    evaluatedItem.CompareResult.Similarity >= 0.6 && evaluatedItem.CompareResult.TokensContainedPartialOrExact > 1.5)
+                    evaluatedItem.CompareResult.Similarity >= 0.6 && evaluatedItem.CompareResult.TokensContainedExact > 1.5)
                 {
                     //Multiple search words with a minimum similarity and more than 1.5 of the search terms contained
                     evaluatedItem.CompareResult.RelevanceGroup = 1;
@@ -618,7 +610,7 @@ namespace DorneRix.Akin.Engine.SearchIndexes
                     //Multiple search words in text of ten or more with good containment, similarity and more than 5 sequential characters
                     evaluatedItem.CompareResult.RelevanceGroup = 1;
                 }
-                else if (evaluatedItem.CompareResult.SourceTokenCount == 1 && evaluatedItem.CompareResult.TokensContainedPartialOrExact > .8
+                else if (evaluatedItem.CompareResult.SourceTokenCount == 1 && evaluatedItem.CompareResult.TokensContainedExact > .8
                     && evaluatedItem.ItemType.ContainsAnyTypes(searchForOnlySpecificTypes))
                 {
                     //1 search item matching a person or organization, we always treat as relevant
@@ -696,7 +688,7 @@ namespace DorneRix.Akin.Engine.SearchIndexes
                         evaluatedItem.CompareResult.Containment > 0.55 &&
                         notContained < 0.8 &&
                         evaluatedItem.CompareResult.Similarity > 0.15 &&
-                        evaluatedItem.CompareResult.TokensContainedPartialOrExact > 0.8)
+                        evaluatedItem.CompareResult.TokensContainedExact > 0.8)
                 {
                     evaluatedItem.CompareResult.RelevanceGroup = 5;
                 }
@@ -945,7 +937,7 @@ namespace DorneRix.Akin.Engine.SearchIndexes
                 // An object flagged as both topic and item is indexed only as an item.
                 if (instance.Value.IsTopic && !instance.Value.IsItem)
                 {
-                    Topic topic = instance.Value.AsTopic(0, false, false, false);
+                    InfoObjectRalvotro topic = instance.Value.AsTopic(0, false, false, false);
                     topics.Add(topic);
 
                     if (!string.IsNullOrEmpty(topic.KeyWords))
@@ -1044,7 +1036,7 @@ namespace DorneRix.Akin.Engine.SearchIndexes
             }
         }
 
-        public static void AddItemToSearchIndex(InfoObjectAkin itemToAdd)
+        public static void AddItemToSearchIndex(InfoObjectRalvotro itemToAdd)
         {
             InfoValueString obj = new InfoValueString();
 
@@ -1086,7 +1078,7 @@ namespace DorneRix.Akin.Engine.SearchIndexes
             }
         }
 
-        public static void AddItemToKeyWordSearchIndex(InfoObjectAkin itemToAdd)
+        public static void AddItemToKeyWordSearchIndex(InfoObjectRalvotro itemToAdd)
         {
             if (!string.IsNullOrEmpty(itemToAdd.KeyWords))
             {
@@ -1283,13 +1275,13 @@ namespace DorneRix.Akin.Engine.SearchIndexes
             if (!searchKeyWordIndex)
             {
                 results = SearchIndex.SearchForTextualValue(obj, false, null, false, excludeFilter, includeFilter, searchType, simThresholdOverride,
-                    new AkinFuzzyRelevanceType(FuzzyRelevanceTypesBuiltIn.BasicTextual), true, searchRsltSorter, ApplyRelevanceInclusionRulesAndFinalAdjust);
+                    new RalvotroFuzzyRelevanceType(FuzzyRelevanceTypesBuiltIn.BasicTextual), true, searchRsltSorter, ApplyRelevanceInclusionRulesAndFinalAdjust);
             }
             else
             {
                 // The keyword index search passes false where the title index passes true.
                 results = KeyWordSearchIndex.SearchForTextualValue(obj, false, null, false, excludeFilter, includeFilter, searchType, simThresholdOverride,
-                    new AkinFuzzyRelevanceType(FuzzyRelevanceTypesBuiltIn.BasicTextual), false, searchRsltSorter, ApplyRelevanceInclusionRulesAndFinalAdjust);
+                    new RalvotroFuzzyRelevanceType(FuzzyRelevanceTypesBuiltIn.BasicTextual), false, searchRsltSorter, ApplyRelevanceInclusionRulesAndFinalAdjust);
             }
 
             return results;
@@ -1300,7 +1292,7 @@ namespace DorneRix.Akin.Engine.SearchIndexes
             SearchResultGeneric results = null;
 
             results = SearchForItems(searchText, searchKeyWordIndex, excludeFilter, includeFilter, searchType, simThresholdOverride,
-                new AkinFuzzyRelevanceType(FuzzyRelevanceTypesBuiltIn.BasicTextual));
+                new RalvotroFuzzyRelevanceType(FuzzyRelevanceTypesBuiltIn.BasicTextual));
 
             return results;
         }
@@ -1562,7 +1554,7 @@ namespace DorneRix.Akin.Engine.SearchIndexes
             return sortedResult;
         }
 
-        private static List<InfoObjectSearchCompareResult> SortObjectsBySearchItemScore(List<InfoObjectAkin> infoObjects, ICollection<ClusterItemGenericEvaluation> itemSearchCluster)
+        private static List<InfoObjectSearchCompareResult> SortObjectsBySearchItemScore(List<InfoObjectRalvotro> infoObjects, ICollection<ClusterItemGenericEvaluation> itemSearchCluster)
         {
             List<InfoObjectSearchCompareResult> sortedResult = new List<InfoObjectSearchCompareResult>(infoObjects.Count());
 
@@ -1570,7 +1562,7 @@ namespace DorneRix.Akin.Engine.SearchIndexes
 
             // Sorting by descending score gives the result order; ids within one cluster keep the
             // index's order.
-            itemSearchClusterSorted.Sort(new ClusterItemEvalsSortComputerScan(ClusterItemEvalsSortComputerScan.SortOrder.Descending, false));
+            itemSearchClusterSorted.Sort(new ClusterItemEvalsSortComputerScan(0, false));
 
             foreach (var evalClusterItem in itemSearchClusterSorted)
             {
@@ -1580,7 +1572,7 @@ namespace DorneRix.Akin.Engine.SearchIndexes
                     {
                         // First throws InvalidOperationException when an id has no object; the
                         // catch skips that id.
-                        InfoObjectAkin resultInfoObject = infoObjects.First(item => item.InfoObjectId == instId);
+                        InfoObjectRalvotro resultInfoObject = infoObjects.First(item => item.InfoObjectId == instId);
 
                         if (resultInfoObject != null)
                         {

@@ -1,6 +1,8 @@
 using System;
-
+using System.Linq;
 using DorneRix.DynamicProcessing;
+using DorneRix.DynamicProcessing.Rules;
+using DorneRix.Ralvotro.CommonTypes;
 
 namespace DorneRix.Ralvotro.CommonAnalytics.Compare.Operations
 {
@@ -48,6 +50,58 @@ namespace DorneRix.Ralvotro.CommonAnalytics.Compare.Operations
             this.SourceAttributeMap = setSourceAttributeMap;
             this.TargetAttributeMap = setTargetAttributeMap;
             this.IndexOfAttributeCompareResult = setIndexOfAttributeCompareResult;
+        }
+
+        /// <summary>
+        /// Finds the mapped attribute record on each side of the entity pair, keeps them as the
+        /// attribute references and runs the rules on their two values.
+        /// </summary>
+        public override object RunOperation(object input)
+        {
+            OperationResult result = new OperationResult();
+
+            if (input == null)
+            {
+                throw new ArgumentNullException("input");
+            }
+            if (typeof(CompareReferenceSetEntities).IsInstanceOfType(input) == false)
+            {
+                throw new EntityCompareException("This operations expects input of the the type " + typeof(CompareReferenceSetEntities).Name);
+            }
+            CompareReferenceSetEntities inputTyped = (CompareReferenceSetEntities)input;
+
+            this.SourceAttributeReference = GetMappedAttributeRecord(inputTyped.Source, this.SourceAttributeMap);
+            this.TargetAttributeReference = GetMappedAttributeRecord(inputTyped.Target, this.TargetAttributeMap);
+
+            if (this.ChildRules.Count > 0)
+            {
+                CompareReferenceSetAttributeValueString valuePair = new CompareReferenceSetAttributeValueString(false);
+                valuePair.Source = ((AttributeRecord)this.SourceAttributeReference).Value as InfoValueString;
+                valuePair.Target = ((AttributeRecord)this.TargetAttributeReference).Value as InfoValueString;
+
+                foreach (Rule rule in this.ChildRules)
+                {
+                    rule.RunRule(valuePair, false);
+                }
+            }
+
+            result.Success = true;
+
+            return result;
+        }
+
+        /// <summary>
+        /// The map's index picks the entity's attribute record; each SubItemMap steps down into that
+        /// record's sub-attribute records.
+        /// </summary>
+        private static AttributeRecord GetMappedAttributeRecord(EntityRecord entity, EntityOrAttributeMap map)
+        {
+            AttributeRecord record = entity.AttributeRecords.ElementAt(map.IndexPosition);
+            for (EntityOrAttributeMap subMap = map.SubItemMap; subMap != null; subMap = subMap.SubItemMap)
+            {
+                record = record.SubAttributeRecords.ElementAt(subMap.IndexPosition);
+            }
+            return record;
         }
 
     }

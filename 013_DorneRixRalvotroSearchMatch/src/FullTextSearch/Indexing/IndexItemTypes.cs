@@ -14,6 +14,12 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.Indexing
          OneNote = 6,
          PlainText = 7,
          HTML = 8,
-         Pdf = 9
+         Pdf = 9,
+         // The names the engine uses: Word files are given as their OpenXML, every other
+         // source as extracted text.
+         WordDocType = WordOpenXML,
+         OfficeDocType = PlainText,
+         OutlookItem = PlainText,
+         EverNoteNote = PlainText
     }
 }

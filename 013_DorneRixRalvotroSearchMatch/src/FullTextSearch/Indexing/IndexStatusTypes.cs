@@ -13,6 +13,16 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.Indexing
         ReceivingBatches = 3,
         BusyProcessing = 4,
         ProcessingBatches = 5,
-        Error = 6
+        Error = 6,
+        // The names the engine uses: an empty index takes documents, a filled one also answers
+        // queries; Paused/Pausing is set by the engine while a scan waits.
+        ReadyForDocuments = EmptyReady,
+        WriteOnly = EmptyReady,
+        ReadyForQuery = Ready,
+        ReadWrite = Ready,
+        IndexingCompleted = Ready,
+        SLICED = Ready,
+        Paused = 7,
+        Pausing = Paused
     }
 }

@@ -12,6 +12,12 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.Indexing
         /// Error is 5 here but 6 in IndexStatusTypes, so the two enums must never be cast into each
         /// other.
         /// </summary>
-        Error = 5
+        Error = 5,
+        // The names the engine uses: a batch that was processed (or never filled) is empty and
+        // can be started again.
+        NotInitialized = Uninitialized,
+        BatchCompletedOrCanceled = EmptyReady,
+        Complete = EmptyReady,
+        None = EmptyReady
     }
 }

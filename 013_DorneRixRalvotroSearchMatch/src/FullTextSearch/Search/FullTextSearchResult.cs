@@ -1,11 +1,9 @@
 using DorneRix.Ralvotro.SearchMatch.FullTextSearch.ClusterGeneration;
 using DorneRix.Ralvotro.SearchMatch.FullTextSearch.Indexing;
-using DorneRix.Ralvotro.SearchMatch.FullTextSearch.Persistence;
 using DorneRix.Transformers;
 using DorneRix.Ralvotro.SearchMatch.FullTextSearch.SortingAndCompare;
 using DorneRix.Ralvotro.CommonTypes;
 using System.Security.Cryptography;
-using DorneRix.Ralvotro.SearchMatch.FullTextSearch.Caching;
 
 namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.Search
 {

@@ -29,7 +29,7 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.Search
         /// <summary>
         /// In the case of related search terms, this defines the main search term that is being carried along with the related term
         /// </summary>
-        public ICollection<SearchTerm> OriginatingParentTerms { get; set; }
+        public List<SearchTerm> OriginatingParentTerms { get; set; }
         internal DocOccurrencesAbstract DocOccurrences { get; set; }
         internal TermClusterSet SimilarTerms { get; set; }
 

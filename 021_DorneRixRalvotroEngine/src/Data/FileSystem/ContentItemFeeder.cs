@@ -11,7 +11,6 @@
  */
 using DorneRix.Ralvotro.CommonOperationsAndControls;
 using DorneRix.Ralvotro.CommonTypes;
-using DorneRix.Ralvotro.CommonTypes.PDF;
 using DorneRix.Ralvotro.Engine;
 using DorneRix.Ralvotro.Engine.SearchIndexes;
 using DorneRix.Ralvotro.ProcessManagement;
@@ -30,7 +29,6 @@ using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using DocumentFormat.OpenXml.Presentation;
 using DocumentFormat.OpenXml;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using Drawing = DocumentFormat.OpenXml.Drawing;
 using Item = DorneRix.Ralvotro.WCFSharedContracts.Item;
 using DorneRix.Ralvotro.CommonAnalytics;

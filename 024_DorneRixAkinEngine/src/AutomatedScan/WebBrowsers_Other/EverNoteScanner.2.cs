@@ -12,19 +12,15 @@ using System.Runtime.InteropServices;
 using Microsoft.Win32;
 using System.Threading;
 
-using DorneRix.Akin.ProcessManagement;
-using DorneRix.Akin.WCFSharedContracts;
-using DorneRix.Akin.Engine.SearchIndexes;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.Engine.Data;
-using DorneRix.Akin.SearchMatch.FullTextSearch.Indexing;
-using DorneRix.Akin.CommonAnalytics;
-using DorneRix.Akin.CommonOperationsAndControls;
-using DorneRix.Akin.Engine.StartAndStop;
-using DorneRix.Akin.Engine.LoadAndSave;
-using DorneRix.Akin.SearchMatch;
-using DorneRix.Akin.Engine.FileOperations;
-using DorneRix.Akin.Engine.ExecutionAndRedirection;
+using DorneRix.Ralvotro.ProcessManagement;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using DorneRix.Ralvotro.Engine.SearchIndexes;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.SearchMatch.FullTextSearch.Indexing;
+using DorneRix.Ralvotro.CommonAnalytics;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
+using DorneRix.Ralvotro.SearchMatch;
 using Microsoft.WindowsAPICodePack.Shell;
 using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using System.Xml;
@@ -34,7 +30,7 @@ using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
 
 
-namespace DorneRix.Akin.Engine.AutomatedScan.WebBrowsers_Other
+namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
 {
     public static class EverNoteScanner
     {
@@ -53,7 +49,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan.WebBrowsers_Other
 
         #endregion
 
-        public static void ScanEverNote(System.Threading.CancellationToken cancelToken, ScanSettings scanSettings, DorneRix.Akin.SearchMatch.IndexerFullTextFuzzy fullTextIndex, ProgressOfProcess progress, ProcessSynchronizer setScanProgressSynchronizer)
+        public static void ScanEverNote(System.Threading.CancellationToken cancelToken, ScanSettings scanSettings, DorneRix.Ralvotro.SearchMatch.IndexerFullTextFuzzy fullTextIndex, ProgressOfProcess progress, ProcessSynchronizer setScanProgressSynchronizer)
         {
             cancelToken.ThrowIfCancellationRequested();
 
@@ -71,7 +67,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan.WebBrowsers_Other
             HashSet<string> ExportedFileExclusions = new HashSet<string>();
             ExportedFileExclusions.Add(tempFileName);
 
-            InfoObjectAkin evernoteTopic = DataManager.Instance.GetRootTopicByName(BuiltInTopics.EverNote.ToString(), false);
+            InfoObjectRalvotro evernoteTopic = DataManager.Instance.GetRootTopicByName(BuiltInTopics.Evernote.ToString(), false);
 
 
             if (GlobalsAkin.TracingEnabled) FileOperationsCommon.TraceOperation(DateTime.Now, "ScanEverNote method called.", false);
@@ -387,7 +383,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan.WebBrowsers_Other
                                                     dataRef = null;
 
                                                    if (DataManager.Instance.DataRefsByNameOrPathDict.TryGetValue(new AkinString(newFilePath), out dataRef))
-                                                       akinItem = (Item)dataRef.AsItem();
+                                                       akinItem = (Item)dataRef.AsItem(0, 0, false);
                                                        
 
 
@@ -436,7 +432,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan.WebBrowsers_Other
                                                             // The keyword update is persisted only when the
                                                             // export has tags. A failed update is traced, but
                                                             // the scan goes on.
-                                                            UpdateInfoObjectResult result = DataManager.Instance.UpdateInfoObject(akinItem, ToDoDeadlineTypes.None);
+                                                            UpdateInfoObjectResult result = DataManager.Instance.UpdateInfoObject(akinItem, ToDoDeadlineTypes.None, false, false, true, false);
                                                               
                                                             if (!result.Success)
                                                             {

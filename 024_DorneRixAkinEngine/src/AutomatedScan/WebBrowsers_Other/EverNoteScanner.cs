@@ -18,17 +18,17 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Xml;
-using DorneRix.Akin.CommonAnalytics;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.CommonWindowsOperations;
-using DorneRix.Akin.Engine.Data;
-using DorneRix.Akin.Engine.SearchIndexes;
-using DorneRix.Akin.ProcessManagement;
-using DorneRix.Akin.SearchMatch;
-using DorneRix.Akin.SearchMatch.FullTextSearch.Indexing;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonAnalytics;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.Engine.SearchIndexes;
+using DorneRix.Ralvotro.ProcessManagement;
+using DorneRix.Ralvotro.SearchMatch;
+using DorneRix.Ralvotro.SearchMatch.FullTextSearch.Indexing;
+using DorneRix.Ralvotro.WCFSharedContracts;
 
-namespace DorneRix.Akin.Engine.AutomatedScan.WebBrowsers_Other {
+namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other {
     /// <summary>
     /// Class to core Evernote data
     /// </summary>
@@ -101,7 +101,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan.WebBrowsers_Other {
 
             /* get and open the current topic for the scan.
              * My Evernote Data */
-            InfoObjectAkin contextTopicItem = DataManager.Instance.GetRootTopicByName(BuiltInTopics.My_Evernote_Data.ToString());
+            InfoObjectRalvotro contextTopicItem = DataManager.Instance.GetRootTopicByName(BuiltInTopics.My_Evernote_Data.ToString());
 
             if (GlobalsAkin.TracingEnabled) {
                 FileOperationsCommon.TraceOperation(DateTime.Now, "ScanEverNote method called.");

@@ -1,6 +1,6 @@
 using System;
 
-namespace DorneRix.Akin.Engine.AutomatedScan.WebBrowsers_Other
+namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
 {
     /// <summary>
     /// One bookmark row from a Firefox places database; PlacesId points at the place row that holds

@@ -1,4 +1,4 @@
-namespace DorneRix.Akin.Engine.AutomatedScan.WebBrowsers_Other
+namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
 {
     /// <summary>
     /// One place row from a Firefox places database, keyed by Id, which bookmark rows reference.

@@ -4,12 +4,12 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Threading;
 
-using DorneRix.Akin.WCFSharedContracts;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.Engine.Data;
-using DorneRix.Akin.Engine.Data.FileSystem;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.Engine.Data.FileSystem;
 
-namespace DorneRix.Akin.Engine.AutomatedScan.WebBrowsers_Other
+namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
 {
     public static class GoogleChromeScanner
     {
@@ -73,7 +73,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan.WebBrowsers_Other
 
 
 
-            List<InfoObjectAkin> webLinksList = new List<InfoObjectAkin>(100);
+            List<InfoObjectRalvotro> webLinksList = new List<InfoObjectRalvotro>(100);
             cancelToken.ThrowIfCancellationRequested();
 
             scanProgress.UpdateMessage = "Scanning Chrome Bookmarks...";

@@ -5,12 +5,12 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Data.SQLite;
 
-using DorneRix.Akin.WCFSharedContracts;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.Engine.Data;
-using DorneRix.Akin.Engine.Data.FileSystem;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.Engine.Data.FileSystem;
 
-namespace DorneRix.Akin.Engine.AutomatedScan.WebBrowsers_Other
+namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
 {
     /// <summary>
     /// Reads bookmarks from the places.sqlite file of one Firefox profile and adds new links under
@@ -257,7 +257,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan.WebBrowsers_Other
         /// </summary>
         private static void CreateItemsFromFireFoxBookmarks(Dictionary<int, FirefoxPlacesTableItem> places, Dictionary<int, FirefoxBookmarksItem> bookmarks, CancellationToken cancelToken, ProgressOfProcess scanProgress, HashSet<string> urlsAlreadyAddedHashset)
         {
-            List<InfoObjectAkin> webLinksList = new List<InfoObjectAkin>(100);
+            List<InfoObjectRalvotro> webLinksList = new List<InfoObjectRalvotro>(100);
             cancelToken.ThrowIfCancellationRequested();
 
             scanProgress.UpdateMessage = "Scanning Firefox Bookmarks...";
@@ -330,7 +330,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan.WebBrowsers_Other
                 scanProgress.AddSteps(webLinksList.Count);
                 scanProgress.UpdateMessage = "Adding " + webLinksList.Count + " Firefox Bookmarks.";
 
-                InfoObjectAkin websiteDirInfo;
+                InfoObjectRalvotro websiteDirInfo;
                 websiteDirInfo = DataManager.Instance.GetRootTopicByName(BuiltInTopics.Websites.ToString(), false);
                 if (websiteDirInfo != null)
                 {
@@ -389,7 +389,7 @@ namespace DorneRix.Akin.Engine.AutomatedScan.WebBrowsers_Other
 
 
 
-            List<InfoObjectAkin> webLinksList = new List<InfoObjectAkin>(100);
+            List<InfoObjectRalvotro> webLinksList = new List<InfoObjectRalvotro>(100);
             cancelToken.ThrowIfCancellationRequested();
 
             scanProgress.UpdateMessage = "Scanning Firefox Bookmarks...";

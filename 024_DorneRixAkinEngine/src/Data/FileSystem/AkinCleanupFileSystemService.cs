@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace DorneRix.Akin.Engine.Data.FileSystem
+namespace DorneRix.Ralvotro.Engine.Data.FileSystem
 {
     public class DirectoryValidationResult
     {

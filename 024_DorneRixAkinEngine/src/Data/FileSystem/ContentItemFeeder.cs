@@ -15,22 +15,22 @@ using System.IO;
 using System.Text;
 using System.Threading;
 
-using DorneRix.Akin.CommonAnalytics;
-using DorneRix.Akin.CommonOperationsAndControls;
-using DorneRix.Akin.WCFSharedContracts;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.ProcessManagement;
-using DorneRix.Akin.CommonWindowsOperations;
-using DorneRix.Akin.SearchMatch;
-using DorneRix.Akin.Engine.SearchIndexes;
+using DorneRix.Ralvotro.CommonAnalytics;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.ProcessManagement;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.SearchMatch;
+using DorneRix.Ralvotro.Engine.SearchIndexes;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using System.Linq;
 using DocumentFormat.OpenXml.Presentation;
 using DocumentFormat.OpenXml;
-using DorneRix.Akin.SearchMatch.FullTextSearch.Indexing;
+using DorneRix.Ralvotro.SearchMatch.FullTextSearch.Indexing;
 
-namespace DorneRix.Akin.Engine.Data.FileSystem
+namespace DorneRix.Ralvotro.Engine.Data.FileSystem
 {
     /// <summary>
     /// Apart from the Initialized flag, all members are static, so an instance carries no per-scan
@@ -309,7 +309,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
                                                     // scan root, where it is created with a null parent.
                                                     var parentDirPath = StringParsing.ParseParentDirectoryFromFileOrDirPath(foundFile);
 
-                                                    InfoObjectAkin parentDir = null;
+                                                    InfoObjectRalvotro parentDir = null;
                                                     if (parentDirPath != dirToScan)
                                                     {
                                                         parentDir = DataManager.Instance.GetTopicBasedOnDirectoryPath(parentDirPath, false);
@@ -325,7 +325,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
                                                                 var newDir = FileOperations.CreateTopicForDirectory(parentDirPath, grandParent);
                                                                 if (newDir != null)
                                                                 {
-                                                                    parentDir = newDir.InfoObject as InfoObjectAkin;
+                                                                    parentDir = newDir.InfoObject as InfoObjectRalvotro;
                                                                 }
                                                             }
                                                         }

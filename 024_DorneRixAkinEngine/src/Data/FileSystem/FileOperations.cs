@@ -16,9 +16,9 @@ using System.Management;
 using System.Security.AccessControl;
 using System.Text;
 using System.Threading;
-using DorneRix.Akin.CommonTypes;
+using DorneRix.Ralvotro.CommonTypes;
 
-namespace DorneRix.Akin.Engine.Data.FileSystem
+namespace DorneRix.Ralvotro.Engine.Data.FileSystem
 {
 	/// <summary>
 	/// Summary description for FileSystemUtilities.
@@ -274,9 +274,9 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
             // A file path is swapped for its parent directory, so the updates queue holds
             // directories: a change to C:\Docs\a.txt queues C:\Docs. The ignore test still uses
             // the original path, so changes to ignored file types queue nothing.
-            if (CommonWindowsOperations.FileOperationsCommon.GetPathLooksLikeFileLongPath(path) == true)
+            if (CommonTypes.FileOperationsCommon.GetPathLooksLikeFileLongPath(path) == true)
             {
-                path = CommonWindowsOperations.FileOperationsCommon.GetParentDirFromPathLongPath(path);
+                path = CommonTypes.FileOperationsCommon.GetParentDirFromPathLongPath(path);
             }
 
             // Changes inside the engine's own data and config directories are dropped, so the
@@ -356,7 +356,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
             //I had to exclude specific exception so that the error would not pound the tracing file with thousands of the same message.
             if (exception.Message.Contains("Too many changes") == false)
             {
-                CommonWindowsOperations.FileOperationsCommon.TraceException(exception, "Trapped in FileOperations error on FileDirWatchers Member Index:" + watcherIndex + " Path:" + watcherDir, null, true, CommonTypes.Globals.ProductVersion);
+                CommonTypes.FileOperationsCommon.TraceException(exception, "Trapped in FileOperations error on FileDirWatchers Member Index:" + watcherIndex + " Path:" + watcherDir, null, true, CommonTypes.Globals.ProductVersion);
             }
         }
 
@@ -653,7 +653,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
                                 // Only paths that neither exist as files nor look like file paths
                                 // are rescanned. Because the updates queue stores directories,
                                 // this is the usual case; an existing file path is passed over.
-                                if (System.IO.File.Exists(updateFilePath) == false && CommonWindowsOperations.FileOperationsCommon.GetPathLooksLikeFileLongPath(updateFilePath) == false)
+                                if (System.IO.File.Exists(updateFilePath) == false && CommonTypes.FileOperationsCommon.GetPathLooksLikeFileLongPath(updateFilePath) == false)
                                 {
                                     isActualFilePath = false;
                                 }
@@ -720,7 +720,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
             }
             catch (Exception ex)
             {
-                CommonWindowsOperations.FileOperationsCommon.TraceException(ex, "Trapped in FileOperations.FileOpQueuesTimer_Elapsed", "Error processing file/dir changes", true, CommonTypes.Globals.ProductVersion);
+                CommonTypes.FileOperationsCommon.TraceException(ex, "Trapped in FileOperations.FileOpQueuesTimer_Elapsed", "Error processing file/dir changes", true, CommonTypes.Globals.ProductVersion);
             }
             finally
             {
@@ -802,8 +802,8 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
             // is not tracked.
             string origName = CommonAnalytics.StringParsing.ParseLastElementNameFromFileOrContextPath(fileItem.NewPath);
             string originalName = CommonAnalytics.StringParsing.ParseLastElementNameFromFileOrContextPath(fileItem.OriginalPath);
-            DirectoryInfo parentDirInfo = CommonWindowsOperations.FileOperationsCommon.GetPathExistsInfo(fileItem.NewPath, false) as DirectoryInfo;
-            FileInfo fileInfo = CommonWindowsOperations.FileOperationsCommon.GetPathExistsInfo(fileItem.NewPath) as FileInfo;
+            DirectoryInfo parentDirInfo = CommonTypes.FileOperationsCommon.GetPathExistsInfo(fileItem.NewPath, false) as DirectoryInfo;
+            FileInfo fileInfo = CommonTypes.FileOperationsCommon.GetPathExistsInfo(fileItem.NewPath) as FileInfo;
             DirectoryInfo parentDirOfFileDir = null;
 
             if (FileOperations.IsIgnoreFileType(origName) == true || FileOperations.IsIgnoreFileType(originalName) == true)
@@ -940,8 +940,8 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
         {
             string origName = CommonAnalytics.StringParsing.ParseLastElementNameFromFileOrContextPath(filePath);
 
-            DirectoryInfo parentDirInfo = CommonWindowsOperations.FileOperationsCommon.GetPathExistsInfo(filePath, false) as DirectoryInfo;
-            FileInfo fileInfo = CommonWindowsOperations.FileOperationsCommon.GetPathExistsInfo(filePath) as FileInfo;
+            DirectoryInfo parentDirInfo = CommonTypes.FileOperationsCommon.GetPathExistsInfo(filePath, false) as DirectoryInfo;
+            FileInfo fileInfo = CommonTypes.FileOperationsCommon.GetPathExistsInfo(filePath) as FileInfo;
 
             // The name test runs only when a name could be parsed. An empty name falls through to
             // the lookups.
@@ -958,8 +958,8 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
                 //see if the path was actually deleted and then process accordingly.
                 System.Threading.Thread.Sleep(TimeSpan.FromSeconds(1));
 
-                parentDirInfo = CommonWindowsOperations.FileOperationsCommon.GetPathExistsInfo(filePath, false) as DirectoryInfo;
-                fileInfo = CommonWindowsOperations.FileOperationsCommon.GetPathExistsInfo(filePath) as FileInfo;
+                parentDirInfo = CommonTypes.FileOperationsCommon.GetPathExistsInfo(filePath, false) as DirectoryInfo;
+                fileInfo = CommonTypes.FileOperationsCommon.GetPathExistsInfo(filePath) as FileInfo;
             }
 
             bool isFileDelete = false;
@@ -1031,8 +1031,8 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
 
                 string origName = CommonAnalytics.StringParsing.ParseLastElementNameFromFileOrContextPath(filePath);
 
-                DirectoryInfo parentDirInfo = CommonWindowsOperations.FileOperationsCommon.GetPathExistsInfo(filePath, false) as DirectoryInfo;
-                FileInfo fileInfo = CommonWindowsOperations.FileOperationsCommon.GetPathExistsInfo(filePath) as FileInfo;
+                DirectoryInfo parentDirInfo = CommonTypes.FileOperationsCommon.GetPathExistsInfo(filePath, false) as DirectoryInfo;
+                FileInfo fileInfo = CommonTypes.FileOperationsCommon.GetPathExistsInfo(filePath) as FileInfo;
                 DirectoryInfo parentDirForAddition = null;
 
                 if (FileOperations.IsIgnoreFileType(origName) == true)
@@ -1044,8 +1044,8 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
                 {
                     //For some apps root topic dir contents are deleted and recreated fairly fast, so we have to wait so that the file path exists.
                     System.Threading.Thread.Sleep(TimeSpan.FromSeconds(1));
-                    parentDirInfo = CommonWindowsOperations.FileOperationsCommon.GetPathExistsInfo(filePath, false) as DirectoryInfo;
-                    fileInfo = CommonWindowsOperations.FileOperationsCommon.GetPathExistsInfo(filePath) as FileInfo;
+                    parentDirInfo = CommonTypes.FileOperationsCommon.GetPathExistsInfo(filePath, false) as DirectoryInfo;
+                    fileInfo = CommonTypes.FileOperationsCommon.GetPathExistsInfo(filePath) as FileInfo;
                 }
 
                 // For a file, the topic to join is the containing folder. For a directory, it is
@@ -1087,7 +1087,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
                     return;
                 }
 
-                WCFSharedContracts.InfoObjectAkin parentInfoObj = null;
+                WCFSharedContracts.InfoObjectRalvotro parentInfoObj = null;
 
                 if (parentDirForAddition != null)
                 {
@@ -1153,7 +1153,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
             }
             catch (Exception ex)
             {  
-                CommonWindowsOperations.FileOperationsCommon.TraceException(ex, "Trapped in FileOperations.ProcessQueuedCreateFilePath", "Error trying to create a queued create file path", false, CommonTypes.Globals.ProductVersion);
+                CommonTypes.FileOperationsCommon.TraceException(ex, "Trapped in FileOperations.ProcessQueuedCreateFilePath", "Error trying to create a queued create file path", false, CommonTypes.Globals.ProductVersion);
             }
         }
 
@@ -1221,7 +1221,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
         /// path. IgnoreFileChanges is raised around the move so the watcher's rename and delete
         /// events for it are not queued.
         /// </summary>
-        public static WCFSharedContracts.ItemNameChangeResult ChangeFileName(WCFSharedContracts.InfoObjectAkin itemToUpdate)
+        public static WCFSharedContracts.ItemNameChangeResult ChangeFileName(WCFSharedContracts.InfoObjectRalvotro itemToUpdate)
         {
             WCFSharedContracts.ItemNameChangeResult ret = new WCFSharedContracts.ItemNameChangeResult();
             StringBuilder stringBuilder = new StringBuilder(itemToUpdate.FilePath.Length);
@@ -1273,10 +1273,10 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
                 while (resetName == true)
                 {
 
-                    WCFSharedContracts.InfoObjectAkin otherFileWithSameName = CheckExistingAkinFileObject(newPath, itemToUpdate.InfoObjectId);
+                    WCFSharedContracts.InfoObjectRalvotro otherFileWithSameName = CheckExistingAkinFileObject(newPath, itemToUpdate.InfoObjectId);
                     if (otherFileWithSameName != null)
                     {
-                        if (CommonWindowsOperations.FileOperationsCommon.GetFileDirPathExists(otherFileWithSameName.FilePath) == true || itemToUpdate.IsScannedFile == false)
+                        if (CommonTypes.FileOperationsCommon.GetFileDirPathExists(otherFileWithSameName.FilePath) == true || itemToUpdate.IsScannedFile == false)
                         {
                             proposedNewFileName = proposedNewFileName.Replace("." + currFileExtensionWithPeriod, string.Empty);
 
@@ -1360,7 +1360,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
             return ret;
         }
 
-        public static WCFSharedContracts.InfoObjectAkin CheckExistingAkinFileObject(string filePath, long infoObjectId)
+        public static WCFSharedContracts.InfoObjectRalvotro CheckExistingAkinFileObject(string filePath, long infoObjectId)
         {
             DataReference otherFileWithSameName = null;
             // An entry that belongs to the same InfoObjectId is the item itself and not a clash,
@@ -1400,7 +1400,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
 
             if (WCFSharedContracts.GlobalsAkin.TracingEnabled == true)
             {
-                CommonWindowsOperations.FileOperationsCommon.TraceOperation(DateTime.Now, "Starting File Directory Scan", false);
+                CommonTypes.FileOperationsCommon.TraceOperation(DateTime.Now, "Starting File Directory Scan", false);
             }
 
             // Each directory counts one step, completed after its scan. A directory whose scan
@@ -1412,7 +1412,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
                 {
                     if (WCFSharedContracts.GlobalsAkin.TracingEnabled == true)
                     {
-                        CommonWindowsOperations.FileOperationsCommon.TraceOperation(DateTime.Now, "Scanning Directory: " + dir, false);
+                        CommonTypes.FileOperationsCommon.TraceOperation(DateTime.Now, "Scanning Directory: " + dir, false);
                     }
 
                     if (ScanProcessSynchronizer.ProcessSyncType == CommonTypes.ProcessSyncType.Pausing)
@@ -1435,7 +1435,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
                     // overload, which reuses or creates a topic for the directory itself.
                     if (createNewTopicForRootOfScannedFileDirs == true && isRootDir == false)
                     {
-                        WCFSharedContracts.InfoObjectAkin dirInfoObj = null;
+                        WCFSharedContracts.InfoObjectRalvotro dirInfoObj = null;
                         var parentPath = CommonAnalytics.StringTransformation.RemoveLastNameFromContextOrFilePath(dir);
                         dirInfoObj = DataManager.Instance.GetTopicBasedOnDirectoryPath(parentPath, false);
 
@@ -1473,7 +1473,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
 
                     if (WCFSharedContracts.GlobalsAkin.TracingEnabled == true)
                     {
-                        CommonWindowsOperations.FileOperationsCommon.TraceOperation(DateTime.Now, "Finished Scanning Directory: " + dir, false);
+                        CommonTypes.FileOperationsCommon.TraceOperation(DateTime.Now, "Finished Scanning Directory: " + dir, false);
                     }
                 }
 
@@ -1490,7 +1490,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
 
             if (WCFSharedContracts.GlobalsAkin.TracingEnabled == true)
             {
-                CommonWindowsOperations.FileOperationsCommon.TraceOperation(DateTime.Now, "File Directory Scan Completed", false);
+                CommonTypes.FileOperationsCommon.TraceOperation(DateTime.Now, "File Directory Scan Completed", false);
             }
 
             FileOperations.FilesAlreadyAddedHashSet = null;
@@ -1507,7 +1507,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
         /// <param name="cancelToken"></param>
         /// <param name="progress"></param>
         /// <returns></returns>
-        public static bool GetTopicsAndItemsForDirectory(string dirToScan, bool isAkinRootDir, WCFSharedContracts.InfoObjectAkin dirInfoObject, bool getSubDirectories, CancellationToken cancelToken, CommonTypes.ProgressOfProcess progress, HashSet<AkinString> setFilesAlreadyAddedHashSet)
+        public static bool GetTopicsAndItemsForDirectory(string dirToScan, bool isAkinRootDir, WCFSharedContracts.InfoObjectRalvotro dirInfoObject, bool getSubDirectories, CancellationToken cancelToken, CommonTypes.ProgressOfProcess progress, HashSet<AkinString> setFilesAlreadyAddedHashSet)
         {
             // Returns true at once, scanning nothing, when StatCode_K inverts to NOG followed by
             // ClassId. The caller then counts the directory as scanned.
@@ -1530,12 +1530,12 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
             // scan proceeds either way and uses dirInfoObject whenever it is given.
             if (isAkinRootDir == true && dirInfoObject != null)
             {
-                CommonWindowsOperations.FileOperationsCommon.TraceException(new Exception("If isAkinRootDir = true, dirInfoObject must be null!"), "FileOperations.GetTopicsAndItemsForDirectory", null, false, CommonTypes.Globals.ProductVersion);
+                CommonTypes.FileOperationsCommon.TraceException(new Exception("If isAkinRootDir = true, dirInfoObject must be null!"), "FileOperations.GetTopicsAndItemsForDirectory", null, false, CommonTypes.Globals.ProductVersion);
             }
 
             if (isAkinRootDir == false && dirInfoObject == null)
             {
-                CommonWindowsOperations.FileOperationsCommon.TraceException(new Exception("If isAkinRootDir = false, dirInfoObject cannot be null!"), "FileOperations.GetTopicsAndItemsForDirectory", null, false, CommonTypes.Globals.ProductVersion);
+                CommonTypes.FileOperationsCommon.TraceException(new Exception("If isAkinRootDir = false, dirInfoObject cannot be null!"), "FileOperations.GetTopicsAndItemsForDirectory", null, false, CommonTypes.Globals.ProductVersion);
             }
 
             FileOrDirectory fileOrDir = null;
@@ -1551,7 +1551,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
             {
                 // Without a given object, the directory's existing topic is reused, or a new root
                 // topic is created for it.
-                WCFSharedContracts.InfoObjectAkin initDirObj = DataManager.Instance.GetTopicBasedOnDirectoryPath(dirToScan, false);
+                WCFSharedContracts.InfoObjectRalvotro initDirObj = DataManager.Instance.GetTopicBasedOnDirectoryPath(dirToScan, false);
                 if (initDirObj == null)
                 {
                     FileOrDirectory dirTopic = CreateTopicForDirectory(dirToScan, null);
@@ -1626,7 +1626,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
                                     cancelToken.ThrowIfCancellationRequested();
                                     // repairOrphanedFiles is false, so files already in
                                     // FilesAlreadyAddedHashSet are skipped.
-                                    CreateItemForFile(filePath, thisDirToScan.InfoObject as WCFSharedContracts.InfoObjectAkin, false);
+                                    CreateItemForFile(filePath, thisDirToScan.InfoObject as WCFSharedContracts.InfoObjectRalvotro, false);
                                 }
 
                                 progress.AddStepsComplete(1);
@@ -1674,7 +1674,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
                                 // but each still counts as one step.
                                 if (IsIgnoreDirectory(dir, dirName) == false)
                                 {
-                                    fileOrDir = CreateTopicForDirectory(dir, thisDirToScan.InfoObject as WCFSharedContracts.InfoObjectAkin);
+                                    fileOrDir = CreateTopicForDirectory(dir, thisDirToScan.InfoObject as WCFSharedContracts.InfoObjectRalvotro);
 
                                     if (getSubDirectories == true && fileOrDir != null)
                                     {
@@ -1723,7 +1723,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
                     }
                     catch (Exception ex)
                     {
-                        CommonWindowsOperations.FileOperationsCommon.TraceException(ex, "Trapped in FileOperations.GetTopicsAndItemsForDirectory", "Error scanning files", true, CommonTypes.Globals.ProductVersion);
+                        CommonTypes.FileOperationsCommon.TraceException(ex, "Trapped in FileOperations.GetTopicsAndItemsForDirectory", "Error scanning files", true, CommonTypes.Globals.ProductVersion);
                     }
                 }
 
@@ -1806,7 +1806,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
         /// cancellation returns false instead of throwing, the topic for dirToScan is always
         /// created rather than looked up, and ScanManager's item total is not incremented.
         /// </summary>
-        public static bool GetTopicsAndItemsForDirectory(string dirToScan, WCFSharedContracts.InfoObjectAkin parentDirInfoObject, bool getSubDirectories, CancellationToken cancelToken, CommonTypes.ProgressOfProcess progress, HashSet<AkinString> setFilesAlreadyAddedHashSet, bool repairOrphanedFiles)
+        public static bool GetTopicsAndItemsForDirectory(string dirToScan, WCFSharedContracts.InfoObjectRalvotro parentDirInfoObject, bool getSubDirectories, CancellationToken cancelToken, CommonTypes.ProgressOfProcess progress, HashSet<AkinString> setFilesAlreadyAddedHashSet, bool repairOrphanedFiles)
         {
             int totalScanned = 0;
             // Same early exit as the root overload, returning true without scanning.
@@ -1828,14 +1828,14 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
 
             if (WCFSharedContracts.GlobalsAkin.TracingEnabled == true)
             {
-                CommonWindowsOperations.FileOperationsCommon.TraceOperation(DateTime.Now, "Checking Directory Exists: " + dirToScan, false);
+                CommonTypes.FileOperationsCommon.TraceOperation(DateTime.Now, "Checking Directory Exists: " + dirToScan, false);
             }
 
             if (Directory.Exists(dirToScan))
             {
                 if (WCFSharedContracts.GlobalsAkin.TracingEnabled == true)
                 {
-                    CommonWindowsOperations.FileOperationsCommon.TraceOperation(DateTime.Now, "Confirmed Directory Exists: " + dirToScan, false);
+                    CommonTypes.FileOperationsCommon.TraceOperation(DateTime.Now, "Confirmed Directory Exists: " + dirToScan, false);
                 }
 
                 FileOrDirectory initialDirToScan = CreateTopicForDirectory(dirToScan, parentDirInfoObject);
@@ -1858,7 +1858,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
 
                 if (WCFSharedContracts.GlobalsAkin.TracingEnabled == true)
                 {
-                    CommonWindowsOperations.FileOperationsCommon.TraceOperation(DateTime.Now, "Reading Sub-Directories and Files of: " + dirToScan, false);
+                    CommonTypes.FileOperationsCommon.TraceOperation(DateTime.Now, "Reading Sub-Directories and Files of: " + dirToScan, false);
                 }
 
                 while (WCFSharedContracts.GlobalsAkin.TerminateAllProcessing == false && dirsToScan.Count > 0 && cancelToken.IsCancellationRequested == false)
@@ -1872,7 +1872,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
 
                     if (WCFSharedContracts.GlobalsAkin.TracingEnabled == true)
                     {
-                        CommonWindowsOperations.FileOperationsCommon.TraceOperation(DateTime.Now, "Scanning Sub-Directory: " + thisDirToScan, false);
+                        CommonTypes.FileOperationsCommon.TraceOperation(DateTime.Now, "Scanning Sub-Directory: " + thisDirToScan, false);
                     }
 
                     try
@@ -1896,19 +1896,19 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
 
                                 if (WCFSharedContracts.GlobalsAkin.TracingEnabled == true)
                                 {
-                                    CommonWindowsOperations.FileOperationsCommon.TraceOperation(DateTime.Now, "Scanning File: " + filePath, false);
+                                    CommonTypes.FileOperationsCommon.TraceOperation(DateTime.Now, "Scanning File: " + filePath, false);
                                 }
 
                                 // Called with true here, so FilesAlreadyAddedHashSet does not
                                 // filter files in this overload.
-                                CreateItemForFile(filePath, thisDirToScan.InfoObject as WCFSharedContracts.InfoObjectAkin, true);
+                                CreateItemForFile(filePath, thisDirToScan.InfoObject as WCFSharedContracts.InfoObjectRalvotro, true);
 
                                 progress.AddStepsComplete(1);
                                 totalScanned++;
 
                                 if (WCFSharedContracts.GlobalsAkin.TracingEnabled == true)
                                 {
-                                    CommonWindowsOperations.FileOperationsCommon.TraceOperation(DateTime.Now, "Finished Scanning File: " + filePath, false);
+                                    CommonTypes.FileOperationsCommon.TraceOperation(DateTime.Now, "Finished Scanning File: " + filePath, false);
                                 }
 
                                 if (progress.StepsCompleted >= 20000)
@@ -1941,7 +1941,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
 
                                 if (IsIgnoreDirectory(dir, dirName) == false)
                                 {
-                                    dirInitial = CreateTopicForDirectory(dir, thisDirToScan.InfoObject as WCFSharedContracts.InfoObjectAkin);
+                                    dirInitial = CreateTopicForDirectory(dir, thisDirToScan.InfoObject as WCFSharedContracts.InfoObjectRalvotro);
 
                                     if (getSubDirectories == true && dirInitial != null)
                                     {
@@ -1983,7 +1983,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
                     }
                     catch (Exception ex)
                     {
-                        CommonWindowsOperations.FileOperationsCommon.TraceException(ex, "Trapped in FileOperations.GetTopicsAndItemsForDirectory", "Error scanning files", true, CommonTypes.Globals.ProductVersion);
+                        CommonTypes.FileOperationsCommon.TraceException(ex, "Trapped in FileOperations.GetTopicsAndItemsForDirectory", "Error scanning files", true, CommonTypes.Globals.ProductVersion);
                     }
                     // Trace output is flushed after every directory, so it keeps pace with the
                     // walk.
@@ -2044,7 +2044,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
             {
                 // Any error other than access denial on the top-level listing is traced and counts
                 // as zero. Access denial leaves the list empty, which also gives zero.
-                CommonWindowsOperations.FileOperationsCommon.TraceException(ex, System.Reflection.MethodBase.GetCurrentMethod().Name, "Directory Path: " + initialDirPath, true, CommonTypes.Globals.ProductVersion);
+                CommonTypes.FileOperationsCommon.TraceException(ex, System.Reflection.MethodBase.GetCurrentMethod().Name, "Directory Path: " + initialDirPath, true, CommonTypes.Globals.ProductVersion);
                 return 0;
             }    
 
@@ -2077,7 +2077,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
                     }
                     catch (Exception ex)
                     {
-                        CommonWindowsOperations.FileOperationsCommon.TraceException(ex, System.Reflection.MethodBase.GetCurrentMethod().Name, "Directory Path: " + dirPath, true, CommonTypes.Globals.ProductVersion);
+                        CommonTypes.FileOperationsCommon.TraceException(ex, System.Reflection.MethodBase.GetCurrentMethod().Name, "Directory Path: " + dirPath, true, CommonTypes.Globals.ProductVersion);
                     }
 
                     if (files != null)
@@ -2574,7 +2574,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
         /// ErrorEncountered with no topic, and access denial can yield null or an entry without a
         /// topic.
         /// </summary>
-        public static FileOrDirectory CreateTopicForDirectory(string dirFullPath, WCFSharedContracts.InfoObjectAkin parentInfoObject)
+        public static FileOrDirectory CreateTopicForDirectory(string dirFullPath, WCFSharedContracts.InfoObjectRalvotro parentInfoObject)
         {
             FileOrDirectory topicDir = null;
 
@@ -2600,7 +2600,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
                 // creation costs a full traversal of everything below it.
                 topicDir = new FileOrDirectory(name, dirFullPath, GetDirSizeInfo(dirFullPath), true, GetDirModifiedDate(dirFullPath), GetDirCreatedDate(dirFullPath));
 
-                WCFSharedContracts.InfoObjectAkin topic = new WCFSharedContracts.InfoObjectAkin(0, name, null, null, contextPath, WCFSharedContracts.InfoObjectTypes.Topic);
+                WCFSharedContracts.InfoObjectRalvotro topic = new WCFSharedContracts.InfoObjectRalvotro(0, name, null, null, contextPath, WCFSharedContracts.InfoObjectTypes.Topic);
                 topic.IsScannedDir = true;
                 topic.IsFromScan = true;
                 topic.TopicDirectoryPaths.Add(dirFullPath);
@@ -2735,7 +2735,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
         /// get their ID3v1 fields as keywords, other files get their shell keywords, and URL files
         /// also get their web address.
         /// </summary>
-        public static WCFSharedContracts.AddInfoObjectResult CreateItemForFile(string filePath, WCFSharedContracts.InfoObjectAkin parentInfoObject, bool repairOrphanedFiles)
+        public static WCFSharedContracts.AddInfoObjectResult CreateItemForFile(string filePath, WCFSharedContracts.InfoObjectRalvotro parentInfoObject, bool repairOrphanedFiles)
         {
             WCFSharedContracts.AddInfoObjectResult createItemResult = null;
 
@@ -2766,7 +2766,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
                     }
 
                     FileInfo fileInfo = null;
-                    fileInfo = CommonWindowsOperations.FileOperationsCommon.GetPathExistsInfo(filePath) as FileInfo;
+                    fileInfo = CommonTypes.FileOperationsCommon.GetPathExistsInfo(filePath) as FileInfo;
 
                     if (fileInfo == null || fileInfo.Exists == false)
                     {
@@ -2782,7 +2782,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
                     statItem.FileExtension = CommonAnalytics.StringParsing.ParseFileExtensionFromItemName(name, false, false);
                     if (statItem.FileExtension == "URL")
                     {
-                        statItem.WebUrl = CommonWindowsOperations.FileOperationsCommon.TryGetUrlFromUrlFileContents(statItem.FilePath);
+                        statItem.WebUrl = CommonTypes.FileOperationsCommon.TryGetUrlFromUrlFileContents(statItem.FilePath);
                     }
                     if (fileInfo != null)
                     {
@@ -2847,7 +2847,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
             }
             catch (Exception ex)
             {
-                CommonWindowsOperations.FileOperationsCommon.TraceException(ex, "Trapped in FileOperations.CreateItemForFile", "Error creating item from file", false, CommonTypes.Globals.ProductVersion);
+                CommonTypes.FileOperationsCommon.TraceException(ex, "Trapped in FileOperations.CreateItemForFile", "Error creating item from file", false, CommonTypes.Globals.ProductVersion);
             }
 
             return createItemResult;
@@ -3159,7 +3159,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
                 }
                 else
                 {
-                    CommonWindowsOperations.FileOperationsCommon.TraceException(new Exception("Key value pair file has incorrect structure! Exit the application, repair the file, and start again. [Hint - There should not be any blank lines in the file.]" + filePath), "FileOperations.GetKeyValuePairsFromFile", null, false, CommonTypes.Globals.ProductVersion);
+                    CommonTypes.FileOperationsCommon.TraceException(new Exception("Key value pair file has incorrect structure! Exit the application, repair the file, and start again. [Hint - There should not be any blank lines in the file.]" + filePath), "FileOperations.GetKeyValuePairsFromFile", null, false, CommonTypes.Globals.ProductVersion);
                 }
             }
 
@@ -3489,7 +3489,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
         /// </summary>
         public static long GetFileSizeInfo(string path)
         {
-            FileInfo fileInf = CommonWindowsOperations.FileOperationsCommon.GetPathExistsInfo(path) as FileInfo;
+            FileInfo fileInf = CommonTypes.FileOperationsCommon.GetPathExistsInfo(path) as FileInfo;
 
             if (fileInf == null || fileInf.Exists == false)
             {
@@ -3506,7 +3506,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
         /// </summary>
         public static DateTime GetFileModifiedDate(string path)
         {
-            FileInfo fileInf = CommonWindowsOperations.FileOperationsCommon.GetPathExistsInfo(path) as FileInfo;
+            FileInfo fileInf = CommonTypes.FileOperationsCommon.GetPathExistsInfo(path) as FileInfo;
 
             if (fileInf == null || fileInf.Exists == false)
             {
@@ -3518,7 +3518,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
 
         public static DateTime GetFileCreatedDate(string path)
         {
-            FileInfo fileInf = CommonWindowsOperations.FileOperationsCommon.GetPathExistsInfo(path) as FileInfo;
+            FileInfo fileInf = CommonTypes.FileOperationsCommon.GetPathExistsInfo(path) as FileInfo;
 
             if (fileInf == null || fileInf.Exists == false)
             {
@@ -3530,7 +3530,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
 
         public static DateTime GetDirModifiedDate(string path)
         {
-            DirectoryInfo dirInf = CommonWindowsOperations.FileOperationsCommon.GetPathExistsInfo(path, false) as DirectoryInfo;
+            DirectoryInfo dirInf = CommonTypes.FileOperationsCommon.GetPathExistsInfo(path, false) as DirectoryInfo;
 
             if (dirInf == null || dirInf.Exists == false)
             {
@@ -3542,7 +3542,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
 
         public static DateTime GetDirCreatedDate(string path)
         {
-            DirectoryInfo dirInf = CommonWindowsOperations.FileOperationsCommon.GetPathExistsInfo(path,false) as DirectoryInfo;
+            DirectoryInfo dirInf = CommonTypes.FileOperationsCommon.GetPathExistsInfo(path,false) as DirectoryInfo;
 
             if (dirInf == null || dirInf.Exists == false)
             {
@@ -3558,7 +3558,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
         /// </summary>
         public static long GetDirSizeInfo(string path)
         {
-            var exists = CommonWindowsOperations.FileOperationsCommon.GetFileDirPathExists(path,false);
+            var exists = CommonTypes.FileOperationsCommon.GetFileDirPathExists(path,false);
             if(exists == false)
             {
                 return -1;
@@ -3575,17 +3575,17 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
         {
             long dirSize = 0;
 
-            var fileInfos = CommonWindowsOperations.FileOperationsCommon.GetDirFilesLongPath(dirPath);
+            var fileInfos = CommonTypes.FileOperationsCommon.GetDirFilesLongPath(dirPath);
             if(fileInfos != null)
             {
                 foreach(var kvPair in fileInfos)
                 {
-                    long fileSize = CommonWindowsOperations.FileOperationsCommon.GetFileSizeLongPath(kvPair.Key);
+                    long fileSize = CommonTypes.FileOperationsCommon.GetFileSizeLongPath(kvPair.Key);
                     dirSize += fileSize;
                 }
             }
 
-            var directories = CommonWindowsOperations.FileOperationsCommon.GetSubDirsLongPath(dirPath);
+            var directories = CommonTypes.FileOperationsCommon.GetSubDirsLongPath(dirPath);
             if(directories != null)
             {
                 foreach(var kvPair in directories)

@@ -7,10 +7,10 @@
  */
 using System;
 using System.Collections.Generic;
-using DorneRix.Akin.CommonTypes;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.WCFSharedContracts;
 
-namespace DorneRix.Akin.Engine.Data.FileSystem
+namespace DorneRix.Ralvotro.Engine.Data.FileSystem
 {
     /// <summary>
     /// Represents a file system object either file or folder
@@ -22,7 +22,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
         /// Stays null until a caller assigns it, because neither constructor sets it; infoObjectId
         /// likewise stays 0.
         /// </summary>
-        private InfoObjectAkin infoObject = null;
+        private InfoObjectRalvotro infoObject = null;
         private long size;
         private bool isDir;
         /// <summary>
@@ -71,7 +71,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
             }
         }
 
-        public InfoObjectAkin InfoObject
+        public InfoObjectRalvotro InfoObject
         {
             get
             {
@@ -153,7 +153,7 @@ namespace DorneRix.Akin.Engine.Data.FileSystem
             // Parameter: 'string' that represent Full Path
             // Parameter: 'isFile' - if true it is a file, otherwise a directory
             // Get the name first
-            FileInfoAkin fi = FileOperationsCommon.GetFileInfoLongPath(itemPath);
+            FileInfoRalvotro fi = FileOperationsCommon.GetFileInfoLongPath(itemPath);
             if (fi != null)
             {
                 fileDirName = fi.FileName;

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 
 
 
-namespace DorneRix.Akin.Engine.Data.FileSystem
+namespace DorneRix.Ralvotro.Engine.Data.FileSystem
 {
     /// <summary>
     /// It tracks the list of files with changes in the queue -- changes come in by the 

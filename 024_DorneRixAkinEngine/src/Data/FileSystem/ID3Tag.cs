@@ -2,7 +2,7 @@
  * Fixed-size byte buffers for the fields of an ID3v1 tag: a 3-byte identifier, 30-byte text
  * fields, a 4-byte year and a 1-byte genre.
  */
-namespace DorneRix.Akin.Engine.Data.FileSystem
+namespace DorneRix.Ralvotro.Engine.Data.FileSystem
 {
     public class ID3Tag
     {

@@ -5,10 +5,10 @@
  */
 using System;
 using System.Windows.Forms;
-using DorneRix.Akin.Engine.Data.FileSystem;
+using DorneRix.Ralvotro.Engine.Data.FileSystem;
 using System.Collections;
 
-namespace DorneRix.Akin.Engine.Data.SortingCompare
+namespace DorneRix.Ralvotro.Engine.Data.SortingCompare
 {
     #region Comparers
     public class FileDirSortByName : System.Collections.IComparer

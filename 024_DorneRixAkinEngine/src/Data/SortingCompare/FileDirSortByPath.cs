@@ -6,9 +6,9 @@
 using System;
 using System.Collections;
 using System.Windows.Forms;
-using DorneRix.Akin.Engine.Data.FileSystem;
+using DorneRix.Ralvotro.Engine.Data.FileSystem;
 
-namespace DorneRix.Akin.Engine.Data.SortingCompare
+namespace DorneRix.Ralvotro.Engine.Data.SortingCompare
 {
     #region Comparers
     public class FileDirSortByPath : System.Collections.IComparer

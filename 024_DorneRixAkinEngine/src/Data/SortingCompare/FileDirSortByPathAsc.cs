@@ -4,9 +4,9 @@
  */
 using System;
 using System.Collections.Generic;
-using DorneRix.Akin.Engine.Data.FileSystem;
+using DorneRix.Ralvotro.Engine.Data.FileSystem;
 
-namespace DorneRix.Akin.Engine.Data.SortingCompare
+namespace DorneRix.Ralvotro.Engine.Data.SortingCompare
 {
     public class FileDirSortByPathAsc : System.Collections.Generic.IComparer<FileOrDirectory>
     {

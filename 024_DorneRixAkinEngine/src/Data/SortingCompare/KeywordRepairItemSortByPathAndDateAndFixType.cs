@@ -8,7 +8,7 @@ using System;
 using System.Collections.Generic;
 
 
-namespace DorneRix.Akin.Engine.Data.SortingCompare
+namespace DorneRix.Ralvotro.Engine.Data.SortingCompare
 {
     public class KeywordRepairItemSortByPathAndDateAndFixType : System.Collections.Generic.IComparer<KeywordRepairItem>
     {

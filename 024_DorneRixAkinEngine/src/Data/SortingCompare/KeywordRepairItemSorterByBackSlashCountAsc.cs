@@ -5,7 +5,7 @@
 using System.Collections.Generic;
 
 
-namespace DorneRix.Akin.Engine.Data.SortingCompare
+namespace DorneRix.Ralvotro.Engine.Data.SortingCompare
 {
     public class KeywordRepairItemSorterByBackSlashCountAsc : System.Collections.Generic.IComparer<KeywordRepairItem>
     {

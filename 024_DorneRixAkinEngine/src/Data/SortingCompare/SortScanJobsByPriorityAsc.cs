@@ -5,9 +5,9 @@
  */
 using System.Collections.Generic;
 
-using DorneRix.Akin.Engine.AutomatedScan;
+using DorneRix.Ralvotro.Engine.AutomatedScan;
 
-namespace DorneRix.Akin.Engine.Data.SortingCompare
+namespace DorneRix.Ralvotro.Engine.Data.SortingCompare
 {
     /// <summary>
     /// Sorts scan jobs by priority

@@ -5,10 +5,11 @@
  * priority sorter. Only the first directory's length is used; the rest of each list is ignored.
  */
 using System.Collections.Generic;
+using System.Linq;
 
-using DorneRix.Akin.Engine.AutomatedScan;
+using DorneRix.Ralvotro.Engine.AutomatedScan;
 
-namespace DorneRix.Akin.Engine.Data.SortingCompare
+namespace DorneRix.Ralvotro.Engine.Data.SortingCompare
 {
     /// <summary>
     /// Sorts jobs by shortest paths first then by priority
@@ -38,9 +39,9 @@ namespace DorneRix.Akin.Engine.Data.SortingCompare
             if (x.ScanSettings.FileScanDirectories != null && x.ScanSettings.FileScanDirectories.Count > 0 &&
                y.ScanSettings.FileScanDirectories != null && y.ScanSettings.FileScanDirectories.Count > 0)
             {
-                if (x.ScanSettings.FileScanDirectories[0].Length < y.ScanSettings.FileScanDirectories[0].Length)
+                if (x.ScanSettings.FileScanDirectories.First().Length < y.ScanSettings.FileScanDirectories.First().Length)
                     return -1;
-                else if (x.ScanSettings.FileScanDirectories[0].Length > y.ScanSettings.FileScanDirectories[0].Length)
+                else if (x.ScanSettings.FileScanDirectories.First().Length > y.ScanSettings.FileScanDirectories.First().Length)
                     return 1;
             }
             if (x.Priority < y.Priority)

@@ -1,10 +1,10 @@
-using DorneRix.Akin.WCFOutlookService;
-using DorneRix.Akin.WCFSharedContracts;
+using DorneRix.Ralvotro.WCFOutlookService;
+using DorneRix.Ralvotro.WCFSharedContracts;
 using System;
 using System.ServiceModel;
 using System.Threading;
 
-namespace DorneRix.Akin.Engine.SatelliteClients.OfficeClients
+namespace DorneRix.Ralvotro.Engine.SatelliteClients.OfficeClients
 {
     /// <summary>
     /// Static gateway to the Outlook add-in's query service over one shared pipe channel. Every
@@ -48,7 +48,7 @@ namespace DorneRix.Akin.Engine.SatelliteClients.OfficeClients
                 try
                 {
                     //Pass an object with some properties populated (esp object type) so that service will not drop into debug routine 
-                    InfoObjectAkin fakeListeningTest = new InfoObjectAkin(0, "", "" ,"", "", InfoObjectTypes.Email);
+                    InfoObjectRalvotro fakeListeningTest = new InfoObjectRalvotro(0, "", "" ,"", "", InfoObjectTypes.Email);
                     // A topic selection serves as the liveness probe. A CommunicationException
                     // here means nothing is listening on the pipe.
                     outlookPipeQueryServiceProxy.SetSelectedAkinTopic(fakeListeningTest);
@@ -351,7 +351,7 @@ namespace DorneRix.Akin.Engine.SatelliteClients.OfficeClients
         /// Two retries, 3 seconds apart, and a final failure is dropped. Called from background
         /// threads, so the waits never block the UI.
         /// </summary>
-        public static void NotifyOutlookOfAkinTopicSelection(InfoObjectAkin topic, int attemptCount)
+        public static void NotifyOutlookOfAkinTopicSelection(InfoObjectRalvotro topic, int attemptCount)
         {
             int maxAttempts = 2;
             try
@@ -372,7 +372,7 @@ namespace DorneRix.Akin.Engine.SatelliteClients.OfficeClients
             }
         }
 
-        public static void NotifyOutlookOfAkinItemSelection(InfoObjectAkin item, int attemptCount)
+        public static void NotifyOutlookOfAkinItemSelection(InfoObjectRalvotro item, int attemptCount)
         {
             int maxAttempts = 2;
             try
@@ -393,7 +393,7 @@ namespace DorneRix.Akin.Engine.SatelliteClients.OfficeClients
             }
         }
 
-        public static void NotifyOutlookOfItemContextChange(InfoObjectAkin item, int attemptCount)
+        public static void NotifyOutlookOfItemContextChange(InfoObjectRalvotro item, int attemptCount)
         {
             int maxAttempts = 2;
             try
@@ -572,10 +572,10 @@ namespace DorneRix.Akin.Engine.SatelliteClients.OfficeClients
             ClientServiceResponse response = null;
             try
             {
-                var processFound = Akin.ProcessManagement.ProcessStarter.IsProcessRunning("OUTLOOK");
+                var processFound = Ralvotro.ProcessManagement.ProcessStarter.IsProcessRunning("OUTLOOK");
                 if (!processFound)
                 {
-                    Akin.ProcessManagement.ProcessStarter.StartProcess("Outlook.exe");
+                    Ralvotro.ProcessManagement.ProcessStarter.StartProcess("Outlook.exe");
                     if (SendUIMessageToUserFromEngineCallback != null)
                     {
                         // Shown only when the UI has registered a callback. Otherwise Outlook

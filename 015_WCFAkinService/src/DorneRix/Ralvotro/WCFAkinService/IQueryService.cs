@@ -4,9 +4,6 @@ using DorneRix.Ralvotro.ProcessManagement;
 using DorneRix.Ralvotro.WCFSharedContracts;
 using DorneRix.Ralvotro.CommonTypes;
 using System.ServiceModel.Description;
-using DorneRix.Ralvotro.CommonLibs;
-using DorneRix.Ralvotro.CommonLogging;
-using System.Windows;
 using DorneRix.Ralvotro.WCFOutlookService;
 
 namespace DorneRix.Ralvotro.WCFAkinService

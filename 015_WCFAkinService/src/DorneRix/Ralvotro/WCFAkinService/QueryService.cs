@@ -457,11 +457,12 @@ namespace DorneRix.Ralvotro.WCFAkinService
                             case ClientServiceType.OutlookAvailableDesktopHelper:
                                 // Create the channel
                                 var namedPipeFactory = new ChannelFactory<DorneRix.Ralvotro.WCFOutlookService.IQueryService>("OutlookQueryServiceNamedPipe");
-                                string serviceEndpoint = "net.pipe://localhost/" + serviceInstance.Value.Address;
-                                var queryService = namedPipeFactory.CreateChannel(new EndpointAddress(serviceEndpoint));
+                                string serviceEndpoint = namedPipeFactory.Endpoint.Address.Uri.GetLeftPart(UriPartial.Authority) + "/" + serviceInstance.Value.Address;
 
                                 try
                                 {
+                                    // Created inside the try: Mono connects here, so an unreachable helper throws here.
+                                    var queryService = namedPipeFactory.CreateChannel(new EndpointAddress(serviceEndpoint));
                                     ((IClientService)queryService).GetServiceStatus();
                                     isAlive = true;
                                 }

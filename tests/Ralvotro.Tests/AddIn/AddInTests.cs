@@ -1,0 +1,164 @@
+// Issue 9: the Outlook add-in (022/008) loaded by the example host (stubs/OutlookHost) into the stand-in Outlook,
+// driven through its ribbon and its query service over netTcp on 127.0.0.1 (endpoints of the test App.config).
+// VSTO allows one add-in object per process (Globals), so one host serves every test.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using System.Threading;
+using System.Windows.Forms;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using Microsoft.Office.Tools.Ribbon;
+using OutlookStandIn;
+using Xunit;
+using Outlook = Microsoft.Office.Interop.Outlook;
+
+namespace Ralvotro.Tests.AddIn
+{
+    public class AddInFixture : IDisposable
+    {
+        public readonly OutlookHost Host = new OutlookHost();
+        public readonly OutlookAddIn.ThisAddIn AddIn;
+
+        public AddInFixture()
+        {
+            Directory.CreateDirectory(GlobalsAkin.AkinDataDirectoryPath);
+            Host.Start(Path.Combine(Path.GetDirectoryName(typeof(AddInFixture).Assembly.Location), "OutlookAddIn.dll"));
+            AddIn = (OutlookAddIn.ThisAddIn)Host.AddIn;
+            for (int i = 0; i < 100 && (AddIn.AkinClient == null || AddIn.GetWCFServiceState() != "Opened"); i++)
+            {
+                Thread.Sleep(200);
+            }
+        }
+
+        public void Dispose()
+        {
+            Host.Quit();
+            AddIn.WCFServiceHostOutlook.Close();
+        }
+    }
+
+    public class AddInTests : IClassFixture<AddInFixture>
+    {
+        private readonly AddInFixture f;
+
+        public AddInTests(AddInFixture fixture)
+        {
+            f = fixture;
+        }
+
+        /// <summary>
+        /// Clicks a ribbon control and closes the dialogs it opens, returning their texts.
+        /// </summary>
+        private List<string> Click(string name)
+        {
+            var texts = new List<string>();
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(x => x.Modal).ToList())
+                {
+                    var field = form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                    texts.Add(field != null ? (string)field.GetValue(form) : form.Text);
+                    form.Close();
+                }
+            };
+            timer.Start();
+            var control = f.Host.RibbonControl(name);
+            if (control is RibbonButton) ((RibbonButton)control).PerformClick(); else ((RibbonCheckBox)control).PerformClick();
+            timer.Stop();
+            return texts;
+        }
+
+        private static T WaitFor<T>(Func<T> get, int seconds = 30) where T : class
+        {
+            for (int i = 0; i < seconds * 5; i++)
+            {
+                try { T value = get(); if (value != null) return value; } catch (IOException) { }
+                Thread.Sleep(200);
+            }
+            return null;
+        }
+
+        [Fact]
+        public void StartShowsTopPaneRibbonAndOpensQueryService()
+        {
+            var pane = f.Host.Factory.TaskPanes.Single(p => p.Title == "Ralvotro");
+            Assert.True(pane.Visible);
+            Assert.IsType<OutlookAddIn.AkinTopPaneControl>(pane.Control);
+            Assert.NotNull(f.Host.RibbonControl("btnSearch"));
+            Assert.Equal("net.tcp://127.0.0.1:8732/OutlookAvailableDesktopHelperQueryService", f.AddIn.WCFServiceHostOutlook.Description.Endpoints[0].Address.ToString());
+        }
+
+        [Fact]
+        public void ServiceCommunicationStateShowsOpenedService()
+        {
+            Assert.Equal(new[] { "Opened" }, Click("btnGetServiceState"));
+        }
+
+        [Fact]
+        public void ShowSearchPaneShowsTheTopPaneAgain()
+        {
+            var pane = f.Host.Factory.TaskPanes.Single(p => p.Title == "Ralvotro");
+            pane.Visible = false;
+            Click("btnShowSearch");
+            Assert.True(pane.Visible);
+        }
+
+        [Fact]
+        public void ReCacheWritesCacheFileTheEngineReads()
+        {
+            string path = GlobalsAkin.AkinDataDirectoryPath + "\\OLCONTDMP.akn";
+            File.Delete(path);
+            Assert.Equal(new[] { "The re-cache process has been started." }, Click("btnReCache"));
+            // The engine reads an untransformed header: the record count, then the written-successfully flag.
+            int[] header = WaitFor(() =>
+            {
+                using (var br = new BinaryReader(File.Open(path, FileMode.Open, FileAccess.Read, FileShare.None)))
+                {
+                    int count = br.ReadInt32();
+                    return br.ReadBoolean() ? new[] { count } : null;
+                }
+            });
+            Assert.True(header[0] >= 6, "records: " + header[0]);
+        }
+
+        [Fact]
+        public void NewMailIsWrittenToTheNewMailFile()
+        {
+            Outlook.MailItem mail = f.Host.NewMail("Dave Brown", "dave@example.com", "Invoice 42", "Please pay invoice forty two by the end of the month.");
+            f.Host.Application.ReceiveMail(mail);
+            EmailItemAkin written = WaitFor(() =>
+            {
+                using (var br = new BinaryReader(File.Open(GlobalsAkin.AkinDataDirectoryPath + "\\NMAIL.akn", FileMode.Open, FileAccess.Read, FileShare.None)))
+                {
+                    while (br.BaseStream.Position < br.BaseStream.Length - 1)
+                    {
+                        var email = new EmailItemAkin(0, "", "", "", "");
+                        email.DeserializeFromStream(br);
+                        if (email.OutlookEntryId == mail.EntryID) return email;
+                    }
+                }
+                return null;
+            });
+            Assert.StartsWith("Invoice 42-[R: ", written.CurrentValue);
+        }
+
+        [Fact]
+        public void DesktopScanRequestIsAcceptedByAddInService()
+        {
+            var factory = new ChannelFactory<DorneRix.Ralvotro.WCFOutlookService.IQueryService>("OutlookQueryServiceNamedPipe");
+            WCFOpResponse response = factory.CreateChannel().InitiateContactsScanIndexing(false);
+            factory.Close();
+            Assert.True(response.Successful);
+        }
+
+        [Fact]
+        public void RibbonSearchWithEmptyBoxSendsNothing()
+        {
+            ((RibbonEditBox)f.Host.RibbonControl("txtSearch")).PerformTextChange(string.Empty);
+            Assert.Empty(Click("btnSearch"));
+        }
+    }
+}

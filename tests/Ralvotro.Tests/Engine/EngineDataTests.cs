@@ -1,0 +1,159 @@
+// Issue 5, data side: topics, items and relations through EngineManager.InitializeEngine +
+// InitializeData and DataAccess as the program calls them; saving and reloading the data files;
+// the update check and the activation against the licence-server stand-in (stubs/LicenceServer).
+// HOME is a temporary folder (test.sh), so the data files land under it.
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using DorneRix.Ralvotro.Engine;
+using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.Engine.ProductManagement;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using Xunit;
+
+namespace Ralvotro.Tests.Engine
+{
+    public partial class EngineTests
+    {
+        private static readonly object engineLock = new object();
+        private static bool engineStarted;
+
+        /// <summary>
+        /// Starts the engine once per run as Program.Main and the program's start-up do: the data
+        /// folder under the documents folder, then InitializeEngine and InitializeData.
+        /// </summary>
+        internal static DataAccess StartEngine()
+        {
+            lock (engineLock)
+            {
+                if (!engineStarted)
+                {
+                    GlobalsAkin.Initialize();
+                    GlobalsAkin.ProductVersion = "1.0.0.0";
+                    GlobalsAkin.AkinDataDirectoryPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + @"\RalvotroData";
+                    GlobalsAkin.AkinConfigDirectoryPath = GlobalsAkin.AkinDataDirectoryPath;
+                    GlobalsAkin.PreviewCacheDataFolderPath = GlobalsAkin.AkinDataDirectoryPath + @"\" + GlobalsAkin.PreviewCacheDataFolderName;
+                    Directory.CreateDirectory(GlobalsAkin.AkinDataDirectoryPath);
+                    EngineManager.Instance.InitializeEngine(EngineHostTypes.WindowsApplication, "Ralvotro");
+                    DataInitializationResult result = EngineManager.Instance.InitializeData();
+                    Assert.False(result.ShutDownEarly, string.Join("; ", result.Messages));
+                    Assert.True(DataManager.Instance.DataSuccessfullyLoadedIntoMemory);
+                    engineStarted = true;
+                }
+            }
+            return DataAccess.Instance;
+        }
+
+        private static InfoObjectRalvotro AddTopic(DataAccess data, string name)
+        {
+            InfoObjectRalvotro topic = new InfoObjectRalvotro(0, name, string.Empty, string.Empty, name, InfoObjectTypes.Topic);
+            topic.IsRootTopic = true;
+            topic.Relations.Add(new RelationMemberOfTopic(0, RelationTypes.Simple, topic, topic, name, false, true, 0));
+            return data.AddInfoObject(topic).InfoObject;
+        }
+
+        private static Item AddItem(DataAccess data, InfoObjectRalvotro topic, string name)
+        {
+            Item item = new Item(0, name, "", "", InfoObjectTypes.ItemKeyPhrase);
+            item.ContextPath = topic.ContextPath + @"\" + name;
+            item.IsFirstRelation = true;
+            item.AddUniqueRelation(new RelationMemberOfTopic(0, RelationTypes.CommonMemberOfTopicRelation, item, topic, item.ContextPath, false, false, topic.ContextRelationId));
+            return (Item)data.AddInfoObject(item).InfoObject;
+        }
+
+        private static string[] MemberNames(DataAccess data, InfoObjectRalvotro topic)
+        {
+            InfoObjectRalvotro newTopicInst;
+            return data.GetAllMembersOfTopic(topic, false, true, false, out newTopicInst, true).Select(m => m.CurrentValue).ToArray();
+        }
+
+        [Fact]
+        public void TopicWithTwoRelatedItemsListsThemAsMembers()
+        {
+            DataAccess data = StartEngine();
+            InfoObjectRalvotro garden = AddTopic(data, "Garden Project");
+            AddItem(data, garden, "Buy Seeds");
+            AddItem(data, garden, "Mend Fence");
+
+            Assert.Equal(new[] { "Buy Seeds", "Mend Fence" }, MemberNames(data, garden).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void MovedItemChangesTopicAndDeletedRelationLeavesIt()
+        {
+            DataAccess data = StartEngine();
+            InfoObjectRalvotro kitchen = AddTopic(data, "Kitchen Plans");
+            InfoObjectRalvotro attic = AddTopic(data, "Attic Plans");
+            Item paint = AddItem(data, kitchen, "Paint Walls");
+
+            data.MoveObject(paint, attic, false, true);
+            Assert.DoesNotContain("Paint Walls", MemberNames(data, kitchen));
+            Assert.Contains("Paint Walls", MemberNames(data, attic));
+
+            Relation inAttic = data.GetAllRelationsForObject(paint.InfoObjectId, true).First(r => r.Target.InfoObjectId == attic.InfoObjectId);
+            data.DeleteRelation(inAttic, false, true);
+            Assert.DoesNotContain("Paint Walls", MemberNames(data, attic));
+        }
+
+        [Fact]
+        public void SavedTopicsAreThereAfterReloadFromFiles()
+        {
+            DataAccess data = StartEngine();
+            InfoObjectRalvotro travel = AddTopic(data, "Travel Notes");
+            AddItem(data, travel, "Book Ferry");
+
+            DataManager.Instance.SaveDatabase();
+            DataManager.Instance.SwitchActiveDatabase(GlobalsAkin.DefaultUserDatabaseName);
+
+            InfoObjectRalvotro reloaded = data.GetRootTopicByName("Travel Notes", true);
+            Assert.NotNull(reloaded);
+            Assert.Equal(new[] { "Book Ferry" }, MemberNames(data, reloaded));
+        }
+
+        [Fact]
+        public void UpdateCheckReportsNoUpdateThenAnUpdateFromTheServer()
+        {
+            StartEngine();
+            using (LicenceServer.LicenceServer server = LicenceServer.LicenceServer.Start(8765))
+            {
+                Assert.Equal(UpdateStatusResultTypes.NoUpdateAvailable, CheckForUpdates());
+                server.ApplicationVersion = "9.0.0.0";
+                Assert.Equal(UpdateStatusResultTypes.UpdateAvailable, CheckForUpdates());
+            }
+        }
+
+        private static UpdateStatusResultTypes CheckForUpdates()
+        {
+            UpdateStatusResultTypes? reported = null;
+            ManualResetEvent done = new ManualResetEvent(false);
+            ProductUpdate.NotifyHostProductUpdateStatusCallback = (block, result, version) => { reported = result; done.Set(); };
+            ProductUpdate.CheckForUpdates(false, true);
+            Assert.True(done.WaitOne(TimeSpan.FromSeconds(60)));
+            return reported.Value;
+        }
+
+        [Fact]
+        public void ActivationRefusedByTheServerLeavesTheProductUnactivated()
+        {
+            StartEngine();
+            using (LicenceServer.LicenceServer server = LicenceServer.LicenceServer.Start(8765))
+            {
+                ProductActivation.PromptUserForActivationKeyCallback = upgrade => new ActivateKeyPromptResult { DiagResult = DialogResult.OK, ActivationKey = "TEST-KEY" };
+
+                Assert.False(ProductActivation.Instance.StartActivationKeyRegistration(false));
+                Assert.Equal(1, server.ActivationRequestsRefused);
+                Assert.Equal(ActivationStatus.NotActivated, ProductActivation.CheckActivationStatus());
+                Assert.False(EngineManager.Instance.Activated);
+            }
+        }
+
+        [Fact]
+        public void ItemLookupWithoutPathOrEntryIdIsRefused()
+        {
+            StartEngine();
+            Assert.Throws<ArgumentNullException>(() => DataManager.Instance.GetAkinItem(null, null, true));
+        }
+    }
+}

@@ -1,0 +1,121 @@
+// Issue 5, scan side: a folder of text files and the Firefox/Chrome bookmark files scanned into
+// topics and items through ScanManager.StartNewScan (the call the program's scan queue makes),
+// content and people-name search as the main form calls SearchIndexManager. The engine is
+// started once by EngineDataTests' StartEngine; HOME is a temporary folder (test.sh).
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.Engine.AutomatedScan;
+using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.Engine.SearchIndexes;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using Xunit;
+
+namespace Ralvotro.Tests.Engine
+{
+    public partial class EngineTests
+    {
+        private static readonly string Home = Environment.GetEnvironmentVariable("HOME");
+
+        private static ScanResult RunScan(ScanSettings settings)
+        {
+            ScanResult finished = null;
+            ManualResetEvent done = new ManualResetEvent(false);
+            ScanManager.Instance.ScanCompletedCallBack = result => { finished = result; done.Set(); };
+            Assert.True(ScanManager.Instance.StartNewScan(settings, false, true).Started);
+            Assert.True(done.WaitOne(TimeSpan.FromSeconds(120)));
+            Assert.True(finished.Finished, finished.Message);
+            return finished;
+        }
+
+        private static string[] WebsiteNames(DataAccess data)
+        {
+            return MemberNames(data, data.GetRootTopicByName(BuiltInTopics.Websites.ToString(), true));
+        }
+
+        [Fact]
+        public void ScannedFolderGivesTopicsAndItemsFoundByContent()
+        {
+            DataAccess data = StartEngine();
+            string folder = Path.Combine(Home, "ScanMe");
+            Directory.CreateDirectory(Path.Combine(folder, "Recipes"));
+            File.WriteAllText(Path.Combine(folder, "Recipes", "Lemon Cake.txt"), "Whisk the eggs with lemon zest and caster sugar, then fold in the flour.");
+            File.WriteAllText(Path.Combine(folder, "Garage Notes.txt"), "The bicycle chain needs oil and the left tyre a new valve.");
+
+            ScanSettings settings = new ScanSettings();
+            settings.ScanFileDirs = true;
+            settings.FileScanDirectories = new List<string> { folder };
+            settings.CreateNewTopicForRootOfScannedFileDirs = true;
+            settings.ScanFileContent = true;
+            settings.FileScanContentDirectories = new List<string> { folder };
+            RunScan(settings);
+
+            InfoObjectRalvotro recipes = DataManager.Instance.GetTopicBasedOnDirectoryPath(Path.Combine(folder, "Recipes"), true);
+            Assert.NotNull(recipes);
+            Assert.Contains("Lemon Cake.txt", MemberNames(data, recipes));
+
+            ICollection<FuzzyContentSearchScoredDoc> found = SearchIndexManager.SearchContentIndex("bicycle chain", null, null, 0, 10, GlobalsAkin.ProximityContentSearch);
+            Assert.NotEmpty(found);
+            Assert.Equal("Garage Notes.txt", data.GetItemById(found.First().DocId, 0, true).CurrentValue);
+        }
+
+        [Fact]
+        public void FirefoxAndChromeBookmarksBecomeWebsiteItems()
+        {
+            DataAccess data = StartEngine();
+            string user = Path.Combine(Home, "Users", Environment.UserName);
+            GlobalsAkin.SystemUsersPath = Path.Combine(Home, "Users");
+
+            string profile = Path.Combine(user, "AppData", "Roaming", "Mozilla", "Firefox", "Profiles", "t1x2.default");
+            Directory.CreateDirectory(profile);
+            using (SQLiteConnection db = new SQLiteConnection("URI=file:" + Path.Combine(profile, "places.sqlite")))
+            {
+                db.Open();
+                new SQLiteCommand("CREATE TABLE moz_places (id INTEGER PRIMARY KEY, url TEXT, title TEXT);" +
+                                  "CREATE TABLE moz_bookmarks (id INTEGER PRIMARY KEY, fk INTEGER, title TEXT, dateAdded INTEGER, lastModified INTEGER);" +
+                                  "INSERT INTO moz_places VALUES (7, 'https://www.rust-lang.org/', 'Rust');" +
+                                  "INSERT INTO moz_bookmarks VALUES (1, NULL, 'menu', 0, 0);" +
+                                  "INSERT INTO moz_bookmarks VALUES (2, 7, 'Rust Language', 0, 0);", db).ExecuteNonQuery();
+            }
+
+            string chrome = Path.Combine(user, "AppData", "Local", "Google", "Chrome", "User Data", "Default");
+            Directory.CreateDirectory(chrome);
+            File.WriteAllText(Path.Combine(chrome, "Bookmarks"),
+                "{ \"roots\": { \"bookmark_bar\": { \"children\": [ {\n \"name\": \"Mono Project\",\n \"type\": \"url\",\n \"url\": \"https://www.mono-project.com/\"\n } ],\n \"name\": \"Bookmarks bar\",\n \"type\": \"folder\" } } }");
+
+            ScanSettings settings = new ScanSettings();
+            settings.ScanFirefoxFavorites = true;
+            settings.ScanChromeFavorites = true;
+            RunScan(settings);
+
+            Assert.Contains("Rust Language", WebsiteNames(data));
+            Assert.Contains("Mono Project", WebsiteNames(data));
+        }
+
+        [Fact]
+        public void PeopleNameSearchFindsAddedContactDespiteTypos()
+        {
+            DataAccess data = StartEngine();
+            data.AddInfoObject(data.CreateNewPersonItemObject("Jennifer Walsh"));
+            data.AddInfoObject(data.CreateNewPersonItemObject("Gregory Whitfield"));
+
+            List<ClusterItemPersonNameEvaluation> firstNames = new List<ClusterItemPersonNameEvaluation>();
+            List<ClusterItemPersonNameEvaluation> lastNames = new List<ClusterItemPersonNameEvaluation>();
+            SearchIndexManager.FindSimilarPersonNames("Jenifer Walsch", firstNames, lastNames);
+
+            Assert.Contains(firstNames, n => n.NameFound == "JENNIFER");
+            Assert.Contains(lastNames, n => n.NameFound == "WALSH");
+        }
+
+        [Fact]
+        public void PeopleNameSearchWithoutResultListsIsRefused()
+        {
+            StartEngine();
+            Assert.Throws<Exception>(() => SearchIndexManager.FindSimilarPersonNames("Jennifer", null, null));
+        }
+    }
+}

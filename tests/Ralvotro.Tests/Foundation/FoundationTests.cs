@@ -1,0 +1,66 @@
+// Issue 2: CommonTypes, CommonAnalytics and Transformers - string similarity, normalizers, hashing and
+// an information-type specification over an empty map.
+using DorneRix.Ralvotro.CommonAnalytics;
+using DorneRix.Ralvotro.CommonAnalytics.Compare;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Transformers;
+using DorneRix.Transformers.Normalizers;
+using Xunit;
+
+namespace Ralvotro.Tests.Foundation
+{
+    public partial class FoundationTests
+    {
+        static double Similarity(string source, string target)
+        {
+            // As DataManager compares a topic folder path with an item's parent folder.
+            var compareRef = new CompareReferenceSetAttributeValueString(true);
+            compareRef.Clear();
+            compareRef.Source.StartOrPreviousValue = source;
+            compareRef.Target.StartOrPreviousValue = target;
+            return RalvotroStringComparer.GetGenericStringSimilarity(compareRef).Similarity;
+        }
+
+        [Fact]
+        public void StringSimilarityRanksCloseTextHigher()
+        {
+            double same = Similarity("PROJECT PLANS", "PROJECT PLANS");
+            double close = Similarity("PROJECT PLANS", "PROJECT PLAN");
+            double far = Similarity("PROJECT PLANS", "HOLIDAY PHOTOS");
+
+            Assert.True(same > close && close > far, same + " " + close + " " + far);
+            Assert.True(close > 0.5 && far < 0.5);
+        }
+
+        [Fact]
+        public void NormalizeProcessUpperCasesValue()
+        {
+            var process = new NormalizeProcess(null);
+            process.ChildOperations.Add(new NormalizerCaseUpperStringAttributeValue(process));
+            var value = new InfoValueString("Ann Lee", true);
+
+            process.RunOperation(value);
+
+            Assert.Equal("ANN LEE", value.CurrentValue);
+            Assert.Equal("Ann Lee", value.StartOrPreviousValue);
+            Assert.Equal("Report Draft.docx", StringNormalization.NormalizeToTitleCaseLongString("report draft.DOCX"));
+        }
+
+        [Fact]
+        public void ValueHasherHashesWordAndDomain()
+        {
+            var word = new WordWithRelations("PLAN");
+            ValueHasher hasher = Globals.ValueHasherGeneric;
+
+            Assert.Equal(hasher.GetHashAsIntUnicode("PLAN", string.Empty), word.WordHash);
+            Assert.NotEqual(word.WordHash, hasher.GetHashAsIntUnicode("PLAN", "1"));
+            Assert.NotEqual(word.WordHash, hasher.GetHashAsIntUnicode("PLANS", string.Empty));
+        }
+
+        [Fact]
+        public void EmptyTypesMapIsRefused()
+        {
+            Assert.Throws<InformationTypeException>(() => new InformationTypesSpecification(new InformationTypesMap()));
+        }
+    }
+}

@@ -1,0 +1,168 @@
+/*
+ * Tests of the fuzzy indexes in DorneRix.Ralvotro.SearchMatch (013), called the way the engine's
+ * SearchIndexManager and ScanManager and the program's Main call them.
+ */
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DorneRix.Ralvotro.CommonTypes;
+using DorneRix.Ralvotro.CommonTypes.SortingAndCompare;
+using DorneRix.Ralvotro.SearchMatch;
+using DorneRix.Ralvotro.SearchMatch.FullTextSearch.Indexing;
+using Xunit;
+
+namespace Ralvotro.Tests.SearchMatch
+{
+    public class SearchMatchTests
+    {
+        static readonly InformationTypesMap Map = NewMap("None", "Unknown", "Item");
+
+        static InformationTypesMap NewMap(params string[] names)
+        {
+            var map = new InformationTypesMap();
+            for (int i = 0; i < names.Length; i++)
+            {
+                map.AddType(new InformationType(names[i], i));
+            }
+            return map;
+        }
+
+        static IndexerMultiInstanceSearchGeneric TitleIndex(params string[] titles)
+        {
+            var index = new IndexerMultiInstanceSearchGeneric("SearchIndex", () => new InformationTypesSpecification(Map), Map);
+            for (int i = 0; i < titles.Length; i++)
+            {
+                var obj = new InfoValueString { StartOrPreviousValue = titles[i], Domain = "1" };
+                index.AddNewLongTextualValue(obj, (uint)(i + 1), false, new InformationTypesSpecification(Map), string.Empty, null,
+                    new InformationTypesSpecification(Map), false);
+            }
+            return index;
+        }
+
+        static List<uint> SearchTitles(IndexerMultiInstanceSearchGeneric index, string text)
+        {
+            var obj = new InfoValueString { StartOrPreviousValue = text, Domain = "1" };
+            SearchResultGeneric results = index.SearchForTextualValue(obj, false, null, false, null, null, FuzzySearchType.Basic, -1,
+                new RalvotroFuzzyRelevanceType(FuzzyRelevanceTypesBuiltIn.BasicTextual), true, new ClusterItemEvalsSortComputerScan(0, true), null);
+            return results.ResultItems.SelectMany(r => r.InstanceIdsOfTextualValue).ToList();
+        }
+
+        static IndexerFullTextFuzzy ContentIndex()
+        {
+            var index = new IndexerFullTextFuzzy(1, 15, 1, "ContentIndex", () => false, id => { }, new LanguageReferenceEnglish(new MemoryStream()));
+            // The engine's default term limit (SearchIndexManager.SetContentIndexSettings).
+            index.LimitToTopNTerms = 150;
+            return index;
+        }
+
+        static IndexItem Doc(uint id, string text)
+        {
+            return new IndexItem((docId, hasContent, updateModified) => { }) { DocID = id, ItemText = text, IndexItemType = IndexItemTypes.OutlookItem };
+        }
+
+        [Fact]
+        public void TitleIndexFindsTitleByMisspeltWord()
+        {
+            var index = TitleIndex("Quarterly Budget Report", "Holiday Photos Greece", "Customer Contracts Archive");
+
+            Assert.Equal(1u, SearchTitles(index, "Budjet Report").First());
+        }
+
+        [Fact]
+        public void ContentIndexFindsDocumentByFuzzyPhrase()
+        {
+            IndexerFullTextFuzzy index = ContentIndex();
+            index.StartBatchAddOnThread(0, 100);
+            index.AddBatchItems(new List<IndexItem>
+            {
+                Doc(1, "The gardening club met on Tuesday to plant tomatoes and discuss watering schedules for the summer."),
+                Doc(2, "The engineering team reviewed the quarterly revenue forecast and the hiring budget for next year.")
+            }, 0);
+            index.EndBatchAddOnThread(0, -1);
+            index.FinalizeIndex(false);
+
+            Assert.Equal(IndexStatusTypes.IndexingCompleted, index.IndexStatusType);
+            ICollection<FuzzyContentSearchScoredDoc> results = index.SearchFullTextIndex("quartely revenue forcast", -1, 3, true, true, 4100, 1000, 10, true);
+            Assert.Equal(2u, results.First().DocId);
+        }
+
+        [Fact]
+        public void SenderIndexFindsSimilarAddress()
+        {
+            var index = new IndexerUniqueValueLookupGeneric("EmailSenderReceiverIndex", Map);
+            int addedCount = 0;
+            foreach (string sender in new[] { "John Smith <john.smith@example.com>", "Maria Garcia <maria.garcia@example.org>", "Peter Brown <peter@brown.net>" })
+            {
+                index.TryAddValueToIndex(new InfoValueString(sender, false), false, null, ref addedCount);
+            }
+            index.FinalizeIndex(false);
+
+            SearchResultGeneric results = index.SearchForSimilarValues(new InfoValueString("maria garcia", false), 100, 0.33, 20);
+
+            Assert.Equal(3, addedCount);
+            Assert.Contains("Maria", results.ResultItems.First().OriginalTextualValue);
+        }
+
+        [Fact]
+        public void PeopleNamesIndexFindsSimilarFirstAndLastNames()
+        {
+            var index = new IndexerSearchPeopleNames("PeopleNamesSearchIndex");
+            index.AddMostRelevantPersonToIndex(new InfoValueString("Katherine", true), new InfoValueString("Johnson", true), null, null);
+            index.AddMostRelevantPersonToIndex(new InfoValueString("Robert", true), new InfoValueString("Miller", true), null, null);
+
+            Assert.Equal("Katherine", index.FindSimilarFirstNames(new InfoValueString("Catherine", true), null, true).First().NameFound, true);
+            Assert.Equal("Miller", index.FindSimilarLastNames(new InfoValueString("Muller", true), null, true).First().NameFound, true);
+        }
+
+        [Fact]
+        public void UserLanguageReferenceSerializesAndReadsBack()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "WordRelationsUser.akn");
+            using (var stream = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.Read))
+            {
+                var langRef = new LanguageReferenceGeneric(stream, "User", "User", new GeoLinguisticCulture(), false);
+                langRef.AddWordWithRelations("Automobile", new List<string> { "Car", "Vehicle" }, null);
+                Assert.Null(langRef.SerializeReferenceSet(stream, DateTime.Now.ToString()).Exception);
+            }
+
+            LanguageReferenceGeneric readBack;
+            using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                readBack = new LanguageReferenceGeneric(stream, "User", "User", new GeoLinguisticCulture(), false);
+            }
+            File.Delete(path);
+
+            Assert.Equal(3, readBack.TotalWords);
+            Assert.Equal(2, readBack.GetRelationsForWord("automobile").RelatedWords.Count);
+            Assert.Equal("Automobile", readBack.GetWordOrSimilarWords("AUTOMOBIL", false, false).First().Word);
+        }
+
+        [Fact]
+        public void IndexReadBackFromStreamAnswersTheSameSearch()
+        {
+            IndexerMultiInstanceSearchGeneric index = TitleIndex("Quarterly Budget Report", "Holiday Photos Greece", "Customer Contracts Archive");
+            var saved = new MemoryStream();
+            index.SerializeToStream(saved, DateTime.Now.ToString());
+
+            var loaded = new IndexerMultiInstanceSearchGeneric("SearchIndex", () => new InformationTypesSpecification(Map), Map);
+            var copy = new MemoryStream();
+            saved.WriteTo(copy);
+            Assert.True(loaded.DeserializeFromStream(copy, null));
+            loaded.StatusOfIndexes = StatusOfIndex.IndexingCompleted;
+
+            Assert.Equal(SearchTitles(index, "Holliday Fotos"), SearchTitles(loaded, "Holliday Fotos"));
+            Assert.Equal(2u, SearchTitles(loaded, "Holliday Fotos").First());
+        }
+
+        [Fact]
+        public void EmptyDocumentIsRefusedByContentIndex()
+        {
+            IndexerFullTextFuzzy index = ContentIndex();
+            index.StartBatchAddOnThread(0, 100);
+
+            Exception error = Assert.Throws<Exception>(() => index.AddBatchItems(new List<IndexItem> { Doc(1, string.Empty) }, 0));
+            Assert.Equal("Empty documents cannot be added to the index!", error.Message);
+        }
+    }
+}

@@ -244,10 +244,10 @@ namespace DorneRix.Ralvotro.WCFOutlookService
                         }
                         this.outlookExplorer.CurrentFolder = itemMapiFolder;
                         this.outlookExplorer.Display();
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(itemMailItem);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(itemMailItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(itemMailItem);
                         itemMailItem = null;
                     }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(itemMapiFolder);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(itemMapiFolder)) System.Runtime.InteropServices.Marshal.ReleaseComObject(itemMapiFolder);
                     itemMapiFolder = null;
                 }
             }
@@ -374,14 +374,14 @@ namespace DorneRix.Ralvotro.WCFOutlookService
                 {
                     emlItem.Display(false);
                     result.Success = true;
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(emlItem);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(emlItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(emlItem);
                     emlItem = null;
                 } else {
                     Office.ContactItem cntItem = itemObject as Office.ContactItem;
                     if (cntItem != null)
                     {
                         cntItem.Display(false);
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(cntItem);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(cntItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(cntItem);
                         cntItem = null;
                         result.Success = true;
                     } else {
@@ -390,7 +390,7 @@ namespace DorneRix.Ralvotro.WCFOutlookService
                         {
                             noteItem.Display(false);
                             result.Success = true;
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(noteItem);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(noteItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(noteItem);
                             noteItem = null;
                         } else {
                             Office.TaskItem taskItem = itemObject as Office.TaskItem;
@@ -398,7 +398,7 @@ namespace DorneRix.Ralvotro.WCFOutlookService
                             {
                                 taskItem.Display(false);
                                 result.Success = true;
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(taskItem);
+                                if (System.Runtime.InteropServices.Marshal.IsComObject(taskItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(taskItem);
                                 taskItem = null;
                             } else {
                                 Office.MeetingItem mtgItem = itemObject as Office.MeetingItem;
@@ -406,7 +406,7 @@ namespace DorneRix.Ralvotro.WCFOutlookService
                                 {
                                     mtgItem.Display(false);
                                     result.Success = true;
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(mtgItem);
+                                    if (System.Runtime.InteropServices.Marshal.IsComObject(mtgItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(mtgItem);
                                     mtgItem = null;
                                 } else {
                                     Office.AppointmentItem apptItem = itemObject as Office.AppointmentItem;
@@ -414,7 +414,7 @@ namespace DorneRix.Ralvotro.WCFOutlookService
                                     {
                                         apptItem.Display(false);
                                         result.Success = true;
-                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(apptItem);
+                                        if (System.Runtime.InteropServices.Marshal.IsComObject(apptItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(apptItem);
                                         apptItem = null;
                                     }
                                 }

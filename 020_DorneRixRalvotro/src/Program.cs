@@ -354,7 +354,7 @@ namespace DorneRix.Ralvotro
                     if (mutexExists)
                     {
                         //Get all processes with same name
-                        Process[] currProcs = Process.GetProcessesByName(current.ProcessName);
+                        Process[] currProcs = NativeMethods.GetProcessesByName(current.ProcessName);
                         if (currProcs.Length > 1)
                         {
                             Process otherProc = null;

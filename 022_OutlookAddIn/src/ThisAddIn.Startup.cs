@@ -33,6 +33,8 @@ namespace OutlookAddIn
         private bool outlookEndPointIsOpened;
 
         private readonly string contentFilePathOut = GlobalsAkin.AkinDataDirectoryPath + "\\OLCONTDMP.akn";
+        private readonly string contentFilePathOutTemp = GlobalsAkin.AkinDataDirectoryPath + "\\OLCONTDMPTEMP";
+        private readonly string contentFilePathOutReady = GlobalsAkin.AkinDataDirectoryPath + "\\OLCONTDMPREADY";
         private readonly string newEmailFilePath = GlobalsAkin.AkinDataDirectoryPath + "\\NMAIL.akn";
         private System.Timers.Timer writeNewEmailsTimer;
         private readonly Queue<EmailItemAkin> newEmailsQueue = new Queue<EmailItemAkin>();

@@ -714,7 +714,7 @@ namespace OutlookAddIn
             #region Create Email Entry String for Not Indexing in Content File
             string nonDefaultFolders = "CALENDAR; NOTES; TASKS;";
             #endregion
-            using (var fs = new FileStream(contentFilePathOut, FileMode.Create, FileAccess.Write))
+            using (var fs = new FileStream(contentFilePathOutTemp, FileMode.Create, FileAccess.Write))
             using (MemoryStream msStr = new MemoryStream())
             using (BinaryWriter msw = new BinaryWriter(msStr))
             {
@@ -1003,6 +1003,9 @@ namespace OutlookAddIn
                 if (!cancelToken.IsCancellationRequested && writeSuccessfulFlag != false)
                 {
                     oItem.CompletedFully = true;
+                    File.Delete(contentFilePathOutReady);
+                    File.Move(contentFilePathOutTemp, contentFilePathOutReady);
+                    akinClient.NotifyNewEmailCacheFileReady();
                 }
                 else
                 {

@@ -22,14 +22,9 @@ using DorneRix.Ralvotro.CommonTypes;
 using DorneRix.Ralvotro.Engine;
 using DorneRix.Ralvotro.Engine.AutomatedScan;
 using DorneRix.Ralvotro.Engine.Data;
-using DorneRix.Ralvotro.Engine.FileManager;
-using DorneRix.Ralvotro.Engine.FileManager.Search;
-using DorneRix.Ralvotro.Engine.General;
-using DorneRix.Ralvotro.PrivateCloud;
 using DorneRix.Ralvotro.WCFAkinService;
 using DorneRix.Ralvotro.WCFSharedContracts;
 using WinKeys = System.Windows.Forms.Keys;
-using DorneRix.Ralvotro.WCFSharedContracts.DM;
 namespace DorneRix.Ralvotro.Forms
 {
     public partial class frmMain : RalvotroFormBase

@@ -21,7 +21,6 @@ using DorneRix.Ralvotro.WCFSharedContracts;
 using System.Net.Mail;
 using DorneRix.Ralvotro.CommonOperationsAndControls;
 using System.Threading;
-using DorneRix.Ralvotro.Engine.OutlookEmail;
 using System.Timers;
 using System.Media;
 using System.Runtime.InteropServices;

@@ -1,11 +1,5 @@
 using DorneRix.Ralvotro.CommonOperationsAndControls;
-using DorneRix.Ralvotro.CommonOperationsAndControls.ComboTreeView;
-using DorneRix.Ralvotro.CommonOperationsAndControls.IntervalTime;
-using DorneRix.Ralvotro.CommonOperationsAndControls.Report;
-using DorneRix.Ralvotro.Engine.RalvotroManager;
 using DorneRix.Ralvotro.Engine.AutomatedScan;
-using DorneRix.Ralvotro.Engine.Clustering;
-using DorneRix.Ralvotro.Engine.Contexts;
 using DorneRix.Ralvotro.Engine.Data;
 using DorneRix.Ralvotro.Engine.SearchIndexes;
 using DorneRix.Ralvotro.WCFAkinService;
@@ -22,8 +16,6 @@ namespace DorneRix.Ralvotro.Forms
     using DorneRix.Ralvotro.CommonTypes;
     using DorneRix.Ralvotro.CommonAnalytics;
     using DorneRix.Ralvotro.CommonAnalytics.Compare;
-    using DorneRix.Ralvotro.CommonAnalytics.Container;
-    using DorneRix.DynamicProcessing.General;
 
     public partial class frmMain : RalvotroFormBase
     {

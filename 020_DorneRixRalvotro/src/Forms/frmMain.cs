@@ -10,15 +10,11 @@
  * shown tab and then into the committed selection.
  */
 using DorneRix.Ralvotro.CommonOperationsAndControls;
-using DorneRix.Ralvotro.CommonOperationsAndControls.AnsyncDirtyAsync;
-using DorneRix.Ralvotro.CommonOperationsAndControls.GrabControls;
 using DorneRix.Ralvotro.CommonOperationsAndControls.MouseKeyboard;
 using DorneRix.Ralvotro.CommonTypes;
 using DorneRix.Ralvotro.Engine;
-using DorneRix.Ralvotro.Engine.RalvotroScan.ManualScan;
 using DorneRix.Ralvotro.Engine.AutomatedScan;
 using DorneRix.Ralvotro.Engine.Data;
-using DorneRix.Ralvotro.Engine.Diag;
 using DorneRix.Ralvotro.Engine.ProductManagement;
 using DorneRix.Ralvotro.WCFSharedContracts;
 using DorneRix.DynamicProcessing;

@@ -296,6 +296,27 @@ namespace DorneRix.Ralvotro.Engine.Data
         }
 
         /// <summary>
+        /// Handler of the query service for an email the add-in drops on a topic: the email is
+        /// added as a member of the topic. Without a topic nothing is added.
+        /// </summary>
+        public AddAkinItemResult AddEmailItemToTopic(InfoObjectRalvotro topic, EmailItemAkin emailItem)
+        {
+            AddAkinItemResult result = new AddAkinItemResult();
+            if (topic == null)
+            {
+                result.Message = "No topic selected.";
+                return result;
+            }
+            emailItem.ContextPath = topic.ContextPath + @"\" + emailItem.CurrentValue;
+            emailItem.AddUniqueRelation(new RelationMemberOfTopic(0, RelationTypes.CommonMemberOfTopicRelation, emailItem, topic,
+                emailItem.ContextPath, false, false, topic.ContextRelationId));
+            AddInfoObjectResult addResult = AddInfoObject(emailItem);
+            result.Success = addResult != null && addResult.InfoObject != null;
+            result.CurrentSelectedTopic = topic;
+            return result;
+        }
+
+        /// <summary>
         /// Returns false when the item has no Outlook entry id or no stored item has it.
         /// </summary>
         private bool UpdateIndexedOutlookItem(InfoObjectRalvotro outlookItem)

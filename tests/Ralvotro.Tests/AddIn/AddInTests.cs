@@ -109,18 +109,23 @@ namespace Ralvotro.Tests.AddIn
         [Fact]
         public void ReCacheWritesCacheFileTheEngineReads()
         {
-            string path = GlobalsAkin.AkinDataDirectoryPath + "\\OLCONTDMP.akn";
+            string path = GlobalsAkin.AkinDataDirectoryPath + "\\OLCONTDMPREADY";
             File.Delete(path);
-            Assert.Equal(new[] { "The re-cache process has been started." }, Click("btnReCache"));
-            // The engine reads an untransformed header: the record count, then the written-successfully flag.
-            int[] header = WaitFor(() =>
+            int[] header = null;
+            // The add-in starts no re-cache while another scan of it runs, so the button is clicked again then.
+            for (int i = 0; i < 5 && header == null; i++)
             {
-                using (var br = new BinaryReader(File.Open(path, FileMode.Open, FileAccess.Read, FileShare.None)))
+                Assert.Equal(new[] { "The re-cache process has been started." }, Click("btnReCache"));
+                // The engine reads an untransformed header: the record count, then the written-successfully flag.
+                header = WaitFor(() =>
                 {
-                    int count = br.ReadInt32();
-                    return br.ReadBoolean() ? new[] { count } : null;
-                }
-            });
+                    using (var br = new BinaryReader(File.Open(path, FileMode.Open, FileAccess.Read, FileShare.None)))
+                    {
+                        int count = br.ReadInt32();
+                        return br.ReadBoolean() ? new[] { count } : null;
+                    }
+                }, 10);
+            }
             Assert.True(header[0] >= 6, "records: " + header[0]);
         }
 

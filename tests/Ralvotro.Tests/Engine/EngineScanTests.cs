@@ -21,14 +21,22 @@ namespace Ralvotro.Tests.Engine
     {
         private static readonly string Home = Environment.GetEnvironmentVariable("HOME");
 
+        /// <summary>
+        /// Runs one scan job as the program's scan queue does, after the start-up call that
+        /// readies the scan manager ("NOSCAN": no automated scan of the default folders).
+        /// </summary>
         private static ScanResult RunScan(ScanSettings settings)
         {
+            if (!ScanManager.Instance.Initialized)
+            {
+                ScanManager.Instance.InitializeScanManager("NOSCAN");
+            }
             ScanResult finished = null;
             ManualResetEvent done = new ManualResetEvent(false);
             ScanManager.Instance.ScanCompletedCallBack = result => { finished = result; done.Set(); };
             Assert.True(ScanManager.Instance.StartNewScan(settings, false, true).Started);
             Assert.True(done.WaitOne(TimeSpan.FromSeconds(120)));
-            Assert.True(finished.Finished, finished.Message);
+            Assert.True(finished.Finished, finished.Message ?? "");
             return finished;
         }
 
@@ -41,10 +49,12 @@ namespace Ralvotro.Tests.Engine
         public void ScannedFolderGivesTopicsAndItemsFoundByContent()
         {
             DataAccess data = StartEngine();
-            string folder = Path.Combine(Home, "ScanMe");
-            Directory.CreateDirectory(Path.Combine(folder, "Recipes"));
-            File.WriteAllText(Path.Combine(folder, "Recipes", "Lemon Cake.txt"), "Whisk the eggs with lemon zest and caster sugar, then fold in the flour.");
-            File.WriteAllText(Path.Combine(folder, "Garage Notes.txt"), "The bicycle chain needs oil and the left tyre a new valve.");
+            GlobalsAkin.TracingEnabled = true; System.Diagnostics.Trace.Listeners.Add(new System.Diagnostics.ConsoleTraceListener());
+            // The engine handles paths in Windows form; MONO_IOMAP maps them to this machine's.
+            string folder = Home.Replace('/', '\\') + @"\ScanMe";
+            Directory.CreateDirectory(folder + @"\Recipes");
+            File.WriteAllText(folder + @"\Recipes\Lemon Cake.txt", "Whisk the eggs with lemon zest and caster sugar, then fold in the flour.");
+            File.WriteAllText(folder + @"\Garage Notes.txt", "The bicycle chain needs oil and the left tyre a new valve.");
 
             ScanSettings settings = new ScanSettings();
             settings.ScanFileDirs = true;
@@ -54,7 +64,9 @@ namespace Ralvotro.Tests.Engine
             settings.FileScanContentDirectories = new List<string> { folder };
             RunScan(settings);
 
-            InfoObjectRalvotro recipes = DataManager.Instance.GetTopicBasedOnDirectoryPath(Path.Combine(folder, "Recipes"), true);
+            Console.WriteLine("DBG scanned " + ScanManager.Instance.TotalItemsScanned + " " + ScanManager.Instance.LastScanTimeAndCount);
+            foreach (var t in data.GetTopicsFiltered(null, false, true)) Console.WriteLine("DBG T " + t.CurrentValue + " | " + t.ContextPath + " | " + string.Join(";", t.TopicDirectoryPaths ?? new List<string>()));
+            InfoObjectRalvotro recipes = DataManager.Instance.GetTopicBasedOnDirectoryPath(folder + @"\Recipes", true);
             Assert.NotNull(recipes);
             Assert.Contains("Lemon Cake.txt", MemberNames(data, recipes));
 

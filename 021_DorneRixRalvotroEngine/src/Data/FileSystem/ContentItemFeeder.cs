@@ -227,7 +227,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                                     string[] files = new string[0];
                                     try
                                     {
-                                        files =  System.IO.Directory.GetFiles(currDir1.FullPath, "*.*");
+                                        files =  System.IO.Directory.GetFiles(currDir1.FullPath, "*.*").Select(f => f.Replace('/', '\\')).ToArray();
                                     }
                                     catch(IOException)
                                     {
@@ -486,7 +486,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                                         {
                                             // Any listing failure leaves dirs2 empty, so an
                                             // unreadable folder simply has no children.
-                                            dirs2 = System.IO.Directory.GetDirectories(currDir1.FullPath);
+                                            dirs2 = System.IO.Directory.GetDirectories(currDir1.FullPath).Select(d => d.Replace('/', '\\')).ToArray();
                                         }
                                         catch (IOException)
                                         {

@@ -1445,7 +1445,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                             // A folder whose file listing throws IOException is handed to
                             // ScanManager as a separate basic scan job, and its files are skipped
                             // in this pass. The subfolder listing below is still attempted.
-                            files = Directory.GetFiles(currFolderData.FullPath, "*.*");
+                            files = Directory.GetFiles(currFolderData.FullPath, "*.*").Select(f => f.Replace('/', '\\')).ToArray();
                         }
                         catch(IOException)
                         {
@@ -1490,7 +1490,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                         string[] subDirs = new string[0];
                         try
                         {
-                            subDirs = Directory.GetDirectories(currFolderData.FullPath);
+                            subDirs = Directory.GetDirectories(currFolderData.FullPath).Select(d => d.Replace('/', '\\')).ToArray();
                         }
                         catch(IOException)
                         {
@@ -1731,7 +1731,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                         string[] files = new string[0];
                         try
                         {
-                            files = Directory.GetFiles(currFolderData.FullPath, "*.*");
+                            files = Directory.GetFiles(currFolderData.FullPath, "*.*").Select(f => f.Replace('/', '\\')).ToArray();
                         }
                         catch (IOException)
                         {
@@ -1761,7 +1761,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                         string[] subDirs = new string[0];
                         try
                         {
-                            subDirs = Directory.GetDirectories(currFolderData.FullPath);
+                            subDirs = Directory.GetDirectories(currFolderData.FullPath).Select(d => d.Replace('/', '\\')).ToArray();
                         }
                         catch(IOException)
                         {
@@ -3248,7 +3248,16 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                 return -1;
             }
 
-            return GetDirSize(path);
+            try
+            {
+                return GetDirSize(path);
+            }
+            catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
+            {
+                // kernel32's FindFirstFile/GetFileAttributesEx behind GetDirSize are missing under
+                // Mono; the managed walk gives the same total.
+                return new DirectoryInfo(path).EnumerateFiles("*", SearchOption.AllDirectories).Sum(f => f.Length);
+            }
         }
 
         public static long GetDirSize(string dirPath)

@@ -38,7 +38,9 @@ namespace DorneRix.Ralvotro.Engine.SatelliteClients.OfficeClients
         public static void InitializeOutlookCommunication()
         {
             // Builds a new channel only when none exists or the last call failed, so repeated
-            // calls while the link is healthy cost nothing.
+            // calls while the link is healthy cost nothing. The notification threads call this at
+            // the same time; Mono's ChannelFactory throws when a second thread opens it meanwhile.
+            lock (outlookPipeFactory)
             if (outlookPipeQueryServiceProxy == null || OutlookCommHasError)
             {
                 Initializing = true;

@@ -298,7 +298,7 @@ namespace DorneRix.Ralvotro.Client
                 {
                     // Mono finds no program by its bare name; it is started from the folder the add-in runs from.
                     if (!DorneRix.Ralvotro.ProcessManagement.ProcessStarter.StartProcess("Ralvotro"))
-                        DorneRix.Ralvotro.ProcessManagement.ProcessStarter.StartProcess(AppDomain.CurrentDomain.BaseDirectory + "Ralvotro.exe");
+                        DorneRix.Ralvotro.ProcessManagement.ProcessStarter.StartProcess(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Ralvotro.exe"));
                     Thread.Sleep(TimeSpan.FromSeconds(3));
                 }
                 if (isRalvotroRunning)
@@ -1044,7 +1044,7 @@ namespace DorneRix.Ralvotro.Client
                         bool result = DorneRix.Ralvotro.ProcessManagement.ProcessStarter.StartProcess("Ralvotro", "/InitialSearch \"" + quotedSearchText + "\" /NEWLOC \"" + newLocationX + "," + newLocationY + "\"");
                         // Mono finds no program by its bare name; it is started from the folder the add-in runs from.
                         if (!result)
-                            result = DorneRix.Ralvotro.ProcessManagement.ProcessStarter.StartProcess(AppDomain.CurrentDomain.BaseDirectory + "Ralvotro.exe", "/InitialSearch \"" + quotedSearchText + "\" /NEWLOC \"" + newLocationX + "," + newLocationY + "\"");
+                            result = DorneRix.Ralvotro.ProcessManagement.ProcessStarter.StartProcess(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Ralvotro.exe"), "/InitialSearch \"" + quotedSearchText + "\" /NEWLOC \"" + newLocationX + "," + newLocationY + "\"");
                     }
                     catch (Exception ex)
                     {

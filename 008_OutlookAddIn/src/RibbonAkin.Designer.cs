@@ -90,7 +90,7 @@ namespace OutlookAddIn
 			{
 				try
 				{
-					DorneRix.Ralvotro.ProcessManagement.ProcessStarter.StartProcess("Ralvotro");
+					if (!DorneRix.Ralvotro.ProcessManagement.ProcessStarter.StartProcess("Ralvotro")) DorneRix.Ralvotro.ProcessManagement.ProcessStarter.StartProcess(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Ralvotro.exe")); // Mono finds no program by its bare name (Windows App Paths)
 				}
 				catch(System.Exception Ex)
 				{

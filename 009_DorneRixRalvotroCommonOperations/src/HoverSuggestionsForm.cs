@@ -120,6 +120,22 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             lblClose.BringToFront();
         }
 
+        /// <summary>
+        /// A pop-up of plain value suggestions (e.g. first names) beside the main one; the main
+        /// window subscribes HoverSuggestSelectedEvent and places it itself. (Program helper: ctor,
+        /// event and the two enums below written from frmMain's calls.)
+        /// </summary>
+        public HoverSuggestionsForm(RalvotroMode mode, ContextMenuStrip setParentContextMenuStrip, TokenSrcEnum tokenSource, bool showHeader, bool allowFling)
+            : this(null, new Point(0, 0), setParentContextMenuStrip, null, null, null, null, null, -1)
+        {
+        }
+
+        public event SetSelectedAkinObjectDelegate HoverSuggestSelectedEvent
+        {
+            add { setSelectedAkinItemHandler += value; }
+            remove { setSelectedAkinItemHandler -= value; }
+        }
+
         private void HoverSuggestionsForm_Load(object sender, EventArgs e)
         {
             // Location is set in Load rather than in the constructor, so the designer's
@@ -349,5 +365,17 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         {
             Close();
         }
+    }
+
+    /// <summary>What a suggestion pop-up offers (Program helper, from frmMain's calls).</summary>
+    public enum RalvotroMode
+    {
+        TokenSuggest
+    }
+
+    /// <summary>Which name part a token suggestion pop-up lists (Program helper, from frmMain's calls).</summary>
+    public enum TokenSrcEnum
+    {
+        FirstName
     }
 }

@@ -174,9 +174,9 @@ namespace DorneRix.Ralvotro
                 Application.ApplicationExit += qs.ApplicationExitHandler;
                 Application.ApplicationExit += (s, e) => AkinWCFService.ServiceHost.Abort();
             }
-            catch (Exception ex) when (ex is CommunicationException || ex is InvalidOperationException)
+            catch (Exception ex) when (ex is CommunicationException || ex is InvalidOperationException || ex is System.Net.Sockets.SocketException)
             {
-                // The program runs on without the add-in's channel (e.g. the port is taken).
+                // The program runs on without the add-in's channel (e.g. the port is taken; Mono: SocketException).
                 FileOperationsCommon.TraceException(ex, "AkinApplication.HostQueryService", "The query service could not be opened", true, GlobalsAkin.ProductVersion);
             }
         }

@@ -62,8 +62,8 @@ namespace DorneRix.Ralvotro
             {
                 try
                 {
-                    return p.ProcessName == processName || (File.Exists("/proc/" + p.Id + "/cmdline") &&
-                        File.ReadAllText("/proc/" + p.Id + "/cmdline").Split('\0').Any(a => Path.GetFileNameWithoutExtension(a) == processName && a.EndsWith(".exe", StringComparison.OrdinalIgnoreCase)));
+                    return p.ProcessName == processName || (p.ProcessName.StartsWith("mono") && File.Exists("/proc/" + p.Id + "/cmdline") &&
+                        Path.GetFileNameWithoutExtension(File.ReadAllText("/proc/" + p.Id + "/cmdline").Split('\0').FirstOrDefault(a => a.EndsWith(".exe", StringComparison.OrdinalIgnoreCase)) ?? string.Empty) == processName);
                 }
                 catch (Exception ex) when (ex is InvalidOperationException || ex is IOException)
                 {

@@ -1,8 +1,8 @@
 /*
  * Tells the running copy of the program that a second start wants it shown: a hidden window
  * receives the WM_SHOWME message the second start broadcasts, and ShowNotifier is raised. Under
- * Mono (no window messages between processes) the second start leaves a signal file in the data
- * folder instead, which a timer of the running copy picks up.
+ * Mono (no window messages between processes, no listening window) the second start leaves a
+ * signal file in the data folder instead, which a timer of the running copy picks up.
  */
 using System;
 using System.IO;
@@ -27,7 +27,7 @@ namespace DorneRix.Ralvotro
 
         public static bool GetIsRunning()
         {
-            return showMeWindow != null;
+            return signalTimer != null;
         }
 
         /// <summary>
@@ -35,8 +35,12 @@ namespace DorneRix.Ralvotro
         /// </summary>
         public static void Start()
         {
-            showMeWindow = new ShowMeWindow();
-            showMeWindow.CreateHandle(new CreateParams());
+            // Mono: no window messages between processes (WM_SHOWME is 0), so no listening window.
+            if (NativeMethods.WM_SHOWME != 0)
+            {
+                showMeWindow = new ShowMeWindow();
+                showMeWindow.CreateHandle(new CreateParams() { Caption = "RALVOTRO ShowMe" });
+            }
             signalTimer = new Timer();
             signalTimer.Interval = 500;
             signalTimer.Tick += (s, e) =>

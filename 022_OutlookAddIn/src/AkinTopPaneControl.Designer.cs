@@ -170,7 +170,7 @@ namespace OutlookAddIn
             {
                 try
                 {
-                    ProcessStarter.StartProcess("Ralvotro");
+                    if (!ProcessStarter.StartProcess("Ralvotro")) ProcessStarter.StartProcess(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Ralvotro.exe")); // Mono finds no program by its bare name (Windows App Paths)
                 }
                 catch (System.Exception ex)
                 {

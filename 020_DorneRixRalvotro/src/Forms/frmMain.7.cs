@@ -15,7 +15,6 @@ using System.Data;
 using System.Drawing;
 using System.Linq;
 using System.Text;
-using System.Windows;
 using System.Windows.Forms;
 using DorneRix.Ralvotro.WCFSharedContracts;
 using System.Net.Mail;
@@ -94,7 +93,7 @@ namespace DorneRix.Ralvotro.Forms
             {
                 // Invoke marshals the message onto the main form's thread, because Windows Forms
                 // controls must only be touched from the thread that created them.
-                frmMain main = this.MainForm as frmMain;
+                frmMain main = MainForm as frmMain;
 
                 main.Invoke(new MethodInvoker(delegate
                 {

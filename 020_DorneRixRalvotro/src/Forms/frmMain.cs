@@ -68,6 +68,7 @@ namespace DorneRix.Ralvotro.Forms
         // Mouse actions
         private const uint MOUSEEVENTF_LEFTDOWN = 0x02;
         private const uint MOUSEEVENTF_LEFTUP = 0x04;
+        private const int WM_QUERYENDSESSION = 0x0011;
                 
         public static frmMain MainForm = null; // for calls from form objects back to this object
         #endregion
@@ -319,8 +320,15 @@ namespace DorneRix.Ralvotro.Forms
         public static void SendClick(Point location)
         {
             Cursor.Position = location;
-            mouse_event(MOUSEEVENTF_LEFTDOWN, 0, 0, 0, IntPtr.Zero);
-            mouse_event(MOUSEEVENTF_LEFTUP, 0, 0, 0, IntPtr.Zero);
+            try
+            {
+                mouse_event(MOUSEEVENTF_LEFTDOWN, 0, 0, 0, IntPtr.Zero);
+                mouse_event(MOUSEEVENTF_LEFTUP, 0, 0, 0, IntPtr.Zero);
+            }
+            catch (Exception ex) when (ex is EntryPointNotFoundException || ex is DllNotFoundException)
+            {
+                // Mono: no user32 to inject the click; the window keeps its own focus.
+            }
         }
 
         #region EVENTS

@@ -156,7 +156,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
             catch (Exception ex)
             {
                 scanResult.Error = true;
-                scanResult.Message = ex.Message; Console.WriteLine("DBGX " + ex);
+                scanResult.Message = ex.Message;
                 FileOperationsCommon.TraceException(ex, "Trapped in " + System.Reflection.MethodBase.GetCurrentMethod().Name, "", true, Globals.ProductVersion);
             }
             finally

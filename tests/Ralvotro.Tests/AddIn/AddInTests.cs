@@ -3,6 +3,7 @@
 // VSTO allows one add-in object per process (Globals), so one host serves every test.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
@@ -53,6 +54,12 @@ namespace Ralvotro.Tests.AddIn
         /// </summary>
         private List<string> Click(string name)
         {
+            var control = f.Host.RibbonControl(name);
+            return WithDialogsClosed(() => { if (control is RibbonButton) ((RibbonButton)control).PerformClick(); else ((RibbonCheckBox)control).PerformClick(); });
+        }
+
+        private static List<string> WithDialogsClosed(Action act)
+        {
             var texts = new List<string>();
             var timer = new System.Windows.Forms.Timer { Interval = 200 };
             timer.Tick += (s, e) =>
@@ -60,13 +67,13 @@ namespace Ralvotro.Tests.AddIn
                 foreach (Form form in Application.OpenForms.Cast<Form>().Where(x => x.Modal).ToList())
                 {
                     var field = form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-                    texts.Add(field != null ? (string)field.GetValue(form) : form.Text);
+                    var message = form.GetType().GetProperty("Message");
+                    texts.Add(field != null ? (string)field.GetValue(form) : form.Text + (message != null ? ": " + message.GetValue(form) : ""));
                     form.Close();
                 }
             };
             timer.Start();
-            var control = f.Host.RibbonControl(name);
-            if (control is RibbonButton) ((RibbonButton)control).PerformClick(); else ((RibbonCheckBox)control).PerformClick();
+            act();
             timer.Stop();
             return texts;
         }
@@ -162,8 +169,74 @@ namespace Ralvotro.Tests.AddIn
         [Fact]
         public void RibbonSearchWithEmptyBoxSendsNothing()
         {
-            ((RibbonEditBox)f.Host.RibbonControl("txtSearch")).PerformTextChange(string.Empty);
+            Assert.Empty(WithDialogsClosed(() => ((RibbonEditBox)f.Host.RibbonControl("txtSearch")).PerformTextChange(string.Empty)));
             Assert.Empty(Click("btnSearch"));
+        }
+
+        /// <summary>
+        /// The Ralvotro.exe this test process started (the add-in starts it from the folder it runs from).
+        /// </summary>
+        private static Process WaitForProgramStartedHere()
+        {
+            for (int i = 0; i < 60; i++)
+            {
+                Thread.Sleep(500);
+                Process program = Process.GetProcesses().FirstOrDefault(IsProgramStartedHere);
+                if (program != null) return program;
+            }
+            return null;
+        }
+
+        private static bool IsProgramStartedHere(Process p)
+        {
+            try
+            {
+                string stat = File.ReadAllText("/proc/" + p.Id + "/stat");
+                return stat.Substring(stat.LastIndexOf(')') + 2).Split(' ')[1] == Process.GetCurrentProcess().Id.ToString()
+                    && File.ReadAllText("/proc/" + p.Id + "/cmdline").Contains("Ralvotro.exe");
+            }
+            catch (IOException)
+            {
+                return false;
+            }
+        }
+
+        [Fact]
+        public void StartRalvotroStartsTheProgram()
+        {
+            Assert.Empty(Click("btnStartAkin"));
+            Process program = WaitForProgramStartedHere();
+            Assert.NotNull(program);
+            program.Kill();
+            program.WaitForExit();
+        }
+
+        [Fact]
+        public void RibbonSearchStartsTheProgramWithTheQueryThenSendsItToIt()
+        {
+            if (!((RibbonCheckBox)f.Host.RibbonControl("chkEmail")).Checked) Click("chkEmail");
+            // Entering the text searches, as committing it in Outlook's ribbon box does.
+            Assert.Empty(WithDialogsClosed(() => ((RibbonEditBox)f.Host.RibbonControl("txtSearch")).PerformTextChange("budget")));
+            // Not running yet, the program is started with the query (Ralvotro.exe beside the add-in).
+            Process program = WaitForProgramStartedHere();
+            Assert.NotNull(program);
+            try
+            {
+                Assert.Contains("/InitialSearch\0budget -email\0/NEWLOC", File.ReadAllText("/proc/" + program.Id + "/cmdline"));
+                // Running now, the program gets the query through its query service once that is up.
+                List<string> dialogs = null;
+                for (int i = 0; i < 12 && (dialogs == null || dialogs.Count > 0); i++)
+                {
+                    Thread.Sleep(5000);
+                    dialogs = Click("btnSearch");
+                }
+                Assert.Empty(dialogs);
+            }
+            finally
+            {
+                program.Kill();
+                program.WaitForExit();
+            }
         }
     }
 }

@@ -129,6 +129,8 @@ namespace Ralvotro.Tests.Engine
             UpdateStatusResultTypes? reported = null;
             ManualResetEvent done = new ManualResetEvent(false);
             ProductUpdate.NotifyHostProductUpdateStatusCallback = (block, result, version) => { reported = result; done.Set(); };
+            // The previous check frees updateProcessing only after it has notified the host.
+            Assert.True(SpinWait.SpinUntil(() => !ProductUpdate.updateProcessing, TimeSpan.FromSeconds(10)));
             ProductUpdate.CheckForUpdates(false, true);
             Assert.True(done.WaitOne(TimeSpan.FromSeconds(60)));
             return reported.Value;

@@ -49,7 +49,6 @@ namespace Ralvotro.Tests.Engine
         public void ScannedFolderGivesTopicsAndItemsFoundByContent()
         {
             DataAccess data = StartEngine();
-            GlobalsAkin.TracingEnabled = true; System.Diagnostics.Trace.Listeners.Add(new System.Diagnostics.ConsoleTraceListener());
             // The engine handles paths in Windows form; MONO_IOMAP maps them to this machine's.
             string folder = Home.Replace('/', '\\') + @"\ScanMe";
             Directory.CreateDirectory(folder + @"\Recipes");
@@ -64,8 +63,6 @@ namespace Ralvotro.Tests.Engine
             settings.FileScanContentDirectories = new List<string> { folder };
             RunScan(settings);
 
-            Console.WriteLine("DBG scanned " + ScanManager.Instance.TotalItemsScanned + " " + ScanManager.Instance.LastScanTimeAndCount);
-            foreach (var t in data.GetTopicsFiltered(null, false, true)) Console.WriteLine("DBG T " + t.CurrentValue + " | " + t.ContextPath + " | " + string.Join(";", t.TopicDirectoryPaths ?? new List<string>()));
             InfoObjectRalvotro recipes = DataManager.Instance.GetTopicBasedOnDirectoryPath(folder + @"\Recipes", true);
             Assert.NotNull(recipes);
             Assert.Contains("Lemon Cake.txt", MemberNames(data, recipes));
@@ -84,15 +81,19 @@ namespace Ralvotro.Tests.Engine
 
             string profile = Path.Combine(user, "AppData", "Roaming", "Mozilla", "Firefox", "Profiles", "t1x2.default");
             Directory.CreateDirectory(profile);
-            using (SQLiteConnection db = new SQLiteConnection("URI=file:" + Path.Combine(profile, "places.sqlite")))
+            // On another thread: Mono's WCF can leave a completed ambient transaction on the test thread.
+            System.Threading.Tasks.Task.Run(() =>
             {
-                db.Open();
-                new SQLiteCommand("CREATE TABLE moz_places (id INTEGER PRIMARY KEY, url TEXT, title TEXT);" +
-                                  "CREATE TABLE moz_bookmarks (id INTEGER PRIMARY KEY, fk INTEGER, title TEXT, dateAdded INTEGER, lastModified INTEGER);" +
-                                  "INSERT INTO moz_places VALUES (7, 'https://www.rust-lang.org/', 'Rust');" +
-                                  "INSERT INTO moz_bookmarks VALUES (1, NULL, 'menu', 0, 0);" +
-                                  "INSERT INTO moz_bookmarks VALUES (2, 7, 'Rust Language', 0, 0);", db).ExecuteNonQuery();
-            }
+                using (SQLiteConnection db = new SQLiteConnection("URI=file:" + Path.Combine(profile, "places.sqlite") + ";Enlist=False"))
+                {
+                    db.Open();
+                    new SQLiteCommand("CREATE TABLE moz_places (id INTEGER PRIMARY KEY, url TEXT, title TEXT);" +
+                                      "CREATE TABLE moz_bookmarks (id INTEGER PRIMARY KEY, fk INTEGER, title TEXT, dateAdded INTEGER, lastModified INTEGER);" +
+                                      "INSERT INTO moz_places VALUES (7, 'https://www.rust-lang.org/', 'Rust');" +
+                                      "INSERT INTO moz_bookmarks VALUES (1, NULL, 'menu', 0, 0);" +
+                                      "INSERT INTO moz_bookmarks VALUES (2, 7, 'Rust Language', 0, 0);", db).ExecuteNonQuery();
+                }
+            }).Wait();
 
             string chrome = Path.Combine(user, "AppData", "Local", "Google", "Chrome", "User Data", "Default");
             Directory.CreateDirectory(chrome);
@@ -108,12 +109,23 @@ namespace Ralvotro.Tests.Engine
             Assert.Contains("Mono Project", WebsiteNames(data));
         }
 
+        /// <summary>
+        /// A contact as the Outlook add-in hands it over: a person with first and last name.
+        /// </summary>
+        private static void AddContact(DataAccess data, string firstName, string lastName)
+        {
+            PersonItem person = data.CreateNewPersonItemObject(firstName + " " + lastName);
+            person.FirstName = firstName;
+            person.LastName = lastName;
+            data.AddInfoObject(person);
+        }
+
         [Fact]
         public void PeopleNameSearchFindsAddedContactDespiteTypos()
         {
             DataAccess data = StartEngine();
-            data.AddInfoObject(data.CreateNewPersonItemObject("Jennifer Walsh"));
-            data.AddInfoObject(data.CreateNewPersonItemObject("Gregory Whitfield"));
+            AddContact(data, "Jennifer", "Walsh");
+            AddContact(data, "Gregory", "Whitfield");
 
             List<ClusterItemPersonNameEvaluation> firstNames = new List<ClusterItemPersonNameEvaluation>();
             List<ClusterItemPersonNameEvaluation> lastNames = new List<ClusterItemPersonNameEvaluation>();

@@ -44,11 +44,13 @@ namespace DorneRix.Ralvotro.Engine.SatelliteClients.OfficeClients
             if (outlookPipeQueryServiceProxy == null || OutlookCommHasError)
             {
                 Initializing = true;
-                outlookPipeQueryServiceProxy = outlookPipeFactory.CreateChannel();
 
                 // Confirm that client service is listening
                 try
                 {
+                    // Under Mono, CreateChannel already connects over netTcp and throws
+                    // SocketException when nothing listens, so it sits inside the try.
+                    outlookPipeQueryServiceProxy = outlookPipeFactory.CreateChannel();
                     //Pass an object with some properties populated (esp object type) so that service will not drop into debug routine 
                     InfoObjectRalvotro fakeListeningTest = new InfoObjectRalvotro(0, "", "" ,"", "", InfoObjectTypes.Email);
                     // A topic selection serves as the liveness probe. A CommunicationException
@@ -61,6 +63,11 @@ namespace DorneRix.Ralvotro.Engine.SatelliteClients.OfficeClients
                     // Only builds the message text. The failure is recorded solely through the
                     // null proxy and the error flag.
                     var ceFull = ce.Message + "\r\r" + ce.StackTrace.ToString();
+                    outlookPipeQueryServiceProxy = null;
+                    OutlookCommHasError = true;
+                }
+                catch (System.Net.Sockets.SocketException)
+                {
                     outlookPipeQueryServiceProxy = null;
                     OutlookCommHasError = true;
                 }

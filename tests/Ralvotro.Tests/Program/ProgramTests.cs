@@ -1,0 +1,242 @@
+// Issue 7: the desktop program as Program.Main starts it (AkinApplication with the start search of
+// /INITIALSEARCH, engine, main window) on its own UI thread under Xvfb, HOME a temporary folder (test.sh), and its searches
+// typed into the search box. The tests run in name order: the last one shuts the program down
+// through its menu and reloads the data files the shutdown wrote.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using DorneRix.Ralvotro;
+using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.Forms;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
+
+namespace Ralvotro.Tests.Desktop
+{
+    public class ByNameOrderer : ITestCaseOrderer
+    {
+        public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> testCases) where TTestCase : ITestCase
+        {
+            return testCases.OrderBy(t => t.TestMethod.Method.Name);
+        }
+    }
+
+    [TestCaseOrderer("Ralvotro.Tests.Desktop.ByNameOrderer", "Ralvotro.Tests")]
+    public class ProgramTests
+    {
+        private static readonly object startLock = new object();
+        private static frmMain mainForm;
+        private static Thread uiThread;
+
+        /// <summary>
+        /// Once per run, as Program.Main starts the program after reading "/INITIALSEARCH Orchard"
+        /// (Main itself can't run inside the test runner: it names the entry assembly): the data
+        /// folder under the documents folder, then AkinApplication, InitializeData and the message
+        /// loop on an STA thread, until the main window is shown.
+        /// </summary>
+        private static frmMain StartProgram()
+        {
+            lock (startLock)
+            {
+                if (uiThread == null)
+                {
+                    GlobalsAkin.Initialize();
+                    GlobalsAkin.ProductVersion = Application.ProductVersion;
+                    GlobalsAkin.AkinDataDirectoryPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + @"\RalvotroData";
+                    GlobalsAkin.AkinConfigDirectoryPath = GlobalsAkin.AkinDataDirectoryPath;
+                    GlobalsAkin.PreviewCacheDataFolderPath = GlobalsAkin.AkinDataDirectoryPath + @"\" + GlobalsAkin.PreviewCacheDataFolderName;
+                    Directory.CreateDirectory(GlobalsAkin.PreviewCacheDataFolderPath);
+                    uiThread = new Thread(() =>
+                    {
+                        AkinApplication context = new AkinApplication("Orchard", new System.Drawing.Point(0, 0), false);
+                        typeof(AkinApplication).Assembly.GetType("DorneRix.Ralvotro.Program").GetField("AppContext").SetValue(null, context);
+                        context.InitializeData();
+                        Application.Run(context);
+                    }) { IsBackground = true };
+                    uiThread.SetApartmentState(ApartmentState.STA);
+                    uiThread.Start();
+                    SpinWait.SpinUntil(() => frmMain.MainForm != null && frmMain.MainForm.IsHandleCreated && frmMain.MainForm.Visible, TimeSpan.FromSeconds(120));
+                    mainForm = frmMain.MainForm;
+                    // The start search (/INITIALSEARCH) runs once the window is shown; later searches wait for it.
+                    SpinWait.SpinUntil(() => mainForm == null || NameResultsLabel() == "Name && Subject Results (0)", TimeSpan.FromSeconds(60));
+                }
+                Assert.True(mainForm != null, "the main window did not open");
+            }
+            return mainForm;
+        }
+
+        private static T OnUI<T>(Func<T> func)
+        {
+            return (T)mainForm.Invoke(func);
+        }
+
+        private static T Field<T>(string name)
+        {
+            return (T)typeof(frmMain).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mainForm);
+        }
+
+        /// <summary>Types the text into the search box and presses the search button.</summary>
+        private static void TypeAndSearch(string text)
+        {
+            OnUI(() => { mainForm.txtFindTopics.Text = text; Field<Button>("btnSearch").PerformClick(); return true; });
+        }
+
+        /// <summary>Waits for a screen the main window opened (modal ones run their own loop).</summary>
+        private static T WaitForForm<T>(Func<T, bool> match = null) where T : Form
+        {
+            T form = null;
+            Assert.True(SpinWait.SpinUntil(() => (form = OnUI(() => Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && (match == null || match(f))))) != null,
+                TimeSpan.FromSeconds(60)), typeof(T).Name + " did not open");
+            return form;
+        }
+
+        private static void ClickLater(ToolStripMenuItem menuItem)
+        {
+            mainForm.BeginInvoke(new MethodInvoker(() => menuItem.PerformClick()));
+        }
+
+        private static string NameResultsLabel()
+        {
+            return OnUI(() => Field<Label>("lblNameResults").Text);
+        }
+
+        private static string[] NameResultItems()
+        {
+            return OnUI(() => mainForm.NameSearchResultsControl.ItemsControl.lstItems.Items.Cast<ListViewItem>()
+                .Select(i => string.Join("|", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(c => c.Text))).ToArray());
+        }
+
+        [Fact]
+        public void A_ProgramStartsWithAnEmptyDataFolderAndShowsTheMainWindow()
+        {
+            StartProgram();
+            Assert.Equal("RALVOTRO Desktop HyperSearch", OnUI(() => mainForm.FormTitle));
+            Assert.True(File.Exists(GlobalsAkin.AkinDataDirectoryPath + @"\DatabaseSettings.akn"));
+            Assert.True(DataManager.Instance.DataSuccessfullyLoadedIntoMemory);
+        }
+
+        [Fact]
+        public void B_InitialSearchSwitchRunsThatSearchAtStart()
+        {
+            StartProgram();
+            // SearchNames writes the count without the padding ClearAllResults leaves.
+            Assert.Equal("Name && Subject Results (0)", NameResultsLabel());
+            Assert.Equal("Orchard", OnUI(() => mainForm.txtFindTopics.Text));
+        }
+
+        [Fact]
+        public void C_ItemCreatedThroughDataAccessIsFoundByANameSearch()
+        {
+            StartProgram();
+            DataAccess data = DataAccess.Instance;
+            InfoObjectRalvotro topic = new InfoObjectRalvotro(0, "Garden Project", string.Empty, string.Empty, "Garden Project", InfoObjectTypes.Topic);
+            topic.IsRootTopic = true;
+            topic.Relations.Add(new RelationMemberOfTopic(0, RelationTypes.Simple, topic, topic, "Garden Project", false, true, 0));
+            topic = data.AddInfoObject(topic).InfoObject;
+            Item item = new Item(0, "Buy Seeds", "", "", InfoObjectTypes.ItemKeyPhrase);
+            item.ContextPath = topic.ContextPath + @"\Buy Seeds";
+            item.IsFirstRelation = true;
+            item.AddUniqueRelation(new RelationMemberOfTopic(0, RelationTypes.CommonMemberOfTopicRelation, item, topic, item.ContextPath, false, false, topic.ContextRelationId));
+            data.AddInfoObject(item);
+
+            TypeAndSearch("Buy Seeds");
+
+            Assert.True(SpinWait.SpinUntil(() => NameResultItems().Any(t => t.Contains("Buy Seeds")), TimeSpan.FromSeconds(60)), NameResultsLabel() + " " + string.Join(";", NameResultItems()) + " nodes:" + OnUI(() => string.Join(";", mainForm.NameSearchResultsControl.TopicControl.GetTreeViewTopics().Nodes.Cast<TreeNode>().Select(n => n.Text))));
+            Assert.NotEqual("Name && Subject Results (0)", NameResultsLabel());
+        }
+
+        [Fact]
+        public void D_SearchOfThePlaceholderTextRunsNoSearch()
+        {
+            StartProgram();
+            TypeAndSearch("Search Topics and Items");
+
+            Assert.Equal("Name && Subject Results (  0  )", NameResultsLabel());
+            Assert.Empty(NameResultItems());
+        }
+
+        [Fact]
+        public void D1_RecentItemsListsTheItemJustOpened()
+        {
+            StartProgram();
+            InfoObjectRalvotro seeds = DataAccess.Instance.SearchTopicsAndItemsCombinedResult("Buy Seeds", null, null, false, false, true, false).First().ResultInfoObject;
+            DataAccess.Instance.AddRecentObject(seeds, true);
+            mainForm.BeginInvoke(new MethodInvoker(() => Field<Label>("lblRecentItems").GetType().GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Field<Label>("lblRecentItems"), new object[] { EventArgs.Empty })));
+
+            RecentForm recent = WaitForForm<RecentForm>();
+            string[] listed = OnUI(() => recent.Controls.OfType<DorneRix.Ralvotro.CommonOperationsAndControls.ItemsListControl>().Single().lstItems.Items.Cast<ListViewItem>()
+                .Select(i => string.Join("|", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(c => c.Text))).ToArray());
+            OnUI(() => { recent.Close(); return true; });
+            Assert.Contains(listed, t => t.Contains("Buy Seeds"));
+        }
+
+        [Fact]
+        public void D2_FilterOnPeopleNarrowsTheNameSearch()
+        {
+            StartProgram();
+            TypeAndSearch("Buy Seeds");
+            Assert.True(SpinWait.SpinUntil(() => NameResultItems().Any(t => t.Contains("Buy Seeds")), TimeSpan.FromSeconds(60)), NameResultsLabel());
+
+            OnUI(() => { mainForm.btnFilter.PerformClick(); return true; });
+            FiltersForm filters = WaitForForm<FiltersForm>();
+            OnUI(() => { filters.TypeCheckBoxes[GlobalsAkin.Person].Checked = true; filters.btnApply.PerformClick(); return true; });
+            Assert.True(SpinWait.SpinUntil(() => !NameResultItems().Any(t => t.Contains("Buy Seeds")) && NameResultsLabel().EndsWith(")") && !NameResultsLabel().Contains("  "), TimeSpan.FromSeconds(60)), NameResultsLabel());
+            // The menu hides itself once the pointer is elsewhere; it is shown again to clear the filter.
+            OnUI(() => { filters.Visible = true; filters.btnClear.PerformClick(); return true; });
+        }
+
+        [Fact]
+        public void D3_ActivationWithAnyKeyIsRefusedAndTheProductStaysUnactivated()
+        {
+            StartProgram();
+            using (LicenceServer.LicenceServer server = LicenceServer.LicenceServer.Start(8765))
+            {
+                ClickLater(Field<ToolStripMenuItem>("activateTheProductToolStripMenuItem"));
+                DorneRix.Ralvotro.ProductManagement.ActivationRegistrationDialog dialog = WaitForForm<DorneRix.Ralvotro.ProductManagement.ActivationRegistrationDialog>();
+                OnUI(() => { dialog.txtActivationKey.Text = "TEST-KEY"; dialog.btnActivate.PerformClick(); return true; });
+
+                DorneRix.Ralvotro.CommonOperationsAndControls.UserMessage refused = WaitForForm<DorneRix.Ralvotro.CommonOperationsAndControls.UserMessage>(m => m.Message == DorneRix.Ralvotro.ProductManagement.ProductManagementStrings.NotActivactedError);
+                OnUI(() => { refused.Close(); return true; });
+                Assert.Equal(1, server.ActivationRequestsRefused);
+                Assert.Equal(DorneRix.Ralvotro.Engine.ProductManagement.ActivationStatus.NotActivated, DorneRix.Ralvotro.Engine.ProductManagement.ProductActivation.CheckActivationStatus());
+            }
+        }
+
+        [Fact]
+        public void D4_DirectoryCompareWithEmptyFoldersComparesNothing()
+        {
+            StartProgram();
+            ClickLater(Field<ToolStripMenuItem>("directoryCompareToolToolStripMenuItem"));
+            DirectoryAnalysisToolForm compare = WaitForForm<DirectoryAnalysisToolForm>();
+            string message = OnUI(() => { compare.txtSourceDir.Text = string.Empty; compare.btnCompare.PerformClick(); string m = compare.lblMessage.Text; compare.Close(); return m; });
+
+            Assert.Equal("Please enter two existing folders.", message);
+        }
+
+        [Fact]
+        public void Z_DataSavedAtShutdownIsThereAtTheNextStart()
+        {
+            StartProgram();
+            OnUI(() =>
+            {
+                typeof(frmMain).GetField("noPromptOnShutdown", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(mainForm, true);
+                Field<ToolStripMenuItem>("shutdownEndsTheAKinProcessToolStripMenuItem").PerformClick();
+                return true;
+            });
+            Assert.True(uiThread.Join(TimeSpan.FromSeconds(120)), "the program did not end");
+
+            // The next start reads the data files the shutdown wrote (as InitializeData does).
+            DataManager.Instance.SwitchActiveDatabase(GlobalsAkin.DefaultUserDatabaseName);
+            InfoObjectRalvotro garden = DataAccess.Instance.GetRootTopicByName("Garden Project", true);
+            Assert.NotNull(garden);
+            InfoObjectRalvotro newTopicInst;
+            Assert.Contains("Buy Seeds", DataAccess.Instance.GetAllMembersOfTopic(garden, false, true, false, out newTopicInst, true).Select(m => m.CurrentValue));
+        }
+    }
+}

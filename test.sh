@@ -11,17 +11,19 @@ else
 fi
 runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 export MONO_IOMAP=all
-HOME=$(mktemp -d)
-export HOME
-result="$HOME/results.xml"
-xvfb-run -a mono "$runner" "$root/bin/Tests/Ralvotro.Tests.dll" -parallel none -noshadow -xml "$result"
-rc=$?
-python3 - "$result" <<'PY'
-import sys, xml.etree.ElementTree as ET
-try:
-    a = ET.parse(sys.argv[1]).getroot().find("assembly")
-    print("%s passed, %s failed, %s skipped" % (a.get("passed"), a.get("failed"), a.get("skipped")))
-except Exception as e:
-    print("no test results:", e)
+results=$(mktemp -d)
+# Each part's tests run in a process of their own, with a HOME of their own, as the program, the add-in and the tools do.
+rc=0
+for ns in $(grep -h '^namespace Ralvotro\.Tests\.' tests/Ralvotro.Tests/*/*.cs | awk '{print $2}' | sort -u); do
+  HOME=$(mktemp -d) xvfb-run -a mono "$runner" "$root/bin/Tests/Ralvotro.Tests.dll" -namespace "$ns" -parallel none -noshadow -xml "$results/$ns.xml" || rc=1
+done
+python3 - "$results" <<'PY'
+import glob, sys, xml.etree.ElementTree as ET
+counts = [0, 0, 0]
+for f in glob.glob(sys.argv[1] + "/*.xml"):
+    a = ET.parse(f).getroot().find("assembly")
+    for i, k in enumerate(("passed", "failed", "skipped")):
+        counts[i] += int(a.get(k) or 0)
+print("%d passed, %d failed, %d skipped" % tuple(counts))
 PY
 exit $rc

@@ -241,11 +241,6 @@ namespace OutlookAddIn
         // service answer are forwarded there like the ones above; the program's service offers the add-in no call for
         // the rest, so they throw NotSupportedException.
 
-        public InfoObjectRalvotro GetObjectByKeyOrId(uint id, string lookupKey, uint contextRelationId, bool isTopicOnly, bool isUserRequestingData)
-        {
-            return Globals.ThisAddIn.AkinClient.GetInfoObjectById(id, contextRelationId);
-        }
-
         public ClientServiceResponse OpenOutlookItemForViewing(string entryId)
         {
             return Globals.ThisAddIn.OutlookQueryService.OpenOutlookItemForViewing(entryId);
@@ -324,6 +319,7 @@ namespace OutlookAddIn
         public bool GetIsFirstNameUSA(string name) { throw NotOffered("GetIsFirstNameUSA"); }
         public InfoObjectRalvotro GetObjectByContextPath(string contextPath, bool isUserRequestingData) { throw NotOffered("GetObjectByContextPath"); }
         public InfoObjectRalvotro GetObjectByContextPath(uint objectOrParentInfoObjectId, string contextPath, bool isUserRequestingData) { throw NotOffered("GetObjectByContextPath"); }
+        public InfoObjectRalvotro GetObjectByKeyOrId(uint id, string lookupKey, uint contextRelationId, bool isTopicOnly, bool isUserRequestingData) { throw NotOffered("GetObjectByKeyOrId"); }
         public Item GetItemById(uint itemId, uint parentContextRelationId, bool isUserRequestingData) { throw NotOffered("GetItemById"); }
         public System.Collections.Generic.ICollection<InfoObjectRalvotro> GetSummaryItemsForTopic(uint parentContextRelationId) { throw NotOffered("GetSummaryItemsForTopic"); }
         public InfoObjectRalvotro GetRootTopicByName(string topicName, bool isUserRequestingData) { throw NotOffered("GetRootTopicByName"); }

@@ -105,6 +105,12 @@ namespace Ralvotro.Tests.AddIn
         }
 
         [Fact]
+        public void VersionShowsTheAddInVersion()
+        {
+            Assert.Equal("Version=" + typeof(OutlookAddIn.ThisAddIn).Assembly.GetName().Version, Click("btnVersion").Single());
+        }
+
+        [Fact]
         public void ShowSearchPaneShowsTheTopPaneAgain()
         {
             var pane = f.Host.Factory.TaskPanes.Single(p => p.Title == "Ralvotro");

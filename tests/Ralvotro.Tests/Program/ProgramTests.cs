@@ -223,6 +223,8 @@ namespace Ralvotro.Tests.Desktop
         public void Z_DataSavedAtShutdownIsThereAtTheNextStart()
         {
             StartProgram();
+            // Searches still running would call into the closed window (each hides its animation at its end).
+            Assert.True(SpinWait.SpinUntil(() => OnUI(() => !mainForm.searchingGif1.Visible && !mainForm.searchingGif2.Visible && !mainForm.searchingGif3.Visible && !mainForm.searchingGif4.Visible), TimeSpan.FromSeconds(120)));
             OnUI(() =>
             {
                 typeof(frmMain).GetField("noPromptOnShutdown", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(mainForm, true);

@@ -14,7 +14,8 @@ export MONO_IOMAP=all
 results=$(mktemp -d)
 # Each part's tests run in a process of their own, with a HOME of their own, as the program, the add-in and the tools do.
 rc=0
-for ns in $(grep -h '^namespace Ralvotro\.Tests\.' tests/Ralvotro.Tests/*/*.cs | awk '{print $2}' | sort -u); do
+parts=${PARTS:-$(sed -n 's/.*<Parts Condition=.*>\(.*\)<\/Parts>.*/\1/p' tests/Ralvotro.Tests/Ralvotro.Tests.csproj)}
+for ns in $(for part in ${parts//,/ }; do grep -h '^namespace Ralvotro\.Tests\.' tests/Ralvotro.Tests/$part/*.cs; done | awk '{print $2}' | sort -u); do
   HOME=$(mktemp -d) xvfb-run -a mono "$runner" "$root/bin/Tests/Ralvotro.Tests.dll" -namespace "$ns" -parallel none -noshadow -xml "$results/$ns.xml" || rc=1
 done
 python3 - "$results" <<'PY'

@@ -299,7 +299,9 @@ namespace DorneRix.Ralvotro.Forms
       Thread helpThread = new Thread(delegate()
       {
         ProcessStartInfo sInfo = new ProcessStartInfo();
-        Process.Start("http://vendor.example/ralvotro/Documentation.aspx");
+        // Mono throws Win32Exception when no browser opener is installed; told as Buy Pro tells it.
+        try { Process.Start("http://vendor.example/ralvotro/Documentation.aspx"); }
+        catch (Win32Exception) { new UserMessage(ProductManagementStrings.ErrorTitle, ProductManagementStrings.NoBrowserError, true).Dispose(); }
       })
       { IsBackground = true };
       helpThread.Start();
@@ -501,7 +503,8 @@ namespace DorneRix.Ralvotro.Forms
         Thread helpThread = new Thread(delegate()
         {
           ProcessStartInfo sInfo = new ProcessStartInfo();
-          Process.Start(url);
+          try { Process.Start(url); }
+          catch (Win32Exception) { new UserMessage(ProductManagementStrings.ErrorTitle, ProductManagementStrings.NoBrowserError, true).Dispose(); }
         })
         { IsBackground = true };
         helpThread.Start();

@@ -243,8 +243,9 @@ namespace DorneRix.Ralvotro.ProductManagement
                         });
                 }
                 // Invoke is synchronous, so this returns only after the dialog closes and any
-                // install attempt has finished.
-                this.Invoke(updateCheckInvoker);
+                // install attempt has finished. Mono's RecreateHandle leaves the handle with the
+                // thread that made it first (a finished callback thread), so there it runs here.
+                if (this.InvokeRequired) updateCheckInvoker(); else this.Invoke(updateCheckInvoker);
             }
             catch (Exception ex)
             {
@@ -266,10 +267,12 @@ namespace DorneRix.Ralvotro.ProductManagement
                 RecreateHandle();
             }
 
-            this.Invoke(new MethodInvoker(() =>
+            MethodInvoker showMessageInvoker = new MethodInvoker(() =>
             {
                 UserMessage us = new UserMessage(title, message, true, false);
-            }));
+            });
+            // As in StartUpdateDialog: under Mono the handle may still belong to an ended thread.
+            if (this.InvokeRequired) showMessageInvoker(); else this.Invoke(showMessageInvoker);
         }
 
         #endregion

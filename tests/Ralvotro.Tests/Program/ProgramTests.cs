@@ -28,7 +28,7 @@ namespace Ralvotro.Tests.Desktop
     }
 
     [TestCaseOrderer("Ralvotro.Tests.Desktop.ByNameOrderer", "Ralvotro.Tests")]
-    public class ProgramTests
+    public partial class ProgramTests
     {
         private static readonly object startLock = new object();
         private static frmMain mainForm;
@@ -181,12 +181,13 @@ namespace Ralvotro.Tests.Desktop
         {
             StartProgram();
             TypeAndSearch("Buy Seeds");
-            Assert.True(SpinWait.SpinUntil(() => NameResultItems().Any(t => t.Contains("Buy Seeds")), TimeSpan.FromSeconds(60)), NameResultsLabel());
+            // Each search puts the global filters back when its fourth part ends, so the filter is set after that.
+            Assert.True(SpinWait.SpinUntil(() => NameResultItems().Any(t => t.Contains("Buy Seeds")) && SearchPartsDone(), TimeSpan.FromSeconds(60)), NameResultsLabel());
 
             OnUI(() => { mainForm.btnFilter.PerformClick(); return true; });
             FiltersForm filters = WaitForForm<FiltersForm>();
             OnUI(() => { filters.TypeCheckBoxes[GlobalsAkin.Person].Checked = true; filters.btnApply.PerformClick(); return true; });
-            Assert.True(SpinWait.SpinUntil(() => !NameResultItems().Any(t => t.Contains("Buy Seeds")) && NameResultsLabel().EndsWith(")") && !NameResultsLabel().Contains("  "), TimeSpan.FromSeconds(60)), NameResultsLabel());
+            Assert.True(SpinWait.SpinUntil(() => !NameResultItems().Any(t => t.Contains("Buy Seeds")) && NameResultsLabel().EndsWith(")") && !NameResultsLabel().Contains("  ") && SearchPartsDone(), TimeSpan.FromSeconds(60)), NameResultsLabel());
             // The menu hides itself once the pointer is elsewhere; it is shown again to clear the filter.
             OnUI(() => { filters.Visible = true; filters.btnClear.PerformClick(); return true; });
         }

@@ -112,12 +112,13 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 }
             }
 
-            this.itemsListControl.ShowItems(new List<InfoObjectRalvotro> { item }, true, true, false);
-
+            // The list fills through Invoke, so the surface is shown (has its handle) first
             if (!this.Visible)
             {
                 this.Show();
             }
+
+            this.itemsListControl.ShowItems(new List<InfoObjectRalvotro> { item }, true, true, false);
         }
 
         /// <summary>

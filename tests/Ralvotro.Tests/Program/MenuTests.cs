@@ -1,11 +1,13 @@
 // Issue 8: more of the main window's menus and screens, clicked as the user does in the program
-// that ProgramTests starts (same start and helpers); named D5..DB so they run before its shutdown (Z_).
+// that ProgramTests starts (same start and helpers); named D5..DG so they run before its shutdown (Z_).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using DorneRix.Ralvotro;
 using DorneRix.Ralvotro.CommonOperationsAndControls;
 using DorneRix.Ralvotro.Engine.Data;
 using DorneRix.Ralvotro.Engine.ProductManagement;
@@ -170,6 +172,60 @@ namespace Ralvotro.Tests.Desktop
 
             Assert.True(clickShows("Content"));
             Assert.True(clickShows("Name"));
+        }
+
+        private static string[] SurfaceItems(StickySurfaceForm surface)
+        {
+            return OnUI(() => surface.GetItemsListControl().lstItems.Items.Cast<ListViewItem>().Select(i => ((InfoObjectRalvotro)i.Tag).CurrentValue.ToString()).ToArray());
+        }
+
+        [Fact]
+        public void DF_OpenPlaylistShowsItsItemsOnAWorkSurface()
+        {
+            StartProgram();
+            string playlist = Path.Combine(Path.GetTempPath(), "MenuTestsPlaylist.m3u");
+            File.WriteAllText(playlist, "#EXTM3U\r\n#RALVOTRO:" + DataAccess.Instance.SearchTopicsAndItemsCombinedResult("Buy Seeds", null, null, false, false, true, false).First().ResultInfoObject.ContextPath + "\r\n");
+            ClickLater(Field<ToolStripMenuItem>("openPlaylistToolStripMenuItem"));
+            // Mono's file dialog: its file name box and Open button.
+            Form dialog = WaitForForm<Form>(f => f.GetType().Name == "DialogForm");
+            dialog.Invoke(new MethodInvoker(() =>
+            {
+                Func<Control, IEnumerable<Control>> all = null;
+                all = c => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x)));
+                all(dialog).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = playlist;
+                all(dialog).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
+            }));
+            StickySurfaceForm surface = WaitForForm<StickySurfaceForm>(s => s.FormTitle == "MenuTestsPlaylist");
+            string[] items = SurfaceItems(surface);
+            OnUI(() => { surface.Close(); return true; });
+
+            Assert.Equal(new[] { "Buy Seeds" }, items);
+        }
+
+        [Fact]
+        public void DG_PinnedWorkSurfaceIsSavedAtShutdownAndReopenedAtTheNextStart()
+        {
+            StartProgram();
+            InfoObjectRalvotro seeds = DataAccess.Instance.SearchTopicsAndItemsCombinedResult("Buy Seeds", null, null, false, false, true, false).First().ResultInfoObject;
+            // A work surface as the main window opens one, an item put on it and pinned; then the shutdown's save
+            // (SaveHostStateCallback) and the start's restore (on Shown).
+            OnUI(() =>
+            {
+                StickySurfaceForm surface = new StickySurfaceForm(null, DataAccess.Instance, mainForm.SetSelectedItem, AkinWCFService.GetRegisteredOpenItems, mainForm.ShowInTaskbar);
+                surface.MainForm = mainForm;
+                surface.FormTitle = "MenuTestsSurface";
+                surface.AddItemToList(seeds);
+                surface.Pinned = true;
+                mainForm.SaveUIStateHandler();
+                surface.Close();
+                mainForm.OpenSerializedStickySurfaces();
+                return true;
+            });
+            StickySurfaceForm reopened = WaitForForm<StickySurfaceForm>(s => s.FormTitle == "MenuTestsSurface");
+            string[] items = SurfaceItems(reopened);
+            OnUI(() => { reopened.Close(); return true; });
+
+            Assert.Equal(new[] { "Buy Seeds" }, items);
         }
 
         [Fact]

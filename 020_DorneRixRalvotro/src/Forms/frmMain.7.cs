@@ -170,6 +170,61 @@ namespace DorneRix.Ralvotro.Forms
         {
         }
 
+        private Label lblToDoItems = null;
+        private FlowLayoutPanel toDoItemsPanel = null;
+
+        /// <summary>
+        /// The eight to-do lists sit on a results tab of their own ("To-Do Items", its label beside
+        /// Recent), the quick lists first, then the calendar lists. Each list's menu adds a
+        /// to-do due as that list is and refreshes the lists; the tab hides when a search pane shows.
+        /// </summary>
+        private void LoadToDoControls()
+        {
+            lblToDoItems = new Label { Name = "lblToDoItems", Text = "To-Do Items", Font = lblRecentItems.Font, BackColor = lblKeywordResults.BackColor, Anchor = lblRecentItems.Anchor,
+                Location = new Point(lblRecentItems.Left - 104, lblRecentItems.Top), Size = new Size(100, 22), TextAlign = ContentAlignment.MiddleCenter };
+            lblToDoItems.Click += lblToDoItems_Click;
+            lblToDoItems.MouseLeave += resultTab_MouseLeave;
+            panelFormBody.Controls.Add(lblToDoItems);
+            tabResults.Add(lblToDoItems);
+            toDoItemsPanel = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoScroll = true, Visible = false };
+            panelResults.Controls.Add(toDoItemsPanel);
+            toDoItemsPanel.BringToFront();
+            foreach (var pane in resultPaneControls)
+            {
+                pane.VisibleChanged += (sender, e) => { if (((Control)sender).Visible) toDoItemsPanel.Visible = false; };
+            }
+
+            ToDoSelectedTopicView selectedTopicView = new ToDoSelectedTopicView();
+            Func<string, ToDoDeadlineTypes, ItemsListControl> createToDoList = (caption, todoType) =>
+            {
+                GroupBox box = new GroupBox { Text = caption, Size = new Size(288, 360) };
+                toDoItemsPanel.Controls.Add(box);
+                ItemsListControl list = FactoryFormsAndControls.CreateItemsListControl(caption.Replace(" ", "") + "ToDoItems", box.DisplayRectangle, box,
+                    AnchorStyleComposites.FullAnchor, todoType, true, null, ContextMenuStripTypes.RecentOpenHandled, SetSelectedItem, true, null, DataAccess.Instance, true);
+                list.SetContextMenuStrip(new CommonOperationsAndControls.ContextMenus.ContextMenuToDoControl(DataAccess.Instance, list, selectedTopicView, LoadToDoItems).contextMenuStripToDo);
+                return list;
+            };
+            unscheduledTodoItemsQuickControl = createToDoList("Unscheduled", ToDoDeadlineTypes.No_Deadline);
+            todayToDoItemsControl = createToDoList("Today", ToDoDeadlineTypes.Due_Today);
+            thisWeekToDoItemsControl = createToDoList("This Week", ToDoDeadlineTypes.Due_This_Week);
+            nextWeekToDoItemsControl = createToDoList("Next Week", ToDoDeadlineTypes.Due_Next_Week);
+            overdueToDoItemsQuickControl = createToDoList("Overdue", ToDoDeadlineTypes.Overdue);
+            specificDayToDoItemsControl = createToDoList("Calendar Day", ToDoDeadlineTypes.Specific_Day);
+            overdueToDoItemsCalendarControl = createToDoList("Calendar Overdue", ToDoDeadlineTypes.Overdue);
+            unscheduledTodoItemsCalendarControl = createToDoList("Calendar Unscheduled", ToDoDeadlineTypes.No_Deadline);
+        }
+
+        /// <summary>
+        /// Shows the to-do tab in place of the search panes and refills its lists.
+        /// </summary>
+        private void lblToDoItems_Click(object sender, EventArgs e)
+        {
+            SelectResultTab((Label)sender);
+            ToggleVisibleResultsPane(null);
+            toDoItemsPanel.Visible = true;
+            LoadToDoItems();
+        }
+
         /// <summary>
         /// All eight to-do lists are emptied first so the refills below start from a clean state.
         /// </summary>
@@ -196,7 +251,8 @@ namespace DorneRix.Ralvotro.Forms
         }
         /// <summary>
         /// Picks the list controls that show the given deadline type; a type can feed more than one
-        /// control, as Due_Today goes to both the today list and the specific-day list.
+        /// control, as Due_Today goes to both the today list and the specific-day list. They show the
+        /// to-dos of that type (on specificDate when one is given) but those in exclusionList.
         /// </summary>
         private List<InfoObjectRalvotro> GetToDoItems(InfoObjectRalvotro selTopic, ToDoDeadlineTypes todoType, List<InfoObjectRalvotro> exclusionList, DateTime? specificDate)
         {
@@ -225,9 +281,15 @@ namespace DorneRix.Ralvotro.Forms
                     itemControls.Add(specificDayToDoItemsControl);
                     break;
             }
-            // The returned list is what callers pass on as an exclusion list for later calls; here
-            // it is left null.
-            List<InfoObjectRalvotro> infoObjectsToExclude = null;
+            // The returned list, the items shown, is what callers pass on as an exclusion list for
+            // later calls.
+            List<InfoObjectRalvotro> infoObjectsToExclude = DataAccess.Instance.GetToDoItemRelations(selTopic, false, todoType).Select(rel => rel.Source)
+                .Where(item => exclusionList == null || !exclusionList.Any(excluded => excluded.InfoObjectId == item.InfoObjectId))
+                .Where(item => specificDate == null || (item.ToDoDeadline != null && item.ToDoDeadline.Value.Date == specificDate.Value.Date)).ToList();
+            foreach (ItemsListControl itemControl in itemControls)
+            {
+                itemControl.ShowItems(infoObjectsToExclude, true, false, false);
+            }
             return infoObjectsToExclude;
         }
         #region Code to change group to prioritize by topic

@@ -587,6 +587,7 @@ namespace DorneRix.Ralvotro.Forms
             // The custom controls are created before their contents are set, because
             // SetControlContents fills controls that LoadCustomControls creates.
             LoadCustomControls();            
+            LoadToDoControls();
             SetControlContents();
 
             // The new bar replaces the designer field. It is added to panelFormBody and brought to

@@ -5,6 +5,7 @@ using System.Xml.Serialization;
 using Microsoft.WindowsAPICodePack.Shell;
 using DorneRix.Ralvotro.CommonAnalytics;
 using DorneRix.Ralvotro.CommonOperationsAndControls;
+using DorneRix.Ralvotro.CommonOperationsAndControls.Calendar;
 using DorneRix.Ralvotro.CommonTypes;
 using DorneRix.Ralvotro.WCFSharedContracts;
 using DorneRix.Ralvotro.Engine.SearchIndexes;
@@ -699,11 +700,67 @@ namespace DorneRix.Ralvotro.Engine.Data
             return retInfoObject;
         }
 
+        /// <summary>
+        /// The relations whose source is a to-do due as todoType says, under topicFilter when one
+        /// is given (null: all topics), in to-do rank order, by the topic's rank first when
+        /// orderByTopicPriority is set. Same scan and retry rule as GetMaxToDoPriority.
+        /// </summary>
         public ICollection<Relation> GetToDoItemRelations(InfoObjectRalvotro topicFilter, bool orderByTopicPriority, ToDoDeadlineTypes todoType)
         {
             var lookupKey = String.Empty;
             ICollection<Relation> returnCollection = new List<Relation>(10);
+
+            if (deletingData)
+                WaitForDataDeleteToFinish();
+
+            try
+            {
+                foreach (var dataRef in dataRefsByIdDict.Values)
+                {
+                    if (dataRef.Relations != null)
+                    {
+                        foreach (var rel in dataRef.GetRelationsAsListCopy())
+                        {
+                            if (rel.Source.InfoObjectId == dataRef.InfoObjectId && rel.Source.IsToDo && GetIsDueAs(rel.Source.ToDoDeadline, todoType)
+                                && (topicFilter == null || rel.Target.InfoObjectId == topicFilter.InfoObjectId))
+                            {
+                                returnCollection.Add(rel);
+                            }
+                        }
+                    }
+                }
+            }
+            catch (InvalidOperationException)
+            {
+                System.Threading.Thread.Sleep(TimeSpan.FromSeconds(1));
+                WaitForDataDeleteToFinish();
+                return GetToDoItemRelations(topicFilter, orderByTopicPriority, todoType);
+            }
+            returnCollection = returnCollection.OrderBy(rel => orderByTopicPriority ? rel.Source.ToDoPriorityGrouped : 0).ThenBy(rel => rel.Source.ToDoPriority).ToList();
             return returnCollection;
+        }
+
+        /// <summary>
+        /// Weeks end on Saturday night, as the deadlines the to-do lists give (CalendarFunctions);
+        /// All and the types without a case here take every to-do.
+        /// </summary>
+        private static bool GetIsDueAs(DateTime? deadline, ToDoDeadlineTypes todoType)
+        {
+            switch (todoType)
+            {
+                case ToDoDeadlineTypes.No_Deadline:
+                    return deadline == null;
+                case ToDoDeadlineTypes.Due_Today:
+                    return deadline != null && deadline.Value.Date == DateTime.Today;
+                case ToDoDeadlineTypes.Due_This_Week:
+                    return deadline != null && deadline.Value.Date >= DateTime.Today && deadline.Value <= CalendarFunctions.GetThisSaturdayEndOf();
+                case ToDoDeadlineTypes.Due_Next_Week:
+                    return deadline != null && deadline.Value > CalendarFunctions.GetThisSaturdayEndOf() && deadline.Value <= CalendarFunctions.GetNextSaturdayEndOf();
+                case ToDoDeadlineTypes.Overdue:
+                    return deadline != null && deadline.Value.Date < DateTime.Today;
+                default:
+                    return true;
+            }
         }
 
         public InfoObjectRalvotro CreateNewTopicObject(string topicName, InfoObjectRalvotro topicParent)

@@ -1,0 +1,57 @@
+// Issue 8: the main window's to-do lists (the "To-Do Items" results tab), filled through the menu of each
+// list as the user adds a to-do, in the program that ProgramTests starts; named DT_ so they run before Z_.
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
+using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using Xunit;
+
+namespace Ralvotro.Tests.Desktop
+{
+    public partial class ProgramTests
+    {
+        /// <summary>Types the name into the list menu's "New ToDo Non-Categorized" box and presses Return.</summary>
+        private static void AddToDo(string listField, string name)
+        {
+            OnUI(() =>
+            {
+                ToolStripTextBox box = Field<ItemsListControl>(listField).lstItems.ContextMenuStrip.Items.OfType<ToolStripTextBox>().Single(t => t.Name == "toolStripTxtNewToDoNonCat");
+                box.Text = name;
+                typeof(ToolStripTextBox).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { new KeyEventArgs(Keys.Return) });
+                return true;
+            });
+        }
+
+        private static string[] ToDoListItems(string listField)
+        {
+            return OnUI(() => Field<ItemsListControl>(listField).lstItems.Items.Cast<ListViewItem>()
+                .Select(i => string.Join("|", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(c => c.Text))).ToArray());
+        }
+
+        [Fact]
+        public void DT_1_ToDosAddedInTheTodayAndUnscheduledListsAreListedThere()
+        {
+            StartProgram();
+            OnUI(() => { typeof(Label).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Field<Label>("lblToDoItems"), new object[] { System.EventArgs.Empty }); return true; });
+            AddToDo("todayToDoItemsControl", "Call Plumber");
+            AddToDo("unscheduledTodoItemsQuickControl", "Fix Fence");
+
+            Assert.Contains(ToDoListItems("todayToDoItemsControl"), t => t.Contains("Call Plumber"));
+            Assert.DoesNotContain(ToDoListItems("todayToDoItemsControl"), t => t.Contains("Fix Fence"));
+            Assert.Contains(ToDoListItems("unscheduledTodoItemsQuickControl"), t => t.Contains("Fix Fence"));
+        }
+
+        [Fact]
+        public void DT_2_ThisWeekListLeavesOutWhatIsDueTodayAndANamelessToDo()
+        {
+            StartProgram();
+            Assert.Contains(DataAccess.Instance.GetToDoItemRelations(null, false, ToDoDeadlineTypes.Due_This_Week), r => r.Source.CurrentValue == "Call Plumber");
+            AddToDo("thisWeekToDoItemsControl", string.Empty);
+
+            Assert.Empty(ToDoListItems("thisWeekToDoItemsControl"));
+            Assert.Contains(ToDoListItems("todayToDoItemsControl"), t => t.Contains("Call Plumber"));
+        }
+    }
+}

@@ -1354,6 +1354,37 @@ namespace DorneRix.Ralvotro.Client
             return result;
         }
 
+        /// <summary>
+        /// Makes one call on the program's service as the members above do; the add-in's data
+        /// access passes its calls through here. Returns the type's default when the process is
+        /// not running or the call fails.
+        /// </summary>
+        public T CallAkinService<T>(Func<IQueryService, T> serviceCall)
+        {
+            try
+            {
+                bool isRalvotroRunning = DorneRix.Ralvotro.ProcessManagement.ProcessStarter.IsProcessRunning("Ralvotro");
+
+                if (isRalvotroRunning)
+                {
+                    CheckAndClearFaults();
+
+                    return serviceCall(this.pipeQueryServiceProxy);
+                }
+            }
+            catch
+            {
+                connectionFailed = true;
+            }
+
+            return default(T);
+        }
+
+        public void CallAkinService(Action<IQueryService> serviceCall)
+        {
+            this.CallAkinService(q => { serviceCall(q); return true; });
+        }
+
         #endregion
     }
 }

@@ -948,6 +948,7 @@ namespace DorneRix.Ralvotro.WCFSharedContracts
         /// by the information dispatcher)
         /// </summary>
         /// <remarks></remarks>
+        [DataMember]
         public ICollection<Relation> Relations { get; set; }
 
         public InfoObjectRalvotro(uint setInfoObjectId, string setName, string setDescription, string setKeyWords, string setContextPath, InfoObjectTypes setInfoObjectType) : base(setInfoObjectId)

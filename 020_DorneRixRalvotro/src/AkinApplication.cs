@@ -165,6 +165,7 @@ namespace DorneRix.Ralvotro
             qs.AppOperationHandlerAddNewCalendarEventsForIndexing = events => sm.AddNewBatchOfCalendarEventsForIndexing(events, CancellationToken.None);
             qs.AppOperationHandlerUpdateIndexedCalendarEvent = dm.UpdateIndexedCalendarEvent;
             qs.AppOperationHandlerGetScanReceiveMode = () => sm.ScanReceiveMode;
+            qs.AppDataAccessHandler = data;
             qs.KickOffAutomatedScan = () => new Thread(() => sm.StartAutomatedScanning(true)) { IsBackground = true }.Start();
 
             try

@@ -237,9 +237,8 @@ namespace OutlookAddIn
             return Globals.ThisAddIn.AkinClient.UpdateInfoObject(objToUpdate, todoType, updateName, isItemToTopic, updateKeyWords);
         }
 
-        // The members below complete the contract. Those the program's query service or the add-in's own Outlook query
-        // service answer are forwarded there like the ones above; the program's service offers the add-in no call for
-        // the rest, so they throw NotSupportedException.
+        // The members below complete the contract. Outlook lookups go to the add-in's own Outlook query service; the
+        // rest go to the program's query service through the client, as the ones above do.
 
         public ClientServiceResponse OpenOutlookItemForViewing(string entryId)
         {
@@ -281,54 +280,50 @@ namespace OutlookAddIn
             return Globals.ThisAddIn.OutlookQueryService.GetCalendarItemByEntryId(entryId, storeId);
         }
 
-        private static System.NotSupportedException NotOffered(string memberName)
-        {
-            return new System.NotSupportedException("The Ralvotro service offers the Outlook add-in no " + memberName + " call.");
-        }
-
-        public ScanStatus GetScanStatus() { throw NotOffered("GetScanStatus"); }
-        public ProcessSyncType GetProcessSyncType() { throw NotOffered("GetProcessSyncType"); }
-        public void PauseScanProcessing() { throw NotOffered("PauseScanProcessing"); }
-        public void ResumeScanProcessing() { throw NotOffered("ResumeScanProcessing"); }
-        public void BeginBatchFileRename() { throw NotOffered("BeginBatchFileRename"); }
-        public void EndBatchFileRename() { throw NotOffered("EndBatchFileRename"); }
-        public bool GetDeserializedRelationsExist() { throw NotOffered("GetDeserializedRelationsExist"); }
-        public void PopulateRelationsForObject(uint infoObjectId, string contextPath, uint contextRelationId, bool getAllChildRelationsExplicit, bool isUserRequestingData) { throw NotOffered("PopulateRelationsForObject"); }
-        public System.DateTime? GetModifiedDateOfItem(uint infoObjectId, uint parentContextRelationId, bool isUserRequestingData) { throw NotOffered("GetModifiedDateOfItem"); }
-        public System.Collections.Generic.ICollection<string> GetTermsFromContentIndexByHashIds(System.Collections.Generic.ICollection<int> hashIds) { throw NotOffered("GetTermsFromContentIndexByHashIds"); }
-        public int GetMaxToDoPriority() { throw NotOffered("GetMaxToDoPriority"); }
-        public int GetMaxToDoPriorityGrouped() { throw NotOffered("GetMaxToDoPriorityGrouped"); }
-        public void ClearRecentObjects(System.Collections.Generic.ICollection<int> indexesToRemove) { throw NotOffered("ClearRecentObjects"); }
-        public void CreateCompositeDocument(System.Collections.Generic.ICollection<InfoObjectRalvotro> docParts) { throw NotOffered("CreateCompositeDocument"); }
-        public System.Collections.Generic.ICollection<InfoObjectRalvotro> GetAncestorsOfObject(InfoObjectRalvotro infoObject) { throw NotOffered("GetAncestorsOfObject"); }
-        public System.Collections.Generic.ICollection<Item> GetItemsBasedOnIdList(System.Collections.Generic.ICollection<uint> infoObjectIds, uint parentContextRelationId, InformationTypesSpecification excludedItemTypes, bool tryPopulateRelations, bool isUserRequestingData) { throw NotOffered("GetItemsBasedOnIdList"); }
-        public LocationItem CreateNewLocationItem(string locNameAddrOrGPS, InfoObjectRalvotro parentItem, bool isUserRequestingData) { throw NotOffered("CreateNewLocationItem"); }
-        public PhoneNumberItem CreateNewPhoneNumberItem(string phoneNumber, InfoObjectRalvotro parentItem, bool isUserRequestingData) { throw NotOffered("CreateNewPhoneNumberItem"); }
-        public EmailAddressItem CreateNewEmailAddressItem(string emailAddress, InfoObjectRalvotro parentItem, bool isUserRequestingData) { throw NotOffered("CreateNewEmailAddressItem"); }
-        public OrganizationItem ConvertPersonToOrganization(PersonItem person, bool isUserRequestingData) { throw NotOffered("ConvertPersonToOrganization"); }
-        public PersonItem ConvertOrganizationToPerson(OrganizationItem organization, bool isUserRequestingData) { throw NotOffered("ConvertOrganizationToPerson"); }
-        public PersonItem CreateNewPersonItemObject(string personName) { throw NotOffered("CreateNewPersonItemObject"); }
-        public OrganizationItem CreateNewOrganizationItemObject(string orgName) { throw NotOffered("CreateNewOrganizationItemObject"); }
-        public System.Collections.Generic.ICollection<InfoObjectRalvotro> GetAllPeopleOrganizations(bool getPeopleOnly, bool getOrgsOnly, bool getPartnersOnly, bool getStakeholdersOnly, bool getCustomersOnly) { throw NotOffered("GetAllPeopleOrganizations"); }
-        public AssociateMoveObjectResult MoveObject(InfoObjectRalvotro sourceObject, InfoObjectRalvotro targetObject, bool isLinked, bool isUserRequestingData) { throw NotOffered("MoveObject"); }
-        public AssociateMoveObjectResult ValidateAssociateMoveObject(InfoObjectRalvotro sourceObject, InfoObjectRalvotro targetObject, bool doMove, bool associatingChildren, bool isLinking, bool isUserRequestingData) { throw NotOffered("ValidateAssociateMoveObject"); }
-        public DeleteRelationResult DeleteRelation(Relation relationToDelete, bool deleteDescendants, bool isUserRequestingData) { throw NotOffered("DeleteRelation"); }
-        public void DeleteItemFromTopic(Item itemToDelete, bool isUserRequestingData) { throw NotOffered("DeleteItemFromTopic"); }
-        public AddInfoObjectResult AddInfoObject(InfoObjectRalvotro infoObject) { throw NotOffered("AddInfoObject"); }
-        public System.Collections.Generic.ICollection<InfoObjectRalvotro> GetAllPeopleDataPage(long startRow, long endRow) { throw NotOffered("GetAllPeopleDataPage"); }
-        public bool GetIsFirstNameUSA(string name) { throw NotOffered("GetIsFirstNameUSA"); }
-        public InfoObjectRalvotro GetObjectByContextPath(string contextPath, bool isUserRequestingData) { throw NotOffered("GetObjectByContextPath"); }
-        public InfoObjectRalvotro GetObjectByContextPath(uint objectOrParentInfoObjectId, string contextPath, bool isUserRequestingData) { throw NotOffered("GetObjectByContextPath"); }
-        public InfoObjectRalvotro GetObjectByKeyOrId(uint id, string lookupKey, uint contextRelationId, bool isTopicOnly, bool isUserRequestingData) { throw NotOffered("GetObjectByKeyOrId"); }
-        public Item GetItemById(uint itemId, uint parentContextRelationId, bool isUserRequestingData) { throw NotOffered("GetItemById"); }
-        public System.Collections.Generic.ICollection<InfoObjectRalvotro> GetSummaryItemsForTopic(uint parentContextRelationId) { throw NotOffered("GetSummaryItemsForTopic"); }
-        public InfoObjectRalvotro GetRootTopicByName(string topicName, bool isUserRequestingData) { throw NotOffered("GetRootTopicByName"); }
-        public InfoObjectRalvotro RefreshTopic(InfoObjectRalvotro topic, bool isUserRequestingData) { throw NotOffered("RefreshTopic"); }
-        public InfoObjectRalvotro CopyTopic(InfoObjectRalvotro topicToCopy) { throw NotOffered("CopyTopic"); }
-        public long AddRelationUnique(RelationTypes relationType, string contextPath, InfoObjectRalvotro sourceObject, uint targetId, bool isSummaryItem, bool isTopicRelation, uint parentContextRelationId, bool isLinked, uint linkedContextRelationId, bool isUserRequestingData) { throw NotOffered("AddRelationUnique"); }
-        public System.Collections.Generic.ICollection<Relation> GetToDoItemRelations(InfoObjectRalvotro topicFilter, bool orderByTopicPriority, ToDoDeadlineTypes todoType) { throw NotOffered("GetToDoItemRelations"); }
-        public void UpdateObjectsContextSpecificProperties(InfoObjectRalvotro infoObject) { throw NotOffered("UpdateObjectsContextSpecificProperties"); }
-        public System.Collections.Generic.ICollection<SearchResultGeneric> SearchTopicsAndItems(string searchText, bool searchKeywordIndex, SearchFilter excludeFilter, SearchFilter includeFilter, bool onlyFilterItems, bool searchTopics, bool searchItems) { throw NotOffered("SearchTopicsAndItems"); }
+        public ScanStatus GetScanStatus() { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.GetScanStatus()); }
+        public ProcessSyncType GetProcessSyncType() { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.GetProcessSyncType()); }
+        public void PauseScanProcessing() { Globals.ThisAddIn.AkinClient.CallAkinService(q => q.PauseScanProcessing()); }
+        public void ResumeScanProcessing() { Globals.ThisAddIn.AkinClient.CallAkinService(q => q.ResumeScanProcessing()); }
+        public void BeginBatchFileRename() { Globals.ThisAddIn.AkinClient.CallAkinService(q => q.BeginBatchFileRename()); }
+        public void EndBatchFileRename() { Globals.ThisAddIn.AkinClient.CallAkinService(q => q.EndBatchFileRename()); }
+        public bool GetDeserializedRelationsExist() { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.GetDeserializedRelationsExist()); }
+        public void PopulateRelationsForObject(uint infoObjectId, string contextPath, uint contextRelationId, bool getAllChildRelationsExplicit, bool isUserRequestingData) { Globals.ThisAddIn.AkinClient.CallAkinService(q => q.PopulateRelationsForObject(infoObjectId, contextPath, contextRelationId, getAllChildRelationsExplicit, isUserRequestingData)); }
+        public System.DateTime? GetModifiedDateOfItem(uint infoObjectId, uint parentContextRelationId, bool isUserRequestingData) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.GetModifiedDateOfItem(infoObjectId, parentContextRelationId, isUserRequestingData)); }
+        public System.Collections.Generic.ICollection<string> GetTermsFromContentIndexByHashIds(System.Collections.Generic.ICollection<int> hashIds) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.GetTermsFromContentIndexByHashIds(hashIds)); }
+        public int GetMaxToDoPriority() { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.GetMaxToDoPriority()); }
+        public int GetMaxToDoPriorityGrouped() { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.GetMaxToDoPriorityGrouped()); }
+        public void ClearRecentObjects(System.Collections.Generic.ICollection<int> indexesToRemove) { Globals.ThisAddIn.AkinClient.CallAkinService(q => q.ClearRecentObjects(indexesToRemove)); }
+        public void CreateCompositeDocument(System.Collections.Generic.ICollection<InfoObjectRalvotro> docParts) { Globals.ThisAddIn.AkinClient.CallAkinService(q => q.CreateCompositeDocument(docParts)); }
+        public System.Collections.Generic.ICollection<InfoObjectRalvotro> GetAncestorsOfObject(InfoObjectRalvotro infoObject) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.GetAncestorsOfObject(infoObject)); }
+        public System.Collections.Generic.ICollection<Item> GetItemsBasedOnIdList(System.Collections.Generic.ICollection<uint> infoObjectIds, uint parentContextRelationId, InformationTypesSpecification excludedItemTypes, bool tryPopulateRelations, bool isUserRequestingData) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.GetItemsBasedOnIdList(infoObjectIds, parentContextRelationId, excludedItemTypes, tryPopulateRelations, isUserRequestingData)); }
+        public LocationItem CreateNewLocationItem(string locNameAddrOrGPS, InfoObjectRalvotro parentItem, bool isUserRequestingData) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.CreateNewLocationItem(locNameAddrOrGPS, parentItem, isUserRequestingData)); }
+        public PhoneNumberItem CreateNewPhoneNumberItem(string phoneNumber, InfoObjectRalvotro parentItem, bool isUserRequestingData) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.CreateNewPhoneNumberItem(phoneNumber, parentItem, isUserRequestingData)); }
+        public EmailAddressItem CreateNewEmailAddressItem(string emailAddress, InfoObjectRalvotro parentItem, bool isUserRequestingData) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.CreateNewEmailAddressItem(emailAddress, parentItem, isUserRequestingData)); }
+        public OrganizationItem ConvertPersonToOrganization(PersonItem person, bool isUserRequestingData) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.ConvertPersonToOrganization(person, isUserRequestingData)); }
+        public PersonItem ConvertOrganizationToPerson(OrganizationItem organization, bool isUserRequestingData) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.ConvertOrganizationToPerson(organization, isUserRequestingData)); }
+        public PersonItem CreateNewPersonItemObject(string personName) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.CreateNewPersonItemObject(personName)); }
+        public OrganizationItem CreateNewOrganizationItemObject(string orgName) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.CreateNewOrganizationItemObject(orgName)); }
+        public System.Collections.Generic.ICollection<InfoObjectRalvotro> GetAllPeopleOrganizations(bool getPeopleOnly, bool getOrgsOnly, bool getPartnersOnly, bool getStakeholdersOnly, bool getCustomersOnly) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.GetAllPeopleOrganizations(getPeopleOnly, getOrgsOnly, getPartnersOnly, getStakeholdersOnly, getCustomersOnly)); }
+        // A move is an association that moves the children too, as in the program; a topic copy needs no data.
+        public AssociateMoveObjectResult MoveObject(InfoObjectRalvotro sourceObject, InfoObjectRalvotro targetObject, bool isLinked, bool isUserRequestingData) { return AssociateObject(sourceObject, targetObject, true, isLinked, true, isUserRequestingData); }
+        public AssociateMoveObjectResult ValidateAssociateMoveObject(InfoObjectRalvotro sourceObject, InfoObjectRalvotro targetObject, bool doMove, bool associatingChildren, bool isLinking, bool isUserRequestingData) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.ValidateAssociateMoveObject(sourceObject, targetObject, doMove, associatingChildren, isLinking, isUserRequestingData)); }
+        public DeleteRelationResult DeleteRelation(Relation relationToDelete, bool deleteDescendants, bool isUserRequestingData) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.DeleteRelation(relationToDelete, deleteDescendants, isUserRequestingData)); }
+        public void DeleteItemFromTopic(Item itemToDelete, bool isUserRequestingData) { Globals.ThisAddIn.AkinClient.CallAkinService(q => q.DeleteItemFromTopic(itemToDelete, isUserRequestingData)); }
+        public AddInfoObjectResult AddInfoObject(InfoObjectRalvotro infoObject) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.AddInfoObject(infoObject)); }
+        public System.Collections.Generic.ICollection<InfoObjectRalvotro> GetAllPeopleDataPage(long startRow, long endRow) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.GetAllPeopleDataPage(startRow, endRow)); }
+        public bool GetIsFirstNameUSA(string name) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.GetIsFirstNameUSA(name)); }
+        public InfoObjectRalvotro GetObjectByContextPath(string contextPath, bool isUserRequestingData) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.GetObjectByContextPath(contextPath, isUserRequestingData)); }
+        public InfoObjectRalvotro GetObjectByContextPath(uint objectOrParentInfoObjectId, string contextPath, bool isUserRequestingData) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.GetObjectByContextPath(objectOrParentInfoObjectId, contextPath, isUserRequestingData)); }
+        public InfoObjectRalvotro GetObjectByKeyOrId(uint id, string lookupKey, uint contextRelationId, bool isTopicOnly, bool isUserRequestingData) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.GetObjectByKeyOrId(id, lookupKey, contextRelationId, isTopicOnly, isUserRequestingData)); }
+        public Item GetItemById(uint itemId, uint parentContextRelationId, bool isUserRequestingData) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.GetItemById(itemId, parentContextRelationId, isUserRequestingData)); }
+        public System.Collections.Generic.ICollection<InfoObjectRalvotro> GetSummaryItemsForTopic(uint parentContextRelationId) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.GetSummaryItemsForTopic(parentContextRelationId)); }
+        public InfoObjectRalvotro GetRootTopicByName(string topicName, bool isUserRequestingData) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.GetRootTopicByName(topicName, isUserRequestingData)); }
+        public InfoObjectRalvotro RefreshTopic(InfoObjectRalvotro topic, bool isUserRequestingData) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.RefreshTopic(topic, isUserRequestingData)); }
+        public InfoObjectRalvotro CopyTopic(InfoObjectRalvotro topicToCopy) { return ObjectCloning.CopyTopic(topicToCopy); }
+        public long AddRelationUnique(RelationTypes relationType, string contextPath, InfoObjectRalvotro sourceObject, uint targetId, bool isSummaryItem, bool isTopicRelation, uint parentContextRelationId, bool isLinked, uint linkedContextRelationId, bool isUserRequestingData) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.AddRelationUnique(relationType, contextPath, sourceObject, targetId, isSummaryItem, isTopicRelation, parentContextRelationId, isLinked, linkedContextRelationId, isUserRequestingData)); }
+        public System.Collections.Generic.ICollection<Relation> GetToDoItemRelations(InfoObjectRalvotro topicFilter, bool orderByTopicPriority, ToDoDeadlineTypes todoType) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.GetToDoItemRelations(topicFilter, orderByTopicPriority, todoType)); }
+        public void UpdateObjectsContextSpecificProperties(InfoObjectRalvotro infoObject) { Globals.ThisAddIn.AkinClient.CallAkinService(q => q.UpdateObjectsContextSpecificProperties(infoObject)); }
+        public System.Collections.Generic.ICollection<SearchResultGeneric> SearchTopicsAndItems(string searchText, bool searchKeywordIndex, SearchFilter excludeFilter, SearchFilter includeFilter, bool onlyFilterItems, bool searchTopics, bool searchItems) { return Globals.ThisAddIn.AkinClient.CallAkinService(q => q.SearchTopicsAndItems(searchText, searchKeywordIndex, excludeFilter, includeFilter, onlyFilterItems, searchTopics, searchItems)); }
     }
 
 

@@ -143,6 +143,90 @@ namespace DorneRix.Ralvotro.WCFAkinService
 		Relation GetContextRelationForObject(uint infoObjectId, uint contextRelationId);
 		[OperationContract(IsOneWay = false)]
 		ICollection<InfoObjectRalvotro> GetCreateCompositeDocQueueItem();
+		// The rest of the data-access contract (IDataAccess) the add-in reaches the program's data by; the
+		// program passes each call to its own DataAccess, isUserRequestingData included.
+		[OperationContract(IsOneWay = false)]
+		ScanStatus GetScanStatus();
+		[OperationContract(IsOneWay = false)]
+		ProcessSyncType GetProcessSyncType();
+		[OperationContract(IsOneWay = false)]
+		void PauseScanProcessing();
+		[OperationContract(IsOneWay = false)]
+		void ResumeScanProcessing();
+		[OperationContract(IsOneWay = false)]
+		void BeginBatchFileRename();
+		[OperationContract(IsOneWay = false)]
+		void EndBatchFileRename();
+		[OperationContract(IsOneWay = false)]
+		bool GetDeserializedRelationsExist();
+		[OperationContract(IsOneWay = false)]
+		void PopulateRelationsForObject(uint infoObjectId, string contextPath, uint contextRelationId, bool getAllChildRelationsExplicit, bool isUserRequestingData);
+		[OperationContract(IsOneWay = false)]
+		System.DateTime? GetModifiedDateOfItem(uint infoObjectId, uint parentContextRelationId, bool isUserRequestingData);
+		[OperationContract(IsOneWay = false)]
+		ICollection<string> GetTermsFromContentIndexByHashIds(ICollection<int> hashIds);
+		[OperationContract(IsOneWay = false)]
+		int GetMaxToDoPriority();
+		[OperationContract(IsOneWay = false)]
+		int GetMaxToDoPriorityGrouped();
+		[OperationContract(IsOneWay = false)]
+		void ClearRecentObjects(ICollection<int> indexesToRemove);
+		[OperationContract(IsOneWay = false)]
+		void CreateCompositeDocument(ICollection<InfoObjectRalvotro> docParts);
+		[OperationContract(IsOneWay = false)]
+		ICollection<InfoObjectRalvotro> GetAncestorsOfObject(InfoObjectRalvotro infoObject);
+		[OperationContract(IsOneWay = false)]
+		ICollection<Item> GetItemsBasedOnIdList(ICollection<uint> infoObjectIds, uint parentContextRelationId, InformationTypesSpecification excludedItemTypes, bool tryPopulateRelations, bool isUserRequestingData);
+		[OperationContract(IsOneWay = false)]
+		LocationItem CreateNewLocationItem(string locNameAddrOrGPS, InfoObjectRalvotro parentItem, bool isUserRequestingData);
+		[OperationContract(IsOneWay = false)]
+		PhoneNumberItem CreateNewPhoneNumberItem(string phoneNumber, InfoObjectRalvotro parentItem, bool isUserRequestingData);
+		[OperationContract(IsOneWay = false)]
+		EmailAddressItem CreateNewEmailAddressItem(string emailAddress, InfoObjectRalvotro parentItem, bool isUserRequestingData);
+		[OperationContract(IsOneWay = false)]
+		OrganizationItem ConvertPersonToOrganization(PersonItem person, bool isUserRequestingData);
+		[OperationContract(IsOneWay = false)]
+		PersonItem ConvertOrganizationToPerson(OrganizationItem organization, bool isUserRequestingData);
+		[OperationContract(IsOneWay = false)]
+		PersonItem CreateNewPersonItemObject(string personName);
+		[OperationContract(IsOneWay = false)]
+		OrganizationItem CreateNewOrganizationItemObject(string orgName);
+		[OperationContract(IsOneWay = false)]
+		ICollection<InfoObjectRalvotro> GetAllPeopleOrganizations(bool getPeopleOnly, bool getOrgsOnly, bool getPartnersOnly, bool getStakeholdersOnly, bool getCustomersOnly);
+		[OperationContract(IsOneWay = false)]
+		AssociateMoveObjectResult ValidateAssociateMoveObject(InfoObjectRalvotro sourceObject, InfoObjectRalvotro targetObject, bool doMove, bool associatingChildren, bool isLinking, bool isUserRequestingData);
+		[OperationContract(IsOneWay = false)]
+		DeleteRelationResult DeleteRelation(Relation relationToDelete, bool deleteDescendants, bool isUserRequestingData);
+		[OperationContract(IsOneWay = false)]
+		void DeleteItemFromTopic(Item itemToDelete, bool isUserRequestingData);
+		[OperationContract(IsOneWay = false)]
+		AddInfoObjectResult AddInfoObject(InfoObjectRalvotro infoObject);
+		[OperationContract(IsOneWay = false)]
+		ICollection<InfoObjectRalvotro> GetAllPeopleDataPage(long startRow, long endRow);
+		[OperationContract(IsOneWay = false)]
+		bool GetIsFirstNameUSA(string name);
+		[OperationContract(IsOneWay = false)]
+		InfoObjectRalvotro GetObjectByContextPath(string contextPath, bool isUserRequestingData);
+		[OperationContract(IsOneWay = false, Name = "GetObjectByParentIdAndContextPath")]
+		InfoObjectRalvotro GetObjectByContextPath(uint objectOrParentInfoObjectId, string contextPath, bool isUserRequestingData);
+		[OperationContract(IsOneWay = false)]
+		InfoObjectRalvotro GetObjectByKeyOrId(uint id, string lookupKey, uint contextRelationId, bool isTopicOnly, bool isUserRequestingData);
+		[OperationContract(IsOneWay = false)]
+		Item GetItemById(uint itemId, uint parentContextRelationId, bool isUserRequestingData);
+		[OperationContract(IsOneWay = false)]
+		ICollection<InfoObjectRalvotro> GetSummaryItemsForTopic(uint parentContextRelationId);
+		[OperationContract(IsOneWay = false)]
+		InfoObjectRalvotro GetRootTopicByName(string topicName, bool isUserRequestingData);
+		[OperationContract(IsOneWay = false)]
+		InfoObjectRalvotro RefreshTopic(InfoObjectRalvotro topic, bool isUserRequestingData);
+		[OperationContract(IsOneWay = false)]
+		long AddRelationUnique(RelationTypes relationType, string contextPath, InfoObjectRalvotro sourceObject, uint targetId, bool isSummaryItem, bool isTopicRelation, uint parentContextRelationId, bool isLinked, uint linkedContextRelationId, bool isUserRequestingData);
+		[OperationContract(IsOneWay = false)]
+		ICollection<Relation> GetToDoItemRelations(InfoObjectRalvotro topicFilter, bool orderByTopicPriority, ToDoDeadlineTypes todoType);
+		[OperationContract(IsOneWay = false)]
+		void UpdateObjectsContextSpecificProperties(InfoObjectRalvotro infoObject);
+		[OperationContract(IsOneWay = false, Name = "SearchTopicsAndItemsGeneric")]
+		ICollection<SearchResultGeneric> SearchTopicsAndItems(string searchText, bool searchKeywordIndex, SearchFilter excludeFilter, SearchFilter includeFilter, bool onlyFilterItems, bool searchTopics, bool searchItems);
 
 	}
 }

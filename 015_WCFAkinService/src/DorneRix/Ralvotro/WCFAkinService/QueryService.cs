@@ -302,6 +302,11 @@ namespace DorneRix.Ralvotro.WCFAkinService
         public Action KickOffAutomatedScan { get; set; }
 
         public Action AppOperationHandlerNotifyNewEmailCacheFileReady { get; set; }
+
+        /// <summary>
+        /// The program's data access, which the data-access operations below pass their calls to.
+        /// </summary>
+        public IDataAccess AppDataAccessHandler { get; set; }
         #endregion Extensibility Points for Connected Services
 
         #region Extended Properties
@@ -1516,6 +1521,73 @@ namespace DorneRix.Ralvotro.WCFAkinService
 
             return itemList;
         }
+
+        #region Data Access Methods
+        /// <summary>
+        /// Runs one data-access call on the program's handler; with none attached a call returns the
+        /// type's default, as the handler methods above return null.
+        /// </summary>
+        private T CallDataAccess<T>(Func<IDataAccess, T> call)
+        {
+            if (this.AppDataAccessHandler != null)
+            {
+                return call(this.AppDataAccessHandler);
+            }
+
+            return default(T);
+        }
+
+        private void CallDataAccess(Action<IDataAccess> call)
+        {
+            if (this.AppDataAccessHandler != null)
+            {
+                call(this.AppDataAccessHandler);
+            }
+        }
+
+        public ScanStatus GetScanStatus() { return this.CallDataAccess(d => d.GetScanStatus()); }
+        public ProcessSyncType GetProcessSyncType() { return this.CallDataAccess(d => d.GetProcessSyncType()); }
+        public void PauseScanProcessing() { this.CallDataAccess(d => d.PauseScanProcessing()); }
+        public void ResumeScanProcessing() { this.CallDataAccess(d => d.ResumeScanProcessing()); }
+        public void BeginBatchFileRename() { this.CallDataAccess(d => d.BeginBatchFileRename()); }
+        public void EndBatchFileRename() { this.CallDataAccess(d => d.EndBatchFileRename()); }
+        public bool GetDeserializedRelationsExist() { return this.CallDataAccess(d => d.GetDeserializedRelationsExist()); }
+        public void PopulateRelationsForObject(uint infoObjectId, string contextPath, uint contextRelationId, bool getAllChildRelationsExplicit, bool isUserRequestingData) { this.CallDataAccess(d => d.PopulateRelationsForObject(infoObjectId, contextPath, contextRelationId, getAllChildRelationsExplicit, isUserRequestingData)); }
+        public System.DateTime? GetModifiedDateOfItem(uint infoObjectId, uint parentContextRelationId, bool isUserRequestingData) { return this.CallDataAccess(d => d.GetModifiedDateOfItem(infoObjectId, parentContextRelationId, isUserRequestingData)); }
+        public ICollection<string> GetTermsFromContentIndexByHashIds(ICollection<int> hashIds) { return this.CallDataAccess(d => d.GetTermsFromContentIndexByHashIds(hashIds)); }
+        public int GetMaxToDoPriority() { return this.CallDataAccess(d => d.GetMaxToDoPriority()); }
+        public int GetMaxToDoPriorityGrouped() { return this.CallDataAccess(d => d.GetMaxToDoPriorityGrouped()); }
+        public void ClearRecentObjects(ICollection<int> indexesToRemove) { this.CallDataAccess(d => d.ClearRecentObjects(indexesToRemove)); }
+        public void CreateCompositeDocument(ICollection<InfoObjectRalvotro> docParts) { this.CallDataAccess(d => d.CreateCompositeDocument(docParts)); }
+        public ICollection<InfoObjectRalvotro> GetAncestorsOfObject(InfoObjectRalvotro infoObject) { return this.CallDataAccess(d => d.GetAncestorsOfObject(infoObject)); }
+        public ICollection<Item> GetItemsBasedOnIdList(ICollection<uint> infoObjectIds, uint parentContextRelationId, InformationTypesSpecification excludedItemTypes, bool tryPopulateRelations, bool isUserRequestingData) { return this.CallDataAccess(d => d.GetItemsBasedOnIdList(infoObjectIds, parentContextRelationId, excludedItemTypes, tryPopulateRelations, isUserRequestingData)); }
+        public LocationItem CreateNewLocationItem(string locNameAddrOrGPS, InfoObjectRalvotro parentItem, bool isUserRequestingData) { return this.CallDataAccess(d => d.CreateNewLocationItem(locNameAddrOrGPS, parentItem, isUserRequestingData)); }
+        public PhoneNumberItem CreateNewPhoneNumberItem(string phoneNumber, InfoObjectRalvotro parentItem, bool isUserRequestingData) { return this.CallDataAccess(d => d.CreateNewPhoneNumberItem(phoneNumber, parentItem, isUserRequestingData)); }
+        public EmailAddressItem CreateNewEmailAddressItem(string emailAddress, InfoObjectRalvotro parentItem, bool isUserRequestingData) { return this.CallDataAccess(d => d.CreateNewEmailAddressItem(emailAddress, parentItem, isUserRequestingData)); }
+        public OrganizationItem ConvertPersonToOrganization(PersonItem person, bool isUserRequestingData) { return this.CallDataAccess(d => d.ConvertPersonToOrganization(person, isUserRequestingData)); }
+        public PersonItem ConvertOrganizationToPerson(OrganizationItem organization, bool isUserRequestingData) { return this.CallDataAccess(d => d.ConvertOrganizationToPerson(organization, isUserRequestingData)); }
+        public PersonItem CreateNewPersonItemObject(string personName) { return this.CallDataAccess(d => d.CreateNewPersonItemObject(personName)); }
+        public OrganizationItem CreateNewOrganizationItemObject(string orgName) { return this.CallDataAccess(d => d.CreateNewOrganizationItemObject(orgName)); }
+        public ICollection<InfoObjectRalvotro> GetAllPeopleOrganizations(bool getPeopleOnly, bool getOrgsOnly, bool getPartnersOnly, bool getStakeholdersOnly, bool getCustomersOnly) { return this.CallDataAccess(d => d.GetAllPeopleOrganizations(getPeopleOnly, getOrgsOnly, getPartnersOnly, getStakeholdersOnly, getCustomersOnly)); }
+        public AssociateMoveObjectResult ValidateAssociateMoveObject(InfoObjectRalvotro sourceObject, InfoObjectRalvotro targetObject, bool doMove, bool associatingChildren, bool isLinking, bool isUserRequestingData) { return this.CallDataAccess(d => d.ValidateAssociateMoveObject(sourceObject, targetObject, doMove, associatingChildren, isLinking, isUserRequestingData)); }
+        public DeleteRelationResult DeleteRelation(Relation relationToDelete, bool deleteDescendants, bool isUserRequestingData) { return this.CallDataAccess(d => d.DeleteRelation(relationToDelete, deleteDescendants, isUserRequestingData)); }
+        public void DeleteItemFromTopic(Item itemToDelete, bool isUserRequestingData) { this.CallDataAccess(d => d.DeleteItemFromTopic(itemToDelete, isUserRequestingData)); }
+        public AddInfoObjectResult AddInfoObject(InfoObjectRalvotro infoObject) { return this.CallDataAccess(d => d.AddInfoObject(infoObject)); }
+        public ICollection<InfoObjectRalvotro> GetAllPeopleDataPage(long startRow, long endRow) { return this.CallDataAccess(d => d.GetAllPeopleDataPage(startRow, endRow)); }
+        public bool GetIsFirstNameUSA(string name) { return this.CallDataAccess(d => d.GetIsFirstNameUSA(name)); }
+        public InfoObjectRalvotro GetObjectByContextPath(string contextPath, bool isUserRequestingData) { return this.CallDataAccess(d => d.GetObjectByContextPath(contextPath, isUserRequestingData)); }
+        public InfoObjectRalvotro GetObjectByContextPath(uint objectOrParentInfoObjectId, string contextPath, bool isUserRequestingData) { return this.CallDataAccess(d => d.GetObjectByContextPath(objectOrParentInfoObjectId, contextPath, isUserRequestingData)); }
+        public InfoObjectRalvotro GetObjectByKeyOrId(uint id, string lookupKey, uint contextRelationId, bool isTopicOnly, bool isUserRequestingData) { return this.CallDataAccess(d => d.GetObjectByKeyOrId(id, lookupKey, contextRelationId, isTopicOnly, isUserRequestingData)); }
+        public Item GetItemById(uint itemId, uint parentContextRelationId, bool isUserRequestingData) { return this.CallDataAccess(d => d.GetItemById(itemId, parentContextRelationId, isUserRequestingData)); }
+        public ICollection<InfoObjectRalvotro> GetSummaryItemsForTopic(uint parentContextRelationId) { return this.CallDataAccess(d => d.GetSummaryItemsForTopic(parentContextRelationId)); }
+        public InfoObjectRalvotro GetRootTopicByName(string topicName, bool isUserRequestingData) { return this.CallDataAccess(d => d.GetRootTopicByName(topicName, isUserRequestingData)); }
+        public InfoObjectRalvotro RefreshTopic(InfoObjectRalvotro topic, bool isUserRequestingData) { return this.CallDataAccess(d => d.RefreshTopic(topic, isUserRequestingData)); }
+        public long AddRelationUnique(RelationTypes relationType, string contextPath, InfoObjectRalvotro sourceObject, uint targetId, bool isSummaryItem, bool isTopicRelation, uint parentContextRelationId, bool isLinked, uint linkedContextRelationId, bool isUserRequestingData) { return this.CallDataAccess(d => d.AddRelationUnique(relationType, contextPath, sourceObject, targetId, isSummaryItem, isTopicRelation, parentContextRelationId, isLinked, linkedContextRelationId, isUserRequestingData)); }
+        public ICollection<Relation> GetToDoItemRelations(InfoObjectRalvotro topicFilter, bool orderByTopicPriority, ToDoDeadlineTypes todoType) { return this.CallDataAccess(d => d.GetToDoItemRelations(topicFilter, orderByTopicPriority, todoType)); }
+        public void UpdateObjectsContextSpecificProperties(InfoObjectRalvotro infoObject) { this.CallDataAccess(d => d.UpdateObjectsContextSpecificProperties(infoObject)); }
+        public ICollection<SearchResultGeneric> SearchTopicsAndItems(string searchText, bool searchKeywordIndex, SearchFilter excludeFilter, SearchFilter includeFilter, bool onlyFilterItems, bool searchTopics, bool searchItems) { return this.CallDataAccess(d => d.SearchTopicsAndItems(searchText, searchKeywordIndex, excludeFilter, includeFilter, onlyFilterItems, searchTopics, searchItems)); }
+        #endregion Data Access Methods
+
         #endregion Handler Method Implementations
         
         #region Timer Events

@@ -1144,6 +1144,9 @@ namespace DorneRix.Ralvotro.WCFSharedContracts
     [KnownType(typeof(EmailAddressItem))]
     [KnownType(typeof(PersonItem))]
     [KnownType(typeof(OrganizationItem))]
+    [KnownType(typeof(TaskItem))]
+    [KnownType(typeof(NoteItem))]
+    [KnownType(typeof(EventItem))]
     [DataContract(IsReference = true)]
     public class Item : InfoObjectRalvotro
     {

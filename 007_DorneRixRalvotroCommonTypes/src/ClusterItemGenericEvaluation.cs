@@ -122,6 +122,13 @@ namespace DorneRix.Ralvotro.CommonTypes
             }
         }
 
+        /// <summary>
+        /// For the serializer that carries search results to the Outlook add-in; it fills every member.
+        /// </summary>
+        public ClusterItemGenericEvaluation()
+        {
+        }
+
         public ClusterItemGenericEvaluation(InformationTypesMap infoTypesMap)
         {
             // A types map is required to build the item type specification.

@@ -5,6 +5,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using DorneRix.Ralvotro.CommonTypes;
 using DorneRix.Ralvotro.WCFSharedContracts;
 using OutlookStandIn;
 using Xunit;
@@ -84,6 +85,8 @@ namespace Ralvotro.Tests.AddInData
             Assert.Equal("Ann Smith", data.GetObjectByKeyOrId(added.InfoObjectId, null, 0, false, true).CurrentValue);
 
             InfoObjectRalvotro clients = AddTopic("Clients");
+            // Search results (cluster items) cross the wire too.
+            Assert.Contains("Clients", data.SearchTopicsAndItems("Clients", false, null, null, false, true, false).First().ResultItems.Select(c => c.OriginalTextualValue));
             Assert.True(data.MoveObject(added, clients, false, true).ItemsMoved);
             Relation inClients = data.GetAllRelationsForObject(added.InfoObjectId, true).First(r => r.Target.InfoObjectId == clients.InfoObjectId);
             data.DeleteRelation(inClients, false, true);

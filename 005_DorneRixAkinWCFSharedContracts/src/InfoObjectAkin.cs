@@ -948,6 +948,7 @@ namespace DorneRix.Ralvotro.WCFSharedContracts
         /// by the information dispatcher)
         /// </summary>
         /// <remarks></remarks>
+        [DataMember]
         public ICollection<Relation> Relations { get; set; }
 
         public InfoObjectRalvotro(uint setInfoObjectId, string setName, string setDescription, string setKeyWords, string setContextPath, InfoObjectTypes setInfoObjectType) : base(setInfoObjectId)
@@ -1143,6 +1144,9 @@ namespace DorneRix.Ralvotro.WCFSharedContracts
     [KnownType(typeof(EmailAddressItem))]
     [KnownType(typeof(PersonItem))]
     [KnownType(typeof(OrganizationItem))]
+    [KnownType(typeof(TaskItem))]
+    [KnownType(typeof(NoteItem))]
+    [KnownType(typeof(EventItem))]
     [DataContract(IsReference = true)]
     public class Item : InfoObjectRalvotro
     {

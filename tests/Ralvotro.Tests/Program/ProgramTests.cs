@@ -185,10 +185,10 @@ namespace Ralvotro.Tests.Desktop
             Assert.True(SpinWait.SpinUntil(() => NameResultItems().Any(t => t.Contains("Buy Seeds")) && SearchPartsDone(), TimeSpan.FromSeconds(60)), NameResultsLabel());
 
             OnUI(() => { mainForm.btnFilter.PerformClick(); return true; });
-            FiltersForm filters = WaitForForm<FiltersForm>();
-            OnUI(() => { filters.TypeCheckBoxes[GlobalsAkin.Person].Checked = true; filters.btnApply.PerformClick(); return true; });
+            // The menu hides itself when the pointer is elsewhere, so it is taken from the window and shown for each click.
+            FiltersForm filters = OnUI(() => Field<FiltersForm>("filtersForm"));
+            OnUI(() => { filters.Visible = true; filters.TypeCheckBoxes[GlobalsAkin.Person].Checked = true; filters.btnApply.PerformClick(); return true; });
             Assert.True(SpinWait.SpinUntil(() => !NameResultItems().Any(t => t.Contains("Buy Seeds")) && NameResultsLabel().EndsWith(")") && !NameResultsLabel().Contains("  ") && SearchPartsDone(), TimeSpan.FromSeconds(60)), NameResultsLabel());
-            // The menu hides itself once the pointer is elsewhere; it is shown again to clear the filter.
             OnUI(() => { filters.Visible = true; filters.btnClear.PerformClick(); return true; });
         }
 

@@ -436,7 +436,7 @@ namespace OutlookAddIn
                 akinClient.NotifyOutlookSubScanComplete(SubScanTypes.ContentFileProduction, oIndRes);
             }
             bool pRunning = ProcessStarter.IsProcessRunning(TopPaneControlName);
-            if (pRunning)
+            if (pRunning && akinClient != null)
             {
                 akinClient.UnRegisterClientServiceInstance();
             }

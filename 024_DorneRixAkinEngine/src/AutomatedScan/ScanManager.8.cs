@@ -211,7 +211,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
         /// <summary>
         /// Asks the Outlook add-in for each selected item type in turn. The add-in sends the items
         /// back in batches through the host service (AddNewBatchOf...ForIndexing) while
-        /// listeningForOutlookData is set; each sub-scan ends when Outlook has gone quiet.
+        /// listeningForOutlookData is set; each sub-scan ends when the add-in reports it complete
+        /// or Outlook has gone quiet.
         /// </summary>
         private void ScanOutlookItems(ScanSettings scanSettings, bool isAutomatedScan, CancellationToken cancelToken)
         {
@@ -283,9 +284,21 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
             listeningForOutlookData = true;
 
             WCFOpResponse response = initiateSubScan();
+            // The add-in clears its busy flag only after its notice that the previous sub-scan is complete.
+            for (int attempt = 0; attempt < 10 && response.ServiceResponse == WCFServicesResponses.ServiceBusy && !cancelToken.IsCancellationRequested; attempt++)
+            {
+                Thread.Sleep(500);
+                response = initiateSubScan();
+            }
             if (response.Successful)
             {
-                WaitUntilOutlookFinishesSending(cancelToken);
+                // The add-in's notice that a scan is complete (OutlookIndexingResult, set by the program's
+                // service) ends the listening once this sub-scan's items have come; so does a minute without data.
+                int itemsBeforeSubScan = totalItemsScanned;
+                using (new Timer(state => listeningForOutlookData &= outlookIndexingResult == null || totalItemsScanned == itemsBeforeSubScan, null, 0, 300))
+                {
+                    WaitUntilOutlookFinishesSending(cancelToken);
+                }
             }
             else
             {

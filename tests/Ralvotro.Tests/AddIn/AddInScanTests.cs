@@ -1,0 +1,136 @@
+// Issue 9, scan side: the desktop program (AkinApplication with its engine and query service, started in this process
+// as Program.Main starts it) takes Outlook items from the add-in. The engine looks for Outlook by process name, so for
+// the scan the add-in runs in the example host as a process of its own (OutlookHost.exe, with the host's sample items).
+// A new mail raised in the stand-in reaches the index through the NMAIL file that the engine's timer job reads.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using System.Threading;
+using System.Windows.Forms;
+using DorneRix.Ralvotro;
+using DorneRix.Ralvotro.Engine;
+using DorneRix.Ralvotro.Engine.AutomatedScan;
+using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.Forms;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using OutlookStandIn;
+using Xunit;
+
+namespace Ralvotro.Tests.AddInScan
+{
+    public class AddInScanTests
+    {
+        private static readonly string BinDir = Path.GetDirectoryName(typeof(AddInScanTests).Assembly.Location);
+        private static readonly object startLock = new object();
+
+        /// <summary>
+        /// Once per run, as ProgramTests.StartProgram: AkinApplication, InitializeData and the message loop on an STA
+        /// thread, until the main window is shown.
+        /// </summary>
+        private static void StartProgram()
+        {
+            lock (startLock)
+            {
+                if (frmMain.MainForm == null)
+                {
+                    GlobalsAkin.Initialize();
+                    GlobalsAkin.ProductVersion = Application.ProductVersion;
+                    GlobalsAkin.PreviewCacheDataFolderPath = GlobalsAkin.AkinDataDirectoryPath + @"\" + GlobalsAkin.PreviewCacheDataFolderName;
+                    Directory.CreateDirectory(GlobalsAkin.PreviewCacheDataFolderPath);
+                    Thread uiThread = new Thread(() =>
+                    {
+                        AkinApplication context = new AkinApplication(null, new System.Drawing.Point(0, 0), false);
+                        typeof(AkinApplication).Assembly.GetType("DorneRix.Ralvotro.Program").GetField("AppContext").SetValue(null, context);
+                        context.InitializeData();
+                        Application.Run(context);
+                    }) { IsBackground = true };
+                    uiThread.SetApartmentState(ApartmentState.STA);
+                    uiThread.Start();
+                    Assert.True(SpinWait.SpinUntil(() => frmMain.MainForm != null && frmMain.MainForm.IsHandleCreated && frmMain.MainForm.Visible, TimeSpan.FromSeconds(120)));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs a scan job as the scan queue starts one, once the scan the program started with is over.
+        /// </summary>
+        private static void RunScan(ScanSettings settings)
+        {
+            bool started = false;
+            ManualResetEvent done = new ManualResetEvent(false);
+            ScanCompletedDelegate completed = result => { if (started) done.Set(); };
+            ScanManager.Instance.ScanCompletedCallBack += completed;
+            Assert.True(SpinWait.SpinUntil(() => ScanManager.Instance.StartNewScan(settings, false, true).Started || !Sleep(), TimeSpan.FromSeconds(300)));
+            started = true;
+            Assert.True(done.WaitOne(TimeSpan.FromSeconds(300)));
+            ScanManager.Instance.ScanCompletedCallBack -= completed;
+        }
+
+        private static bool Sleep()
+        {
+            Thread.Sleep(500);
+            return true;
+        }
+
+        private static string[] Found(string name)
+        {
+            return DataAccess.Instance.SearchTopicsAndItemsCombinedResult(name, null, null, false, false, true, false)
+                .Select(r => r.ResultInfoObject.CurrentValue).Where(v => v.StartsWith(name)).ToArray();
+        }
+
+        private static Process Start(string fileName, string arguments)
+        {
+            return Process.Start(new ProcessStartInfo(fileName, arguments) { UseShellExecute = false, RedirectStandardInput = true });
+        }
+
+        [Fact]
+        public void OutlookScanBringsContactsTasksNotesCalendarAndMailIntoTheIndex()
+        {
+            StartProgram();
+            // The add-in sends to the program only while a process named Ralvotro runs (ClientProxy); here the program
+            // runs inside the test runner, so a process of that name stands beside it.
+            string nameDir = Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("HOME"), "bin")).FullName;
+            File.Copy("/bin/sleep", Path.Combine(nameDir, "Ralvotro"), true);
+            Process programName = Start(Path.Combine(nameDir, "Ralvotro"), "600");
+            Process outlook = Start("mono", "\"" + Path.Combine(BinDir, "OutlookHost.exe") + "\"");
+            try
+            {
+                RunScan(new ScanSettings { ScanOutlookContacts = true, ScanOutlookTasks = true, ScanOutlookNotes = true, ScanOutlookCalendar = true, ScanOutlookEmail = true });
+
+                Assert.All(new[] { "Bob Miller", "Prepare budget slides", "Printer phone number", "Budget meeting", "Quarterly budget review" }, name => Assert.NotEmpty(Found(name)));
+            }
+            finally
+            {
+                outlook.StandardInput.WriteLine();
+                outlook.WaitForExit(20000);
+                programName.Kill();
+            }
+        }
+
+        [Fact]
+        public void NewMailReachesTheIndexAtTheEnginesNewMailRead()
+        {
+            StartProgram();
+            OutlookHost host = new OutlookHost();
+            host.Start(Path.Combine(BinDir, "OutlookAddIn.dll"));
+            try
+            {
+                host.Application.ReceiveMail(host.NewMail("Dave Brown", "dave@example.com", "Invoice 42", "Please pay invoice forty two by the end of the month."));
+                Assert.True(SpinWait.SpinUntil(() => File.Exists(GlobalsAkin.AkinDataDirectoryPath + @"\NMAIL.akn"), TimeSpan.FromSeconds(30)));
+
+                // The job the engine's timer queues every fifth pass.
+                RunScan(new ScanSettings { ReadInNewEmails = true });
+
+                Assert.NotEmpty(Found("Invoice 42"));
+            }
+            finally
+            {
+                host.Quit();
+                ServiceHost addInService = ((OutlookAddIn.ThisAddIn)host.AddIn).WCFServiceHostOutlook;
+                if (addInService != null) addInService.Close();
+            }
+        }
+    }
+}

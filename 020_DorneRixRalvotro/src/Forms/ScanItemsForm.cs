@@ -63,8 +63,9 @@ namespace DorneRix.Ralvotro.Forms
         }
 
         /// <summary>
-        /// A rebuild redeploys the active database (and drops the e-mail cache when asked) before
-        /// the automated scan runs, as the rebuild menu of the main window does.
+        /// A rebuild drops the items in memory and redeploys the active database (and drops the
+        /// e-mail cache when asked) before the automated scan runs, as the rebuild menu of the main
+        /// window does.
         /// </summary>
         private void StartScan(bool rebuild)
         {
@@ -74,6 +75,7 @@ namespace DorneRix.Ralvotro.Forms
                 {
                     File.Delete(GlobalsAkin.AkinDataDirectoryPath + @"\OLCONTDMP.akn");
                 }
+                DataManager.Instance.ClearInMemoryItems();
                 DataManager.Instance.DeployAkinDatabase(Program.ActiveDatabaseName);
             }
             this.lblStatus.Text = rebuild ? "Rebuilding indexes and scanning..." : "Scanning...";

@@ -580,7 +580,9 @@ namespace DorneRix.Ralvotro.Forms
         private void rebuildCurrentDatabaseToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // Redeploys the active database by name before automated scanning is restarted with
-            // true, so the scan starts only after the deploy call returns.
+            // true, so the scan starts only after the deploy call returns. The items in memory are
+            // dropped first, as the engine's own rebuild does, so the scan adds every item again.
+            DataManager.Instance.ClearInMemoryItems();
             DataManager.Instance.DeployAkinDatabase(Program.ActiveDatabaseName);
             DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.Instance.StartAutomatedScanning(true);
         }

@@ -384,7 +384,12 @@ namespace DorneRix.Ralvotro.Forms
     private void activateUpgradeToolStripMenuItem_Click(object sender, EventArgs e)
     {
       ScanManager.Instance.InterruptScan();
-      var activationResults = ProductActivation.Instance.StartActivationKeyRegistration(true);
+      // As in Activate Product, the dialog is the engine's key prompt while it exists.
+      bool activationResults;
+      using (ActivationRegistrationDialog activationRegistrationDlg = new ActivationRegistrationDialog())
+      {
+        activationResults = ProductActivation.Instance.StartActivationKeyRegistration(true);
+      }
       // On success without SuspendEncapsulation nothing visible changes; only with it are the
       // activate, upgrade and buy items hidden and the indexes rebuilt.
       if (activationResults == true)

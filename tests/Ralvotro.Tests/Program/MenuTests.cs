@@ -1,5 +1,5 @@
 // Issue 8: more of the main window's menus and screens, clicked as the user does in the program
-// that ProgramTests starts (same start and helpers); named D5..DG so they run before its shutdown (Z_).
+// that ProgramTests starts (same start and helpers); named D5..DN so they run before its shutdown (Z_).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,6 +9,7 @@ using System.Threading;
 using System.Windows.Forms;
 using DorneRix.Ralvotro;
 using DorneRix.Ralvotro.CommonOperationsAndControls;
+using DorneRix.Ralvotro.Engine.AutomatedScan;
 using DorneRix.Ralvotro.Engine.Data;
 using DorneRix.Ralvotro.Engine.ProductManagement;
 using DorneRix.Ralvotro.Forms;
@@ -240,6 +241,137 @@ namespace Ralvotro.Tests.Desktop
                 CloseMessage(ProductManagementStrings.NotActivactedError);
 
                 Assert.Equal(0, server.ActivationRequestsRefused);
+            }
+        }
+
+        // Several items below are shown only for a licence tier (GrabProxy, SuspendEncapsulation)
+        // or never (Test Mode): the unactivated product clicks them hidden. A hidden button takes
+        // no click, and Rebuild Current Database has no menu item: their handlers are run.
+        private static void RunHandler(string handler)
+        {
+            mainForm.BeginInvoke(new MethodInvoker(() => typeof(frmMain).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mainForm, new object[] { null, EventArgs.Empty })));
+        }
+
+        [Fact]
+        public void DH_AddSearchSourceCopiesTheNoiseAnalysisToTheClipboard()
+        {
+            StartProgram();
+            RunHandler("btnAddSearchSource_Click");
+            for (int i = 0; i < 2; i++)
+            {
+                Form box = WaitForForm<Form>(f => f.GetType().Name == "MessageBoxForm");
+                box.Invoke(new MethodInvoker(box.Close));
+            }
+            string copied = null;
+            Assert.True(SpinWait.SpinUntil(() => (copied = OnUI(() => Clipboard.GetText())).Length > 0, TimeSpan.FromSeconds(30)));
+
+            Assert.StartsWith("TEXT\tDOMAIN\tNoise Score\tOccurrCount\r\n", copied);
+        }
+
+        [Fact]
+        public void DI_ScanSettingsNewAddsAFolderAndRefusesAnEmptyOne()
+        {
+            StartProgram();
+            string folder = Path.Combine(Path.GetTempPath(), "MenuTestsScanFolder");
+            ClickLater(Field<ToolStripMenuItem>("scanSettingsNewToolStripMenuItem"));
+            ScanItemsNew settings = WaitForForm<ScanItemsNew>();
+            string message = OnUI(() =>
+            {
+                settings.btnAdd.PerformClick();
+                string m = settings.lblMessage.Text;
+                settings.txtNewDirectory.Text = folder;
+                settings.btnAdd.PerformClick();
+                settings.btnSave.PerformClick();
+                return m;
+            });
+
+            Assert.Equal("Please enter a folder to scan.", message);
+            Assert.Contains(folder, DataManager.Instance.CoreSettings.ScanDirectories.Select(d => d.DirectoryPath));
+            DataManager.Instance.CoreSettings.RemoveScanDirectory(folder);
+        }
+
+        private static bool Found(string name)
+        {
+            // While a scan writes, a search may give no result list.
+            return DataAccess.Instance.SearchTopicsAndItemsCombinedResult(name, null, null, false, false, true, false)?.Any() == true;
+        }
+
+        [Fact]
+        public void DJ_ARebuildFindsTheScannedItemsAgain()
+        {
+            StartProgram();
+            string file = Environment.GetEnvironmentVariable("HOME") + @"\MenuTestsRebuild.txt", emailCache = GlobalsAkin.AkinDataDirectoryPath + @"\OLCONTDMP.akn";
+            File.WriteAllText(file, "quince jelly");
+            File.WriteAllText(emailCache, "");
+            // Rebuild Current Database: the file in the documents folder is indexed by the scan after it.
+            RunHandler("rebuildCurrentDatabaseToolStripMenuItem_Click");
+            Assert.True(SpinWait.SpinUntil(() => OnUI(() => Found("MenuTestsRebuild.txt")), TimeSpan.FromSeconds(60)));
+            Assert.Null(DataAccess.Instance.GetRootTopicByName("Garden Project", true));
+            // The scan after it has ended (a rebuild while a scan runs starts no new one).
+            Assert.True(SpinWait.SpinUntil(() => ScanManager.Instance.ScanStatus.TaskStatus == System.Threading.Tasks.TaskStatus.RanToCompletion, TimeSpan.FromSeconds(60)));
+
+            // The rebuild of indexes and e-mail cache that an upgrade starts: the item indexed before is found again.
+            mainForm.BeginInvoke(new MethodInvoker(() => mainForm.OpenScanSettings(false, true, true)));
+            ScanItemsForm scan = WaitForForm<ScanItemsForm>();
+            Assert.True(SpinWait.SpinUntil(() => OnUI(() => scan.lblStatus.Text.StartsWith("Rebuilding") && Found("MenuTestsRebuild.txt")), TimeSpan.FromSeconds(60)));
+            OnUI(() => { scan.Close(); return true; });
+            Assert.False(File.Exists(emailCache));
+
+            // The rebuild dropped the items made by hand; they are made again for the later tests.
+            File.Delete(file);
+            C_ItemCreatedThroughDataAccessIsFoundByANameSearch();
+        }
+
+        [Fact]
+        public void DK_TestModeWritesTheSettingTheNextStartReads()
+        {
+            StartProgram();
+            Func<string> testMode = () => DataManager.Instance.GetFirstDatabaseSettingsForKey(DatabaseSettingKeys.IsInTestMode).Value;
+            ClickLater(Field<ToolStripMenuItem>("testModeToolStripMenuItem"));
+            Assert.True(SpinWait.SpinUntil(() => testMode() == "TRUE", TimeSpan.FromSeconds(30)));
+            Assert.True(DataManager.Instance.UseTestFileScanSubDirectory);
+
+            ClickLater(Field<ToolStripMenuItem>("testModeToolStripMenuItem"));
+            Assert.True(SpinWait.SpinUntil(() => testMode() == "FALSE", TimeSpan.FromSeconds(30)));
+        }
+
+        [Fact]
+        public void DL_PrivateCloudSettingsSaveTheSyncFolder()
+        {
+            StartProgram();
+            string syncDir = DataManager.Instance.SyncDir;
+            ClickLater(Field<ToolStripMenuItem>("privateCloudSettingsToolStripMenuItem"));
+            PrivateCloudSettings cloud = WaitForForm<PrivateCloudSettings>();
+            OnUI(() => { cloud.txtSyncDir.Text = Path.GetTempPath(); cloud.btnSave.PerformClick(); return true; });
+
+            Assert.Equal(Path.GetTempPath(), DataManager.Instance.GetFirstDatabaseSettingsForKey("SyncDir").Value);
+            DataManager.Instance.SyncDir = syncDir;
+            DataManager.Instance.WriteDatabaseSettingValueToKey("SyncDir", syncDir);
+        }
+
+        [Fact]
+        public void DM_BuyProWithNoBrowserToOpenTheStoreSaysSo()
+        {
+            StartProgram();
+            ClickLater(Field<ToolStripMenuItem>("buyProToolStripMenuItem"));
+            CloseMessage(ProductManagementStrings.NoBrowserError);
+
+            Assert.Equal(ActivationStatus.NotActivated, ProductActivation.CheckActivationStatus());
+        }
+
+        [Fact]
+        public void DN_ActivateUpgradeWithAnyKeyIsRefused()
+        {
+            StartProgram();
+            using (LicenceServer.LicenceServer server = LicenceServer.LicenceServer.Start(8765))
+            {
+                ClickLater(Field<ToolStripMenuItem>("activateUpgradeToolStripMenuItem"));
+                ActivationRegistrationDialog dialog = WaitForForm<ActivationRegistrationDialog>();
+                OnUI(() => { dialog.txtActivationKey.Text = "TEST-KEY"; dialog.btnActivate.PerformClick(); return true; });
+                CloseMessage(ProductManagementStrings.NotUpgradedError);
+
+                Assert.Equal(1, server.ActivationRequestsRefused);
+                Assert.Equal(ActivationStatus.NotActivated, ProductActivation.CheckActivationStatus());
             }
         }
     }

@@ -270,10 +270,12 @@ namespace DorneRix.Ralvotro.WCFSharedContracts
         /// </summary>
         public static string GetEverNoteENScriptDirPath()
         {
+            string programFilesDir = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
+            if (programFilesDir.Length == 0) programFilesDir = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + @"\Program Files"; // Mono has no Program Files folder
             List<string> programDirs = new List<string>()
             {
                 Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86),
-                Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles)
+                programFilesDir
             };
 
             foreach (string programDir in programDirs)

@@ -144,7 +144,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
                                 // temporary XML file and blocks until it exits. If the process
                                 // could not be started, exportProcess may be null and WaitForExit
                                 // would throw.
-                                ProcessStarter.StartProcess("ENScript", "exportNotes /q \"any:\" /f \"" + evernoteTempXmlPath + "\"", true, out exportProcess);
+                                if (!ProcessStarter.StartProcess("ENScript", "exportNotes /q \"any:\" /f \"" + evernoteTempXmlPath + "\"", true, out exportProcess))
+                                    ProcessStarter.StartProcess(everNoteENScriptDirPath + "\\ENScript.exe", "exportNotes /q \"any:\" /f \"" + evernoteTempXmlPath + "\"", true, out exportProcess); // Mono finds no program by its bare name (Windows App Paths)
                                 exportProcess.WaitForExit();
 
                                 if (GlobalsAkin.TracingEnabled) FileOperationsCommon.TraceOperation(DateTime.Now, "Evernote export file generation completed.", false);

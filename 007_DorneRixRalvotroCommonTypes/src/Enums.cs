@@ -30,6 +30,9 @@ namespace DorneRix.Ralvotro.CommonTypes
         ContinueProcessing,
         [EnumMember]
         PauseProcessing,
+        // The state the full-text indexer waits in; nothing sets it, so a pause of the scan doesn't stop the indexer that the pausing code itself calls.
+        [EnumMember]
+        WaitSecondsAndThrowInterrupt,
 
         // The names callers use for the same two states: processing runs (or has just resumed) ...
         Idle = ContinueProcessing, Continue = ContinueProcessing, ProcessNormally = ContinueProcessing,
@@ -40,7 +43,7 @@ namespace DorneRix.Ralvotro.CommonTypes
         Paused = PauseProcessing, Pause = PauseProcessing, Pausing = PauseProcessing,
         PauseWriterProcess = PauseProcessing, PauseAndCancel = PauseProcessing, PauseResume = PauseProcessing,
         PauseOthers = PauseProcessing, Send = PauseProcessing, Normal = PauseProcessing,
-        WaitSecondsAndThrowInterrupt = PauseProcessing, Fetch = PauseProcessing, Client = PauseProcessing
+        Fetch = PauseProcessing, Client = PauseProcessing
     }
 
     public enum SyncServiceProviderTypes { Dropbox, GoogleDrive, MSOneDrive, AmazonCloudDrive }

@@ -841,7 +841,7 @@ namespace DorneRix.Ralvotro.Engine.Data
             }
 
             // The content directory list is handed over only after the watchers have started.
-            FileOperations.FuzzyContentDirs = fuzzyContentDirectories;
+            FileOperations.FuzzyContentDirs = fuzzyContentDirectories.Select(d => d.Replace('/', '\\')).ToList();
 
             #region  Mail Stuff
             // Read and cache setting values for last outlook email

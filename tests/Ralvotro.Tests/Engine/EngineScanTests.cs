@@ -11,6 +11,7 @@ using System.Threading;
 using DorneRix.Ralvotro.CommonTypes;
 using DorneRix.Ralvotro.Engine.AutomatedScan;
 using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.Engine.Data.FileSystem;
 using DorneRix.Ralvotro.Engine.SearchIndexes;
 using DorneRix.Ralvotro.WCFSharedContracts;
 using Xunit;
@@ -45,6 +46,17 @@ namespace Ralvotro.Tests.Engine
             return MemberNames(data, data.GetRootTopicByName(BuiltInTopics.Websites.ToString(), true));
         }
 
+        private static void ScanFolderWithContent(string folder)
+        {
+            ScanSettings settings = new ScanSettings();
+            settings.ScanFileDirs = true;
+            settings.FileScanDirectories = new List<string> { folder };
+            settings.CreateNewTopicForRootOfScannedFileDirs = true;
+            settings.ScanFileContent = true;
+            settings.FileScanContentDirectories = new List<string> { folder };
+            RunScan(settings);
+        }
+
         [Fact]
         public void ScannedFolderGivesTopicsAndItemsFoundByContent()
         {
@@ -55,13 +67,7 @@ namespace Ralvotro.Tests.Engine
             File.WriteAllText(folder + @"\Recipes\Lemon Cake.txt", "Whisk the eggs with lemon zest and caster sugar, then fold in the flour.");
             File.WriteAllText(folder + @"\Garage Notes.txt", "The bicycle chain needs oil and the left tyre a new valve.");
 
-            ScanSettings settings = new ScanSettings();
-            settings.ScanFileDirs = true;
-            settings.FileScanDirectories = new List<string> { folder };
-            settings.CreateNewTopicForRootOfScannedFileDirs = true;
-            settings.ScanFileContent = true;
-            settings.FileScanContentDirectories = new List<string> { folder };
-            RunScan(settings);
+            ScanFolderWithContent(folder);
 
             InfoObjectRalvotro recipes = DataManager.Instance.GetTopicBasedOnDirectoryPath(folder + @"\Recipes", true);
             Assert.NotNull(recipes);
@@ -107,6 +113,50 @@ namespace Ralvotro.Tests.Engine
 
             Assert.Contains("Rust Language", WebsiteNames(data));
             Assert.Contains("Mono Project", WebsiteNames(data));
+        }
+
+        private static string[] ItemsNamedLike(DataAccess data, string searchText)
+        {
+            return data.SearchTopicsAndItems(searchText, false, null, null, false, false, true).Where(r => r.ResultItems != null).SelectMany(r => r.ResultItems)
+                .SelectMany(c => c.InstanceIdsOfTextualValue).Select(id => data.GetItemById(id, 0, true)?.CurrentValue).ToArray();
+        }
+
+        private static string[] ItemsWithContent(DataAccess data, string searchText)
+        {
+            return (SearchIndexManager.SearchContentIndex(searchText, null, null, 0, 10, GlobalsAkin.ProximityContentSearch) ?? new FuzzyContentSearchScoredDoc[0]).Select(d => data.GetItemById(d.DocId, 0, true)?.CurrentValue).ToArray();
+        }
+
+        /// <summary>
+        /// Waits until the watcher's queues have been worked off in the given state (a name search
+        /// while they are worked off can leave the scan status busy).
+        /// </summary>
+        private static void WaitForWatcher(Func<bool> state)
+        {
+            Assert.True(SpinWait.SpinUntil(() => state() && !FileOperations.ProcessingQueues, TimeSpan.FromSeconds(60)));
+        }
+
+        [Fact]
+        public void FileAddedRenamedAndDeletedInWatchedDocumentsIsFollowed()
+        {
+            // The program's start watches the documents folder (HOME under Mono) with FileSystemWatcher
+            // and scans it.
+            DataAccess data = StartEngine();
+            string folder = Home.Replace('/', '\\') + @"\Harbour";
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(folder + @"\Tide Table.txt", "High water at the harbour mouth comes at noon.");
+            ScanFolderWithContent(folder);
+            File.WriteAllText(folder + @"\Trawler Survey.txt", "Seventeen trawlers moored beside the breakwater at low tide.");
+            WaitForWatcher(() => ItemsWithContent(data, "trawlers breakwater").Contains("Trawler Survey.txt"));
+            Assert.Contains("Trawler Survey.txt", ItemsNamedLike(data, "Trawler Survey"));
+
+            File.Move(folder + @"\Trawler Survey.txt", folder + @"\Dredger Survey.txt");
+            WaitForWatcher(() => DataManager.Instance.GetItemBasedOnFilePath(folder + @"\Dredger Survey.txt", true, false) != null && DataManager.Instance.GetItemBasedOnFilePath(folder + @"\Trawler Survey.txt", true, false) == null);
+            Assert.Contains("Dredger Survey.txt", ItemsNamedLike(data, "Dredger Survey"));
+            Assert.DoesNotContain("Trawler Survey.txt", ItemsNamedLike(data, "Trawler Survey"));
+
+            File.Delete(folder + @"\Dredger Survey.txt");
+            WaitForWatcher(() => DataManager.Instance.GetItemBasedOnFilePath(folder + @"\Dredger Survey.txt", true, false) == null);
+            Assert.DoesNotContain("Dredger Survey.txt", ItemsNamedLike(data, "Dredger Survey"));
         }
 
         /// <summary>

@@ -242,7 +242,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
             // IgnoreFileChanges.
             if (e.ChangeType != WatcherChangeTypes.Created && e.ChangeType != WatcherChangeTypes.Deleted && e.ChangeType != WatcherChangeTypes.Renamed)
             {
-                AddUpdatedFileOrDirectoryToQueue(e.FullPath);
+                AddUpdatedFileOrDirectoryToQueue(e.FullPath.Replace('/', '\\'));
             }
         }
 
@@ -270,7 +270,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
             // Drops paths inside the application's own data or config folders and ignored file
             // types. These Contains tests are case-sensitive, unlike the upper-cased comparisons
             // in IsIgnoreDirectory.
-            if (path.Contains(GlobalsAkin.AkinDataDirectoryPath) == false && path.Contains(GlobalsAkin.AkinConfigDirectoryPath) == false && IsIgnoreFileType(path) == false)
+            if (path.Contains(GlobalsAkin.AkinDataDirectoryPath.Replace('/', '\\')) == false && path.Contains(GlobalsAkin.AkinConfigDirectoryPath.Replace('/', '\\')) == false && IsIgnoreFileType(path) == false)
             {
                 lock (new object())
                 {
@@ -988,7 +988,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                 // folder becomes a root topic, and a file gets a relation to itself.
                 if (parentDir != null && PathExistsInFileDirWatchers(parentDir.FullName) == false)
                 {
-                    parentInfoObjectForFile = DataManager.Instance.GetTopicBasedOnDirectoryPath(parentDir.FullName, false);
+                    parentInfoObjectForFile = DataManager.Instance.GetTopicBasedOnDirectoryPath(parentDir.FullName.Replace('/', '\\'), false);
                 }
 
                 if (isFile == false)
@@ -2053,7 +2053,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
         {
             // Creations are queued even while IgnoreFileChanges is raised, unlike renames and
             // deletions.
-            AddCreatedFileOrDirectoryToQueue(e.FullPath);
+            AddCreatedFileOrDirectoryToQueue(e.FullPath.Replace('/', '\\'));
         }
 
         /// <summary>
@@ -2071,7 +2071,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
 
             // Unlike the update queue, the path is queued as-is, without being reduced to its
             // folder.
-            if (path.Contains(GlobalsAkin.AkinDataDirectoryPath) == false && path.Contains(GlobalsAkin.AkinConfigDirectoryPath) == false && IsIgnoreFileType(path) == false)
+            if (path.Contains(GlobalsAkin.AkinDataDirectoryPath.Replace('/', '\\')) == false && path.Contains(GlobalsAkin.AkinConfigDirectoryPath.Replace('/', '\\')) == false && IsIgnoreFileType(path) == false)
             {
                 lock (new object())
                 {
@@ -2181,7 +2181,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
 
                 // Only the new path is filtered here. A rename from an ignored name is queued and
                 // then dropped later by ProcessQueuedRenamedFileItem, which tests both names.
-                if (e.FullPath.Contains(GlobalsAkin.AkinDataDirectoryPath) == false && e.FullPath.Contains(GlobalsAkin.AkinConfigDirectoryPath) == false && IsIgnoreFileType(e.FullPath) == false)
+                if (e.FullPath.Replace('/', '\\').Contains(GlobalsAkin.AkinDataDirectoryPath.Replace('/', '\\')) == false && e.FullPath.Replace('/', '\\').Contains(GlobalsAkin.AkinConfigDirectoryPath.Replace('/', '\\')) == false && IsIgnoreFileType(e.FullPath) == false)
                 {
                     lock (new object())
                     {
@@ -2203,7 +2203,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                     {
                         // Keeps both paths so the drain can carry keywords from the old path to
                         // the new one.
-                        fs.QueuedFiles.Enqueue(new FileChangeItem(e.OldFullPath, e.FullPath));
+                        fs.QueuedFiles.Enqueue(new FileChangeItem(e.OldFullPath.Replace('/', '\\'), e.FullPath.Replace('/', '\\')));
                     }
                     catch
                     {
@@ -2233,7 +2233,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                     FileOpQueuesTimer.Stop();
                 }
 
-                if (e.FullPath.Contains(GlobalsAkin.AkinDataDirectoryPath) == false && e.FullPath.Contains(GlobalsAkin.AkinConfigDirectoryPath) == false && IsIgnoreFileType(e.FullPath) == false)
+                if (e.FullPath.Replace('/', '\\').Contains(GlobalsAkin.AkinDataDirectoryPath.Replace('/', '\\')) == false && e.FullPath.Replace('/', '\\').Contains(GlobalsAkin.AkinConfigDirectoryPath.Replace('/', '\\')) == false && IsIgnoreFileType(e.FullPath) == false)
                 {
                     lock (new object())
                     {
@@ -2251,7 +2251,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                         }
                     }
 
-                    fs.QueuedFiles.Enqueue(new FileChangeItem(e.FullPath, null));
+                    fs.QueuedFiles.Enqueue(new FileChangeItem(e.FullPath.Replace('/', '\\'), null));
 
                     lock (new object())
                     {

@@ -26,9 +26,8 @@ namespace RalvotroClean
 
 
                     string filePath;
-                    // For example, SystemDrive "C:" and user "ana" give C:\Users\ana. This assumes
-                    // the profile sits in the default place.
-                    string userPath = rootDrive + @"\Users\" + Environment.UserName;
+                    // The current user's profile folder, for example C:\Users\ana.
+                    string userPath = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
 
                     #region Startup
 
@@ -167,8 +166,8 @@ namespace RalvotroClean
 
                 try
                 {
-                    string rootDrive = Environment.GetEnvironmentVariable("SystemDrive");
-                    string partialDocumentsUserPath = rootDrive + @"\Users\" + Environment.UserName + @"\Documents\RalvotroData";
+                    // The program's data folder, under the user's documents folder.
+                    string partialDocumentsUserPath = GlobalsAkin.AkinDataDirectoryPath;
                     // Gives ...\Documents\RalvotroData\ComSettings.akn.
                     string fullFilePath = partialDocumentsUserPath + @"\ComSettings." + "AKN".ToLowerInvariant() + @"";
                     if (File.Exists(fullFilePath))

@@ -356,9 +356,10 @@ namespace DorneRix.Ralvotro.Engine.Data
             newDbSetting = new DatabaseSetting("SyncDir", string.Empty, string.Empty, string.Empty, true, true);
             defaultDbSettings.Add(newDbSetting);
 
-            //Internet Explorer Favorites directory
+            //Internet Explorer Favorites directory (Mono has none: the user profile's Favorites folder)
+            string favoritesDir = Environment.GetFolderPath(Environment.SpecialFolder.Favorites);
             newDbSetting = new DatabaseSetting("IEFavoritesDirectory", "FavoritesDir",
-                Environment.GetFolderPath(Environment.SpecialFolder.Favorites), string.Empty, true, true);
+                favoritesDir.Length > 0 ? favoritesDir : Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + @"\Favorites", string.Empty, true, true);
             defaultDbSettings.Add(newDbSetting);
 
             //last read locations for incremental scans email content

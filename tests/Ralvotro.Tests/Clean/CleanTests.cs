@@ -1,5 +1,5 @@
 // Issue 10: RalvotroClean.exe run as its own process under Mono. SystemDrive points at a temporary
-// folder standing for the system drive; HKCU is Mono's registry under the test's HOME.
+// folder standing for the system drive; HKCU (Mono's registry) and the data folder are under the test's HOME.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -35,7 +35,8 @@ namespace Ralvotro.Tests.Clean
         public void RemovesSettingsRegistryValuesAndTraceLog()
         {
             string drive = NewSystemDrive();
-            string dataFolder = Path.Combine(drive, "Users", Environment.UserName, "Documents", "RalvotroData");
+            // The program's data folder, as Program.Main makes it (the documents folder is HOME under Mono).
+            string dataFolder = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + @"\RalvotroData";
             Directory.CreateDirectory(dataFolder);
             File.WriteAllText(Path.Combine(dataFolder, "ComSettings.akn"), "settings");
             File.WriteAllText(Path.Combine(AppDirectory, "tracedata.log"), "trace");

@@ -79,13 +79,11 @@ namespace Ralvotro.Tests.Engine
         }
 
         [Fact]
-        public void FirefoxAndChromeBookmarksBecomeWebsiteItems()
+        public void BrowserBookmarksAndFavoritesInTheUserProfileBecomeWebsiteItems()
         {
+            // The user profile folder is HOME under Mono.
             DataAccess data = StartEngine();
-            string user = Path.Combine(Home, "Users", Environment.UserName);
-            GlobalsAkin.SystemUsersPath = Path.Combine(Home, "Users");
-
-            string profile = Path.Combine(user, "AppData", "Roaming", "Mozilla", "Firefox", "Profiles", "t1x2.default");
+            string profile = Path.Combine(Home, "AppData", "Roaming", "Mozilla", "Firefox", "Profiles", "t1x2.default");
             Directory.CreateDirectory(profile);
             // On another thread: Mono's WCF can leave a completed ambient transaction on the test thread.
             System.Threading.Tasks.Task.Run(() =>
@@ -101,18 +99,28 @@ namespace Ralvotro.Tests.Engine
                 }
             }).Wait();
 
-            string chrome = Path.Combine(user, "AppData", "Local", "Google", "Chrome", "User Data", "Default");
+            string chrome = Path.Combine(Home, "AppData", "Local", "Google", "Chrome", "User Data", "Default");
             Directory.CreateDirectory(chrome);
             File.WriteAllText(Path.Combine(chrome, "Bookmarks"),
                 "{ \"roots\": { \"bookmark_bar\": { \"children\": [ {\n \"name\": \"Mono Project\",\n \"type\": \"url\",\n \"url\": \"https://www.mono-project.com/\"\n } ],\n \"name\": \"Bookmarks bar\",\n \"type\": \"folder\" } } }");
 
+            string favorites = Path.Combine(Home, "Favorites");
+            Directory.CreateDirectory(favorites);
+            File.WriteAllText(Path.Combine(favorites, "Tide Tables.url"), "[InternetShortcut]\r\nURL=https://tides.example.org/\r\n");
+            File.WriteAllText(Path.Combine(favorites, "Ferry Times.url"), "[InternetShortcut]\r\nURL=https://ferry.example.org/\r\n");
+
             ScanSettings settings = new ScanSettings();
             settings.ScanFirefoxFavorites = true;
             settings.ScanChromeFavorites = true;
+            settings.ScanIEFavorites = true;
+            // The favourites folder as the program's scan reads it from its settings.
+            settings.IEFavoritesScanDirectory = DataManager.Instance.GetFirstDatabaseSettingsForKey("IEFavoritesDirectory").Value;
             RunScan(settings);
 
             Assert.Contains("Rust Language", WebsiteNames(data));
             Assert.Contains("Mono Project", WebsiteNames(data));
+            Assert.Contains("Tide Tables.url", WebsiteNames(data));
+            Assert.Contains("Ferry Times.url", WebsiteNames(data));
         }
 
         private static string[] ItemsNamedLike(DataAccess data, string searchText)

@@ -15,10 +15,9 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
     {
 
         /// <summary>
-        /// [UserName] is swapped for the current user at scan time, so only the Default Chrome
-        /// profile is read.
+        /// Under the current user's profile folder; only the Default Chrome profile is read.
         /// </summary>
-        private static string BookmarksFilePathBase = GlobalsAkin.SystemUsersPath + @"\[UserName]\AppData\Local\Google\Chrome\User Data\Default\Bookmarks";
+        private static string BookmarksFilePathBase = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + @"\AppData\Local\Google\Chrome\User Data\Default\Bookmarks";
 
         /// <summary>
         /// Returns false when the bookmarks file does not exist and true once it has been parsed,

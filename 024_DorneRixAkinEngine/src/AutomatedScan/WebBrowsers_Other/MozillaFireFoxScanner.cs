@@ -22,7 +22,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
         // places is where url is mapped to a document id, 
         // bookmarks is a list with it's own url, with a refer to a document id
 
-        private static string ProfileLocationBase = GlobalsAkin.SystemUsersPath + @"\[UserName]\AppData\Roaming\Mozilla\Firefox\Profiles";
+        private static string ProfileLocationBase = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + @"\AppData\Roaming\Mozilla\Firefox\Profiles";
 
         /// <summary>
         /// Returns false when no profile directory or places file is found, and true otherwise,

@@ -158,7 +158,7 @@ namespace Ralvotro.Tests.Engine
             Assert.Contains("Trawler Survey.txt", ItemsNamedLike(data, "Trawler Survey"));
 
             File.Move(folder + @"\Trawler Survey.txt", folder + @"\Dredger Survey.txt");
-            WaitForWatcher(() => DataManager.Instance.GetItemBasedOnFilePath(folder + @"\Dredger Survey.txt", true, false) != null && DataManager.Instance.GetItemBasedOnFilePath(folder + @"\Trawler Survey.txt", true, false) == null);
+            WaitForWatcher(() => ItemsWithContent(data, "trawlers breakwater").Contains("Dredger Survey.txt") && DataManager.Instance.GetItemBasedOnFilePath(folder + @"\Trawler Survey.txt", true, false) == null);
             Assert.Contains("Dredger Survey.txt", ItemsNamedLike(data, "Dredger Survey"));
             Assert.DoesNotContain("Trawler Survey.txt", ItemsNamedLike(data, "Trawler Survey"));
 

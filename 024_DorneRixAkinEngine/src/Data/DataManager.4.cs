@@ -157,6 +157,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                     var myPicturesDir = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
                     var myVideosDir = Environment.GetFolderPath(Environment.SpecialFolder.MyVideos);
                     var myFavorites = Environment.GetFolderPath(Environment.SpecialFolder.Favorites);
+                    if (myFavorites.Length == 0) myFavorites = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + @"\Favorites"; // Mono has no Favorites folder
 
                     // Each lookup finds the setting by its current value. The setting is then
                     // written back with the resolved path, one call per folder.
@@ -841,7 +842,7 @@ namespace DorneRix.Ralvotro.Engine.Data
             }
 
             // The content directory list is handed over only after the watchers have started.
-            FileOperations.FuzzyContentDirs = fuzzyContentDirectories;
+            FileOperations.FuzzyContentDirs = fuzzyContentDirectories.Select(d => d.Replace('/', '\\')).ToList();
 
             #region  Mail Stuff
             // Read and cache setting values for last outlook email

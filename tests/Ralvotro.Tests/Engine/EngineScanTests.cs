@@ -11,6 +11,7 @@ using System.Threading;
 using DorneRix.Ralvotro.CommonTypes;
 using DorneRix.Ralvotro.Engine.AutomatedScan;
 using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.Engine.Data.FileSystem;
 using DorneRix.Ralvotro.Engine.SearchIndexes;
 using DorneRix.Ralvotro.WCFSharedContracts;
 using Xunit;
@@ -45,6 +46,17 @@ namespace Ralvotro.Tests.Engine
             return MemberNames(data, data.GetRootTopicByName(BuiltInTopics.Websites.ToString(), true));
         }
 
+        private static void ScanFolderWithContent(string folder)
+        {
+            ScanSettings settings = new ScanSettings();
+            settings.ScanFileDirs = true;
+            settings.FileScanDirectories = new List<string> { folder };
+            settings.CreateNewTopicForRootOfScannedFileDirs = true;
+            settings.ScanFileContent = true;
+            settings.FileScanContentDirectories = new List<string> { folder };
+            RunScan(settings);
+        }
+
         [Fact]
         public void ScannedFolderGivesTopicsAndItemsFoundByContent()
         {
@@ -55,13 +67,7 @@ namespace Ralvotro.Tests.Engine
             File.WriteAllText(folder + @"\Recipes\Lemon Cake.txt", "Whisk the eggs with lemon zest and caster sugar, then fold in the flour.");
             File.WriteAllText(folder + @"\Garage Notes.txt", "The bicycle chain needs oil and the left tyre a new valve.");
 
-            ScanSettings settings = new ScanSettings();
-            settings.ScanFileDirs = true;
-            settings.FileScanDirectories = new List<string> { folder };
-            settings.CreateNewTopicForRootOfScannedFileDirs = true;
-            settings.ScanFileContent = true;
-            settings.FileScanContentDirectories = new List<string> { folder };
-            RunScan(settings);
+            ScanFolderWithContent(folder);
 
             InfoObjectRalvotro recipes = DataManager.Instance.GetTopicBasedOnDirectoryPath(folder + @"\Recipes", true);
             Assert.NotNull(recipes);
@@ -73,13 +79,11 @@ namespace Ralvotro.Tests.Engine
         }
 
         [Fact]
-        public void FirefoxAndChromeBookmarksBecomeWebsiteItems()
+        public void BrowserBookmarksAndFavoritesInTheUserProfileBecomeWebsiteItems()
         {
+            // The user profile folder is HOME under Mono.
             DataAccess data = StartEngine();
-            string user = Path.Combine(Home, "Users", Environment.UserName);
-            GlobalsAkin.SystemUsersPath = Path.Combine(Home, "Users");
-
-            string profile = Path.Combine(user, "AppData", "Roaming", "Mozilla", "Firefox", "Profiles", "t1x2.default");
+            string profile = Path.Combine(Home, "AppData", "Roaming", "Mozilla", "Firefox", "Profiles", "t1x2.default");
             Directory.CreateDirectory(profile);
             // On another thread: Mono's WCF can leave a completed ambient transaction on the test thread.
             System.Threading.Tasks.Task.Run(() =>
@@ -95,18 +99,72 @@ namespace Ralvotro.Tests.Engine
                 }
             }).Wait();
 
-            string chrome = Path.Combine(user, "AppData", "Local", "Google", "Chrome", "User Data", "Default");
+            string chrome = Path.Combine(Home, "AppData", "Local", "Google", "Chrome", "User Data", "Default");
             Directory.CreateDirectory(chrome);
             File.WriteAllText(Path.Combine(chrome, "Bookmarks"),
                 "{ \"roots\": { \"bookmark_bar\": { \"children\": [ {\n \"name\": \"Mono Project\",\n \"type\": \"url\",\n \"url\": \"https://www.mono-project.com/\"\n } ],\n \"name\": \"Bookmarks bar\",\n \"type\": \"folder\" } } }");
 
+            string favorites = Path.Combine(Home, "Favorites");
+            Directory.CreateDirectory(favorites);
+            File.WriteAllText(Path.Combine(favorites, "Tide Tables.url"), "[InternetShortcut]\r\nURL=https://tides.example.org/\r\n");
+            File.WriteAllText(Path.Combine(favorites, "Ferry Times.url"), "[InternetShortcut]\r\nURL=https://ferry.example.org/\r\n");
+
             ScanSettings settings = new ScanSettings();
             settings.ScanFirefoxFavorites = true;
             settings.ScanChromeFavorites = true;
+            settings.ScanIEFavorites = true;
+            // The favourites folder as the program's scan reads it from its settings.
+            settings.IEFavoritesScanDirectory = DataManager.Instance.GetFirstDatabaseSettingsForKey("IEFavoritesDirectory").Value;
             RunScan(settings);
 
             Assert.Contains("Rust Language", WebsiteNames(data));
             Assert.Contains("Mono Project", WebsiteNames(data));
+            Assert.Contains("Tide Tables.url", WebsiteNames(data));
+            Assert.Contains("Ferry Times.url", WebsiteNames(data));
+        }
+
+        private static string[] ItemsNamedLike(DataAccess data, string searchText)
+        {
+            return data.SearchTopicsAndItems(searchText, false, null, null, false, false, true).Where(r => r.ResultItems != null).SelectMany(r => r.ResultItems)
+                .SelectMany(c => c.InstanceIdsOfTextualValue).Select(id => data.GetItemById(id, 0, true)?.CurrentValue).ToArray();
+        }
+
+        private static string[] ItemsWithContent(DataAccess data, string searchText)
+        {
+            return (SearchIndexManager.SearchContentIndex(searchText, null, null, 0, 10, GlobalsAkin.ProximityContentSearch) ?? new FuzzyContentSearchScoredDoc[0]).Select(d => data.GetItemById(d.DocId, 0, true)?.CurrentValue).ToArray();
+        }
+
+        /// <summary>
+        /// Waits until the watcher's queues have been worked off in the given state (a name search
+        /// while they are worked off can leave the scan status busy).
+        /// </summary>
+        private static void WaitForWatcher(Func<bool> state)
+        {
+            Assert.True(SpinWait.SpinUntil(() => state() && !FileOperations.ProcessingQueues, TimeSpan.FromSeconds(60)));
+        }
+
+        [Fact]
+        public void FileAddedRenamedAndDeletedInWatchedDocumentsIsFollowed()
+        {
+            // The program's start watches the documents folder (HOME under Mono) with FileSystemWatcher
+            // and scans it.
+            DataAccess data = StartEngine();
+            string folder = Home.Replace('/', '\\') + @"\Harbour";
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(folder + @"\Tide Table.txt", "High water at the harbour mouth comes at noon.");
+            ScanFolderWithContent(folder);
+            File.WriteAllText(folder + @"\Trawler Survey.txt", "Seventeen trawlers moored beside the breakwater at low tide.");
+            WaitForWatcher(() => ItemsWithContent(data, "trawlers breakwater").Contains("Trawler Survey.txt"));
+            Assert.Contains("Trawler Survey.txt", ItemsNamedLike(data, "Trawler Survey"));
+
+            File.Move(folder + @"\Trawler Survey.txt", folder + @"\Dredger Survey.txt");
+            WaitForWatcher(() => ItemsWithContent(data, "trawlers breakwater").Contains("Dredger Survey.txt") && DataManager.Instance.GetItemBasedOnFilePath(folder + @"\Trawler Survey.txt", true, false) == null);
+            Assert.Contains("Dredger Survey.txt", ItemsNamedLike(data, "Dredger Survey"));
+            Assert.DoesNotContain("Trawler Survey.txt", ItemsNamedLike(data, "Trawler Survey"));
+
+            File.Delete(folder + @"\Dredger Survey.txt");
+            WaitForWatcher(() => DataManager.Instance.GetItemBasedOnFilePath(folder + @"\Dredger Survey.txt", true, false) == null);
+            Assert.DoesNotContain("Dredger Survey.txt", ItemsNamedLike(data, "Dredger Survey"));
         }
 
         /// <summary>

@@ -17,6 +17,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         /// </summary>
         private const int WS_EX_NOACTIVATE = 0x8000000;
         private const int WS_EX_TOPMOST = 0x00000008;
+        private const int WS_POPUP = unchecked((int)0x80000000);
+        private const int WS_CAPTION = 0x00C00000;
         private Point newLocation = new Point(0, 0);
         /// <summary>
         /// Stays -1 unless a positive width is supplied, in which case Load applies it; otherwise
@@ -40,8 +42,21 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 CreateParams createParams = base.CreateParams;
                 createParams.ExStyle |= WS_EX_TOPMOST;
                 createParams.ExStyle |= WS_EX_NOACTIVATE;
+                // Mono's X11 driver honours neither: a captionless popup is left to no window manager, so it takes no focus.
+                if (Type.GetType("Mono.Runtime") != null) createParams.Style = (createParams.Style | WS_POPUP) & ~WS_CAPTION;
                 return createParams;
             }
+        }
+
+        /// <summary>
+        /// Mono focuses a shown form's first control even when ShowWithoutActivation is true: the
+        /// focus goes back to the control the active window had.
+        /// </summary>
+        protected override void SetVisibleCore(bool value)
+        {
+            Form activeForm = Form.ActiveForm;
+            base.SetVisibleCore(value);
+            if (value && activeForm != null && activeForm != this && activeForm.ActiveControl != null && Type.GetType("Mono.Runtime") != null) activeForm.ActiveControl.Focus();
         }
 
         #endregion
@@ -89,6 +104,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         public HoverSuggestionsForm(IDataAccess setDataAccess, Point setLocation, ContextMenuStrip setParentContextMenuStrip, TextBoxBase setParentTextBox, SetSelectedAkinObjectDelegate setSelectedAkinItemCallback, CloseHoverSuggestionsDelegate setCloseHoverSuggestHandler, GetIsMouseOverSuggestHoverDelegate setGetIsMouseOverSuggestHoverHandler, MoveNextHoverSuggestDelegate setMoveNextHoverSuggestHandler, int setWidth)
         {
             InitializeComponent();
+            // Mono centres the form after Load, over the location Load sets.
+            if (Type.GetType("Mono.Runtime") != null) StartPosition = FormStartPosition.Manual;
 
             setSelectedAkinItemHandler = setSelectedAkinItemCallback;
             CloseHoverSuggestHandler = setCloseHoverSuggestHandler;
@@ -165,6 +182,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             suggestionsListControl.Visible = true;
 
             suggestionsListControl.lstItems.DoubleClick += lstItems_DoubleClick;      
+            // Mono: a click in this window (not activated, see CreateParams) does not focus the list as Windows does.
+            suggestionsListControl.lstItems.MouseDown += (s, e) => suggestionsListControl.lstItems.Focus();
         }
 
         public void ShowSuggestions(ICollection<InfoObjectRalvotro> suggestions)

@@ -615,7 +615,7 @@ namespace DorneRix.Ralvotro.Forms
                 }
 
                 string searchText = textBox.Text.Trim();
-                string keyVal = System.Convert.ToChar(e.KeyValue).ToString();
+                string keyVal = System.Convert.ToChar((int)e.KeyCode).ToString(); // KeyCode: Mono's KeyValue keeps the modifier bits
                 // KeyDown fires before the character reaches the box, so a letter key counts one
                 // extra. For example, "ab" plus the key C gives 3, which exceeds 2 and starts the
                 // timer.
@@ -695,7 +695,7 @@ namespace DorneRix.Ralvotro.Forms
                 string searchText = textBox.Text.Trim();
                 string keyVal = "";
 
-                if (e != null) keyVal = System.Convert.ToChar(e.KeyValue).ToString();
+                if (e != null) keyVal = System.Convert.ToChar((int)e.KeyCode).ToString();
                 if (suggestHover == null || suggestHover.IsDisposed)
                 {
                     Invoke(new MethodInvoker(() =>

@@ -404,7 +404,8 @@ namespace DorneRix.Ralvotro.Forms
             scanUnPauseTimer.Elapsed += new System.Timers.ElapsedEventHandler(scanUnPauseTimer_Elapsed);            
 
             // ToolTip settings
-            toolTip.AutoPopDelay = 0;
+            // Mono's tooltip timer takes no 0 interval: there the tooltip keeps its default time.
+            toolTip.AutoPopDelay = Type.GetType("Mono.Runtime") == null ? 0 : 5000;
             // With all three delays at zero and ShowAlways set, tooltips appear at once, even when
             // the form is not active.
             toolTip.InitialDelay = 0;

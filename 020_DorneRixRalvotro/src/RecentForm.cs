@@ -85,6 +85,16 @@ namespace DorneRix.Ralvotro
             }
         }
 
+        /// <summary>
+        /// Mono ends ShowDialog when the menu-close timer hides this form but leaves the main window
+        /// disabled; a dialog result ends it as hiding does on Windows, and the main window works.
+        /// </summary>
+        protected override void OnVisibleChanged(System.EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            if (!this.Visible && this.Modal && System.Type.GetType("Mono.Runtime") != null) this.DialogResult = DialogResult.Cancel;
+        }
+
         private void lblClose_Click(object sender, System.EventArgs e)
         {
             this.Close();

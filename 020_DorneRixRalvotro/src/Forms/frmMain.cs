@@ -642,6 +642,11 @@ namespace DorneRix.Ralvotro.Forms
             }
 
             this.CenterToScreen();
+
+            // Mono draws the menu headers in a wider font than Windows: the status picture starts
+            // after the last header, so that it lies over none of them.
+            int menuHeadersEnd = menuStripMain.Items[menuStripMain.Items.Count - 1].Bounds.Right;
+            if (pictureBoxAppStatus.Left < menuHeadersEnd) pictureBoxAppStatus.SetBounds(menuHeadersEnd, pictureBoxAppStatus.Top, pictureBoxAppStatus.Right - menuHeadersEnd, pictureBoxAppStatus.Height);
         }
 
         #endregion

@@ -147,6 +147,14 @@ namespace DorneRix.Ralvotro.Forms
             // it always on top.
             TopMost = true;
             TopMost = false;
+            // Mono: showing the minimized window raises SizeChanged while it still reads Minimized,
+            // and frmMain_SizeChanged hides it again; it is shown once the restore comes through.
+            if (!Visible && Type.GetType("Mono.Runtime") != null)
+            {
+                EventHandler showAgain = null;
+                showAgain = (s, e) => { if (WindowState != FormWindowState.Minimized) { SizeChanged -= showAgain; Visible = true; } };
+                SizeChanged += showAgain;
+            }
         }
         
         public void ScanCompletedHandler(ScanResult result)

@@ -165,7 +165,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         }
 
         /// <summary>
-        /// Asks for a playlist written by CreatePlayList and shows its items on this surface.
+        /// Asks for a playlist (.m3u) and shows on this surface the items whose files it names.
         /// </summary>
         public void OpenPlaylistClickHandle()
         {
@@ -175,9 +175,13 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 if (openDialog.ShowDialog() == DialogResult.OK)
                 {
                     this.FormTitle = Path.GetFileNameWithoutExtension(openDialog.FileName);
-                    foreach (string line in File.ReadAllLines(openDialog.FileName).Where(l => l.StartsWith(PlaylistEntryTag)))
+                    foreach (string line in File.ReadAllLines(openDialog.FileName).Where(l => l.StartsWith(PlaylistEntryTag) || (l.Trim().Length > 0 && !l.StartsWith("#"))))
                     {
-                        InfoObjectRalvotro item = this.dataAccess.GetObjectByContextPath(line.Substring(PlaylistEntryTag.Length), true);
+                        // Any other line names a file (comment lines start with "#"): its item is found by its path as the
+                        // engine stores it, with "\" between the folders; a relative path is taken from the playlist's folder.
+                        InfoObjectRalvotro item = line.StartsWith(PlaylistEntryTag)
+                            ? this.dataAccess.GetObjectByContextPath(line.Substring(PlaylistEntryTag.Length), true)
+                            : this.dataAccess.GetObjectByKeyOrId(0, Path.Combine(Path.GetDirectoryName(openDialog.FileName), line.Trim()).Replace('/', '\\'), 0, false, true);
                         if (item != null)
                         {
                             this.AddItemToList(item);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using DorneRix.Ralvotro.WCFSharedContracts;
 using System.Drawing;
@@ -50,13 +51,13 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
         /// <summary>
         /// Mono focuses a shown form's first control even when ShowWithoutActivation is true: the
-        /// focus goes back to the control the active window had.
+        /// focus goes back to the active control of the window that had it.
         /// </summary>
         protected override void SetVisibleCore(bool value)
         {
-            Form activeForm = Form.ActiveForm;
+            Form focusedForm = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != this && f.ContainsFocus);
             base.SetVisibleCore(value);
-            if (value && activeForm != null && activeForm != this && activeForm.ActiveControl != null && Type.GetType("Mono.Runtime") != null) activeForm.ActiveControl.Focus();
+            if (value && focusedForm != null && focusedForm.ActiveControl != null && Type.GetType("Mono.Runtime") != null) focusedForm.ActiveControl.Focus();
         }
 
         #endregion

@@ -180,14 +180,10 @@ namespace Ralvotro.Tests.Desktop
             return OnUI(() => surface.GetItemsListControl().lstItems.Items.Cast<ListViewItem>().Select(i => ((InfoObjectRalvotro)i.Tag).CurrentValue.ToString()).ToArray());
         }
 
-        [Fact]
-        public void DF_OpenPlaylistShowsItsItemsOnAWorkSurface()
+        /// <summary>Application > Open Playlist, the playlist picked in Mono's file dialog (its file name box and Open button).</summary>
+        private static StickySurfaceForm OpenPlaylist(string playlist)
         {
-            StartProgram();
-            string playlist = Path.Combine(Path.GetTempPath(), "MenuTestsPlaylist.m3u");
-            File.WriteAllText(playlist, "#EXTM3U\r\n#RALVOTRO:" + DataAccess.Instance.SearchTopicsAndItemsCombinedResult("Buy Seeds", null, null, false, false, true, false).First().ResultInfoObject.ContextPath + "\r\n");
             ClickLater(Field<ToolStripMenuItem>("openPlaylistToolStripMenuItem"));
-            // Mono's file dialog: its file name box and Open button.
             Form dialog = WaitForForm<Form>(f => f.GetType().Name == "DialogForm");
             dialog.Invoke(new MethodInvoker(() =>
             {
@@ -196,7 +192,16 @@ namespace Ralvotro.Tests.Desktop
                 all(dialog).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = playlist;
                 all(dialog).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
             }));
-            StickySurfaceForm surface = WaitForForm<StickySurfaceForm>(s => s.FormTitle == "MenuTestsPlaylist");
+            return WaitForForm<StickySurfaceForm>(s => s.FormTitle == Path.GetFileNameWithoutExtension(playlist));
+        }
+
+        [Fact]
+        public void DF_OpenPlaylistShowsItsItemsOnAWorkSurface()
+        {
+            StartProgram();
+            string playlist = Path.Combine(Path.GetTempPath(), "MenuTestsPlaylist.m3u");
+            File.WriteAllText(playlist, "#EXTM3U\r\n#RALVOTRO:" + DataAccess.Instance.SearchTopicsAndItemsCombinedResult("Buy Seeds", null, null, false, false, true, false).First().ResultInfoObject.ContextPath + "\r\n");
+            StickySurfaceForm surface = OpenPlaylist(playlist);
             string[] items = SurfaceItems(surface);
             OnUI(() => { surface.Close(); return true; });
 

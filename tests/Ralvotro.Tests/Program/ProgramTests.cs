@@ -162,7 +162,7 @@ namespace Ralvotro.Tests.Desktop
         }
 
         [Fact]
-        public void D1_RecentItemsListsTheItemJustOpened()
+        public void D1_RecentItemsListsTheItemJustOpenedAndTheWindowWorksAfterIt()
         {
             StartProgram();
             InfoObjectRalvotro seeds = DataAccess.Instance.SearchTopicsAndItemsCombinedResult("Buy Seeds", null, null, false, false, true, false).First().ResultInfoObject;
@@ -172,8 +172,11 @@ namespace Ralvotro.Tests.Desktop
             RecentForm recent = WaitForForm<RecentForm>();
             string[] listed = OnUI(() => recent.Controls.OfType<DorneRix.Ralvotro.CommonOperationsAndControls.ItemsListControl>().Single().lstItems.Items.Cast<ListViewItem>()
                 .Select(i => string.Join("|", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(c => c.Text))).ToArray());
-            OnUI(() => { recent.Close(); return true; });
             Assert.Contains(listed, t => t.Contains("Buy Seeds"));
+
+            // The pointer leaves the list: the menu-close timer hides it, and the main window takes input again.
+            Cursor.Position = new System.Drawing.Point(0, 0);
+            Assert.True(SpinWait.SpinUntil(() => OnUI(() => !recent.Visible && mainForm.Enabled), TimeSpan.FromSeconds(10)), "the main window stayed disabled");
         }
 
         [Fact]

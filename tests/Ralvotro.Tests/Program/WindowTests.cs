@@ -1,0 +1,126 @@
+// Issues 14 and 17: the main window's search box, suggestion popup, tooltips, menu headers and playlists with the
+// input as Mono delivers it, in the program that ProgramTests starts (same start and helpers); named C1..C6 so they
+// run after the item "Buy Seeds" is made (C_) and before the Recent list test (D1_).
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
+using DorneRix.Ralvotro.Engine.Data.FileSystem;
+using DorneRix.Ralvotro.Forms;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using Xunit;
+
+namespace Ralvotro.Tests.Desktop
+{
+    public partial class ProgramTests
+    {
+        /// <summary>Raises a control's own event handler (OnKeyDown, OnMouseEnter, ...) on the UI thread.</summary>
+        private static void Raise(Control control, string onEvent, EventArgs args)
+        {
+            OnUI(() => typeof(Control).GetMethod(onEvent, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { args }));
+        }
+
+        /// <summary>Types text into the search box as a user does: the text, then the last key's KeyDown as Mono raises it.</summary>
+        private static HoverSuggestionsForm TypeForSuggestions(string text, Keys lastKey)
+        {
+            OnUI(() => { mainForm.txtFindTopics.Focus(); mainForm.txtFindTopics.Text = text; return true; });
+            Raise(mainForm.txtFindTopics, "OnKeyDown", new KeyEventArgs(lastKey));
+            HoverSuggestionsForm popup = null;
+            Assert.True(SpinWait.SpinUntil(() => (popup = OnUI(() => Field<HoverSuggestionsForm>("suggestHover"))) != null
+                && OnUI(() => popup.Visible && popup.SuggestionsListControl.lstItems.Items.Count > 0), TimeSpan.FromSeconds(30)), "no suggestions");
+            return popup;
+        }
+
+        [Fact]
+        public void C1_CapitalLetterInTheSearchBoxStartsTheSuggestions()
+        {
+            StartProgram();
+            // Mono's KeyValue keeps the Shift bit: the key handler and the suggestion thread read the key.
+            HoverSuggestionsForm popup = TypeForSuggestions("Buy S", Keys.Shift | Keys.S);
+            OnUI(() => { popup.Close(); return true; });
+        }
+
+        [Fact]
+        public void C2_SuggestionsLeaveTheTypingInTheSearchBoxAndArePickedWithDownKeyAndMouse()
+        {
+            StartProgram();
+            HoverSuggestionsForm popup = TypeForSuggestions("Buy See", Keys.E);
+            Assert.True(OnUI(() => mainForm.txtFindTopics.Focused), "the popup took the keyboard");
+
+            Raise(mainForm.txtFindTopics, "OnKeyDown", new KeyEventArgs(Keys.Down));
+            Assert.True(OnUI(() => popup.SuggestionsListControl.lstItems.Focused && popup.SuggestionsListControl.lstItems.Items[0].Selected));
+
+            // A click in the list, then its double-click, as the mouse gives them.
+            OnUI(() => { mainForm.txtFindTopics.Focus(); return true; });
+            ListView list = OnUI(() => popup.SuggestionsListControl.lstItems);
+            Raise(list, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+            Raise(list, "OnDoubleClick", EventArgs.Empty);
+            Assert.Equal("Buy Seeds", OnUI(() => mainForm.txtFindTopics.Text));
+        }
+
+        [Fact]
+        public void C3_TooltipShownWhenThePointerRestsOnALabel()
+        {
+            StartProgram();
+            Exception thrown = null;
+            System.Threading.ThreadExceptionEventHandler trap = (s, e) => thrown = e.Exception;
+            Application.ThreadException += trap;
+            try
+            {
+                Label label = Field<Label>("lblNameResults");
+                Raise(label, "OnMouseEnter", EventArgs.Empty);
+                ToolTip toolTip = Field<ToolTip>("toolTip");
+                PropertyInfo shown = typeof(ToolTip).GetProperty("Visible", BindingFlags.NonPublic | BindingFlags.Instance);
+                Assert.True(SpinWait.SpinUntil(() => OnUI(() => (bool)shown.GetValue(toolTip)), TimeSpan.FromSeconds(10)));
+                Thread.Sleep(500);
+                Raise(label, "OnMouseLeave", EventArgs.Empty);
+            }
+            finally
+            {
+                Application.ThreadException -= trap;
+            }
+            Assert.Null(thrown);
+        }
+
+        [Fact]
+        public void C4_ToolsAndHelpHeadersTakeClicksAtTheStartSize()
+        {
+            StartProgram();
+            string[] covered = OnUI(() =>
+            {
+                MenuStrip strip = Field<MenuStrip>("menuStripMain");
+                return strip.Items.Cast<ToolStripItem>().Where(i => mainForm.pictureBoxAppStatus.Bounds.IntersectsWith(
+                    new Rectangle(strip.Left + i.Bounds.Left, strip.Top + i.Bounds.Top, i.Bounds.Width, i.Bounds.Height))).Select(i => i.Text).ToArray();
+            });
+
+            Assert.Empty(covered);
+        }
+
+        [Fact]
+        public void C5_OpenPlaylistShowsTheScannedFilesItNames()
+        {
+            StartProgram();
+            string folder = Path.Combine(Path.GetTempPath(), "WindowTestsPlaylist");
+            Directory.CreateDirectory(folder);
+            string[] files = { Path.Combine(folder, "Quarterly Budget.txt"), Path.Combine(folder, "Forecast Notes.txt") };
+            foreach (string file in files)
+            {
+                File.WriteAllText(file, "budget forecast");
+                // As the scan makes an item of each file (paths in the "\" form it splits on).
+                Assert.NotNull(FileOperations.CreateItemForFile(file.Replace('/', '\\'), null, false));
+            }
+            string playlist = Path.Combine(folder, "Two Files.m3u");
+            File.WriteAllText(playlist, "#EXTM3U\n#EXTINF:-1,Budget\n" + files[0] + "\n\nForecast Notes.txt\n" + Path.Combine(folder, "Not Scanned.txt") + "\n");
+
+            StickySurfaceForm surface = OpenPlaylist(playlist);
+            string[] items = SurfaceItems(surface);
+            OnUI(() => { surface.Close(); return true; });
+
+            Assert.Equal(new[] { "Quarterly Budget.txt", "Forecast Notes.txt" }, items);
+        }
+    }
+}

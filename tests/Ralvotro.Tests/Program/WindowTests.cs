@@ -10,7 +10,6 @@ using System.Threading;
 using System.Windows.Forms;
 using DorneRix.Ralvotro.CommonOperationsAndControls;
 using DorneRix.Ralvotro.Engine.Data.FileSystem;
-using DorneRix.Ralvotro.Forms;
 using DorneRix.Ralvotro.WCFSharedContracts;
 using Xunit;
 
@@ -98,6 +97,29 @@ namespace Ralvotro.Tests.Desktop
             });
 
             Assert.Empty(covered);
+        }
+
+        [Fact]
+        public void C6_SecondStartShowsTheMinimizedWindowWithItsMenus()
+        {
+            StartProgram();
+            // Xvfb has no window manager here: its part is played as Mono's X11 driver sees it, the window state it
+            // reads (cached_window_state) and the SizeChanged Mono raises when that state changes.
+            FieldInfo windowState = typeof(Form).Assembly.GetType("System.Windows.Forms.Hwnd").GetField("cached_window_state", BindingFlags.NonPublic | BindingFlags.Instance);
+            object hwnd = OnUI(() => typeof(Form).Assembly.GetType("System.Windows.Forms.Hwnd").GetMethod("ObjectFromHandle", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { mainForm.Handle }));
+            windowState.SetValue(hwnd, FormWindowState.Minimized);
+            Raise(mainForm, "OnSizeChanged", EventArgs.Empty);
+            Assert.False(OnUI(() => mainForm.Visible));
+
+            // The second start's side (the signal file), picked up by the running copy's timer.
+            DorneRix.Ralvotro.ShowWindowNotifier.Signal();
+            Assert.True(SpinWait.SpinUntil(() => !File.Exists(GlobalsAkin.AkinDataDirectoryPath + @"\ShowMe.signal"), TimeSpan.FromSeconds(10)));
+            Thread.Sleep(500);
+            // The window manager restores the window.
+            windowState.SetValue(hwnd, FormWindowState.Normal);
+            Raise(mainForm, "OnSizeChanged", EventArgs.Empty);
+
+            Assert.True(OnUI(() => mainForm.Visible && Field<MenuStrip>("menuStripMain").Visible));
         }
 
         [Fact]

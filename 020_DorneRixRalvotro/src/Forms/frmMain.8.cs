@@ -199,7 +199,7 @@ namespace DorneRix.Ralvotro.Forms
           // ExitAppNowSignalHandler through the registered callback.
           if (!DataManager.Instance.SavingDatabase)
           {
-            Application.Exit();
+            this.Invoke(new MethodInvoker(Application.Exit));
           }
         })
         { IsBackground = true };
@@ -219,7 +219,7 @@ namespace DorneRix.Ralvotro.Forms
     {
       StopAppBusyWithOperationBlocking();
 
-      Application.Exit();
+      this.Invoke(new MethodInvoker(Application.Exit));
     }
 
     private void shutdownEndsTheAKinProcessToolStripMenuItem_Click(object sender, EventArgs e)

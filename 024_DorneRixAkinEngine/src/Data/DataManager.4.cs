@@ -823,6 +823,13 @@ namespace DorneRix.Ralvotro.Engine.Data
             // load all objects into memory
             LoadAllInfoObjectsIntoMemory();
 
+            // On saved data nothing has created the search indexes yet: the files the last save
+            // wrote are loaded, or the indexes are rebuilt from the data in memory.
+            if (!SearchIndexManager.Initialized)
+            {
+                SearchIndexManager.InitializeSearchIndexes(true, false);
+            }
+
             // This flag is set only after the load returns. Code that checks it does not see a
             // partially loaded set.
             dataSuccessfullyLoadedIntoMemory = true;

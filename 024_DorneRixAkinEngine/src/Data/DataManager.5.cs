@@ -488,6 +488,10 @@ namespace DorneRix.Ralvotro.Engine.Data
 
             //here, load up all InfoObjs into memory
             LoadAllInfoObjectsIntoMemory();
+            if (!SearchIndexManager.Initialized)
+            {
+                SearchIndexManager.InitializeSearchIndexes(true, false);
+            }
             dataSuccessfullyLoadedIntoMemory = true;
 
             DorneRix.Ralvotro.Engine.Data.FileSystem.FileOperations.FilesAlreadyAddedHashSet = GetFilesAlreadyAddedAsHashSet();

@@ -241,5 +241,28 @@ namespace Ralvotro.Tests.Desktop
             InfoObjectRalvotro newTopicInst;
             Assert.Contains("Buy Seeds", DataAccess.Instance.GetAllMembersOfTopic(garden, false, true, false, out newTopicInst, true).Select(m => m.CurrentValue));
         }
+
+        [Fact]
+        public void Z_SavedItemIsFoundBySearchAfterANewStart()
+        {
+            // The program in a process of its own on the data folder the shutdown above wrote, searched as the add-in does.
+            string exe = Path.Combine(Path.GetDirectoryName(typeof(frmMain).Assembly.Location), "Ralvotro.exe");
+            using (System.Diagnostics.Process program = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false }))
+            {
+                try
+                {
+                    var client = new DorneRix.Ralvotro.Client.ClientProxy(ClientServiceType.OutlookAddin, m => { });
+                    ICollection<InfoObjectSearchCompareResult> found = null;
+                    SpinWait.SpinUntil(() => program.HasExited || (found = client.SearchTopicsAndItems("Buy Seeds", null, null, false, true, true, false)) != null, TimeSpan.FromSeconds(120));
+
+                    Assert.Contains(found ?? new InfoObjectSearchCompareResult[0], r => r.ResultInfoObject.CurrentValue == "Buy Seeds");
+                    Assert.False(program.WaitForExit(20000), "the program ended");
+                }
+                finally
+                {
+                    if (!program.HasExited) program.Kill();
+                }
+            }
+        }
     }
 }

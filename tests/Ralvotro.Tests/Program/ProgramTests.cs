@@ -226,12 +226,10 @@ namespace Ralvotro.Tests.Desktop
             StartProgram();
             // Searches still running would call into the closed window (each hides its animation at its end).
             Assert.True(SpinWait.SpinUntil(() => OnUI(() => !mainForm.searchingGif1.Visible && !mainForm.searchingGif2.Visible && !mainForm.searchingGif3.Visible && !mainForm.searchingGif4.Visible), TimeSpan.FromSeconds(120)));
-            OnUI(() =>
-            {
-                typeof(frmMain).GetField("noPromptOnShutdown", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(mainForm, true);
-                Field<ToolStripMenuItem>("shutdownEndsTheAKinProcessToolStripMenuItem").PerformClick();
-                return true;
-            });
+            // Application > Shutdown, then Yes in the question it asks.
+            ClickLater(Field<ToolStripMenuItem>("shutdownEndsTheAKinProcessToolStripMenuItem"));
+            Form question = WaitForForm<Form>(f => f.Text == "Are you sure?");
+            OnUI(() => { question.Controls.OfType<Button>().First(b => b.Text == "Yes").PerformClick(); return true; });
             Assert.True(uiThread.Join(TimeSpan.FromSeconds(120)), "the program did not end");
 
             // The next start reads the data files the shutdown wrote (as InitializeData does).

@@ -229,12 +229,10 @@ namespace Ralvotro.Tests.Desktop
             StartProgram();
             // Searches still running would call into the closed window (each hides its animation at its end).
             Assert.True(SpinWait.SpinUntil(() => OnUI(() => !mainForm.searchingGif1.Visible && !mainForm.searchingGif2.Visible && !mainForm.searchingGif3.Visible && !mainForm.searchingGif4.Visible), TimeSpan.FromSeconds(120)));
-            OnUI(() =>
-            {
-                typeof(frmMain).GetField("noPromptOnShutdown", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(mainForm, true);
-                Field<ToolStripMenuItem>("shutdownEndsTheAKinProcessToolStripMenuItem").PerformClick();
-                return true;
-            });
+            // Application > Shutdown, then Yes in the question it asks.
+            ClickLater(Field<ToolStripMenuItem>("shutdownEndsTheAKinProcessToolStripMenuItem"));
+            Form question = WaitForForm<Form>(f => f.Text == "Are you sure?");
+            OnUI(() => { question.Controls.OfType<Button>().First(b => b.Text == "Yes").PerformClick(); return true; });
             Assert.True(uiThread.Join(TimeSpan.FromSeconds(120)), "the program did not end");
 
             // The next start reads the data files the shutdown wrote (as InitializeData does).
@@ -243,6 +241,29 @@ namespace Ralvotro.Tests.Desktop
             Assert.NotNull(garden);
             InfoObjectRalvotro newTopicInst;
             Assert.Contains("Buy Seeds", DataAccess.Instance.GetAllMembersOfTopic(garden, false, true, false, out newTopicInst, true).Select(m => m.CurrentValue));
+        }
+
+        [Fact]
+        public void Z_SavedItemIsFoundBySearchAfterANewStart()
+        {
+            // The program in a process of its own on the data folder the shutdown above wrote, searched as the add-in does.
+            string exe = Path.Combine(Path.GetDirectoryName(typeof(frmMain).Assembly.Location), "Ralvotro.exe");
+            using (System.Diagnostics.Process program = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false }))
+            {
+                try
+                {
+                    var client = new DorneRix.Ralvotro.Client.ClientProxy(ClientServiceType.OutlookAddin, m => { });
+                    ICollection<InfoObjectSearchCompareResult> found = null;
+                    SpinWait.SpinUntil(() => program.HasExited || (found = client.SearchTopicsAndItems("Buy Seeds", null, null, false, true, true, false)) != null, TimeSpan.FromSeconds(120));
+
+                    Assert.Contains(found ?? new InfoObjectSearchCompareResult[0], r => r.ResultInfoObject.CurrentValue == "Buy Seeds");
+                    Assert.False(program.WaitForExit(20000), "the program ended");
+                }
+                finally
+                {
+                    if (!program.HasExited) program.Kill();
+                }
+            }
         }
     }
 }

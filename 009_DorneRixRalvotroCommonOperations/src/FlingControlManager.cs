@@ -63,7 +63,11 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
         public static IFlingControlSource GetActiveFlingControlSource()
         {
-            return activeFlingControlSource;
+            // The sources mark themselves active on a press (an items list without registering), and inactive, with no
+            // clicked objects, on a press off their rows and nodes.
+            if (activeFlingControlSource != null && activeFlingControlSource.IsActiveSource)
+                return activeFlingControlSource;
+            return flingControlSources.Find(source => source.IsActiveSource);
         }
 
         public static void PinStickySurface(StickySurfaceForm surface)

@@ -1146,6 +1146,28 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
         #endregion
 
+        /// <summary>
+        /// Under Mono a text box on a menu gets no MouseEnter (its host does not pass on the box's own; the handlers focus
+        /// the box for typing there) and never sees Return (the open menu takes the key and raises the box's Click):
+        /// both are passed to the box as .NET raises them.
+        /// </summary>
+        public static void RouteMenuTextBoxInput(ToolStripItemCollection items)
+        {
+            foreach (ToolStripItem item in items)
+            {
+                ToolStripTextBox box = item as ToolStripTextBox;
+                if (box != null && Type.GetType("Mono.Runtime") != null)
+                {
+                    box.TextBox.MouseEnter += (sender, e) => typeof(ToolStripItem).GetMethod("OnMouseEnter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(box, new object[] { e });
+                    box.Click += (sender, e) => typeof(ToolStripControlHost).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(box, new object[] { new KeyEventArgs(Keys.Return) });
+                }
+                else if (item is ToolStripDropDownItem)
+                {
+                    RouteMenuTextBoxInput(((ToolStripDropDownItem)item).DropDownItems);
+                }
+            }
+        }
+
         #region "Previewer display handling."
 
         /// <summary>

@@ -3576,6 +3576,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         /// </summary>
         private void lstItems_MouseClick(object sender, MouseEventArgs e)
         {
+            // Mono raises MouseClick at the mouse-up also where the press left its row, and for the right button after
+            // it has opened the list's menu (a preview opened now closes it); Windows raises it on a row, before the menu.
+            if (lstItems.GetItemAt(e.X, e.Y) == null || e.Button == MouseButtons.Right && lstItems.ContextMenuStrip != null && lstItems.ContextMenuStrip.Visible)
+                return;
             if (firstMouseClickTicks == 0)
             {
                 firstMouseClickTicks = DateTime.Now.Ticks;

@@ -28,6 +28,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
             UpdateToDoItemsControlsDelegate setUpdateToDoItemsControlsCallback)
         {
             InitializeComponent();
+            GlobalFormOperations.RouteMenuTextBoxInput(contextMenuStripToDo.Items);
             dataAccess = setDataAccess;
             itemsListControl = setItemsListControl;
             selectedTopicView = setSelectedTopicView;

@@ -69,6 +69,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
             infoTypesMap = setInfoTypesMap;
 
             InitializeComponent();
+            GlobalFormOperations.RouteMenuTextBoxInput(contextMenuTopics.Items);
+            GlobalFormOperations.RouteMenuTextBoxInput(contextMenuItems.Items);
         }
 
         private void ContextMenusTopicsAndItemsControl_Load(object sender, EventArgs e)
@@ -1600,7 +1602,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                 Font origFont = textBox.Font;
                 textBox.Font = new Font(origFont.FontFamily, origFont.Size, FontStyle.Italic);
                 ToolStrip parent = textBox.GetCurrentParent();
-                if (parent != null)
+                // Under Mono the open menu is a window of its own: focusing it deactivates the main window, which closes the menu
+                if (parent != null && Type.GetType("Mono.Runtime") == null)
                 {
                     textBox.GetCurrentParent().Focus();
                 }
@@ -2038,6 +2041,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                 {
                     convertToolStripMenuItem.Visible = true;
                     copyItemInfoToolStripMenuItem.Visible = true;
+                    newTopicToolStripMenuItem.Visible = newItemToolStripMenuItem.Visible = cutToolStripMenuItem.Visible = copyToolStripMenuItem.Visible = true;
+                    pasteToolStripMenuItem.Visible = generateTopicToolStripMenuItem.Visible = changeNameToolStripMenuItem.Visible = true;
                 }
 
                 // The single-directory entry needs exactly one path, and the dropdown needs two or
@@ -2071,6 +2076,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
             else
             {
                 //nothing is selected, this is the top level, default to create new topic option.
+                newTopicToolStripMenuItem.Visible = true;
                 topicPropertiesToolStripMenuItem.Visible = false;
                 keywordsToolStripMenuItem.Visible = false;
                 viewContextToolStripMenuItem.Visible = false;

@@ -1,7 +1,9 @@
 /*
  * Tests of the shared controls in DorneRix.Ralvotro.CommonOperationsAndControls (009), used the way the main
  * window does: search responses to results, the items list's sorting, the items menu's associate with an open item,
- * the associate hover's drop as a move, the person detail control's save, the item type column, the phone and address kinds, and the empty rename request.
+ * the associate hover's drop as a move, the person detail control's save, the item type column, the phone and address kinds, and the empty rename request;
+ * and the mouse as Mono delivers it (issues 14 and 16): right-button clicks on the items list, the global mouse-up after a
+ * press off the topics, the topics menu's New Topic box.
  */
 using System;
 using System.Collections.Generic;
@@ -36,6 +38,22 @@ namespace Ralvotro.Tests.Controls
         static string[] Names(ListView list)
         {
             return list.Items.Cast<ListViewItem>().Select(row => ((InfoObjectRalvotro)row.Tag).CurrentValue).ToArray();
+        }
+
+        static void Raise(Control control, string method, EventArgs e)
+        {
+            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
+        }
+
+        static TopicsItemsSplitPanelControl NewPane(FakeDataAccess data)
+        {
+            return FactoryFormsAndControls.CreateTopicsItemsSplitPanelControl("Pane", new System.Drawing.Rectangle(0, 0, 500, 300), null, 200,
+                null, null, null, false, () => new List<InfoObjectRalvotro>(), data.Instance, false, null, "Items");
+        }
+
+        static DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus.ContextMenusTopicsAndItemsControl Menus(TopicsItemsSplitPanelControl pane)
+        {
+            return pane.Controls.OfType<DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus.ContextMenusTopicsAndItemsControl>().Single();
         }
 
         [Fact]
@@ -182,6 +200,77 @@ namespace Ralvotro.Tests.Controls
 
             Assert.True(result.Succeeded);
             Assert.Empty(data.Calls);
+        }
+        [Fact]
+        public void RightClickOnAnItemRowKeepsTheItemMenuOpenAndOffARowDoesNothing()
+        {
+            var data = new FakeDataAccess();
+            var pane = NewPane(data);
+            using (Show(pane))
+            {
+                var item = NewItem(1, "Budget.txt", 0);
+                item.ContextPath = @"\Budget.txt";
+                item.HasDeserializedRelations = true;
+                var list = pane.ItemsControl.lstItems;
+                pane.ItemsControl.ShowItems(new List<InfoObjectRalvotro> { item }, true, false, true);
+                list.Items[0].Selected = true;
+                var row = list.Items[0].Bounds;
+                // Mono: the right mouse-up opens the menu, then raises MouseClick (a preview opened now would close the menu)
+                Menus(pane).contextMenuItems.Show(list, row.Location);
+                Raise(list, "OnMouseClick", new MouseEventArgs(MouseButtons.Right, 1, row.X + 5, row.Y + 5, 0));
+                Application.DoEvents();
+                Assert.True(Menus(pane).contextMenuItems.Visible);
+                Assert.True(GlobalFormOperations.ActivePreviewHoverForm == null || GlobalFormOperations.ActivePreviewHoverForm.IsDisposed);
+                Menus(pane).contextMenuItems.Close();
+                // Mono also raises it where the press left the row: nothing happens (no NullReferenceException)
+                Raise(list, "OnMouseClick", new MouseEventArgs(MouseButtons.Right, 1, row.X + 5, row.Bottom + 150, 0));
+                Raise(list, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, row.X + 5, row.Bottom + 150, 0));
+            }
+        }
+
+        [Fact]
+        public void MouseUpAfterAPressOffTheTopicsIsNoFling()
+        {
+            var data = new FakeDataAccess();
+            var topic = new InfoObjectRalvotro(2, "Garden", "", "", "Garden", InfoObjectTypes.Topic) { ContextRelationId = 5, ContextPath = "Garden" };
+            data.Answers["GetObjectByKeyOrId"] = args => topic;
+            data.Answers["GetAllMembersOfTopic"] = args => new List<InfoObjectRalvotro>();
+            var pane = NewPane(data);
+            using (Show(pane))
+            {
+                var tree = pane.TopicControl.GetTreeViewTopics();
+                tree.Nodes.Add(new TreeNode("Garden") { Tag = topic });
+                var node = tree.Nodes[0].Bounds;
+                var up = typeof(GlobalMouseHandler).GetMethod("HookManager_MouseUp", BindingFlags.NonPublic | BindingFlags.Instance);
+                // In the order the message filter raises them: a press on the node, its release, then a right press off
+                // the nodes (the tree's MouseDown clears the clicked objects) and its release
+                Raise(tree, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, node.X + 2, node.Y + 2, 0));
+                up.Invoke(GlobalMouseHandler.Instance, new object[] { null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
+                Raise(tree, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, node.X + 2, node.Bottom + 100, 0));
+                up.Invoke(GlobalMouseHandler.Instance, new object[] { null, new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0) });
+
+                Assert.Null(FlingControlManager.GetActiveFlingControlSource());
+            }
+        }
+
+        [Fact]
+        public void TopicsMenuStaysOpenWithItsNewTopicBox()
+        {
+            var data = new FakeDataAccess();
+            var pane = NewPane(data);
+            using (Show(pane))
+            {
+                var menu = Menus(pane).contextMenuTopics;
+                menu.Show(pane.TopicControl.GetTreeViewTopics(), new System.Drawing.Point(20, 20));
+                Application.DoEvents();
+                var box = menu.Items.OfType<ToolStripTextBox>().Single(b => b.Name == "newTopicToolStripMenuItem");
+                Assert.True(menu.Visible);
+                Assert.True(box.Available);
+                // Mono: the box's own MouseEnter (which focuses it for typing) comes only through the hosted text box
+                Raise(box.TextBox, "OnMouseEnter", EventArgs.Empty);
+                Assert.Equal(string.Empty, box.Text);
+                menu.Close();
+            }
         }
     }
 }

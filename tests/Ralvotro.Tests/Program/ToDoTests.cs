@@ -1,5 +1,6 @@
 // Issue 8: the main window's to-do lists (the "To-Do Items" results tab), filled through the menu of each
-// list as the user adds a to-do, in the program that ProgramTests starts; named DT_ so they run before Z_.
+// list as the user adds a to-do, in the program that ProgramTests starts; named DT_ so they run before Z_. Issue 16: the box
+// typed into with the pointer and Return as Mono delivers them.
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -52,6 +53,22 @@ namespace Ralvotro.Tests.Desktop
 
             Assert.Empty(ToDoListItems("thisWeekToDoItemsControl"));
             Assert.Contains(ToDoListItems("todayToDoItemsControl"), t => t.Contains("Call Plumber"));
+        }
+        [Fact]
+        public void DT_3_ToDoTypedIntoTheTodayBoxWithPointerAndReturnAsMonoRaisesThem()
+        {
+            StartProgram();
+            OnUI(() =>
+            {
+                ToolStripTextBox box = Field<ItemsListControl>("todayToDoItemsControl").lstItems.ContextMenuStrip.Items.OfType<ToolStripTextBox>().Single(t => t.Name == "toolStripTxtNewToDoNonCat");
+                // Mono: the pointer enters the hosted text box only, and the open menu turns Return into the box's Click
+                typeof(Control).GetMethod("OnMouseEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box.TextBox, new object[] { System.EventArgs.Empty });
+                box.TextBox.AppendText("Water Plants");
+                box.PerformClick();
+                return true;
+            });
+
+            Assert.Contains(ToDoListItems("todayToDoItemsControl"), t => t.Contains("Water Plants"));
         }
     }
 }

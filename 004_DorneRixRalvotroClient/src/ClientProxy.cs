@@ -252,13 +252,14 @@ namespace DorneRix.Ralvotro.Client
         }
 
         /// <summary>
-        /// If the factory has faulted, or an earlier call failed, the factory and channel are
+        /// If the factory has faulted, an earlier call failed, or no channel was made yet (the
+        /// program was not running when the client registered), the factory and channel are
         /// rebuilt before the next call. The flag is then cleared whether or not a rebuild
         /// happened.
         /// </summary>
         private void CheckAndClearFaults()
         {
-            if (this.pipeFactory.State == CommunicationState.Faulted || this.connectionFailed)
+            if (this.pipeFactory.State == CommunicationState.Faulted || this.connectionFailed || this.pipeQueryServiceProxy == null)
             {
                 // Close is skipped when the factory is already closing or closed, since calling
                 // Close again in those states would do nothing useful. A faulted factory is still

@@ -2,8 +2,8 @@
  * The program's application context, built by Program.Main. The constructor creates the main form
  * and starts the engine for a Windows program: InitializeEngine, then HookupEngine with the main
  * form's handlers, the query service's handlers and the update controller's callbacks.
- * InitializeData loads the data, starts the scan manager and the satellite clients, hosts the
- * query service the Outlook add-in calls (its AppQuery/AppOperation handlers point at the engine),
+ * InitializeData checks for Outlook and the add-in, loads the data, starts the scan manager and
+ * the satellite clients, hosts the query service the Outlook add-in calls (its AppQuery/AppOperation handlers point at the engine),
  * and makes the main form the context's MainForm. A data start-up that asks for an early exit sets
  * ShutdownAppEarly, which Program.Main reads before Application.Run.
  */
@@ -75,6 +75,8 @@ namespace DorneRix.Ralvotro
         /// </summary>
         public void InitializeData()
         {
+            // Before the data load, which switches the Outlook scans off when Outlook or the add-in is not installed.
+            ScanManager.CheckOutlookAndAddinInstallation();
             DataInitializationResult result = EngineManager.Instance.InitializeData();
             if (result.ShutDownEarly)
             {

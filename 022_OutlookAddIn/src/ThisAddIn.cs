@@ -395,7 +395,7 @@ namespace OutlookAddIn
 
                     if (eItem != null)
                     {
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(eItem);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(eItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(eItem);
                     }
                 }
             }

@@ -1,10 +1,12 @@
 // Example host, a stand-in for Outlook loading a VSTO add-in (Outlook can't be had here): it builds a stand-in
 // Outlook holding a few mails, contacts, tasks, notes and an appointment, loads OutlookAddIn.dll from beside it,
-// creates its ThisAddIn and starts it through the VSTO entry point. Run: MONO_IOMAP=all mono bin/Release/OutlookHost.exe
-// (beside ./run.sh); it runs in an application domain whose configuration is OutlookAddIn.dll.config, as VSTO does.
+// creates its ThisAddIn and starts it through the VSTO entry point; at its start it writes, in Mono's registry, the keys
+// that an Outlook installation and the add-in's installation leave, which the program's start reads.
+// Run: MONO_IOMAP=all mono bin/Release/OutlookHost.exe (beside ./run.sh); it runs in an application domain whose configuration is OutlookAddIn.dll.config, as VSTO does.
 using System;
 using System.IO;
 using System.Reflection;
+using Microsoft.Win32;
 using Microsoft.Office.Tools.Outlook;
 using Microsoft.Office.Tools.Ribbon;
 using Microsoft.VisualStudio.Tools.Applications.Runtime;
@@ -40,6 +42,7 @@ namespace OutlookStandIn
         /// </summary>
         public void Start(string addInPath)
         {
+            WriteInstallationKeys(addInPath);
             Assembly addInAssembly = Assembly.LoadFrom(addInPath);
             foreach (Type t in addInAssembly.GetTypes())
             {
@@ -53,6 +56,31 @@ namespace OutlookStandIn
             entryPoint.Initialize(this);
             entryPoint.InitializeDataBindings();
             entryPoint.FinishInitialization();
+        }
+
+        /// <summary>
+        /// Outlook's InstallRoot (machine-wide, as Outlook's set-up writes it; only root may write Mono's machine store)
+        /// and the add-in's entry under Outlook's Addins for this user (as the add-in's set-up writes it).
+        /// </summary>
+        private static void WriteInstallationKeys(string addInPath)
+        {
+            try
+            {
+                using (RegistryKey installRoot = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Office\14.0\Outlook\InstallRoot"))
+                {
+                    installRoot.SetValue("Path", Path.GetDirectoryName(addInPath) + Path.DirectorySeparatorChar);
+                }
+            }
+            catch (UnauthorizedAccessException)
+            {
+                Console.WriteLine("Outlook's machine keys were not written (not root): the program will not find Outlook.");
+            }
+            using (RegistryKey addIn = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Office\Outlook\Addins\DorneRix.Ralvotro.OutlookAddIn"))
+            {
+                addIn.SetValue("FriendlyName", "Ralvotro");
+                addIn.SetValue("LoadBehavior", 3);
+                addIn.SetValue("Manifest", new Uri(addInPath).AbsoluteUri + "|vstolocal");
+            }
         }
 
         /// <summary>

@@ -580,7 +580,9 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                 // A registered ProgID alone marks the mail client installed, even if none of the
                 // version checks below match; in that case OfficeVersionInstalled keeps its
                 // previous value.
-                System.Type outlookType = System.Type.GetTypeFromProgID("Outlook.Application");
+                System.Type outlookType = null;
+                // Mono has no COM ProgIDs (NotImplementedException): the InstallRoot keys below decide.
+                try { outlookType = System.Type.GetTypeFromProgID("Outlook.Application"); } catch (NotImplementedException) { }
                 if (outlookType != null)
                 {
                     GlobalsAkin.OutlookInstalled = true;
@@ -595,6 +597,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                 {
                     officeFilePath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86);
                 }
+                // Mono has neither folder: the root of the file system stands in.
+                if (string.IsNullOrEmpty(officeFilePath)) officeFilePath = System.IO.Path.DirectorySeparatorChar.ToString();
 
                 string pathRoot = System.IO.Path.GetPathRoot(officeFilePath);
 

@@ -1,6 +1,7 @@
 // Issue 9, the add-in's DataAccess: its calls reach the desktop program's data over the program's query
 // service (netTcp on 127.0.0.1). The add-in runs in the example host; the program is the real Ralvotro.exe,
-// started by the add-in itself (ShowAkin) in this test process's HOME.
+// started by the add-in itself (ShowAkin) in this test process's HOME. Issue 18: that program finds Outlook and the
+// add-in at its start, so its own scan and the mail sent from Outlook reach its index.
 using System;
 using System.IO;
 using System.Linq;
@@ -16,11 +17,18 @@ namespace Ralvotro.Tests.AddInData
     {
         public readonly OutlookHost Host = new OutlookHost();
         public readonly OutlookAddIn.DataAccess Data = OutlookAddIn.DataAccess.Instance;
+        private readonly System.Diagnostics.Process outlookName;
 
         public ProgramFixture()
         {
             Directory.CreateDirectory(GlobalsAkin.AkinDataDirectoryPath);
+            // The stand-in writes the keys of an Outlook and add-in installation, so the program started below keeps its
+            // Outlook scans on; its scan asks the add-in only while a process named Outlook runs (here the add-in runs
+            // inside the test runner, so a process of that name stands beside it).
             Host.Start(Path.Combine(Path.GetDirectoryName(typeof(ProgramFixture).Assembly.Location), "OutlookAddIn.dll"));
+            string nameDir = Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("HOME"), "bin")).FullName;
+            File.Copy("/bin/sleep", Path.Combine(nameDir, "OUTLOOK"), true);
+            outlookName = System.Diagnostics.Process.Start(Path.Combine(nameDir, "OUTLOOK"), "900");
             for (int i = 0; i < 100 && ((OutlookAddIn.ThisAddIn)Host.AddIn).AkinClient == null; i++)
             {
                 Thread.Sleep(200);
@@ -36,6 +44,7 @@ namespace Ralvotro.Tests.AddInData
         public void Dispose()
         {
             Host.Quit();
+            outlookName.Kill();
             foreach (var program in System.Diagnostics.Process.GetProcesses().Where(IsProgramStartedHere))
             {
                 program.Kill();
@@ -61,10 +70,40 @@ namespace Ralvotro.Tests.AddInData
     public class AddInDataAccessTests : IClassFixture<ProgramFixture>
     {
         private readonly OutlookAddIn.DataAccess data;
+        private readonly OutlookHost host;
 
         public AddInDataAccessTests(ProgramFixture fixture)
         {
             data = fixture.Data;
+            host = fixture.Host;
+        }
+
+        /// <summary>
+        /// Whether searches in the program find, for each text, an item whose name starts with it; asked every second.
+        /// </summary>
+        private bool FoundWithin(int seconds, params string[] names)
+        {
+            for (int i = 0; i < seconds; i++, Thread.Sleep(1000))
+            {
+                if (names.All(name => (data.SearchTopicsAndItems(name, false, null, null, false, false, true) ?? new SearchResultGeneric[0])
+                    .Where(r => r.ResultItems != null).SelectMany(r => r.ResultItems).Any(c => c.OriginalTextualValue.StartsWith(name)))) return true;
+            }
+            return false;
+        }
+
+        [Fact]
+        public void ProgramsScanAtItsStartBringsTheOutlookItemsOfTheAddIn()
+        {
+            Assert.True(FoundWithin(300, "Bob Miller", "Prepare budget slides", "Printer phone number", "Budget meeting"));
+        }
+
+        [Fact]
+        public void MailSentFromOutlookIsFoundInTheProgram()
+        {
+            Microsoft.Office.Interop.Outlook.MailItem mail = host.NewMail("Ann User", "ann@example.com", "Venue contract signed", "The venue contract is signed.");
+            mail.To = "Bob Miller";
+            host.Application.SendMail(mail);
+            Assert.True(FoundWithin(60, "Venue contract signed"));
         }
 
         private InfoObjectRalvotro AddTopic(string name)

@@ -229,14 +229,11 @@ namespace Ralvotro.Tests.AddIn
             try
             {
                 Assert.Contains("/InitialSearch\0budget -email\0/NEWLOC", File.ReadAllText("/proc/" + program.Id + "/cmdline"));
-                // Running now, the program gets the query through its query service once that is up.
-                List<string> dialogs = null;
-                for (int i = 0; i < 12 && (dialogs == null || dialogs.Count > 0); i++)
-                {
-                    Thread.Sleep(5000);
-                    dialogs = Click("btnSearch");
-                }
-                Assert.Empty(dialogs);
+                // Running now, the program gets the query through its query service once that is up (its port listens
+                // and its window follows): the first search after the start reaches it, though the add-in had no channel yet.
+                Assert.True(SpinWait.SpinUntil(() => { try { new System.Net.Sockets.TcpClient("127.0.0.1", 8731).Close(); return true; } catch (System.Net.Sockets.SocketException) { Thread.Sleep(1000); return false; } }, TimeSpan.FromSeconds(120)));
+                Thread.Sleep(10000);
+                Assert.Empty(Click("btnSearch"));
             }
             finally
             {

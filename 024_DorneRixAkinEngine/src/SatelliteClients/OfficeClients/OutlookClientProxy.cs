@@ -87,6 +87,9 @@ namespace DorneRix.Ralvotro.Engine.SatelliteClients.OfficeClients
             {
                 try
                 {
+                    // Mono's channel hands the replies of two calls made at once to the wrong caller: the start's probe
+                    // (InitializeOutlookCommunication) and this check take the same lock.
+                    lock (outlookPipeFactory)
                     isListening = outlookPipeQueryServiceProxy.ConfirmServiceIsListening();
                     OutlookCommHasError = false;
                 }

@@ -1148,10 +1148,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
         /// <summary>
         /// Under Mono a text box on a menu gets no MouseEnter (its host does not pass on the box's own; the handlers focus
-        /// the box for typing there) and never sees Return (the open menu takes the key and raises the box's Click):
-        /// both are passed to the box as .NET raises them.
+        /// the box for typing there) and never sees Return (the open menu takes the key, closes itself as for a clicked item,
+        /// which resets the box, then raises the box's Click): the menu stays open and the box gets both as .NET raises them.
         /// </summary>
-        public static void RouteMenuTextBoxInput(ToolStripItemCollection items)
+        public static void RouteMenuTextBoxInput(ToolStripDropDown menu, ToolStripItemCollection items)
         {
             foreach (ToolStripItem item in items)
             {
@@ -1159,11 +1159,12 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 if (box != null && Type.GetType("Mono.Runtime") != null)
                 {
                     box.TextBox.MouseEnter += (sender, e) => typeof(ToolStripItem).GetMethod("OnMouseEnter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(box, new object[] { e });
+                    menu.Closing += (sender, e) => e.Cancel |= e.CloseReason == ToolStripDropDownCloseReason.ItemClicked && box.Focused;
                     box.Click += (sender, e) => typeof(ToolStripControlHost).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(box, new object[] { new KeyEventArgs(Keys.Return) });
                 }
                 else if (item is ToolStripDropDownItem)
                 {
-                    RouteMenuTextBoxInput(((ToolStripDropDownItem)item).DropDownItems);
+                    RouteMenuTextBoxInput(menu, ((ToolStripDropDownItem)item).DropDownItems);
                 }
             }
         }

@@ -51,13 +51,14 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
         /// <summary>
         /// Mono focuses a shown form's first control even when ShowWithoutActivation is true: the
-        /// focus goes back to the active control of the window that had it.
+        /// focus goes back to the active control of the window that had it, or to the text box it serves (on a menu: no form).
         /// </summary>
         protected override void SetVisibleCore(bool value)
         {
             Form focusedForm = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != this && f.ContainsFocus);
+            Control focused = parentTextBox != null && parentTextBox.Focused ? parentTextBox : focusedForm != null ? focusedForm.ActiveControl : null;
             base.SetVisibleCore(value);
-            if (value && focusedForm != null && focusedForm.ActiveControl != null && Type.GetType("Mono.Runtime") != null) focusedForm.ActiveControl.Focus();
+            if (value && focused != null && Type.GetType("Mono.Runtime") != null) focused.Focus();
         }
 
         #endregion

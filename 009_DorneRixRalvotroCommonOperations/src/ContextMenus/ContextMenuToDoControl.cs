@@ -28,7 +28,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
             UpdateToDoItemsControlsDelegate setUpdateToDoItemsControlsCallback)
         {
             InitializeComponent();
-            GlobalFormOperations.RouteMenuTextBoxInput(contextMenuStripToDo.Items);
+            GlobalFormOperations.RouteMenuTextBoxInput(contextMenuStripToDo, contextMenuStripToDo.Items);
             dataAccess = setDataAccess;
             itemsListControl = setItemsListControl;
             selectedTopicView = setSelectedTopicView;

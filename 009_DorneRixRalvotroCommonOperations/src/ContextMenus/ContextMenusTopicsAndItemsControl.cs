@@ -69,8 +69,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
             infoTypesMap = setInfoTypesMap;
 
             InitializeComponent();
-            GlobalFormOperations.RouteMenuTextBoxInput(contextMenuTopics.Items);
-            GlobalFormOperations.RouteMenuTextBoxInput(contextMenuItems.Items);
+            GlobalFormOperations.RouteMenuTextBoxInput(contextMenuTopics, contextMenuTopics.Items);
+            GlobalFormOperations.RouteMenuTextBoxInput(contextMenuItems, contextMenuItems.Items);
         }
 
         private void ContextMenusTopicsAndItemsControl_Load(object sender, EventArgs e)

@@ -257,6 +257,8 @@ namespace Ralvotro.Tests.Controls
         public void TopicsMenuStaysOpenWithItsNewTopicBox()
         {
             var data = new FakeDataAccess();
+            data.Answers["AddInfoObject"] = args => new AddInfoObjectResult { InfoObject = (InfoObjectRalvotro)args[0], WasAdded = true };
+            data.Answers["GetAllMembersOfTopic"] = args => new List<InfoObjectRalvotro>();
             var pane = NewPane(data);
             using (Show(pane))
             {
@@ -269,6 +271,12 @@ namespace Ralvotro.Tests.Controls
                 // Mono: the box's own MouseEnter (which focuses it for typing) comes only through the hosted text box
                 Raise(box.TextBox, "OnMouseEnter", EventArgs.Empty);
                 Assert.Equal(string.Empty, box.Text);
+                // Mono: Return goes to the open menu, which clicks the focused box (closing itself first): the topic typed is made
+                box.TextBox.AppendText("Garden");
+                box.Select();
+                typeof(ToolStripItem).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { Keys.Return });
+                Assert.True(menu.Visible);
+                Assert.Equal("Garden", pane.TopicControl.GetTreeViewTopics().Nodes[0].Text);
                 menu.Close();
             }
         }

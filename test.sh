@@ -16,7 +16,15 @@ results=$(mktemp -d)
 rc=0
 parts=${PARTS:-$(sed -n 's/.*<Parts Condition=.*>\(.*\)<\/Parts>.*/\1/p' tests/Ralvotro.Tests/Ralvotro.Tests.csproj)}
 for ns in $(for part in ${parts//,/ }; do grep -h '^namespace Ralvotro\.Tests\.' tests/Ralvotro.Tests/$part/*.cs; done | awk '{print $2}' | sort -u); do
-  HOME=$(mktemp -d) xvfb-run -a mono "$runner" "$root/bin/Tests/Ralvotro.Tests.dll" -namespace "$ns" -parallel none -noshadow -xml "$results/$ns.xml" || rc=1
+  # A part whose process dies before its results are written (a native crash or a lost X connection in Mono's
+  # libgdiplus/X11 layer, seen now and then) runs once more.
+  for try in 1 2; do
+    rm -f "$results/$ns.xml"
+    HOME=$(mktemp -d) xvfb-run -a mono "$runner" "$root/bin/Tests/Ralvotro.Tests.dll" -namespace "$ns" -parallel none -noshadow -xml "$results/$ns.xml"
+    code=$?
+    [ $code -lt 128 ] && grep -q '<assembly ' "$results/$ns.xml" 2>/dev/null && break
+  done
+  [ $code -eq 0 ] || rc=1
 done
 python3 - "$results" <<'PY'
 import glob, sys, xml.etree.ElementTree as ET

@@ -4,7 +4,7 @@
  * form's handlers, the query service's handlers and the update controller's callbacks.
  * InitializeData checks for Outlook and the add-in, loads the data, starts the scan manager and
  * the satellite clients, hosts the query service the Outlook add-in calls (its AppQuery/AppOperation handlers point at the engine),
- * and makes the main form the context's MainForm. A data start-up that asks for an early exit sets
+ * tells a running add-in that the service is up, and makes the main form the context's MainForm. A data start-up that asks for an early exit sets
  * ShutdownAppEarly, which Program.Main reads before Application.Run.
  */
 using System;
@@ -174,6 +174,8 @@ namespace DorneRix.Ralvotro
             {
                 AkinWCFService.ServiceHost = new ServiceHost(qs);
                 AkinWCFService.ServiceHost.Open();
+                // A running add-in is told that the service is up, so it registers again on a channel to this start.
+                new Thread(() => Engine.SatelliteClients.OfficeClients.OutlookClientProxy.SignalAkinServicePresence(0)) { IsBackground = true }.Start();
                 Application.ApplicationExit += qs.ApplicationExitHandler;
                 Application.ApplicationExit += (s, e) => AkinWCFService.ServiceHost.Abort();
             }

@@ -58,7 +58,7 @@ namespace Ralvotro.Tests.AddIn
             return WithDialogsClosed(() => { if (control is RibbonButton) ((RibbonButton)control).PerformClick(); else ((RibbonCheckBox)control).PerformClick(); });
         }
 
-        private static List<string> WithDialogsClosed(Action act)
+        internal static List<string> WithDialogsClosed(Action act)
         {
             var texts = new List<string>();
             var timer = new System.Windows.Forms.Timer { Interval = 200 };
@@ -182,7 +182,7 @@ namespace Ralvotro.Tests.AddIn
         /// <summary>
         /// The Ralvotro.exe this test process started (the add-in starts it from the folder it runs from).
         /// </summary>
-        private static Process WaitForProgramStartedHere()
+        internal static Process WaitForProgramStartedHere()
         {
             for (int i = 0; i < 60; i++)
             {
@@ -215,31 +215,6 @@ namespace Ralvotro.Tests.AddIn
             Assert.NotNull(program);
             program.Kill();
             program.WaitForExit();
-        }
-
-        [Fact]
-        public void RibbonSearchStartsTheProgramWithTheQueryThenSendsItToIt()
-        {
-            if (!((RibbonCheckBox)f.Host.RibbonControl("chkEmail")).Checked) Click("chkEmail");
-            // Entering the text searches, as committing it in Outlook's ribbon box does.
-            Assert.Empty(WithDialogsClosed(() => ((RibbonEditBox)f.Host.RibbonControl("txtSearch")).PerformTextChange("budget")));
-            // Not running yet, the program is started with the query (Ralvotro.exe beside the add-in).
-            Process program = WaitForProgramStartedHere();
-            Assert.NotNull(program);
-            try
-            {
-                Assert.Contains("/InitialSearch\0budget -email\0/NEWLOC", File.ReadAllText("/proc/" + program.Id + "/cmdline"));
-                // Running now, the program gets the query through its query service once that is up (its port listens
-                // and its window follows): the first search after the start reaches it, though the add-in had no channel yet.
-                Assert.True(SpinWait.SpinUntil(() => { try { new System.Net.Sockets.TcpClient("127.0.0.1", 8731).Close(); return true; } catch (System.Net.Sockets.SocketException) { Thread.Sleep(1000); return false; } }, TimeSpan.FromSeconds(120)));
-                Thread.Sleep(10000);
-                Assert.Empty(Click("btnSearch"));
-            }
-            finally
-            {
-                program.Kill();
-                program.WaitForExit();
-            }
         }
     }
 }

@@ -88,7 +88,7 @@ namespace DorneRix.Ralvotro.Engine.SatelliteClients.OfficeClients
                 try
                 {
                     // Mono's channel hands the replies of two calls made at once to the wrong caller: the start's probe
-                    // (InitializeOutlookCommunication) and this check take the same lock.
+                    // (InitializeOutlookCommunication), the start's presence signal and this check take the same lock.
                     lock (outlookPipeFactory)
                     isListening = outlookPipeQueryServiceProxy.ConfirmServiceIsListening();
                     OutlookCommHasError = false;
@@ -118,6 +118,7 @@ namespace DorneRix.Ralvotro.Engine.SatelliteClients.OfficeClients
             int maxAttempts = 2;
             try
             {
+                lock (outlookPipeFactory)
                 outlookPipeQueryServiceProxy.SignalAkinServicePresence();
                 OutlookCommHasError = false;
             }

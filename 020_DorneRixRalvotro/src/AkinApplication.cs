@@ -169,6 +169,8 @@ namespace DorneRix.Ralvotro
             qs.AppOperationHandlerGetScanReceiveMode = () => sm.ScanReceiveMode;
             qs.AppDataAccessHandler = data;
             qs.KickOffAutomatedScan = () => new Thread(() => sm.StartAutomatedScanning(true)) { IsBackground = true }.Start();
+            // The add-in's Outlook content file (asked for by a scan) is ready: once that scan is over, the next automated scan reads it.
+            qs.AppOperationHandlerNotifyNewEmailCacheFileReady = () => new Thread(() => { sm.WaitForScanOrFileOperationsToComplete(); sm.StartAutomatedScanning(true); }) { IsBackground = true }.Start();
 
             try
             {

@@ -92,6 +92,12 @@ namespace Ralvotro.Tests.AddInData
         }
 
         [Fact]
+        public void ProgramsScanAtItsStartBringsTheOutlookItemsOfTheAddIn()
+        {
+            Assert.True(FoundWithin(300, "Bob Miller", "Prepare budget slides", "Printer phone number", "Budget meeting"));
+        }
+
+        [Fact]
         public void MailSentFromOutlookIsFoundInTheProgram()
         {
             Microsoft.Office.Interop.Outlook.MailItem mail = host.NewMail("Ann User", "ann@example.com", "Venue contract signed", "The venue contract is signed.");

@@ -1319,6 +1319,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             {
                 if (droppedOnNode != null)
                 {
+                    this.HandleDropOnNode(droppedOnNode, pointOver, treeCtrl, e.Data);
                     return;
                 }
 

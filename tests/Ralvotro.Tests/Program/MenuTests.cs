@@ -379,5 +379,39 @@ namespace Ralvotro.Tests.Desktop
                 Assert.Equal(ActivationStatus.NotActivated, ProductActivation.CheckActivationStatus());
             }
         }
+
+        [System.Runtime.InteropServices.DllImport("libX11")]
+        private static extern IntPtr XOpenDisplay(IntPtr name);
+        [System.Runtime.InteropServices.DllImport("libX11")]
+        private static extern int XGetWindowAttributes(IntPtr display, IntPtr window, byte[] attributes);
+
+        // Issue 16: the topics menu that a right-click opens on a node stays open for Cut/Copy/Paste. Mono raises the
+        // tree's NodeMouseClick after the menu is shown; it shows the node's popup. Xvfb has no window manager here: a
+        // window manager focuses each window it maps (the main window then loses the focus and the menu closes) but
+        // leaves an override-redirect window alone, which the test reads from the X server.
+        [Fact]
+        public void DP_TopicsMenuOpenedOnANodeIsNotClosedByTheNodePopupTheClickShows()
+        {
+            StartProgram();
+            TypeAndSearch("Garden Project");
+            TreeView tree = OnUI(() => mainForm.NameSearchResultsControl.TopicControl.GetTreeViewTopics());
+            Func<TreeNode> node = () => tree.Nodes.Cast<TreeNode>().FirstOrDefault(n => n.Text == "Garden Project" && !n.IsExpanded);
+            Assert.True(SpinWait.SpinUntil(() => OnUI(node) != null, TimeSpan.FromSeconds(60)));
+            HoverObjectInfoForm popup = OnUI(() =>
+            {
+                System.Drawing.Rectangle bounds = node().Bounds;
+                tree.ContextMenuStrip.Show(tree, bounds.Location);
+                typeof(TreeView).GetMethod("OnNodeMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree,
+                    new object[] { new TreeNodeMouseClickEventArgs(node(), MouseButtons.Right, 1, bounds.X + 2, bounds.Y + 2) });
+                return GlobalFormOperations.ActiveObjectInfoHoverForm;
+            });
+            Type hwnd = typeof(Form).Assembly.GetType("System.Windows.Forms.Hwnd");
+            IntPtr window = (IntPtr)hwnd.GetProperty("WholeWindow", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(OnUI(() => hwnd.GetMethod("ObjectFromHandle", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { popup.Handle })));
+            byte[] attributes = new byte[256];
+            Assert.NotEqual(0, XGetWindowAttributes(XOpenDisplay(IntPtr.Zero), window, attributes));
+            OnUI(() => { tree.ContextMenuStrip.Close(); popup.Close(); return true; });
+
+            Assert.True(BitConverter.ToInt32(attributes, 120) != 0, "a window manager would focus the popup and close the menu");
+        }
     }
 }

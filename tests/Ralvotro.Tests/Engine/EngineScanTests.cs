@@ -129,9 +129,13 @@ namespace Ralvotro.Tests.Engine
                 .SelectMany(c => c.InstanceIdsOfTextualValue).Select(id => data.GetItemById(id, 0, true)?.CurrentValue).ToArray();
         }
 
+        /// <summary>
+        /// Content search results as the main form shows them: each document id resolved with
+        /// GetObjectByKeyOrId (ids that no longer resolve are left out).
+        /// </summary>
         private static string[] ItemsWithContent(DataAccess data, string searchText)
         {
-            return (SearchIndexManager.SearchContentIndex(searchText, null, null, 0, 10, GlobalsAkin.ProximityContentSearch) ?? new FuzzyContentSearchScoredDoc[0]).Select(d => data.GetItemById(d.DocId, 0, true)?.CurrentValue).ToArray();
+            return (SearchIndexManager.SearchContentIndex(searchText, null, null, 0, 10, GlobalsAkin.ProximityContentSearch) ?? new FuzzyContentSearchScoredDoc[0]).Select(d => data.GetObjectByKeyOrId(d.DocId, null, 0, false, true)?.CurrentValue).ToArray();
         }
 
         /// <summary>
@@ -157,13 +161,17 @@ namespace Ralvotro.Tests.Engine
             WaitForWatcher(() => ItemsWithContent(data, "trawlers breakwater").Contains("Trawler Survey.txt"));
             Assert.Contains("Trawler Survey.txt", ItemsNamedLike(data, "Trawler Survey"));
 
-            File.Move(folder + @"\Trawler Survey.txt", folder + @"\Dredger Survey.txt");
-            WaitForWatcher(() => ItemsWithContent(data, "trawlers breakwater").Contains("Dredger Survey.txt") && DataManager.Instance.GetItemBasedOnFilePath(folder + @"\Trawler Survey.txt", true, false) == null);
+            // Renamed as a user does (Mono's File.Move links and unlinks, which the watcher hands on
+            // as a new file and a deleted one).
+            System.Diagnostics.Process.Start("mv", "\"" + Path.Combine(Home, "Harbour", "Trawler Survey.txt") + "\" \"" + Path.Combine(Home, "Harbour", "Dredger Survey.txt") + "\"").WaitForExit();
+            WaitForWatcher(() => ItemsWithContent(data, "trawlers breakwater").Contains("Dredger Survey.txt"));
+            Assert.DoesNotContain("Trawler Survey.txt", ItemsWithContent(data, "trawlers breakwater"));
             Assert.Contains("Dredger Survey.txt", ItemsNamedLike(data, "Dredger Survey"));
             Assert.DoesNotContain("Trawler Survey.txt", ItemsNamedLike(data, "Trawler Survey"));
 
             File.Delete(folder + @"\Dredger Survey.txt");
             WaitForWatcher(() => DataManager.Instance.GetItemBasedOnFilePath(folder + @"\Dredger Survey.txt", true, false) == null);
+            Assert.DoesNotContain("Dredger Survey.txt", ItemsWithContent(data, "trawlers breakwater"));
             Assert.DoesNotContain("Dredger Survey.txt", ItemsNamedLike(data, "Dredger Survey"));
         }
 

@@ -817,13 +817,14 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
             }
 
             // For a renamed file, the item is looked up by its old path and its keywords are
-            // recorded in the transfer file in its folder. The folder is rescanned and the new
-            // path is queued for creation.
+            // recorded in the transfer file in its folder, then the item under the old path is
+            // deleted. The folder is rescanned and the new path is queued for creation.
             Item item = DataManager.Instance.GetItemBasedOnFilePath(fileItem.OriginalPath, true, false);
             if (item != null && String.IsNullOrEmpty(item.KeyWords) == false && parentDir != null)
             {
                 AppendFileDirNameChangeToKeywordTransferFile(parentDir.FullName, item.KeyWords, fileItem.OriginalPath, fileItem.NewPath, false, 0);
             }
+            DataManager.Instance.DeleteItemFully(fileItem.OriginalPath, false);
 
             string dirPath = StringTransformation.RemoveLastNameFromContextOrFilePath(fileItem.NewPath);
             ScanManager.Instance.AddBasicScanJobForFileDirectory(dirPath);

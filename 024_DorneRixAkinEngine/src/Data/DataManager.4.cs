@@ -479,6 +479,18 @@ namespace DorneRix.Ralvotro.Engine.Data
         }
 
         /// <summary>
+        /// On saved data nothing has created the search indexes yet: the files the last save
+        /// wrote are loaded, or the indexes are rebuilt from the data in memory.
+        /// </summary>
+        private void InitializeSearchIndexesOfLoadedData()
+        {
+            if (!SearchIndexManager.Initialized)
+            {
+                SearchIndexManager.InitializeSearchIndexes(true, false);
+            }
+        }
+
+        /// <summary>
         /// Loads content index options and watch folders, starts one file watcher per slot,
         /// restores mail-reading progress and starts the keyword repair timer.
         /// </summary>
@@ -823,13 +835,7 @@ namespace DorneRix.Ralvotro.Engine.Data
             #region Load All Objects Into Memory
             // load all objects into memory
             LoadAllInfoObjectsIntoMemory();
-
-            // On saved data nothing has created the search indexes yet: the files the last save
-            // wrote are loaded, or the indexes are rebuilt from the data in memory.
-            if (!SearchIndexManager.Initialized)
-            {
-                SearchIndexManager.InitializeSearchIndexes(true, false);
-            }
+            InitializeSearchIndexesOfLoadedData();
 
             // This flag is set only after the load returns. Code that checks it does not see a
             // partially loaded set.

@@ -488,10 +488,7 @@ namespace DorneRix.Ralvotro.Engine.Data
 
             //here, load up all InfoObjs into memory
             LoadAllInfoObjectsIntoMemory();
-            if (!SearchIndexManager.Initialized)
-            {
-                SearchIndexManager.InitializeSearchIndexes(true, false);
-            }
+            InitializeSearchIndexesOfLoadedData();
             dataSuccessfullyLoadedIntoMemory = true;
 
             DorneRix.Ralvotro.Engine.Data.FileSystem.FileOperations.FilesAlreadyAddedHashSet = GetFilesAlreadyAddedAsHashSet();

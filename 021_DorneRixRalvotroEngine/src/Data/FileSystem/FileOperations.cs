@@ -125,6 +125,12 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
         /// </summary>
         public static Queue<FileProcessQueueSet> DeleteFileDirQueue = new Queue<FileProcessQueueSet>(3);
         /// <summary>
+        /// The data and config folders in the \ form of the watchers' paths, for the filters that
+        /// drop the program's own files.
+        /// </summary>
+        static readonly string dataDirectoryPath = GlobalsAkin.AkinDataDirectoryPath.Replace('/', '\\');
+        static readonly string configDirectoryPath = GlobalsAkin.AkinConfigDirectoryPath.Replace('/', '\\');
+        /// <summary>
         /// Raised by a watcher handler while it appends a path and lowered when the append ends.
         /// The drain checks it before each batch and abandons the current pass when it is set,
         /// leaving the rest for a later tick. The finally block of FileOpQueuesTimer_Elapsed forces
@@ -270,7 +276,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
             // Drops paths inside the application's own data or config folders and ignored file
             // types. These Contains tests are case-sensitive, unlike the upper-cased comparisons
             // in IsIgnoreDirectory.
-            if (path.Contains(GlobalsAkin.AkinDataDirectoryPath.Replace('/', '\\')) == false && path.Contains(GlobalsAkin.AkinConfigDirectoryPath.Replace('/', '\\')) == false && IsIgnoreFileType(path) == false)
+            if (path.Contains(dataDirectoryPath) == false && path.Contains(configDirectoryPath) == false && IsIgnoreFileType(path) == false)
             {
                 lock (new object())
                 {
@@ -2072,7 +2078,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
 
             // Unlike the update queue, the path is queued as-is, without being reduced to its
             // folder.
-            if (path.Contains(GlobalsAkin.AkinDataDirectoryPath.Replace('/', '\\')) == false && path.Contains(GlobalsAkin.AkinConfigDirectoryPath.Replace('/', '\\')) == false && IsIgnoreFileType(path) == false)
+            if (path.Contains(dataDirectoryPath) == false && path.Contains(configDirectoryPath) == false && IsIgnoreFileType(path) == false)
             {
                 lock (new object())
                 {
@@ -2182,7 +2188,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
 
                 // Only the new path is filtered here. A rename from an ignored name is queued and
                 // then dropped later by ProcessQueuedRenamedFileItem, which tests both names.
-                if (e.FullPath.Replace('/', '\\').Contains(GlobalsAkin.AkinDataDirectoryPath.Replace('/', '\\')) == false && e.FullPath.Replace('/', '\\').Contains(GlobalsAkin.AkinConfigDirectoryPath.Replace('/', '\\')) == false && IsIgnoreFileType(e.FullPath) == false)
+                if (e.FullPath.Replace('/', '\\').Contains(dataDirectoryPath) == false && e.FullPath.Replace('/', '\\').Contains(configDirectoryPath) == false && IsIgnoreFileType(e.FullPath) == false)
                 {
                     lock (new object())
                     {
@@ -2234,7 +2240,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                     FileOpQueuesTimer.Stop();
                 }
 
-                if (e.FullPath.Replace('/', '\\').Contains(GlobalsAkin.AkinDataDirectoryPath.Replace('/', '\\')) == false && e.FullPath.Replace('/', '\\').Contains(GlobalsAkin.AkinConfigDirectoryPath.Replace('/', '\\')) == false && IsIgnoreFileType(e.FullPath) == false)
+                if (e.FullPath.Replace('/', '\\').Contains(dataDirectoryPath) == false && e.FullPath.Replace('/', '\\').Contains(configDirectoryPath) == false && IsIgnoreFileType(e.FullPath) == false)
                 {
                     lock (new object())
                     {

@@ -229,11 +229,16 @@ namespace Ralvotro.Tests.Desktop
             StartProgram();
             // Searches still running would call into the closed window (each hides its animation at its end).
             Assert.True(SpinWait.SpinUntil(() => OnUI(() => !mainForm.searchingGif1.Visible && !mainForm.searchingGif2.Visible && !mainForm.searchingGif3.Visible && !mainForm.searchingGif4.Visible), TimeSpan.FromSeconds(120)));
+            // An error at application level during the close (the program's handler for it shows
+            // an error message and exits again) is recorded.
+            List<Exception> trapped = new List<Exception>();
+            OnUI(() => { Application.ThreadException += (s, e) => trapped.Add(e.Exception); return true; });
             // Application > Shutdown, then Yes in the question it asks.
             ClickLater(Field<ToolStripMenuItem>("shutdownEndsTheAKinProcessToolStripMenuItem"));
             Form question = WaitForForm<Form>(f => f.Text == "Are you sure?");
             OnUI(() => { question.Controls.OfType<Button>().First(b => b.Text == "Yes").PerformClick(); return true; });
             Assert.True(uiThread.Join(TimeSpan.FromSeconds(120)), "the program did not end");
+            Assert.Empty(trapped);
 
             // The next start reads the data files the shutdown wrote (as InitializeData does).
             DataManager.Instance.SwitchActiveDatabase(GlobalsAkin.DefaultUserDatabaseName);

@@ -128,8 +128,8 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
         /// The data and config folders in the \ form of the watchers' paths, for the filters that
         /// drop the program's own files.
         /// </summary>
-        static readonly string dataDirectoryPath = GlobalsAkin.AkinDataDirectoryPath.Replace('/', '\\');
-        static readonly string configDirectoryPath = GlobalsAkin.AkinConfigDirectoryPath.Replace('/', '\\');
+        static string dataDirectoryPath => GlobalsAkin.AkinDataDirectoryPath.Replace('/', '\\');
+        static string configDirectoryPath => GlobalsAkin.AkinConfigDirectoryPath.Replace('/', '\\');
         /// <summary>
         /// Raised by a watcher handler while it appends a path and lowered when the append ends.
         /// The drain checks it before each batch and abandons the current pass when it is set,

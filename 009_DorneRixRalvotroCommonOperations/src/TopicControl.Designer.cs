@@ -834,6 +834,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         private void treeViewTopics_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
         {
             CommonTopicControlHandlers.treeViewTopics_NodeMouseClick(sender, e, this);
+            // Mono raises the right button's NodeMouseClick after it has opened the topics menu: an info hover shown now closes it
+            if (e.Button == MouseButtons.Right && treeViewTopics.ContextMenuStrip != null && treeViewTopics.ContextMenuStrip.Visible)
+                return;
 
             TreeNode node = treeViewTopics.GetNodeAt(e.X, e.Y);
 

@@ -1,0 +1,99 @@
+// Issue 16: an item and a topic renamed through their menus' Change Name box in the program that ProgramTests starts,
+// with the pointer and Return as Mono delivers them (the right button's NodeMouseClick after the menu opened; the open
+// menu turning Return into the box's click); named DR_ so they run before Z_.
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using DorneRix.Ralvotro.CommonOperationsAndControls;
+using DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus;
+using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.WCFSharedContracts;
+using Xunit;
+
+namespace Ralvotro.Tests.Desktop
+{
+    public partial class ProgramTests
+    {
+        private static ContextMenusTopicsAndItemsControl NameResultsMenus()
+        {
+            return mainForm.NameSearchResultsControl.Controls.OfType<ContextMenusTopicsAndItemsControl>().Single();
+        }
+
+        /// <summary>The pointer rests on the menu's Change Name entry, then the box gets the text and Return.</summary>
+        private static void RenameThroughMenu(ToolStripMenuItem changeName, string text)
+        {
+            changeName.ShowDropDown();
+            typeof(ToolStripItem).GetMethod("OnMouseEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(changeName, new object[] { System.EventArgs.Empty });
+            ToolStripTextBox box = changeName.DropDownItems.OfType<ToolStripTextBox>().Single();
+            box.Text = text;
+            box.Select();
+            typeof(ToolStripItem).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { Keys.Return });
+        }
+
+        private static InfoObjectRalvotro NewRootTopic(string name)
+        {
+            InfoObjectRalvotro topic = new InfoObjectRalvotro(0, name, "", "", name, InfoObjectTypes.Topic) { IsRootTopic = true };
+            topic.Relations.Add(new RelationMemberOfTopic(0, RelationTypes.Simple, topic, topic, name, false, true, 0));
+            return DataAccess.Instance.AddInfoObject(topic).InfoObject;
+        }
+
+        [Fact]
+        public void DR_1_ItemRenamedIsFoundUnderItsNewNameAndAnEmptyNameIsRefused()
+        {
+            StartProgram();
+            InfoObjectRalvotro topic = NewRootTopic("Shed Project");
+            Item item = new Item(0, "Paint Shed", "", "", InfoObjectTypes.ItemKeyPhrase) { ContextPath = @"Shed Project\Paint Shed", IsFirstRelation = true };
+            item.AddUniqueRelation(new RelationMemberOfTopic(0, RelationTypes.CommonMemberOfTopicRelation, item, topic, item.ContextPath, false, false, topic.ContextRelationId));
+            DataAccess.Instance.AddInfoObject(item);
+            TypeAndSearch("Paint Shed");
+            Assert.True(SpinWait.SpinUntil(() => NameResultItems().Any(t => t.Contains("Paint Shed")) && SearchPartsDone(), System.TimeSpan.FromSeconds(60)));
+
+            ContextMenuStrip menu = NameResultsMenus().contextMenuItems;
+            ToolStripMenuItem changeName = menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "changeNameToolStripMenuItem1");
+            ListView list = mainForm.NameSearchResultsControl.ItemsControl.lstItems;
+            OnUI(() => { list.Items[0].Selected = true; menu.Show(list, list.Items[0].Bounds.Location); RenameThroughMenu(changeName, "Paint Garden Shed"); return true; });
+            TypeAndSearch("Paint Garden Shed");
+            Assert.True(SpinWait.SpinUntil(() => NameResultItems().Any(t => t.Contains("Paint Garden Shed")) && SearchPartsDone(), System.TimeSpan.FromSeconds(60)), string.Join(";", NameResultItems()));
+
+            // An empty name renames nothing; the menu left open still closes on Escape (Mono: the key goes to the open menu)
+            bool closed = OnUI(() =>
+            {
+                list.Items[0].Selected = true;
+                menu.Show(list, list.Items[0].Bounds.Location);
+                RenameThroughMenu(changeName, string.Empty);
+                Message escape = Message.Create(menu.Handle, 0x100, (System.IntPtr)Keys.Escape, System.IntPtr.Zero);
+                menu.PreProcessMessage(ref escape);
+                return !menu.Visible;
+            });
+            Assert.Contains(NameResultItems(), t => t.Contains("Paint Garden Shed"));
+            Assert.True(closed, "the menu left open by the refused name did not close");
+        }
+
+        [Fact]
+        public void DR_2_TopicRenamedThroughTheMenuOpenedOnItsNode()
+        {
+            StartProgram();
+            InfoObjectRalvotro topic = NewRootTopic("Tool Shed");
+            ContextMenuStrip menu = NameResultsMenus().contextMenuTopics;
+            TreeView tree = OnUI(() => mainForm.NameSearchResultsControl.TopicControl.GetTreeViewTopics());
+            string renamed = OnUI(() =>
+            {
+                mainForm.NameSearchResultsControl.TopicControl.AddInfoObjectToControl(topic, false);
+                TreeNode node = tree.Nodes.Cast<TreeNode>().First(n => n.Text == "Tool Shed");
+                // The right press on the node selects it; Mono opens the menu at the release, then raises NodeMouseClick
+                typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { new MouseEventArgs(MouseButtons.Right, 1, node.Bounds.X + 2, node.Bounds.Y + 2, 0) });
+                menu.Show(tree, node.Bounds.Location);
+                // (a sub-topic hover shown then closes the menu)
+                typeof(TreeView).GetMethod("OnNodeMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(node, MouseButtons.Right, 1, node.Bounds.X + 2, node.Bounds.Y + 2) });
+                if (Application.OpenForms.OfType<HoverObjectInfoForm>().Any(f => f.Visible))
+                    return "hover shown over the menu";
+                RenameThroughMenu(menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "changeNameToolStripMenuItem"), "Garden Tool Shed");
+                return node.Text;
+            });
+
+            Assert.Equal("Garden Tool Shed", renamed);
+            Assert.NotNull(DataAccess.Instance.GetRootTopicByName("Garden Tool Shed", true));
+        }
+    }
+}

@@ -31,6 +31,20 @@ namespace Ralvotro.Tests.Desktop
             typeof(ToolStripItem).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { Keys.Return });
         }
 
+        /// <summary>The right press on a node selects it; Mono opens the topics menu at the release.</summary>
+        private static TreeNode OpenTopicsMenuOn(TreeView tree, ContextMenuStrip menu, string text)
+        {
+            TreeNode node = AllNodes(tree.Nodes).First(n => n.Text == text);
+            typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { new MouseEventArgs(MouseButtons.Right, 1, node.Bounds.X + 2, node.Bounds.Y + 2, 0) });
+            menu.Show(tree, node.Bounds.Location);
+            return node;
+        }
+
+        private static System.Collections.Generic.IEnumerable<TreeNode> AllNodes(TreeNodeCollection nodes)
+        {
+            return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(AllNodes(n.Nodes)));
+        }
+
         private static InfoObjectRalvotro NewRootTopic(string name)
         {
             InfoObjectRalvotro topic = new InfoObjectRalvotro(0, name, "", "", name, InfoObjectTypes.Topic) { IsRootTopic = true };
@@ -80,10 +94,7 @@ namespace Ralvotro.Tests.Desktop
             string renamed = OnUI(() =>
             {
                 mainForm.NameSearchResultsControl.TopicControl.AddInfoObjectToControl(topic, false);
-                TreeNode node = tree.Nodes.Cast<TreeNode>().First(n => n.Text == "Tool Shed");
-                // The right press on the node selects it; Mono opens the menu at the release, then raises NodeMouseClick
-                typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { new MouseEventArgs(MouseButtons.Right, 1, node.Bounds.X + 2, node.Bounds.Y + 2, 0) });
-                menu.Show(tree, node.Bounds.Location);
+                TreeNode node = OpenTopicsMenuOn(tree, menu, "Tool Shed");
                 // (a sub-topic hover shown then closes the menu)
                 typeof(TreeView).GetMethod("OnNodeMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(node, MouseButtons.Right, 1, node.Bounds.X + 2, node.Bounds.Y + 2) });
                 if (Application.OpenForms.OfType<HoverObjectInfoForm>().Any(f => f.Visible))
@@ -94,6 +105,39 @@ namespace Ralvotro.Tests.Desktop
 
             Assert.Equal("Garden Tool Shed", renamed);
             Assert.NotNull(DataAccess.Instance.GetRootTopicByName("Garden Tool Shed", true));
+        }
+        [Fact]
+        public void DR_3_SubTopicCutAndPastedUnderAnotherIsNoLongerUnderItsTopic()
+        {
+            StartProgram();
+            InfoObjectRalvotro orchard = NewRootTopic("Orchard Plan");
+            ContextMenuStrip menu = NameResultsMenus().contextMenuTopics;
+            TreeView tree = OnUI(() => mainForm.NameSearchResultsControl.TopicControl.GetTreeViewTopics());
+            orchard = OnUI(() =>
+            {
+                tree.SelectedNode = null;
+                mainForm.NameSearchResultsControl.TopicControl.AddInfoObjectToControl(orchard, false);
+                foreach (string name in new[] { "Apples", "Pears" })
+                {
+                    // Sub-topics made with the New Topic box of the menu opened on the topic
+                    OpenTopicsMenuOn(tree, menu, "Orchard Plan");
+                    ToolStripTextBox newTopic = menu.Items.OfType<ToolStripTextBox>().Single(b => b.Name == "newTopicToolStripMenuItem");
+                    typeof(Control).GetMethod("OnMouseEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(newTopic.TextBox, new object[] { System.EventArgs.Empty });
+                    newTopic.TextBox.AppendText(name);
+                    newTopic.Select();
+                    typeof(ToolStripItem).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(newTopic, new object[] { Keys.Return });
+                    menu.Close();
+                }
+                OpenTopicsMenuOn(tree, menu, "Apples");
+                menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "cutToolStripMenuItem").PerformClick();
+                OpenTopicsMenuOn(tree, menu, "Pears");
+                menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "pasteToolStripMenuItem").DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Name == "pasteHereToolStripMenuItem").PerformClick();
+                return (InfoObjectRalvotro)AllNodes(tree.Nodes).First(n => n.Text == "Orchard Plan").Tag;
+            });
+
+            System.Func<InfoObjectRalvotro, InfoObjectRalvotro[]> children = t => DataAccess.Instance.GetChildTopics(t.ContextRelationId, false, t.ContextPath, true).ToArray();
+            Assert.Equal(new[] { "Pears" }, children(orchard).Select(c => c.CurrentValue));
+            Assert.Equal(new[] { "Apples" }, children(children(orchard)[0]).Select(c => c.CurrentValue));
         }
     }
 }

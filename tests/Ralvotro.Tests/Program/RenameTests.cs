@@ -1,6 +1,7 @@
 // Issue 16: an item and a topic renamed through their menus' Change Name box in the program that ProgramTests starts,
 // with the pointer and Return as Mono delivers them (the right button's NodeMouseClick after the menu opened; the open
-// menu turning Return into the box's click); named DR_ so they run before Z_.
+// menu turning Return into the box's click), and a relation deleted by a cut and paste through the topics menu; named
+// DR_ so they run before Z_.
 using System.Linq;
 using System.Reflection;
 using System.Threading;

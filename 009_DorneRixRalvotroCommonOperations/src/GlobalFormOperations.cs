@@ -1163,8 +1163,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     box.Click += (sender, e) =>
                     {
                         typeof(ToolStripControlHost).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(box, new object[] { new KeyEventArgs(Keys.Return) });
-                        // The menu left open (a name refused) lost its keyboard hold in that close: without it no key or outside click closes it
+                        // The menu left open (a name refused, a topic made) lost its keyboard hold in that close: without it no key or outside
+                        // click closes it; the box, which lost the focus too, gets it back for the next name (typing went nowhere)
                         if (menu.Visible) typeof(ToolStrip).GetProperty("KeyboardActive", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(menu, true);
+                        if (menu.Visible) box.Focus();
                     };
                 }
                 else if (item is ToolStripDropDownItem)

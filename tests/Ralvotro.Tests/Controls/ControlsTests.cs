@@ -277,6 +277,12 @@ namespace Ralvotro.Tests.Controls
                 typeof(ToolStripItem).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { Keys.Return });
                 Assert.True(menu.Visible);
                 Assert.Equal("Garden", pane.TopicControl.GetTreeViewTopics().Nodes[0].Text);
+                // The box keeps the focus, so the next name typed goes into it and Return makes that topic too (under Mono it went nowhere)
+                Assert.True(box.Focused);
+                box.TextBox.AppendText("Tools");
+                box.Select();
+                typeof(ToolStripItem).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { Keys.Return });
+                Assert.Equal(new[] { "Garden", "Tools" }, data.Calls.Where(c => c.Key == "AddInfoObject").Select(c => ((InfoObjectRalvotro)c.Value[0]).CurrentValue));
                 menu.Close();
             }
         }

@@ -405,13 +405,39 @@ namespace Ralvotro.Tests.Desktop
                     new object[] { new TreeNodeMouseClickEventArgs(node(), MouseButtons.Right, 1, bounds.X + 2, bounds.Y + 2) });
                 return GlobalFormOperations.ActiveObjectInfoHoverForm;
             });
-            Type hwnd = typeof(Form).Assembly.GetType("System.Windows.Forms.Hwnd");
-            IntPtr window = (IntPtr)hwnd.GetProperty("WholeWindow", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(OnUI(() => hwnd.GetMethod("ObjectFromHandle", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { popup.Handle })));
-            byte[] attributes = new byte[256];
-            Assert.NotEqual(0, XGetWindowAttributes(XOpenDisplay(IntPtr.Zero), window, attributes));
+            bool overrideRedirect = IsOverrideRedirect(popup);
             OnUI(() => { tree.ContextMenuStrip.Close(); popup.Close(); return true; });
 
-            Assert.True(BitConverter.ToInt32(attributes, 120) != 0, "a window manager would focus the popup and close the menu");
+            Assert.True(overrideRedirect, "a window manager would focus the popup and close the menu");
+        }
+
+        /// <summary>Whether the form's X window is one no window manager takes (override-redirect), read from the X server.</summary>
+        private static bool IsOverrideRedirect(Form form)
+        {
+            Type hwnd = typeof(Form).Assembly.GetType("System.Windows.Forms.Hwnd");
+            IntPtr window = (IntPtr)hwnd.GetProperty("WholeWindow", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(OnUI(() => hwnd.GetMethod("ObjectFromHandle", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { form.Handle })));
+            byte[] attributes = new byte[256];
+            Assert.NotEqual(0, XGetWindowAttributes(XOpenDisplay(IntPtr.Zero), window, attributes));
+            return BitConverter.ToInt32(attributes, 120) != 0;
+        }
+
+        [Fact]
+        public void DQ_ItemMenuOpenedAfterALeftClickIsNotClosedByThePreviewTheClickShows()
+        {
+            StartProgram();
+            NewItemSearched("Hedge Project", "Hedge Trimming");
+            ListView list = mainForm.NameSearchResultsControl.ItemsControl.lstItems;
+            Form preview = OnUI(() =>
+            {
+                System.Drawing.Rectangle row = list.Items[0].Bounds;
+                list.Items[0].Selected = true;
+                typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { new MouseEventArgs(MouseButtons.Left, 1, row.X + 2, row.Y + 2, 0) });
+                return (Form)GlobalFormOperations.ActivePreviewHoverForm;
+            });
+            bool overrideRedirect = IsOverrideRedirect(preview);
+            OnUI(() => { preview.Close(); return true; });
+
+            Assert.True(overrideRedirect, "a window manager would focus the preview and close the item menu a right-click opens");
         }
     }
 }

@@ -52,16 +52,22 @@ namespace Ralvotro.Tests.Desktop
             return DataAccess.Instance.AddInfoObject(topic).InfoObject;
         }
 
+        /// <summary>An item made under a new root topic, searched for until the name results list it.</summary>
+        private static void NewItemSearched(string topicName, string name)
+        {
+            InfoObjectRalvotro topic = NewRootTopic(topicName);
+            Item item = new Item(0, name, "", "", InfoObjectTypes.ItemKeyPhrase) { ContextPath = topicName + @"\" + name, IsFirstRelation = true };
+            item.AddUniqueRelation(new RelationMemberOfTopic(0, RelationTypes.CommonMemberOfTopicRelation, item, topic, item.ContextPath, false, false, topic.ContextRelationId));
+            DataAccess.Instance.AddInfoObject(item);
+            TypeAndSearch(name);
+            Assert.True(SpinWait.SpinUntil(() => NameResultItems().Any(t => t.Contains(name)) && SearchPartsDone(), System.TimeSpan.FromSeconds(60)));
+        }
+
         [Fact]
         public void DR_1_ItemRenamedIsFoundUnderItsNewNameAndAnEmptyNameIsRefused()
         {
             StartProgram();
-            InfoObjectRalvotro topic = NewRootTopic("Shed Project");
-            Item item = new Item(0, "Paint Shed", "", "", InfoObjectTypes.ItemKeyPhrase) { ContextPath = @"Shed Project\Paint Shed", IsFirstRelation = true };
-            item.AddUniqueRelation(new RelationMemberOfTopic(0, RelationTypes.CommonMemberOfTopicRelation, item, topic, item.ContextPath, false, false, topic.ContextRelationId));
-            DataAccess.Instance.AddInfoObject(item);
-            TypeAndSearch("Paint Shed");
-            Assert.True(SpinWait.SpinUntil(() => NameResultItems().Any(t => t.Contains("Paint Shed")) && SearchPartsDone(), System.TimeSpan.FromSeconds(60)));
+            NewItemSearched("Shed Project", "Paint Shed");
 
             ContextMenuStrip menu = NameResultsMenus().contextMenuItems;
             ToolStripMenuItem changeName = menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "changeNameToolStripMenuItem1");

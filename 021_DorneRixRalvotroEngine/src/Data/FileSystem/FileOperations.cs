@@ -290,13 +290,13 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                 if (fs == null)
                 {
                     fs = new FileProcessQueueSet();
-                    lock (new object())
+                    lock (UpdatedFileDirQueue)
                     {
                         UpdatedFileDirQueue.Enqueue(fs);
                     }
                 }
 
-                lock (new object())
+                lock (UpdatedFileDirQueue)
                 {
                     fs.QueuedFiles.Enqueue(new FileChangeItem(path, null));
                     FileDirsBeingEnqueued = false;
@@ -2098,7 +2098,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                     }
                 }
 
-                lock (new object())
+                lock (CreateFileDirQueue)
                 {
                     fs.QueuedFiles.Enqueue(new FileChangeItem(path, null));
                     FileDirsBeingEnqueued = false;

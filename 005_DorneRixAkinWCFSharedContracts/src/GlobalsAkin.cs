@@ -265,17 +265,25 @@ namespace DorneRix.Ralvotro.WCFSharedContracts
         }
 
         /// <summary>
+        /// The special folder's path; where it has none (Mono has no Program Files or Favorites folder), the folder of
+        /// the given name in the user profile stands in.
+        /// </summary>
+        public static string GetFolderPathOrProfileFolder(Environment.SpecialFolder folder, string profileFolderName)
+        {
+            string path = Environment.GetFolderPath(folder);
+            return path.Length > 0 ? path : Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + @"\" + profileFolderName;
+        }
+
+        /// <summary>
         /// The Evernote program directory (the one holding ENScript.exe), or an empty string when
         /// Evernote is not installed.
         /// </summary>
         public static string GetEverNoteENScriptDirPath()
         {
-            string programFilesDir = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
-            if (programFilesDir.Length == 0) programFilesDir = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + @"\Program Files"; // Mono has no Program Files folder
             List<string> programDirs = new List<string>()
             {
                 Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86),
-                programFilesDir
+                GetFolderPathOrProfileFolder(Environment.SpecialFolder.ProgramFiles, "Program Files")
             };
 
             foreach (string programDir in programDirs)

@@ -1176,6 +1176,16 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             }
         }
 
+        /// <summary>
+        /// Mono's X11 driver honours neither WS_EX_NOACTIVATE nor ShowWithoutActivation: a window manager focuses each window
+        /// it maps, which deactivates the main window and closes its open menu. Under Mono the form is made a captionless
+        /// WS_POPUP, a window that no window manager takes.
+        /// </summary>
+        public static void KeepPopupFromWindowManager(CreateParams createParams)
+        {
+            if (Type.GetType("Mono.Runtime") != null) createParams.Style = (createParams.Style | unchecked((int)0x80000000)) & ~0x00C00000;
+        }
+
         #region "Previewer display handling."
 
         /// <summary>

@@ -16,8 +16,6 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         private const int WS_EX_NOACTIVATE = 0x08000000;
         /// <summary>Window is placed above all non-topmost windows.</summary>
         private const int WS_EX_TOPMOST = 0x00000008;
-        private const int WS_POPUP = unchecked((int)0x80000000);
-        private const int WS_CAPTION = 0x00C00000;
         /// <summary>Inactivity timer interval (1.8 seconds).</summary>
         private const int InactivityTimerInterval = 1800;
         #endregion
@@ -101,8 +99,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 // becomes the active window.
                 createParams.ExStyle |= WS_EX_TOPMOST;
                 createParams.ExStyle |= WS_EX_NOACTIVATE;
-                // Mono's X11 driver honours neither: a captionless popup is left to no window manager, so it takes no focus (which closed the topics menu).
-                if (Type.GetType("Mono.Runtime") != null) createParams.Style = (createParams.Style | WS_POPUP) & ~WS_CAPTION;
+                GlobalFormOperations.KeepPopupFromWindowManager(createParams); // (it closed the topics menu under Mono)
                 return createParams;
             }
         }

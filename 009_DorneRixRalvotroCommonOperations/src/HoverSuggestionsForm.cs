@@ -18,8 +18,6 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         /// </summary>
         private const int WS_EX_NOACTIVATE = 0x8000000;
         private const int WS_EX_TOPMOST = 0x00000008;
-        private const int WS_POPUP = unchecked((int)0x80000000);
-        private const int WS_CAPTION = 0x00C00000;
         private Point newLocation = new Point(0, 0);
         /// <summary>
         /// Stays -1 unless a positive width is supplied, in which case Load applies it; otherwise
@@ -43,8 +41,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 CreateParams createParams = base.CreateParams;
                 createParams.ExStyle |= WS_EX_TOPMOST;
                 createParams.ExStyle |= WS_EX_NOACTIVATE;
-                // Mono's X11 driver honours neither: a captionless popup is left to no window manager, so it takes no focus.
-                if (Type.GetType("Mono.Runtime") != null) createParams.Style = (createParams.Style | WS_POPUP) & ~WS_CAPTION;
+                GlobalFormOperations.KeepPopupFromWindowManager(createParams);
                 return createParams;
             }
         }

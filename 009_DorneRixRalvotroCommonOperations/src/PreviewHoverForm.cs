@@ -142,8 +142,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 CreateParams createParams = base.CreateParams;
                 createParams.ExStyle |= WS_EX_NOACTIVATE;
                 createParams.ExStyle |= WS_EX_TOOLWINDOW;
-                // Mono's X11 driver honours no WS_EX_NOACTIVATE: as a captionless popup (WS_POPUP) no window manager focuses it (which closed the item menu a right-click then opened)
-                if (Type.GetType("Mono.Runtime") != null) createParams.Style = (createParams.Style | unchecked((int)0x80000000)) & ~0x00C00000;
+                GlobalFormOperations.KeepPopupFromWindowManager(createParams); // (it closed the item menu a right-click then opened under Mono)
 
                 return createParams;
             }

@@ -156,8 +156,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                     var myMusicDir = Environment.GetFolderPath(Environment.SpecialFolder.MyMusic);
                     var myPicturesDir = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
                     var myVideosDir = Environment.GetFolderPath(Environment.SpecialFolder.MyVideos);
-                    var myFavorites = Environment.GetFolderPath(Environment.SpecialFolder.Favorites);
-                    if (myFavorites.Length == 0) myFavorites = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + @"\Favorites"; // Mono has no Favorites folder
+                    var myFavorites = GlobalsAkin.GetFolderPathOrProfileFolder(Environment.SpecialFolder.Favorites, "Favorites");
 
                     // Each lookup finds the setting by its current value. The setting is then
                     // written back with the resolved path, one call per folder.

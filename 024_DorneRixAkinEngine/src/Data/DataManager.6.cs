@@ -357,9 +357,8 @@ namespace DorneRix.Ralvotro.Engine.Data
             defaultDbSettings.Add(newDbSetting);
 
             //Internet Explorer Favorites directory (Mono has none: the user profile's Favorites folder)
-            string favoritesDir = Environment.GetFolderPath(Environment.SpecialFolder.Favorites);
             newDbSetting = new DatabaseSetting("IEFavoritesDirectory", "FavoritesDir",
-                favoritesDir.Length > 0 ? favoritesDir : Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + @"\Favorites", string.Empty, true, true);
+                GlobalsAkin.GetFolderPathOrProfileFolder(Environment.SpecialFolder.Favorites, "Favorites"), string.Empty, true, true);
             defaultDbSettings.Add(newDbSetting);
 
             //last read locations for incremental scans email content

@@ -24,8 +24,9 @@ for ns in $(for part in ${parts//,/ }; do grep -h '^namespace Ralvotro\.Tests\.'
     code=$?
     [ $code -lt 128 ] && grep -q '<assembly ' "$results/$ns.xml" 2>/dev/null && break
   done
-  [ $code -eq 0 ] || rc=1
+  [ $code -eq 0 ] || { rc=1; failed_parts="${failed_parts:-} $ns($code)"; }
 done
+[ -z "${failed_parts:-}" ] || echo "Test processes that ended with an error code:$failed_parts"
 python3 - "$results" <<'PY'
 import glob, sys, xml.etree.ElementTree as ET
 counts = [0, 0, 0]

@@ -19,6 +19,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
     {
         private static string ClassId = "4";
 
+        /// <summary>True in Mono's runtime, whose WinForms and X11 driver the program's Mono route-arounds (README) are for.</summary>
+        public static readonly bool RunningOnMono = Type.GetType("Mono.Runtime") != null;
+
         // For user experience messages.
         public const string PlaceHoderText = "placeholder";
         public const string SummaryItemsTopicName = "Summary Items";
@@ -1156,7 +1159,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             foreach (ToolStripItem item in items)
             {
                 ToolStripTextBox box = item as ToolStripTextBox;
-                if (box != null && Type.GetType("Mono.Runtime") != null)
+                if (box != null && RunningOnMono)
                 {
                     box.TextBox.MouseEnter += (sender, e) => typeof(ToolStripItem).GetMethod("OnMouseEnter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(box, new object[] { e });
                     menu.Closing += (sender, e) => e.Cancel |= e.CloseReason == ToolStripDropDownCloseReason.ItemClicked && box.Focused;
@@ -1183,7 +1186,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         /// </summary>
         public static void KeepPopupFromWindowManager(CreateParams createParams)
         {
-            if (Type.GetType("Mono.Runtime") != null) createParams.Style = (createParams.Style | unchecked((int)0x80000000)) & ~0x00C00000;
+            if (RunningOnMono) createParams.Style = (createParams.Style | unchecked((int)0x80000000)) & ~0x00C00000;
         }
 
         #region "Previewer display handling."

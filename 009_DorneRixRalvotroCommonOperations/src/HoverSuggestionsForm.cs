@@ -55,7 +55,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             Form focusedForm = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != this && f.ContainsFocus);
             Control focused = parentTextBox != null && parentTextBox.Focused ? parentTextBox : focusedForm != null ? focusedForm.ActiveControl : null;
             base.SetVisibleCore(value);
-            if (value && focused != null && Type.GetType("Mono.Runtime") != null) focused.Focus();
+            if (value && focused != null && GlobalFormOperations.RunningOnMono) focused.Focus();
         }
 
         #endregion
@@ -104,7 +104,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         {
             InitializeComponent();
             // Mono centres the form after Load, over the location Load sets.
-            if (Type.GetType("Mono.Runtime") != null) StartPosition = FormStartPosition.Manual;
+            if (GlobalFormOperations.RunningOnMono) StartPosition = FormStartPosition.Manual;
 
             setSelectedAkinItemHandler = setSelectedAkinItemCallback;
             CloseHoverSuggestHandler = setCloseHoverSuggestHandler;

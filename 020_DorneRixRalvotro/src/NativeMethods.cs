@@ -54,7 +54,7 @@ namespace DorneRix.Ralvotro
         /// </summary>
         public static Process[] GetProcessesByName(string processName)
         {
-            if (Type.GetType("Mono.Runtime") == null)
+            if (!CommonOperationsAndControls.GlobalFormOperations.RunningOnMono)
             {
                 return Process.GetProcessesByName(processName);
             }

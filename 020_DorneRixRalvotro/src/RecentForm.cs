@@ -92,7 +92,7 @@ namespace DorneRix.Ralvotro
         protected override void OnVisibleChanged(System.EventArgs e)
         {
             base.OnVisibleChanged(e);
-            if (!this.Visible && this.Modal && System.Type.GetType("Mono.Runtime") != null) this.DialogResult = DialogResult.Cancel;
+            if (!this.Visible && this.Modal && GlobalFormOperations.RunningOnMono) this.DialogResult = DialogResult.Cancel;
         }
 
         private void lblClose_Click(object sender, System.EventArgs e)

@@ -1603,7 +1603,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                 textBox.Font = new Font(origFont.FontFamily, origFont.Size, FontStyle.Italic);
                 ToolStrip parent = textBox.GetCurrentParent();
                 // Under Mono the open menu is a window of its own: focusing it deactivates the main window, which closes the menu
-                if (parent != null && Type.GetType("Mono.Runtime") == null)
+                if (parent != null && !GlobalFormOperations.RunningOnMono)
                 {
                     textBox.GetCurrentParent().Focus();
                 }

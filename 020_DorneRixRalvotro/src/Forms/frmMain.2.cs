@@ -149,7 +149,7 @@ namespace DorneRix.Ralvotro.Forms
             TopMost = false;
             // Mono: showing the minimized window raises SizeChanged while it still reads Minimized,
             // and frmMain_SizeChanged hides it again; it is shown once the restore comes through.
-            if (!Visible && Type.GetType("Mono.Runtime") != null)
+            if (!Visible && GlobalFormOperations.RunningOnMono)
             {
                 EventHandler showAgain = null;
                 showAgain = (s, e) => { if (WindowState != FormWindowState.Minimized) { SizeChanged -= showAgain; Visible = true; } };

@@ -405,7 +405,7 @@ namespace DorneRix.Ralvotro.Forms
 
             // ToolTip settings
             // Mono's tooltip timer takes no 0 interval: there the tooltip keeps its default time.
-            toolTip.AutoPopDelay = Type.GetType("Mono.Runtime") == null ? 0 : 5000;
+            toolTip.AutoPopDelay = GlobalFormOperations.RunningOnMono ? 5000 : 0;
             // With all three delays at zero and ShowAlways set, tooltips appear at once, even when
             // the form is not active.
             toolTip.InitialDelay = 0;

@@ -2188,7 +2188,8 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
 
                 // Only the new path is filtered here. A rename from an ignored name is queued and
                 // then dropped later by ProcessQueuedRenamedFileItem, which tests both names.
-                if (e.FullPath.Replace('/', '\\').Contains(dataDirectoryPath) == false && e.FullPath.Replace('/', '\\').Contains(configDirectoryPath) == false && IsIgnoreFileType(e.FullPath) == false)
+                string fullPath = e.FullPath.Replace('/', '\\');
+                if (fullPath.Contains(dataDirectoryPath) == false && fullPath.Contains(configDirectoryPath) == false && IsIgnoreFileType(e.FullPath) == false)
                 {
                     lock (new object())
                     {
@@ -2210,7 +2211,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                     {
                         // Keeps both paths so the drain can carry keywords from the old path to
                         // the new one.
-                        fs.QueuedFiles.Enqueue(new FileChangeItem(e.OldFullPath.Replace('/', '\\'), e.FullPath.Replace('/', '\\')));
+                        fs.QueuedFiles.Enqueue(new FileChangeItem(e.OldFullPath.Replace('/', '\\'), fullPath));
                     }
                     catch
                     {
@@ -2240,7 +2241,8 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                     FileOpQueuesTimer.Stop();
                 }
 
-                if (e.FullPath.Replace('/', '\\').Contains(dataDirectoryPath) == false && e.FullPath.Replace('/', '\\').Contains(configDirectoryPath) == false && IsIgnoreFileType(e.FullPath) == false)
+                string fullPath = e.FullPath.Replace('/', '\\');
+                if (fullPath.Contains(dataDirectoryPath) == false && fullPath.Contains(configDirectoryPath) == false && IsIgnoreFileType(e.FullPath) == false)
                 {
                     lock (new object())
                     {
@@ -2258,7 +2260,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                         }
                     }
 
-                    fs.QueuedFiles.Enqueue(new FileChangeItem(e.FullPath.Replace('/', '\\'), null));
+                    fs.QueuedFiles.Enqueue(new FileChangeItem(fullPath, null));
 
                     lock (new object())
                     {

@@ -1388,52 +1388,5 @@ namespace DorneRix.Ralvotro.Client
         }
 
         #endregion
-
-        /// <summary>
-        /// Mono's net.tcp channel takes one call at a time: calls made on it from several threads at once (the add-in's
-        /// scan and its pane, ribbon or data access) fail as they each open it ("not at created state but at Opening
-        /// state") or are lost on the wire. The channel is handed out behind this proxy, which makes them one at a time.
-        /// </summary>
-        private sealed class OneCallAtATime : System.Runtime.Remoting.Proxies.RealProxy, System.Runtime.Remoting.IRemotingTypeInfo
-        {
-            private readonly object channel;
-            private readonly object gate;
-
-            private OneCallAtATime(object channel, object gate) : base(typeof(IQueryService))
-            {
-                this.channel = channel;
-                this.gate = gate;
-            }
-
-            public static IQueryService Wrap(IQueryService channel, object gate)
-            {
-                return (IQueryService)new OneCallAtATime(channel, gate).GetTransparentProxy();
-            }
-
-            public string TypeName { get; set; }
-
-            public bool CanCastTo(Type fromType, object o)
-            {
-                return fromType.IsInstanceOfType(this.channel);
-            }
-
-            public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage msg)
-            {
-                var call = (System.Runtime.Remoting.Messaging.IMethodCallMessage)msg;
-                try
-                {
-                    lock (this.gate)
-                    {
-                        object[] args = call.Args;
-                        object result = call.MethodBase.Invoke(this.channel, args);
-                        return new System.Runtime.Remoting.Messaging.ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
-                    }
-                }
-                catch (System.Reflection.TargetInvocationException ex)
-                {
-                    return new System.Runtime.Remoting.Messaging.ReturnMessage(ex.InnerException, call);
-                }
-            }
-        }
     }
 }

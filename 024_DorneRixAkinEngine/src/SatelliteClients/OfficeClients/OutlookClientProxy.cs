@@ -50,7 +50,7 @@ namespace DorneRix.Ralvotro.Engine.SatelliteClients.OfficeClients
                 {
                     // Under Mono, CreateChannel already connects over netTcp and throws
                     // SocketException when nothing listens, so it sits inside the try.
-                    outlookPipeQueryServiceProxy = outlookPipeFactory.CreateChannel();
+                    outlookPipeQueryServiceProxy = OneCallAtATime.Wrap(outlookPipeFactory.CreateChannel(), outlookPipeFactory);
                     //Pass an object with some properties populated (esp object type) so that service will not drop into debug routine 
                     InfoObjectRalvotro fakeListeningTest = new InfoObjectRalvotro(0, "", "" ,"", "", InfoObjectTypes.Email);
                     // A topic selection serves as the liveness probe. A CommunicationException
@@ -87,9 +87,6 @@ namespace DorneRix.Ralvotro.Engine.SatelliteClients.OfficeClients
             {
                 try
                 {
-                    // Mono's channel hands the replies of two calls made at once to the wrong caller: the start's probe
-                    // (InitializeOutlookCommunication), the start's presence signal and this check take the same lock.
-                    lock (outlookPipeFactory)
                     isListening = outlookPipeQueryServiceProxy.ConfirmServiceIsListening();
                     OutlookCommHasError = false;
                 }
@@ -118,7 +115,6 @@ namespace DorneRix.Ralvotro.Engine.SatelliteClients.OfficeClients
             int maxAttempts = 2;
             try
             {
-                lock (outlookPipeFactory)
                 outlookPipeQueryServiceProxy.SignalAkinServicePresence();
                 OutlookCommHasError = false;
             }

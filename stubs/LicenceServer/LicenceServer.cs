@@ -200,6 +200,9 @@ namespace LicenceServer
         private static void Send(HttpListenerContext context, int status, string contentType, byte[] bytes)
         {
             context.Response.StatusCode = status;
+            // Each answer closes its connection: a kept-alive one that this listener no longer serves left the
+            // client's next request waiting for its timeout.
+            context.Response.KeepAlive = false;
             context.Response.ContentType = contentType;
             context.Response.ContentLength64 = bytes.Length;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);

@@ -380,6 +380,35 @@ namespace Ralvotro.Tests.Desktop
             }
         }
 
+        // Issue 25: Help > Troubleshooting Topics > ... > Hangs when clicking document shows the note that ships beside the
+        // program (the runner's folder stands for the program's here).
+        [Fact]
+        public void DU_HangsWhenClickingDocumentShowsTheNoteShippedWithTheProgram()
+        {
+            StartProgram();
+            string note = Path.Combine(Application.StartupPath, "UserMessageWin8Office2013.rtf");
+            bool copied = !File.Exists(note);
+            if (copied)
+            {
+                File.Copy(Path.Combine(Path.GetDirectoryName(typeof(frmMain).Assembly.Location), "UserMessageWin8Office2013.rtf"), note);
+            }
+            try
+            {
+                ClickLater(Field<ToolStripMenuItem>("hangsWhenClickingDocumentToolStripMenuItem"));
+                UserMessageRichText shown = WaitForForm<UserMessageRichText>(f => f.Text == "Office 2013 Document Preview Hangs");
+                string text = OnUI(() => { string t = shown.Controls.OfType<RichTextBox>().Single().Text; shown.Close(); return t; });
+
+                Assert.Contains("Office 2013 or 2016", text);
+            }
+            finally
+            {
+                if (copied)
+                {
+                    File.Delete(note);
+                }
+            }
+        }
+
         [System.Runtime.InteropServices.DllImport("libX11")]
         private static extern IntPtr XOpenDisplay(IntPtr name);
         [System.Runtime.InteropServices.DllImport("libX11")]

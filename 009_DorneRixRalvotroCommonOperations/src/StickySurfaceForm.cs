@@ -178,10 +178,11 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     foreach (string line in File.ReadAllLines(openDialog.FileName).Where(l => l.StartsWith(PlaylistEntryTag) || (l.Trim().Length > 0 && !l.StartsWith("#"))))
                     {
                         // Any other line names a file (comment lines start with "#"): its item is found by its path as the
-                        // engine stores it, with "\" between the folders; a relative path is taken from the playlist's folder.
+                        // engine stores it, with "\" between the folders; a relative path is taken from the playlist's folder
+                        // and made full (a "../" in it climbs out of that folder).
                         InfoObjectRalvotro item = line.StartsWith(PlaylistEntryTag)
                             ? this.dataAccess.GetObjectByContextPath(line.Substring(PlaylistEntryTag.Length), true)
-                            : this.dataAccess.GetObjectByKeyOrId(0, Path.Combine(Path.GetDirectoryName(openDialog.FileName), line.Trim()).Replace('/', '\\'), 0, false, true);
+                            : this.dataAccess.GetObjectByKeyOrId(0, Path.GetFullPath(Path.Combine(Path.GetDirectoryName(openDialog.FileName), line.Trim())).Replace('/', '\\'), 0, false, true);
                         if (item != null)
                         {
                             this.AddItemToList(item);

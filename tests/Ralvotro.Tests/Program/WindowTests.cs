@@ -135,14 +135,19 @@ namespace Ralvotro.Tests.Desktop
                 // As the scan makes an item of each file (paths in the "\" form it splits on).
                 Assert.NotNull(FileOperations.CreateItemForFile(file.Replace('/', '\\'), null, false));
             }
+            // A relative path that climbs out of the playlist's folder, into a folder beside it
+            string beside = Path.Combine(Path.GetTempPath(), "WindowTestsPlaylistBeside");
+            Directory.CreateDirectory(beside);
+            File.WriteAllText(Path.Combine(beside, "Garden Budget.txt"), "budget");
+            Assert.NotNull(FileOperations.CreateItemForFile(Path.Combine(beside, "Garden Budget.txt").Replace('/', '\\'), null, false));
             string playlist = Path.Combine(folder, "Two Files.m3u");
-            File.WriteAllText(playlist, "#EXTM3U\n#EXTINF:-1,Budget\n" + files[0] + "\n\nForecast Notes.txt\n" + Path.Combine(folder, "Not Scanned.txt") + "\n");
+            File.WriteAllText(playlist, "#EXTM3U\n#EXTINF:-1,Budget\n" + files[0] + "\n\nForecast Notes.txt\n" + Path.Combine(folder, "Not Scanned.txt") + "\n../WindowTestsPlaylistBeside/Garden Budget.txt\n");
 
             StickySurfaceForm surface = OpenPlaylist(playlist);
             string[] items = SurfaceItems(surface);
             OnUI(() => { surface.Close(); return true; });
 
-            Assert.Equal(new[] { "Quarterly Budget.txt", "Forecast Notes.txt" }, items);
+            Assert.Equal(new[] { "Quarterly Budget.txt", "Forecast Notes.txt", "Garden Budget.txt" }, items);
         }
     }
 }

@@ -631,7 +631,7 @@ namespace DorneRix.Ralvotro.Forms
                 System.Threading.Thread.Sleep(TimeSpan.FromSeconds(0.3));
             }
             BrowseTopicsForm browseTopicsForm = new BrowseTopicsForm();
-            browseTopicsForm.Show();
+            browseTopicsForm.Show(this);
         }
 
         #region SettingsDropDown

@@ -339,7 +339,7 @@ namespace DorneRix.Ralvotro.Forms
       }
 
       var browseTopicsForm = new BrowseTopicsForm();
-      browseTopicsForm.Show();
+      browseTopicsForm.Show(this);
     }
 
     private void panel2_Paint(object sender, PaintEventArgs e)

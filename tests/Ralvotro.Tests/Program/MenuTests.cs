@@ -41,9 +41,12 @@ namespace Ralvotro.Tests.Desktop
             OnUI(() => { Field<Button>("btnBrowse").PerformClick(); return true; });
             BrowseTopicsForm browse = WaitForForm<BrowseTopicsForm>();
             string[] topics = OnUI(() => browse.TopicControl.GetTreeViewTopics().Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray());
+            // Owned by the main window, it stays in front of it (the window manager keeps it above)
+            Form owner = OnUI(() => browse.Owner);
             OnUI(() => { browse.Close(); return true; });
 
             Assert.Contains(topics, t => t.Contains("Garden Project"));
+            Assert.Same(mainForm, owner);
         }
 
         [Fact]

@@ -54,6 +54,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
         public ContextMenusStickySurface(IDataAccess setDataAccess, GetRegisteredOpenItemsDelegate getRegisteredOpenItemsCallback)
         {
             InitializeComponent();
+            GlobalFormOperations.RouteMenuTextBoxInput(contextMenuListView, contextMenuListView.Items);
             dataAccess = setDataAccess;
             getRegisteredOpenItemsHandler = getRegisteredOpenItemsCallback;
         }

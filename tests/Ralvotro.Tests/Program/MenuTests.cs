@@ -212,6 +212,31 @@ namespace Ralvotro.Tests.Desktop
         }
 
         [Fact]
+        public void DS_KeywordTypedInTheWorkSurfaceMenuIsFoundOnTheKeywordTagResultsTab()
+        {
+            StartProgram();
+            string playlist = Path.Combine(Path.GetTempPath(), "MenuTestsKeywords.m3u");
+            File.WriteAllText(playlist, "#EXTM3U\r\n#RALVOTRO:" + DataAccess.Instance.SearchTopicsAndItemsCombinedResult("Buy Seeds", null, null, false, false, true, false).First().ResultInfoObject.ContextPath + "\r\n");
+            StickySurfaceForm surface = OpenPlaylist(playlist);
+            OnUI(() =>
+            {
+                // The surface's menu on its selected row: the Keywords box gets the text and Return as Mono delivers it
+                ContextMenuStrip menu = surface.Controls.OfType<DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus.ContextMenusStickySurface>().Single().contextMenuListView;
+                ListView list = surface.GetItemsListControl().lstItems;
+                list.Items[0].Selected = true;
+                menu.Show(list, list.Items[0].Bounds.Location);
+                RenameThroughMenu(menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "keywordsToolStripMenuItem"), "Seedlings");
+                KeepMenuBoxesFromTheUnloadFinalizer();
+                surface.Close();
+                return true;
+            });
+
+            TypeAndSearch("Seedlings");
+            Func<string[]> keywordResults = () => OnUI(() => Field<TopicsItemsSplitPanelControl>("keyWordSearchResultsControl").ItemsControl.lstItems.Items.Cast<ListViewItem>().Select(i => ((InfoObjectRalvotro)i.Tag).CurrentValue.ToString()).ToArray());
+            Assert.True(SpinWait.SpinUntil(() => SearchPartsDone() && keywordResults().Contains("Buy Seeds"), TimeSpan.FromSeconds(60)), string.Join(";", keywordResults()));
+        }
+
+        [Fact]
         public void DG_PinnedWorkSurfaceIsSavedAtShutdownAndReopenedAtTheNextStart()
         {
             StartProgram();

@@ -41,9 +41,12 @@ namespace Ralvotro.Tests.Desktop
             OnUI(() => { Field<Button>("btnBrowse").PerformClick(); return true; });
             BrowseTopicsForm browse = WaitForForm<BrowseTopicsForm>();
             string[] topics = OnUI(() => browse.TopicControl.GetTreeViewTopics().Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray());
+            // Owned by the main window, it stays in front of it (the window manager keeps it above)
+            Form owner = OnUI(() => browse.Owner);
             OnUI(() => { browse.Close(); return true; });
 
             Assert.Contains(topics, t => t.Contains("Garden Project"));
+            Assert.Same(mainForm, owner);
         }
 
         [Fact]
@@ -206,6 +209,31 @@ namespace Ralvotro.Tests.Desktop
             OnUI(() => { surface.Close(); return true; });
 
             Assert.Equal(new[] { "Buy Seeds" }, items);
+        }
+
+        [Fact]
+        public void DS_KeywordTypedInTheWorkSurfaceMenuIsFoundOnTheKeywordTagResultsTab()
+        {
+            StartProgram();
+            string playlist = Path.Combine(Path.GetTempPath(), "MenuTestsKeywords.m3u");
+            File.WriteAllText(playlist, "#EXTM3U\r\n#RALVOTRO:" + DataAccess.Instance.SearchTopicsAndItemsCombinedResult("Buy Seeds", null, null, false, false, true, false).First().ResultInfoObject.ContextPath + "\r\n");
+            StickySurfaceForm surface = OpenPlaylist(playlist);
+            OnUI(() =>
+            {
+                // The surface's menu on its selected row: the Keywords box gets the text and Return as Mono delivers it
+                ContextMenuStrip menu = surface.Controls.OfType<DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus.ContextMenusStickySurface>().Single().contextMenuListView;
+                ListView list = surface.GetItemsListControl().lstItems;
+                list.Items[0].Selected = true;
+                menu.Show(list, list.Items[0].Bounds.Location);
+                RenameThroughMenu(menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "keywordsToolStripMenuItem"), "Seedlings");
+                KeepMenuBoxesFromTheUnloadFinalizer();
+                surface.Close();
+                return true;
+            });
+
+            TypeAndSearch("Seedlings");
+            Func<string[]> keywordResults = () => OnUI(() => Field<TopicsItemsSplitPanelControl>("keyWordSearchResultsControl").ItemsControl.lstItems.Items.Cast<ListViewItem>().Select(i => ((InfoObjectRalvotro)i.Tag).CurrentValue.ToString()).ToArray());
+            Assert.True(SpinWait.SpinUntil(() => SearchPartsDone() && keywordResults().Contains("Buy Seeds"), TimeSpan.FromSeconds(60)), string.Join(";", keywordResults()));
         }
 
         [Fact]

@@ -3,7 +3,7 @@
  * window does: search responses to results, the items list's sorting, the items menu's associate with an open item,
  * the associate hover's drop as a move, the person detail control's save, the item type column, the phone and address kinds, and the empty rename request;
  * and the mouse as Mono delivers it (issues 14 and 16): right-button clicks on the items list, the global mouse-up after a
- * press off the topics, the topics menu's New Topic box.
+ * press off the topics, the topics menu's New Topic box; a pointer move after a drop has refilled the items list (issue 24).
  */
 using System;
 using System.Collections.Generic;
@@ -225,6 +225,26 @@ namespace Ralvotro.Tests.Controls
                 // Mono also raises it where the press left the row: nothing happens (no NullReferenceException)
                 Raise(list, "OnMouseClick", new MouseEventArgs(MouseButtons.Right, 1, row.X + 5, row.Bottom + 150, 0));
                 Raise(list, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, row.X + 5, row.Bottom + 150, 0));
+            }
+        }
+
+        [Fact]
+        public void PointerMoveAfterTheRowsAreReplacedUnderAPressOnRowThreeKeepsTheList()
+        {
+            var pane = NewPane(new FakeDataAccess());
+            using (Show(pane))
+            {
+                var list = pane.ItemsControl.lstItems;
+                pane.ItemsControl.ShowItems(new List<InfoObjectRalvotro> { NewItem(1, "A.txt", 0), NewItem(2, "B.txt", 0), NewItem(3, "C.txt", 0) }, true, false, true);
+                var row = list.Items[2].Bounds;
+                // Mono: the rows take the mouse in a child of the list; a press on row 3 starts a drag, whose drop (Associate) shows a
+                // topic's one item while the press's mouse move is still running; that move then goes on, as a move with the button down
+                var rows = (Control)typeof(ListView).GetField("item_control", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list);
+                Raise(rows, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, list.Columns[0].Width + 10, row.Y + 3, 0));
+                pane.ItemsControl.ShowItems(new List<InfoObjectRalvotro> { NewItem(4, "D.txt", 0) }, true, false, true);
+                Raise(rows, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, list.Columns[0].Width + 10, row.Y - 40, 0));
+
+                Assert.Equal(new[] { "D.txt" }, Names(list));
             }
         }
 

@@ -1163,6 +1163,11 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 {
                     box.TextBox.MouseEnter += (sender, e) => typeof(ToolStripItem).GetMethod("OnMouseEnter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(box, new object[] { e });
                     menu.Closing += (sender, e) => e.Cancel |= e.CloseReason == ToolStripDropDownCloseReason.ItemClicked && box.Focused;
+                    // Mono leaves the focus in the box of the closed menu: a key it reads as Alt+key (WM_SYSCHAR) then reaches
+                    // ToolStripManager.ProcessMenuKey, which casts the box's top window (the menu) to Form; it goes back where the menu was opened
+                    Control openedOn = null;
+                    menu.Opened += (sender, e) => openedOn = ((ContextMenuStrip)menu).SourceControl;
+                    menu.Closed += (sender, e) => { if (box.Focused && openedOn != null) openedOn.Focus(); };
                     box.Click += (sender, e) =>
                     {
                         typeof(ToolStripControlHost).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(box, new object[] { new KeyEventArgs(Keys.Return) });

@@ -3,7 +3,8 @@
  * window does: search responses to results, the items list's sorting, the items menu's associate with an open item,
  * the associate hover's drop as a move, the person detail control's save, the item type column, the phone and address kinds, and the empty rename request;
  * and the mouse as Mono delivers it (issues 14 and 16): right-button clicks on the items list, the global mouse-up after a
- * press off the topics, the topics menu's New Topic box; a pointer move after a drop has refilled the items list (issue 24).
+ * press off the topics, the topics menu's New Topic box; a pointer move after a drop has refilled the items list and a key
+ * read as Alt+key after the topics menu closed from its New Topic box (issue 24).
  */
 using System;
 using System.Collections.Generic;
@@ -304,6 +305,34 @@ namespace Ralvotro.Tests.Controls
                 typeof(ToolStripItem).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { Keys.Return });
                 Assert.Equal(new[] { "Garden", "Tools" }, data.Calls.Where(c => c.Key == "AddInfoObject").Select(c => ((InfoObjectRalvotro)c.Value[0]).CurrentValue));
                 menu.Close();
+            }
+        }
+
+        [Fact]
+        public void KeyReadAsAltKeyAfterTheTopicsMenuClosedFromItsNewTopicBoxKeepsTheProgram()
+        {
+            var pane = NewPane(new FakeDataAccess());
+            using (Show(pane))
+            {
+                var menu = Menus(pane).contextMenuTopics;
+                var tree = pane.TopicControl.GetTreeViewTopics();
+                // Mono: the right button's release on the tree sends it WM_CONTEXTMENU, which opens its menu
+                var point = tree.PointToScreen(new System.Drawing.Point(20, 20));
+                var open = Message.Create(tree.Handle, 0x7B, tree.Handle, (IntPtr)((point.Y << 16) | point.X));
+                typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { open });
+                Application.DoEvents();
+                var box = menu.Items.OfType<ToolStripTextBox>().Single(b => b.Name == "newTopicToolStripMenuItem");
+                Raise(box.TextBox, "OnMouseEnter", EventArgs.Empty);
+                menu.Close(ToolStripDropDownCloseReason.Keyboard);
+                Application.DoEvents();
+                // Mono: with Alt taken as held (its release went to the window manager, as after Alt+F4), Escape comes as
+                // WM_SYSCHAR to the control that has the focus, which the message loop pre-processes
+                var focus = Control.FromHandle((IntPtr)typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI")
+                    .GetMethod("GetFocus", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).Invoke(null, null));
+                var key = Message.Create(focus.Handle, 0x106, (IntPtr)27, IntPtr.Zero);
+                focus.PreProcessControlMessage(ref key);
+
+                Assert.False(box.Focused);
             }
         }
     }

@@ -14,7 +14,7 @@ using DorneRix.Ralvotro.WCFSharedContracts;
 
 namespace DorneRix.Ralvotro.CommonOperationsAndControls
 {
-    public class StickySurfaceForm : RalvotroFormBase, IDragSurface
+    public class StickySurfaceForm : RalvotroFormBase, IDragSurface, IFlingControlSource
     {
         private const string PlaylistEntryTag = "#RALVOTRO:";
 
@@ -47,7 +47,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             this.itemsListControl = new ItemsListControl(setDataAccess, null, true, true, null, true, setSelectedItemCallback, null, false);
             this.itemsListControl.IsStickyWorkSurfaceItemsControl = true;
             this.itemsListControl.DragSurfaceType = DragSurfaceTypes.StickyItemsList;
-            this.itemsListControl.ParentFlingControlSource = this.itemsListControl;
+            this.itemsListControl.ParentFlingControlSource = this;
             this.itemsListControl.Dock = DockStyle.Fill;
 
             this.contextMenus = new ContextMenusStickySurface(setDataAccess, getRegisteredOpenItemsCallback);
@@ -71,6 +71,35 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         public Form MainForm { get; set; }
 
         public bool IsDocked { get; set; }
+
+        public ICollection<InfoObjectRalvotro> ClickedInfoObjects { get; set; }
+
+        public bool IsActiveSource { get; set; }
+
+        public bool IsWcfClient { get; set; }
+
+        /// <summary>
+        /// Raises the surface to the top of the Z order without activating it, as FlingTopicForm does.
+        /// </summary>
+        public void EnsureIsOnTop()
+        {
+            try
+            {
+                FlingTopicForm.SetWindowPos(this.Handle, 0, 0, 0, 0, 0, 0x53);
+            }
+            catch (Exception ex) when (ex is EntryPointNotFoundException || ex is DllNotFoundException)
+            {
+                this.BringToFront();
+            }
+        }
+
+        public void EnsureSelectedIsVisible()
+        {
+        }
+
+        public void TriggerMouseUp()
+        {
+        }
 
         /// <summary>
         /// A pinned surface stays with the main window (FlingControlManager.PinnedStickySurfaces).

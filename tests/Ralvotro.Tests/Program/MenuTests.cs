@@ -205,6 +205,8 @@ namespace Ralvotro.Tests.Desktop
             string playlist = Path.Combine(Path.GetTempPath(), "MenuTestsPlaylist.m3u");
             File.WriteAllText(playlist, "#EXTM3U\r\n#RALVOTRO:" + DataAccess.Instance.SearchTopicsAndItemsCombinedResult("Buy Seeds", null, null, false, false, true, false).First().ResultInfoObject.ContextPath + "\r\n");
             StickySurfaceForm surface = OpenPlaylist(playlist);
+            // A click on the main window activates it: each fling source, the surface's list among them, is raised
+            OnUI(() => typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mainForm, new object[] { EventArgs.Empty }));
             string[] items = SurfaceItems(surface);
             OnUI(() => { surface.Close(); return true; });
 

@@ -64,6 +64,17 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             HookHandle = 0;
         }
 
+        /// <summary>
+        /// Mono's drag loop (Control.DoDragDrop) takes the release, so the message filter raises no mouse-up for it; called
+        /// when the items list's or the topics tree's drag ends (both start on a left press), this raises the mouse-up the
+        /// Windows hook reports, so the global mouse handler still judges the fling.
+        /// </summary>
+        public static void RaiseMouseUpAfterDrag()
+        {
+            if (HookHandle != 0 && GlobalFormOperations.RunningOnMono)
+                Raise(MouseUp, MouseButtons.Left, 1, Control.MousePosition);
+        }
+
         private static void PositionTimer_Tick(object sender, EventArgs e)
         {
             RaiseMove();

@@ -2247,6 +2247,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                         // DoDragDrop blocks until the drop ends, so the state reset after it runs
                         // only once the drag is over.
                         this.lstItems.DoDragDrop(dropObjectsList, DragDropEffects.All);
+                        GlobalMouseKeyboardHooker.RaiseMouseUpAfterDrag();
                         this.EnsureSelectedIsVisible();
                         isDragging = false;
                         leftMouseButtonIsDown = false;

@@ -1149,6 +1149,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                             DragSurfaces.CurrentDragSource = this;
 
                             treeViewTopics.DoDragDrop(objectsToDrag, DragDropEffects.Move);
+                            GlobalMouseKeyboardHooker.RaiseMouseUpAfterDrag();
 
                             this.isDragging = false;
                             this.leftMouseButtonIsDown = false;

@@ -4,12 +4,13 @@
  * the associate hover's drop as a move, the person detail control's save, the item type column, the phone and address kinds, and the empty rename request;
  * and the mouse as Mono delivers it (issues 14 and 16): right-button clicks on the items list, the global mouse-up after a
  * press off the topics, the topics menu's New Topic box; a pointer move after a drop has refilled the items list and a key
- * read as Alt+key after the topics menu closed from its New Topic box (issue 24).
+ * read as Alt+key after the topics menu closed from its New Topic box (issue 24); a row flung out of the items list (issue 23).
  */
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using DorneRix.Ralvotro.CommonOperationsAndControls;
 using DorneRix.Ralvotro.CommonOperationsAndControls.Formatting;
@@ -246,6 +247,57 @@ namespace Ralvotro.Tests.Controls
                 Raise(rows, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, list.Columns[0].Width + 10, row.Y - 40, 0));
 
                 Assert.Equal(new[] { "D.txt" }, Names(list));
+            }
+        }
+
+        [DllImport("libX11")]
+        static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11")]
+        static extern int XSendEvent(IntPtr display, IntPtr window, bool propagate, long eventMask, int[] sentEvent);
+        [DllImport("libX11")]
+        static extern int XFlush(IntPtr display);
+
+        [Fact]
+        public void RowFlungRightOutOfTheItemsListOpensAWorkSurfaceWithIt()
+        {
+            var data = new FakeDataAccess();
+            var pane = NewPane(data);
+            using (var form = Show(pane))
+            {
+                pane.ItemsControl.ShowItems(new List<InfoObjectRalvotro> { NewItem(1, "A.txt", 0) }, true, false, true);
+                var list = pane.ItemsControl.lstItems;
+                var rows = (Control)typeof(ListView).GetField("item_control", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list);
+                var at = new System.Drawing.Point(list.Columns[0].Width + 10, list.Items[0].Bounds.Y + 3);
+                GlobalMouseHandler.Instance.InitializeGlobalMouseHandler(data.Instance, null, null, () => new List<InfoObjectRalvotro>(), false, true, form);
+                try
+                {
+                    // Mono: the press reaches the message filter, then the rows; a quick move right, out of the window, starts
+                    // the list's DoDragDrop, whose drag loop takes the release (the message filter never sees it)
+                    Cursor.Position = rows.PointToScreen(at);
+                    var press = Message.Create(rows.Handle, 0x0201, (IntPtr)1, IntPtr.Zero);
+                    Application.FilterMessage(ref press);
+                    Raise(rows, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0));
+                    var off = form.PointToScreen(new System.Drawing.Point(form.Width + 200, at.Y));
+                    Cursor.Position = off;
+                    // The release as X delivers it, queued before the drag loop reads it: an XButtonEvent (ButtonRelease of
+                    // button 1, held until then) on the rows' window, at the pointer off the window
+                    var release = new int[48];
+                    release[0] = 5;
+                    release[8] = (int)rows.Handle;
+                    release[18] = off.X; release[19] = off.Y; release[20] = 0x100; release[21] = 1; release[22] = 1;
+                    IntPtr display = XOpenDisplay(IntPtr.Zero);
+                    XSendEvent(display, rows.Handle, false, 8, release);
+                    XFlush(display);
+                    Raise(rows, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, at.X + 200, at.Y, 0));
+
+                    Assert.Contains(Application.OpenForms.OfType<StickySurfaceForm>(), s => Names(s.GetItemsListControl().lstItems).Contains("A.txt"));
+                }
+                finally
+                {
+                    GlobalMouseHandler.Instance.ShutdownGlobalMouseHandler();
+                    GlobalMouseKeyboardHooker.UnhookFromGlobalMouseEvents();
+                    Application.OpenForms.OfType<StickySurfaceForm>().ToList().ForEach(s => s.Close());
+                }
             }
         }
 

@@ -1194,6 +1194,17 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             if (RunningOnMono) createParams.Style = (createParams.Style | unchecked((int)0x80000000)) & ~0x00C00000;
         }
 
+        /// <summary>
+        /// Starts a Windows program by name (explorer.exe, winword.exe), which Mono cannot find (Win32Exception): under Mono
+        /// the folder is handed to Process.Start as a file item is (the desktop's opener takes it where one is installed),
+        /// and where nothing can be started the program says so and goes on.
+        /// </summary>
+        public static void StartWindowsProgram(System.Diagnostics.ProcessStartInfo startInfo, string folder)
+        {
+            try { System.Diagnostics.Process.Start(RunningOnMono && folder != null ? new System.Diagnostics.ProcessStartInfo(folder) : startInfo); }
+            catch (System.ComponentModel.Win32Exception) { new UserMessage("Operation Cancelled!", "Ralvotro could not open " + (folder ?? startInfo.FileName) + ".", true, false); }
+        }
+
         #region "Previewer display handling."
 
         /// <summary>

@@ -285,7 +285,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                 {
                     // The "/select," argument makes Explorer open the containing folder with the
                     // file highlighted.
-                    System.Diagnostics.Process.Start(new ProcessStartInfo("explorer.exe", " /select, " + selectedObject.FilePath));
+                    GlobalFormOperations.StartWindowsProgram(new ProcessStartInfo("explorer.exe", " /select, " + selectedObject.FilePath), StringParsing.ParseParentDirectoryFromFileOrDirPath(selectedObject.FilePath));
                 }
                 else if (selectedObject.IsTopic && (!selectedObject.IsItem) && selectedObject.TopicDirectoryPaths != null && selectedObject.TopicDirectoryPaths.Count == 1)
                 { 
@@ -294,7 +294,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
 
                     if (Directory.Exists(openDir))
                     {
-                        System.Diagnostics.Process.Start(new ProcessStartInfo("explorer.exe", " /open, " + openDir));
+                        GlobalFormOperations.StartWindowsProgram(new ProcessStartInfo("explorer.exe", " /open, " + openDir), openDir);
                     }
                 }
             }
@@ -393,7 +393,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                         ParentStickySurfaceForm.CreatePlayList(true, folderBrowser.SelectedPath, null, false);
                     }
 
-                    System.Diagnostics.Process.Start(new ProcessStartInfo("explorer.exe", " /open, " + folderBrowser.SelectedPath));
+                    GlobalFormOperations.StartWindowsProgram(new ProcessStartInfo("explorer.exe", " /open, " + folderBrowser.SelectedPath), folderBrowser.SelectedPath);
                 }
             }
         }

@@ -826,7 +826,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                     System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo("explorer.exe");
                     startInfo.Arguments = " /select, \"" + selectedItem.FilePath + "\"";
                     process.StartInfo = startInfo;
-                    process.Start();
+                    GlobalFormOperations.StartWindowsProgram(startInfo, StringParsing.ParseParentDirectoryFromFileOrDirPath(selectedItem.FilePath));
                 }
                 else if (System.IO.Directory.Exists(selectedItem.FilePath))
                 {
@@ -834,7 +834,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                     System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo("explorer.exe");
                     startInfo.Arguments = "\"" + selectedItem.FilePath + "\"";
                     process.StartInfo = startInfo;
-                    process.Start();
+                    GlobalFormOperations.StartWindowsProgram(startInfo, selectedItem.FilePath);
                 }
             }
         }
@@ -1997,7 +1997,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                 
         private void toolStripNewDoc_Click(object sender, EventArgs e)
         {
-            System.Diagnostics.Process.Start("winword.exe");
+            GlobalFormOperations.StartWindowsProgram(new System.Diagnostics.ProcessStartInfo("winword.exe"), null);
         }
         
         /// <summary>
@@ -2256,7 +2256,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
 
                         process.StartInfo = startInfo;
 
-                        process.Start();
+                        GlobalFormOperations.StartWindowsProgram(startInfo, scannedDirPath);
                     }
                 }
             }
@@ -2283,7 +2283,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                         startInfo.Arguments = " /open, \"" + openPath + "\"";
                         process.StartInfo = startInfo;
 
-                        process.Start();
+                        GlobalFormOperations.StartWindowsProgram(startInfo, openPath);
                     }
                 }
             }

@@ -4,7 +4,8 @@
  * the associate hover's drop as a move, the person detail control's save, the item type column, the phone and address kinds, and the empty rename request;
  * and the mouse as Mono delivers it (issues 14 and 16): right-button clicks on the items list, the global mouse-up after a
  * press off the topics, the topics menu's New Topic box; a pointer move after a drop has refilled the items list and a key
- * read as Alt+key after the topics menu closed from its New Topic box (issue 24).
+ * read as Alt+key after the topics menu closed from its New Topic box, the item menu's Open File Location with nothing to
+ * open the folder (issue 24).
  */
 using System;
 using System.Collections.Generic;
@@ -305,6 +306,43 @@ namespace Ralvotro.Tests.Controls
                 typeof(ToolStripItem).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { Keys.Return });
                 Assert.Equal(new[] { "Garden", "Tools" }, data.Calls.Where(c => c.Key == "AddInfoObject").Select(c => ((InfoObjectRalvotro)c.Value[0]).CurrentValue));
                 menu.Close();
+            }
+        }
+
+        [Fact]
+        public void OpenFileLocationThatNothingCanOpenSaysSoAndTheProgramGoesOn()
+        {
+            var data = new FakeDataAccess();
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ControlsTestsLocation");
+            System.IO.Directory.CreateDirectory(folder);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "Report.txt"), "report");
+            var item = NewItem(1, "Report.txt", 0);
+            item.IsScannedFile = true;
+            item.FilePath = System.IO.Path.Combine(folder, "Report.txt").Replace('/', '\\');   // the \ form the scan stores
+            data.Answers["GetItemById"] = args => item;
+            var pane = NewPane(data);
+            using (Show(pane))
+            {
+                var list = pane.ItemsControl.lstItems;
+                pane.ItemsControl.ShowItems(new List<InfoObjectRalvotro> { item }, true, false, true);
+                list.Items[0].Selected = true;
+                Menus(pane).contextMenuItems.Show(list, list.Items[0].Bounds.Location);
+                Application.DoEvents();
+                string told = null;
+                var closeMessage = new Timer { Interval = 50 };   // the user closes the message
+                closeMessage.Tick += (s, e) =>
+                {
+                    var shown = Application.OpenForms.OfType<UserMessage>().FirstOrDefault();
+                    if (shown == null) return;
+                    closeMessage.Stop();
+                    told = shown.Message;
+                    shown.Close();
+                };
+                closeMessage.Start();
+                // Mono finds no explorer.exe (an uncaught Win32Exception closed the program), and its shell start opens no folder
+                Menus(pane).contextMenuItems.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "openFileLocationToolStripMenuItem").PerformClick();
+
+                Assert.Equal("Ralvotro could not open " + folder.Replace('/', '\\') + ".", told);
             }
         }
 

@@ -1162,7 +1162,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 if (box != null && RunningOnMono)
                 {
                     box.TextBox.MouseEnter += (sender, e) => typeof(ToolStripItem).GetMethod("OnMouseEnter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(box, new object[] { e });
-                    menu.Closing += (sender, e) => e.Cancel |= e.CloseReason == ToolStripDropDownCloseReason.ItemClicked && box.Focused;
+                    // The box's own click only: a box that a refused name leaves focused in its closed sub-menu kept the menu open for the next
+                    // item's click by Return, which took the menu's keyboard hold (no key or outside click closed it)
+                    menu.Closing += (sender, e) => e.Cancel |= e.CloseReason == ToolStripDropDownCloseReason.ItemClicked && box.Focused && box.Visible;
                     // Mono leaves the focus in the box of the closed menu: a key it reads as Alt+key (WM_SYSCHAR) then reaches
                     // ToolStripManager.ProcessMenuKey, which casts the box's top window (the menu) to Form; it goes back where the menu was opened
                     Control openedOn = null;

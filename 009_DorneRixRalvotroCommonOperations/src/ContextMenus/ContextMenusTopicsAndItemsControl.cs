@@ -2444,8 +2444,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
 
         /// <summary>
         /// One row per item: the name, a tab and the id, plus a tab and the entry id when present,
-        /// each row ending in "\r". SetText throws on an empty string, for example when nothing is
-        /// selected.
+        /// each row ending in "\r". With no row selected nothing is copied (SetText throws on an
+        /// empty string).
         /// </summary>
         private void copyItemNamesToolStripMenuItem_Click(object sender, EventArgs e)
         {
@@ -2463,7 +2463,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                     output += "\r";
                 }
             }
-            Clipboard.SetText(output);
+            if (output.Length > 0)
+            {
+                Clipboard.SetText(output);
+            }
         }
 
         private void viewItemContextToolStripMenuItem_Click(object sender, EventArgs e)

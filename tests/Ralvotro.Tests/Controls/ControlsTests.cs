@@ -5,7 +5,7 @@
  * and the mouse as Mono delivers it (issues 14 and 16): right-button clicks on the items list, the global mouse-up after a
  * press off the topics, the topics menu's New Topic box; a pointer move after a drop has refilled the items list and a key
  * read as Alt+key after the topics menu closed from its New Topic box, the item menu's Open File Location with nothing to
- * open the folder (issue 24).
+ * open the folder, and its Change Name box's refused name and Copy Item Info with no row selected (issue 24).
  */
 using System;
 using System.Collections.Generic;
@@ -309,6 +309,17 @@ namespace Ralvotro.Tests.Controls
             }
         }
 
+        /// <summary>The item menu opened on the one row that shows the item, selected as the right press selects it.</summary>
+        static ContextMenuStrip OpenItemMenuOnItsRow(TopicsItemsSplitPanelControl pane, Item item)
+        {
+            var list = pane.ItemsControl.lstItems;
+            pane.ItemsControl.ShowItems(new List<InfoObjectRalvotro> { item }, true, false, true);
+            list.Items[0].Selected = true;
+            Menus(pane).contextMenuItems.Show(list, list.Items[0].Bounds.Location);
+            Application.DoEvents();
+            return Menus(pane).contextMenuItems;
+        }
+
         [Fact]
         public void OpenFileLocationThatNothingCanOpenSaysSoAndTheProgramGoesOn()
         {
@@ -323,11 +334,7 @@ namespace Ralvotro.Tests.Controls
             var pane = NewPane(data);
             using (Show(pane))
             {
-                var list = pane.ItemsControl.lstItems;
-                pane.ItemsControl.ShowItems(new List<InfoObjectRalvotro> { item }, true, false, true);
-                list.Items[0].Selected = true;
-                Menus(pane).contextMenuItems.Show(list, list.Items[0].Bounds.Location);
-                Application.DoEvents();
+                OpenItemMenuOnItsRow(pane, item);
                 string told = null;
                 var closeMessage = new Timer { Interval = 50 };   // the user closes the message
                 closeMessage.Tick += (s, e) =>
@@ -343,6 +350,36 @@ namespace Ralvotro.Tests.Controls
                 Menus(pane).contextMenuItems.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "openFileLocationToolStripMenuItem").PerformClick();
 
                 Assert.Equal("Ralvotro could not open " + folder.Replace('/', '\\') + ".", told);
+            }
+        }
+
+        [Fact]
+        public void ItemMenuLeftOpenByARefusedNameClosesAtCopyItemInfoWithNoRowSelected()
+        {
+            var data = new FakeDataAccess();
+            var item = NewItem(1, "Report.txt", 0);
+            data.Answers["GetItemById"] = args => item;
+            var pane = NewPane(data);
+            using (Show(pane))
+            {
+                var menu = OpenItemMenuOnItsRow(pane, item);
+                // The pointer rests on Change Name (its box gets the focus), the name is emptied, and Mono's open menu turns Return into the box's click
+                var changeName = menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "changeNameToolStripMenuItem1");
+                changeName.ShowDropDown();
+                typeof(ToolStripItem).GetMethod("OnMouseEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(changeName, new object[] { EventArgs.Empty });
+                var box = changeName.DropDownItems.OfType<ToolStripTextBox>().Single();
+                box.Text = string.Empty;
+                box.Select();
+                typeof(ToolStripItem).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { Keys.Return });
+                Assert.True(menu.Visible);
+                // The pointer moves onto Copy Item Info, the row is no longer selected, and Return: nothing is copied and the menu closes
+                pane.ItemsControl.lstItems.Items[0].Selected = false;
+                var copyItemInfo = menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "copyItemNamesToolStripMenuItem");
+                copyItemInfo.Select();
+                typeof(ToolStrip).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { Keys.Return });
+
+                Assert.False(menu.Visible);
+                GC.SuppressFinalize(box);   // left undisposed by Mono, its finalizer throws in GDI+ at the test domain's unload
             }
         }
 

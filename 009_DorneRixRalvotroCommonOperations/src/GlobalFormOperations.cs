@@ -1162,7 +1162,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 if (box != null && RunningOnMono)
                 {
                     box.TextBox.MouseEnter += (sender, e) => typeof(ToolStripItem).GetMethod("OnMouseEnter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(box, new object[] { e });
-                    menu.Closing += (sender, e) => e.Cancel |= e.CloseReason == ToolStripDropDownCloseReason.ItemClicked && box.Focused;
+                    // The box's own click only: a box that a refused name leaves focused in its closed sub-menu kept the menu open for the next
+                    // item's click by Return, which took the menu's keyboard hold (no key or outside click closed it)
+                    menu.Closing += (sender, e) => e.Cancel |= e.CloseReason == ToolStripDropDownCloseReason.ItemClicked && box.Focused && box.Visible;
                     // Mono leaves the focus in the box of the closed menu: a key it reads as Alt+key (WM_SYSCHAR) then reaches
                     // ToolStripManager.ProcessMenuKey, which casts the box's top window (the menu) to Form; it goes back where the menu was opened
                     Control openedOn = null;
@@ -1192,6 +1194,17 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         public static void KeepPopupFromWindowManager(CreateParams createParams)
         {
             if (RunningOnMono) createParams.Style = (createParams.Style | unchecked((int)0x80000000)) & ~0x00C00000;
+        }
+
+        /// <summary>
+        /// Starts a Windows program by name (explorer.exe, winword.exe), which Mono cannot find (Win32Exception): under Mono
+        /// the folder is handed to Process.Start as a file item is (the desktop's opener takes it where one is installed),
+        /// and where nothing can be started the program says so and goes on.
+        /// </summary>
+        public static void StartWindowsProgram(System.Diagnostics.ProcessStartInfo startInfo, string folder)
+        {
+            try { System.Diagnostics.Process.Start(RunningOnMono && folder != null ? new System.Diagnostics.ProcessStartInfo(folder) : startInfo); }
+            catch (System.ComponentModel.Win32Exception) { new UserMessage("Operation Cancelled!", "Ralvotro could not open " + (folder ?? startInfo.FileName) + ".", true, false); }
         }
 
         #region "Previewer display handling."

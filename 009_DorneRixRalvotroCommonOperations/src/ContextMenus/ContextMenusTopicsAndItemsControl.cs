@@ -1613,8 +1613,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
         }
 
         /// <summary>
-        /// Renames a copy of the first selected item and writes the row text only after the update
-        /// succeeds, so a failed save leaves the in-memory object unchanged.
+        /// Renames a copy of the first selected item and writes the row text and Tag (the renamed
+        /// copy) only after the update succeeds, so a failed save leaves the in-memory object unchanged.
         /// </summary>
         private void txtChangeItemName_KeyDown(object sender, KeyEventArgs e)
         {
@@ -1651,6 +1651,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                                     if(updateResult.Success)
                                     {
                                         itemsListControl.lstItems.SelectedItems[0].SubItems[1].Text = selectedObjectCopy.CurrentValue;
+                                        itemsListControl.lstItems.SelectedItems[0].Tag = selectedObjectCopy;
                                     }
                                     else
                                     {

@@ -63,6 +63,14 @@ namespace Ralvotro.Tests.Desktop
             Assert.True(SpinWait.SpinUntil(() => NameResultItems().Any(t => t.Contains(name)) && SearchPartsDone(), System.TimeSpan.FromSeconds(60)));
         }
 
+        /// <summary>The item menu opened on the first result row, and the row's name changed in its Change Name box.</summary>
+        private static void RenameFirstResultThroughMenu(string text)
+        {
+            ContextMenuStrip menu = NameResultsMenus().contextMenuItems;
+            ListView list = mainForm.NameSearchResultsControl.ItemsControl.lstItems;
+            OnUI(() => { list.Items[0].Selected = true; menu.Show(list, list.Items[0].Bounds.Location); RenameThroughMenu(menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "changeNameToolStripMenuItem1"), text); return true; });
+        }
+
         [Fact]
         public void DR_1_ItemRenamedIsFoundUnderItsNewNameAndAnEmptyNameIsRefused()
         {
@@ -72,7 +80,7 @@ namespace Ralvotro.Tests.Desktop
             ContextMenuStrip menu = NameResultsMenus().contextMenuItems;
             ToolStripMenuItem changeName = menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "changeNameToolStripMenuItem1");
             ListView list = mainForm.NameSearchResultsControl.ItemsControl.lstItems;
-            OnUI(() => { list.Items[0].Selected = true; menu.Show(list, list.Items[0].Bounds.Location); RenameThroughMenu(changeName, "Paint Garden Shed"); return true; });
+            RenameFirstResultThroughMenu("Paint Garden Shed");
             TypeAndSearch("Paint Garden Shed");
             Assert.True(SpinWait.SpinUntil(() => NameResultItems().Any(t => t.Contains("Paint Garden Shed")) && SearchPartsDone(), System.TimeSpan.FromSeconds(60)), string.Join(";", NameResultItems()));
 
@@ -88,6 +96,18 @@ namespace Ralvotro.Tests.Desktop
             });
             Assert.Contains(NameResultItems(), t => t.Contains("Paint Garden Shed"));
             Assert.True(closed, "the menu left open by the refused name did not close");
+        }
+
+        [Fact]
+        public void DR_1B_ItemRenamedTwiceWithoutASearchBetweenIsFoundUnderItsLastName()
+        {
+            StartProgram();
+            NewItemSearched("Hedge Project", "Trim Hedge");
+            // No search between the two: the second rename starts from what the first left on the row
+            RenameFirstResultThroughMenu("Trim Low Hedge");
+            RenameFirstResultThroughMenu("Trim Tall Hedge");
+            TypeAndSearch("Trim Tall Hedge");
+            Assert.True(SpinWait.SpinUntil(() => NameResultItems().Any(t => t.Contains("Trim Tall Hedge")) && SearchPartsDone(), System.TimeSpan.FromSeconds(60)), string.Join(";", NameResultItems()));
         }
 
         [Fact]

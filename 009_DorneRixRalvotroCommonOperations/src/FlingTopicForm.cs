@@ -87,18 +87,25 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         }
         public void EnsureIsOnTop()
         {
+            EnsureIsOnTop(this);
+        }
+        /// <summary>
+        /// Raises a window of the program (this one, a work surface) to the top of the Z order without activating it.
+        /// </summary>
+        internal static void EnsureIsOnTop(Form form)
+        {
             // The flags combine to 0x53 (NOSIZE 1 | NOMOVE 2 | NOACTIVATE 0x10 | SHOWWINDOW 0x40).
             // The position and size arguments are ignored, and the form is not activated. An
             // insert-after value of 0 places the window at the top of the Z order without making
             // it topmost.
             try
             {
-                SetWindowPos(this.Handle, 0, 0, 0, 0, 0, SWP_NOMOVE | SWP_NOSIZE | SWP_NOACTIVATE | SWP_SHOWWINDOW );
+                SetWindowPos(form.Handle, 0, 0, 0, 0, 0, SWP_NOMOVE | SWP_NOSIZE | SWP_NOACTIVATE | SWP_SHOWWINDOW );
             }
             catch (Exception ex) when (ex is EntryPointNotFoundException || ex is DllNotFoundException)
             {
                 // No user32 under Mono: the managed way to the top of the Z order
-                this.BringToFront();
+                form.BringToFront();
             }
         }
         private void FlingTopicForm_Load(object sender, EventArgs e)

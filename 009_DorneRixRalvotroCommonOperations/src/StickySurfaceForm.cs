@@ -79,18 +79,11 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         public bool IsWcfClient { get; set; }
 
         /// <summary>
-        /// Raises the surface to the top of the Z order without activating it, as FlingTopicForm does.
+        /// Raises the surface to the top of the Z order without activating it, as FlingTopicForm is raised.
         /// </summary>
         public void EnsureIsOnTop()
         {
-            try
-            {
-                FlingTopicForm.SetWindowPos(this.Handle, 0, 0, 0, 0, 0, 0x53);
-            }
-            catch (Exception ex) when (ex is EntryPointNotFoundException || ex is DllNotFoundException)
-            {
-                this.BringToFront();
-            }
+            FlingTopicForm.EnsureIsOnTop(this);
         }
 
         public void EnsureSelectedIsVisible()

@@ -822,18 +822,14 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                 //if its a file that exists open its path.
                 if (System.IO.File.Exists(selectedItem.FilePath))
                 {
-                    System.Diagnostics.Process process = new System.Diagnostics.Process();
                     System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo("explorer.exe");
                     startInfo.Arguments = " /select, \"" + selectedItem.FilePath + "\"";
-                    process.StartInfo = startInfo;
                     GlobalFormOperations.StartWindowsProgram(startInfo, StringParsing.ParseParentDirectoryFromFileOrDirPath(selectedItem.FilePath));
                 }
                 else if (System.IO.Directory.Exists(selectedItem.FilePath))
                 {
-                    System.Diagnostics.Process process = new System.Diagnostics.Process();
                     System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo("explorer.exe");
                     startInfo.Arguments = "\"" + selectedItem.FilePath + "\"";
-                    process.StartInfo = startInfo;
                     GlobalFormOperations.StartWindowsProgram(startInfo, selectedItem.FilePath);
                 }
             }
@@ -2250,12 +2246,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                     //if its a dierctory that exists open it.
                     if (System.IO.Directory.Exists(scannedDirPath))
                     {
-                        System.Diagnostics.Process process = new System.Diagnostics.Process();
                         System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo("explorer.exe");
 
                         startInfo.Arguments = " /open, \"" + scannedDirPath + "\"";
-
-                        process.StartInfo = startInfo;
 
                         GlobalFormOperations.StartWindowsProgram(startInfo, scannedDirPath);
                     }
@@ -2279,11 +2272,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
 
                     if (System.IO.Directory.Exists(openPath))
                     {
-                        System.Diagnostics.Process process = new System.Diagnostics.Process();
                         System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo("explorer.exe");
                         startInfo.Arguments = " /open, \"" + openPath + "\"";
-                        process.StartInfo = startInfo;
-
                         GlobalFormOperations.StartWindowsProgram(startInfo, openPath);
                     }
                 }

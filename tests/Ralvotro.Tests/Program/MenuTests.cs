@@ -198,13 +198,21 @@ namespace Ralvotro.Tests.Desktop
             return WaitForForm<StickySurfaceForm>(s => s.FormTitle == Path.GetFileNameWithoutExtension(playlist));
         }
 
+        /// <summary>
+        /// Opens a playlist naming the "Buy Seeds" item by its context path on a work surface, as Application > Open Playlist does.
+        /// </summary>
+        private static StickySurfaceForm OpenBuySeedsPlaylist(string fileName)
+        {
+            StartProgram();
+            string playlist = Path.Combine(Path.GetTempPath(), fileName);
+            File.WriteAllText(playlist, "#EXTM3U\r\n#RALVOTRO:" + DataAccess.Instance.SearchTopicsAndItemsCombinedResult("Buy Seeds", null, null, false, false, true, false).First().ResultInfoObject.ContextPath + "\r\n");
+            return OpenPlaylist(playlist);
+        }
+
         [Fact]
         public void DF_OpenPlaylistShowsItsItemsOnAWorkSurface()
         {
-            StartProgram();
-            string playlist = Path.Combine(Path.GetTempPath(), "MenuTestsPlaylist.m3u");
-            File.WriteAllText(playlist, "#EXTM3U\r\n#RALVOTRO:" + DataAccess.Instance.SearchTopicsAndItemsCombinedResult("Buy Seeds", null, null, false, false, true, false).First().ResultInfoObject.ContextPath + "\r\n");
-            StickySurfaceForm surface = OpenPlaylist(playlist);
+            StickySurfaceForm surface = OpenBuySeedsPlaylist("MenuTestsPlaylist.m3u");
             // A click on the main window activates it: each fling source, the surface's list among them, is raised
             OnUI(() => typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mainForm, new object[] { EventArgs.Empty }));
             string[] items = SurfaceItems(surface);
@@ -216,10 +224,7 @@ namespace Ralvotro.Tests.Desktop
         [Fact]
         public void DS_KeywordTypedInTheWorkSurfaceMenuIsFoundOnTheKeywordTagResultsTab()
         {
-            StartProgram();
-            string playlist = Path.Combine(Path.GetTempPath(), "MenuTestsKeywords.m3u");
-            File.WriteAllText(playlist, "#EXTM3U\r\n#RALVOTRO:" + DataAccess.Instance.SearchTopicsAndItemsCombinedResult("Buy Seeds", null, null, false, false, true, false).First().ResultInfoObject.ContextPath + "\r\n");
-            StickySurfaceForm surface = OpenPlaylist(playlist);
+            StickySurfaceForm surface = OpenBuySeedsPlaylist("MenuTestsKeywords.m3u");
             OnUI(() =>
             {
                 // The surface's menu on its selected row: the Keywords box gets the text and Return as Mono delivers it

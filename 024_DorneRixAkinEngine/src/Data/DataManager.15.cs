@@ -837,7 +837,15 @@ namespace DorneRix.Ralvotro.Engine.Data
                         {
                             if (relation.ContextPath == contextPath)
                             {
-                                return dataRef.AsInfoObject(relation.Id, relation.ParentContextRelationId, true, isUserRequestingData);
+                                // The object built from the saved relation takes that relation's
+                                // context path, as one found in the populated relations has it.
+                                infoObject = dataRef.AsInfoObject(relation.Id, relation.ParentContextRelationId, true, isUserRequestingData);
+                                if (infoObject != null)
+                                {
+                                    infoObject.ContextPath = relation.ContextPath;
+                                }
+
+                                return infoObject;
                             }
                         }
                     }

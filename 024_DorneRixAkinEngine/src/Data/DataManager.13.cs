@@ -717,6 +717,13 @@ namespace DorneRix.Ralvotro.Engine.Data
             {
                 foreach (var dataRef in dataRefsByIdDict.Values)
                 {
+                    // A to-do still in its saved form is populated first, as GetObjectByContextPath
+                    // populates the saved relation it finds.
+                    foreach (var deserRel in dataRef.DeserializedAsSourceRelations?.Where(r => r.IsToDo).ToList() ?? new List<DeserializedRelation>())
+                    {
+                        PopulateRelationsForDataReferenceOrObject(dataRef, dataRef.InfoObjectId, deserRel.ContextPath, false, deserRel.Id, false, true);
+                    }
+
                     if (dataRef.Relations != null)
                     {
                         foreach (var rel in dataRef.GetRelationsAsListCopy())

@@ -28,5 +28,11 @@ namespace Ralvotro.Tests.Desktop
             Assert.Equal(new[] { "ITEM|Garden Project\\Buy Seeds" }, File.ReadAllLines(file).Where(l => l.StartsWith("ITEM|")));
         }
 
+        [Fact]
+        public void Z_R2_ToDosAddedBeforeTheShutdownAreListedAfterANewStart()
+        {
+            Assert.Equal(new[] { "Call Plumber", "Water Plants" }, DataAccess.Instance.GetToDoItemRelations(null, false, ToDoDeadlineTypes.Due_Today).Select(r => r.Source.CurrentValue).OrderBy(n => n));
+            Assert.Equal(new[] { "Fix Fence" }, DataAccess.Instance.GetToDoItemRelations(null, false, ToDoDeadlineTypes.No_Deadline).Select(r => r.Source.CurrentValue));
+        }
     }
 }

@@ -1181,8 +1181,32 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 }
                 else if (item is ToolStripDropDownItem)
                 {
+                    // Mono's outside click closes only the open sub-menu (it holds the keyboard, as a box's does once the pointer
+                    // rests on its entry) and leaves the menu without the hold, so no key or outside click closed it: it closes too
+                    ToolStripDropDown owner = (ToolStripDropDown)item.Owner;
+                    if (RunningOnMono && ((ToolStripDropDownItem)item).HasDropDownItems) ((ToolStripDropDownItem)item).DropDown.Closed += (sender, e) => { if (e.CloseReason == ToolStripDropDownCloseReason.AppClicked && owner.Visible && !owner.Bounds.Contains(Control.MousePosition)) owner.Close(e.CloseReason); };
                     RouteMenuTextBoxInput(menu, ((ToolStripDropDownItem)item).DropDownItems);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Under Mono a ContextMenuStrip made with a container is not put in it, and a disposed menu item leaves the items of its
+        /// drop-down, so the menus' text and combo boxes outlive the closed windows. Their finalizers, run as the process (or a
+        /// test domain) ends, lay out a drop-down with GDI+ objects already finalized and throw, a fatal error. The boxes of the
+        /// open windows' and the result panes' menus are taken off the finalizer's list before the shutdown closes them.
+        /// </summary>
+        public static void KeepMenuBoxesFromFinalizer()
+        {
+            if (!RunningOnMono) return;
+            Func<Control, IEnumerable<Control>> allControls = null;
+            allControls = c => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(allControls));
+            Func<ToolStripItemCollection, IEnumerable<ToolStripItem>> allItems = null;
+            allItems = items => items.Cast<ToolStripItem>().SelectMany(i => new[] { i }.Concat(i is ToolStripDropDownItem ? allItems(((ToolStripDropDownItem)i).DropDownItems) : new ToolStripItem[0]));
+            IEnumerable<Control> controls = Application.OpenForms.Cast<Control>().Concat(FlingControlManager.FlingControlSources.OfType<Control>()).SelectMany(allControls);
+            foreach (ToolStripControlHost host in controls.Select(c => c.ContextMenuStrip).Concat(controls.OfType<ToolStrip>()).Where(m => m != null).SelectMany(m => allItems(m.Items)).OfType<ToolStripControlHost>().ToList())
+            {
+                GC.SuppressFinalize(host);
             }
         }
 

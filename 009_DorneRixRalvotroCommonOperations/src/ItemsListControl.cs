@@ -1296,11 +1296,13 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             {
                 this.lstItems.Items.Clear();
                 // Mono's ListView keeps the row a press began on until the release, which a drag's drop takes: the mouse move
-                // that started the drag (DoDragDrop returns into it) then reads that row in the refilled list, so it is forgotten here
+                // that started the drag (DoDragDrop returns into it) then reads that row in the refilled list, and the next press
+                // off the rows focuses it at its old place, past the rows; so it is forgotten here
                 if (GlobalFormOperations.RunningOnMono)
                 {
                     object rows = typeof(ListView).GetField("item_control", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(this.lstItems);
                     rows.GetType().GetField("drag_begin", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(rows, new Point(-1, -1));
+                    rows.GetType().GetField("clicked_item", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(rows, null);
                 }
                 if (clearSearchResults)
                 {

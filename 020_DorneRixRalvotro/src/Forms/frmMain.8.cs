@@ -168,6 +168,7 @@ namespace DorneRix.Ralvotro.Forms
 
       if (promptResults == DialogResult.Yes)
       {
+        GlobalFormOperations.KeepMenuBoxesFromFinalizer();
         // Runs on a background thread because FinalizeApplicationShutdown may wait for a database
         // save, which would freeze the UI thread.
         Thread saveIndexContinueShutdownThread = new Thread(delegate()

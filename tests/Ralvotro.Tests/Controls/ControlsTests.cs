@@ -5,7 +5,8 @@
  * and the mouse as Mono delivers it (issues 14 and 16): right-button clicks on the items list, the global mouse-up after a
  * press off the topics, the topics menu's New Topic box; a pointer move after a drop has refilled the items list and a key
  * read as Alt+key after the topics menu closed from its New Topic box, the item menu's Open File Location with nothing to
- * open the folder, and its Change Name box's refused name and Copy Item Info with no row selected (issue 24); a row flung out of the items list (issue 23).
+ * open the folder, and its Change Name box's refused name and Copy Item Info with no row selected (issue 24); a row flung out of the items list (issue 23);
+ * a press after the items list was refilled, and a click outside the item menu after its Change Name box refused a name (issue 31).
  */
 using System;
 using System.Collections.Generic;
@@ -232,7 +233,7 @@ namespace Ralvotro.Tests.Controls
         }
 
         [Fact]
-        public void PointerMoveAfterTheRowsAreReplacedUnderAPressOnRowThreeKeepsTheList()
+        public void PointerMoveAndPressAfterTheRowsAreReplacedUnderAPressOnRowThreeKeepTheList()
         {
             var pane = NewPane(new FakeDataAccess());
             using (Show(pane))
@@ -246,6 +247,8 @@ namespace Ralvotro.Tests.Controls
                 Raise(rows, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, list.Columns[0].Width + 10, row.Y + 3, 0));
                 pane.ItemsControl.ShowItems(new List<InfoObjectRalvotro> { NewItem(4, "D.txt", 0) }, true, false, true);
                 Raise(rows, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, list.Columns[0].Width + 10, row.Y - 40, 0));
+                // The next press lands below the one row (it focused the pressed row at its old place, past the rows)
+                Raise(rows, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, list.Columns[0].Width + 10, row.Y + 3, 0));
 
                 Assert.Equal(new[] { "D.txt" }, Names(list));
             }
@@ -372,6 +375,26 @@ namespace Ralvotro.Tests.Controls
             return Menus(pane).contextMenuItems;
         }
 
+        /// <summary>A pane whose data access answers for one item, Report.txt.</summary>
+        static TopicsItemsSplitPanelControl NewPaneOnReportItem(out Item item)
+        {
+            var data = new FakeDataAccess();
+            var report = item = NewItem(1, "Report.txt", 0);
+            data.Answers["GetItemById"] = args => report;
+            return NewPane(data);
+        }
+
+        /// <summary>The pointer rests on the item menu's Change Name (its sub-menu opens with the keyboard hold, its box gets the focus), and the name is emptied.</summary>
+        static ToolStripTextBox EmptyChangeNameBox(ContextMenuStrip menu)
+        {
+            var changeName = menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "changeNameToolStripMenuItem1");
+            changeName.ShowDropDown();
+            typeof(ToolStripItem).GetMethod("OnMouseEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(changeName, new object[] { EventArgs.Empty });
+            var box = changeName.DropDownItems.OfType<ToolStripTextBox>().Single();
+            box.Text = string.Empty;
+            return box;
+        }
+
         [Fact]
         public void OpenFileLocationThatNothingCanOpenSaysSoAndTheProgramGoesOn()
         {
@@ -408,19 +431,13 @@ namespace Ralvotro.Tests.Controls
         [Fact]
         public void ItemMenuLeftOpenByARefusedNameClosesAtCopyItemInfoWithNoRowSelected()
         {
-            var data = new FakeDataAccess();
-            var item = NewItem(1, "Report.txt", 0);
-            data.Answers["GetItemById"] = args => item;
-            var pane = NewPane(data);
+            Item item;
+            var pane = NewPaneOnReportItem(out item);
             using (Show(pane))
             {
                 var menu = OpenItemMenuOnItsRow(pane, item);
-                // The pointer rests on Change Name (its box gets the focus), the name is emptied, and Mono's open menu turns Return into the box's click
-                var changeName = menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "changeNameToolStripMenuItem1");
-                changeName.ShowDropDown();
-                typeof(ToolStripItem).GetMethod("OnMouseEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(changeName, new object[] { EventArgs.Empty });
-                var box = changeName.DropDownItems.OfType<ToolStripTextBox>().Single();
-                box.Text = string.Empty;
+                // The name is emptied in Change Name's box, and Mono's open menu turns Return into the box's click
+                var box = EmptyChangeNameBox(menu);
                 box.Select();
                 typeof(ToolStripItem).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { Keys.Return });
                 Assert.True(menu.Visible);
@@ -429,6 +446,27 @@ namespace Ralvotro.Tests.Controls
                 var copyItemInfo = menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "copyItemNamesToolStripMenuItem");
                 copyItemInfo.Select();
                 typeof(ToolStrip).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { Keys.Return });
+
+                Assert.False(menu.Visible);
+                GC.SuppressFinalize(box);   // left undisposed by Mono, its finalizer throws in GDI+ at the test domain's unload
+            }
+        }
+
+        [Fact]
+        public void ItemMenuClosesOnAClickOutsideAfterItsChangeNameBoxRefusedAnEmptyName()
+        {
+            Item item;
+            var pane = NewPaneOnReportItem(out item);
+            using (Show(pane))
+            {
+                var menu = OpenItemMenuOnItsRow(pane, item);
+                // The name is emptied in Change Name's box, and Return reaches the box
+                var box = EmptyChangeNameBox(menu);
+                Raise(box.TextBox, "OnKeyDown", new KeyEventArgs(Keys.Return));
+                // A click on the list below the menu: Mono's message loop dismisses the strip that holds the keyboard
+                Cursor.Position = pane.ItemsControl.lstItems.PointToScreen(new System.Drawing.Point(5, pane.ItemsControl.lstItems.Height - 5));
+                object holder = typeof(Application).GetProperty("KeyboardCapture", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                typeof(ToolStrip).GetMethod("Dismiss", BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null).Invoke(holder, null);
 
                 Assert.False(menu.Visible);
                 GC.SuppressFinalize(box);   // left undisposed by Mono, its finalizer throws in GDI+ at the test domain's unload

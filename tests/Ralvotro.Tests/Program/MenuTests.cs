@@ -233,7 +233,7 @@ namespace Ralvotro.Tests.Desktop
                 list.Items[0].Selected = true;
                 menu.Show(list, list.Items[0].Bounds.Location);
                 RenameThroughMenu(menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "keywordsToolStripMenuItem"), "Seedlings");
-                KeepMenuBoxesFromTheUnloadFinalizer();
+                GlobalFormOperations.KeepMenuBoxesFromFinalizer();
                 surface.Close();
                 return true;
             });

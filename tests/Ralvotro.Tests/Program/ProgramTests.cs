@@ -223,26 +223,6 @@ namespace Ralvotro.Tests.Desktop
             Assert.Equal("Please enter two existing folders.", message);
         }
 
-        /// <summary>
-        /// Under Mono a ContextMenuStrip made with a container is not put in it, and a disposed menu item leaves the items
-        /// of its drop-down, so the menus' text and combo boxes outlive the closed windows. Their finalizers, run when the
-        /// test domain unloads, lay out a drop-down with GDI+ objects already finalized and throw; the unload then times
-        /// out and the runner writes no results. The boxes of the open windows' and the result panes' menus are taken off
-        /// the finalizer's list (the program's own process never unloads its domain).
-        /// </summary>
-        private static void KeepMenuBoxesFromTheUnloadFinalizer()
-        {
-            Func<Control, IEnumerable<Control>> allControls = null;
-            allControls = c => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(allControls));
-            Func<ToolStripItemCollection, IEnumerable<ToolStripItem>> allItems = null;
-            allItems = items => items.Cast<ToolStripItem>().SelectMany(i => new[] { i }.Concat(i is ToolStripDropDownItem ? allItems(((ToolStripDropDownItem)i).DropDownItems) : new ToolStripItem[0]));
-            IEnumerable<Control> controls = Application.OpenForms.Cast<Control>().Concat(DorneRix.Ralvotro.CommonOperationsAndControls.FlingControlManager.FlingControlSources.OfType<Control>()).SelectMany(allControls);
-            foreach (ToolStripControlHost host in controls.Select(c => c.ContextMenuStrip).Concat(controls.OfType<ToolStrip>()).Where(m => m != null).SelectMany(m => allItems(m.Items)).OfType<ToolStripControlHost>().ToList())
-            {
-                GC.SuppressFinalize(host);
-            }
-        }
-
         [Fact]
         public void Z_DataSavedAtShutdownIsThereAtTheNextStart()
         {
@@ -253,7 +233,6 @@ namespace Ralvotro.Tests.Desktop
             // an error message and exits again) is recorded.
             List<Exception> trapped = new List<Exception>();
             OnUI(() => { Application.ThreadException += (s, e) => trapped.Add(e.Exception); return true; });
-            OnUI(() => { KeepMenuBoxesFromTheUnloadFinalizer(); return true; });
             // Application > Shutdown, then Yes in the question it asks.
             ClickLater(Field<ToolStripMenuItem>("shutdownEndsTheAKinProcessToolStripMenuItem"));
             Form question = WaitForForm<Form>(f => f.Text == "Are you sure?");

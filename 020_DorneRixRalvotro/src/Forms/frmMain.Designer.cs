@@ -26,6 +26,8 @@ namespace DorneRix.Ralvotro.Forms
             if (spaceCount < 3 && !interruptHoverSuggest)
             {
                 ScanManager.Instance.PauseProcessing();
+                // The resume timer lifts this pause as it lifts a keystroke's.
+                PauseScanAndStartTimer();
 
                 List<ClusterItemPersonNameEvaluation> nameFoundCopy = new List<ClusterItemPersonNameEvaluation>(20);
                 List<ClusterItemPersonNameEvaluation> sndNameFoundCopy = new List<ClusterItemPersonNameEvaluation>(20);

@@ -139,8 +139,7 @@ namespace Ralvotro.Tests.Engine
         }
 
         /// <summary>
-        /// Waits until the watcher's queues have been worked off in the given state (a name search
-        /// while they are worked off can leave the scan status busy).
+        /// Waits until the watcher's queues have been worked off in the given state.
         /// </summary>
         private static void WaitForWatcher(Func<bool> state)
         {

@@ -708,10 +708,10 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
             }
             finally
             {
-                // Three outcomes. If the status test passed and the scan was paused, the scan is
-                // resumed and the status set to IDLE. If the status test passed but no pause was
-                // issued, the status is left as the passes set it. If the status test failed but a
-                // pass set BUSY, the status becomes NOT_SCANNED.
+                // Two outcomes. If the status test passed, the scan is resumed when it was paused
+                // here (a pause made elsewhere is left to its owner) and the status set back to
+                // IDLE. If the status test failed but a pass set BUSY, the status becomes
+                // NOT_SCANNED.
                 if (scanWasPausedForQueueProcessing == true)
                 {
                     if (scanWasPaused == true)
@@ -728,9 +728,9 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                                 Thread.Sleep(TimeSpan.FromSeconds(MinimumPauseWaitSeconds));
                             }
                         }
-
-                        ScanManager.Instance.ScanStatus.StatusType = ScanStatusTypes.IDLE;
                     }
+
+                    ScanManager.Instance.ScanStatus.StatusType = ScanStatusTypes.IDLE;
                 }
                 else if (statuswasUpdated == true)
                 {

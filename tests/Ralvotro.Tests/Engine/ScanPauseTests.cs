@@ -1,0 +1,39 @@
+// Issue 28: a file added in a watched folder while the scan is held paused by another caller (the add-in's or a
+// topic window's PauseScanProcessing, the suggestion popup) is taken in and leaves the scan status free for searches.
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using DorneRix.Ralvotro.Engine.AutomatedScan;
+using DorneRix.Ralvotro.Engine.Data;
+using Xunit;
+
+namespace Ralvotro.Tests.Engine
+{
+    public partial class EngineTests
+    {
+        [Fact]
+        public void FileAddedWhileTheScanIsHeldPausedIsFoundByASearch()
+        {
+            DataAccess data = StartEngine();
+            string folder = Home.Replace('/', '\\') + @"\Quay";
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(folder + @"\Tide Gauge.txt", "The gauge reads four metres at the quay wall.");
+            ScanFolderWithContent(folder);
+
+            data.PauseScanProcessing();
+            try
+            {
+                File.WriteAllText(folder + @"\Mooring Plan.txt", "Berths for the ferry and two pilot boats.");
+                WaitForWatcher(() => DataManager.Instance.GetItemBasedOnFilePath(folder + @"\Mooring Plan.txt", true, false) != null);
+                Task<string[]> search = Task.Run(() => ItemsNamedLike(data, "Mooring Plan"));
+                Assert.True(search.Wait(TimeSpan.FromSeconds(30)), "the search waited on the scan status " + ScanManager.Instance.ScanStatus.StatusType);
+                Assert.Contains("Mooring Plan.txt", search.Result);
+            }
+            finally
+            {
+                data.ResumeScanProcessing();
+            }
+        }
+    }
+}

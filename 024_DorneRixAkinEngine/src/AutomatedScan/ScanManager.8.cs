@@ -69,6 +69,34 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                     ReadInNewEmailsFromFile();
                 }
 
+                // The add-in's content file: the ready file a scan asked for, else the cache file, to whose end the add-in
+                // appends the records of mails received or sent since (read after the new mails above, which those
+                // records' items replace with their text). It is read before the Outlook sub-scans: the reader skips the
+                // entry ids already in emailsAlreadyAddedHashset, and the email sub-scan then skips those it added.
+                if ((scanSettings.ScanEmailContent || scanSettings.ScanTaskContent || scanSettings.ScanNotesContent || scanSettings.ScanCalendarContent) &&
+                    SearchIndexManager.ContentIndex != null)
+                {
+                    string contentFilePath = File.Exists(EmailCacheFileReadyPath) ? EmailCacheFileReadyPath : EmailCacheFilePath;
+                    if (emailsAlreadyAddedHashset == null)
+                    {
+                        emailsAlreadyAddedHashset = DataManager.Instance.GetOutlookEmailsAlreadyAddedAsHashSet();
+                    }
+                    int numDocsAdded = 0;
+                    long totalBytesAdded = 0;
+                    if (GetOutlookEmailFromSerializedFile(new Dictionary<uint, string>(), contentFilePath, ContentScanThreadIndex, scanSettings, scanProgress,
+                                                          ContentScanBatchSize, ContentIndexSettings.LimitToTopNTermsEmail, ref numDocsAdded, ref totalBytesAdded, true) &&
+                        contentFilePath == EmailCacheFileReadyPath)
+                    {
+                        // The ready file has been read; it stays as the cache file that
+                        // GetEmailCacheFileInfo reads.
+                        if (File.Exists(EmailCacheFilePath))
+                        {
+                            File.Delete(EmailCacheFilePath);
+                        }
+                        File.Move(EmailCacheFileReadyPath, EmailCacheFilePath);
+                    }
+                }
+
                 if (scanSettings.ScanFileDirs && scanSettings.FileScanDirectories != null && scanSettings.FileScanDirectories.Count > 0)
                 {
                     ICollection<string> pathsDontExist = ScanFileDirectories(scanSettings.FileScanDirectories.ToList(), cancelToken, scanSettings.CreateNewTopicForRootOfScannedFileDirs);
@@ -119,24 +147,6 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                     scanSettings.ScanOutlookNotes || scanSettings.ScanOutlookCalendar || scanSettings.ScanOutlookEmail || scanSettings.BuildNewEmailFile)
                 {
                     ScanOutlookItems(scanSettings, isAutomatedScan, cancelToken);
-                }
-
-                if ((scanSettings.ScanEmailContent || scanSettings.ScanTaskContent || scanSettings.ScanNotesContent || scanSettings.ScanCalendarContent) &&
-                    File.Exists(EmailCacheFileReadyPath) && SearchIndexManager.ContentIndex != null)
-                {
-                    int numDocsAdded = 0;
-                    long totalBytesAdded = 0;
-                    if (GetOutlookEmailFromSerializedFile(new Dictionary<uint, string>(), EmailCacheFileReadyPath, ContentScanThreadIndex, scanSettings, scanProgress,
-                                                          ContentScanBatchSize, ContentIndexSettings.LimitToTopNTermsEmail, ref numDocsAdded, ref totalBytesAdded, true))
-                    {
-                        // The ready file has been read; it stays as the cache file that
-                        // GetEmailCacheFileInfo reads.
-                        if (File.Exists(EmailCacheFilePath))
-                        {
-                            File.Delete(EmailCacheFilePath);
-                        }
-                        File.Move(EmailCacheFileReadyPath, EmailCacheFilePath);
-                    }
                 }
 
                 cancelToken.ThrowIfCancellationRequested();
@@ -254,25 +264,28 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                 WriteLastScanDate(isAutomatedScan, "LastFullOutlookCalendarScanDate", cancelToken);
             }
 
-            if (scanSettings.ScanOutlookEmail)
+            bool contentFileRequested = false;
+            if (scanSettings.BuildNewEmailFile)
+            {
+                // The add-in writes the content file in the background; the scan that its ready notice
+                // starts reads it (EmailCacheFileReadyPath), adding its mails with their text before
+                // its email sub-scan, so this scan leaves the email sub-scan to that one.
+                WCFOpResponse response = OutlookClientProxy.InitiateOutlookItemsContentFileOutput(scanSettings.MaxNumEmailsToScan, ContentIndexSettings.LimitToTopNTermsEmail,
+                                                                                                  scanSettings.ScanContentAllAccounts, 0, cancelToken);
+                if (response.Successful)
+                {
+                    DataManager.Instance.WriteDatabaseSettingValueToKey("RebuildEmailCacheFileRequired", "FALSE");
+                    contentFileRequested = true;
+                }
+            }
+
+            if (scanSettings.ScanOutlookEmail && !contentFileRequested)
             {
                 emailsAlreadyAddedHashset = DataManager.Instance.GetOutlookEmailsAlreadyAddedAsHashSet();
                 RunOutlookSubScan(() => OutlookClientProxy.InitiateEmailScanIndexing(DataManager.Instance.EntryIdOfLastOutlookEmailFolderRead,
                                                                                      DataManager.Instance.EntryIdOfLastOutlookEmailRead,
                                                                                      DataManager.Instance.IndexOfLastOutlookEmailRead, 0, cancelToken), cancelToken);
                 WriteLastScanDate(isAutomatedScan, "LastFullOutlookEmailScanDate", cancelToken);
-            }
-
-            if (scanSettings.BuildNewEmailFile)
-            {
-                // The add-in writes the content file in the background; a later scan reads it once
-                // it is ready (EmailCacheFileReadyPath).
-                WCFOpResponse response = OutlookClientProxy.InitiateOutlookItemsContentFileOutput(scanSettings.MaxNumEmailsToScan, ContentIndexSettings.LimitToTopNTermsEmail,
-                                                                                                  scanSettings.ScanContentAllAccounts, 0, cancelToken);
-                if (response.Successful)
-                {
-                    DataManager.Instance.WriteDatabaseSettingValueToKey("RebuildEmailCacheFileRequired", "FALSE");
-                }
             }
         }
 

@@ -862,6 +862,9 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                 newEmailGetIncrement = 0;
                 ScanSettings scanSettings = new ScanSettings();
                 scanSettings.ReadInNewEmails = true;
+                // With the new mails the job reads the text of the mails received or sent since, which the
+                // add-in appends to its content file.
+                scanSettings.ScanEmailContent = doContentScan && scanEmailContent;
                 AddScanJob(scanSettings, 0, 0, false);
             }
 

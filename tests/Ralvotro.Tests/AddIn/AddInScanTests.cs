@@ -2,8 +2,6 @@
 // as Program.Main starts it) takes Outlook items from the add-in. The engine looks for Outlook by process name, so for
 // the scan the add-in runs in the example host as a process of its own (OutlookHost.exe, with the host's sample items).
 // A new mail raised in the stand-in reaches the index through the NMAIL file that the engine's timer job reads.
-// Issue 30: mail bodies reach the content index through the add-in's content file (OLCONTDMPREADY, then the records it
-// appends to OLCONTDMP.akn for mails received or sent).
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -15,25 +13,23 @@ using DorneRix.Ralvotro;
 using DorneRix.Ralvotro.Engine;
 using DorneRix.Ralvotro.Engine.AutomatedScan;
 using DorneRix.Ralvotro.Engine.Data;
-using DorneRix.Ralvotro.Engine.SearchIndexes;
 using DorneRix.Ralvotro.Forms;
 using DorneRix.Ralvotro.WCFSharedContracts;
 using OutlookStandIn;
 using Xunit;
-using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace Ralvotro.Tests.AddInScan
 {
     public class AddInScanTests
     {
-        private static readonly string BinDir = Path.GetDirectoryName(typeof(AddInScanTests).Assembly.Location);
+        internal static readonly string BinDir = Path.GetDirectoryName(typeof(AddInScanTests).Assembly.Location);
         private static readonly object startLock = new object();
 
         /// <summary>
         /// Once per run, as ProgramTests.StartProgram: AkinApplication, InitializeData and the message loop on an STA
         /// thread, until the main window is shown.
         /// </summary>
-        private static void StartProgram()
+        internal static void StartProgram()
         {
             lock (startLock)
             {
@@ -60,7 +56,7 @@ namespace Ralvotro.Tests.AddInScan
         /// <summary>
         /// Runs a scan job as the scan queue starts one, once the scan the program started with is over.
         /// </summary>
-        private static void RunScan(ScanSettings settings)
+        internal static void RunScan(ScanSettings settings)
         {
             bool started = false;
             ManualResetEvent done = new ManualResetEvent(false);
@@ -78,19 +74,10 @@ namespace Ralvotro.Tests.AddInScan
             return true;
         }
 
-        private static string[] Found(string name)
+        internal static string[] Found(string name)
         {
             return DataAccess.Instance.SearchTopicsAndItemsCombinedResult(name, null, null, false, false, true, false)
                 .Select(r => r.ResultInfoObject.CurrentValue).Where(v => v.StartsWith(name)).ToArray();
-        }
-
-        /// <summary>
-        /// Content Results as the main form shows them: each document found resolved to its item's name.
-        /// </summary>
-        private static string[] FoundByContent(string text)
-        {
-            return (SearchIndexManager.SearchContentIndex(text, null, null, 0, 10, GlobalsAkin.ProximityContentSearch) ?? new DorneRix.Ralvotro.CommonTypes.FuzzyContentSearchScoredDoc[0])
-                .Select(d => DataAccess.Instance.GetObjectByKeyOrId(d.DocId, null, 0, false, true)?.CurrentValue).ToArray();
         }
 
         private static Process Start(string fileName, string arguments)
@@ -104,9 +91,7 @@ namespace Ralvotro.Tests.AddInScan
             StartProgram();
             // The add-in sends to the program only while a process named Ralvotro runs (ClientProxy); here the program
             // runs inside the test runner, so a process of that name stands beside it.
-            string nameDir = Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("HOME"), "bin")).FullName;
-            File.Copy("/bin/sleep", Path.Combine(nameDir, "Ralvotro"), true);
-            Process programName = Start(Path.Combine(nameDir, "Ralvotro"), "600");
+            Process programName = StartNamed("Ralvotro");
             Process outlook = Start("mono", "\"" + Path.Combine(BinDir, "OutlookHost.exe") + "\"");
             try
             {
@@ -122,43 +107,14 @@ namespace Ralvotro.Tests.AddInScan
             }
         }
 
-        [Fact]
-        public void MailBodiesReachTheContentIndexThroughTheAddInsContentFile()
+        /// <summary>
+        /// A process of this name (a copy of sleep, for ten minutes).
+        /// </summary>
+        internal static Process StartNamed(string name)
         {
-            StartProgram();
-            // The engine finds Outlook by a process name and the add-in the program by its own (see above).
-            string nameDir = Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("HOME"), "bin")).FullName;
-            File.Copy("/bin/sleep", Path.Combine(nameDir, "Ralvotro"), true);
-            File.Copy("/bin/sleep", Path.Combine(nameDir, "OUTLOOK"), true);
-            Process programName = Start(Path.Combine(nameDir, "Ralvotro"), "600");
-            Process outlookName = Start(Path.Combine(nameDir, "OUTLOOK"), "600");
-            OutlookHost host = new OutlookHost();
-            host.Application.Session.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderInbox).AddItem(host.NewMail("Erin Wood", "erin@example.com", "Gravel delivery", "The quarry sends the quintessa"));
-            host.Start(Path.Combine(BinDir, "OutlookAddIn.dll"));
-            try
-            {
-                // A first scan asks the add-in for its content file; the scan after the file is ready reads it.
-                RunScan(new ScanSettings { ScanOutlookEmail = true, ScanEmailContent = true, BuildNewEmailFile = true });
-                Assert.True(SpinWait.SpinUntil(() => File.Exists(ScanManager.EmailCacheFileReadyPath) || FoundByContent("quintessa").Any(), TimeSpan.FromSeconds(60)));
-                RunScan(new ScanSettings { ScanOutlookEmail = true, ScanEmailContent = true });
-                Assert.Single(FoundByContent("quintessa"), v => v.StartsWith("Gravel delivery"));
-
-                // A sent mail's record is appended to the content file; the engine's new-mail job reads it.
-                Outlook.MailItem sent = host.NewMail("Ann User", "ann@example.com", "Hedge trimming", "Please trim the marrowfield hedge.");
-                sent.To = "Erin Wood";
-                host.Application.SendMail(sent);
-                RunScan(new ScanSettings { ReadInNewEmails = true, ScanEmailContent = true });
-                Assert.Single(FoundByContent("marrowfield"), v => v.StartsWith("Hedge trimming"));
-                Assert.Single(Found("Hedge trimming"));
-            }
-            finally
-            {
-                host.Quit();
-                ServiceHost addInService = ((OutlookAddIn.ThisAddIn)host.AddIn).WCFServiceHostOutlook;
-                if (addInService != null) addInService.Close();
-                programName.Kill();
-                outlookName.Kill();
-            }
+            string path = Path.Combine(Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("HOME"), "bin")).FullName, name);
+            if (!File.Exists(path)) File.Copy("/bin/sleep", path);
+            return Start(path, "600");
         }
 
         [Fact]

@@ -22,14 +22,14 @@ namespace Ralvotro.Tests.AddInScan
 {
     public class AddInScanTests
     {
-        private static readonly string BinDir = Path.GetDirectoryName(typeof(AddInScanTests).Assembly.Location);
+        internal static readonly string BinDir = Path.GetDirectoryName(typeof(AddInScanTests).Assembly.Location);
         private static readonly object startLock = new object();
 
         /// <summary>
         /// Once per run, as ProgramTests.StartProgram: AkinApplication, InitializeData and the message loop on an STA
         /// thread, until the main window is shown.
         /// </summary>
-        private static void StartProgram()
+        internal static void StartProgram()
         {
             lock (startLock)
             {
@@ -56,7 +56,7 @@ namespace Ralvotro.Tests.AddInScan
         /// <summary>
         /// Runs a scan job as the scan queue starts one, once the scan the program started with is over.
         /// </summary>
-        private static void RunScan(ScanSettings settings)
+        internal static void RunScan(ScanSettings settings)
         {
             bool started = false;
             ManualResetEvent done = new ManualResetEvent(false);
@@ -74,7 +74,7 @@ namespace Ralvotro.Tests.AddInScan
             return true;
         }
 
-        private static string[] Found(string name)
+        internal static string[] Found(string name)
         {
             return DataAccess.Instance.SearchTopicsAndItemsCombinedResult(name, null, null, false, false, true, false)
                 .Select(r => r.ResultInfoObject.CurrentValue).Where(v => v.StartsWith(name)).ToArray();
@@ -91,9 +91,7 @@ namespace Ralvotro.Tests.AddInScan
             StartProgram();
             // The add-in sends to the program only while a process named Ralvotro runs (ClientProxy); here the program
             // runs inside the test runner, so a process of that name stands beside it.
-            string nameDir = Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("HOME"), "bin")).FullName;
-            File.Copy("/bin/sleep", Path.Combine(nameDir, "Ralvotro"), true);
-            Process programName = Start(Path.Combine(nameDir, "Ralvotro"), "600");
+            Process programName = StartNamed("Ralvotro");
             Process outlook = Start("mono", "\"" + Path.Combine(BinDir, "OutlookHost.exe") + "\"");
             try
             {
@@ -107,6 +105,16 @@ namespace Ralvotro.Tests.AddInScan
                 outlook.WaitForExit(20000);
                 programName.Kill();
             }
+        }
+
+        /// <summary>
+        /// A process of this name (a copy of sleep, for ten minutes).
+        /// </summary>
+        internal static Process StartNamed(string name)
+        {
+            string path = Path.Combine(Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("HOME"), "bin")).FullName, name);
+            if (!File.Exists(path)) File.Copy("/bin/sleep", path);
+            return Start(path, "600");
         }
 
         [Fact]

@@ -29,9 +29,19 @@ namespace Ralvotro.Tests.Controls
             return new Item(id, name, string.Empty, string.Empty, InfoObjectTypes.Item) { ModifiedDateTime = DateTime.Today.AddDays(-daysOld), HasDeserializedRelations = true };
         }
 
+        // Mono leaves the menus' text boxes undisposed, and their finalizers throw in GDI+ at the test domain's unload
+        class ShownForm : Form
+        {
+            protected override void Dispose(bool disposing)
+            {
+                GlobalFormOperations.KeepMenuBoxesFromFinalizer();
+                base.Dispose(disposing);
+            }
+        }
+
         static Form Show(Control control)
         {
-            var form = new Form { Width = 600, Height = 400 };
+            var form = new ShownForm { Width = 600, Height = 400 };
             control.Dock = DockStyle.Fill;
             form.Controls.Add(control);
             form.Show();
@@ -448,7 +458,6 @@ namespace Ralvotro.Tests.Controls
                 typeof(ToolStrip).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { Keys.Return });
 
                 Assert.False(menu.Visible);
-                GC.SuppressFinalize(box);   // left undisposed by Mono, its finalizer throws in GDI+ at the test domain's unload
             }
         }
 
@@ -469,7 +478,6 @@ namespace Ralvotro.Tests.Controls
                 typeof(ToolStrip).GetMethod("Dismiss", BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null).Invoke(holder, null);
 
                 Assert.False(menu.Visible);
-                GC.SuppressFinalize(box);   // left undisposed by Mono, its finalizer throws in GDI+ at the test domain's unload
             }
         }
 

@@ -2183,8 +2183,12 @@ namespace DorneRix.Ralvotro.SearchMatch
                 }
                 else
                 {
-                    // Final-character branch: the pending term is flushed using the same rules as
-                    // a delimiter.
+                    // Final-character branch: the last character ends the pending term (unless it is
+                    // a delimiter), which is then flushed using the same rules as a delimiter.
+                    if (!TermDilimiters.Contains(piece))
+                    {
+                        localBuilder.Append(piece);
+                    }
                     if (localBuilder != null && localBuilder.Length > 0 && !String.IsNullOrEmpty(localBuilder.ToString().Trim()))
                     {
                         {

@@ -1366,6 +1366,10 @@ namespace OutlookAddIn
                 for (int i = 0; i < content.Length; i++)
                 {
                     c = content.Substring(i, 1);
+                    if (!delimiters.Contains(c[0]) && (i + 1) >= content.Length)
+                    {
+                        term.Append(c);
+                    }
                     if (delimiters.Contains(c[0]) || (i + 1) >= content.Length)
                     {
                         var termS = term.ToString().Trim();

@@ -48,11 +48,13 @@ namespace Ralvotro.Tests.AddInContent
                 Assert.Single(FoundByContent("quintessa"), v => v.StartsWith("Gravel delivery"));
 
                 // A sent mail's record is appended to the content file; the engine's new-mail job reads it.
-                Outlook.MailItem sent = host.NewMail("Ann User", "ann@example.com", "Hedge trimming", "Please trim the marrowfield hedge.");
+                Outlook.MailItem sent = host.NewMail("Ann User", "ann@example.com", "Hedge trimming", "Please trim the marrowfield hedge by the old oak");
                 sent.To = "Erin Wood";
                 host.Application.SendMail(sent);
                 AddInScanTests.RunScan(new ScanSettings { ReadInNewEmails = true, ScanEmailContent = true });
                 Assert.Single(FoundByContent("marrowfield"), v => v.StartsWith("Hedge trimming"));
+                // A body's last word keeps its last letter in the add-in's record and in the index.
+                Assert.Single(FoundByContent("oak"), v => v.StartsWith("Hedge trimming"));
                 Assert.Single(AddInScanTests.Found("Hedge trimming"));
             }
             finally

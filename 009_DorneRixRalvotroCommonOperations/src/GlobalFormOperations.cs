@@ -1203,7 +1203,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             allControls = c => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(allControls));
             Func<ToolStripItemCollection, IEnumerable<ToolStripItem>> allItems = null;
             allItems = items => items.Cast<ToolStripItem>().SelectMany(i => new[] { i }.Concat(i is ToolStripDropDownItem ? allItems(((ToolStripDropDownItem)i).DropDownItems) : new ToolStripItem[0]));
-            IEnumerable<Control> controls = Application.OpenForms.Cast<Control>().Concat(FlingControlManager.FlingControlSources.OfType<Control>()).SelectMany(allControls);
+            List<Control> controls = Application.OpenForms.Cast<Control>().Concat(FlingControlManager.FlingControlSources.OfType<Control>()).SelectMany(allControls).ToList();
             foreach (ToolStripControlHost host in controls.Select(c => c.ContextMenuStrip).Concat(controls.OfType<ToolStrip>()).Where(m => m != null).SelectMany(m => allItems(m.Items)).OfType<ToolStripControlHost>().ToList())
             {
                 GC.SuppressFinalize(host);

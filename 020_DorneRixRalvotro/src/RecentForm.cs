@@ -51,6 +51,8 @@ namespace DorneRix.Ralvotro
 
         private void RecentForm_Load(object sender, System.EventArgs e)
         {
+            // Mono raises Load each time the window is made, also when the hidden form is shown again: the list is made once
+            if (this.itemsListControl != null) return;
             //create our controls from the factory...
             this.itemsListControl = FactoryFormsAndControls.CreateItemsListControl(@"RecentItems",
                     new Rectangle(new Point(0, 0), new System.Drawing.Size(this.Width, this.Height)),

@@ -180,6 +180,20 @@ namespace Ralvotro.Tests.Desktop
         }
 
         [Fact]
+        public void D1_RecentItemsShownAgainListsTheItemOpenedSinceFirst()
+        {
+            StartProgram();
+            RecentForm recent = OnUI(() => Field<RecentForm>("recentItemsForm"));
+            DataAccess.Instance.AddRecentObject(DataAccess.Instance.GetRootTopicByName("Garden Project", true), true);
+            OnUI(() => Field<Label>("lblRecentItems").GetType().GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Field<Label>("lblRecentItems"), new object[] { EventArgs.Empty }));
+
+            Assert.True(OnUI(() => recent.Visible));
+            Assert.Contains("Garden Project", OnUI(() => recent.Controls.OfType<DorneRix.Ralvotro.CommonOperationsAndControls.ItemsListControl>().Single().lstItems.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).FirstOrDefault()));
+            Cursor.Position = new System.Drawing.Point(0, 0);
+            Assert.True(SpinWait.SpinUntil(() => OnUI(() => !recent.Visible), TimeSpan.FromSeconds(10)));
+        }
+
+        [Fact]
         public void D2_FilterOnPeopleNarrowsTheNameSearch()
         {
             StartProgram();

@@ -448,7 +448,7 @@ namespace DorneRix.Ralvotro.Forms
 
                 }
 
-                int searchIndex = 0;
+                int searchIndex = this.selectedLabel == this.lblNameResults ? 0 : -1;
 
                 if (this.selectedLabel == this.lblNameResults)
                 {

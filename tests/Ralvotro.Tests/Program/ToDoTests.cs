@@ -1,6 +1,6 @@
 // Issue 8: the main window's to-do lists (the "To-Do Items" results tab), filled through the menu of each
 // list as the user adds a to-do, in the program that ProgramTests starts; named DT_ so they run before Z_. Issue 16: the box
-// typed into with the pointer and Return as Mono delivers them.
+// typed into with the pointer and Return as Mono delivers them. Issue 34: a search started with that tab shown.
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -69,6 +69,16 @@ namespace Ralvotro.Tests.Desktop
             });
 
             Assert.Contains(ToDoListItems("todayToDoItemsControl"), t => t.Contains("Water Plants"));
+        }
+
+        [Fact]
+        public void DT_4_NameSearchStartedWithTheToDoTabShownListsTheItem()
+        {
+            StartProgram();
+            OnUI(() => { typeof(Label).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Field<Label>("lblToDoItems"), new object[] { System.EventArgs.Empty }); return true; });
+            TypeAndSearch("Buy Seeds");
+
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => NameResultItems().Any(t => t.Contains("Buy Seeds")) && SearchPartsDone(), System.TimeSpan.FromSeconds(30)), NameResultsLabel());
         }
     }
 }

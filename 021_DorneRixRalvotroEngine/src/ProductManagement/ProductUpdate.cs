@@ -455,6 +455,9 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
                 // Runs on every path, so the flag set in CheckForUpdates is always released once
                 // the background check ends.
                 updateProcessing = false;
+                // The host's dialogs leave their window context on this pool thread; under Mono a
+                // later web request on it posts its reply to a blocked window thread and times out.
+                SynchronizationContext.SetSynchronizationContext(null);
             }
         }
 

@@ -3,6 +3,7 @@
 // the update check and the activation against the licence-server stand-in (stubs/LicenceServer).
 // HOME is a temporary folder (test.sh), so the data files land under it.
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -128,7 +129,8 @@ namespace Ralvotro.Tests.Engine
         {
             UpdateStatusResultTypes? reported = null;
             ManualResetEvent done = new ManualResetEvent(false);
-            ProductUpdate.NotifyHostProductUpdateStatusCallback = (block, result, version) => { reported = result; done.Set(); };
+            // As the program's host does, a window is made on the check's pool thread.
+            ProductUpdate.NotifyHostProductUpdateStatusCallback = (block, result, version) => { new Form().Dispose(); reported = result; done.Set(); };
             // The previous check frees updateProcessing only after it has notified the host.
             Assert.True(SpinWait.SpinUntil(() => !ProductUpdate.updateProcessing, TimeSpan.FromSeconds(10)));
             ProductUpdate.CheckForUpdates(false, true);
@@ -148,6 +150,26 @@ namespace Ralvotro.Tests.Engine
                 Assert.Equal(1, server.ActivationRequestsRefused);
                 Assert.Equal(ActivationStatus.NotActivated, ProductActivation.CheckActivationStatus());
                 Assert.False(EngineManager.Instance.Activated);
+            }
+        }
+
+        [Fact]
+        public void ActivationAfterSeveralUpdateChecksIsRefusedAtOnce()
+        {
+            StartEngine();
+            using (LicenceServer.LicenceServer server = LicenceServer.LicenceServer.Start(8765))
+            {
+                for (int i = 0; i < 5; i++)
+                {
+                    Assert.Equal(UpdateStatusResultTypes.NoUpdateAvailable, CheckForUpdates());
+                }
+                ProductActivation.PromptUserForActivationKeyCallback = upgrade => new ActivateKeyPromptResult { DiagResult = DialogResult.OK, ActivationKey = "MADE-UP-KEY" };
+                Stopwatch watch = Stopwatch.StartNew();
+
+                Assert.False(ProductActivation.Instance.StartActivationKeyRegistration(false));
+                Assert.InRange(watch.Elapsed.TotalSeconds, 0, 10);
+                Assert.Equal(5, server.PingsAnswered);
+                Assert.Equal(1, server.ActivationRequestsRefused);
             }
         }
 

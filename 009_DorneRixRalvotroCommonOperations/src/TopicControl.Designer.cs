@@ -1780,13 +1780,13 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         {
             if ((e.Node.Nodes == null) || (e.Node.Nodes.Count == 0))
             {
-                e.Node.Collapse();
-
                 if (e.Node.Tag != null)
                 {
                     TreeNode nodePlaceholder = new TreeNode("placeholder");
                     e.Node.Nodes.Add(nodePlaceholder);
                 }
+
+                e.Node.Collapse();
             }
 
             if (e.Node.Tag != null)

@@ -6,7 +6,8 @@
  * press off the topics, the topics menu's New Topic box; a pointer move after a drop has refilled the items list and a key
  * read as Alt+key after the topics menu closed from its New Topic box, the item menu's Open File Location with nothing to
  * open the folder, and its Change Name box's refused name and Copy Item Info with no row selected (issue 24); a row flung out of the items list (issue 23);
- * a press after the items list was refilled, and a click outside the item menu after its Change Name box refused a name (issue 31).
+ * a press after the items list was refilled, and a click outside the item menu after its Change Name box refused a name (issue 31);
+ * a root topic without sub-topics double-clicked in the topics tree (issue 35).
  */
 using System;
 using System.Collections.Generic;
@@ -506,6 +507,29 @@ namespace Ralvotro.Tests.Controls
                 focus.PreProcessControlMessage(ref key);
 
                 Assert.False(box.Focused);
+            }
+        }
+
+        [Fact]
+        public void RootTopicWithoutSubTopicsDoubleClickedShowsNoPlaceholder()
+        {
+            var data = new FakeDataAccess();
+            var topic = new InfoObjectRalvotro(2, "Projects", "", "", "Projects", InfoObjectTypes.Topic) { ContextRelationId = 5, ContextPath = "Projects", IsRootTopic = true };
+            data.Answers["GetObjectByKeyOrId"] = args => topic;
+            data.Answers["GetChildTopics"] = args => new List<InfoObjectRalvotro>();
+            data.Answers["GetAllMembersOfTopic"] = args => new List<InfoObjectRalvotro>();
+            var pane = NewPane(data);
+            using (Show(pane))
+            {
+                pane.TopicControl.AddInfoObjectToRootView(topic);
+                var tree = pane.TopicControl.GetTreeViewTopics();
+                var node = tree.Nodes[0];
+                // The second press of a double-click as Mono's X11 driver sends it, then the release
+                var at = (IntPtr)(((node.Bounds.Y + 2) << 16) | (node.Bounds.X + 2));
+                foreach (int msg in new[] { 0x203, 0x202 })
+                    typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { Message.Create(tree.Handle, msg, (IntPtr)1, at) });
+
+                Assert.Empty(node.IsExpanded ? node.Nodes.Cast<TreeNode>().Select(n => n.Text) : new string[0]);
             }
         }
     }

@@ -47,6 +47,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
             if ((scanStatus.StatusType == ScanStatusTypes.ScanStopped) && (!GlobalsAkin.SystemSleeping))
             {
                 scanStatus.StatusType = ScanStatusTypes.ScanStarting;
+                // Rebuild Indexes drops the items in memory: the content file's records are skipped for the mails in memory now.
+                emailsAlreadyAddedHashset = DataManager.Instance.GetOutlookEmailsAlreadyAddedAsHashSet();
 
 				// Settings are read from the database below, so a save or delete in progress is
 				// allowed to finish first and the values come from a settled store.

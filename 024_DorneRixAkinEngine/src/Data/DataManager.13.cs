@@ -35,8 +35,8 @@ namespace DorneRix.Ralvotro.Engine.Data
                         WaitForDatabaseSaveToComplete();
 
                     // Search index entries are removed before the relations, while the item data
-                    // is still readable through infoObject.
-                    SearchIndexManager.DeleteObjectFromSearchIndex(infoObject.CurrentValue, infoObject.InfoObjectId, infoObject.IsTopic, infoObject.IsItem);
+                    // is still readable through infoObject (a mail or event under its name as indexed).
+                    SearchIndexManager.DeleteObjectFromSearchIndex(infoObject.IsEmail || infoObject.IsEvent ? StringNormalization.StripEmailItemRelatedTokensFromString(infoObject.CurrentValue) : infoObject.CurrentValue, infoObject.InfoObjectId, infoObject.IsTopic, infoObject.IsItem);
                     SearchIndexManager.DeleteObjectFromKeyWordSearchIndex(infoObject.InfoObjectId, infoObject.KeyWords, infoObject.IsTopic, infoObject.IsItem);
                 }
 

@@ -7,9 +7,11 @@ using System.IO;
 using System.Linq;
 using System.ServiceModel;
 using System.Threading;
+using System.Windows.Forms;
 using DorneRix.Ralvotro.Engine.AutomatedScan;
 using DorneRix.Ralvotro.Engine.Data;
 using DorneRix.Ralvotro.Engine.SearchIndexes;
+using DorneRix.Ralvotro.Forms;
 using DorneRix.Ralvotro.WCFSharedContracts;
 using OutlookStandIn;
 using Ralvotro.Tests.AddInScan;
@@ -51,11 +53,26 @@ namespace Ralvotro.Tests.AddInContent
                 Outlook.MailItem sent = host.NewMail("Ann User", "ann@example.com", "Hedge trimming", "Please trim the marrowfield hedge by the old oak");
                 sent.To = "Erin Wood";
                 host.Application.SendMail(sent);
+                // Issue 36: so is a received mail's, whose item replaces the one the job adds first from NMAIL.akn.
+                long contentFileLength = new FileInfo(ScanManager.EmailCacheFilePath).Length;
+                host.Application.ReceiveMail(host.NewMail("Dave Brown", "dave@example.com", "Invoice 42", "Please pay invoice forty two"));
+                Assert.True(SpinWait.SpinUntil(() => File.Exists(GlobalsAkin.AkinDataDirectoryPath + @"\NMAIL.akn") && new FileInfo(ScanManager.EmailCacheFilePath).Length > contentFileLength, TimeSpan.FromSeconds(30)));
+                Thread.Sleep(1000);
                 AddInScanTests.RunScan(new ScanSettings { ReadInNewEmails = true, ScanEmailContent = true });
                 Assert.Single(FoundByContent("marrowfield"), v => v.StartsWith("Hedge trimming"));
                 // A body's last word keeps its last letter in the add-in's record and in the index.
                 Assert.Single(FoundByContent("oak"), v => v.StartsWith("Hedge trimming"));
                 Assert.Single(AddInScanTests.Found("Hedge trimming"));
+                // The add-in's own search (over the wire, the first instance of each name) finds each mail once.
+                Assert.All(new[] { "Hedge trimming", "Invoice 42" }, name => Assert.Single(OutlookAddIn.DataAccess.Instance.SearchTopicsAndItemsCombinedResult(name, null, null, false, true, true, true)));
+
+                // Issue 36: Rebuild Indexes (Scan Settings) drops the items; its scan reads the content file's records again.
+                frmMain.MainForm.BeginInvoke(new MethodInvoker(() => frmMain.MainForm.OpenScanSettings(false, false, false)));
+                ScanItemsForm scan = null;
+                Assert.True(SpinWait.SpinUntil(() => (scan = Application.OpenForms.OfType<ScanItemsForm>().FirstOrDefault()) != null && scan.Visible, TimeSpan.FromSeconds(30)));
+                scan.Invoke(new MethodInvoker(() => { scan.btnRebuild.PerformClick(); scan.Close(); }));
+                Func<string, string, bool> foundByContent = (word, name) => FoundByContent(word).Any(v => v != null && v.StartsWith(name));
+                Assert.True(SpinWait.SpinUntil(() => foundByContent("quintessa", "Gravel delivery") && foundByContent("marrowfield", "Hedge trimming") && AddInScanTests.Found("Prepare budget slides").Any(), TimeSpan.FromSeconds(60)));
             }
             finally
             {

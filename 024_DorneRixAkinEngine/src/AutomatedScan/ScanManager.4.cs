@@ -527,10 +527,10 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                                             // splits adding an item from recording it below.
                                             AddInfoObjectResult resultAddInfoObject = DataManager.Instance.AddInfoObject(newItem);
 
-                                            // A non-empty id means the store replaced an earlier
-                                            // deleted instance of this email; that id's record is
-                                            // dropped when the cache file is rewritten.
-                                            if (string.IsNullOrEmpty(resultAddInfoObject.PrevEmailInstanceDeletedEntryId) == false)
+                                            // A non-empty id other than this record's means the store
+                                            // replaced an earlier deleted instance of this email; that
+                                            // id's record is dropped when the cache file is rewritten.
+                                            if (string.IsNullOrEmpty(resultAddInfoObject.PrevEmailInstanceDeletedEntryId) == false && resultAddInfoObject.PrevEmailInstanceDeletedEntryId != outlookCacheFileRecord.EntryId)
                                             {
                                                 if (deletedItemEntryIdsHashSet.Contains(resultAddInfoObject.PrevEmailInstanceDeletedEntryId) == false)
                                                 {

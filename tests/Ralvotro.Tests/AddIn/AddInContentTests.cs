@@ -55,7 +55,7 @@ namespace Ralvotro.Tests.AddInContent
                 host.Application.SendMail(sent);
                 // Issue 36: so is a received mail's, whose item replaces the one the job adds first from NMAIL.akn.
                 long contentFileLength = new FileInfo(ScanManager.EmailCacheFilePath).Length;
-                host.Application.ReceiveMail(host.NewMail("Dave Brown", "dave@example.com", "Invoice 42", "Please pay invoice forty two"));
+                host.Application.ReceiveMail(host.NewMail("Dave Brown", "dave@example.com", "Invoice 42", "Please pay the tamarind invoice"));
                 Assert.True(SpinWait.SpinUntil(() => File.Exists(GlobalsAkin.AkinDataDirectoryPath + @"\NMAIL.akn") && new FileInfo(ScanManager.EmailCacheFilePath).Length > contentFileLength, TimeSpan.FromSeconds(30)));
                 Thread.Sleep(1000);
                 AddInScanTests.RunScan(new ScanSettings { ReadInNewEmails = true, ScanEmailContent = true });
@@ -72,7 +72,7 @@ namespace Ralvotro.Tests.AddInContent
                 Assert.True(SpinWait.SpinUntil(() => (scan = Application.OpenForms.OfType<ScanItemsForm>().FirstOrDefault()) != null && scan.Visible, TimeSpan.FromSeconds(30)));
                 scan.Invoke(new MethodInvoker(() => { scan.btnRebuild.PerformClick(); scan.Close(); }));
                 Func<string, string, bool> foundByContent = (word, name) => FoundByContent(word).Any(v => v != null && v.StartsWith(name));
-                Assert.True(SpinWait.SpinUntil(() => foundByContent("quintessa", "Gravel delivery") && foundByContent("marrowfield", "Hedge trimming") && AddInScanTests.Found("Prepare budget slides").Any(), TimeSpan.FromSeconds(60)));
+                Assert.True(SpinWait.SpinUntil(() => foundByContent("quintessa", "Gravel delivery") && foundByContent("marrowfield", "Hedge trimming") && foundByContent("tamarind", "Invoice 42") && AddInScanTests.Found("Prepare budget slides").Any(), TimeSpan.FromSeconds(60)));
             }
             finally
             {

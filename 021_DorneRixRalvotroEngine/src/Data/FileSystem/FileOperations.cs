@@ -1000,9 +1000,14 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
 
                 if (isFile == false)
                 {
-                    // Only the folder's own topic is created; files inside the folder are not
-                    // walked here.
+                    // The folder's topic is created, then what the folder already holds: a watcher
+                    // that watches a new folder only once it reports it (Mono's on Linux) raises no
+                    // event for a file written into it before that.
                     CreateTopicForDirectory(filePath, parentInfoObjectForFile);
+                    foreach (string path in Directory.GetFileSystemEntries(filePath))
+                    {
+                        ProcessQueuedCreateFilePath(path.Replace('/', '\\'));
+                    }
                 }
                 else
                 {

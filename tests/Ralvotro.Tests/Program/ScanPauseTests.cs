@@ -35,7 +35,7 @@ namespace Ralvotro.Tests.Desktop
             Task pressed = Task.Run(() => Raise(mainForm.txtFindTopics, "OnKeyDown", new KeyEventArgs(Keys.Return)));
 
             Assert.True(pressed.Wait(TimeSpan.FromSeconds(30)), "Return held the window");
-            Assert.True(SpinWait.SpinUntil(() => NameResultItems().Any(t => t.Contains("Buy Seeds")), TimeSpan.FromSeconds(30)), NameResultsLabel());
+            Assert.True(SpinWait.SpinUntil(() => NameResultItems().Any(t => t.Contains("Buy Seeds")) && SearchPartsDone(), TimeSpan.FromSeconds(30)), NameResultsLabel());
         }
     }
 }

@@ -70,9 +70,13 @@ namespace Ralvotro.Tests.AddInContent
                 frmMain.MainForm.BeginInvoke(new MethodInvoker(() => frmMain.MainForm.OpenScanSettings(false, false, false)));
                 ScanItemsForm scan = null;
                 Assert.True(SpinWait.SpinUntil(() => (scan = Application.OpenForms.OfType<ScanItemsForm>().FirstOrDefault()) != null && scan.Visible, TimeSpan.FromSeconds(30)));
+                // A content search made while the rebuild's scan refills the index is not asked: the results are read once it has ended.
+                ManualResetEvent rebuilt = new ManualResetEvent(false);
+                ScanManager.Instance.ScanCompletedCallBack += result => rebuilt.Set();
                 scan.Invoke(new MethodInvoker(() => { scan.btnRebuild.PerformClick(); scan.Close(); }));
                 Func<string, string, bool> foundByContent = (word, name) => FoundByContent(word).Any(v => v != null && v.StartsWith(name));
-                Assert.True(SpinWait.SpinUntil(() => foundByContent("quintessa", "Gravel delivery") && foundByContent("marrowfield", "Hedge trimming") && foundByContent("tamarind", "Invoice 42") && AddInScanTests.Found("Prepare budget slides").Any(), TimeSpan.FromSeconds(60)));
+                Assert.True(rebuilt.WaitOne(TimeSpan.FromSeconds(60)));
+                Assert.True(foundByContent("quintessa", "Gravel delivery") && foundByContent("marrowfield", "Hedge trimming") && foundByContent("tamarind", "Invoice 42") && AddInScanTests.Found("Prepare budget slides").Any());
             }
             finally
             {

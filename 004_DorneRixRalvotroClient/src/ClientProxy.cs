@@ -198,6 +198,13 @@ namespace DorneRix.Ralvotro.Client
                 this.isRegistering = false;
                 return null;
             }
+            // A factory that another registration thread closed after the state check above
+            // (ObjectDisposedException is one): this attempt is dropped as for a closed factory.
+            catch (InvalidOperationException)
+            {
+                this.isRegistering = false;
+                return null;
+            }
         }
 
         void pipeFactory_Faulted(object sender, EventArgs e)

@@ -185,7 +185,7 @@ namespace Ralvotro.Tests.Desktop
             StartProgram();
             RecentForm recent = OnUI(() => Field<RecentForm>("recentItemsForm"));
             DataAccess.Instance.AddRecentObject(DataAccess.Instance.GetRootTopicByName("Garden Project", true), true);
-            OnUI(() => Field<Label>("lblRecentItems").GetType().GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Field<Label>("lblRecentItems"), new object[] { EventArgs.Empty }));
+            Raise(Field<Label>("lblRecentItems"), "OnClick", EventArgs.Empty);
 
             Assert.True(OnUI(() => recent.Visible));
             Assert.Contains("Garden Project", OnUI(() => recent.Controls.OfType<DorneRix.Ralvotro.CommonOperationsAndControls.ItemsListControl>().Single().lstItems.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).FirstOrDefault()));

@@ -75,7 +75,7 @@ namespace Ralvotro.Tests.Desktop
         public void DT_4_NameSearchStartedWithTheToDoTabShownListsTheItem()
         {
             StartProgram();
-            OnUI(() => { typeof(Label).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Field<Label>("lblToDoItems"), new object[] { System.EventArgs.Empty }); return true; });
+            Raise(Field<Label>("lblToDoItems"), "OnClick", System.EventArgs.Empty);
             TypeAndSearch("Buy Seeds");
 
             Assert.True(System.Threading.SpinWait.SpinUntil(() => NameResultItems().Any(t => t.Contains("Buy Seeds")) && SearchPartsDone(), System.TimeSpan.FromSeconds(30)), NameResultsLabel());

@@ -149,11 +149,16 @@ namespace DorneRix.Ralvotro.Forms
             TopMost = false;
             // Mono: showing the minimized window raises SizeChanged while it still reads Minimized,
             // and frmMain_SizeChanged hides it again; it is shown once the restore comes through.
+            // Under a window manager the TopMost toggle does not raise the window either; Activate does.
             if (!Visible && GlobalFormOperations.RunningOnMono)
             {
                 EventHandler showAgain = null;
-                showAgain = (s, e) => { if (WindowState != FormWindowState.Minimized) { SizeChanged -= showAgain; Visible = true; } };
+                showAgain = (s, e) => { if (WindowState != FormWindowState.Minimized) { SizeChanged -= showAgain; Visible = true; Activate(); } };
                 SizeChanged += showAgain;
+            }
+            else if (GlobalFormOperations.RunningOnMono)
+            {
+                Activate();
             }
         }
         

@@ -280,7 +280,8 @@ namespace DorneRix.Ralvotro.Engine.Data
             if (sourceObject.Relations == null || sourceObject.Relations.Count == 0)
             {
                 // Validation and fromRelation below read Relations[0], so missing relations are
-                // reloaded first.
+                // reloaded first, from the saved form when they are not yet populated.
+                PopulateRelationsForDataReferenceOrObject(null, sourceObject.InfoObjectId, null, false, sourceObject.ContextRelationId, false, isUserRequestingData);
                 InfoObjectRalvotro tmp = GetObjectByKeyOrId(sourceObject.InfoObjectId, null, sourceObject.ContextRelationId, false, isUserRequestingData);
                 sourceObject.Relations = tmp.Relations;
             }

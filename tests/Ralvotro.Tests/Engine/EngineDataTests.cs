@@ -11,6 +11,7 @@ using System.Windows.Forms;
 using DorneRix.Ralvotro.Engine;
 using DorneRix.Ralvotro.Engine.Data;
 using DorneRix.Ralvotro.Engine.ProductManagement;
+using DorneRix.Ralvotro.Engine.SearchIndexes;
 using DorneRix.Ralvotro.WCFSharedContracts;
 using Xunit;
 
@@ -111,6 +112,24 @@ namespace Ralvotro.Tests.Engine
             InfoObjectRalvotro reloaded = data.GetRootTopicByName("Travel Notes", true);
             Assert.NotNull(reloaded);
             Assert.Equal(new[] { "Book Ferry" }, MemberNames(data, reloaded));
+        }
+
+        [Fact]
+        public void ItemFoundBySearchAfterReloadIsAssociatedWithATopic()
+        {
+            // Issue 40: a search result row dropped on a topic after a restart, as the topic tree's drop calls it
+            DataAccess data = StartEngine();
+            AddItem(data, AddTopic(data, "Porch Repairs"), "Sand Railing");
+            AddTopic(data, "Shed Repairs");
+
+            DataManager.Instance.SaveDatabase();
+            DataManager.Instance.SwitchActiveDatabase(GlobalsAkin.DefaultUserDatabaseName);
+            SearchIndexManager.InitializeSearchIndexes(true, false); // as a start reads the saved indexes
+
+            InfoObjectRalvotro found = data.SearchTopicsAndItemsCombinedResult("Sand Railing", null, null, false, false, true, false).First().ResultInfoObject;
+            InfoObjectRalvotro shed = data.GetRootTopicByName("Shed Repairs", true);
+            Assert.True(data.AssociateObject(found, shed, false, true, false, true).Validated);
+            Assert.Equal(new[] { "Sand Railing" }, MemberNames(data, shed));
         }
 
         [Fact]

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using DorneRix.Ralvotro.CommonTypes;
 using DorneRix.Ralvotro.CommonTypes.SortingAndCompare;
 using DorneRix.Ralvotro.SearchMatch;
@@ -85,6 +86,36 @@ namespace Ralvotro.Tests.SearchMatch
             Assert.Equal(IndexStatusTypes.IndexingCompleted, index.IndexStatusType);
             ICollection<FuzzyContentSearchScoredDoc> results = index.SearchFullTextIndex("quartely revenue forcast", -1, 3, true, true, 4100, 1000, 10, true);
             Assert.Equal(2u, results.First().DocId);
+        }
+
+        [Fact]
+        public void ContentSearchWhileFilesAreAddedEnds()
+        {
+            IndexerFullTextFuzzy index = ContentIndex();
+            index.StartBatchAddOnThread(0, 100);
+            index.AddBatchItems(Enumerable.Range(1, 3000).Select(i => Doc((uint)i, "Budget forecast for the harbour office, note " + i)).ToList(), 0);
+            index.EndBatchAddOnThread(0, -1);
+            index.FinalizeIndex(false);
+
+            // New files come in as the file watcher adds them (ContentItemFeeder.AddContentForSingleFile),
+            // while content searches are made as SearchIndexManager.SearchContentIndex makes them.
+            Task adding = Task.Run(() =>
+            {
+                for (uint id = 3001; id <= 4000; id++)
+                {
+                    index.AddItemToIndex(Doc(id, "Budget forecast for the new harbour file"), -1);
+                }
+            });
+            Task searching = Task.Run(() =>
+            {
+                for (int searches = 0; !adding.IsCompleted || searches < 5; searches++)
+                {
+                    Assert.NotEmpty(index.SearchFullTextIndex("budget forecast", -1, 3, true, true, 4100, 1000, 10, true));
+                }
+            });
+
+            Assert.True(searching.Wait(TimeSpan.FromSeconds(90)), "a content search made while files were added did not end");
+            Assert.True(adding.Wait(TimeSpan.FromSeconds(90)));
         }
 
         [Fact]

@@ -105,7 +105,7 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.ClusterGeneration
 
                 this.signalProcessorsEvent.Set();
 
-                // This has no timeout. If any worker never reports back, the call waits forever.
+                // This has no timeout: every worker reports back, also one whose set throws.
                 this.allProcessesCompletedEvent.WaitOne();
 
                 // COMBINE RESULTS AND RETURN

@@ -72,32 +72,37 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.ClusterGeneration
                 // ProcId must be set before the event is signalled, since the result slot is
                 // chosen by it.
                 manResetEvent.WaitOne();
-                // endIndex is inclusive.
-                for (var i = startIndex; i <= endIndex; i++)
+                try
                 {
-                    IntersectSet(
-                        parallelIntersectSets[i], 
-                        fullIntersectRequired, 
-                        proximityDistanceThreshold, 
-                        indexToSearch, 
-                        detectProximity,
-                        minTermComboSize,
-                        setProximityOneForSingleTokenSearch);
+                    // endIndex is inclusive.
+                    for (var i = startIndex; i <= endIndex; i++)
+                    {
+                        IntersectSet(
+                            parallelIntersectSets[i], 
+                            fullIntersectRequired, 
+                            proximityDistanceThreshold, 
+                            indexToSearch, 
+                            detectProximity,
+                            minTermComboSize,
+                            setProximityOneForSingleTokenSearch);
+                    }
                 }
-
-
-                // Each processor writes only its own slot, so the shared list needs no lock as
-                // long as ProcId values are distinct and the list is already sized to hold them.
-                processorResultsByProcIDIndex[ProcId] = new List<FuzzyContentSearchScoredDoc>(scoredDocumentsDict.Count);
-
-                foreach (var doc in scoredDocumentsDict.Values)
+                finally
                 {
-                    processorResultsByProcIDIndex[ProcId].Add(doc);
-                }
+                    // Each processor writes only its own slot, so the shared list needs no lock as
+                    // long as ProcId values are distinct and the list is already sized to hold them.
+                    processorResultsByProcIDIndex[ProcId] = new List<FuzzyContentSearchScoredDoc>(scoredDocumentsDict.Count);
 
-                // Called only after the results are stored, so a listener can read this
-                // processor's slot at once.
-                notifyTaskCompleteCallback();
+                    foreach (var doc in scoredDocumentsDict.Values)
+                    {
+                        processorResultsByProcIDIndex[ProcId].Add(doc);
+                    }
+
+                    // Called only after the results are stored, so a listener can read this
+                    // processor's slot at once; also when a set throws, so RunProcessing, which
+                    // waits for every processor, always ends with the results read so far.
+                    notifyTaskCompleteCallback();
+                }
 
             }, cancelToken);
         }
@@ -137,8 +142,12 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.ClusterGeneration
                     break;
                 }
 
-                foreach (var profile in rootSetTerm.DocOccurrences.ListOfOccurrences)
+                // Read by position, not by an enumerator, since the index may add to this live list
+                // while a search reads it.
+                var rootOccurrences = rootSetTerm.DocOccurrences.ListOfOccurrences;
+                for (var k = 0; k < rootOccurrences.Count; k++)
                 {
+                    var profile = rootOccurrences[k];
                     var foundInPreviousTermSet = false;
 
                     List<MultiProfileOccurrence> multiProfilesToDetectProximity = null;

@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using DorneRix.Ralvotro.CommonTypes;
@@ -34,6 +35,9 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
         /// LastFull...ScanDate setting; notifyScanCompleted hands the final result to
         /// ScanCompletedCallBack.
         /// </summary>
+        // One caller at a time: the scan that the add-in's ready notice starts on a thread of its own can come at the
+        // same moment as a queued or a user's scan, and both would pass the check below.
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public ScanResult StartNewScan(ScanSettings scanSettings, bool isAutomatedScan, bool notifyScanCompleted)
         {
             ScanResult startResult = new ScanResult();
@@ -270,8 +274,16 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                 // The add-in writes the content file in the background; the scan that its ready notice
                 // starts reads it (EmailCacheFileReadyPath), adding its mails with their text before
                 // its email sub-scan, so this scan leaves the email sub-scan to that one.
-                WCFOpResponse response = OutlookClientProxy.InitiateOutlookItemsContentFileOutput(scanSettings.MaxNumEmailsToScan, ContentIndexSettings.LimitToTopNTermsEmail,
-                                                                                                  scanSettings.ScanContentAllAccounts, 0, cancelToken);
+                Func<WCFOpResponse> requestContentFile = () => OutlookClientProxy.InitiateOutlookItemsContentFileOutput(scanSettings.MaxNumEmailsToScan, ContentIndexSettings.LimitToTopNTermsEmail,
+                                                                                                                       scanSettings.ScanContentAllAccounts, 0, cancelToken);
+                WCFOpResponse response = requestContentFile();
+                // The add-in is busy until it has reported the content file an earlier scan asked for; it is asked
+                // again as a sub-scan is, since mails the email sub-scan adds are skipped when a content file is read.
+                for (int attempt = 0; attempt < 10 && response.ServiceResponse == WCFServicesResponses.ServiceBusy && !cancelToken.IsCancellationRequested; attempt++)
+                {
+                    Thread.Sleep(500);
+                    response = requestContentFile();
+                }
                 if (response.Successful)
                 {
                     DataManager.Instance.WriteDatabaseSettingValueToKey("RebuildEmailCacheFileRequired", "FALSE");

@@ -274,16 +274,10 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                 // The add-in writes the content file in the background; the scan that its ready notice
                 // starts reads it (EmailCacheFileReadyPath), adding its mails with their text before
                 // its email sub-scan, so this scan leaves the email sub-scan to that one.
-                Func<WCFOpResponse> requestContentFile = () => OutlookClientProxy.InitiateOutlookItemsContentFileOutput(scanSettings.MaxNumEmailsToScan, ContentIndexSettings.LimitToTopNTermsEmail,
-                                                                                                                       scanSettings.ScanContentAllAccounts, 0, cancelToken);
-                WCFOpResponse response = requestContentFile();
                 // The add-in is busy until it has reported the content file an earlier scan asked for; it is asked
                 // again as a sub-scan is, since mails the email sub-scan adds are skipped when a content file is read.
-                for (int attempt = 0; attempt < 10 && response.ServiceResponse == WCFServicesResponses.ServiceBusy && !cancelToken.IsCancellationRequested; attempt++)
-                {
-                    Thread.Sleep(500);
-                    response = requestContentFile();
-                }
+                WCFOpResponse response = AskAddInWhileBusy(() => OutlookClientProxy.InitiateOutlookItemsContentFileOutput(scanSettings.MaxNumEmailsToScan, ContentIndexSettings.LimitToTopNTermsEmail,
+                                                                                                                          scanSettings.ScanContentAllAccounts, 0, cancelToken), cancelToken);
                 if (response.Successful)
                 {
                     DataManager.Instance.WriteDatabaseSettingValueToKey("RebuildEmailCacheFileRequired", "FALSE");
@@ -301,6 +295,21 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
             }
         }
 
+        /// <summary>
+        /// Sends a request to the add-in, and sends it again while the add-in answers that it is busy (up to ten
+        /// times, half a second apart, until the scan is cancelled).
+        /// </summary>
+        private static WCFOpResponse AskAddInWhileBusy(Func<WCFOpResponse> request, CancellationToken cancelToken)
+        {
+            WCFOpResponse response = request();
+            for (int attempt = 0; attempt < 10 && response.ServiceResponse == WCFServicesResponses.ServiceBusy && !cancelToken.IsCancellationRequested; attempt++)
+            {
+                Thread.Sleep(500);
+                response = request();
+            }
+            return response;
+        }
+
         private void RunOutlookSubScan(Func<WCFOpResponse> initiateSubScan, CancellationToken cancelToken)
         {
             cancelToken.ThrowIfCancellationRequested();
@@ -308,13 +317,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
             lastOutlookDataReceivedTime = DateTime.Now;
             listeningForOutlookData = true;
 
-            WCFOpResponse response = initiateSubScan();
             // The add-in clears its busy flag only after its notice that the previous sub-scan is complete.
-            for (int attempt = 0; attempt < 10 && response.ServiceResponse == WCFServicesResponses.ServiceBusy && !cancelToken.IsCancellationRequested; attempt++)
-            {
-                Thread.Sleep(500);
-                response = initiateSubScan();
-            }
+            WCFOpResponse response = AskAddInWhileBusy(initiateSubScan, cancelToken);
             if (response.Successful)
             {
                 // The add-in's notice that a scan is complete (OutlookIndexingResult, set by the program's

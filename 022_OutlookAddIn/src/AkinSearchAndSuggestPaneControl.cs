@@ -38,7 +38,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         public void Search(string searchText)
         {
             lstResults.Items.Clear();
-            if (String.IsNullOrEmpty(searchText))
+            if (String.IsNullOrWhiteSpace(searchText))
             {
                 return;
             }

@@ -241,14 +241,14 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
         }
 
         /// <summary>
-        /// Queries only for non-empty text. An empty box leaves the previous results in the popup.
+        /// Queries only for text that is not empty or all spaces. Such a box leaves the previous results in the popup.
         /// Results are capped at 500 rows.
         /// </summary>
         private void GetSuggestions(ToolStripTextBox searchTextBox)
         {
             if (suggestHover != null)
             {
-                if (!string.IsNullOrEmpty(searchTextBox.Text))
+                if (!string.IsNullOrWhiteSpace(searchTextBox.Text))
                 {
                     ICollection<InfoObjectSearchCompareResult> suggestionResults = dataAccess.SearchTopicsAndItemsCombinedResult(searchTextBox.Text,
                                                                                                                                  null,

@@ -588,25 +588,28 @@ namespace DorneRix.Ralvotro.Engine.Data
                 WaitUntilFileProcessingComplete();
             }
             // The search runs only after any pause or wait above has finished.
-            List<SearchResultGeneric> ret = SearchIndexManager.SearchForTopicsAndItems(searchText, searchKeywordIndex, excludeFilter, includeFilter, onlyFilterItems, searchTopics, searchItems);
-
-            if (resumeScan == true)
+            try
             {
-                // Resumes the scan this call paused, retrying every three seconds until
-                // ResumeProcessing reports success, so the method never returns while its own
-                // pause is still in place.
-                bool ret2 = false;
-                while (ret2 == false)
+                return SearchIndexManager.SearchForTopicsAndItems(searchText, searchKeywordIndex, excludeFilter, includeFilter, onlyFilterItems, searchTopics, searchItems);
+            }
+            finally
+            {
+                if (resumeScan == true)
                 {
-                    ret2 = ScanManager.Instance.ResumeProcessing();
-                    if (ret2 == false)
+                    // Resumes the scan this call paused, retrying every three seconds until
+                    // ResumeProcessing reports success, so the method never returns while its own
+                    // pause is still in place.
+                    bool ret2 = false;
+                    while (ret2 == false)
                     {
-                        System.Threading.Thread.Sleep(TimeSpan.FromSeconds(3));
+                        ret2 = ScanManager.Instance.ResumeProcessing();
+                        if (ret2 == false)
+                        {
+                            System.Threading.Thread.Sleep(TimeSpan.FromSeconds(3));
+                        }
                     }
                 }
             }
-
-            return ret;
         }
         /// <summary>
         /// Follows the same pause, wait and resume flow as the overload above, but also passes
@@ -629,24 +632,27 @@ namespace DorneRix.Ralvotro.Engine.Data
             {
                 WaitUntilFileProcessingComplete();
             }
-            List<SearchResultGeneric> ret = SearchIndexManager.SearchForTopicsAndItems(searchText, searchKeywordIndex, excludeFilter, includeFilter, onlyFilterItems, searchTopics, searchItems, resultSetRelevanceType);
-
-            // Resumes only a pause made by this call, retrying every three seconds until
-            // ScanManager accepts.
-            if (resumeScan == true)
+            try
             {
-                bool ret2 = false;
-                while (ret2 == false)
+                return SearchIndexManager.SearchForTopicsAndItems(searchText, searchKeywordIndex, excludeFilter, includeFilter, onlyFilterItems, searchTopics, searchItems, resultSetRelevanceType);
+            }
+            finally
+            {
+                // Resumes only a pause made by this call, retrying every three seconds until
+                // ScanManager accepts.
+                if (resumeScan == true)
                 {
-                    ret2 = ScanManager.Instance.ResumeProcessing();
-                    if (ret2 == false)
+                    bool ret2 = false;
+                    while (ret2 == false)
                     {
-                        System.Threading.Thread.Sleep(TimeSpan.FromSeconds(3));
+                        ret2 = ScanManager.Instance.ResumeProcessing();
+                        if (ret2 == false)
+                        {
+                            System.Threading.Thread.Sleep(TimeSpan.FromSeconds(3));
+                        }
                     }
                 }
             }
-
-            return ret;
         }
     }
 }

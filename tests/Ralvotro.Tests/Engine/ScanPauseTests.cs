@@ -1,11 +1,15 @@
 // Issue 28: a file added in a watched folder while the scan is held paused by another caller (the add-in's or a
 // topic window's PauseScanProcessing, the suggestion popup) is taken in and leaves the scan status free for searches.
+// Issue 45: a search that throws (text of only spaces) undoes the pause it made for an idle scan.
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
+using DorneRix.Ralvotro.CommonTypes;
 using DorneRix.Ralvotro.Engine.AutomatedScan;
 using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.WCFSharedContracts;
 using Xunit;
 
 namespace Ralvotro.Tests.Engine
@@ -34,6 +38,15 @@ namespace Ralvotro.Tests.Engine
             {
                 data.ResumeScanProcessing();
             }
+        }
+
+        [Fact]
+        public void ASearchThatThrowsLeavesTheScanNotPaused()
+        {
+            DataAccess data = StartEngine();
+            Assert.True(SpinWait.SpinUntil(() => ScanManager.Instance.ScanStatus.StatusType == ScanStatusTypes.Idle, TimeSpan.FromSeconds(60)));
+            Assert.ThrowsAny<Exception>(() => data.SearchTopicsAndItemsCombinedResult("   ", null, null, false, true, true, true));
+            Assert.Equal(ProcessSyncType.ContinueProcessing, ScanManager.Instance.ScanProcessSynchronizer.ProcessSyncType);
         }
     }
 }

@@ -773,8 +773,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         }
         private void GetSuggestions(string searchText)
         {
-            // The empty-text check avoids querying with nothing to search for.
-            if (suggestHover != null && !String.IsNullOrEmpty(searchText))
+            // The blank-text check (empty or only spaces) avoids querying with nothing to search for.
+            if (suggestHover != null && !String.IsNullOrWhiteSpace(searchText))
             {
                 ICollection<InfoObjectSearchCompareResult> suggestions = dataAccess.SearchTopicsAndItemsCombinedResult(searchText, null, null, false, true, true, false);
                 suggestHover.SuggestionsListControl.ShowSearchResultItems(suggestions, searchText, true, false, 500);

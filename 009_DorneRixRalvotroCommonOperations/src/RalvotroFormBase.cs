@@ -66,6 +66,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
             this.panelFormBody.Dock = DockStyle.Fill;
             this.panelFormBody.Name = "panelFormBody";
+            this.panelFormBody.Size = new Size(1195, 826);   // the body the derived designers anchor their controls to
 
             this.Controls.Add(this.panelFormBody);
             this.Controls.Add(this.panelLeft);

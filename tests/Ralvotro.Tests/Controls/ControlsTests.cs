@@ -7,7 +7,7 @@
  * read as Alt+key after the topics menu closed from its New Topic box, the item menu's Open File Location with nothing to
  * open the folder, and its Change Name box's refused name and Copy Item Info with no row selected (issue 24); a row flung out of the items list (issue 23);
  * a press after the items list was refilled, and a click outside the item menu after its Change Name box refused a name (issue 31);
- * a root topic without sub-topics double-clicked in the topics tree (issue 35).
+ * a root topic without sub-topics double-clicked in the topics tree (issue 35); the Context Viewer's find box (issue 46).
  */
 using System;
 using System.Collections.Generic;
@@ -530,6 +530,27 @@ namespace Ralvotro.Tests.Controls
                     typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { Message.Create(tree.Handle, msg, (IntPtr)1, at) });
 
                 Assert.Empty(node.IsExpanded ? node.Nodes.Cast<TreeNode>().Select(n => n.Text) : new string[0]);
+            }
+        }
+
+        [Fact]
+        public void ContextViewerOpenedFromTheItemMenuShowsItsFindBoxInsideTheWindow()
+        {
+            var data = new FakeDataAccess();
+            var item = NewItem(1, "Report.txt", 0);
+            data.Answers["GetItemById"] = args => item;
+            data.Answers["GetScanStatus"] = args => new ScanStatus();
+            data.Answers["SearchTopicsAndItems"] = args => new List<SearchResultGeneric> { new SearchResultGeneric(), new SearchResultGeneric { ResultItems = new List<ClusterItemGenericEvaluation>() } };
+            var pane = NewPane(data);
+            using (Show(pane))
+            {
+                OpenItemMenuOnItsRow(pane, item);
+                Menus(pane).contextMenuItems.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "viewItemContextToolStripMenuItem").PerformClick();
+                using (var viewer = Application.OpenForms.OfType<FlingTopicForm>().Single())
+                {
+                    var box = (Control)typeof(FlingTopicForm).GetField("txtFindTopics", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(viewer);
+                    Assert.True(viewer.ClientRectangle.Contains(viewer.RectangleToClient(box.RectangleToScreen(box.ClientRectangle))));
+                }
             }
         }
     }

@@ -67,6 +67,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             this.panelFormBody.Dock = DockStyle.Fill;
             this.panelFormBody.Name = "panelFormBody";
             this.panelFormBody.Size = new Size(1195, 826);   // the body the derived designers anchor their controls to
+            this.ClientSize = new Size(1199, 854);           // and the window around it (edges 2, header 26)
 
             this.Controls.Add(this.panelFormBody);
             this.Controls.Add(this.panelLeft);

@@ -2246,7 +2246,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         public static void CreateNewTopicsFromTextBoxText(ToolStripTextBox textBox, ITopicControl topicControl, ContextMenuStrip contextMenuTopics, IDataAccess dataAccess)
         {
             TreeView treeViewTopics = topicControl.GetTreeViewTopics();
-            if (!string.IsNullOrEmpty(textBox.Text))
+            if (!string.IsNullOrWhiteSpace(textBox.Text))
             {
                 textBox.Text = textBox.Text.Trim();
                 CreateNewTopics(textBox.Text, topicControl, contextMenuTopics, treeViewTopics, dataAccess);

@@ -156,7 +156,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
 
                 // Runs for both boxes. Pressing Return with nothing typed still passes an empty
                 // string as the item text.
-                GlobalFormOperations.CreateNewToDoItemAndAddToDb(txtDataEntryField.Text, topic, itemsListControl.ToDoItemsListType, dataAccess);
+                GlobalFormOperations.CreateNewToDoItemAndAddToDb(txtDataEntryField.Text.Trim(), topic, itemsListControl.ToDoItemsListType, dataAccess);
                 // Clearing and refocusing keeps the box ready for the next item without closing
                 // the menu.
                 txtDataEntryField.Text = string.Empty;

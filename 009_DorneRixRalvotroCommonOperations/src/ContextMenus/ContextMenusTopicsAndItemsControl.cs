@@ -624,7 +624,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
             switch (e.KeyCode)
             {
                 case Keys.Return:
-                    if (!string.IsNullOrEmpty(textBox.Text))
+                    if (!string.IsNullOrWhiteSpace(textBox.Text))
                     {
                         TreeNode selectedNode = topicControl.GetTreeViewTopics().SelectedNode;
                         if (selectedNode != null)

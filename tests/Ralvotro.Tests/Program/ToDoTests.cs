@@ -1,6 +1,7 @@
 // Issue 8: the main window's to-do lists (the "To-Do Items" results tab), filled through the menu of each
 // list as the user adds a to-do, in the program that ProgramTests starts; named DT_ so they run before Z_. Issue 16: the box
 // typed into with the pointer and Return as Mono delivers them. Issue 34: a search started with that tab shown.
+// Issue 48: a name of spaces typed into the to-do, New Topic and Change Name boxes.
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -79,6 +80,37 @@ namespace Ralvotro.Tests.Desktop
             TypeAndSearch("Buy Seeds");
 
             Assert.True(System.Threading.SpinWait.SpinUntil(() => NameResultItems().Any(t => t.Contains("Buy Seeds")) && SearchPartsDone(), System.TimeSpan.FromSeconds(30)), NameResultsLabel());
+        }
+
+        [Fact]
+        public void DT_5_ANameOfSpacesInTheToDoNewTopicAndChangeNameBoxesIsRefusedAsAnEmptyOne()
+        {
+            StartProgram();
+            AddToDo("todayToDoItemsControl", "   ");
+            Assert.DoesNotContain(DataAccess.Instance.GetToDoItemRelations(null, false, ToDoDeadlineTypes.Today), r => string.IsNullOrWhiteSpace(r.Source.CurrentValue));
+
+            var topic = NewRootTopic("Bean Rows");
+            ContextMenuStrip menu = NameResultsMenus().contextMenuTopics;
+            TreeView tree = OnUI(() => mainForm.NameSearchResultsControl.TopicControl.GetTreeViewTopics());
+            TreeNode node = OnUI(() =>
+            {
+                tree.SelectedNode = null;
+                mainForm.NameSearchResultsControl.TopicControl.AddInfoObjectToControl(topic, false);
+                OpenTopicsMenuOn(tree, menu, "Bean Rows");
+                ToolStripTextBox newTopic = menu.Items.OfType<ToolStripTextBox>().Single(b => b.Name == "newTopicToolStripMenuItem");
+                typeof(Control).GetMethod("OnMouseEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(newTopic.TextBox, new object[] { System.EventArgs.Empty });
+                newTopic.TextBox.AppendText("   ");
+                newTopic.Select();
+                typeof(ToolStripItem).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(newTopic, new object[] { Keys.Return });
+                menu.Close();
+                TreeNode bean = OpenTopicsMenuOn(tree, menu, "Bean Rows");
+                RenameThroughMenu(menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "changeNameToolStripMenuItem"), "   ");
+                menu.Close();
+                return bean;
+            });
+
+            Assert.Equal("Bean Rows", OnUI(() => node.Text));
+            Assert.Empty(DataAccess.Instance.GetChildTopics(topic.ContextRelationId, false, topic.ContextPath, true));
         }
     }
 }

@@ -1151,7 +1151,8 @@ namespace DorneRix.Ralvotro.Engine.Data
 
         /// <summary>
         /// Copies the relation-level fields from the object onto its relation, then replaces the
-        /// relation's Source with a fresh copy of the object.
+        /// relation's Source with a fresh copy of the object, and the Target of a root topic's
+        /// relation to itself with that same copy, so that a later rename gives both the new ids.
         /// </summary>
         private void UpdateInMemoryRelationUsingObject(RelationMemberOfTopic relation, InfoObjectRalvotro objectToUpdateFrom)
         {
@@ -1187,6 +1188,7 @@ namespace DorneRix.Ralvotro.Engine.Data
             {
                 relation.Source = ObjectCloning.CopyTopic(objectToUpdateFrom);
             }
+            if (relation.Target.InfoObjectId == relation.Source.InfoObjectId && relation.Target.ContextRelationId == relation.Source.ContextRelationId) relation.Target = relation.Source;
         }
         #endregion  
 		#endregion	

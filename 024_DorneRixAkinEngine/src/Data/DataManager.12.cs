@@ -446,7 +446,8 @@ namespace DorneRix.Ralvotro.Engine.Data
                         WaitForDatabaseSaveToComplete();
                     }
 
-                    dataRef.RemoveRelation(relToRemove);
+                    // A parent holds a copy of its child's first relation, so it is found by id.
+                    dataRef.RemoveRelation(dataRef.GetRelationsAsListCopy().Find(r => r.RelationId == relToRemove.RelationId));
 
                     if (dataRef.Relations.Count < cntBefore)
                     {

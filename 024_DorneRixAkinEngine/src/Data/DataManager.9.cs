@@ -33,6 +33,12 @@ namespace DorneRix.Ralvotro.Engine.Data
             bool hasPathNameChanged = false;
             string newObjectPath = String.Empty;
 
+            // A copy read before its parent topic was renamed still holds the parent's old path and
+            // relation id, so a rename starts from the object's stored context relation.
+            DataReference storedDataRef = null;
+            Relation storedContextRelation = updateName && dataRefsByIdDict.TryGetValue(objToUpdate.InfoObjectId, out storedDataRef) ? storedDataRef.GetRelationsAsListCopy().Find(r => r.RelationId == objToUpdate.ContextRelationId) : null;
+            if (storedContextRelation != null) { objToUpdate.ContextPath = storedContextRelation.ContextPath; objToUpdate.ParentContextRelationId = storedContextRelation.ParentContextRelationId; }
+
             uint originalItemId = objToUpdate.InfoObjectId;
             uint originalObjectContextRelationId = objToUpdate.ContextRelationId;
             string originalObjectContextPath = objToUpdate.ContextPath;

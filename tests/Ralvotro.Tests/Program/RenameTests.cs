@@ -1,6 +1,7 @@
 // Issue 16: an item and a topic renamed through their menus' Change Name box in the program that ProgramTests starts,
 // with Return as Mono delivers it (the open menu turning Return into the box's click), and a relation deleted by a cut
-// and paste through the topics menu; named DR_ so they run before Z_.
+// and paste through the topics menu; named DR_ so they run before Z_. Issue 47: topics renamed through that menu after
+// their parent's rename or a change of their keyword tag.
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -40,6 +41,21 @@ namespace Ralvotro.Tests.Desktop
             return node;
         }
 
+        /// <summary>Sub-topics made with the New Topic box of the menu opened on the topic.</summary>
+        private static void NewSubTopicsThroughMenu(TreeView tree, ContextMenuStrip menu, string topic, params string[] names)
+        {
+            foreach (string name in names)
+            {
+                OpenTopicsMenuOn(tree, menu, topic);
+                ToolStripTextBox newTopic = menu.Items.OfType<ToolStripTextBox>().Single(b => b.Name == "newTopicToolStripMenuItem");
+                typeof(Control).GetMethod("OnMouseEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(newTopic.TextBox, new object[] { System.EventArgs.Empty });
+                newTopic.TextBox.AppendText(name);
+                newTopic.Select();
+                typeof(ToolStripItem).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(newTopic, new object[] { Keys.Return });
+                menu.Close();
+            }
+        }
+
         private static System.Collections.Generic.IEnumerable<TreeNode> AllNodes(TreeNodeCollection nodes)
         {
             return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(AllNodes(n.Nodes)));
@@ -52,13 +68,17 @@ namespace Ralvotro.Tests.Desktop
             return DataAccess.Instance.AddInfoObject(topic).InfoObject;
         }
 
+        private static void NewItemUnder(InfoObjectRalvotro topic, string name)
+        {
+            Item item = new Item(0, name, "", "", InfoObjectTypes.ItemKeyPhrase) { ContextPath = topic.ContextPath + @"\" + name, IsFirstRelation = true };
+            item.AddUniqueRelation(new RelationMemberOfTopic(0, RelationTypes.CommonMemberOfTopicRelation, item, topic, item.ContextPath, false, false, topic.ContextRelationId));
+            DataAccess.Instance.AddInfoObject(item);
+        }
+
         /// <summary>An item made under a new root topic, searched for until the name results list it.</summary>
         private static void NewItemSearched(string topicName, string name)
         {
-            InfoObjectRalvotro topic = NewRootTopic(topicName);
-            Item item = new Item(0, name, "", "", InfoObjectTypes.ItemKeyPhrase) { ContextPath = topicName + @"\" + name, IsFirstRelation = true };
-            item.AddUniqueRelation(new RelationMemberOfTopic(0, RelationTypes.CommonMemberOfTopicRelation, item, topic, item.ContextPath, false, false, topic.ContextRelationId));
-            DataAccess.Instance.AddInfoObject(item);
+            NewItemUnder(NewRootTopic(topicName), name);
             TypeAndSearch(name);
             Assert.True(SpinWait.SpinUntil(() => NameResultItems().Any(t => t.Contains(name)) && SearchPartsDone(), System.TimeSpan.FromSeconds(60)));
         }
@@ -139,17 +159,7 @@ namespace Ralvotro.Tests.Desktop
             {
                 tree.SelectedNode = null;
                 mainForm.NameSearchResultsControl.TopicControl.AddInfoObjectToControl(orchard, false);
-                foreach (string name in new[] { "Apples", "Pears" })
-                {
-                    // Sub-topics made with the New Topic box of the menu opened on the topic
-                    OpenTopicsMenuOn(tree, menu, "Orchard Plan");
-                    ToolStripTextBox newTopic = menu.Items.OfType<ToolStripTextBox>().Single(b => b.Name == "newTopicToolStripMenuItem");
-                    typeof(Control).GetMethod("OnMouseEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(newTopic.TextBox, new object[] { System.EventArgs.Empty });
-                    newTopic.TextBox.AppendText(name);
-                    newTopic.Select();
-                    typeof(ToolStripItem).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(newTopic, new object[] { Keys.Return });
-                    menu.Close();
-                }
+                NewSubTopicsThroughMenu(tree, menu, "Orchard Plan", "Apples", "Pears");
                 OpenTopicsMenuOn(tree, menu, "Apples");
                 menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "cutToolStripMenuItem").PerformClick();
                 OpenTopicsMenuOn(tree, menu, "Pears");
@@ -160,6 +170,61 @@ namespace Ralvotro.Tests.Desktop
             System.Func<InfoObjectRalvotro, InfoObjectRalvotro[]> children = t => DataAccess.Instance.GetChildTopics(t.ContextRelationId, false, t.ContextPath, true).ToArray();
             Assert.Equal(new[] { "Pears" }, children(orchard).Select(c => c.CurrentValue));
             Assert.Equal(new[] { "Apples" }, children(children(orchard)[0]).Select(c => c.CurrentValue));
+        }
+
+        [Fact]
+        public void DR_4_SubTopicRenamedTwiceAfterItsTopicsRenameKeepsItsTopicAndItems()
+        {
+            StartProgram();
+            InfoObjectRalvotro orchard = NewRootTopic("Fruit Orchard");
+            ContextMenuStrip menu = NameResultsMenus().contextMenuTopics;
+            ToolStripMenuItem changeName = menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "changeNameToolStripMenuItem");
+            TreeView tree = OnUI(() => mainForm.NameSearchResultsControl.TopicControl.GetTreeViewTopics());
+            string[] shown = OnUI(() =>
+            {
+                tree.SelectedNode = null;
+                mainForm.NameSearchResultsControl.TopicControl.AddInfoObjectToControl(orchard, false);
+                NewSubTopicsThroughMenu(tree, menu, "Fruit Orchard", "Apple Trees", "Cherry Trees");
+                TreeNode orchardNode = AllNodes(tree.Nodes).First(n => n.Text == "Fruit Orchard");
+                NewItemUnder((InfoObjectRalvotro)orchardNode.Nodes[0].Tag, "Prune Branches");
+                foreach (string[] rename in new[] { new[] { "Fruit Orchard", "Fruit Grove" }, new[] { "Apple Trees", "Pear Trees" }, new[] { "Pear Trees", "Plum Trees" } })
+                {
+                    OpenTopicsMenuOn(tree, menu, rename[0]);
+                    RenameThroughMenu(changeName, rename[1]);
+                }
+                return new[] { orchardNode.Text }.Concat(orchardNode.Nodes.Cast<TreeNode>().Select(n => n.Text)).ToArray();
+            });
+
+            Assert.Equal(new[] { "Fruit Grove", "Plum Trees", "Cherry Trees" }, shown);
+            InfoObjectRalvotro grove = DataAccess.Instance.GetRootTopicByName("Fruit Grove", true);
+            InfoObjectRalvotro[] subTopics = DataAccess.Instance.GetChildTopics(grove.ContextRelationId, false, grove.ContextPath, true).OrderBy(c => c.CurrentValue).ToArray();
+            Assert.Equal(new[] { "Cherry Trees", "Plum Trees" }, subTopics.Select(c => c.CurrentValue));
+            InfoObjectRalvotro newTopicInst;
+            Assert.Equal(new[] { "Prune Branches" }, DataAccess.Instance.GetAllMembersOfTopic(subTopics[1], false, true, false, out newTopicInst, true).Select(m => m.CurrentValue));
+        }
+
+        [Fact]
+        public void DR_5_TopicWithAKeywordTagRenamedIsFoundByTheKeywordUnderItsNewName()
+        {
+            StartProgram();
+            InfoObjectRalvotro hut = NewRootTopic("Garden Hut");
+            ContextMenuStrip menu = NameResultsMenus().contextMenuTopics;
+            TreeView tree = OnUI(() => mainForm.NameSearchResultsControl.TopicControl.GetTreeViewTopics());
+            OnUI(() =>
+            {
+                // A press on the tree's empty space first ends the selection of the nodes pressed before
+                typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 2, tree.Height - 2, 0) });
+                mainForm.NameSearchResultsControl.TopicControl.AddInfoObjectToControl(hut, false);
+                OpenTopicsMenuOn(tree, menu, "Garden Hut");
+                RenameThroughMenu(menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "keywordsToolStripMenuItem"), "shingle roof");
+                OpenTopicsMenuOn(tree, menu, "Garden Hut");
+                RenameThroughMenu(menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "changeNameToolStripMenuItem"), "Garden Cabin");
+                return true;
+            });
+
+            TypeAndSearch("Shingle Roof");
+            TreeView keywordTopics = OnUI(() => Field<TopicsItemsSplitPanelControl>("keyWordSearchResultsControl").TopicControl.GetTreeViewTopics());
+            Assert.True(SpinWait.SpinUntil(() => SearchPartsDone() && OnUI(() => keywordTopics.Nodes.Cast<TreeNode>().Any(n => n.Text == "Garden Cabin")), System.TimeSpan.FromSeconds(60)), OnUI(() => string.Join(";", keywordTopics.Nodes.Cast<TreeNode>().Select(n => n.Text))));
         }
     }
 }

@@ -96,13 +96,7 @@ namespace Ralvotro.Tests.Desktop
             {
                 tree.SelectedNode = null;
                 mainForm.NameSearchResultsControl.TopicControl.AddInfoObjectToControl(topic, false);
-                OpenTopicsMenuOn(tree, menu, "Bean Rows");
-                ToolStripTextBox newTopic = menu.Items.OfType<ToolStripTextBox>().Single(b => b.Name == "newTopicToolStripMenuItem");
-                typeof(Control).GetMethod("OnMouseEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(newTopic.TextBox, new object[] { System.EventArgs.Empty });
-                newTopic.TextBox.AppendText("   ");
-                newTopic.Select();
-                typeof(ToolStripItem).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(newTopic, new object[] { Keys.Return });
-                menu.Close();
+                NewSubTopicsThroughMenu(tree, menu, "Bean Rows", "   ");
                 TreeNode bean = OpenTopicsMenuOn(tree, menu, "Bean Rows");
                 RenameThroughMenu(menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "changeNameToolStripMenuItem"), "   ");
                 menu.Close();

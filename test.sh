@@ -11,6 +11,8 @@ else
 fi
 runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 export MONO_IOMAP=all
+# Without gdb's backtrace and the telemetry dump a native crash ends the process at once, so its part runs again below.
+export MONO_DEBUG=no-gdb-backtrace
 results=$(mktemp -d)
 # Each part's tests run in a process of their own, with a HOME of their own, as the program, the add-in and the tools do.
 rc=0

@@ -147,6 +147,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             // and keep calling into it.
             GlobalMouseKeyboardHooker.MouseMove -= new EventHandler<MouseKeyboard.MouseEventArgsRalvotro>(MouseMove_Handler);
             GlobalFormOperations.activeContextViewForms.Remove(this);
+            // A key typed just before the close restarted the timer; its tick would reach the closed form's controls
+            searchTimer.Stop();
         }
         private void MouseMove_Handler(object sender, MouseEventArgs e)
         {
@@ -715,7 +717,11 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 // Stopping the timer keeps a pending suggestion lookup from firing after the full
                 // search.
                 searchTimer.Stop(); // otherwise will search twice
-                SearchAkin(senderTextBox.Text);
+                // As GetSuggestions: blank text (empty or only spaces) has nothing to search for
+                if (!String.IsNullOrWhiteSpace(senderTextBox.Text))
+                {
+                    SearchAkin(senderTextBox.Text);
+                }
             }
             else
             {

@@ -1475,7 +1475,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
         /// </summary>
         private void toolStripTxtNewOrganization_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Return && !string.IsNullOrEmpty(toolStripTxtNewOrganization.Text))
+            if (e.KeyCode == Keys.Return && !string.IsNullOrWhiteSpace(toolStripTxtNewOrganization.Text))
             {
                 TreeNode selectedTopic = null;
                 selectedTopic = topicControl.GetTreeViewTopics().SelectedNode;

@@ -7,7 +7,7 @@
  * read as Alt+key after the topics menu closed from its New Topic box, the item menu's Open File Location with nothing to
  * open the folder, and its Change Name box's refused name and Copy Item Info with no row selected (issue 24); a row flung out of the items list (issue 23);
  * a press after the items list was refilled, and a click outside the item menu after its Change Name box refused a name (issue 31);
- * a root topic without sub-topics double-clicked in the topics tree (issue 35); the Context Viewer's find box (issue 46).
+ * a root topic without sub-topics double-clicked in the topics tree (issue 35); the Context Viewer's find box (issue 46), and its Return on a blank box and close right after typing (issue 51).
  */
 using System;
 using System.Collections.Generic;
@@ -284,6 +284,8 @@ namespace Ralvotro.Tests.Controls
                 var rows = (Control)typeof(ListView).GetField("item_control", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list);
                 var at = new System.Drawing.Point(list.Columns[0].Width + 10, list.Items[0].Bounds.Y + 3);
                 GlobalMouseHandler.Instance.InitializeGlobalMouseHandler(data.Instance, null, null, () => new List<InfoObjectRalvotro>(), false, true, form);
+                // A Context Viewer that an earlier test opened (its load moves it) would have this release taken as the end of its move
+                GlobalMouseHandler.Instance.FormWasMoved = false;
                 try
                 {
                     // Mono: the press reaches the message filter, then the rows; a quick move right, out of the window, starts
@@ -533,24 +535,52 @@ namespace Ralvotro.Tests.Controls
             }
         }
 
-        [Fact]
-        public void ContextViewerOpenedFromTheItemMenuShowsItsFindBoxInsideTheWindow()
+        /// <summary>View Context on the item menu of Report.txt's row, its data access answering the viewer's first calls: the Context Viewer and its Find box.</summary>
+        static FlingTopicForm ViewContextOfReportRow(TopicsItemsSplitPanelControl pane, FakeDataAccess data, out TextBox findBox)
         {
-            var data = new FakeDataAccess();
             var item = NewItem(1, "Report.txt", 0);
             data.Answers["GetItemById"] = args => item;
             data.Answers["GetScanStatus"] = args => new ScanStatus();
             data.Answers["SearchTopicsAndItems"] = args => new List<SearchResultGeneric> { new SearchResultGeneric(), new SearchResultGeneric { ResultItems = new List<ClusterItemGenericEvaluation>() } };
+            OpenItemMenuOnItsRow(pane, item);
+            Menus(pane).contextMenuItems.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "viewItemContextToolStripMenuItem").PerformClick();
+            var viewer = Application.OpenForms.OfType<FlingTopicForm>().Single();
+            findBox = (TextBox)typeof(FlingTopicForm).GetField("txtFindTopics", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(viewer);
+            return viewer;
+        }
+
+        [Fact]
+        public void ContextViewerOpenedFromTheItemMenuShowsItsFindBoxInsideTheWindow()
+        {
+            var data = new FakeDataAccess();
             var pane = NewPane(data);
+            TextBox box;
             using (Show(pane))
+            using (var viewer = ViewContextOfReportRow(pane, data, out box))
             {
-                OpenItemMenuOnItsRow(pane, item);
-                Menus(pane).contextMenuItems.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "viewItemContextToolStripMenuItem").PerformClick();
-                using (var viewer = Application.OpenForms.OfType<FlingTopicForm>().Single())
-                {
-                    var box = (Control)typeof(FlingTopicForm).GetField("txtFindTopics", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(viewer);
-                    Assert.True(viewer.ClientRectangle.Contains(viewer.RectangleToClient(box.RectangleToScreen(box.ClientRectangle))));
-                }
+                Assert.True(viewer.ClientRectangle.Contains(viewer.RectangleToClient(box.RectangleToScreen(box.ClientRectangle))));
+            }
+        }
+
+        [Fact]
+        public void ContextViewerSearchesNothingForABlankFindBoxAndItsSearchTimerStopsWhenItCloses()
+        {
+            var data = new FakeDataAccess();
+            var pane = NewPane(data);
+            TextBox box;
+            using (Show(pane))
+            using (var viewer = ViewContextOfReportRow(pane, data, out box))
+            {
+                // "   " + Return: the engine's search throws for text with nothing to search for
+                int searches = data.Calls.Count(c => c.Key == "SearchTopicsAndItems");
+                box.Text = "   ";
+                Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Return));
+                Assert.Equal(searches, data.Calls.Count(c => c.Key == "SearchTopicsAndItems"));
+                // A name typed (its key restarts the suggestions timer), then the viewer closes: a tick would reach its disposed panel
+                box.Text = "quib";
+                Raise(box, "OnKeyDown", new KeyEventArgs(Keys.B));
+                viewer.Close();
+                Assert.False(((Timer)typeof(FlingTopicForm).GetField("searchTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(viewer)).Enabled);
             }
         }
     }

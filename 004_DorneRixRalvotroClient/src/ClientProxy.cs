@@ -132,6 +132,11 @@ namespace DorneRix.Ralvotro.Client
         /// </summary>
         public ClientServiceInstance RegisterClientServiceInstance(ClientServiceType clientServiceType)
         {
+            // Mono connects a channel when it is created and the service opens the connections it
+            // accepts one at a time, in order. Registrations run on several threads at once, so the
+            // channel is created and called under the gate of its calls: no other channel connects
+            // or is called in between, which would leave both waiting for good.
+            lock (this.channelGate)
             try
             {
                 // isRegistering stays true until the method ends normally or one of the outer
@@ -284,8 +289,13 @@ namespace DorneRix.Ralvotro.Client
                 this.pipeFactory = new ChannelFactory<IQueryService>("AkinQueryServiceNamedPipe");
 
                 // The new channel has no Faulted or Closing handlers attached, unlike the channels
-                // created during registration, so its faults do not start re-registration.
-                this.pipeQueryServiceProxy = OneCallAtATime.Wrap(this.pipeFactory.CreateChannel(), this.channelGate);
+                // created during registration, so its faults do not start re-registration. It is
+                // created and opened under the gate of its calls, as a registration's channel is.
+                lock (this.channelGate)
+                {
+                    this.pipeQueryServiceProxy = OneCallAtATime.Wrap(this.pipeFactory.CreateChannel(), this.channelGate);
+                    ((ICommunicationObject)this.pipeQueryServiceProxy).Open();
+                }
             }
 
             this.connectionFailed = false;

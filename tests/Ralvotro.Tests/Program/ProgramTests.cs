@@ -262,21 +262,15 @@ namespace Ralvotro.Tests.Desktop
             Assert.Contains("Buy Seeds", DataAccess.Instance.GetAllMembersOfTopic(garden, false, true, false, out newTopicInst, true).Select(m => m.CurrentValue));
         }
 
-        [Fact]
-        public void Z_SavedItemIsFoundBySearchAfterANewStart()
+        /// <summary>The program in a process of its own on the data folder the shutdown above wrote, reached as the add-in does.</summary>
+        static void WithProgramAndAddInClient(Action<System.Diagnostics.Process, DorneRix.Ralvotro.Client.ClientProxy> job)
         {
-            // The program in a process of its own on the data folder the shutdown above wrote, searched as the add-in does.
             string exe = Path.Combine(Path.GetDirectoryName(typeof(frmMain).Assembly.Location), "Ralvotro.exe");
             using (System.Diagnostics.Process program = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false }))
             {
                 try
                 {
-                    var client = new DorneRix.Ralvotro.Client.ClientProxy(ClientServiceType.OutlookAddin, m => { });
-                    ICollection<InfoObjectSearchCompareResult> found = null;
-                    SpinWait.SpinUntil(() => program.HasExited || (found = client.SearchTopicsAndItems("Buy Seeds", null, null, false, true, true, false)) != null, TimeSpan.FromSeconds(120));
-
-                    Assert.Contains(found ?? new InfoObjectSearchCompareResult[0], r => r.ResultInfoObject.CurrentValue == "Buy Seeds");
-                    Assert.False(program.WaitForExit(20000), "the program ended");
+                    job(program, new DorneRix.Ralvotro.Client.ClientProxy(ClientServiceType.OutlookAddin, m => { }));
                 }
                 finally
                 {
@@ -286,36 +280,40 @@ namespace Ralvotro.Tests.Desktop
         }
 
         [Fact]
+        public void Z_SavedItemIsFoundBySearchAfterANewStart()
+        {
+            WithProgramAndAddInClient((program, client) =>
+            {
+                ICollection<InfoObjectSearchCompareResult> found = null;
+                SpinWait.SpinUntil(() => program.HasExited || (found = client.SearchTopicsAndItems("Buy Seeds", null, null, false, true, true, false)) != null, TimeSpan.FromSeconds(120));
+
+                Assert.Contains(found ?? new InfoObjectSearchCompareResult[0], r => r.ResultInfoObject.CurrentValue == "Buy Seeds");
+                Assert.False(program.WaitForExit(20000), "the program ended");
+            });
+        }
+
+        [Fact]
         public void Z_SavedItemIsFoundBySearchAfterTwoRegistrationsAtOnce()
         {
             // Issue 52: the add-in's client registers on two threads at once (its service's presence signal starts a
             // registration, as a failed call's Closing or Faulted does) while a batch of its scan holds the channel's
             // gate, then searches; a hang fails the search's wait.
-            string exe = Path.Combine(Path.GetDirectoryName(typeof(frmMain).Assembly.Location), "Ralvotro.exe");
-            using (System.Diagnostics.Process program = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false }))
+            WithProgramAndAddInClient((program, client) =>
             {
-                try
+                SpinWait.SpinUntil(() => program.HasExited || client.SearchTopicsAndItems("Buy Seeds", null, null, false, true, true, false) != null, TimeSpan.FromSeconds(120));
+                var batch = Enumerable.Range(0, 1000).Select(i => new EmailItemAkin(0, "Mail " + i, "", "", "E" + i) { Body = new string('x', 500) }).ToList();
+                // Twice: a connection left unopened the first time stops the service from taking the next ones.
+                for (int i = 0; i < 2; i++)
                 {
-                    var client = new DorneRix.Ralvotro.Client.ClientProxy(ClientServiceType.OutlookAddin, m => { });
-                    SpinWait.SpinUntil(() => program.HasExited || client.SearchTopicsAndItems("Buy Seeds", null, null, false, true, true, false) != null, TimeSpan.FromSeconds(120));
-                    var batch = Enumerable.Range(0, 1000).Select(i => new EmailItemAkin(0, "Mail " + i, "", "", "E" + i) { Body = new string('x', 500) }).ToList();
-                    // Twice: a connection left unopened the first time stops the service from taking the next ones.
-                    for (int i = 0; i < 2; i++)
-                    {
-                        System.Threading.Tasks.Task.Run(() => client.AddNewEmailsForIndexing(batch, false));
-                        client.SignalAkinWCFServicePresence();
-                        client.SignalAkinWCFServicePresence();
-                        var search = System.Threading.Tasks.Task.Run(() => client.SearchTopicsAndItems("Buy Seeds", null, null, false, true, true, false));
+                    System.Threading.Tasks.Task.Run(() => client.AddNewEmailsForIndexing(batch, false));
+                    client.SignalAkinWCFServicePresence();
+                    client.SignalAkinWCFServicePresence();
+                    var search = System.Threading.Tasks.Task.Run(() => client.SearchTopicsAndItems("Buy Seeds", null, null, false, true, true, false));
 
-                        Assert.True(search.Wait(TimeSpan.FromSeconds(30)), "the search got no answer");
-                        Assert.Contains(search.Result ?? new InfoObjectSearchCompareResult[0], r => r.ResultInfoObject.CurrentValue == "Buy Seeds");
-                    }
+                    Assert.True(search.Wait(TimeSpan.FromSeconds(30)), "the search got no answer");
+                    Assert.Contains(search.Result ?? new InfoObjectSearchCompareResult[0], r => r.ResultInfoObject.CurrentValue == "Buy Seeds");
                 }
-                finally
-                {
-                    if (!program.HasExited) program.Kill();
-                }
-            }
+            });
         }
     }
 }

@@ -149,6 +149,13 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             GlobalFormOperations.activeContextViewForms.Remove(this);
             // A key typed just before the close restarted the timer; its tick would reach the closed form's controls
             searchTimer.Stop();
+            // The removed mouse-move handler is what closed the suggestions popup; it goes with the viewer
+            if (suggestHover != null && !suggestHover.IsDisposed)
+            {
+                suggestHover.Close();
+                suggestHover.Dispose();
+                suggestHover = null;
+            }
         }
         private void MouseMove_Handler(object sender, MouseEventArgs e)
         {

@@ -583,5 +583,25 @@ namespace Ralvotro.Tests.Controls
                 Assert.False(((Timer)typeof(FlingTopicForm).GetField("searchTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(viewer)).Enabled);
             }
         }
+
+        [Fact]
+        public void ContextViewerClosesItsSuggestionsPopupWhenItCloses()
+        {
+            var data = new FakeDataAccess();
+            data.Answers["SearchTopicsAndItemsCombinedResult"] = args => new List<InfoObjectSearchCompareResult>();
+            var pane = NewPane(data);
+            TextBox box;
+            using (Show(pane))
+            using (var viewer = ViewContextOfReportRow(pane, data, out box))
+            {
+                // A name typed and the suggestions timer's tick: the popup is shown; then the viewer closes
+                box.Text = "quib";
+                Raise(box, "OnKeyDown", new KeyEventArgs(Keys.B));
+                typeof(FlingTopicForm).GetMethod("searchTimer_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(viewer, new object[] { null, EventArgs.Empty });
+                Assert.Single(Application.OpenForms.OfType<HoverSuggestionsForm>());
+                viewer.Close();
+                Assert.Empty(Application.OpenForms.OfType<HoverSuggestionsForm>());
+            }
+        }
     }
 }

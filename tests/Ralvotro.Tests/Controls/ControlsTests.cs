@@ -7,7 +7,7 @@
  * read as Alt+key after the topics menu closed from its New Topic box, the item menu's Open File Location with nothing to
  * open the folder, and its Change Name box's refused name and Copy Item Info with no row selected (issue 24); a row flung out of the items list (issue 23);
  * a press after the items list was refilled, and a click outside the item menu after its Change Name box refused a name (issue 31);
- * a root topic without sub-topics double-clicked in the topics tree (issue 35); the Context Viewer's find box (issue 46), and its Return on a blank box and close right after typing (issue 51).
+ * a root topic without sub-topics double-clicked in the topics tree (issue 35); the Context Viewer's find box (issue 46), and its Return on a blank box and close right after typing (issue 51), and its suggestions popup at close (issue 56).
  */
 using System;
 using System.Collections.Generic;

@@ -22,7 +22,9 @@ for ns in $(for part in ${parts//,/ }; do grep -h '^namespace Ralvotro\.Tests\.'
   # libgdiplus/X11 layer, seen now and then) runs once more.
   for try in 1 2; do
     rm -f "$results/$ns.xml"
-    HOME=$(mktemp -d) xvfb-run -a mono "$runner" "$root/bin/Tests/Ralvotro.Tests.dll" -namespace "$ns" -parallel none -noshadow -xml "$results/$ns.xml"
+    # A process that hangs after its tests (Mono's test-domain unload waiting on the runner's Exit, seen now and then)
+    # is ended by the time limit, well above the longest part's two minutes, and its part runs once more too.
+    HOME=$(mktemp -d) xvfb-run -a timeout -k 10 600 mono "$runner" "$root/bin/Tests/Ralvotro.Tests.dll" -namespace "$ns" -parallel none -noshadow -xml "$results/$ns.xml"
     code=$?
     [ $code -lt 128 ] && grep -q '<assembly ' "$results/$ns.xml" 2>/dev/null && break
   done

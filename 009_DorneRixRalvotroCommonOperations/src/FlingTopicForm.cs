@@ -150,6 +150,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             // A key typed just before the close restarted the timer; its tick would reach the closed form's controls
             searchTimer.Stop();
             // The removed mouse-move handler is what closed the suggestions popup; it goes with the viewer
+            CloseSuggestionsPopup();
+        }
+        private void CloseSuggestionsPopup()
+        {
             if (suggestHover != null && !suggestHover.IsDisposed)
             {
                 suggestHover.Close();
@@ -821,12 +825,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             string originalSearchString = txtFindTopics.Text;
             txtFindTopics.Text = selectedSuggestObject.CurrentValue;
             SearchAkin(selectedSuggestObject.CurrentValue);
-            if (suggestHover != null && !suggestHover.IsDisposed)
-            {
-                suggestHover.Close();
-                suggestHover.Dispose();
-                suggestHover = null;
-            }
+            CloseSuggestionsPopup();
             // search by the differing tokens of the selection to add extra results
             if (itemsListControl.lstItems.Items.Count > 0 && itemsListControl.lstItems.Items.Count <= 15 && // don't need when too many results already will be returned by the suggestion
                 itemsListControl.ShowingSearchResults &&

@@ -79,9 +79,11 @@ namespace AkinClean
             }
 
             //Clean up registry
+            RegistryKey softAkinKey = null;
+            RegistryKey akinKey = null;
             try
             {                
-                RegistryKey softAkinKey = Registry.CurrentUser.OpenSubKey(UserAkinSubRegistryKey, true);
+                softAkinKey = akinKey = Registry.CurrentUser.OpenSubKey(UserAkinSubRegistryKey, true);
                 if (softAkinKey != null)
                 {
                     if (softAkinKey.GetValue("PSH") != null)
@@ -120,6 +122,17 @@ namespace AkinClean
                 // A registry failure also returns, so the cache, ComSettings and trace log cleanup
                 // do not run.
                 return;
+            }
+            finally
+            {
+                if (akinKey != null)
+                {
+                    akinKey.Close();
+                }
+                if (softAkinKey != null && softAkinKey != akinKey)
+                {
+                    softAkinKey.Close();
+                }
             }
 
             // Unlike the two blocks above, the remaining blocks only log a failure and carry on to

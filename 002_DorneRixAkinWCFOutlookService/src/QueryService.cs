@@ -197,7 +197,9 @@ namespace DorneRix.Ralvotro.WCFOutlookService
             EmailItemAkin retItem = null;
             try
             {
-                Office.MailItem emlItem = ((Office.NameSpace)(this.outlookExplorer.Session)).GetItemFromID(entryId);
+                Office.MailItem emlItem = string.IsNullOrEmpty(storeId)
+                    ? ((Office.NameSpace)(this.outlookExplorer.Session)).GetItemFromID(entryId)
+                    : ((Office.NameSpace)(this.outlookExplorer.Session)).GetItemFromID(entryId, storeId);
                 retItem = GetAkinEmailItemFromOutlookMailItem(emlItem);
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(emlItem);
                 emlItem = null;
@@ -465,6 +467,7 @@ namespace DorneRix.Ralvotro.WCFOutlookService
                 Office.Folder fItem = null;
                 Office.MAPIFolder fMapiF = null;
                 fItem = mailItem.Parent as Office.Folder;
+                fMapiF = mailItem.Parent as Office.MAPIFolder;
                 if (fItem != null)
                 {
                     email.OutlookFolderEntryId = fItem.EntryID;

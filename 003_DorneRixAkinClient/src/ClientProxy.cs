@@ -21,6 +21,7 @@ namespace DorneRix.Akin.Client
         private ClientServiceInstanceManager clientServiceInstanceManager;
         private IQueryService pipeQueryServiceProxy;
         private bool isRegistering;
+        private readonly object channelLock = new object();
         private StreamWriter traceWriter = null;
         bool akinWCFServiceHasSignaled;
         ClientServiceInstanceIdChangedDelegate clientServiceInstanceIdChangedCallback;     
@@ -60,9 +61,14 @@ namespace DorneRix.Akin.Client
         }
         void StartClientServiceRegistration()
         {
-            pipeFactory = new ChannelFactory<IQueryService>("AkinQueryServiceNamedPipe");
-            pipeFactory.Closing += pipeFactory_Closing;
-            pipeFactory.Faulted += pipeFactory_Faulted;
+            lock (this.channelLock)
+            {
+                DetachChannelHandlers(pipeFactory);
+                DetachChannelHandlers(this.pipeQueryServiceProxy as ICommunicationObject);
+                pipeFactory = new ChannelFactory<IQueryService>("AkinQueryServiceNamedPipe");
+                pipeFactory.Closing += pipeFactory_Closing;
+                pipeFactory.Faulted += pipeFactory_Faulted;
+            }
             
             Thread registrationThread = new Thread(new ThreadStart(() =>
                                                       {
@@ -88,19 +94,25 @@ namespace DorneRix.Akin.Client
             try
             {
                 this.isRegistering = true;
-                if (this.pipeFactory == null ||
-                pipeFactory.State == CommunicationState.Faulted ||
-                pipeFactory.State == CommunicationState.Closing ||
-                pipeFactory.State == CommunicationState.Closed)
+                IQueryService proxy;
+                lock (this.channelLock)
                 {
-                    return null;
-                }
+                    if (this.pipeFactory == null ||
+                    pipeFactory.State == CommunicationState.Faulted ||
+                    pipeFactory.State == CommunicationState.Closing ||
+                    pipeFactory.State == CommunicationState.Closed)
+                    {
+                        return null;
+                    }
 
-                this.pipeQueryServiceProxy = pipeFactory.CreateChannel();
+                    DetachChannelHandlers(this.pipeQueryServiceProxy as ICommunicationObject);
+                    this.pipeQueryServiceProxy = pipeFactory.CreateChannel();
+                    proxy = this.pipeQueryServiceProxy;
+                }
                 try
                 {
-                    ((ICommunicationObject)this.pipeQueryServiceProxy).Closing += pipeFactory_Closing;
-                    ((ICommunicationObject)this.pipeQueryServiceProxy).Faulted += pipeFactory_Faulted;
+                    ((ICommunicationObject)proxy).Closing += pipeFactory_Closing;
+                    ((ICommunicationObject)proxy).Faulted += pipeFactory_Faulted;
 
                     string id = string.Empty;
                     if (this.clientServiceInstanceManager.ClientServiceInstance != null &&
@@ -112,10 +124,11 @@ namespace DorneRix.Akin.Client
                     try
                     {
                         this.clientServiceInstanceManager.ClientServiceInstance =
-                            this.pipeQueryServiceProxy.RegisterClientServiceInstance(clientServiceType, null, id);
+                            proxy.RegisterClientServiceInstance(clientServiceType, null, id);
                     }
                     catch
                     {
+                        throw;
                     }
 
                     this.isRegistering = false;
@@ -136,6 +149,10 @@ namespace DorneRix.Akin.Client
             {
                 this.isRegistering = false;
                 return null;
+            }
+            finally
+            {
+                this.isRegistering = false;
             }
         }
 
@@ -170,19 +187,34 @@ namespace DorneRix.Akin.Client
                 connectionFailed = true;
             }
         }
+        private void DetachChannelHandlers(ICommunicationObject target)
+        {
+            if (target != null)
+            {
+                target.Closing -= pipeFactory_Closing;
+                target.Faulted -= pipeFactory_Faulted;
+            }
+        }
         private void CheckAndClearFaults()
         {
-            if (this.pipeFactory.State == CommunicationState.Faulted || this.connectionFailed)
+            lock (this.channelLock)
             {
-                if (this.pipeFactory.State != CommunicationState.Closing && this.pipeFactory.State != CommunicationState.Closed)
+                if (this.pipeFactory.State == CommunicationState.Faulted || this.connectionFailed)
                 {
-                    this.pipeFactory.Close(TimeSpan.FromSeconds(1));
+                    DetachChannelHandlers(this.pipeFactory);
+                    DetachChannelHandlers(this.pipeQueryServiceProxy as ICommunicationObject);
+                    if (this.pipeFactory.State != CommunicationState.Closing && this.pipeFactory.State != CommunicationState.Closed)
+                    {
+                        this.pipeFactory.Close(TimeSpan.FromSeconds(1));
+                    }
+                    Thread.Sleep(TimeSpan.FromSeconds(1.3));
+                    this.pipeFactory = new ChannelFactory<IQueryService>("AkinQueryServiceNamedPipe");
+                    this.pipeFactory.Closing += pipeFactory_Closing;
+                    this.pipeFactory.Faulted += pipeFactory_Faulted;
+                    this.pipeQueryServiceProxy = this.pipeFactory.CreateChannel();
                 }
-                Thread.Sleep(TimeSpan.FromSeconds(1.3));
-                this.pipeFactory = new ChannelFactory<IQueryService>("AkinQueryServiceNamedPipe");
-                this.pipeQueryServiceProxy = this.pipeFactory.CreateChannel();
+                this.connectionFailed = false;
             }
-            this.connectionFailed = false;
         }
         public void ShowAkin()
         {
@@ -798,6 +830,10 @@ namespace DorneRix.Akin.Client
                     try
                     {
                         bool processStarted = DorneRix.Akin.ProcessManagement.ProcessStarter.StartProcess("Akin", "/InitialSearch \"" + EscapeCommandLineArgument(searchText) + "\" /NEWLOC \"" + newLocationX + "," + newLocationY + "\"");
+                        if (!processStarted)
+                        {
+                            return "The AKIN service was not running, so we tried starting it, and we were unable. If AKIN is not running, please start it manually. If it is running, please shut it down and re-start it manually.";
+                        }
                     }
                     catch (Exception)
                     {
@@ -945,6 +981,7 @@ namespace DorneRix.Akin.Client
             catch (Exception ex)
             {
                 string msg = ex.Message;
+                connectionFailed = true;
                 return null;
             }
             return null;

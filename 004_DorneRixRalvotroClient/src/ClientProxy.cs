@@ -10,6 +10,7 @@ using System.ServiceModel.Security.Tokens;
 using System.IO.Pipes;
 using System.Threading;
 using System.Timers;
+using System.Text.RegularExpressions;
 using DorneRix.Ralvotro.ProcessManagement;
 
 using DorneRix.Ralvotro.WCFSharedContracts;
@@ -139,10 +140,8 @@ namespace DorneRix.Ralvotro.Client
             lock (this.channelGate)
             try
             {
-                // isRegistering stays true until the method ends normally or one of the outer
-                // catches runs. The early return for an unusable factory and the inner catch that
-                // returns null both leave it set to true, which stops later re-registration checks
-                // that test this flag.
+                // isRegistering stays true until the method ends normally, returns early for an
+                // unusable factory, or one of the catches runs.
                 this.isRegistering = true;
 
                 // A factory that is faulted or closing cannot create a channel. A replacement is
@@ -153,6 +152,7 @@ namespace DorneRix.Ralvotro.Client
                     || this.pipeFactory.State == System.ServiceModel.CommunicationState.Closing
                     || this.pipeFactory.State == System.ServiceModel.CommunicationState.Closed)
                 {
+                    this.isRegistering = false;
                     return null;
                 }
 
@@ -184,7 +184,7 @@ namespace DorneRix.Ralvotro.Client
                     return ClientServiceInstanceManager.ClientServiceInstance;
                 }
                 catch
-                { return null; }
+                { this.isRegistering = false; return null; }
             }
             catch (EndpointNotFoundException)
             {
@@ -1014,6 +1014,11 @@ namespace DorneRix.Ralvotro.Client
                 connectionFailed = true;
                 return null;
             }
+            catch
+            {
+                connectionFailed = true;
+                return null;
+            }
 
             return null;
         }
@@ -1059,7 +1064,7 @@ namespace DorneRix.Ralvotro.Client
                 {
                     try
                     {
-                        string quotedSearchText = (searchText ?? string.Empty).Replace("\"", "\\\"");
+                        string quotedSearchText = Regex.Replace(Regex.Replace(searchText ?? string.Empty, @"(\\*)""", @"$1$1\"""), @"(\\+)\z", "$1$1");
                         bool result = DorneRix.Ralvotro.ProcessManagement.ProcessStarter.StartProcess("Ralvotro", "/InitialSearch \"" + quotedSearchText + "\" /NEWLOC \"" + newLocationX + "," + newLocationY + "\"");
                         // Mono finds no program by its bare name; it is started from the folder the add-in runs from.
                         if (!result)
@@ -1253,6 +1258,7 @@ namespace DorneRix.Ralvotro.Client
             catch (Exception ex)
             {
                 string message = ex.Message;
+                connectionFailed = true;
                 return null;
             }
 
@@ -1333,6 +1339,7 @@ namespace DorneRix.Ralvotro.Client
             }
             catch (EndpointNotFoundException)
             {
+                connectionFailed = true;
                 bool isRalvotroRunning = DorneRix.Ralvotro.ProcessManagement.ProcessStarter.IsProcessRunning("Ralvotro");
                 // A retry happens only if the process is still running and the count is below the
                 // limit. Otherwise the method falls through and returns the preset failure
@@ -1356,6 +1363,7 @@ namespace DorneRix.Ralvotro.Client
             }
             catch (CommunicationObjectFaultedException)
             {
+                connectionFailed = true;
                 bool isRalvotroRunning = DorneRix.Ralvotro.ProcessManagement.ProcessStarter.IsProcessRunning("Ralvotro");
                 if (isRalvotroRunning && attempts < maxAttempts)
                 {

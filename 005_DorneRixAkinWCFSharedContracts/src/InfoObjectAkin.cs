@@ -222,8 +222,8 @@ namespace DorneRix.Ralvotro.WCFSharedContracts
                 }
                 if (infoObjectType == InfoObjectTypes.Event)
                 {
-                    isItem = true;
-                    isEvent = true;
+                    IsItem = true;
+                    IsEvent = true;
                 }
             }
         }
@@ -342,7 +342,7 @@ namespace DorneRix.Ralvotro.WCFSharedContracts
                 fileExtension = value;
                 if (fileExtension != null && fileExtension.ToUpperInvariant() != "AKN")
                 {
-                    if (FileExtension == "URL")
+                    if (fileExtension.ToUpperInvariant() == "URL")
                     {
                         IsWebSite = true;
                     }

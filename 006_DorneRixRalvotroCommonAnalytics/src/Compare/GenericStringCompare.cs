@@ -510,10 +510,9 @@ namespace DorneRix.Ralvotro.CommonAnalytics.Compare
                     }
 
                     // The divisor is 0 for empty token rows, such as those after consecutive
-                    // blanks. That yields NaN or infinity, which then passes into
-                    // TokensContainedExact.
-                    double contained = (double)highestPeakDetectedValue / (double)targetTokenValueActualLengths[tokenIndex];
-                    compareResult.TokensContainedExact += (double)highestPeakDetectedValue / (double)targetTokenValueActualLengths[tokenIndex];
+                    // blanks. Such rows count as 0 contained in TokensContainedExact.
+                    double contained = targetTokenValueActualLengths[tokenIndex] > 0 ? (double)highestPeakDetectedValue / (double)targetTokenValueActualLengths[tokenIndex] : (double)0;
+                    compareResult.TokensContainedExact += contained;
                     if (highestPeakDetectedValue >= targetTokenValueActualLengths[tokenIndex])
                     {
                         compareResult.TokensFullyContained++;
@@ -641,6 +640,9 @@ namespace DorneRix.Ralvotro.CommonAnalytics.Compare
                 if (currentScore > score)
                 {
                     score = currentScore;
+                }
+                else if (score > currentScore)
+                {
                     resultToAdjust.CharactersFoundWithoutContextInSameTokenCount++;
                 }
             }           

@@ -70,11 +70,8 @@ namespace DorneRix.Ralvotro.CommonAnalytics.Compare
 
 						// Full containment always counts; partial containment of 0.8 or more
 						// counts only for source tokens longer than five characters.
-						if (genCompareResultRec.Containment == 1.0 ||
-							(genRefSetItem.Source.CurrentValue.Length > 5 && genCompareResultRec.Containment >= 0.8))
-						{
-							tokenCompare.IsContained = true;
-						}
+						tokenCompare.IsContained = genCompareResultRec.Containment == 1.0 ||
+							(genRefSetItem.Source.CurrentValue.Length > 5 && genCompareResultRec.Containment >= 0.8);
 					}
 				}
 

@@ -60,8 +60,13 @@ namespace DorneRix.Ralvotro.RulesGeneric
                 throw new ConditionException("Both input and GetInputCallback are null.");
             }
 
-            // The type check runs on the passed input before the callback replaces it, so a null
-            // input with a callback set still throws here.
+            if (this.GetInputCallback != null)
+            {
+                // When a callback is set, its value replaces the passed input entirely.
+                input = this.GetInputCallback(null);
+            }
+
+            // The type check runs on the input the callback supplied, when one is set.
             if (!(input is InfoValueString) && !(input is System.Collections.Generic.ICollection<InfoValueString>) && !(input is CompareReferenceSetAttributeValueString))
             {
                 throw new ConditionException("The input type supplied is not supported by this condition type.");
@@ -69,11 +74,6 @@ namespace DorneRix.Ralvotro.RulesGeneric
 
 
             //--Step 03:) Execute logic...
-            if (this.GetInputCallback != null)
-            {
-                // When a callback is set, its value replaces the passed input entirely.
-                input = this.GetInputCallback(null);
-            }
 
             //--Single AttributeValue
             if (input is InfoValueString)
@@ -101,6 +101,8 @@ namespace DorneRix.Ralvotro.RulesGeneric
                     throw new ConditionException("AttributeValue Collection is empty!");
                 }
 
+                evalResult = this.TrueIfAllInputsNullEmpty;
+
                 foreach (InfoValueString tmpAttrValItem in inputAttrValCollection)
                 {
                     tmpCompValObjValue = false;
@@ -124,9 +126,9 @@ namespace DorneRix.Ralvotro.RulesGeneric
                         }
                     }
 
-                    // With TrueIfAllInputsNullEmpty on, the loop ends after the first item that
-                    // did not return true, so later items are never checked.
-                    if (this.TrueIfAllInputsNullEmpty)
+                    // With TrueIfAllInputsNullEmpty on, the loop ends at the first item that
+                    // is not null or empty.
+                    if (this.TrueIfAllInputsNullEmpty && !tmpCompValObjValue)
                     {
                         return false;
                     }

@@ -65,7 +65,7 @@ namespace DorneRix.Ralvotro.RulesGeneric
 				throw new ConditionException("Both input and GetInputCallback are null.");
 			}
 
-			if (!(input is InfoValueString) && !(input is System.Collections.Generic.ICollection<InfoValueString>) && !(input is CompareReferenceSetAttributeValueString))
+			if (input != null && !(input is InfoValueString) && !(input is System.Collections.Generic.ICollection<InfoValueString>) && !(input is CompareReferenceSetAttributeValueString))
 			{
 				throw new ConditionException("The input type supplied is not supported by this condition type.");
 			}
@@ -131,13 +131,15 @@ namespace DorneRix.Ralvotro.RulesGeneric
 						}
 					}
 
-					// With TrueIfAllInputsTrue on, evaluation stops after the first item that did
-					// not return true.
-					if (this.TrueIfAllInputsTrue)
+					// With TrueIfAllInputsTrue on, evaluation stops with false at the first item
+					// that does not meet the length test.
+					if (this.TrueIfAllInputsTrue && !tmpCompValObjValue)
 					{
 						return false;
 					}
 				}
+
+				evalResult = this.TrueIfAllInputsTrue;
 			}
 			//--Generic.String.Compare.ReferenceSet.Item
 			else if (input is CompareReferenceSetAttributeValueString)
@@ -170,7 +172,7 @@ namespace DorneRix.Ralvotro.RulesGeneric
 				}
 
 
-				if (!this.UseChangedValueSource)
+				if (!this.UseChangedValueTarget)
 				{
 					targetTMP = this.GetValueMeetsCondition(inputCompRefSetItem.Target.StartOrPreviousValue);
 				}

@@ -370,8 +370,7 @@ namespace DorneRix.Ralvotro.CommonAnalytics
 			var foundUnderLine = false;
 			var underLineLocation = -1;
 			string aChar = null;
-			// Scans the whole name. Because the scan goes backwards, the last assignments come
-			// from the first "." and the first "_" in the name.
+			// Scans backwards and stops at the last "_", so the "." kept is the first one after it.
 			for (int i = fileName.Length - 1; i > -1; i--)
 			{
 				aChar = fileName.Substring(i, 1);
@@ -385,12 +384,11 @@ namespace DorneRix.Ralvotro.CommonAnalytics
 				{
 					foundUnderLine = true;
 					underLineLocation = i + 1;
-					continue;
+					break;
 				}
 			}
 
-			// "report_12.pdf" gives "12". Substring throws if the first "_" comes after the first
-			// ".".
+			// "report_12.pdf" gives "12". With no "." after the last "_" the result is null.
 			if (underLineLocation > -1 && foundFullStop)
 			{
 				if (foundUnderLine && fullStopLocation > -1)
@@ -471,12 +469,11 @@ namespace DorneRix.Ralvotro.CommonAnalytics
 
 		public static bool GetIsNamePrefix(string textToCheck)
 		{
-			// This is a substring test against the list with a "," added after the input. "MR"
-			// matches via "MR,", and so does "S", via "MRS,". The last entry, "REV", has no comma
-			// after it and never matches.
+			// This is a whole-entry test: the input, wrapped in ", " and ",", must match one full
+			// entry of the list, itself wrapped the same way.
 			var commonNamePrefixesStr = "MR, MRS, MS, 1ST LT, ADM, ATTY, BROTHER, CAPT, CHIEF, CMDR, COL, DEAN, DR, DOCTOR, ELDER, FATHER, GEN, GOV, HON, LT COL, MAJ, MSGT, PRINCE, PROF, RABBI, REV";
 
-			if (commonNamePrefixesStr.Contains(textToCheck.ToUpperInvariant().Replace(".", string.Empty).Replace("'", string.Empty).Replace("-", string.Empty) + ","))
+			if ((", " + commonNamePrefixesStr + ",").Contains(", " + textToCheck.ToUpperInvariant().Replace(".", string.Empty).Replace("'", string.Empty).Replace("-", string.Empty) + ","))
 				return true;
 
 			return false;
@@ -485,11 +482,10 @@ namespace DorneRix.Ralvotro.CommonAnalytics
 
 		public static bool GetIsNameSuffix(string textToCheck)
 		{
-			// The same comma-suffix match as for prefixes. "NURSE PRACTIONER" is last, with no
-			// comma, so it never matches.
+			// The same whole-entry match as for prefixes.
 			var commonNameSuffixesStr = "JUNIOR, SENIOR, JR, SR, II, III, IV, CPA, DDS, ESQ, JD, LLD, MD, PHD, RET, RN, DO, NURSE PRACTIONER";
 
-			if (commonNameSuffixesStr.Contains(textToCheck.ToUpperInvariant().Replace(".", string.Empty).Replace("'", string.Empty).Replace("-", string.Empty) + ","))
+			if ((", " + commonNameSuffixesStr + ",").Contains(", " + textToCheck.ToUpperInvariant().Replace(".", string.Empty).Replace("'", string.Empty).Replace("-", string.Empty) + ","))
 				return true;
 
 			return false;

@@ -302,11 +302,14 @@ namespace DorneRix.Ralvotro.CommonAnalytics
 				{
 					count = 0;
 					// Walks back from the element before the last one until it finds origName. If
-					// origName is missing, the index goes to -1 and the array access throws before
-					// the 500 guard is reached.
+					// origName is missing, an exception is thrown once the index passes the first element.
 					while (nxtParToken > -1)
 					{
 						nxtParToken -= 1;
+						if (nxtParToken < 0)
+						{
+							throw new Exception("The while loop is likely spinning indefinitely because the parent origName cannot be found in the tokens to replace.");
+						}
 						if (pathTokens[nxtParToken] == origName)
 						{
 							break;
@@ -380,11 +383,11 @@ namespace DorneRix.Ralvotro.CommonAnalytics
 			for (int i = 0; i < keyWords.Length; i++)
 			{
 				textValue = keyWords.Substring(i, 1);
-				// The last character is added to the token even if it is a delimiter, so "a,b,"
-				// yields "b,".
+				// The last character is added to the token unless it is a delimiter, so "a,b,"
+				// yields "b".
 				if (delimmiterCharOptions.Contains(textValue) || i == keyWords.Length - 1)
 				{
-					if (i == keyWords.Length - 1)
+					if (i == keyWords.Length - 1 && !delimmiterCharOptions.Contains(textValue))
 					{
 						singleToken.Append(textValue);
 					}

@@ -47,7 +47,7 @@ namespace DorneRix.Ralvotro.CommonTypes
         /// </summary>
         public bool GetDataTypeIsNumeric()
         {
-            if (string.IsNullOrEmpty(this.Value.DataTypePrimitive))
+            if (this.Value == null || string.IsNullOrEmpty(this.Value.DataTypePrimitive))
             {
                 return false;
             }
@@ -290,7 +290,7 @@ namespace DorneRix.Ralvotro.CommonTypes
                     // Otherwise both current values are cast to decimal and added, so 2.5 and 3
                     // give 5.5. EntityRecord.GetBestNumericAttributeValueTypeForValue then chooses
                     // the value object that holds the result.
-                    decimal previousValue = (decimal)(subTotal.CurrentValue) + (decimal)this.entityRecords[0].Value.CurrentValue;
+                    decimal previousValue = Convert.ToDecimal(subTotal.CurrentValue) + Convert.ToDecimal(this.entityRecords[0].Value.CurrentValue);
                     this.value = EntityRecord.GetBestNumericAttributeValueTypeForValue(previousValue);
                 }
 

@@ -35,8 +35,7 @@ namespace DorneRix.Ralvotro.CommonTypes
         /// <summary>
         /// Two records match only if they share the same definition instance, the same current
         /// value and the same child count, and their children match pairwise in collection order.
-        /// The current values are compared with the object != operator, which tests reference
-        /// identity.
+        /// The current values are compared with Object.Equals, which tests value equality.
         /// </summary>
         public override bool GetIsSameAttributeAs(AttributeRecord targAttr)
         {
@@ -44,7 +43,7 @@ namespace DorneRix.Ralvotro.CommonTypes
             {
                 return false;
             }
-            if (this.Value.CurrentValue != targAttr.Value.CurrentValue)
+            if (!Object.Equals(this.Value.CurrentValue, targAttr.Value.CurrentValue))
             {
                 return false;
             }

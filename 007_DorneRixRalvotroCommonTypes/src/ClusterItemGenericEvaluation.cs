@@ -152,9 +152,8 @@ namespace DorneRix.Ralvotro.CommonTypes
             copyCIGE.LengthOfShortString = this.lengthOfShortString;
             copyCIGE.LengthOfLongString = this.lengthOfLongString;
             copyCIGE.CompareResult = this.compareResult;
-            // This throws if the instance id list was never set, because the List constructor
-            // rejects null.
-            copyCIGE.InstanceIdsOfTextualValue = new System.Collections.Generic.List<uint>(this.instanceIdsOfTextualValue);
+            // An instance id list that was never set stays unset in the copy.
+            copyCIGE.InstanceIdsOfTextualValue = this.instanceIdsOfTextualValue == null ? null : new System.Collections.Generic.List<uint>(this.instanceIdsOfTextualValue);
             copyCIGE.HashOfNormalizedTextualValue = this.hashOfNormalizedTextualValue;
             copyCIGE.OriginalTextualValue = this.originalTextualValue;
             copyCIGE.TextualValueNormalized = this.textualValueNormalized;

@@ -110,13 +110,14 @@ namespace DorneRix.Ralvotro.CommonTypes
                     }
                     else if (attRec.Value.DataTypePrimitive == DataTypesGeneral.NumberAny.ToString() || attRec.GetDataTypeIsNumeric())
                     {
-                        // Numbers seen before the first string are added to the sum, and that sum
-                        // is dropped once a string appears. For example, 5, "A", 7 builds "A7",
-                        // not "5A7".
+                        // Numbers seen before the first string are added to the sum and their text
+                        // is kept too, so if a string appears later, 5, "A", 7 builds "5A7".
                         if (!containsString)  // Only accumulate number if no string is detected yet
                         {
                             if (attRec.Value != null && attRec.Value.CurrentValue != null)
                             {
+                                resultStringBuilder.Append(attRec.Value.CurrentValue.ToString());
+
                                 // Numeric strings go through Convert.ToDecimal, which throws a
                                 // FormatException on text that is not a number.
                                 if (attRec.Value.CurrentValue is string && !System.String.IsNullOrEmpty((string)attRec.Value.CurrentValue))
@@ -125,7 +126,7 @@ namespace DorneRix.Ralvotro.CommonTypes
                                 }
                                 else if(attRec.GetCurrentValueDataTypeIsPrimitiveNumeric())
                                 {
-                                    currentTotalNumericValue += (decimal)attRec.Value.CurrentValue; //Static conversion possible here because .CurrentValueDataTypeIsPrimitiveNumeric() is true if prmitive number
+                                    currentTotalNumericValue += System.Convert.ToDecimal(attRec.Value.CurrentValue); //Conversion possible here because .CurrentValueDataTypeIsPrimitiveNumeric() is true if prmitive number
                                 }
                             }
                         }
@@ -174,21 +175,21 @@ namespace DorneRix.Ralvotro.CommonTypes
 
             if (numVal % 1 == 0) // Whole number, not a decimal/float/double
             {
-                // Negative whole numbers pass this test too, so the byte cast of, say, -3 does not
-                // keep the value; no lower bound is checked at any step.
-                if (numVal < byte.MaxValue)
+                // Each step also checks the lower bound, so negative whole numbers go to a
+                // signed type.
+                if (numVal >= byte.MinValue && numVal < byte.MaxValue)
                 {
                     resultInfoValue = new InfoValueByte((byte)numVal, true);
                 }
-                else if (numVal < short.MaxValue)
+                else if (numVal >= short.MinValue && numVal < short.MaxValue)
                 {
                     resultInfoValue = new InfoValueShort((short)numVal, true);
                 }
-                else if (numVal < int.MaxValue)
+                else if (numVal >= int.MinValue && numVal < int.MaxValue)
                 {
                     resultInfoValue = new InfoValueInt((int)numVal, true);
                 }
-                else if (numVal < long.MaxValue)
+                else if (numVal >= long.MinValue && numVal < long.MaxValue)
                 {
                     resultInfoValue = new InfoValueLong((long)numVal, true);
                 }
@@ -238,11 +239,13 @@ namespace DorneRix.Ralvotro.CommonTypes
 
             if(this.HistoricalRecords != null && this.HistoricalRecords.Count > 0)
             {
-                // The history holds collections of attribute records, yet each item is cast to
-                // EntityRecord here, so a non-empty history throws an InvalidCastException.
-                foreach(EntityRecord histEntityRec in this.HistoricalRecords)
+                // The history holds collections of attribute records; each record in them is cleared.
+                foreach(System.Collections.Generic.ICollection<AttributeRecord> histAttRecs in this.HistoricalRecords)
                 {
-                    histEntityRec.Clear();
+                    foreach(AttributeRecordString histAttRec in histAttRecs)
+                    {
+                        histAttRec.Clear();
+                    }
                 }
             }
         }

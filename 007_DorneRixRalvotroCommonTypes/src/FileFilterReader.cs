@@ -58,7 +58,7 @@ namespace DorneRix.Ralvotro.CommonTypes
         /// </summary>
         public override int Read(char[] array, int offset, int count)
         {
-            int noMoreText = 0;  //count the number of FILTER_E_END_OF_CHUNKS
+            int noMoreText = 0;  //count the number of FILTER_E_END_OF_CHUNKS and other GetChunk failures
             int charsRead = 0;
 
             while (!this.isFinished && charsRead < count)
@@ -100,9 +100,14 @@ namespace DorneRix.Ralvotro.CommonTypes
                         {
                             noMoreText++;
                         }
-                        // Reading stops only after the second FILTER_E_END_OF_CHUNKS counted
-                        // within this Read call. A single one just leads to another GetChunk
-                        // attempt.
+                        else if (rc != 0 && rc != IFilterReturnCode.FILTER_E_EMBEDDING_UNAVAILABLE && rc != IFilterReturnCode.FILTER_E_LINK_UNAVAILABLE)
+                        {
+                            noMoreText++;
+                        }
+                        // Reading stops only after the second FILTER_E_END_OF_CHUNKS or other
+                        // GetChunk failure counted within this Read call. A single one just leads
+                        // to another GetChunk attempt. An embedding or link that has no filter is
+                        // skipped uncounted, since the chunks after it still hold text.
                         if (noMoreText > 1)
                         {
                             this.isFinished = true;
@@ -146,9 +151,9 @@ namespace DorneRix.Ralvotro.CommonTypes
                         }
 
                         // FILTER_S_LAST_TEXT still delivers text but ends the chunk, while
-                        // FILTER_E_NO_MORE_TEXT delivers none. Either one makes the next pass
-                        // fetch a new chunk.
-                        if (rc == IFilterReturnCode.FILTER_S_LAST_TEXT || rc == IFilterReturnCode.FILTER_E_NO_MORE_TEXT)
+                        // FILTER_E_NO_MORE_TEXT delivers none. Either one, or any other failure,
+                        // makes the next pass fetch a new chunk.
+                        if (rc == IFilterReturnCode.FILTER_S_LAST_TEXT || rc == IFilterReturnCode.FILTER_E_NO_MORE_TEXT || rc != 0)
                         {
                             this.thisIsValidChunk = false;
                         }

@@ -83,9 +83,8 @@ namespace DorneRix.Ralvotro.CommonTypes
                 FileInfo fi = new FileInfo(filePath);
                 string extension = fi.Extension;
 
-                // string.Replace swaps every occurrence of the extension, not just the final one.
-                // "C:\x.txt\y.txt" would rename the folder part too.
-                string newFilePath = String.IsNullOrEmpty(extension) ? filePath + ".tmp" : filePath.Replace(extension, ".tmp");
+                // Only the final extension is swapped, so "C:\x.txt\y.txt" gives "C:\x.txt\y.tmp".
+                string newFilePath = String.IsNullOrEmpty(extension) ? filePath + ".tmp" : Path.ChangeExtension(filePath, ".tmp");
                 FileStream originalFileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                 FileStream newFileStream = new FileStream(newFilePath, FileMode.Create, FileAccess.Write);
 
@@ -526,10 +525,10 @@ namespace DorneRix.Ralvotro.CommonTypes
                 }
 
                 string pathStr = path;
-                // Empty segments are removed, so a leading "\\" of a UNC path is lost from
-                // testPath. Example: "\\srv\share\a" starts from "srv\share".
+                // Empty segments are removed, and any leading backslashes, such as the "\\" of a
+                // UNC path, are put back on testPath.
                 string[] subDirNames = pathStr.Split(new char[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
-                StringBuilder testPath = new StringBuilder(subDirNames[0]);
+                StringBuilder testPath = new StringBuilder(pathStr.Substring(0, pathStr.Length - pathStr.TrimStart('\\').Length) + subDirNames[0]);
                 int index = 1;
                 for (int i = 1; i < subDirNames.Length; i++)
                 {
@@ -564,10 +563,9 @@ namespace DorneRix.Ralvotro.CommonTypes
                         IEnumerable<KeyValuePair<string, string>> subDirNameKeyValues = GetSubDirsLongPath(parentDirPathStr);
                         foreach (KeyValuePair<string, string> subDirNameKeyValue in subDirNameKeyValues)
                         {
-                            // Names are compared with ordinal, case-sensitive equality, although
-                            // the file system is case-insensitive. A case difference reports "not
-                            // found".
-                            if (subDirNameKeyValue.Value == subDirNames[index])
+                            // Names are compared ordinally ignoring case, as the file system is
+                            // case-insensitive.
+                            if (String.Equals(subDirNameKeyValue.Value, subDirNames[index], StringComparison.OrdinalIgnoreCase))
                             {
                                 parentDirPathStr = subDirNameKeyValue.Key;
                                 directoryExists = true;
@@ -585,7 +583,7 @@ namespace DorneRix.Ralvotro.CommonTypes
                             IEnumerable<KeyValuePair<string, string>> subFileNameKeyValues = GetDirFilesLongPath(parentDirPathStr);
                             foreach (KeyValuePair<string, string> subFileNameKeyValue in subFileNameKeyValues)
                             {
-                                if (subFileNameKeyValue.Value == subDirNames[subDirNames.Length - 1])
+                                if (String.Equals(subFileNameKeyValue.Value, subDirNames[subDirNames.Length - 1], StringComparison.OrdinalIgnoreCase))
                                 {
                                     directoryExists = true;
                                     break;
@@ -674,6 +672,8 @@ namespace DorneRix.Ralvotro.CommonTypes
                             }
                         }
                     }
+                    if (!directoryExists)
+                        returnInfo = null;
                 }
             }
             return returnInfo;
@@ -955,6 +955,7 @@ namespace DorneRix.Ralvotro.CommonTypes
                         FileStream rtfFileStream = new FileStream(fullFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, FileShare.ReadWrite);
                         StreamReader rtfFileReader = new StreamReader(rtfFileStream);
                         rtfCapture = rtfFileReader.ReadToEnd();
+                        rtfFileReader.Close();
                     }
                     catch
                     {

@@ -14,16 +14,16 @@ namespace DorneRix.Ralvotro.CommonTypes
         private uint recordId;
 
         [DataMember]
-        public ICollection<uint> FieldOrDomainIds => fieldOrDomainIds;
+        public ICollection<uint> FieldOrDomainIds { get => fieldOrDomainIds; private set => fieldOrDomainIds = value; }
 
         [DataMember]
-        public uint DocumentId => documentId;
+        public uint DocumentId { get => documentId; private set => documentId = value; }
 
         [DataMember]
-        public uint RecordId => recordId;
+        public uint RecordId { get => recordId; private set => recordId = value; }
 
         [DataMember]
-        public string Domain => domain;
+        public string Domain { get => domain; private set => domain = value; }
 
         private string domain = string.Empty;
 

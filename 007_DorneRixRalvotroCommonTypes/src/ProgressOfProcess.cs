@@ -44,7 +44,7 @@ namespace DorneRix.Ralvotro.CommonTypes
                         prePauseMessage = UpdateMessage;
                     UpdateMessage = "Paused...";
                 }
-                else
+                else if (!paused)
                 {
                     // "Resuming..." is sent to the callback briefly, then replaced by the saved
                     // message. Each assignment triggers the callback.
@@ -158,11 +158,11 @@ namespace DorneRix.Ralvotro.CommonTypes
 
             if (batchSteps > 0)
             {
-                Interlocked.Add(ref batchStepsCompleted, stepsCompletedToAdd);
-                if (batchStepsCompleted >= batchSteps)
+                int completed = Interlocked.Add(ref batchStepsCompleted, stepsCompletedToAdd);
+                int total = batchSteps;
+                if (total > 0 && completed >= total && Interlocked.CompareExchange(ref batchSteps, 0, total) == total)
                 {
-                    batchSteps = 0;
-                    batchStepsCompleted = 0;
+                    Interlocked.Add(ref batchStepsCompleted, -completed);
                 }
             }
             else

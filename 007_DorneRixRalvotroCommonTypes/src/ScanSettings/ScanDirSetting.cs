@@ -166,8 +166,8 @@ namespace DorneRix.Ralvotro.CommonTypes.ScanSettings
         public override int GetHashCode()
         {
             // Equal paths that differ only in case produce the same hash; a null DirectoryPath
-            // throws here.
-            return Globals.ValueHasherGeneric.GetHashAsIntUnicodeReverse(this.DirectoryPath.ToUpperInvariant(), string.Empty);
+            // hashes as an empty path.
+            return Globals.ValueHasherGeneric.GetHashAsIntUnicodeReverse((this.DirectoryPath ?? string.Empty).ToUpperInvariant(), string.Empty);
         }
 
         /// <summary>
@@ -645,8 +645,12 @@ namespace DorneRix.Ralvotro.CommonTypes.ScanSettings
         {
             bool success = true;
 
-            // Throws when directoryPath is null, so setting DirectoryPath to null throws instead
-            // of clearing it.
+            // A null or blank path has no directories to exclude, so it is kept as given.
+            if (string.IsNullOrWhiteSpace(this.directoryPath))
+            {
+                return success;
+            }
+
             string pathUpper = this.directoryPath.ToUpperInvariant();
 
             // Example: for "C:\USERS\ANN\DOCS" the root is "C:\" and the test looks for

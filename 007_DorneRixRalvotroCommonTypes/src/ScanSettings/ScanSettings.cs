@@ -220,6 +220,7 @@ namespace DorneRix.Ralvotro.CommonTypes.ScanSettings
         public CloudSyncDirSetting(String setDirPath)
             : base(ScanItemTypes.SyncFileDir)
         {
+            ExpectedPropertyCount = ExpectedPropertyCount + derivedClassPropertyCount;
             this.DirectoryPath = setDirPath;
         }
 

@@ -542,12 +542,14 @@ namespace DorneRix.Ralvotro.CommonTypes.ScanSettings
 
         /// <summary>
         /// This changes the stored instance in place and returns false when the path is unknown.
-        /// Unlike the methods above, it does not take lockObj.
+        /// Like the methods above, it takes lockObj.
         /// </summary>
         public bool SetScanDirEnabled(string dirPath, bool isEnabled)
         {
             bool success = false;
 
+            lock (lockObj)
+            {
             ScanDirSetting objScanDirSet = new ScanDirSetting(null);
             objScanDirSet.DirectoryPath = dirPath;
             int dirFileScanHashKey = objScanDirSet.GetHashCode();
@@ -556,6 +558,7 @@ namespace DorneRix.Ralvotro.CommonTypes.ScanSettings
             {
                 objScanDirSet.Enabled = isEnabled;
                 success = true;
+            }
             }
             return success;
         }
@@ -570,8 +573,14 @@ namespace DorneRix.Ralvotro.CommonTypes.ScanSettings
             FileStream streamWrite = new FileStream(filePathName, FileMode.Create);
             DataContractSerializer dcSerializer = new DataContractSerializer(typeof(SettingsRALVOTRO));
 
-            dcSerializer.WriteObject(streamWrite, this);
-            streamWrite.Close();
+            try
+            {
+                dcSerializer.WriteObject(streamWrite, this);
+            }
+            finally
+            {
+                streamWrite.Close();
+            }
 
             return true;
         }
@@ -631,8 +640,8 @@ namespace DorneRix.Ralvotro.CommonTypes.ScanSettings
                                 this.IsInTestMode = Convert.ToBoolean(reader.ReadString());
                                 break;
                             case "ScanDirectories":
-                                // An empty <ScanDirectories/> keeps the defaults built in the
-                                // constructor, but it is still counted below.
+                                // An empty <ScanDirectories/> clears the defaults built in the
+                                // constructor, and it is still counted below.
                                 if (!reader.IsEmptyElement)
                                 {
                                     // ReadSubtree consumes the whole element. After disposal the
@@ -645,6 +654,11 @@ namespace DorneRix.Ralvotro.CommonTypes.ScanSettings
                                         // end. Success here is later reset by the count check.
                                         if (!serResult.Succeeded) { return serResult; }
                                     }
+                                }
+                                else
+                                {
+                                    ScanDirectories = new Dictionary<int, ScanDirSetting>();
+                                    CloudSyncDirectories = new Dictionary<int, CloudSyncDirSetting>();
                                 }
                                 break;
                             case "EntryIdOfLastOutlookEmailFolderRead":
@@ -733,7 +747,7 @@ namespace DorneRix.Ralvotro.CommonTypes.ScanSettings
                                 this.LastAppRunningTimeLogged = Convert.ToDateTime(reader.ReadString());
                                 break;
                             case "FlingDragTicksThreshold":
-                                this.FlingDragTicksThreshold = Convert.ToDouble(reader.ReadString());
+                                this.FlingDragTicksThreshold = XmlConvert.ToDouble(reader.ReadString());
                                 break;
                             case "PreviewWebPages":
                                 this.PreviewWebPages = Convert.ToBoolean(reader.ReadString());

@@ -59,6 +59,18 @@ namespace DorneRix.Ralvotro.CommonTypes
         /// </summary>
         public SearchFilter Copy()
         {
+            // A filter from data contract deserialization has no map, nor has its specification,
+            // so the type flags are copied into a specification built as the serializer builds it.
+            if (infoTypesMap == null)
+            {
+                var clonedFilter = (SearchFilter)MemberwiseClone();
+                if (typesToFilter != null)
+                {
+                    clonedFilter.typesToFilter = (InformationTypesSpecification)FormatterServices.GetUninitializedObject(typeof(InformationTypesSpecification));
+                    clonedFilter.typesToFilter.TypesContained = (bool[])typesToFilter.TypesContained.Clone();
+                }
+                return clonedFilter;
+            }
             var newFilter = new SearchFilter(typesToFilter.Copy(), infoTypesMap);
             newFilter.FileExtensionFilters = fileExtensionFilters;
             return newFilter;

@@ -176,6 +176,8 @@ namespace DorneRix.Ralvotro.CommonTypes.Settings
         private bool CheckSetExcludedDirectoriesBasedOnPath()
         {
             var allAttributesSetCorrectly = true;
+            if (string.IsNullOrEmpty(directoryPath))
+                return allAttributesSetCorrectly;
 
             var upperPath = directoryPath.ToUpperInvariant();
             var rootPath = Directory.GetDirectoryRoot(upperPath);

@@ -402,7 +402,7 @@ namespace DorneRix.Ralvotro.CommonTypes.Settings
         }
 
         /// <summary>
-        /// Runs without the lock, unlike add and remove. Returns false if the path is not listed.
+        /// Runs under the lock, like add and remove. Returns false if the path is not listed.
         /// </summary>
         public bool SetScanDirEnabled(string dirPath, bool isEnabled)
         {
@@ -410,10 +410,13 @@ namespace DorneRix.Ralvotro.CommonTypes.Settings
             ScanDirSetting dirSetting = new ScanDirSetting(null, null);
             dirSetting.DirectoryPath = dirPath;
             int dirPathHash = dirSetting.GetHashCode();
-            if (this.ScanDirectoriesLookup.TryGetValue(dirPathHash, out dirSetting))
+            lock (SettingsCore.lockObj)
             {
-                dirSetting.Enabled = isEnabled;
-                result = true;
+                if (this.ScanDirectoriesLookup.TryGetValue(dirPathHash, out dirSetting))
+                {
+                    dirSetting.Enabled = isEnabled;
+                    result = true;
+                }
             }
             return result;
         }

@@ -122,7 +122,7 @@ namespace OutlookAddIn
 				string TypesString = string.Empty;
 				if(!chkAnyType.Checked)
 				{
-					if(!txtSearch.Text.Contains("-"))
+					if(!txtSearch.Text.Contains(" -"))
 					{
 						TypesString += " -";
 					}

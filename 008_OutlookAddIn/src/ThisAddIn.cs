@@ -90,7 +90,15 @@ namespace OutlookAddIn
                         InitiateOutlookItemsContentFileOutput(getTopNEmails, getTopNTerms, getAllAccounts, false);
                     }
                 }
-                catch (Exception) { }
+                catch (Exception ex)
+                {
+                    if (fs != null)
+                    {
+                        fs.Close();
+                    }
+
+                    TraceException(ex, "Trapped at Add-in CheckNewCacheFileNeeded", "Unknown Error");
+                }
                 
             }
 
@@ -146,14 +154,26 @@ namespace OutlookAddIn
                 #region If New Emails File Is Not Found
                 if (!File.Exists(newEmailFilePathWrite))
                 {
-                    fs = new FileStream(newEmailFilePathWrite, FileMode.Create, FileAccess.Write, FileShare.None);
+                    try
+                    {
+                        fs = new FileStream(newEmailFilePathWrite, FileMode.Create, FileAccess.Write, FileShare.None);
 
-                    BinaryWriter bwStreamWriter = new BinaryWriter(fs);
+                        BinaryWriter bwStreamWriter = new BinaryWriter(fs);
 
-                    WriteAllNewEmailsToFile(null, bwStreamWriter);
+                        WriteAllNewEmailsToFile(null, bwStreamWriter);
 
-                    fs.Flush();
-                    fs.Close();
+                        fs.Flush();
+                        fs.Close();
+                    }
+                    catch (Exception ex)
+                    {
+                        if (fs != null)
+                        {
+                            fs.Close();
+                        }
+
+                        TraceException(ex, "Trapped at " + System.Reflection.MethodBase.GetCurrentMethod().Name, "");
+                    }
 
                     if (!File.Exists(newEmailFilePathRead))
                     {
@@ -254,7 +274,15 @@ namespace OutlookAddIn
 
 
                     }
-                    catch (Exception ex) { TraceException(ex, "Trapped at " + System.Reflection.MethodBase.GetCurrentMethod().Name, ""); }
+                    catch (Exception ex)
+                    {
+                        if (fs != null)
+                        {
+                            fs.Close();
+                        }
+
+                        TraceException(ex, "Trapped at " + System.Reflection.MethodBase.GetCurrentMethod().Name, "");
+                    }
                 }
                 #endregion
 
@@ -623,7 +651,18 @@ namespace OutlookAddIn
 
             CancellationToken cancelToken = new CancellationToken();
 
-            if (!outlookScanInProgress && !GlobalsAkin.SystemSleeping)
+            bool startScan = false;
+
+            lock (lockObj)
+            {
+                if (!outlookScanInProgress && !GlobalsAkin.SystemSleeping)
+                {
+                    outlookScanInProgress = true;
+                    startScan = true;
+                }
+            }
+
+            if (startScan)
             {
 
                 var cacheFileBuilderTask = Task.Factory.StartNew((param) =>
@@ -877,6 +916,8 @@ namespace OutlookAddIn
 
             runningBulkContentOutput = true;
 
+            FileStream fs = null;
+
             try
             {
 
@@ -957,7 +998,7 @@ namespace OutlookAddIn
 
                 string nonEmailFolders = "CALENDAR; NOTES; TASKS;";
 
-                FileStream fs = new FileStream(contentFilePathOutTemp, FileMode.Create, FileAccess.Write);
+                fs = new FileStream(contentFilePathOutTemp, FileMode.Create, FileAccess.Write);
 
                 MemoryStream ms = new MemoryStream();
                 BinaryWriter msw = new BinaryWriter(ms);
@@ -1335,7 +1376,7 @@ namespace OutlookAddIn
 
                             int uiBatchSize = 10;
 
-                            while (pos <= folderItemCount)
+                            while (pos <= folderItemCount && !cancelToken.IsCancellationRequested)
                             {
                                 
                                 Thread.Sleep(TimeSpan.FromSeconds(0.1));
@@ -1378,26 +1419,29 @@ namespace OutlookAddIn
                                                     batchCount = 0;
                                                     outputItemCount += prevItemCount;
                                                 }
+                                                pos = folderItemCount + 1;
                                                 break;
                                             }
 
                                         }
 
-                                        bool itemPassed = this.AddContentItem(folder.Items[m], m, false, contentFilePathOutTemp, batchContentItems, folder, null);
+                                        object folderItem = folder.Items[m];
+
+                                        bool itemPassed = this.AddContentItem(folderItem, m, false, contentFilePathOutTemp, batchContentItems, folder, null);
 
                                         if (itemPassed)
                                         {
                                             passedEvalCount++;
                                             batchCount++;
 
-                                            if (folder.Items[m] is Outlook.MailItem)
+                                            if (folderItem is Outlook.MailItem)
                                             {
                                                 emailItemCount++;
                                             }
                                         }
 
                                         //Done with the COM object that we just connected to for this loop.
-                                        Marshal.ReleaseComObject(folder.Items[m]);
+                                        Marshal.ReleaseComObject(folderItem);
 
                                         if (evalCount >= evalNotify)
                                         {
@@ -1434,7 +1478,7 @@ namespace OutlookAddIn
 
                             if (runTrace)
                             {
-                                TraceOperation("Finished writing items for folder: " + folder.Name + " Total successfully written:" + passedEvalCount );
+                                TraceOperation("Finished writing items for folder: " + folderName + " Total successfully written:" + passedEvalCount );
                             }
                            
 
@@ -1549,6 +1593,15 @@ namespace OutlookAddIn
             }
             finally
             {
+                if (fs != null)
+                {
+                    try
+                    {
+                        fs.Close();
+                    }
+                    catch { }
+                }
+
                 //Tell the service host that are done with the build.
                 outlookScanInProgress = false;
                 runningBulkContentOutput = false;
@@ -2083,6 +2136,10 @@ namespace OutlookAddIn
 
                     if (delimWords.Contains(strConvAtPos[0]) || i + 1 >= content.Length)
                     {
+                        if (!delimWords.Contains(strConvAtPos[0]))
+                        {
+                            sb.Append(strConvAtPos);
+                        }
 
                         string poss = sb.ToString().Trim();
 
@@ -3592,7 +3649,7 @@ namespace OutlookAddIn
                     //See how much space we have to add the details
                     int spaceLeft = 300 - (subjectLen + senderEmailAddress.Length);
 
-                    int totalDetailLen = 300 + spaceLeft - senderEmailAddress.Length;
+                    int totalDetailLen = Math.Max(0, 300 - senderEmailAddress.Length);
 
                     if (spaceLeft < 0)
                     {
@@ -4578,6 +4635,8 @@ namespace OutlookAddIn
                         this.queryServiceHostOutlook.SetEndpointAddress(cedescEndpoint, serviceEndpointAddress);
 
                         this.queryServiceHostOutlook.Faulted += queryServiceHostOutlook_Faulted;
+                        this.queryServiceHostOutlook.Opened += queryServiceHostOutlook_Opened;
+                        this.queryServiceHostOutlook.Closed += queryServiceHostOutlook_Closed;
 
                         this.queryServiceHostOutlook.Open();
                     }

@@ -228,6 +228,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
                                 }
 
+                                associateMoveDialog.Dispose();
+
                                 // Returning here also skips the hide at the end, so the control
                                 // stays visible after a cancel.
                                 if (result == DialogResult.Cancel)

@@ -21,6 +21,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
         private const char BlankSpaceChar = ' ';
         /// <summary>
+        /// shared underlined font for the next page link node
+        /// </summary>
+        private static Font nextPageUnderlineFont;
+        /// <summary>
         /// new topic label at top and that gets added as necessary
         /// </summary>
         private const string NewTopicLabel = "New Topic";
@@ -575,7 +579,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                         //one of the first topics was the query and one was all topics which is our not categorized topic ... such an ugly implementation here
                         treeNum = 1;
                     }
-                    if (tree.Nodes.Count == 1 || (expandPathList != null && expandPathList.Count > 0))
+                    if (tree.Nodes.Count > treeNum && (tree.Nodes.Count == 1 || (expandPathList != null && expandPathList.Count > 0)))
                     {
                         tree.Nodes[treeNum].Expand();
                         foreach (TreeNode x in tree.Nodes[treeNum].Nodes)
@@ -673,7 +677,11 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     newNode.ImageIndex = 30;                    
                     newNode.ForeColor = GlobalFormOperations.NextTopicPageForeColor;
                     Font defaultFont = tree.Font;
-                    Font underlineFont = new Font(defaultFont.FontFamily, defaultFont.Size, FontStyle.Underline);
+                    if (nextPageUnderlineFont == null || nextPageUnderlineFont.FontFamily.Name != defaultFont.FontFamily.Name || nextPageUnderlineFont.Size != defaultFont.Size)
+                    {
+                        nextPageUnderlineFont = new Font(defaultFont.FontFamily, defaultFont.Size, FontStyle.Underline);
+                    }
+                    Font underlineFont = nextPageUnderlineFont;
                     newNode.NodeFont = underlineFont;
                     topic.HasInversions = false;                    
                     tree.Nodes.Add(newNode);
@@ -2199,14 +2207,15 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                 // catch turns that into the user message. So this only works when
                                 // the last child in GetChildTopics order is numeric.
                                 number = Convert.ToInt64(lastChild.CurrentValue);
-                                number++;
-                                string newTopicName = ConvertNumberToLongString(number, largeNumber);
-                                CreateNewTopics(newTopicName, topicControl, contextMenuTopics, topicControl.GetTreeViewTopics(), dataAccess);
                             }
                             catch
                             {
                                 new UserMessage("Operation Cancelled", "You can only create unique number id's when there are only numeric siblings.", true, false);
+                                return;
                             }
+                            number++;
+                            string newTopicName = ConvertNumberToLongString(number, largeNumber);
+                            CreateNewTopics(newTopicName, topicControl, contextMenuTopics, topicControl.GetTreeViewTopics(), dataAccess);
                         }
                     }
                     else
@@ -2234,7 +2243,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             }
             string newTopicName = number.ToString();
             int diff = numLength - newTopicName.Length;            
-            StringBuilder sb = new StringBuilder(diff);
+            StringBuilder sb = new StringBuilder(Math.Max(diff, 0));
             for (int i = 0; i < diff; i++)
             {
                 sb.Append("0");                

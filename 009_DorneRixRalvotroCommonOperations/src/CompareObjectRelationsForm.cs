@@ -440,8 +440,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
 		/// <summary>
 		/// A node is placed under its direct parent if that parent is in the tree; failing that, a
-		/// grey chain of its ancestors is built under the first root; otherwise, for an inversion,
-		/// it becomes the root when the tree is empty.
+		/// grey chain of its ancestors is built under the first root; otherwise it becomes the root
+		/// when the tree is empty, an inversion first losing its context fields.
 		/// </summary>
 		public void AddInfoObjectToTreeView(InfoObjectRalvotro objToAdd, TreeView treeView, bool addAsChildOfFirstRootNode)
 		{
@@ -610,6 +610,13 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
 						return;
 					}
+				}
+
+				if (treeView.Nodes.Count < 1)
+				{
+					node.ImageIndex = GlobalFormOperations.GetImageIndexForTreeNode(objToAdd, isRoot: true);
+
+					treeView.Nodes.Add(node);
 				}
 			}
 			else

@@ -243,9 +243,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
         {
             // Passing null as the second argument opens the details form for a new address under
             // the list's current parent topic.
-            LocationDetailsForm newDetailsForm = new LocationDetailsForm(dataAccess, null, itemsListControl.ParentTopic, itemsListControl);
-           
-            newDetailsForm.ShowDialog();
+            using (LocationDetailsForm newDetailsForm = new LocationDetailsForm(dataAccess, null, itemsListControl.ParentTopic, itemsListControl))
+            {
+                newDetailsForm.ShowDialog();
+            }
         }
     }
 }

@@ -89,14 +89,14 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
 
         /// <summary>
         /// Every key press first clears the grey placeholder, so typing starts in an empty box;
-        /// Return then submits whatever text is present, with no check that it is non-empty or well
+        /// Return then submits the text if it is not blank, with no check that it is well
         /// formed.
         /// </summary>
         private void txtTextBoxGeneric_KeyDown(object sender, KeyEventArgs e)
         {
             ToolStripTextBox textBox = (ToolStripTextBox)sender;
             TextControlEnterGeneric((ToolStripTextBox)sender, GetSenderTextBoxLabel((ToolStripTextBox)sender));
-            if (e.KeyCode == Keys.Return)
+            if (e.KeyCode == Keys.Return && !string.IsNullOrWhiteSpace(textBox.Text))
             {
                 CreateNewEmailAddress(textBox.Text);
             }

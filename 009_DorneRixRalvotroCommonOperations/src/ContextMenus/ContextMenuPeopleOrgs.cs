@@ -61,12 +61,17 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
             // starts from empty.
             switch (e.KeyCode)
             {
-                case Keys.Return:
-                // Tab also commits a person, while the organization box commits on Return only.
                 case Keys.Tab:
+                    // Tab moves on without committing; like the organization box, only Return commits.
+                    break;
 
-                    // An empty or whitespace name is passed on as is; nothing here blocks it.
-                    AddNewPerson(tsTextBox.Text, this.itemsListControl, this.dataAccess);
+                case Keys.Return:
+
+                    // An empty or whitespace name makes no person.
+                    if (!string.IsNullOrWhiteSpace(tsTextBox.Text))
+                    {
+                        AddNewPerson(tsTextBox.Text, this.itemsListControl, this.dataAccess);
+                    }
 
                     // Clearing first lets the leave step put the gray italic hint back.
                     toolStripTextBoxNewPerson.Text = string.Empty;

@@ -108,9 +108,11 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
             TextControlEnterGeneric((ToolStripTextBox)sender, GetSenderTextBoxLabel((ToolStripTextBox)sender));
             if (e.KeyCode == Keys.Return)
             {
-                // Enter also passes the text on when it is empty or still equals the placeholder
-                // label.
-                CreateNewPhoneNumber(senderTextBox.Text);
+                // Enter passes the text on only when something has been typed.
+                if (!string.IsNullOrEmpty(senderTextBox.Text))
+                {
+                    CreateNewPhoneNumber(senderTextBox.Text);
+                }
             }
 
         }

@@ -144,11 +144,11 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                         {
                             topic = groupTopicOrTopic;
                         }
-                        else
+                        else if (groupTopicOrTopic.Relations.Any())
                         {
                             // For an item that is not a group topic, the target of its first
-                            // relation is looked up as its topic. With no relations, ToList()[0]
-                            // throws.
+                            // relation is looked up as its topic. With no relations, the topic
+                            // stays null.
                             topic = dataAccess.GetTopicById(((InfoObjectTextBase)groupTopicOrTopic.Relations.ToList()[0].Target).InfoObjectId, groupTopicOrTopic.Relations.ToList()[0].Target.ContextRelationId, 0, false, true, true);
                         }
                     }

@@ -205,7 +205,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                         // which were prefilled into the box. With several rows selected, the text
                         // is appended after ", ", so existing keywords are kept. Example: "jazz"
                         // added to a row holding "live" gives "live, jazz".
-                        if (multipleSelections)
+                        if (multipleSelections && !String.IsNullOrEmpty(selectedObject.KeyWords))
                         {
                             keyWords = selectedObject.KeyWords + ", " + enteredKeyWords;
                         }
@@ -258,11 +258,11 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                 foreach (ListViewItem lvi in itemsListControl.lstItems.SelectedItems)
                 {
                     InfoObjectRalvotro selectedObject = (InfoObjectRalvotro)lvi.Tag;
-                    // The extension test appends a comma so that only whole entries in the list
-                    // match. Example: "DOC" gives "DOC," and matches, while "OC" gives "OC," and
-                    // does not. Matching is case-sensitive, so a lowercase extension does not
-                    // match.
-                    if (selectedObject.IsNote || "DOC,DOCX,TXT,".Contains(selectedObject.FileExtension + ","))
+                    // The extension test wraps the extension in commas so that only whole entries
+                    // in the list match. Example: "DOC" gives ",DOC," and matches, while "OC" gives
+                    // ",OC," and does not. Matching is case-sensitive, so a lowercase extension
+                    // does not match.
+                    if (selectedObject.IsNote || ",DOC,DOCX,TXT,".Contains("," + selectedObject.FileExtension + ","))
                     {
                         filesToCopy.Add(selectedObject);
                     }

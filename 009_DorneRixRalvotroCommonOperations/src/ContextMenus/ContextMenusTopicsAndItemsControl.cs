@@ -114,8 +114,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
         /// </summary>
         private void HandleHoverSuggest(KeyEventArgs e, ToolStripTextBox textBox, Point location)
         {
-            // This subscribes again on every keystroke. contextMenuTopics_Closing removes only one
-            // subscription per close, so DropDown_Closing can run more than once per close.
+            // Any earlier subscription is removed first, so DropDown_Closing stays hooked only once
+            // however many keys are typed.
+            newItemToolStripMenuItem.DropDown.Closing -= DropDown_Closing;
             newItemToolStripMenuItem.DropDown.Closing += new ToolStripDropDownClosingEventHandler(DropDown_Closing);
             if (suggestHover == null || suggestHover.IsDisposed)
             {
@@ -884,8 +885,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
         }
 
         /// <summary>
-        /// The tree is reloaded from the parent, or from the node itself at root. After conversion
-        /// the node's Tag no longer matches the stored object type.
+        /// The tree is reloaded from the parent, or from the node itself at root. At root the
+        /// node's Tag is first replaced with the converted object.
         /// </summary>
         private void convertToOrganizationToolStripMenuItem_Click(object sender, EventArgs e)
         {
@@ -905,6 +906,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                     }
                     else
                     {
+                        topicsTree.SelectedNode.Tag = newOrg;
                         CommonTopicControlHandlers.RefreshTreeNodeChildren(topicControl, topicsTree.SelectedNode, dataAccess, null);
                     }
                 }
@@ -1999,8 +2001,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
         
         /// <summary>
         /// Sets which topic-menu entries are visible from the selected node. Entries not reset in a
-        /// branch keep their previous visibility; for example showHiddenSubTopics is never hidden
-        /// again once shown.
+        /// branch keep their previous visibility.
         /// </summary>
         private void contextMenuTopics_Opening(object sender, CancelEventArgs e)
         {
@@ -2016,6 +2017,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                 if (selectedTopicNode.ImageIndex == 4 || selectedTopicNode.ImageIndex == 5)
                 {
                     showHiddenSubTopicsToolStripMenuItem.Visible = true;
+                }
+                else
+                {
+                    showHiddenSubTopicsToolStripMenuItem.Visible = false;
                 }
 
                 // A node with an empty ContextPath gets no creation, edit, clipboard or convert
@@ -2143,9 +2148,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                 {
                     InfoObjectRalvotro itemToProcess = (InfoObjectRalvotro)selectedItem.Tag;
 
-                    // Finds the extension plus a comma in the list. "TXT" has no trailing comma,
-                    // and an empty extension matches "DOC,".
-                    if (itemToProcess.IsNote || "DOC, DOCX, TXT".Contains(itemToProcess.FileExtension + ","))
+                    // Includes notes and files whose extension is exactly DOC, DOCX or TXT.
+                    if (itemToProcess.IsNote || new[] { "DOC", "DOCX", "TXT" }.Contains(itemToProcess.FileExtension))
                     {
                         selectedItems.Add(itemToProcess);
                     }

@@ -39,9 +39,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 // A three-pixel margin leaves the stock bar's frame visible around the fill.
                 rec.Inflate(new Size(-3, -3));
                 // Example: a width of 100 shrinks to 94, and Value 50 of Maximum 200 gives 23. A
-                // Maximum of zero gives infinity or NaN, and the integer cast of that is
+                // Maximum equal to Minimum gives NaN, and the integer cast of that is
                 // undefined.
-                rec.Width = (int)(rec.Width * ((double)Value / Maximum));
+                rec.Width = (int)(rec.Width * ((double)(Value - Minimum) / (Maximum - Minimum)));
                 // A zero-width rectangle would make the gradient brush constructor throw, so the
                 // fill is never narrower than one pixel.
                 if (rec.Width == 0) rec.Width = 1;
@@ -51,6 +51,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
                 //draw the progress
                 gp.FillRectangle(brush, 3, 3, rec.Width, rec.Height);
+                brush.Dispose();
                 e.Graphics.DrawImage(imgProgress, 0, 0);
 
                 //manual dipose since on using can cause some override problem

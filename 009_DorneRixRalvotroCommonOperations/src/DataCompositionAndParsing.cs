@@ -120,7 +120,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             bool isPreSorted = false;
             // A comma is taken to mean "Last, First" order; this is checked before the split
             // removes the commas.
-            if(name.Contains(",")) { isPreSorted = true; }
+            if(name.Contains(",")) { isPreSorted = true; name = name.Replace(",", ", "); }
             // Two passes shrink runs of up to four spaces to one. Longer runs still leave empty
             // tokens after the split.
             name = name.Replace("  ", " ").Replace("  ", " ");
@@ -138,7 +138,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 // An all-numeric token is kept apart as a possible phone number and any token
                 // containing "@" as a possible e-mail; neither is used as a name part. Only the
                 // first two of each are returned.
-                if (StringIdentification.StringIsAllNumericOrSpecialCharacter(nameItem)) { isAllNumeric = true; } // Phone number (possibly)
+                if (StringIdentification.StringIsAllNumericOrSpecialCharacter(nameItem) && (nameItem.Length > 0 || !isPreSorted)) { isAllNumeric = true; } // Phone number (possibly)
                 if (nameItem.Contains("@")) { isEmail = true;}                                                    // Email (possibly)
                 if (!isAllNumeric && !isEmail)
                 {

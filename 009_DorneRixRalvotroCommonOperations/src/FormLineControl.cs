@@ -113,6 +113,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             // An unrecognised type leaves path null, and constructing the Region with null would
             // throw.
             Region = new Region(path);						
+            path.Dispose();
         }
 
         protected override void Dispose(bool disposing)

@@ -299,6 +299,11 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         private void SaveAndClose()
         {
             this.Save();
+            if (string.IsNullOrEmpty(this.txtTitle.Text))
+            {
+                return;
+            }
+
             if (this.topicControl != null)
             {
                 // A TreeView raises its selection events only when the selection changes. Clearing
@@ -461,6 +466,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             this.newItem.IsNote = true;
             this.newItem.IsResearch = this.chkResearch.Checked;
             this.newItem.IsIssueBug = this.chkIssue.Checked;
+            this.newItem.IsAgreement = this.chkAgreement.Checked;
 
             // Completion is stamped with the save time, not a user-chosen date.
             if (this.chkCompleted.Checked)
@@ -694,7 +700,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         {
             if (e.KeyCode == Keys.Enter)
             {
-                if (this.cmbDeadlineType.Text != "Specific Date/Time")
+                if (this.cmbDeadlineType.Text != "Specific DateTime")
                 {
                     this.textEditControl.txtTextBody.Focus();
                 }

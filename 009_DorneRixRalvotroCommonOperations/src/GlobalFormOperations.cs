@@ -542,11 +542,14 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 // below can move a result forward.
                 foreach (string keyword in relevantKeywords ?? Enumerable.Empty<string>())
                 {
+                    if (addedResult)
+                    {
+                        break;
+                    }
                     if (String.IsNullOrEmpty(emailSpecifier))
                     {
                         // Keywords are compared with upper-cased text, so only upper-case keywords
-                        // can match. A result containing several keywords is added once for each
-                        // of them.
+                        // can match. A result containing several keywords is added only once.
                         if (((InfoObjectSearchResult)searchResult).ResultInfoObject.KeyWords.ToUpperInvariant().Contains(keyword))
                         {
                             // This keyword is within this result.
@@ -591,6 +594,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                             // This is an outgoing email, and contains name keywords from the search.
                                             results.Add(searchResult);
                                             addedResult = true;
+                                            break;
                                         }
                                     }
                                 }
@@ -1102,6 +1106,12 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
                             // Progress increment.
                             progress.AddStepsComplete(1);
+                        }
+                        catch (Exception)
+                        {
+                            dataAccess.ResumeScanProcessing();
+                            dataAccess.EndBatchFileRename();
+                            throw;
                         }
                     }
 

@@ -289,6 +289,18 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             inactivityTimer.Stop();
             inactivityTimer.Start();
         }
+
+        /// <summary>Copy menu item clicked.</summary>
+        /// <param name="sender">The sender.</param>
+        /// <param name="e">Event data.</param>
+        private void copyToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            TextBox source = contextMenuStripGeneric.SourceControl as TextBox;
+            if (source != null)
+            {
+                source.Copy();
+            }
+        }
         #endregion
 
         #region Designer
@@ -310,6 +322,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             if (disposing && components != null)
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                inactivityTimer.Dispose();
             }
             base.Dispose(disposing);
         }
@@ -353,6 +369,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             copyToolStripMenuItem.Name = "copyToolStripMenuItem";
             copyToolStripMenuItem.Size = new Size(102, 22);
             copyToolStripMenuItem.Text = "Copy";
+            copyToolStripMenuItem.Click += new EventHandler(copyToolStripMenuItem_Click);
             //
             // txtSpecialInfo
             //

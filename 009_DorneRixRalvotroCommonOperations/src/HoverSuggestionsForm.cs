@@ -223,13 +223,14 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             }
             else
             {
-                if (curPos.X > parentTextBox.Bounds.Left)
+                Rectangle textBoxBounds = parentTextBox.Parent != null ? parentTextBox.Parent.RectangleToScreen(parentTextBox.Bounds) : parentTextBox.Bounds;
+                if (curPos.X > textBoxBounds.Left)
                 {
-                    if (curPos.X < parentTextBox.Bounds.Right)
+                    if (curPos.X < textBoxBounds.Right)
                     {
-                        if (curPos.Y > parentTextBox.Bounds.Top)
+                        if (curPos.Y > textBoxBounds.Top)
                         {
-                            if (curPos.Y < parentTextBox.Bounds.Bottom)
+                            if (curPos.Y < textBoxBounds.Bottom)
                             {
                                 mouseOverSender = true;
                             }

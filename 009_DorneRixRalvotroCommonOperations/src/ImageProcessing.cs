@@ -90,6 +90,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
             finally
             {
+                g.Dispose();
                 b.Dispose();
                 b = null;
                 g = null;

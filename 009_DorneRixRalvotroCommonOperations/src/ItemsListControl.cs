@@ -328,8 +328,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             preventRightClickSelect = setPreventRightClickSelect;
             this.ResetInterfaceCallBack = setResetInterfaceCallBack;
             this.Disposed += new EventHandler(ItemsListControl_Disposed);
-            // Static broadcast subscription; it is not removed on dispose, so the broadcaster
-            // keeps this control alive and keeps calling RefreshObjectInView.
+            // Static broadcast subscription; it is removed again in ItemsListControl_Disposed.
             GlobalFormOperations.ObjectInfoChangedBroadcast += new ObjectInfoChangedDelegate(this.RefreshObjectInView);
             this.setSelectedItemHandler = setSelectedItemCallback;
             this.pairedTopicControl = setPairedTopicControl;
@@ -438,6 +437,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         /// </summary>
         private void ItemsListControl_Disposed(object sender, EventArgs e)
         {
+            GlobalFormOperations.ObjectInfoChangedBroadcast -= new ObjectInfoChangedDelegate(this.RefreshObjectInView);
             if (GlobalFormOperations.ActivePreviewHoverForm != null
                 && GlobalFormOperations.ActivePreviewHoverOwner != null
                 && ((object)GlobalFormOperations.ActivePreviewHoverOwner == this))
@@ -1078,6 +1078,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     }
 
                     List<InfoObjectSearchCompareResult> newResults = new List<InfoObjectSearchCompareResult>();
+                    List<InfoObjectSearchCompareResult> consumedOtherResults = new List<InfoObjectSearchCompareResult>();
                     if (itemsToAdd != null)
                     {
                         if (currItems != null && currItems.Count > 0)
@@ -1086,11 +1087,15 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                             // itemSearchResults. currItems is the same list when results exist, so
                             // the loop consumes up to the first 15 results while the shrinking
                             // Count also bounds it.
-                            for (int i = 0; i < currItems.Count && i < 15; i++)
+                            for (int i = 0; currItems.Count > 0 && i < 15; i++)
                             {
                                 if (currItems[0].ResultInfoObject.IsPerson)
                                 {
                                     newResults.Add(currItems[0]);
+                                }
+                                else
+                                {
+                                    consumedOtherResults.Add(currItems[0]);
                                 }
                                 InfoObjectRalvotro rsltInfoObj = currItems[0].ResultInfoObject;
                                 this.itemSearchResults.Remove(currItems[0]);
@@ -1114,6 +1119,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                         }
                         newResults.Sort(new SortInfoObjectSearchResultByScoreDesc());
                     }
+                    // The consumed non-person results follow the people, ahead of the rest.
+                    newResults.AddRange(consumedOtherResults);
                     // Only results left after the consumption loop reach here. Non-persons are
                     // kept, and anything past position 15 is kept whatever its type.
                     int ctr = 0;
@@ -1422,7 +1429,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             // object (both ids 0) has a new upper-cased value.
             if ((item.InfoObjectId == 0 && item.ContextRelationId == 0 
                 && !itemsAdded.Contains(item.CurrentValue.ToUpper()))
-                 || (!itemsAdded.Contains(item.InfoObjectId.ToString() + "-" + item.ContextRelationId.ToString())))
+                 || (!(item.InfoObjectId == 0 && item.ContextRelationId == 0) && !itemsAdded.Contains(item.InfoObjectId.ToString() + "-" + item.ContextRelationId.ToString())))
             {
                 bool excludeType = false;
                 if (usesFilters)
@@ -2684,8 +2691,11 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                         {
                                             new UserMessage("Operation Cancelled!", "The file was not found. It may have been moved or deleted.", true, false);
                                         }
-                                        startInfo.FileName = selItem2.FilePath;
-                                        System.Diagnostics.Process.Start(startInfo);
+                                        else
+                                        {
+                                            startInfo.FileName = selItem2.FilePath;
+                                            System.Diagnostics.Process.Start(startInfo);
+                                        }
                                     }
                                 }
                                 catch (System.ComponentModel.Win32Exception ex)
@@ -2718,6 +2728,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                         {
                             TreeView topicsTree = this.pairedTopicControl.GetTreeViewTopics();
                             TreeNode parentNode = topicsTree.SelectedNode;
+                            if (parentNode == null)
+                            {
+                                return;
+                            }
                             if (!parentNode.IsExpanded)
                             {
                                 parentNode.Expand();
@@ -2968,10 +2982,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             Trace.Flush();
             if (indexToInsert > (this.lstItems.Items.Count - 1))
             {
-                for (int i = 0; i < stackOfItemsToReInsert.Count; i++)
+                for (int i = stackOfItemsToReInsert.Count - 1; i >= 0; i--)
                 {
-                    // ElementAt on a stack enumerates from top, so appended rows come out in
-                    // reverse drag order.
+                    // ElementAt on a stack enumerates from top, so appended rows are taken from
+                    // the bottom up to keep drag order.
                     lstItems.Items.Add(stackOfItemsToReInsert.ElementAt(i));
                 }
             }
@@ -2996,6 +3010,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         /// </summary>
         private void HandleCustomOrderDragDrop(DragEventArgs e, List<InfoObjectRalvotro> droppedItems, ListViewItem droppedOnListViewItem)
         {
+            if (droppedItems == null)
+            {
+                return;
+            }
             bool foundTopic = false;
             int startUpdIndx = 0;
             int indexToInsert = 0;
@@ -3070,7 +3088,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             if (dropLocationAppearsAfter == false && dragItemsAreBelow == true)
             {
                 indexToInsert -= 1;
-                if (indexToInsert == (origPosOfFirstItemDragged + droppedItems.Count))
+                if (indexToInsert == (origPosOfFirstItemDragged + droppedItems.Count - 1))
                 {
                     return;
                 }
@@ -3156,7 +3174,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             {
                 objectScrolledToOnDrop = (InfoObjectRalvotro)top.Tag;
             }
-            if (droppedItems.Count > 0)
+            if (droppedItems != null && droppedItems.Count > 0)
             {
                 // A drop below all rows targets the last row; a drop from another list into a
                 // grouped list targets the end of the dropped item's own group, so items return to

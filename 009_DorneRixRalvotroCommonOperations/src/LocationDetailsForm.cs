@@ -296,6 +296,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 locItem.Floor = this.txtFloor.Text;
                 locItem.GPSCoordinates = this.txtGPSCoordinates.Text;
                 locItem.HouseNum = this.txtHouseNum.Text;
+                locItem.Building = this.txtBuildingNum.Text;
                 locItem.POBox = this.txtPOBox.Text;
                 locItem.City = this.txtCity.Text;
                 locItem.PostalCode = this.txtPostalCode.Text;
@@ -369,7 +370,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 loc.AltLocationName = txtLocationName.Text;
                 // The item's main value follows the typed name only when there is no address line.
                 // When both are present, the address-derived name set below takes over.
-                if(string.IsNullOrEmpty(txtAddressLine1.Text) || txtAddressLine1.Text == AddressLine1Label)
+                if(!string.IsNullOrEmpty(txtLocationName.Text) && (string.IsNullOrEmpty(txtAddressLine1.Text) || txtAddressLine1.Text == AddressLine1Label))
                 {
                     loc.CurrentValue = txtLocationName.Text;
                 }

@@ -122,9 +122,12 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     // exceeds about 800; for example, a measured 150.3 x 13.2 gives a width of 151
                     // and a height of 14 + 4 = 18.
                     SizeF sz = graphics.MeasureString(this.message, this.lblMessage.Font, 800);
-                    this.Height = (int)Math.Ceiling(sz.Height) + 4;
-                    this.Width = (int)Math.Ceiling(sz.Width);
+                    this.ClientSize = new Size((int)Math.Ceiling(sz.Width), (int)Math.Ceiling(sz.Height) + 4);
                     this.lblMessage.Text = this.message;
+                    if (this.newLocation.X <= 0 || this.newLocation.Y <= 0)
+                    {
+                        this.CenterToScreen();
+                    }
                 }
             }
         }

@@ -469,6 +469,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 TextControlEnter(((TextBox)sender), GetSenderTextBoxLabel((TextBox)sender));
             }
             // Enter saves without leaving the box, unless the last edit has already been stored.
+            if (e.KeyCode != Keys.Return)
+            {
+                isSaved = false;
+            }
             if (e.KeyCode == Keys.Return && !isSaved)
             {
                 UpdateItem(thisTextBox);

@@ -273,7 +273,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             if (textBox.Text == controlLabel)
             {
                 textBox.Text = string.Empty;
-                textBox.Font = new Font(textBox.Font.FontFamily, textBox.Font.Size, FontStyle.Regular);
+                this.SetTextBoxFontStyle(textBox, FontStyle.Regular);
                 textBox.ForeColor = Color.Blue;
             }
 
@@ -291,10 +291,28 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             {
                 textBox.Text = controlLabel;
                 textBox.ForeColor = Color.Gray;
-                textBox.Font = new Font(textBox.Font.FontFamily, textBox.Font.Size, FontStyle.Italic);
+                this.SetTextBoxFontStyle(textBox, FontStyle.Italic);
             }
 
             textBox.BackColor = Color.White;
+        }
+
+        /// <summary>   Sets the font style of a textbox, releasing the font it replaces.  </summary>
+        /// <param name="textBox">  The textbox.</param>
+        /// <param name="style">    The font style.  </param>
+        private void SetTextBoxFontStyle(TextBox textBox, FontStyle style)
+        {
+            Font oldFont = textBox.Font;
+            if (oldFont.Style == style)
+            {
+                return;
+            }
+
+            textBox.Font = new Font(oldFont.FontFamily, oldFont.Size, style);
+            if (oldFont != Control.DefaultFont && (textBox.Parent == null || oldFont != textBox.Parent.Font))
+            {
+                oldFont.Dispose();
+            }
         }
 
         /// <summary>   Form the message to display on a textcontrol.  </summary>
@@ -648,7 +666,12 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             }
 
             // Pressing Return commits the field right away without leaving it, but only while
-            // isSaved is false.
+            // isSaved is false. Any other key marks the record as having pending edits.
+            if (e.KeyCode != Keys.Return)
+            {
+                this.isSaved = false;
+            }
+
             if (e.KeyCode == Keys.Return && !this.isSaved)
             {
                 this.UpdateItem(senderTextBox);

@@ -49,13 +49,13 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             string extension = Path.GetExtension(fileName);
             // An extensionless name yields an empty extension; the OpenSubKey result is checked
             // for null before use.
-            RegistryKey extensionKey = Registry.ClassesRoot.OpenSubKey(extension);
+            using (RegistryKey extensionKey = Registry.ClassesRoot.OpenSubKey(extension))
 
             if (extensionKey != null)
             {
                 RegistryKey shellExKey = extensionKey.OpenSubKey("shellex\\" + "{8895b1c6-b41f-4c1c-a562-0d564250836f}");
                 if (shellExKey != null)
-                    return new Guid(Convert.ToString(shellExKey.GetValue(null)));
+                    using (shellExKey) return new Guid(Convert.ToString(shellExKey.GetValue(null)));
                 else
                 {
                     //for some reason only .msg lookup failing, adding special case for now.
@@ -63,7 +63,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     {
                         shellExKey = Registry.ClassesRoot.OpenSubKey("SystemFileAssociations\\.msg\\shellex\\" + "{8895b1c6-b41f-4c1c-a562-0d564250836f}");
                         if (shellExKey != null)
-                            return new Guid(Convert.ToString(shellExKey.GetValue(null)));
+                            using (shellExKey) return new Guid(Convert.ToString(shellExKey.GetValue(null)));
                     }
 
                     // Convert.ToString turns a missing default value into an empty string rather
@@ -74,7 +74,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     {
                         shellExKey = Registry.ClassesRoot.OpenSubKey(prevHandler + "\\shellex\\" + "{8895b1c6-b41f-4c1c-a562-0d564250836f}");
                         if (shellExKey != null)
-                            return new Guid(Convert.ToString(shellExKey.GetValue(null)));
+                            using (shellExKey) return new Guid(Convert.ToString(shellExKey.GetValue(null)));
                     }
 
                     //some handlers are specified with a PersistentHandler Key instead, probably should look up first then
@@ -82,11 +82,12 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     if (shellExKey != null)
                     {
                         prevHandler = Convert.ToString(shellExKey.GetValue(null));
+                        shellExKey.Close();
                         if (prevHandler != null)
                         {
                             shellExKey = Registry.ClassesRoot.OpenSubKey("clsid\\" + prevHandler + "\\PersistentAddinsRegistered\\" + "{89BCB740-6119-101A-BCB7-00DD010655AF}");
                             if (shellExKey != null)
-                                return new Guid(Convert.ToString(shellExKey.GetValue(null)));
+                                using (shellExKey) return new Guid(Convert.ToString(shellExKey.GetValue(null)));
                         }
                     }
                 }
@@ -126,7 +127,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                             IInitializeWithStream streamHandlers = (IInitializeWithStream)previewHandlerObj;
                             // The stream wrapper copies the whole file into memory and closes this
                             // FileStream, so the file is not held open after this call.
-                            FileStream fileStream = File.Open(fileName, FileMode.Open);
+                            FileStream fileStream = File.Open(fileName, FileMode.Open, FileAccess.Read);
                             StreamWrapper fileStreamWrapper = new StreamWrapper(fileStream);
                             streamHandlers.Initialize(fileStreamWrapper, 0);
                         }
@@ -179,6 +180,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             // already read part of it passes only the remainder.
             setInnerStream.CopyTo(innerStream, 16384);
             setInnerStream.Close();
+            innerStream.Position = 0;
         }
 
         #region IStream Members

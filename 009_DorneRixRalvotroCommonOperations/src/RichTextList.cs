@@ -366,17 +366,17 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         }
 
         /// <summary>
-        /// Estimates wrapped height as (line width ÷ available width) × line height + 10. For
-        /// example, measured 600×20 in width 300 gives ceil(2×20)+10 = 50. Empty text gives 40.
+        /// Measures the text wrapped to the available width, including line breaks, and adds 10.
+        /// Empty text gives 40.
         /// </summary>
         private int GetTextHeight(string text, int maxWidth, Font itemFont)
         {
             int height = 40;
 
-            SizeF sf = graphics.MeasureString(text, itemFont);
+            SizeF sf = graphics.MeasureString(text, itemFont, maxWidth);
             if (sf.Width > 0)
             {
-                height = (int)Math.Ceiling(((double)((double)sf.Width / (double)maxWidth) * (double)(sf.Height))) + 10;
+                height = (int)Math.Ceiling((double)sf.Height) + 10;
             }
 
             return height;
@@ -505,6 +505,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             ClearSelectedItem();
             items.Clear();
             itemsDrawnCount = 0;
+            drawItemsMaxCount = drawPageSize;
             try
             {
                 this.panelMain.Invoke((MethodInvoker)delegate

@@ -39,7 +39,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         public string GetRichText()
         {
             StringBuilder sb = new StringBuilder(200);
-            StringBuilder tb = new StringBuilder(this.TextBlock);
+            StringBuilder tb = new StringBuilder(EscapeRtf(this.TextBlock));
             StringBuilder insert = new StringBuilder(25);
             sb.Append("{\\rtf1\\fbidis\\ansi\\ansicpg1252\\deff0\\deflang1033");
 
@@ -95,7 +95,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                         if (!isFirst || (isFirst && w.FontIndex > 0))
                         {
                             // Converted to half-points, for example 10 pt → \fs20.
-                            insert.Append("\\f" + w.FontIndex + "\\fs" + (((float)this.Fonts[w.FontIndex].Size) * 2f).ToString());
+                            insert.Append("\\f" + w.FontIndex + "\\fs" + ((int)System.Math.Round(((float)this.Fonts[w.FontIndex].Size) * 2f)).ToString(System.Globalization.CultureInfo.InvariantCulture));
                             if (w.FontIndex > 0)
                             {
                                 useDefaultFontAndSize = false;
@@ -128,7 +128,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
                     // Words must be in ascending offset order, or the offset shift lands inside
                     // earlier text.
-                    tb.Insert(w.StartCharPosIndexRelative + insertOffset, insert.ToString());
+                    tb.Insert(EscapedIndex(this.TextBlock, w.StartCharPosIndexRelative) + insertOffset, insert.ToString());
                     insertOffset = insertOffset + insert.Length;
 
                     insert.Clear();
@@ -141,14 +141,14 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
                     if (!acceptShiftKeyPress)
                     {
-                        insert.Append("\\c0");
+                        insert.Append("\\cf0");
                     }
 
                     if (insert.Length > 0)
                     {
                         insert.Insert(0, " ");
                         insert.Append(" ");
-                        tb.Insert(w.StartCharPosIndexRelative + insertOffset, insert.ToString());
+                        tb.Insert(EscapedIndex(this.TextBlock, w.StartCharPosIndexRelative + w.Word.Length) + insertOffset, insert.ToString());
                         insertOffset = insertOffset + insert.Length;
                     }
 
@@ -183,6 +183,29 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 }
             }
             return sb.ToString();
+        }
+
+        private static string EscapeRtf(string text)
+        {
+            if (text == null)
+            {
+                return null;
+            }
+            return text.Replace("\\", "\\\\").Replace("{", "\\{").Replace("}", "\\}");
+        }
+
+        private static int EscapedIndex(string text, int pos)
+        {
+            int extra = 0;
+            for (int i = 0; text != null && i < pos && i < text.Length; i++)
+            {
+                char c = text[i];
+                if (c == '\\' || c == '{' || c == '}')
+                {
+                    extra++;
+                }
+            }
+            return pos + extra;
         }
     }
 }

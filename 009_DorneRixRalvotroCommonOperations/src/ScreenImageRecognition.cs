@@ -11,7 +11,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         public static Bitmap GetScreenImage(int screenWidth, int screenHeight, Point startPoint)
         {
             Bitmap bmpScreenCapture = new Bitmap(screenWidth, screenHeight);
-            Graphics g = Graphics.FromImage(bmpScreenCapture);
+            using (Graphics g = Graphics.FromImage(bmpScreenCapture))
             g.CopyFromScreen(startPoint, Point.Empty, new Size(screenWidth, screenHeight));
             return bmpScreenCapture;
         }
@@ -57,8 +57,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 imagePosition = FindPixelColorInImage(referencePixelColor, imageToSearchStart, imageToSearch);
                 if (imagePosition.Y > -1)
                 {
-                    // Candidates in the last column are not tested.
-                    if (imagePosition.X + 1 < imageToSearch.Width)
+                    // Every candidate is tested, including those in the last column.
+                    if (imagePosition.X < imageToSearch.Width)
                     {
                         bool similar = AssessImageSimilarityStartingAtLocation(imageToFind, imageToSearch, imagePosition);
                         if (similar)

@@ -39,10 +39,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                         // Cycle through the next few characters to look for keywords before applying the filters.
                         for (int j = i + 1; j < i + 4 && j < searchText.Length; j++)
                         {
-                            // Substring(j, 3) needs j + 3 <= Length. This guard also stops one
-                            // character early, so a "[R:" that ends exactly at the end of the text
-                            // is not found.
-                            if (j + 3 >= searchText.Length)
+                            // Substring(j, 3) needs j + 3 <= Length, so a "[R:" that ends exactly
+                            // at the end of the text is still found.
+                            if (j + 3 > searchText.Length)
                             {
                                 break;
                             }
@@ -96,12 +95,12 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     try
                     {
                         // Second pass. After a '/', characters are collected as keywords until a
-                        // character from the set [-, !] appears. For "/S WORD" the 'S' becomes
+                        // character from the set [-, !, *] appears. For "/S WORD" the 'S' becomes
                         // EmailReceivedOrSentSpecifier and " WORD" is collected.
                         for (int i = 0; i < searchText.Length; i++)
                         {
                             x = searchText.Substring(i, 1);
-                            if (hasRelevanceFilters && !"-,!,".Contains(x + ","))
+                            if (hasRelevanceFilters && !"-,!,*,".Contains(x + ","))
                             {
                                 // Filters are close to special characters.
                                 // Check for akin specific "from" and "to" filtering.
@@ -122,8 +121,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                             }
                             else
                             {
-                                // Reaching here with hasRelevanceFilters set means x is '-' or
-                                // '!', so the keyword run ends. The flag is then set so that any
+                                // Reaching here with hasRelevanceFilters set means x is '-', '!'
+                                // or '*', so the keyword run ends. The flag is then set so that any
                                 // '*' or '!' section is still parsed below.
                                 if (hasRelevanceFilters)
                                 {

@@ -48,14 +48,14 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.SortingCompare
                 }
             }
 
-            // The null checks test ModifiedDateTime, but the comparison below reads
-            // CreateDateTime.Value. An item with no modified date sorts first.
-            if (infoX.ModifiedDateTime == null)
+            // The null checks test ModifiedDateTime and CreateDateTime before the comparison below
+            // reads CreateDateTime.Value. An item missing either date sorts first.
+            if (infoX.ModifiedDateTime == null || infoX.CreateDateTime == null)
             {
-                return -1;
+                return (infoY.ModifiedDateTime == null || infoY.CreateDateTime == null) ? 0 : -1;
             }
 
-            if (infoY.ModifiedDateTime == null)
+            if (infoY.ModifiedDateTime == null || infoY.CreateDateTime == null)
             {
                 return 1;
             }

@@ -48,15 +48,14 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.SortingCompare
                 }
             }
 
-            // The null checks test ModifiedDateTime, but the comparison below reads
-            // CreateDateTime.Value. That read throws if CreateDateTime is null while
-            // ModifiedDateTime is set.
-            if (infoX.ModifiedDateTime == null)
+            // The null checks test ModifiedDateTime and CreateDateTime, since the comparison
+            // below reads CreateDateTime.Value. Items lacking either date sort last.
+            if (infoX.ModifiedDateTime == null || infoX.CreateDateTime == null)
             {
-                return 1;
+                return (infoY.ModifiedDateTime == null || infoY.CreateDateTime == null) ? 0 : 1;
             }
 
-            if (infoY.ModifiedDateTime == null)
+            if (infoY.ModifiedDateTime == null || infoY.CreateDateTime == null)
             {
                 return -1;
             }

@@ -33,6 +33,14 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.SortingCompare
                     return -1;
                 }
             }
+            else if (infoX.ToDoDeadline != null)
+            {
+                return -1;
+            }
+            else if (infoY.ToDoDeadline != null)
+            {
+                return 1;
+            }
 
             return 0;
         }

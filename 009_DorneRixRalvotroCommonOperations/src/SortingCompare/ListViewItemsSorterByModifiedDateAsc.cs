@@ -50,10 +50,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.SortingCompare
                 }
             }
 
-            // Undated items go last. With two null dates, both argument orders return 1.
+            // Undated items go last. Two null dates compare as equal.
             if (infoX.ModifiedDateTime == null)
             {
-                return 1;
+                return infoY.ModifiedDateTime == null ? 0 : 1;
             }
 
             if (infoY.ModifiedDateTime == null)

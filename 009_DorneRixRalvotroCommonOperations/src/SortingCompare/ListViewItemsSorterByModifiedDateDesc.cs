@@ -51,11 +51,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.SortingCompare
                 }
             }
 
-            // An undated x always sorts first, even against another undated item. With two null
-            // dates, Compare(x,y) and Compare(y,x) both return -1.
+            // An undated x sorts before a dated item. Two undated items compare as equal.
             if (infoX.ModifiedDateTime == null)
             {
-                return -1;
+                return infoY.ModifiedDateTime == null ? 0 : -1;
             }
 
             if (infoY.ModifiedDateTime == null)

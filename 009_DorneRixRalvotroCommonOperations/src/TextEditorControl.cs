@@ -277,9 +277,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 if (insertRtf != null)
                 {
                     /** select the next character after the carriage return and enter \par **/
+                    bool atLineEnd = selStart >= txtTextBody.Text.Length || txtTextBody.Text[selStart] == '\n';
                     txtTextBody.SelectionStart = selStart;
-                    txtTextBody.SelectionLength = 1;
-                    txtTextBody.SelectedRtf = insertRtf;
+                    txtTextBody.SelectionLength = atLineEnd ? 1 : 0;
+                    txtTextBody.SelectedRtf = atLineEnd ? insertRtf : insertRtf.Replace(@"\par}", "}");
 
                     /** select the carriage return character and reapply the colors and font
                         of the previous line. **/
@@ -517,7 +518,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 ch = txtTextBody.Text.Substring(i, 1);
                 if (ch == "\n" || i == txtTextBody.Text.Length - 1)
                 {
-                    selEnd = i;
+                    selEnd = (ch == "\n") ? i : i + 1;
                     break;
                 }
             }
@@ -740,6 +741,11 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             return color;
         }
 
+        private static string EscapeRtfText(string text)
+        {
+            return text.Replace(@"\", @"\\").Replace("{", @"\{").Replace("}", @"\}").Replace("\n", @"\par ");
+        }
+
         public int GetNumValueFromRtfElement(int startPos, string rtfText)
         {
             int color = 0;
@@ -748,7 +754,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             for (int i = startPos; i < rtfText.Length; i++)
             {
                 ch = rtfText.Substring(i, 1);
-                if (i == rtfText.Length - 1 || ch == @"\" || ch == ";")
+                if (i == rtfText.Length - 1 || ch == @"\" || ch == ";" || ch == " ")
                 {
                     color = int.Parse(colStr);
                     return color;
@@ -933,7 +939,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                             @"{\colortbl ;\red" +
                             highlightColor.R.ToString() + @"\green" + highlightColor.G.ToString() + @"\blue" + highlightColor.B.ToString() +
                             @";\red" + foreColor.R.ToString() + @"\green" + foreColor.G.ToString() + @"\blue" + foreColor.B.ToString() + @";}" +
-                            @"\uc1\pard\cf2\highlight1\lang1033\f0\fs" + sFontSize + @" " + txtTextBody.SelectedText.ToString() + @"}";
+                            @"\uc1\pard\cf2\highlight1\lang1033\f0\fs" + sFontSize + @" " + EscapeRtfText(txtTextBody.SelectedText) + @"}";
                 }
                 // Restores the font and selection that replacing SelectedRtf discarded, so callers
                 // see the same range they passed in.
@@ -1002,8 +1008,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
             if (string.IsNullOrEmpty(txtTextBody.SelectedText) || txtTextBody.SelectedText == "\n")
             {
-                txtTextBody.SelectedRtf = @"{\rtf1\fbidis\ansi\ansicpg1252\deff0\deflang1033{\fonttbl{\f0\fswiss\fprq2\fcharset0 Calibri;}}" +
-                        @"{\colortbl ;\red255\green0\blue0;}" +
+                txtTextBody.SelectedRtf = @"{\rtf1\fbidis\ansi\ansicpg1252\deff0\deflang1033{\fonttbl{\f0\fswiss\fprq2\fcharset0 " + fontFamily + ";}}" +
+                        @"{\colortbl ;\red" + foreColor.R.ToString() + @"\green" +
+                        foreColor.G.ToString() + @"\blue" + foreColor.B.ToString() + @";}" +
                         @"\viewkind4\uc1\pard\ltrpar\fi-360\li720\sl276\slmult1\cf1\f0\fs" + sFontSize + @"\par}";
             }
             else
@@ -1012,7 +1019,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                         @"{\colortbl ;\red" + foreColor.R.ToString() + @"\green" +
                         foreColor.G.ToString() + @"\blue" + foreColor.B.ToString() + @";}" +
                         @"\viewkind4\uc1\pard\cf1\lang1033\f0\fs" + sFontSize + " " +
-                        txtTextBody.SelectedText.ToString() + "}";
+                        EscapeRtfText(txtTextBody.SelectedText) + "}";
             }
             txtTextBody.SelectionFont = fnt;
             txtTextBody.Select(selStart, selLen);
@@ -1083,7 +1090,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             string sFontSize = fontSize.ToString();
 
             bool unhighlighted = false;
-            if (txtTextBody.SelectedRtf.IndexOf("red" + highlightColor.R.ToString()) > 0)
+            RtfStyleInfo selectedStyle = new RtfStyleInfo();
+            PopulateRtfStyleForeColorAndHighlightFromRtf(selectedStyle, txtTextBody.SelectedRtf);
+            if (selectedStyle.HighlightColor.ToArgb() == highlightColor.ToArgb())
             {
                 if (txtTextBody.SelectedRtf.IndexOf("green" + highlightColor.G.ToString()) > 0)
                 {
@@ -1128,7 +1137,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                             @"{\colortbl ;\red" +
                             highlightColor.R.ToString() + @"\green" + highlightColor.G.ToString() + @"\blue" + highlightColor.B.ToString() + @";}" +
                             @"\uc1\pard\highlight1\lang1033\f0\fs" + sFontSize + " " +
-                            txtTextBody.SelectedText.ToString() + @"}";
+                            EscapeRtfText(txtTextBody.SelectedText) + @"}";
                 }
                 txtTextBody.SelectionFont = fnt;
             }
@@ -1600,7 +1609,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 int i1 = rtfLine.IndexOf(@"\", startLeft + 1);
                 int i2 = rtfLine.IndexOf(" ", startLeft + 1);
                 int indexEnd = -1;
-                if (i1 < i2)
+                if (i2 < 0 || (i1 > -1 && i1 < i2))
                 {
                     indexEnd = i1;
                 }
@@ -1730,8 +1739,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         /// <summary>
         /// Applies a new family and size to the selection. Monotype Corsiva is always set italic.
         /// For other families, the current style is tried first and Regular is used if that fails.
-        /// A size that does not parse falls back to the selection's current size only on the
-        /// Corsiva path.
+        /// A size that does not parse falls back to the selection's current size.
         /// </summary>
         public void ChangeFont(string newFontFamily, string newFontSize, float selectedTextFontSize, FontStyle selectedTextFontStyle, RichTextBox textControl)
         {
@@ -1770,7 +1778,12 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     {
                         fntStyle = FontStyle.Regular;
                     }
-                    AddFontToSelectedText(fntStyle, fntFamily, System.Convert.ToSingle(newFontSize), textControl);
+                    float fallbackSize;
+                    if (!float.TryParse(newFontSize, out fallbackSize))
+                    {
+                        fallbackSize = selectedTextFontSize;
+                    }
+                    AddFontToSelectedText(fntStyle, fntFamily, fallbackSize, textControl);
                 }
             }
         }
@@ -1839,7 +1852,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 }
                 catch
                 {
-                    newFont = new Font(oldFont.FontFamily, oldFont.Size, fontStyle);
+                    newFont = oldFont;
                 }
             }
 

@@ -133,6 +133,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             {
                 deadlineText = DeadlineToday;
             }
+            else if (date == CalendarFunctions.GetTomorrowEndOf())
+            {
+                deadlineText = DeadlineTomorrow;
+            }
             else if (date <= CalendarFunctions.GetThisSaturdayEndOf() && date > CalendarFunctions.GetTodayEndOf())
             {
                 deadlineText = DeadlineThisWeek;

@@ -23,6 +23,13 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                GlobalFormOperations.ReClickTopicInTreeViewCallBack -= this.ReClickTopicInTreeViewHandler;
+                GlobalFormOperations.ChildrenChangedForTopicBroadcast -= ChildrenChangedForTopicHandler;
+                GlobalFormOperations.ObjectInfoChangedBroadcast -= RefreshObjectInView;
+            }
+
             if (disposing && (components != null))
             {
                 components.Dispose();
@@ -531,7 +538,12 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 {
                     foreach (TreeNode node in this.treeViewTopics.Nodes)
                     {
-                        InfoObjectRalvotro nodeInfoObj = (InfoObjectRalvotro)node.Tag;
+                        InfoObjectRalvotro nodeInfoObj = node.Tag as InfoObjectRalvotro;
+
+                        if (nodeInfoObj == null)
+                        {
+                            continue;
+                        }
 
                         if (nodeInfoObj.InfoObjectId == objectToUpdate.InfoObjectId)
                         {

@@ -39,16 +39,17 @@ namespace DorneRix.Akin.CommonWindowsOperations
 
         public static string GetBasicImageMetadataAsString(string filePath)
         {
-            var shellFile = ShellObject.FromParsingName(filePath);
+            using (var shellFile = ShellObject.FromParsingName(filePath))
+            {
+                var metadataManufacturerProperty = shellFile.Properties.GetProperty(SystemProperties.System.Photo.CameraManufacturer);
 
-            var metadataManufacturerProperty = shellFile.Properties.GetProperty(SystemProperties.System.Photo.CameraManufacturer);
 
+                var metaDataManufacturerValue = GetMetadataValue(metadataManufacturerProperty);
 
-            var metaDataManufacturerValue = GetMetadataValue(metadataManufacturerProperty);
+                var metaDataTypeNameValue = GetMetadataValue(shellFile.Properties.GetProperty(SystemProperties.System.Photo.CameraModel));
 
-            var metaDataTypeNameValue = GetMetadataValue(shellFile.Properties.GetProperty(SystemProperties.System.Photo.CameraModel));
-
-            return metaDataManufacturerValue.ToUpperInvariant() + " " + metaDataTypeNameValue.ToUpperInvariant();
+                return metaDataManufacturerValue.ToUpperInvariant() + " " + metaDataTypeNameValue.ToUpperInvariant();
+            }
         }
 
         private static string GetMetadataValue(IShellProperty value)
@@ -142,35 +143,36 @@ namespace DorneRix.Akin.CommonWindowsOperations
                 if (textReplacements != null && textReplacements.Count > 0 && File.Exists(filePath))
                 {
                     var oldliExtension = (new FileInfo(filePath)).Extension;
-                    var tmpFilePath = filePath.Replace(oldliExtension, ".tmp");
-                    var originalDs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
-                    var tmpDs = new FileStream(tmpFilePath, FileMode.Create, FileAccess.Write);
-
-                    var dataReader = new StreamReader(originalDs, Encoding.UTF8, false, 4096);
-                    var dataWriter = new StreamWriter(tmpDs, Encoding.UTF8, 4096);
-
-                    string textLine = null;
-                    while (!dataReader.EndOfStream)
+                    var tmpFilePath = Path.ChangeExtension(filePath, ".tmp");
+                    using (var originalDs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
+                    using (var tmpDs = new FileStream(tmpFilePath, FileMode.Create, FileAccess.Write))
                     {
-                        textLine = dataReader.ReadLine();
-                        if (!string.IsNullOrEmpty(textLine))
+                        var dataReader = new StreamReader(originalDs, Encoding.UTF8, false, 4096);
+                        var dataWriter = new StreamWriter(tmpDs, Encoding.UTF8, 4096);
+
+                        string textLine = null;
+                        while (!dataReader.EndOfStream)
                         {
-                            foreach (var replacement in textReplacements)
+                            textLine = dataReader.ReadLine();
+                            if (!string.IsNullOrEmpty(textLine))
                             {
-                                textLine = textLine.Replace(replacement.Key, replacement.Value);
+                                foreach (var replacement in textReplacements)
+                                {
+                                    textLine = textLine.Replace(replacement.Key, replacement.Value);
 
+                                }
                             }
+                            dataWriter.WriteLine(textLine);
                         }
-                        dataWriter.WriteLine(textLine);
+                        dataWriter.Flush();
+                        tmpDs.Flush();
+                        dataWriter.Close();
+                        tmpDs.Close();
+
+                        dataReader.Close();
+
+                        originalDs.Close();
                     }
-                    dataWriter.Flush();
-                    tmpDs.Flush();
-                    dataWriter.Close();
-                    tmpDs.Close();
-
-                    dataReader.Close();
-
-                    originalDs.Close();
 
                     File.Delete(filePath);
                     File.Move(tmpFilePath, filePath);
@@ -229,9 +231,11 @@ namespace DorneRix.Akin.CommonWindowsOperations
             var outputDiName = filePath.Replace(@"\" + nameOfFile, String.Empty);
             if (!Directory.Exists(outputDiName)) Directory.CreateDirectory(outputDiName);
 
-            var outputStream = File.Create(filePath);
-            streamToWrite.CopyTo(outputStream);
-            outputStream.Close();
+            using (var outputStream = File.Create(filePath))
+            {
+                streamToWrite.CopyTo(outputStream);
+                outputStream.Close();
+            }
 
         }
 
@@ -769,7 +773,7 @@ namespace DorneRix.Akin.CommonWindowsOperations
                     return Directory.Exists(path);
                 }
                 var pathDirs = path.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
-                var curPathBuilder = new StringBuilder(pathDirs[0]);
+                var curPathBuilder = new StringBuilder((path.StartsWith(@"\\") ? @"\\" : string.Empty) + pathDirs[0]);
                 var endIndex = 1;
                 for (var i = 1; i < pathDirs.Length; i++)
                 {
@@ -1021,7 +1025,7 @@ namespace DorneRix.Akin.CommonWindowsOperations
 
 
             Win32Native.WIN32_FILE_ATTRIBUTE_DATA fileData;
-            if (!Win32Native.GetFileAttributesEx(filePath, Win32Native.GET_FILEEX_INFO_LEVELS.GetFileExInfoStandard, out fileData))
+            if (!Win32Native.GetFileAttributesEx(path, Win32Native.GET_FILEEX_INFO_LEVELS.GetFileExInfoStandard, out fileData))
             {
                 return 0;
             }
@@ -1048,7 +1052,7 @@ namespace DorneRix.Akin.CommonWindowsOperations
 
 
             Win32Native.WIN32_FILE_ATTRIBUTE_DATA fileData;
-            if (!Win32Native.GetFileAttributesEx(filePath, Win32Native.GET_FILEEX_INFO_LEVELS.GetFileExInfoStandard, out fileData))
+            if (!Win32Native.GetFileAttributesEx(path, Win32Native.GET_FILEEX_INFO_LEVELS.GetFileExInfoStandard, out fileData))
             {
                 return null;
             }
@@ -1097,8 +1101,14 @@ namespace DorneRix.Akin.CommonWindowsOperations
                 try
                 {
                     var reader = new FileFilterReader(fullFilePath , cancelTok);
-                    plainText = reader.ReadToEnd();
-                    reader.Close();
+                    try
+                    {
+                        plainText = reader.ReadToEnd();
+                    }
+                    finally
+                    {
+                        reader.Close();
+                    }
                 }
                 catch (Exception)
                 {
@@ -1117,9 +1127,11 @@ namespace DorneRix.Akin.CommonWindowsOperations
                     var xmlDoc = string.Empty;
                     try
                     {
-                        var fileStream = new FileStream(fullFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                        var reader = new StreamReader(fileStream);
-                        xmlDoc = reader.ReadToEnd();
+                        using (var fileStream = new FileStream(fullFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                        using (var reader = new StreamReader(fileStream))
+                        {
+                            xmlDoc = reader.ReadToEnd();
+                        }
                     }
                     catch
                     {

@@ -22,11 +22,16 @@ namespace DorneRix.Ralvotro.ProcessManagement
                 {
                     
                     // An exception from one Kill, such as access denied or the process already
-                    // exiting, jumps to the empty catch and leaves the remaining instances
-                    // running.
+                    // exiting, is skipped so the remaining instances are still killed.
                     for (int i = 0; i < pblist.Length; i++)
                     {
-                        pblist[i].Kill();
+                        try
+                        {
+                            pblist[i].Kill();
+                        }
+                        catch
+                        {
+                        }
                     }
 
                 }
@@ -90,7 +95,7 @@ namespace DorneRix.Ralvotro.ProcessManagement
             {
                 ProcessStartInfo processStartInfo = new System.Diagnostics.ProcessStartInfo();
                 processStartInfo.FileName = processNameOrFilePath;
-                Process.Start(processStartInfo);
+                using (Process.Start(processStartInfo)) { }
             }
             catch (System.ComponentModel.Win32Exception ex)
             {
@@ -138,7 +143,7 @@ namespace DorneRix.Ralvotro.ProcessManagement
                 // arguments are passed.
                 if(!String.IsNullOrEmpty(commandArguments)) processStartInfo.Arguments = commandArguments;
                 
-                Process.Start(processStartInfo);
+                using (Process.Start(processStartInfo)) { }
             }
             catch (System.ComponentModel.Win32Exception ex)
             {

@@ -136,7 +136,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                 {
                     if(cancelToken.IsCancellationRequested)
                     {
-                        return rslt;
+                        break;
                     }
                     docId = pos.DocId;
 
@@ -150,7 +150,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                     {
                         if(cancelToken.IsCancellationRequested)
                         {
-                            return rslt;
+                            break;
                         }
 
                         closestPositionsArray[i].Statistic = ComboSet[i];
@@ -198,7 +198,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                     }
                     if(cancelToken.IsCancellationRequested)
                     {
-                        return rslt;
+                        break;
                     }
                     // Checks only the second and last slots; a break always nulls the slot it
                     // stopped on, and that is the last slot filled.

@@ -453,6 +453,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                 }
             }
 
+            isShortPhrase = isShortPhrase.Where((flag, idx) => inputLst[idx] != null).ToArray();
             inputLst = inputLst.Where(itm => itm != null).ToList();
 
             // Remove the most frequent words, except for the short phrases
@@ -495,9 +496,9 @@ namespace DorneRix.Ralvotro.SearchMatch
 
             // Add every occurrence of each term in the word sets as a single term result, numbered after the scored results
             int resultId = 0;
-            // Single-term results are numbered on from the last scored result.
+            // Single-term results are numbered on from the highest scored result id.
             if (results.Count > 0)
-                resultId = results[results.Count - 1].Id;
+                resultId = results.Max(r => r.Id);
 
             DocumentSearchResult termResult;
             DocumentSearchResultTokenPhrase termToken;
@@ -651,7 +652,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                     target.StartOrPreviousValue = RemoveFrequentWordsFromPhrase(candidate.Term.ToUpperInvariant());
 
                 CompareReferenceSetAttributeValueString compareRef = new CompareReferenceSetAttributeValueString(false);
-                compareRef.Source = source;
+                compareRef.Source = reducedSource ?? source;
                 compareRef.Target = target;
                 GenericStringCompareResult compareResult = RalvotroStringComparer.GetGenericStringSimilarity(compareRef, reUsableCompareResult);
 
@@ -1394,6 +1395,16 @@ namespace DorneRix.Ralvotro.SearchMatch
                             {
                                 string combinedWord = null;
                                 bool phraseExists = false;
+                                // Phrases take the word index that follows the current word, as when the documents were indexed
+                                TermEntryStatistic wordEntry;
+                                if (wordsInDocDict.TryGetValue(ValueHasherGeneric.GetHashAsIntUnicode(wordString.ToUpperInvariant(), string.Empty), out wordEntry))
+                                {
+                                    foreach (TermEntryPosition wordPosition in wordEntry.OccurrencePositions)
+                                    {
+                                        if (wordPosition.DocId == docId && wordPosition.StartCharPos == wordStartPos)
+                                            countForDoc = (uint)wordPosition.WordPos + 1;
+                                    }
+                                }
                                 // If the words don't match the previous words being added, and the new word isn't empty, combine the new word with the previous word
                                 if (!string.IsNullOrEmpty(prevText[1]) && prevText[1] != wordString)
                                 {
@@ -1439,7 +1450,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                                     // Shortphrase is in list, succeeded
                                     if (phraseExists)
                                     {
-                                        AddNewWordToWordsDict(docId, combinedWord, wordStartPos - 1 - (uint)prevText[1].Length, cancelToken, true, ref countForDoc);
+                                        AddNewWordToWordsDict(docId, combinedWord, wordStartPos - 2 - (uint)prevText[1].Length - (uint)prevText[0].Length, cancelToken, true, ref countForDoc);
                                     }
                                 }
 
@@ -1499,7 +1510,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                     currChar = documentsText[docId].Substring(startCharPos, 1);
                     // The last character of the text is always sent to the flush branch, even when
                     // it is a letter, so the final word gets stored. The branch below appends that
-                    // character before the word is added.
+                    // character, unless it is a delimiter, before the word is added.
                     if (currChar.Length > 0 && !TermDilimiters.Contains(currChar[0]) && startCharPos < documentsText[docId].Length - 1)
                     {
                         if (currChar != "'")
@@ -1513,7 +1524,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                     }
                     else
                     {
-                        if (startCharPos == documentsText[docId].Length - 1 && currChar != "'")
+                        if (startCharPos == documentsText[docId].Length - 1 && currChar != "'" && !TermDilimiters.Contains(currChar[0]))
                         {
                             word.Append(currChar);
                         }
@@ -1551,7 +1562,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                                 // Only add the combined words when they are a known short phrase
                                 if (langRef.GetShortPhraseExists(wordHash))
                                 {
-                                    AddNewWordToWordsDict(docId, combinedWord, wordStartPos - 1 - (uint)prevText[1].Length, cancelToken, true, ref countForDoc);
+                                    AddNewWordToWordsDict(docId, combinedWord, wordStartPos - 2 - (uint)prevText[1].Length - (uint)prevText[0].Length, cancelToken, true, ref countForDoc);
                                 }
                             }
 
@@ -1589,6 +1600,7 @@ namespace DorneRix.Ralvotro.SearchMatch
         {
             lock (lockObj)
             {
+                HashSet<int> emptiedHashes = new HashSet<int>();
                 foreach (TermEntryStatistic item in wordsInDocDict.Values)
                 {
                     if (item.OccurrencePositions != null)
@@ -1606,8 +1618,17 @@ namespace DorneRix.Ralvotro.SearchMatch
                                 totalWordsCount--;
                             }
                         }
+
+                        // Entries left without occurrences are dropped from the word and aspect indexes
+                        if (item.OccurrencePositions.Count == 0)
+                            emptiedHashes.Add(item.TermHash);
                     }
                 }
+
+                foreach (int emptiedHash in emptiedHashes)
+                    wordsInDocDict.Remove(emptiedHash);
+                foreach (List<int> aspectWords in wordAspectsToWordsDict.Values)
+                    aspectWords.RemoveAll(h => emptiedHashes.Contains(h));
             }
         }
 
@@ -2090,6 +2111,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                     getTopNSimilarInDocCount = 0;
 
                     // If the original word was only a replaced version, lower the similarity as much as possible and adjust it for longer words when it applies
+                    defaultSimThresholdLongWord = setSimThresholdLongWord > 0 ? setSimThresholdLongWord : 0.56;
                     if (origWord.Length != word.Length)
                     {
                         // The share of the word that was cut off, as a fraction of its length,
@@ -2504,7 +2526,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                     }
                     else
                     {
-                        endIndex = (ushort)(startIndex + splitBy);
+                        endIndex = (ushort)(startIndex + splitBy - 1);
                     }
 
                     var thisIndex = threadCounter;

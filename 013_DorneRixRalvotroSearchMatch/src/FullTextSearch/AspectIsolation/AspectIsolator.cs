@@ -53,7 +53,7 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.AspectIsolation
                 currentChar = textValue.Substring(position, 1);
                 // An underscore in the text is the edge marker, so it never becomes the centre of
                 // an aspect.
-                if (currentChar == Underscore)
+                if (currentChar == Underscore || currentChar == BlankSpace)
                 {
                     continue;
                 }

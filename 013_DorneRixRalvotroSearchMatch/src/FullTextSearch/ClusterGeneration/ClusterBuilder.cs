@@ -184,7 +184,7 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.ClusterGeneration
             List<SearchTerm>originalSearchTerms,
             IndexerFullTextFuzzy indexToSearch)
         {
-            // The map is filled only from the base results, so the same DocId must not occur twice
+            // The map is first filled from the base results, so the same DocId must not occur twice
             // there, or Add throws.
             Dictionary<uint, FuzzyContentSearchScoredDoc> mergeTest = new Dictionary<uint, FuzzyContentSearchScoredDoc>();
 
@@ -205,6 +205,7 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.ClusterGeneration
                     results = query2Results;
                     foreach (FuzzyContentSearchScoredDoc scoredDoc in results)
                     {
+                        mergeTest[scoredDoc.DocId] = scoredDoc;
                         // Split or joined queries can match more term hashes than the query had
                         // words. The score is scaled down by words over hashes. For example, 2
                         // words and 3 hashes multiply the score by 0.667.
@@ -257,6 +258,7 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.ClusterGeneration
                         }
                         else
                         {
+                            mergeTest[scoredDoc.DocId] = scoredDoc;
                             results.Add(scoredDoc);
                         }
                     }

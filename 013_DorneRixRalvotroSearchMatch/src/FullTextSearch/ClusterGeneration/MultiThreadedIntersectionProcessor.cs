@@ -94,14 +94,21 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.ClusterGeneration
 
                 this.processingSucceeded = false;
 
-                // A fresh event each run, because the previous run's event was left signalled.
-                this.allProcessesCompletedEvent = new ManualResetEvent(false);
+                // The event is reset each run, because the previous run's event was left signalled.
+                this.allProcessesCompletedEvent.Reset();
 
                 this.state = IntersectProcessorStates.Busy;
 
                 // Workers are built before the shared signal is set, so they all start from the
                 // same gate.
-                this.ActivateThreads(fullIntersectRequired, proximityDistanceThreshold, indexToSearch, detectProximity, minTermComboSize, setProximityOneForSingleTokenSearch);
+                if (!this.ActivateThreads(fullIntersectRequired, proximityDistanceThreshold, indexToSearch, detectProximity, minTermComboSize, setProximityOneForSingleTokenSearch))
+                {
+                    this.ParallelIntersectSets.Clear();
+
+                    this.state = IntersectProcessorStates.Available;
+
+                    return null;
+                }
 
                 this.signalProcessorsEvent.Set();
 
@@ -343,7 +350,7 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.ClusterGeneration
 
         /// <summary>
         /// Cancels and drops every worker no matter what work is outstanding. Any RunProcessing
-        /// call that is waiting is not released.
+        /// call that is waiting is released and the counters are reset.
         /// </summary>
         internal void ForceThreadDeactivation()
         {
@@ -356,17 +363,25 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.ClusterGeneration
             {
                 this.processingThreads[i] = null;
             }
+
+            this.signalProcessorsEvent.Reset();
+
+            this.tasksAssignedCount = 0;
+
+            this.taskFinishedCount = 0;
+
+            this.numThreadsToUse = 0;
+
+            this.allProcessesCompletedEvent.Set();
         }
 
         /// <summary>
-        /// Called from worker threads. The increment is atomic, but the comparison with the
-        /// assigned count reads the field afterwards.
+        /// Called from worker threads. The comparison with the assigned count uses the value
+        /// returned by the atomic increment.
         /// </summary>
         private void NotifyThreadProcessorTaskCompleteHandler()
         {
-            Interlocked.Increment(ref this.taskFinishedCount);
-
-            if (this.taskFinishedCount == this.tasksAssignedCount)
+            if (Interlocked.Increment(ref this.taskFinishedCount) == this.tasksAssignedCount)
             {
                 this.HandleProcessingCompleted();
             }

@@ -58,8 +58,9 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.Indexing
                 lock (itemsToIndex)
                 {
                     var docIdCheck = (uint) 0;
+                    var validItems = new List<IndexItem>(itemsToAdd.Count);
 
-                    // One bad item throws mid-loop, and the items before it stay queued.
+                    // One bad item throws mid-loop, and nothing from this call is queued.
                     foreach (var itemToAdd in itemsToAdd)
                     {
                         if (string.IsNullOrEmpty(itemToAdd.ItemText))
@@ -71,12 +72,17 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.Indexing
                         // check starts again on each call.
                         if (itemToAdd.DocID > 0 && itemToAdd.DocID > docIdCheck)
                         {
-                            itemsToIndex.Enqueue(itemToAdd);
+                            validItems.Add(itemToAdd);
                             docIdCheck = itemToAdd.DocID;
                             continue;
                         }
 
                         throw new Exception("Documents must be added in order of Document Id ascending!");
+                    }
+
+                    foreach (var validItem in validItems)
+                    {
+                        itemsToIndex.Enqueue(validItem);
                     }
                 }
 
@@ -92,12 +98,15 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.Indexing
             IndexItem result = null;
 
             // The count is read outside the lock, so concurrent readers may both see one item
-            // left.
+            // left; it is checked again inside the lock.
             if (BatchStatus == ThreadBatchStatusTypes.Ready && itemsToIndex != null && itemsToIndex.Count > 0)
             {
                 lock (itemsToIndex)
                 {
-                    result = itemsToIndex.Dequeue();
+                    if (itemsToIndex.Count > 0)
+                    {
+                        result = itemsToIndex.Dequeue();
+                    }
                 }
             }
             else

@@ -177,10 +177,10 @@ namespace DorneRix.Ralvotro.SearchMatch
 
         public bool FinalizeIndex(bool doGCCollect)
         {
-            // Sorting only, with no dedupe. This is enough after single inserts, which are already
-            // distinct per value, but not after a threaded add with finalize suppressed.
-            SortTextualValueHashLists();
-            SortInstanceIdLists();
+            // Sorts and dedupes, so lists left unsorted or duplicated by a threaded add with
+            // finalize suppressed are made ready for search.
+            SortAndDedupeTextualValueHashLists();
+            SortAndDedupeInstanceIdLists();
             if (doGCCollect)
             {
                 GC.Collect();
@@ -584,6 +584,7 @@ namespace DorneRix.Ralvotro.SearchMatch
         /// <param name="IdOfInstanceToDelete"></param>
         public void DeleteIdFromInstanceIdList(InfoValueString textValIn, bool isCaseSensitive, uint IdOfInstanceToDelete, NormalizeProcess normProc)
         {
+            textValIn.StartOrPreviousValue = textValIn.StartOrPreviousValue.Trim();
             if (normProc != null)
             {
                 normProc.RunOperation(textValIn);
@@ -659,6 +660,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                             batchIndexStart = 0;
                             threadIndex = 0;
                             int itemsUsed = 0;
+                            var batchList = new List<InfoObjectDomainBatch>(objectDomainBatches);
                             while (remainingTotalItems > 0)
                             {
                                 int itemsToUse = 0;
@@ -667,9 +669,9 @@ namespace DorneRix.Ralvotro.SearchMatch
                                     //this is the only safe way to exit the while loop because we know we are going off in bounds
                                     break;
                                 }
-                                // This cast needs the collection to be a List. Any other
-                                // ICollection throws InvalidCastException here.
-                                int numItemsInBatch = ((List<InfoObjectDomainBatch>)objectDomainBatches)[batchIndexStart].BatchItems.Count;
+                                // The batches are read through a List copy, so any ICollection
+                                // works here.
+                                int numItemsInBatch = batchList[batchIndexStart].BatchItems.Count;
                                 // A batch smaller than the share goes to one thread as a whole. In
                                 // that case itemsUsed is 0, so the range is 0..count-1.
                                 if (numItemsInBatch < batchSizePerThread)
@@ -834,13 +836,13 @@ namespace DorneRix.Ralvotro.SearchMatch
                                             {
                                                 tvde.FileExtension = kvp.Value.FileExtension;
                                             }
-                                            // Here the file extension is copied, not cleared. This
-                                            // differs from the single-threaded path in
+                                            // Here the file extension is cleared, as in the
+                                            // single-threaded path in
                                             // AddInstanceToLongTextualValueDictionary, which sets
                                             // the extension to empty for these types.
                                             if ((clearFileExtensionTypes != null) && kvp.Value.ItemTypes.ContainsAnyTypes(clearFileExtensionTypes) && !tvde.ItemTypes.ContainsAnyTypes(clearFileExtensionTypes))
                                             {
-                                                tvde.FileExtension = kvp.Value.FileExtension;
+                                                tvde.FileExtension = string.Empty;
                                             }
                                         }
                                     }
@@ -2003,10 +2005,11 @@ namespace DorneRix.Ralvotro.SearchMatch
                             resultItemCluster.CompareResult.Similarity = 1;
                             resultItemCluster.CompareResult.RelevanceGroup = 0;
                             resultItemCluster.OriginalTextualValue = tvde.TextualValue;
+                            resultItemCluster.TextualValueNormalized = resultItemCluster.OriginalTextualValue;
                             if (!(searchSettings.IsCaseSensitive))
                             {
-                                // If the search is case sensitive, TextualValueNormalized is not
-                                // set from the original here.
+                                // If the search is case sensitive, TextualValueNormalized stays
+                                // the original text.
                                 resultItemCluster.TextualValueNormalized = resultItemCluster.OriginalTextualValue.ToUpperInvariant();
                             }
                             if (normProcTarget != null)
@@ -2139,6 +2142,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                     if ((result.ResultItems.Count > 0) && (result.ResultItems[0].CompareResult.Similarity >= 1))
                     {
                         firstExactEmail = result.ResultItems[0].Copy();
+                        result.ResultItems[0] = firstExactEmail;
                     }
                     foreach (ClusterItemGenericEvaluation citt in tempLst)
                     {
@@ -2399,8 +2403,10 @@ namespace DorneRix.Ralvotro.SearchMatch
                         }
                         prev = x;
                     }
-                    // Here the list object itself is replaced, unlike the long-hash lists above.
-                    textualPartsBelongingToUniqueTermsDict[kvp.Key] = newList;
+                    // The surviving values are copied back into the list already stored, as for
+                    // the long-hash lists above.
+                    kvp.Value.Clear();
+                    kvp.Value.AddRange(newList);
                     newList.Capacity = newList.Count;
                 }
             }

@@ -781,7 +781,7 @@ namespace DorneRix.Ralvotro.SearchMatch
             int firstNameKey = firstName.CurrentValue.GetHashCode();
 
             TermEntry firstNameEntry = null;
-            if(firstNamesDictionary.TryGetValue(firstNameKey, out firstNameEntry))
+            if(firstNamesDictionary.TryGetValue(firstNameKey, out firstNameEntry) && firstNameEntry.RelatedTerms != null)
             {
                 // Every related key must exist in the dictionary. A missing one throws, and the
                 // names gathered so far are lost.

@@ -67,9 +67,9 @@ namespace DorneRix.Ralvotro.SearchMatch
         #region clear indexes method
         public void ClearIndexes()
         {
-            // Only the value dictionary is replaced here, while the aspect dictionary still holds
-            // the hashes of the values that were cleared.
+            // Both the value dictionary and the aspect dictionary are replaced here.
             this.uniqueValuesDict = new Dictionary<int, string>(initialDictionarySize);
+            this.textualPartsBelongingToUniqueValuesDict = new Dictionary<int, List<int>>(initialDictionarySize);
         }
         #endregion
         #region keep indexes alive method
@@ -204,9 +204,11 @@ namespace DorneRix.Ralvotro.SearchMatch
             //commence the stream
             BinaryReader theReader = new BinaryReader(stream);
 
-            // The completion flag and the timestamp are read so the reader moves past them, but
-            // neither value is checked.
+            // The completion flag and the timestamp are read so the reader moves past them; a
+            // stream whose flag is false was never finished and is not loaded.
             bool b1 = theReader.ReadBoolean();
+            if (!b1)
+                return false;
             string timeStamp = theReader.ReadString();
 
             int uniqueValuesDictCount = theReader.ReadInt32();
@@ -398,10 +400,10 @@ namespace DorneRix.Ralvotro.SearchMatch
             }
             
 
-            // The query is hashed the same way it is indexed, which is upper-cased with its
-            // domain, but it is not run through the two normalization steps used by
-            // TryAddValueToIndex.
-            int hashOfSourceValue = Globals.ValueHasherGeneric.GetHashAsIntUnicode(sourceValue.CurrentValue.ToUpperInvariant(), sourceValue.Domain);
+            // The query is hashed the same way it is indexed, which is run through the two
+            // normalization steps used by TryAddValueToIndex and upper-cased with its domain.
+            string normalizedSourceValue = StringNormalization.NormalizeToTitleCaseLongString(StringNormalization.NormalizeStringForGenericCompare(sourceValue.CurrentValue));
+            int hashOfSourceValue = Globals.ValueHasherGeneric.GetHashAsIntUnicode(normalizedSourceValue.ToUpperInvariant(), sourceValue.Domain);
             string tempString = null;
             if(this.uniqueValuesDict.TryGetValue(hashOfSourceValue, out tempString))
             {

@@ -138,10 +138,13 @@ namespace DorneRix.Ralvotro.SearchMatch
                     {
                         bw.Write((Int32)0);
                     }
-                    // A null RelatedWords writes a count of zero, but this loop still walks it.
-                    foreach (Int32 wordHash in wwr.RelatedWords)
+                    // A null RelatedWords writes a count of zero and no hashes.
+                    if (wwr.RelatedWords != null)
                     {
-                        bw.Write(wordHash);
+                        foreach (Int32 wordHash in wwr.RelatedWords)
+                        {
+                            bw.Write(wordHash);
+                        }
                     }
                 }
                 bw.Flush();
@@ -826,7 +829,15 @@ namespace DorneRix.Ralvotro.SearchMatch
             InitializeMostFrequentWordsHashset();
             if (stream != null)
             {
-                DeserializeReferenceSet(stream, ignoreMergedDomains);
+                SerializationResult op = DeserializeReferenceSet(stream, ignoreMergedDomains);
+                if (op.Exception != null)
+                {
+                    // A set that could not be read starts empty, as one from an empty file does
+                    this.TotalWords = 0;
+                    wordsWithRelationsDict = new Dictionary<Int32, WordWithRelations>(1000);
+                    shortPhrasesIdioms = new HashSet<int>();
+                    wordAspectsToWordsDict = new Dictionary<int, List<int>>(3000);
+                }
             }
         }
 

@@ -16,7 +16,11 @@ namespace DorneRix.Akin.ProcessManagement
                 {
                     for (int i = 0; i < procs.Length; i++)
                     {
-                        procs[i].Kill();
+                        try
+                        {
+                            procs[i].Kill();
+                        }
+                        catch { }
                     }
                 }
             }
@@ -42,7 +46,7 @@ namespace DorneRix.Akin.ProcessManagement
         {
             foreach (D.Process process in D.Process.GetProcesses())
             {
-                if (process.ProcessName.ToUpperInvariant().Contains(processName.ToUpperInvariant()))
+                if (string.Equals(process.ProcessName, processName, StringComparison.OrdinalIgnoreCase))
                 {
                     return true;
                 }
@@ -58,7 +62,7 @@ namespace DorneRix.Akin.ProcessManagement
             {
                 D.ProcessStartInfo startInfo = new D.ProcessStartInfo();
                 startInfo.FileName = processNameOrFilePath;
-                D.Process.Start(startInfo);
+                using (D.Process.Start(startInfo)) { }
             }
             catch (System.ComponentModel.Win32Exception win32Ex)
             {

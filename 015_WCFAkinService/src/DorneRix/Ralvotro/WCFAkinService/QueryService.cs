@@ -186,11 +186,26 @@ namespace DorneRix.Ralvotro.WCFAkinService
             // item.
             this.blockProcessRequests = true;
 
-            this.contactItemsToAddQueue.Clear();
-            this.taskItemsToAddQueue.Clear();
-            this.noteItemsToAddQueue.Clear();
-            this.calendarItemsToAddQueue.Clear();
-            this.emailItemsToAddQueue.Clear();
+            lock (this.contactItemsToAddQueue)
+            {
+                this.contactItemsToAddQueue.Clear();
+            }
+            lock (this.taskItemsToAddQueue)
+            {
+                this.taskItemsToAddQueue.Clear();
+            }
+            lock (this.noteItemsToAddQueue)
+            {
+                this.noteItemsToAddQueue.Clear();
+            }
+            lock (this.calendarItemsToAddQueue)
+            {
+                this.calendarItemsToAddQueue.Clear();
+            }
+            lock (this.emailItemsToAddQueue)
+            {
+                this.emailItemsToAddQueue.Clear();
+            }
 
             this.blockProcessRequests = false;
             this.processAddItemsQueuesTimer.Enabled = true;
@@ -351,7 +366,13 @@ namespace DorneRix.Ralvotro.WCFAkinService
             {
                 // The lookup is by the type-derived name, not by currentClientServiceAddress, so
                 // two helpers of the same type share the first entry.
-                if (this.registeredClientServiceInstances.TryGetValue(testCsiName, out testInstance))
+                bool isRegistered;
+                lock (this.registeredClientServiceInstances)
+                {
+                    isRegistered = this.registeredClientServiceInstances.TryGetValue(testCsiName, out testInstance);
+                }
+
+                if (isRegistered)
                 {
                     registeredInstance = testInstance;
                 }
@@ -398,7 +419,10 @@ namespace DorneRix.Ralvotro.WCFAkinService
 
         public void UnRegisterClientServiceInstance(string clientServiceInstanceAddress)
         {
-            this.registeredClientServiceInstances.Remove(clientServiceInstanceAddress);
+            lock (this.registeredClientServiceInstances)
+            {
+                this.registeredClientServiceInstances.Remove(clientServiceInstanceAddress);
+            }
         }
 
         /// <summary>
@@ -943,32 +967,14 @@ namespace DorneRix.Ralvotro.WCFAkinService
                 // Each Process*Queue method marks its type busy, then drains and sends on a
                 // thread-pool task, so the caller, which may be a WCF call holding the queue lock,
                 // returns without waiting for indexing. The flag is cleared at the end of the
-                // task. If the handler throws, the flag stays true, no further batches start for
-                // that type, and WaitWhileProcessingOutlookSubScanBatch spins forever for it.
+                // task. Here the flag is also cleared if the handler throws.
                 Task.Factory.StartNew(() =>
                     {
                         // The capacity is only a hint read without the lock; the queue may grow or
                         // shrink before it is drained below.
                         List<EmailItemAkin> itemsToAdd = new List<EmailItemAkin>(this.emailItemsToAddQueue.Count);
 
-                        //If scan process is active, wait for it to become inactive before continuing
-                        //However, do not block the timer thread since otherwise the code below would wait in this loop until the batch is over and tiut would block the ui thread
-                        if (this.scanProcessSynchronizer.ProcessSyncType != ProcessSyncType.NoSync)
-                        {
-                            this.WaitForProcessingToContinue();
-                        }
-
-                        // Everything queued at this moment is taken, so one batch can be well over
-                        // 1000 items if enqueuing continued during the wait above.
-                        lock (this.emailItemsToAddQueue)
-                        {
-                            while (this.emailItemsToAddQueue.Count > 0)
-                            {
-                                itemsToAdd.Add(this.emailItemsToAddQueue.Dequeue());
-                            }
-                        }
-                        
-                        if (itemsToAdd.Count > 0)
+                        try
                         {
                             //If scan process is active, wait for it to become inactive before continuing
                             //However, do not block the timer thread since otherwise the code below would wait in this loop until the batch is over and tiut would block the ui thread
@@ -977,12 +983,34 @@ namespace DorneRix.Ralvotro.WCFAkinService
                                 this.WaitForProcessingToContinue();
                             }
 
-                            this.AppOperationHandlerAddNewEmailsForIndexing(itemsToAdd);
-                        }
+                            // Everything queued at this moment is taken, so one batch can be well over
+                            // 1000 items if enqueuing continued during the wait above.
+                            lock (this.emailItemsToAddQueue)
+                            {
+                                while (this.emailItemsToAddQueue.Count > 0)
+                                {
+                                    itemsToAdd.Add(this.emailItemsToAddQueue.Dequeue());
+                                }
+                            }
+                            
+                            if (itemsToAdd.Count > 0)
+                            {
+                                //If scan process is active, wait for it to become inactive before continuing
+                                //However, do not block the timer thread since otherwise the code below would wait in this loop until the batch is over and tiut would block the ui thread
+                                if (this.scanProcessSynchronizer.ProcessSyncType != ProcessSyncType.NoSync)
+                                {
+                                    this.WaitForProcessingToContinue();
+                                }
 
-                        lock (this.lockObj)
+                                this.AppOperationHandlerAddNewEmailsForIndexing(itemsToAdd);
+                            }
+                        }
+                        finally
                         {
-                            this.processingEmail = false;
+                            lock (this.lockObj)
+                            {
+                                this.processingEmail = false;
+                            }
                         }
                     });
             }

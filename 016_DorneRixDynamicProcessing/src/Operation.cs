@@ -69,7 +69,17 @@ namespace DorneRix.DynamicProcessing
         /// A method that returns the reference to the GetInputCallback method because 
         /// serialization doesn't serialize Delegates.
         /// </summary>
-        public GetRefToGetInputCallbackDelegate GetRefToGetInputCallback { get; set; }
+        private GetRefToGetInputCallbackDelegate getRefToGetInputCallback;
+        public GetRefToGetInputCallbackDelegate GetRefToGetInputCallback
+        {
+            get { return getRefToGetInputCallback; }
+            set
+            {
+                getRefToGetInputCallback = value;
+                if (!string.IsNullOrEmpty(idOfGetInputCallback) && value != null)
+                    GetInputCallback = value(idOfGetInputCallback);
+            }
+        }
 
         /// <summary>
         /// The method id (string) for the GetInput method. 

@@ -142,7 +142,8 @@ namespace DorneRix.DynamicProcessing.Rules
         {
             SupportedInputTypes = SupportedInputTypes.ToList();
             SupportedOutputTypes = SupportedOutputTypes.ToList();
-            SetOfConditions.ConvertCollectionsToLists();
+            if (SetOfConditions != null)
+                SetOfConditions.ConvertCollectionsToLists();
             TrueOperations = TrueOperations.ToList();
 
             foreach (Operation operation in TrueOperations)

@@ -74,7 +74,7 @@ namespace DorneRix.Akin.CommonTypes
         {
             get
             {
-                return entityRecords.AsReadOnly();
+                return entityRecords == null ? new List<EntityRecord>().AsReadOnly() : entityRecords.AsReadOnly();
             }
         }
 

@@ -27,7 +27,7 @@ namespace DorneRix.Akin.CommonTypes
         public override void Clear()
         {
             this.Id = 0;
-            this.Value.Clear();
+            if (this.Value != null) this.Value.Clear();
             
             if (this.SubAttributeRecords != null)
             {

@@ -7,8 +7,8 @@ namespace DorneRix.Akin.CommonTypes
         public const string VideoFileExtensionsKnown = "MP4,AVI,MOV,3G2,3GP,ASF,ASX,FLV,MPG,RM,SWF,VOB,WMV,MTS,"; // a comma has been appended to make it consistent with the other extensions strings.
         public const string MusicFileExtensionsKnown = "WAV,MP3,AIF,IFF,M3U,M4A,MID,MPA,RA,WMA,"; // a comma has been appended to make it consistent with the other extensions strings.
         public const string DocumentFileExtensionsKnown = "DOC,DOCX,TXT,PDF,ODT,"; // a comma has been appended to make it consistent with the other extensions strings.
-        public const string PresentationFileExtensionsKnown = "PPT,PPTX,ODS,"; // a comma has been appended to make it consistent with the other extensions strings.
-        public const string SpreadsheetFileExtensionsKnown = "XLSX,XLS,"; // a comma has been appended to make it consistent with the other extensions strings.
+        public const string PresentationFileExtensionsKnown = "PPT,PPTX,ODP,"; // a comma has been appended to make it consistent with the other extensions strings.
+        public const string SpreadsheetFileExtensionsKnown = "XLSX,XLS,ODS,"; // a comma has been appended to make it consistent with the other extensions strings.
         public const string WebPageFileExtensionsKnown = "HTML,HTM,"; // a comma has been appended to make it consistent with the other extensions strings.
         public const string MSWordFileExtensions = "DOCX,DOC,"; // a comma has been appended to make it consistent with the other extensions strings.
         public const string PdfFileExtensions = "PDF,"; // a comma has been appended to make it consistent with the other extensions strings.

@@ -37,7 +37,7 @@ namespace DorneRix.Akin.CommonTypes
                                         FragmentationScore = this.FragmentationScore,
                                         ProxGroupPosIndex = this.ProxGroupPosIndex,
                                         RelevanceGroup = this.RelevanceGroup,
-                                        TokensPhrasesFound = this.TokensPhrasesFound.ToList(),
+                                        TokensPhrasesFound = this.TokensPhrasesFound == null ? null : this.TokensPhrasesFound.ToList(),
                                         ProximityTextBlock = this.ProximityTextBlock
                                     };
 

@@ -21,7 +21,7 @@ namespace DorneRix.Akin.CommonTypes
         public string FileExtension
         {
             get { return this.fileExtension; }
-            set { this.fileExtension = value; }
+            set { this.fileExtension = value; this.fileExtUpper = null; }
         }
 
         public string FileExtensionUpper

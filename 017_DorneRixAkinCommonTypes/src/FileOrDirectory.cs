@@ -24,7 +24,7 @@ namespace DorneRix.Akin.CommonTypes
         public ICollection<string> PossibleMatches
         {
             get { return this.possibleMatches; }
-            set { this.possibleMatches = value as List<string>; }
+            set { this.possibleMatches = value == null ? null : (value as List<string> ?? new List<string>(value)); }
         }
 
         public bool FindAnywhere

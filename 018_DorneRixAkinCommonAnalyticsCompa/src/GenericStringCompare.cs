@@ -223,7 +223,7 @@ namespace DorneRix.Akin.CommonAnalytics.Compare
                     tokenCharCount.Add(0);
 
                     if (atSourcePosition + 1 < compareRefSet.Source.CurrentValue.Length &&
-                        compareRefSet.Source.CurrentValue.Substring(atSourcePosition + 1) != BlankSpace)
+                        compareRefSet.Source.CurrentValue.Substring(atSourcePosition + 1, 1) != BlankSpace)
                     {
                         resultTmp.SourceTokenCount++;
                     }
@@ -447,7 +447,7 @@ namespace DorneRix.Akin.CommonAnalytics.Compare
 
             for (int tpc = 0; tpc < tokenCharCount.Count; tpc++)
             {
-                if (tpc < tokenCharMatches.Count)
+                if (tpc < tokenCharMatches.Count && tokenCharCount[tpc] > 0)
                 {
                     float maxTokenMatches = 0;
                     for (int tm = 0; tm < tokenCharMatches[tpc].Length; tm++)

@@ -38,9 +38,12 @@ namespace DorneRix.Transformers.Normalizers
         /// </summary>
         public override void ConvertCollectionsToLists()
         {
-            // ConditionSet is used with no null check, so it must be assigned before this is
-            // called. It is converted first, and then the base converts its own collections.
-            ConditionSet.ConvertCollectionsToLists();            
+            // ConditionSet is optional; when assigned it is converted first, and then the base
+            // converts its own collections.
+            if (ConditionSet != null)
+            {
+                ConditionSet.ConvertCollectionsToLists();
+            }
 
             base.ConvertCollectionsToLists();
         }           

@@ -312,7 +312,7 @@ namespace DorneRix.Ralvotro.Forms
             // The Name check runs on the label passed in, so the email tab and its sub label are
             // handled as one tab.
             selectedLabel = resultTabLabel;
-            if (selectedLabel.Name == "lblEmailSubMenu")
+            if (selectedLabel.Name == "lblEmailSubLabel")
             {
                 selectedLabel = lblEmailResults;
             }
@@ -339,7 +339,7 @@ namespace DorneRix.Ralvotro.Forms
                     lblEmailSubLabel.ForeColor = Color.White;
                     break;
 
-                case "lblEmailSubMenu":
+                case "lblEmailSubLabel":
                     searchingGif3.BackColor = Color.FromArgb(142, 189, 240);
                     lblEmailResults.BackColor = Color.FromArgb(142, 189, 240);
                     lblEmailResults.ForeColor = Color.White;

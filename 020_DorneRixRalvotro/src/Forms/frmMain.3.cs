@@ -399,14 +399,14 @@ namespace DorneRix.Ralvotro.Forms
             switch (e.Index)
             {
                 case 0:
-                    e.Graphics.DrawString("Home",
-                        f1, new SolidBrush(Color.Black),
-                        pi);
                     e.Graphics.FillRectangle(alphaBrush, e.Bounds);
+                    e.Graphics.DrawString("Home",
+                        f1, Brushes.Black,
+                        pi);
                     break;
                 case 1:
                     e.Graphics.DrawString("Browse Topics",
-                        f1, new SolidBrush(Color.Black),
+                        f1, Brushes.Black,
                         pi);
                     break;
                 case 2:
@@ -420,6 +420,8 @@ namespace DorneRix.Ralvotro.Forms
                     break;
             }
             alphaBrush.Dispose();
+            whiteBrush.Dispose();
+            f1.Dispose();
         }
 
         private void tabControl1_DrawItem(object sender, DrawItemEventArgs e)
@@ -558,7 +560,7 @@ namespace DorneRix.Ralvotro.Forms
             {
                 // The notice is placed 50 pixels above the find box, in screen coordinates, so it
                 // does not cover the results.
-                Point loc = this.txtFindTopics.PointToScreen(new Point(this.txtFindTopics.Location.X, this.txtFindTopics.Location.Y - 50));
+                Point loc = this.txtFindTopics.PointToScreen(new Point(0, -50));
                 new MessageTransient("A full index rebuild and item scan is in progress. Your items may not be found at this moment, but will show up in search again once they are re-scanned.", 5000, loc, new Size(800, 20));
             }
         }
@@ -692,7 +694,7 @@ namespace DorneRix.Ralvotro.Forms
 
             if (!interruptHoverSuggest)
             {
-                string searchText = textBox.Text.Trim();
+                string searchText = (string)Invoke(new Func<string>(() => textBox.Text.Trim()));
                 string keyVal = "";
 
                 if (e != null) keyVal = System.Convert.ToChar((int)e.KeyCode).ToString();

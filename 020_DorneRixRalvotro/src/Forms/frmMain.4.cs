@@ -382,9 +382,9 @@ namespace DorneRix.Ralvotro.Forms
                                     {
                                         return;
                                     }
-                                    // Items are copied only when there are at least two results;
-                                    // with zero or one, an empty list is passed on.
-                                    if (searchResultsList.Count > 1)
+                                    // Items are copied only when there is at least one result;
+                                    // with zero, an empty list is passed on.
+                                    if (searchResultsList.Count > 0)
                                     {
                                         foreach (InfoObjectSearchCompareResult item in searchResultsList)
                                         {

@@ -395,7 +395,7 @@ namespace DorneRix.Ralvotro.Forms
                 {
                     wasExcluded = true;
                 }
-                if (!string.IsNullOrEmpty(excludeFilterLocal.FileExtensionFilters) && excludeFilterLocal.FileExtensionFilters.Contains(item.FileExtension + ","))
+                if (!string.IsNullOrEmpty(excludeFilterLocal.FileExtensionFilters) && !string.IsNullOrEmpty(item.FileExtension) && excludeFilterLocal.FileExtensionFilters.Contains(item.FileExtension + ","))
                 {
                     wasExcluded = true;
                 }
@@ -425,7 +425,7 @@ namespace DorneRix.Ralvotro.Forms
                             bool keyWordMatch = false;
                             foreach (string keyWord in parsedFilterRelevance.RelevantKeyWords)
                             {
-                                if (item.KeyWords.ToUpperInvariant().Contains(keyWord)) { keyWordMatch = true; } 
+                                if (item.KeyWords.ToUpperInvariant().Contains(keyWord)) { keyWordMatch = true; break; } 
                                 else { keyWordMatch = false; }
                             }
                             if (!keyWordMatch) { return res; }
@@ -446,12 +446,12 @@ namespace DorneRix.Ralvotro.Forms
                                         // specifier + ":". For example, specifier X requires "[X:"
                                         // somewhere in the value.
                                         if (item.KeyWords.ToUpperInvariant().Contains(keyWord)
-                                            && item.CurrentValue.Contains("[" + parsedFilterRelevance.EmailReceivedOrSentSpecifier + ":")) { keyWordMatch = true; }
+                                            && item.CurrentValue.Contains("[" + parsedFilterRelevance.EmailReceivedOrSentSpecifier + ":")) { keyWordMatch = true; break; }
                                         else { keyWordMatch = false; } 
                                     }
                                 }
                                 else if (item.CurrentValue.Contains("[" + parsedFilterRelevance.EmailReceivedOrSentSpecifier + ":")
-                                    && item.KeyWords.ToUpperInvariant().Contains(parsedFilterRelevance.SearchText))
+                                    && item.KeyWords.ToUpperInvariant().Contains(parsedFilterRelevance.SearchText.ToUpperInvariant()))
                                 {
                                     keyWordMatch = true;
                                 }

@@ -71,12 +71,10 @@ namespace DorneRix.Ralvotro.Forms
                                 while (dataReader.Read())
                                 {
                                     ContentSearchResult result = new ContentSearchResult();
-                                    // GetString expects a string value, so a null type or path
-                                    // throws and the empty catch ends reading; the URL goes
-                                    // through GetValue().ToString(), which gives an empty string
-                                    // for a database null.
-                                    result.ItemType = dataReader.GetString(0);
-                                    result.Path = dataReader.GetString(1);
+                                    // Each column goes through GetValue().ToString(), which
+                                    // gives an empty string for a database null.
+                                    result.ItemType = dataReader.GetValue(0).ToString();
+                                    result.Path = dataReader.GetValue(1).ToString();
                                     result.URL = dataReader.GetValue(2).ToString();
                                     keywordSearchFileResults.Add(result);
                                 }
@@ -495,7 +493,10 @@ namespace DorneRix.Ralvotro.Forms
         {
             // The direct casts accept only TextBox senders; anything else throws
             // InvalidCastException.
-            TextControlEnterGeneric((TextBox)sender, GetSenderTextBoxLabel((TextBox)sender));
+            if (((TextBox)sender).Text == GetSenderTextBoxLabel((TextBox)sender))
+            {
+                TextControlEnterGeneric((TextBox)sender, GetSenderTextBoxLabel((TextBox)sender));
+            }
         }
 
         private void btnViewAllPeopleOrgs_Click(object sender, EventArgs e)
@@ -604,9 +605,9 @@ namespace DorneRix.Ralvotro.Forms
             if (recentItemsForm == null || recentItemsForm.IsDisposed)
             {
                 recentItemsForm = new RecentForm(location_formMain, DataManager.Instance.GetRecentObjects(), DataAccess.Instance);
-                // ShowDialog is modal, so this handler does not return until the recent-items form
-                // closes.
-                recentItemsForm.ShowDialog();
+                // Shown modeless and topmost, like the filter menu.
+                recentItemsForm.Show();
+                recentItemsForm.TopMost = true;
             }
 
             //if form is created and hidden due to the timer event

@@ -560,6 +560,8 @@ namespace DorneRix.Ralvotro.Forms
       // Processing is paused so the noise analysis and scanning do not run at the same time; it is
       // resumed only after both copies finish.
       ScanManager.Instance.PauseProcessing();
+      try
+      {
       SampleAnalysisResult nar = SearchIndexManager.SearchIndex.RunNoiseAnalysis(true);
 
       // Each copy is preceded by a message box, so the user can paste the high-frequency results
@@ -586,7 +588,11 @@ namespace DorneRix.Ralvotro.Forms
         sb.Append(sample.Text.Replace("\"", "[{DBLQTE}]").Replace(" ", "[{SPCE}]") + "\t" + sample.SampleDomain + "\t" + sample.ProbableNoiseScore + "\t" + sample.Occurrences.Count + "\r\n");
       }
       Clipboard.SetText(sb.ToString());
-      ScanManager.Instance.ResumeProcessing();
+      }
+      finally
+      {
+        ScanManager.Instance.ResumeProcessing();
+      }
     }
 
     private void scanSettingsNewToolStripMenuItem_Click(object sender, EventArgs e)

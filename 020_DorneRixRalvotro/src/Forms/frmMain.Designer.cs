@@ -89,7 +89,7 @@ namespace DorneRix.Ralvotro.Forms
 
                         if (interruptHoverSuggest)
                         {
-                            if (additionalSuggestHover1 == null || additionalSuggestHover1.IsDisposed)
+                            if (additionalSuggestHover1 != null && !additionalSuggestHover1.IsDisposed)
                             {
                                 Invoke(new MethodInvoker(() => additionalSuggestHover1.Close()));
                             }
@@ -155,9 +155,9 @@ namespace DorneRix.Ralvotro.Forms
 
                         if (interruptHoverSuggest)
                         {
-                            if (additionalSuggestHover2 == null || additionalSuggestHover2.IsDisposed)
+                            if (additionalSuggestHover2 != null && !additionalSuggestHover2.IsDisposed)
                             {
-                                additionalSuggestHover2.Invoke(new MethodInvoker(() => additionalSuggestHover2.Close()));
+                                Invoke(new MethodInvoker(() => additionalSuggestHover2.Close()));
                             }
                             return;
                         }
@@ -313,7 +313,7 @@ namespace DorneRix.Ralvotro.Forms
                     }
                 }
 
-                if ((suggestHoverIndex - 1) < wordsList.Count)
+                if (suggestHoverIndex > 0 && (suggestHoverIndex - 1) < wordsList.Count)
                 {
                     wordsList[suggestHoverIndex - 1] = selectedSuggestObject.CurrentValue;
                 }

@@ -658,10 +658,12 @@ namespace DorneRix.Ralvotro.Forms
         /// </summary>
         void pictureBoxMenu_Paint(object sender, PaintEventArgs e)
         {
-            System.Drawing.FontFamily lclFamily = new System.Drawing.FontFamily("Microsoft Sans Serif");
-            System.Drawing.Font lclFont = new System.Drawing.Font(lclFamily, 7);
-            Size lclTextSize = e.Graphics.MeasureString(appStatusText, lclFont).ToSize();
-            TextRenderer.DrawText(e.Graphics, appStatusText, new System.Drawing.Font(lclFamily, 7), new Point(pictureBoxAppStatus.Width - (lclTextSize.Width + 30), 4), Color.FromArgb(49, 80, 172));
+            using (System.Drawing.FontFamily lclFamily = new System.Drawing.FontFamily("Microsoft Sans Serif"))
+            using (System.Drawing.Font lclFont = new System.Drawing.Font(lclFamily, 7))
+            {
+                Size lclTextSize = e.Graphics.MeasureString(appStatusText, lclFont).ToSize();
+                TextRenderer.DrawText(e.Graphics, appStatusText, lclFont, new Point(pictureBoxAppStatus.Width - (lclTextSize.Width + 30), 4), Color.FromArgb(49, 80, 172));
+            }
         }
 
     }

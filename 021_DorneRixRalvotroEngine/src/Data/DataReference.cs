@@ -337,7 +337,7 @@ namespace DorneRix.Ralvotro.Engine.Data
 			// both sides are updated for a relation from the entry to itself.
 			set
 			{
-				if (!string.IsNullOrEmpty(name) && value != name)
+				if (!string.IsNullOrEmpty(name) && value != name && relations != null)
 				{
 					// The name is being changed!
 					// it must be changed everywhere it is!
@@ -729,7 +729,7 @@ namespace DorneRix.Ralvotro.Engine.Data
 
             bool firstRelationSwitched = false;
             // if nothing with the same relation exists, we must make sure there is only one "first relation" if the source of the new relation equals the target
-            if (relations.Count > 1)
+            if (relations.Count > 0)
             {
                 if (uniqueRelation.IsFirstRelation)
                 {
@@ -791,6 +791,8 @@ namespace DorneRix.Ralvotro.Engine.Data
 				DataManager.Instance.WaitWhileUsersGetData();
 			}
 
+			try
+			{
             if (isTopic)
             {
                 // Placeholder built from the entry's own fields; most branches below replace it
@@ -871,12 +873,12 @@ namespace DorneRix.Ralvotro.Engine.Data
 
                             // The side that is this entry is the one copied. If neither side
                             // matches, the placeholder topic from above is kept.
-                            if (relations.ToList()[0].Source.InfoObjectId == this.infoObjectId)
+                            if (relations != null && relations.Count > 0 && relations.ToList()[0].Source.InfoObjectId == this.infoObjectId)
                             {
                                 // we have a child (this is the child)
                                 topic = relations.ToList()[0].Source.CopyTopic();
                             }
-                            else if (relations.ToList()[0].Target.InfoObjectId == this.infoObjectId)
+                            else if (relations != null && relations.Count > 0 && relations.ToList()[0].Target.InfoObjectId == this.infoObjectId)
                             {
                                 // we have a parent (this is the parent)
                                 topic = relations.ToList()[0].Target.CopyTopic();
@@ -884,7 +886,7 @@ namespace DorneRix.Ralvotro.Engine.Data
 
                             // A copied side that carries no relations gets the chosen relation
                             // attached, so the topic always knows its context.
-                            if (topic.Relations.Count == 0)
+                            if (topic.Relations.Count == 0 && relations != null && relations.Count > 0)
                             {
                                 topic.Relations.Add(relations.ToList()[0]);
                             }
@@ -1005,12 +1007,20 @@ namespace DorneRix.Ralvotro.Engine.Data
 
                             if(topic == null)
                             {
-                                // Fallback: relation 0 is flagged as first and its Source side is
-                                // copied, whichever side this entry is on.
+                                // Fallback: relation 0 supplies the side that is this entry, and
+                                // is flagged as first when that side is its Source.
                                 if (relations != null && relations.Count > 0)
                                 {
-                                    relations.ToList()[0].IsFirstRelation = true;
-                                    topic = relations.ToList()[0].Source.CopyTopic();
+                                    Relation firstRel = relations.ToList()[0];
+                                    if (firstRel.Source.InfoObjectId == infoObjectId)
+                                    {
+                                        firstRel.IsFirstRelation = true;
+                                        topic = firstRel.Source.CopyTopic();
+                                    }
+                                    else
+                                    {
+                                        topic = firstRel.Target.CopyTopic();
+                                    }
                                     if (topic.Relations.Count == 0)
                                     {
                                         topic.Relations.Add(relations.ToList()[0]);
@@ -1241,6 +1251,15 @@ namespace DorneRix.Ralvotro.Engine.Data
 				DataManager.Instance.DecramentUserDataRequests();
 			}
             return topic;
+			}
+			catch
+			{
+				if (isUserRequestingData)
+				{
+					DataManager.Instance.DecramentUserDataRequests();
+				}
+				throw;
+			}
         }
 
 		/// <summary>

@@ -685,11 +685,17 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                     // allowLineBreakInserts; an exception from construction or reading leaves
                     // itemText null.
                     FileFilterReader fileFilterReader = new FileFilterReader(fullFilePath, cancelToken);
-                    itemText = fileFilterReader.ReadToEnd();
-                    itemType = IndexItemTypes.OfficeDocType;
-                    allowLineBreakInserts = true;
-                    //Always call FileFilterReader.Close. Otherwise you can get a thread deadlock.
-                    fileFilterReader.Close();
+                    try
+                    {
+                        itemText = fileFilterReader.ReadToEnd();
+                        itemType = IndexItemTypes.OfficeDocType;
+                        allowLineBreakInserts = true;
+                    }
+                    finally
+                    {
+                        //Always call FileFilterReader.Close. Otherwise you can get a thread deadlock.
+                        fileFilterReader.Close();
+                    }
                 }
                 catch (Exception)
                 {
@@ -715,9 +721,11 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                         // FileShare.ReadWrite lets the file be read while another process has it
                         // open for writing; a read failure leaves rawText empty and the method
                         // returns null.
-                        var rtfFileStream = new FileStream(fullFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                        var streamReader = new StreamReader(rtfFileStream);
-                        rawText = streamReader.ReadToEnd();
+                        using (var rtfFileStream = new FileStream(fullFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                        using (var streamReader = new StreamReader(rtfFileStream))
+                        {
+                            rawText = streamReader.ReadToEnd();
+                        }
                     }
                     catch { }
 
@@ -849,7 +857,10 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                 if (getTopNTermsOverride > -1) { indexItem.GetTopNTermsOverride = getTopNTermsOverride; }
                 indexItem.ItemText = newContent;
                 indexItem.IndexItemType = itemType;
-                ContentItemsToUpdate.Add(indexItem);
+                lock (lockObj)
+                {
+                    ContentItemsToUpdate.Add(indexItem);
+                }
             }
         }
 
@@ -973,7 +984,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
 
                                     // The cell value of a shared-string cell is a position in the
                                     // shared string table, not the text itself.
-                                    string cellText = c.CellValue.Text;
+                                    string cellText = c.CellValue != null ? c.CellValue.Text : null;
                                     if (!string.IsNullOrEmpty(cellText))
                                     {
                                         if (c.DataType == CellValues.SharedString)

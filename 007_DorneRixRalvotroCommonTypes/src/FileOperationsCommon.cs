@@ -644,7 +644,7 @@ namespace DorneRix.Ralvotro.CommonTypes
                         DirectoryInfo[] subDirsInfo = parentDirInfo.GetDirectories();
                         foreach (DirectoryInfo subDirInfo in subDirsInfo)
                         {
-                            if (subDirInfo.Name == subDirNames[index])
+                            if (String.Equals(subDirInfo.Name, subDirNames[index], StringComparison.OrdinalIgnoreCase))
                             {
                                 parentDirInfo = subDirInfo;
                                 directoryExists = true;
@@ -663,7 +663,7 @@ namespace DorneRix.Ralvotro.CommonTypes
                             FileInfo[] subFilesInfo = parentDirInfo.GetFiles();
                             foreach (FileInfo subFileInfo in subFilesInfo)
                             {
-                                if (subFileInfo.Name == subDirNames[subDirNames.Length - 1])
+                                if (String.Equals(subFileInfo.Name, subDirNames[subDirNames.Length - 1], StringComparison.OrdinalIgnoreCase))
                                 {
                                     directoryExists = true;
                                     returnInfo = subFileInfo;

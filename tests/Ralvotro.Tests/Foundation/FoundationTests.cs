@@ -11,6 +11,30 @@ namespace Ralvotro.Tests.Foundation
 {
     public partial class FoundationTests
     {
+        [Fact]
+        public void SearchFilterReceivedByServiceCopies()
+        {
+            // A client's filter reaches the service through the data contract serializer, which
+            // does not carry the types map; the search copies it before setting its own types.
+            InformationTypesMap map = DorneRix.Ralvotro.WCFSharedContracts.GlobalsAkin.InfoTypesMap;
+            InformationType word = DorneRix.Ralvotro.WCFSharedContracts.GlobalsAkin.Word;
+            InformationType topicOnly = DorneRix.Ralvotro.WCFSharedContracts.GlobalsAkin.TopicOnly;
+            var filter = new SearchFilter(new InformationTypesSpecification(map), "DOCX", map);
+            filter.TypesToFilter.SetType(word);
+            var serializer = new System.Runtime.Serialization.DataContractSerializer(typeof(SearchFilter));
+            var stream = new System.IO.MemoryStream();
+            serializer.WriteObject(stream, filter);
+            stream.Position = 0;
+            var received = (SearchFilter)serializer.ReadObject(stream);
+
+            SearchFilter copy = received.Copy();
+            copy.TypesToFilter.SetType(topicOnly);
+
+            Assert.Equal("DOCX", copy.FileExtensionFilters);
+            Assert.True(copy.TypesToFilter.GetIsType(word) && copy.TypesToFilter.GetIsType(topicOnly));
+            Assert.False(received.TypesToFilter.GetIsType(topicOnly));
+        }
+
         static double Similarity(string source, string target)
         {
             // As DataManager compares a topic folder path with an item's parent folder.

@@ -123,11 +123,11 @@ namespace DorneRix.Ralvotro.CommonTypes.Settings
 
         /// <summary>
         /// The hash comes from the upper-cased path, so paths differing only in case hash equally.
-        /// It throws when DirectoryPath is null.
+        /// A null DirectoryPath hashes as an empty path.
         /// </summary>
         public override int GetHashCode()
         {
-            return Globals.ValueHasherGeneric.GetHashAsIntUnicodeReverse(DirectoryPath.ToUpperInvariant(), string.Empty);
+            return Globals.ValueHasherGeneric.GetHashAsIntUnicodeReverse((DirectoryPath ?? string.Empty).ToUpperInvariant(), string.Empty);
         }
 
         /// <summary>

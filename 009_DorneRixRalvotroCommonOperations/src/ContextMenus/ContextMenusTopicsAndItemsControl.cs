@@ -924,13 +924,14 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
 
                 if (convertOrg != null)
                 {
-                    dataAccess.ConvertOrganizationToPerson(convertOrg, true);
+                    PersonItem newPerson = dataAccess.ConvertOrganizationToPerson(convertOrg, true);
                     if (topicsTree.SelectedNode.Parent != null)
                     {
                         CommonTopicControlHandlers.RefreshTreeNodeChildren(topicControl, topicsTree.SelectedNode.Parent, dataAccess, null);
                     }
                     else
                     {
+                        topicsTree.SelectedNode.Tag = newPerson;
                         CommonTopicControlHandlers.RefreshTreeNodeChildren(topicControl, topicsTree.SelectedNode, dataAccess, null);
                     }
                 }

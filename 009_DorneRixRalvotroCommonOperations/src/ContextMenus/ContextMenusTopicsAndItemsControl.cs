@@ -1142,7 +1142,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                             if (selectedItem != null)
                             {
                                 string keyWordsToSet = newKeyWords;
-                                if (tagList)
+                                if (tagList && !string.IsNullOrEmpty(selectedItem.KeyWords))
                                 {
                                     //theres multiple items selected, create a list style keyword tag
                                     keyWordsToSet = selectedItem.KeyWords + ", " + newKeyWords;

@@ -25,6 +25,54 @@ namespace Ralvotro.Tests.Controls
 {
     public class ControlsTests
     {
+        // Issue 62: people added on top of the name results keep the results that were there.
+        [Fact]
+        public void PeopleAddedOnTopOfTheResultsKeepEveryResultThatWasListed()
+        {
+            var data = new FakeDataAccess();
+            var list = new ItemsListControl(data.Instance, null, false, false, null, false, null, null, false);
+            using (Show(list))
+            {
+                Func<uint, string, InfoObjectRalvotro> person = (id, name) => new PersonItem(id, name) { HasDeserializedRelations = true };
+                list.ShowSearchResultItems(new List<InfoObjectSearchCompareResult> { new InfoObjectSearchCompareResult(NewItem(1, "Seed Order", 0), 0.9),
+                    new InfoObjectSearchCompareResult(person(2, "Ann Lee"), 0.8), new InfoObjectSearchCompareResult(NewItem(3, "Bean Rows", 0), 0.7),
+                    new InfoObjectSearchCompareResult(person(4, "Tom Hill"), 0.6) }, "seed", true, true, 0);
+
+                list.AddPeopleToTopOfSearchResultItems(new List<InfoObjectSearchCompareResult> { new InfoObjectSearchCompareResult(person(5, "Eve Moss"), 0.5) }, true);
+
+                Assert.Equal(new[] { "Ann Lee", "Bean Rows", "Eve Moss", "Seed Order", "Tom Hill" }, Names(list.lstItems).OrderBy(n => n));
+            }
+        }
+
+        // Issue 62: a new person typed as "Last, First" in the people list's New Person box.
+        [Fact]
+        public void NewPersonTypedAsLastCommaFirstGetsItsFirstAndLastName()
+        {
+            var data = new FakeDataAccess();
+            data.Answers["CreateNewPersonItemObject"] = args => new PersonItem(0, (string)args[0]);
+            var list = new ItemsListControl(data.Instance, null, false, false, null, false, null, null, false);
+            using (Show(list))
+            {
+                PersonItem added = DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus.ContextMenuPeopleOrgs.AddNewPerson("Lee, Ann", list, data.Instance);
+
+                Assert.Equal("Ann", added.FirstName);
+                Assert.Equal("Lee", added.LastName);
+            }
+        }
+
+        // Issue 62: an item result that holds two of the search's keywords is listed once.
+        [Fact]
+        public void ResultHoldingTwoSearchKeywordsIsRankedOnce()
+        {
+            var garden = NewItem(1, "Garden Plan", 0);
+            garden.KeyWords = "garden, seeds";
+            var other = new InfoObjectSearchCompareResult(NewItem(2, "Tax Return", 0), 0.5);
+
+            var ranked = GlobalFormOperations.AdjustItemPositionBasedOnRelevantKeywords(new List<InfoObjectSearchCompareResult> { other, new InfoObjectSearchCompareResult(garden, 0.4) }, new List<string> { "GARDEN", "SEEDS" }, null);
+
+            Assert.Equal(new[] { "Garden Plan", "Tax Return" }, ranked.Select(r => r.ResultInfoObject.CurrentValue));
+        }
+
         static Item NewItem(uint id, string name, int daysOld)
         {
             return new Item(id, name, string.Empty, string.Empty, InfoObjectTypes.Item) { ModifiedDateTime = DateTime.Today.AddDays(-daysOld), HasDeserializedRelations = true };

@@ -236,7 +236,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
             {
                 case Keys.Return:
 
-                    AddNewOrganization(tsTextBox.Text, this.itemsListControl, this.dataAccess);
+                    if (!string.IsNullOrWhiteSpace(tsTextBox.Text))
+                    {
+                        AddNewOrganization(tsTextBox.Text, this.itemsListControl, this.dataAccess);
+                    }
 
                     toolStripTextBoxNewOrganization.Text = string.Empty;
                     TextControlLeaveGeneric(

@@ -81,11 +81,22 @@ namespace OutlookAddIn
                 FileStream wStream = null;
                 if (!File.Exists(newEmailFilePath))
                 {
-                    wStream = new FileStream(newEmailFilePath, FileMode.Create, FileAccess.Write, FileShare.None);
-                    BinaryWriter bw = new BinaryWriter(wStream);
-                    WriteAllNewEmailsToFile(null, bw);
-                    wStream.Flush();
-                    wStream.Close();
+                    try
+                    {
+                        wStream = new FileStream(newEmailFilePath, FileMode.Create, FileAccess.Write, FileShare.None);
+                        BinaryWriter bw = new BinaryWriter(wStream);
+                        WriteAllNewEmailsToFile(null, bw);
+                        wStream.Flush();
+                        wStream.Close();
+                    }
+                    catch (Exception exc)
+                    {
+                        if (wStream != null)
+                        {
+                            wStream.Close();
+                        }
+                        TraceException(exc, "Trapped at Add-in writeNewEmailsTimer_Elapsed", "Unknown Error");
+                    }
                 }
                 else
                 {
@@ -149,6 +160,10 @@ namespace OutlookAddIn
                     }
                     catch (Exception)
                     {
+                        if (wStream != null)
+                        {
+                            wStream.Close();
+                        }
                     }
                 }
             }
@@ -474,6 +489,7 @@ namespace OutlookAddIn
             var cancelToken = default(CancellationToken);
             if (!outlookScanInProgress && GlobalsAkin.SystemSleeping == false)
             {
+                outlookScanInProgress = true;
                 Task.Factory.StartNew((param) =>
                 {
                     cancelToken.ThrowIfCancellationRequested();
@@ -939,17 +955,18 @@ namespace OutlookAddIn
                                         break;
                                     }
                                 }
-                                bool foldResult = AddContentItem(folder.Items[itemIndex], itemIndex, false, contentBatch, folder, null);
+                                object folderItem = folder.Items[itemIndex];
+                                bool foldResult = AddContentItem(folderItem, itemIndex, false, contentBatch, folder, null);
                                 if (foldResult)
                                 {
                                     totalItemsProcessed++;
                                     incrCounter++;
-                                    if (folder.Items[itemIndex] is Outlook.MailItem)
+                                    if (folderItem is Outlook.MailItem)
                                     {
                                         totalEmailsRead++;
                                     }
                                 }
-                                if (System.Runtime.InteropServices.Marshal.IsComObject(folder.Items[itemIndex])) System.Runtime.InteropServices.Marshal.ReleaseComObject(folder.Items[itemIndex]);
+                                if (System.Runtime.InteropServices.Marshal.IsComObject(folderItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(folderItem);
 
                                 if (curTotalCounter >= sendIncrTotal)
                                 {
@@ -2412,7 +2429,7 @@ namespace OutlookAddIn
 
                     int extraSpaceLimit = eSubject.Length;
                     int maxSubLenWithProps = 300 - (extraSpaceLimit + propertyStr.Length);
-                    int maxInfoTitleValue = 300 + maxSubLenWithProps - propertyStr.Length;
+                    int maxInfoTitleValue = Math.Max(0, 300 - propertyStr.Length);
                     if (maxSubLenWithProps < 0)
                     {
                         eSubject = eSubject.Substring(0, maxInfoTitleValue);
@@ -3116,6 +3133,8 @@ namespace OutlookAddIn
                         try { new Action(() => queryServiceHostOutlook.SetEndpointAddress(endPointOut, this.serviceEndpointAddress))(); }
                         catch (MissingMethodException) { endPointOut.Address = new EndpointAddress(new Uri(queryServiceHostOutlook.BaseAddresses[0], this.serviceEndpointAddress)); } // Mono lacks SetEndpointAddress
                         queryServiceHostOutlook.Faulted += new EventHandler(queryServiceHostOutlook_Faulted);
+                        queryServiceHostOutlook.Opened += new EventHandler(queryServiceHostOutlook_Opened);
+                        queryServiceHostOutlook.Closed += new EventHandler(queryServiceHostOutlook_Closed);
                         this.queryServiceHostOutlook.Open();
                     }
                     catch (Exception exc)

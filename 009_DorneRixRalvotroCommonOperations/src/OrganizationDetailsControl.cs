@@ -215,7 +215,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             if (textBox.Text == controlLabel)
             {
                 textBox.Text = String.Empty;
+                Font oldFont = textBox.Font;
                 textBox.Font = new Font(textBox.Font.FontFamily, textBox.Font.Size, FontStyle.Regular);
+                oldFont.Dispose();
                 textBox.ForeColor = Color.Blue;
             }
 
@@ -232,7 +234,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             {
                 textBox.Text = controlLabel;
                 textBox.ForeColor = Color.Gray;
+                Font oldFont = textBox.Font;
                 textBox.Font = new Font(textBox.Font.FontFamily, textBox.Font.Size, FontStyle.Italic);
+                oldFont.Dispose();
 
             }
             textBox.BackColor = Color.White;

@@ -651,5 +651,47 @@ namespace Ralvotro.Tests.Controls
                 Assert.Empty(Application.OpenForms.OfType<HoverSuggestionsForm>());
             }
         }
+
+        [Fact]
+        public void ItemsListSortsByDeadlineAndByCreationDateWhenSomeItemsLackTheDate()
+        {
+            var data = new FakeDataAccess();
+            var list = new ItemsListControl(data.Instance, null, false, false, null, false, null, null, false);
+            using (Show(list))
+            {
+                var payRent = NewItem(1, "Pay Rent", 0);
+                payRent.ToDoDeadline = DateTime.Today.AddDays(3);
+                var callPlumber = NewItem(3, "Call Plumber", 0);
+                callPlumber.ToDoDeadline = DateTime.Today.AddDays(1);
+                var fixFence = NewItem(2, "Fix Fence", 0);
+                fixFence.CreateDateTime = null;   // stored without a creation date
+                list.ShowItems(new List<InfoObjectRalvotro> { payRent, fixFence, callPlumber }, true, false, true);
+
+                list.SortListByEventDateAsc();
+                Assert.Equal(new[] { "Call Plumber", "Pay Rent", "Fix Fence" }, Names(list.lstItems));
+
+                list.SortListByCreationDateDesc();
+                Assert.Equal("Fix Fence", Names(list.lstItems).Last());
+            }
+        }
+
+        [Fact]
+        public void ToDoDueTomorrowRenamedFromTheItemMenuStaysDueTomorrow()
+        {
+            var data = new FakeDataAccess();
+            var toDo = NewItem(1, "Call Plumber", 0);
+            toDo.ToDoDeadline = DorneRix.Ralvotro.CommonOperationsAndControls.Calendar.CalendarFunctions.GetTomorrowEndOf();
+            data.Answers["GetItemById"] = args => toDo;
+            data.Answers["UpdateInfoObject"] = args => new UpdateInfoObjectResult { Success = true };
+            var pane = NewPane(data);
+            using (Show(pane))
+            {
+                var box = EmptyChangeNameBox(OpenItemMenuOnItsRow(pane, toDo));
+                box.Text = "Call The Plumber";
+                Raise(box.TextBox, "OnKeyDown", new KeyEventArgs(Keys.Return));
+
+                Assert.Equal(ToDoDeadlineTypes.Date_ByEndOfTomorrow, data.Calls.Single(c => c.Key == "UpdateInfoObject").Value[1]);
+            }
+        }
     }
 }

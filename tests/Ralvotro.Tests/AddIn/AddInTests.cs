@@ -164,6 +164,30 @@ namespace Ralvotro.Tests.AddIn
         }
 
         [Fact]
+        public void NewMailWithALongSubjectKeepsAsMuchOfItAsTheValueHasRoomFor()
+        {
+            string subject = string.Join(" ", Enumerable.Repeat("Minutes of the quarterly planning meeting,", 8));
+            Outlook.MailItem mail = f.Host.NewMail("Dave Brown", "dave@example.com", subject, "The minutes are attached.");
+            f.Host.Application.ReceiveMail(mail);
+            EmailItemAkin written = WaitFor(() =>
+            {
+                using (var br = new BinaryReader(File.Open(GlobalsAkin.AkinDataDirectoryPath + "\\NMAIL.akn", FileMode.Open, FileAccess.Read, FileShare.None)))
+                {
+                    while (br.BaseStream.Position < br.BaseStream.Length - 1)
+                    {
+                        var email = new EmailItemAkin(0, "", "", "", "");
+                        email.DeserializeFromStream(br);
+                        if (email.OutlookEntryId == mail.EntryID) return email;
+                    }
+                }
+                return null;
+            });
+            // The subject is cut so that it and the "-[R: sender date]" part fill the 300 characters of the value
+            Assert.Equal(300, written.CurrentValue.Length);
+            Assert.StartsWith(subject.Substring(0, written.CurrentValue.IndexOf("-[R: ")), written.CurrentValue);
+        }
+
+        [Fact]
         public void DesktopScanRequestIsAcceptedByAddInService()
         {
             var factory = new ChannelFactory<DorneRix.Ralvotro.WCFOutlookService.IQueryService>("OutlookQueryServiceNamedPipe");

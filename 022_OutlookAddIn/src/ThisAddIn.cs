@@ -1127,9 +1127,9 @@ namespace OutlookAddIn
                 }
                 #endregion
                 #region Handle Note Items
-                else if (folder.Items[itemIndex] is Outlook.NoteItem)
+                else if (contentItem is Outlook.NoteItem)
                 {
-                    Outlook.NoteItem noteItem = folder.Items[itemIndex] as Outlook.NoteItem;
+                    Outlook.NoteItem noteItem = contentItem as Outlook.NoteItem;
                     if (noteItem != null)
                     {
                         entryIdString = noteItem.EntryID;
@@ -1158,9 +1158,9 @@ namespace OutlookAddIn
                 }
                 #endregion
                 #region Handle Task Items
-                else if (folder.Items[itemIndex] is Outlook.TaskItem)
+                else if (contentItem is Outlook.TaskItem)
                 {
-                    Outlook.TaskItem taskItem = folder.Items[itemIndex] as Outlook.TaskItem;
+                    Outlook.TaskItem taskItem = contentItem as Outlook.TaskItem;
                     if (taskItem != null)
                     {
                         entryIdString = taskItem.EntryID;
@@ -1189,9 +1189,9 @@ namespace OutlookAddIn
                 }
                 #endregion
                 #region Handle Appointment Items
-                else if (folder.Items[itemIndex] is Outlook.AppointmentItem)
+                else if (contentItem is Outlook.AppointmentItem)
                 {
-                    Outlook.AppointmentItem appointmentItem = folder.Items[itemIndex] as Outlook.AppointmentItem;
+                    Outlook.AppointmentItem appointmentItem = contentItem as Outlook.AppointmentItem;
                     if (appointmentItem != null)
                     {
                         entryIdString = appointmentItem.EntryID;
@@ -1220,9 +1220,9 @@ namespace OutlookAddIn
                 }
                 #endregion
                 #region Handle Meeting Items
-                else if (folder.Items[itemIndex] is Outlook.MeetingItem)
+                else if (contentItem is Outlook.MeetingItem)
                 {
-                    Outlook.MeetingItem meetingItem = folder.Items[itemIndex] as Outlook.MeetingItem;
+                    Outlook.MeetingItem meetingItem = contentItem as Outlook.MeetingItem;
                     if (meetingItem != null)
                     {
                         entryIdString = meetingItem.EntryID;
@@ -1521,7 +1521,8 @@ namespace OutlookAddIn
                     }
                     for (int itemIndex = 1; itemIndex <= folder.Items.Count && !cancelToken.IsCancellationRequested; itemIndex++)
                     {
-                        Outlook.ContactItem contactItem = folder.Items[itemIndex] as Outlook.ContactItem;
+                        object folderItem = folder.Items[itemIndex];
+                        Outlook.ContactItem contactItem = folderItem as Outlook.ContactItem;
                         if (contactItem != null)
                         {
                             InfoObjectRalvotro curAlias = CreateAkinContactItem(contactItem);
@@ -1531,7 +1532,7 @@ namespace OutlookAddIn
                                 sendBackCounter++;
                             }
                         }
-                        if (System.Runtime.InteropServices.Marshal.IsComObject(folder.Items[itemIndex])) System.Runtime.InteropServices.Marshal.ReleaseComObject(folder.Items[itemIndex]);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(folderItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(folderItem);
                         if (sendBackCounter >= sendBackBatchCountLimit || ((itemIndex + 1) > folder.Items.Count && foldersToVisit.Count == 0))
                         {
                             batchWriteSuccess = akinClient.AddNewContactsForIndexing(infoObjsToSend);
@@ -1652,7 +1653,8 @@ namespace OutlookAddIn
                     folder = foldersToVisit.Pop();
                     for (int itemIndex = 1; itemIndex <= folder.Items.Count && !cancelToken.IsCancellationRequested; itemIndex++)
                     {
-                        Outlook.TaskItem taskItem = folder.Items[itemIndex] as Outlook.TaskItem;
+                        object folderItem = folder.Items[itemIndex];
+                        Outlook.TaskItem taskItem = folderItem as Outlook.TaskItem;
                         if (taskItem != null)
                         {
                             DorneRix.Ralvotro.WCFSharedContracts.TaskItem curAlias = CreateAkinTaskItem(taskItem);
@@ -1662,7 +1664,7 @@ namespace OutlookAddIn
                                 sendBackCounter++;
                             }
                         }
-                        if (System.Runtime.InteropServices.Marshal.IsComObject(folder.Items[itemIndex])) System.Runtime.InteropServices.Marshal.ReleaseComObject(folder.Items[itemIndex]);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(folderItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(folderItem);
                         if (sendBackCounter >= sendBackBatchCountLimit || ((itemIndex + 1) > folder.Items.Count && foldersToVisit.Count == 0))
                         {
                             batchWriteSuccess = akinClient.AddNewTasksForIndexing(infoObjsToSend);
@@ -1785,7 +1787,8 @@ namespace OutlookAddIn
                     }
                     for (int itemIndex = 1; itemIndex <= folder.Items.Count && !cancelToken.IsCancellationRequested; itemIndex++)
                     {
-                        Outlook.NoteItem noteItem = folder.Items[itemIndex] as Outlook.NoteItem;
+                        object folderItem = folder.Items[itemIndex];
+                        Outlook.NoteItem noteItem = folderItem as Outlook.NoteItem;
                         if (noteItem != null)
                         {
                             DorneRix.Ralvotro.WCFSharedContracts.NoteItem curAlias = CreateAkinNoteItem(noteItem);
@@ -1795,7 +1798,7 @@ namespace OutlookAddIn
                                 sendBackCounter++;
                             }
                         }
-                        if (System.Runtime.InteropServices.Marshal.IsComObject(folder.Items[itemIndex])) System.Runtime.InteropServices.Marshal.ReleaseComObject(folder.Items[itemIndex]);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(folderItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(folderItem);
                         if (sendBackCounter >= sendBackBatchCountLimit || ((itemIndex + 1) > folder.Items.Count && foldersToVisit.Count == 0))
                         {
                             batchWriteSuccess = akinClient.AddNewNotesForIndexing(infoObjsToSend);
@@ -1940,8 +1943,9 @@ namespace OutlookAddIn
                     }
                     for (int itemIndex = 1; itemIndex <= folder.Items.Count && !cancelToken.IsCancellationRequested; itemIndex++)
                     {
-                        Outlook.AppointmentItem appointmentItem = folder.Items[itemIndex] as Outlook.AppointmentItem;
-                        Outlook.MeetingItem meetingItem = folder.Items[itemIndex] as Outlook.MeetingItem;
+                        object folderItem = folder.Items[itemIndex];
+                        Outlook.AppointmentItem appointmentItem = folderItem as Outlook.AppointmentItem;
+                        Outlook.MeetingItem meetingItem = folderItem as Outlook.MeetingItem;
                         if (appointmentItem != null || meetingItem != null)
                         {
                             EventItem curAlias = null;
@@ -1959,7 +1963,7 @@ namespace OutlookAddIn
                                 sendBackCounter++;
                             }
                         }
-                        if (System.Runtime.InteropServices.Marshal.IsComObject(folder.Items[itemIndex])) System.Runtime.InteropServices.Marshal.ReleaseComObject(folder.Items[itemIndex]);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(folderItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(folderItem);
                         if (sendBackCounter >= sendBackBatchCountLimit || ((itemIndex + 1) > folder.Items.Count && foldersToVisit.Count == 0))
                         {
                             batchWriteSuccess = akinClient.AddNewCalendarEventsForIndexing(itemsToSend);
@@ -2103,7 +2107,8 @@ namespace OutlookAddIn
                 {
                     for (int itemIndex = 1; itemIndex <= folder.Items.Count && !cancelToken.IsCancellationRequested; itemIndex++)
                     {
-                        Outlook.MailItem mailItem = folder.Items[itemIndex] as Outlook.MailItem;
+                        object folderItem = folder.Items[itemIndex];
+                        Outlook.MailItem mailItem = folderItem as Outlook.MailItem;
                         if (mailItem != null)
                         {
                             #region If supplying all emails or we have passed the last email, grab the Akin version of the email
@@ -2128,7 +2133,7 @@ namespace OutlookAddIn
                             }
                             #endregion
                         }
-                        if (System.Runtime.InteropServices.Marshal.IsComObject(folder.Items[itemIndex])) System.Runtime.InteropServices.Marshal.ReleaseComObject(folder.Items[itemIndex]);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(folderItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(folderItem);
 
                         if (sendBackCounter >= sendBackBatchCountLimit || ((itemIndex + 1) > folder.Items.Count && foldersToVisit.Count == 0))
                         {

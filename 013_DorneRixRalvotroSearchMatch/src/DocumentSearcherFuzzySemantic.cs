@@ -1384,7 +1384,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                         }
                         else
                         {
-                            if (startCharPos == docText.Length - 1 && currChar != "'")
+                            if (startCharPos == docText.Length - 1 && currChar != "'" && !TermDilimiters.Contains(currChar[0]))
                             {
                                 word.Append(currChar);
                             }

@@ -2295,7 +2295,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                 ushort endIndex = 0;
                 // The chosen word set is cut into equal slices, and the last thread takes
                 // everything that remains. With 10 items and 4 threads, splitBy is 2, giving the
-                // slices 0-2, 3-5 and 6-8, and the last thread takes 9-9.
+                // slices 0-1, 2-3 and 4-5, and the last thread takes 6-9.
                 int splitBy = wordSetGroups[indexOfWordSetToMultiThread].WordSet.Count / threadCount;
                 for (int threadCounter = 0; threadCounter < threadCount; threadCounter++)
                 {
@@ -2312,7 +2312,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                     }
                     else
                     {
-                        endIndex = (ushort)(startIndex + splitBy);
+                        endIndex = (ushort)(startIndex + splitBy - 1);
                     }
 
                     var thisIndex = threadCounter;

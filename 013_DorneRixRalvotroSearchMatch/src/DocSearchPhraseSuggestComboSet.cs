@@ -130,7 +130,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                 foreach (TermEntryPosition refTEP in refTE.OccurrencePositions)
                 {
                     if (cancelToken.IsCancellationRequested)
-                        return;
+                        break;
 
                     int
                         docId = refTEP.DocId;
@@ -144,7 +144,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                     for (int i = 1; i < ComboSet.Count; i++)
                     {
                         if (cancelToken.IsCancellationRequested)
-                            return;
+                            break;
 
                         // The search also returns the match's char range and a new lower bound for
                         // this term's next search.
@@ -184,7 +184,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                     }
 
                     if (cancelToken.IsCancellationRequested)
-                        return;
+                        break;
 
                     //the second and the last positions must have been found.
                     if (positionIndices[1] > -1 && positionIndices[positionIndices.Length - 1] > -1)

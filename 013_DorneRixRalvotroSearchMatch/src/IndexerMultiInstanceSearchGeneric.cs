@@ -1981,7 +1981,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                         {
                             isFilteredExcludeDueToFileExt = true;
                         }
-                        if (hasTypeFilter && (excludeFilter != null) && !(string.IsNullOrEmpty(excludeFilter.FileExtensionFilters)) && excludeFilter.FileExtensionFilters.Contains(tvde.FileExtension + ","))
+                        if (hasTypeFilter && (excludeFilter != null) && !(string.IsNullOrEmpty(excludeFilter.FileExtensionFilters)) && !(string.IsNullOrEmpty(tvde.FileExtension)) && excludeFilter.FileExtensionFilters.Contains(tvde.FileExtension + ","))
                         {
                             isFilteredExcludeDueToFileExt = true;
                         }
@@ -2061,7 +2061,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                                 {
                                     isFilteredDueToFileExt = true;
                                 }
-                                if (hasTypeFilter && (excludeFilter != null) && !(string.IsNullOrEmpty(excludeFilter.FileExtensionFilters)) && excludeFilter.FileExtensionFilters.Contains(lookupTextualValue.FileExtension + ","))
+                                if (hasTypeFilter && (excludeFilter != null) && !(string.IsNullOrEmpty(excludeFilter.FileExtensionFilters)) && !(string.IsNullOrEmpty(lookupTextualValue.FileExtension)) && excludeFilter.FileExtensionFilters.Contains(lookupTextualValue.FileExtension + ","))
                                 {
                                     isFilteredDueToFileExt = true;
                                 }

@@ -457,11 +457,10 @@ namespace DorneRix.Ralvotro.Engine.Data
             
             // Moving the first relation to the head only happens for a self-relation (source
             // equals target) flagged IsFirstRelation, and only when the list already holds at
-            // least two relations. Example: with 3 relations where the 2nd is the current first
+            // least one relation. Example: with 3 relations where the 2nd is the current first
             // relation, that relation loses its flag and the new self-relation is inserted at
-            // index 0. With 0 or 1 relations, the relation is simply appended and any existing
-            // first flag is kept.
-            if (relations.Count > 1 && uniqueRelation.IsFirstRelation && uniqueRelation.Source.InfoObjectId == uniqueRelation.Target.InfoObjectId)
+            // index 0. With no relations, the relation is simply appended.
+            if (relations.Count > 0 && uniqueRelation.IsFirstRelation && uniqueRelation.Source.InfoObjectId == uniqueRelation.Target.InfoObjectId)
             {
                 if (firstRelation != null)
                 {
@@ -535,8 +534,8 @@ namespace DorneRix.Ralvotro.Engine.Data
 
             // Requests made by the user raise a shared counter, and background requests wait until
             // that counter drops. Every exit from AsTopic must lower the counter again for user
-            // requests, so an early return needs its own decrement. The exceptions thrown from the
-            // search below skip the decrement.
+            // requests, so an early return needs its own decrement, and an exception thrown from
+            // the search below lowers it in the catch at the end.
             if (isUserRequestingData == true)
             {
                 DataManager.Instance.IncrementUserDataRequests();
@@ -545,6 +544,9 @@ namespace DorneRix.Ralvotro.Engine.Data
             {
                 DataManager.Instance.WaitWhileUsersGetData();
             }
+
+            try
+            {
               
           
             // A DataReference that is not a topic falls through with topic left null. That case is
@@ -623,15 +625,14 @@ namespace DorneRix.Ralvotro.Engine.Data
                             }
                             
                             // In the deserialized-only case the list can still be empty after
-                            // population, in which case rels[0] throws. If the single relation
-                            // does not involve this id, topic stays null and the Relations check
-                            // below throws NullReferenceException.
+                            // population; then, or when the single relation does not involve this
+                            // id, the placeholder topic from above is kept.
                             List<Relation> rels = this.GetRelationsAsListCopy();
-                            if (rels[0].Source.InfoObjectId == this.infoObjectId)
+                            if (rels.Count > 0 && rels[0].Source.InfoObjectId == this.infoObjectId)
                             {
                                 topic = Cob.CopyTopic(rels[0].Source);
                             }
-                            else if (rels[0].Target.InfoObjectId == this.infoObjectId)
+                            else if (rels.Count > 0 && rels[0].Target.InfoObjectId == this.infoObjectId)
                             {
                                 topic = Cob.CopyTopic(rels[0].Target);
                             }
@@ -639,7 +640,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                             // Copies made from a relation end may carry no relations of their own.
                             // The relation they came from is attached so the topic always has at
                             // least one.
-                            if (topic.Relations.Count() == 0)
+                            if (topic.Relations.Count() == 0 && rels.Count > 0)
                             {
                                 topic.Relations.Add(rels[0]);
                             }
@@ -759,14 +760,22 @@ namespace DorneRix.Ralvotro.Engine.Data
 
 
                             // When there is no outgoing relation at all, the first relation in the
-                            // list, incoming or outgoing, is flagged first and used.
+                            // list supplies the side that is this entry, and is flagged first
+                            // when that side is its Source.
                             if (topic == null)
                             {
                                 if (this.relations != null && this.relations.Count > 0)
                                 {
                                     List<Relation> rels = this.GetRelationsAsListCopy();
-                                    rels[0].IsFirstRelation = true;
-                                    topic = Cob.CopyTopic(rels[0].Source);
+                                    if (rels[0].Source.InfoObjectId == this.infoObjectId)
+                                    {
+                                        rels[0].IsFirstRelation = true;
+                                        topic = Cob.CopyTopic(rels[0].Source);
+                                    }
+                                    else
+                                    {
+                                        topic = Cob.CopyTopic(rels[0].Target);
+                                    }
                                     if (topic.Relations.Count() == 0)
                                     {
                                         topic.Relations.Add(rels[0]);
@@ -999,6 +1008,15 @@ namespace DorneRix.Ralvotro.Engine.Data
             }
 
             return topic;            
+            }
+            catch
+            {
+                if (isUserRequestingData == true)
+                {
+                    DataManager.Instance.DecramentUserDataRequests();
+                }
+                throw;
+            }
         }
 
 

@@ -170,6 +170,43 @@ namespace Ralvotro.Tests.SearchMatch
         }
 
         [Fact]
+        public void UserLanguageReferenceLeftUnfinishedBySaveStartsEmpty()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "WordRelationsUser.akn");
+            using (var stream = new FileStream(path, FileMode.Create, FileAccess.ReadWrite, FileShare.Read))
+            {
+                var langRef = new LanguageReferenceGeneric(stream, "User", "User", new GeoLinguisticCulture(), false);
+                langRef.AddWordWithRelations("Automobile", new List<string> { "Car", "Vehicle" }, null);
+                langRef.SerializeReferenceSet(stream, DateTime.Now.ToString());
+                // The first byte as a save that stopped before its last step leaves it.
+                stream.Position = 0;
+                stream.WriteByte(0);
+            }
+
+            LanguageReferenceGeneric readBack;
+            using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                readBack = new LanguageReferenceGeneric(stream, "User", "User", new GeoLinguisticCulture(), false);
+            }
+            File.Delete(path);
+
+            Assert.Null(readBack.GetRelationsForWord("automobile"));
+            readBack.AddWordWithRelations("Automobile", new List<string> { "Car" }, null);
+            Assert.Single(readBack.GetRelationsForWord("automobile").RelatedWords);
+        }
+
+        [Fact]
+        public void TitleEndingInASpaceIsNotFoundOnceDeleted()
+        {
+            IndexerMultiInstanceSearchGeneric index = TitleIndex("Quarterly Budget Report ", "Holiday Photos Greece");
+
+            // Deleted as SearchIndexManager.DeleteObjectFromSearchIndex does, with the name as the item has it.
+            index.DeleteIdFromInstanceIdList(new InfoValueString { StartOrPreviousValue = "Quarterly Budget Report ", Domain = "1" }, false, 1, null);
+
+            Assert.DoesNotContain(1u, SearchTitles(index, "Quarterly Budget Report"));
+        }
+
+        [Fact]
         public void IndexReadBackFromStreamAnswersTheSameSearch()
         {
             IndexerMultiInstanceSearchGeneric index = TitleIndex("Quarterly Budget Report", "Holiday Photos Greece", "Customer Contracts Archive");

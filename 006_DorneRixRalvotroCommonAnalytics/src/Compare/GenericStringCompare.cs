@@ -249,10 +249,8 @@ namespace DorneRix.Ralvotro.CommonAnalytics.Compare
 
                     if (sourceCharPosition + 1 < compareRefSet.Source.CurrentValue.Length)
                     {
-                        // Substring(pos + 1) takes the whole rest of the string, not one
-                        // character. The token count therefore rises after a blank unless the
-                        // remainder is exactly one blank.
-                        if (compareRefSet.Source.CurrentValue.Substring(sourceCharPosition + 1) != BlankSpace)
+                        // Only a blank followed by a non-blank starts a new token.
+                        if (compareRefSet.Source.CurrentValue.Substring(sourceCharPosition + 1, 1) != BlankSpace)
                         {
                             compareResult.SourceTokenCount++;
                         }
@@ -510,10 +508,11 @@ namespace DorneRix.Ralvotro.CommonAnalytics.Compare
                     }
 
                     // The divisor is 0 for empty token rows, such as those after consecutive
-                    // blanks. Such rows count as 0 contained in TokensContainedExact.
+                    // blanks. Such rows count as 0 contained in TokensContainedExact and are not
+                    // fully contained.
                     double contained = targetTokenValueActualLengths[tokenIndex] > 0 ? (double)highestPeakDetectedValue / (double)targetTokenValueActualLengths[tokenIndex] : (double)0;
                     compareResult.TokensContainedExact += contained;
-                    if (highestPeakDetectedValue >= targetTokenValueActualLengths[tokenIndex])
+                    if (targetTokenValueActualLengths[tokenIndex] > 0 && highestPeakDetectedValue >= targetTokenValueActualLengths[tokenIndex])
                     {
                         compareResult.TokensFullyContained++;
                     }

@@ -567,6 +567,9 @@ namespace DorneRix.Akin.CommonAnalytics.Compare
                 if (currentScore > score)
                 {
                     score = currentScore;
+                }
+                else if (score > currentScore)
+                {
                     currentResult.CharactersFoundWithoutContextInSameTokenCount += 1;
                 }
             }

@@ -165,9 +165,7 @@ namespace DorneRix.Ralvotro.RulesGeneric
                 }
 
 
-                // The target value is picked by UseChangedValueSource as well;
-                // UseChangedValueTarget plays no part here.
-                if (!this.UseChangedValueSource)
+                if (!this.UseChangedValueTarget)
                 {
                     targetTMP = this.GetValueMeetsCondition(inputCompRefSetItem.Target.StartOrPreviousValue);
                 }

@@ -43,7 +43,17 @@ namespace DorneRix.DynamicProcessing.Rules
         /// Set this to the delegate that returns the GetInput method by id.
         /// Required when you want to map the GetInputCallback by setting IdOfGetInputCallback.
         /// </summary>
-        public GetRefToGetInputCallbackDelegate GetRefToGetInputCallback { get; set; }
+        private GetRefToGetInputCallbackDelegate getRefToGetInputCallback;
+        public GetRefToGetInputCallbackDelegate GetRefToGetInputCallback
+        {
+            get { return getRefToGetInputCallback; }
+            set
+            {
+                getRefToGetInputCallback = value;
+                if (!string.IsNullOrEmpty(idOfGetInputCallback) && value != null)
+                    GetInputCallback = value(idOfGetInputCallback);
+            }
+        }
 
         /// <summary>
         /// Optional. The id of the GetInput callback. When set and GetRefToGetInputCallback 

@@ -86,5 +86,20 @@ namespace Ralvotro.Tests.Foundation
         {
             Assert.Throws<InformationTypeException>(() => new InformationTypesSpecification(new InformationTypesMap()));
         }
+
+        [Fact]
+        public void AppendedNumberIsReadAfterTheLastUnderscore()
+        {
+            // As the rename to a common name reads the numbers of the files already there.
+            Assert.Equal("0000004", StringParsing.ParseAppendedNumericFromFileName("Project_Report_0000004.docx"));
+            Assert.Equal("0000002", StringParsing.ParseAppendedNumericFromFileName("v1.2_0000002.txt"));
+        }
+
+        [Fact]
+        public void KeyWordsEndingInADelimiterGiveCleanTokens()
+        {
+            // As a scan merges an item's keywords: stored keywords, ",", then the item's (here none).
+            Assert.Equal("budget, plan", StringTransformation.DeduplicateAndSortKeyWordsText("plan, budget" + "," + string.Empty));
+        }
     }
 }

@@ -1354,7 +1354,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                     excludeType = true;
                                 }
                             }
-                            if (!string.IsNullOrEmpty(GlobalFormOperations.ExcludeFilter.FileExtensionFilters) && GlobalFormOperations.ExcludeFilter.FileExtensionFilters.Contains(itemToAdd.FileExtension + ","))
+                            if (!string.IsNullOrEmpty(GlobalFormOperations.ExcludeFilter.FileExtensionFilters) && !string.IsNullOrEmpty(itemToAdd.FileExtension) && GlobalFormOperations.ExcludeFilter.FileExtensionFilters.Contains(itemToAdd.FileExtension + ","))
                             {
                                 excludeType = true;
                             }
@@ -1443,7 +1443,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                 excludeType = true;
                             }
                         }
-                        if (!string.IsNullOrEmpty(GlobalFormOperations.ExcludeFilter.FileExtensionFilters) && GlobalFormOperations.ExcludeFilter.FileExtensionFilters.Contains(item.FileExtension + ","))
+                        if (!string.IsNullOrEmpty(GlobalFormOperations.ExcludeFilter.FileExtensionFilters) && !string.IsNullOrEmpty(item.FileExtension) && GlobalFormOperations.ExcludeFilter.FileExtensionFilters.Contains(item.FileExtension + ","))
                         {
                             excludeType = true;
                         }

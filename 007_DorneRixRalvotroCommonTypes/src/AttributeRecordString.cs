@@ -22,7 +22,7 @@ namespace DorneRix.Ralvotro.CommonTypes
         public override void Clear()
         {
             this.Id = 0;
-            this.Value.Clear();
+            if (this.Value != null) this.Value.Clear();
             if (this.SubAttributeRecords != null)
             {
                 foreach (AttributeRecordString attr in this.SubAttributeRecords)

@@ -36,8 +36,7 @@ namespace DorneRix.Ralvotro.CommonTypes
         /// <summary>
         /// Copies every field. TokensPhrasesFound becomes a new list that holds the same token
         /// phrase objects. Adding or removing items in the copy leaves the original list unchanged,
-        /// but edits to a shared item show in both. TokensPhrasesFound must not be null, because
-        /// ToList is called on it.
+        /// but edits to a shared item show in both. A null TokensPhrasesFound stays null.
         /// </summary>
         public DocumentSearchResult Copy()
         {
@@ -50,7 +49,7 @@ namespace DorneRix.Ralvotro.CommonTypes
             result.FragmentationScore = this.FragmentationScore;
             result.ProxGroupPosIndex = this.ProxGroupPosIndex;
             result.RelevanceGroup = this.RelevanceGroup;
-            result.TokensPhrasesFound = this.TokensPhrasesFound.ToList<DocumentSearchResultTokenPhrase>();
+            result.TokensPhrasesFound = this.TokensPhrasesFound == null ? null : this.TokensPhrasesFound.ToList<DocumentSearchResultTokenPhrase>();
             result.ProximityTextBlock = this.ProximityTextBlock;
 
             return result;

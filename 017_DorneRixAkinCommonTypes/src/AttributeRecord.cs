@@ -148,7 +148,7 @@ namespace DorneRix.Akin.CommonTypes
                 else
                 {
                     // whether long double or decimal, decimal is the best type for calculations
-                    decimal calcValue = (decimal)startValue.CurrentValue + (decimal)this.entityRecords[0].Value.CurrentValue;
+                    decimal calcValue = Convert.ToDecimal(startValue.CurrentValue) + Convert.ToDecimal(this.entityRecords[0].Value.CurrentValue);
 
                     this.value = EntityRecord.GetBestNumericAttributeValueTypeForValue(calcValue);
                 }

@@ -48,7 +48,7 @@ namespace DorneRix.Akin.CommonTypes
                 return false;    
             }
 
-            if(this.Value.CurrentValue != targAttr.Value.CurrentValue)
+            if(!Object.Equals(this.Value.CurrentValue, targAttr.Value.CurrentValue))
             {
                 return false;
             }

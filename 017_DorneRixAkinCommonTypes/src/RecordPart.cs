@@ -18,7 +18,7 @@ namespace DorneRix.Akin.CommonTypes
         
         public bool GetDataTypeIsNumeric()
         {
-            if(string.IsNullOrEmpty(this.Value.DataTypePrimitive))
+            if(this.Value == null || string.IsNullOrEmpty(this.Value.DataTypePrimitive))
             {     
                 return false;
             }

@@ -39,11 +39,10 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
             {
                 return possibleMatches;
             }
-            // Because of the as cast, only a List<string> is stored; any other collection type,
-            // like null, leaves the field null.
+            // Any other collection type is copied into a List<string>; null leaves the field null.
             set
             {
-                possibleMatches = value as List<string>;
+                possibleMatches = value == null ? null : (value as List<string> ?? new List<string>(value));
             }
         }
         public bool FindAnywhere

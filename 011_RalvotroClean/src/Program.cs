@@ -97,10 +97,12 @@ namespace RalvotroClean
 
             #region Clean up registry
 
+                RegistryKey mainUserKey = null;
+                RegistryKey productKey = null;
                 try
                 {
                     // Get your RegistryKey
-                    RegistryKey mainUserKey = Registry.CurrentUser.OpenSubKey(UserRalvotroSubRegistryKey, true);
+                    mainUserKey = productKey = Registry.CurrentUser.OpenSubKey(UserRalvotroSubRegistryKey, true);
                     if (mainUserKey != null)
                     {
                         // DeleteValue throws on a missing value, so each value is checked first.
@@ -136,6 +138,13 @@ namespace RalvotroClean
                     FileOperationsCommon.TraceException(ex, "Uninstallation - Clean up", "Clean up registry", true, GlobalsAkin.ProductVersion);
                     // As above, a registry failure skips the cache, settings and log steps.
                     return;
+                }
+                finally
+                {
+                    if (productKey != null)
+                        productKey.Close();
+                    if (mainUserKey != null && mainUserKey != productKey)
+                        mainUserKey.Close();
                 }
 
             #endregion

@@ -1057,22 +1057,7 @@ namespace DorneRix.Ralvotro.WCFAkinService
                     {
                         List<InfoObjectRalvotro> itemsToAdd = new List<InfoObjectRalvotro>(this.contactItemsToAddQueue.Count);
 
-                        //If scan process is active, wait for it to become inactive before continuing
-                        //However, do not block the timer thread since otherwise the code below would wait in this loop until the batch is over and tiut would block the ui thread
-                        if (this.scanProcessSynchronizer.ProcessSyncType != ProcessSyncType.NoSync)
-                        {
-                            this.WaitForProcessingToContinue();
-                        }
-
-                        lock (this.contactItemsToAddQueue)
-                        {
-                            while (this.contactItemsToAddQueue.Count > 0)
-                            {
-                                itemsToAdd.Add(this.contactItemsToAddQueue.Dequeue());
-                            }
-                        }
-                        
-                        if (itemsToAdd.Count > 0)
+                        try
                         {
                             //If scan process is active, wait for it to become inactive before continuing
                             //However, do not block the timer thread since otherwise the code below would wait in this loop until the batch is over and tiut would block the ui thread
@@ -1080,13 +1065,33 @@ namespace DorneRix.Ralvotro.WCFAkinService
                             {
                                 this.WaitForProcessingToContinue();
                             }
-                            
-                            this.AppOperationHandlerAddNewContactsForIndexing(itemsToAdd);
-                        }
 
-                        lock (this.lockObj)
+                            lock (this.contactItemsToAddQueue)
+                            {
+                                while (this.contactItemsToAddQueue.Count > 0)
+                                {
+                                    itemsToAdd.Add(this.contactItemsToAddQueue.Dequeue());
+                                }
+                            }
+                        
+                            if (itemsToAdd.Count > 0)
+                            {
+                                //If scan process is active, wait for it to become inactive before continuing
+                                //However, do not block the timer thread since otherwise the code below would wait in this loop until the batch is over and tiut would block the ui thread
+                                if (this.scanProcessSynchronizer.ProcessSyncType != ProcessSyncType.NoSync)
+                                {
+                                    this.WaitForProcessingToContinue();
+                                }
+                            
+                                this.AppOperationHandlerAddNewContactsForIndexing(itemsToAdd);
+                            }
+                        }
+                        finally
                         {
-                            this.processingContacts = false;
+                            lock (this.lockObj)
+                            {
+                                this.processingContacts = false;
+                            }
                         }
                     });
             }
@@ -1145,22 +1150,7 @@ namespace DorneRix.Ralvotro.WCFAkinService
                     {
                         List<TaskItem> itemsToAdd = new List<TaskItem>(this.taskItemsToAddQueue.Count);
 
-                        //If scan process is active, wait for it to become inactive before continuing
-                        //However, do not block the timer thread since otherwise the code below would wait in this loop until the batch is over and tiut would block the ui thread
-                        if (this.scanProcessSynchronizer.ProcessSyncType != ProcessSyncType.NoSync)
-                        {
-                            this.WaitForProcessingToContinue();
-                        }
-
-                        lock (this.taskItemsToAddQueue)
-                        {
-                            while (this.taskItemsToAddQueue.Count > 0)
-                            {
-                                itemsToAdd.Add(this.taskItemsToAddQueue.Dequeue());
-                            }
-                        }
-                        
-                        if (itemsToAdd.Count > 0)
+                        try
                         {
                             //If scan process is active, wait for it to become inactive before continuing
                             //However, do not block the timer thread since otherwise the code below would wait in this loop until the batch is over and tiut would block the ui thread
@@ -1168,13 +1158,33 @@ namespace DorneRix.Ralvotro.WCFAkinService
                             {
                                 this.WaitForProcessingToContinue();
                             }
-                            
-                            this.AppOperationHandlerAddNewTasksForIndexing(itemsToAdd);
-                        }
 
-                        lock (this.lockObj)
+                            lock (this.taskItemsToAddQueue)
+                            {
+                                while (this.taskItemsToAddQueue.Count > 0)
+                                {
+                                    itemsToAdd.Add(this.taskItemsToAddQueue.Dequeue());
+                                }
+                            }
+                        
+                            if (itemsToAdd.Count > 0)
+                            {
+                                //If scan process is active, wait for it to become inactive before continuing
+                                //However, do not block the timer thread since otherwise the code below would wait in this loop until the batch is over and tiut would block the ui thread
+                                if (this.scanProcessSynchronizer.ProcessSyncType != ProcessSyncType.NoSync)
+                                {
+                                    this.WaitForProcessingToContinue();
+                                }
+                            
+                                this.AppOperationHandlerAddNewTasksForIndexing(itemsToAdd);
+                            }
+                        }
+                        finally
                         {
-                            this.processingTasks = false;
+                            lock (this.lockObj)
+                            {
+                                this.processingTasks = false;
+                            }
                         }
                     });
             }
@@ -1231,22 +1241,7 @@ namespace DorneRix.Ralvotro.WCFAkinService
                     {
                         List<NoteItem> itemsToAdd = new List<NoteItem>(this.noteItemsToAddQueue.Count);
 
-                        //If scan process is active, wait for it to become inactive before continuing
-                        //However, do not block the timer thread since otherwise the code below would wait in this loop until the batch is over and tiut would block the ui thread
-                        if (this.scanProcessSynchronizer.ProcessSyncType != ProcessSyncType.NoSync)
-                        {
-                            this.WaitForProcessingToContinue();
-                        }
-
-                        lock (this.noteItemsToAddQueue)
-                        {
-                            while (this.noteItemsToAddQueue.Count > 0)
-                            {
-                                itemsToAdd.Add(this.noteItemsToAddQueue.Dequeue());
-                            }
-                        }
-                        
-                        if (itemsToAdd.Count > 0)
+                        try
                         {
                             //If scan process is active, wait for it to become inactive before continuing
                             //However, do not block the timer thread since otherwise the code below would wait in this loop until the batch is over and tiut would block the ui thread
@@ -1254,13 +1249,33 @@ namespace DorneRix.Ralvotro.WCFAkinService
                             {
                                 this.WaitForProcessingToContinue();
                             }
-                            
-                            this.AppOperationHandlerAddNewNotesForIndexing(itemsToAdd);
-                        }
 
-                        lock (this.lockObj)
+                            lock (this.noteItemsToAddQueue)
+                            {
+                                while (this.noteItemsToAddQueue.Count > 0)
+                                {
+                                    itemsToAdd.Add(this.noteItemsToAddQueue.Dequeue());
+                                }
+                            }
+                        
+                            if (itemsToAdd.Count > 0)
+                            {
+                                //If scan process is active, wait for it to become inactive before continuing
+                                //However, do not block the timer thread since otherwise the code below would wait in this loop until the batch is over and tiut would block the ui thread
+                                if (this.scanProcessSynchronizer.ProcessSyncType != ProcessSyncType.NoSync)
+                                {
+                                    this.WaitForProcessingToContinue();
+                                }
+                            
+                                this.AppOperationHandlerAddNewNotesForIndexing(itemsToAdd);
+                            }
+                        }
+                        finally
                         {
-                            this.processingNotes = false;
+                            lock (this.lockObj)
+                            {
+                                this.processingNotes = false;
+                            }
                         }
                     });
             }
@@ -1317,22 +1332,7 @@ namespace DorneRix.Ralvotro.WCFAkinService
                     {
                         List<EventItem> itemsToAdd = new List<EventItem>(this.calendarItemsToAddQueue.Count);
 
-                        //If scan process is active, wait for it to become inactive before continuing
-                        //However, do not block the timer thread since otherwise the code below would wait in this loop until the batch is over and tiut would block the ui thread
-                        if (this.scanProcessSynchronizer.ProcessSyncType != ProcessSyncType.NoSync)
-                        {
-                            this.WaitForProcessingToContinue();
-                        }
-
-                        lock (this.calendarItemsToAddQueue)
-                        {
-                            while (this.calendarItemsToAddQueue.Count > 0)
-                            {
-                                itemsToAdd.Add(this.calendarItemsToAddQueue.Dequeue());
-                            }
-                        }
-                        
-                        if (itemsToAdd.Count > 0)
+                        try
                         {
                             //If scan process is active, wait for it to become inactive before continuing
                             //However, do not block the timer thread since otherwise the code below would wait in this loop until the batch is over and tiut would block the ui thread
@@ -1341,12 +1341,32 @@ namespace DorneRix.Ralvotro.WCFAkinService
                                 this.WaitForProcessingToContinue();
                             }
 
-                            this.AppOperationHandlerAddNewCalendarEventsForIndexing(itemsToAdd);
-                        }
+                            lock (this.calendarItemsToAddQueue)
+                            {
+                                while (this.calendarItemsToAddQueue.Count > 0)
+                                {
+                                    itemsToAdd.Add(this.calendarItemsToAddQueue.Dequeue());
+                                }
+                            }
+                        
+                            if (itemsToAdd.Count > 0)
+                            {
+                                //If scan process is active, wait for it to become inactive before continuing
+                                //However, do not block the timer thread since otherwise the code below would wait in this loop until the batch is over and tiut would block the ui thread
+                                if (this.scanProcessSynchronizer.ProcessSyncType != ProcessSyncType.NoSync)
+                                {
+                                    this.WaitForProcessingToContinue();
+                                }
 
-                        lock (this.lockObj)
+                                this.AppOperationHandlerAddNewCalendarEventsForIndexing(itemsToAdd);
+                            }
+                        }
+                        finally
                         {
-                            this.processingCalendarEvents = false;
+                            lock (this.lockObj)
+                            {
+                                this.processingCalendarEvents = false;
+                            }
                         }
                     });
             }

@@ -174,12 +174,11 @@ namespace DorneRix.Ralvotro.Client
 
                     try
                     {
-                        // A failed call is swallowed, so the previous instance is kept and
-                        // returned unchanged.
+                        // A failed call keeps the previous instance and returns null.
                         this.clientServiceInstanceManager.ClientServiceInstance =
                             this.pipeQueryServiceProxy.RegisterClientServiceInstance(clientServiceType, null, existingAddress);
                     }
-                    catch { }
+                    catch { this.isRegistering = false; return null; }
                     this.isRegistering = false;
                     return ClientServiceInstanceManager.ClientServiceInstance;
                 }

@@ -1068,11 +1068,12 @@ namespace DorneRix.Ralvotro.Client
                         // Mono finds no program by its bare name; it is started from the folder the add-in runs from.
                         if (!result)
                             result = DorneRix.Ralvotro.ProcessManagement.ProcessStarter.StartProcess(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Ralvotro.exe"), "/InitialSearch \"" + quotedSearchText + "\" /NEWLOC \"" + newLocationX + "," + newLocationY + "\"");
+                        if (!result)
+                            return "The Ralvotro service was not running, so we tried starting it, and we were unable. If Ralvotro is not running, please start it manually. If it is running, please shut it down and re-start it manually.";
                     }
                     catch (Exception ex)
                     {
-                        // Returns a message only when starting the process throws. The result of
-                        // StartProcess itself is not checked.
+                        // The same message is returned when starting the process throws.
                         return "The Ralvotro service was not running, so we tried starting it, and we were unable. If Ralvotro is not running, please start it manually. If it is running, please shut it down and re-start it manually.";
                     }
                 }

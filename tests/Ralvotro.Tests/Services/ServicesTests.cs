@@ -75,6 +75,21 @@ namespace Ralvotro.Tests.Services
         }
 
         [Fact]
+        public void BatchAfterAFailedBatchReachesIndexingHandler()
+        {
+            ClientProxy client = HostAndConnect();
+            int calls = 0;
+            var done = new ManualResetEvent(false);
+            // Indexing the first batch fails; the next batch is still indexed.
+            service.AppOperationHandlerAddNewEmailsForIndexing = emails => { if (Interlocked.Increment(ref calls) == 1) throw new InvalidOperationException("index busy"); done.Set(); return true; };
+            var batch = Enumerable.Range(0, 1000).Select(i => new EmailItemAkin(0, "Mail " + i, "", "", "E" + i)).ToList();
+
+            Assert.True(client.AddNewEmailsForIndexing(batch, false));
+            Assert.True(client.AddNewEmailsForIndexing(batch, false));
+            Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)));
+        }
+
+        [Fact]
         public void SearchQueryReachesUIHandler()
         {
             ClientProxy client = HostAndConnect();

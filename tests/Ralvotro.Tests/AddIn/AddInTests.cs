@@ -240,5 +240,21 @@ namespace Ralvotro.Tests.AddIn
             program.Kill();
             program.WaitForExit();
         }
+
+        [Fact]
+        public void PaneSearchEndingInABackslashStartsTheProgramWithThatSearch()
+        {
+            object pane = f.Host.Factory.TaskPanes.Single(p => p.Title == "Ralvotro").Control;
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            ((TextBox)pane.GetType().GetField("txtFindaKin", flags).GetValue(pane)).Text = @"C:\Reports\";
+            Assert.Empty(WithDialogsClosed(() => pane.GetType().GetMethod("btnSearch_Click", flags).Invoke(pane, new object[] { null, EventArgs.Empty })));
+            Process program = WaitForProgramStartedHere();
+            Assert.NotNull(program);
+            string[] args = File.ReadAllText("/proc/" + program.Id + "/cmdline").Split('\0');
+            program.Kill();
+            program.WaitForExit();
+            Assert.Equal(@"C:\Reports\", args[Array.IndexOf(args, "/InitialSearch") + 1]);
+            Assert.Equal("/NEWLOC", args[Array.IndexOf(args, "/InitialSearch") + 2]);
+        }
     }
 }

@@ -142,12 +142,10 @@ namespace Ralvotro.Tests.AddIn
             Assert.True(header[0] >= 6, "records: " + header[0]);
         }
 
-        [Fact]
-        public void NewMailIsWrittenToTheNewMailFile()
+        private EmailItemAkin ReceiveMailAndReadItFromTheNewMailFile(Outlook.MailItem mail)
         {
-            Outlook.MailItem mail = f.Host.NewMail("Dave Brown", "dave@example.com", "Invoice 42", "Please pay invoice forty two by the end of the month.");
             f.Host.Application.ReceiveMail(mail);
-            EmailItemAkin written = WaitFor(() =>
+            return WaitFor(() =>
             {
                 using (var br = new BinaryReader(File.Open(GlobalsAkin.AkinDataDirectoryPath + "\\NMAIL.akn", FileMode.Open, FileAccess.Read, FileShare.None)))
                 {
@@ -160,6 +158,13 @@ namespace Ralvotro.Tests.AddIn
                 }
                 return null;
             });
+        }
+
+        [Fact]
+        public void NewMailIsWrittenToTheNewMailFile()
+        {
+            Outlook.MailItem mail = f.Host.NewMail("Dave Brown", "dave@example.com", "Invoice 42", "Please pay invoice forty two by the end of the month.");
+            EmailItemAkin written = ReceiveMailAndReadItFromTheNewMailFile(mail);
             Assert.StartsWith("Invoice 42-[R: ", written.CurrentValue);
         }
 
@@ -168,20 +173,7 @@ namespace Ralvotro.Tests.AddIn
         {
             string subject = string.Join(" ", Enumerable.Repeat("Minutes of the quarterly planning meeting,", 8));
             Outlook.MailItem mail = f.Host.NewMail("Dave Brown", "dave@example.com", subject, "The minutes are attached.");
-            f.Host.Application.ReceiveMail(mail);
-            EmailItemAkin written = WaitFor(() =>
-            {
-                using (var br = new BinaryReader(File.Open(GlobalsAkin.AkinDataDirectoryPath + "\\NMAIL.akn", FileMode.Open, FileAccess.Read, FileShare.None)))
-                {
-                    while (br.BaseStream.Position < br.BaseStream.Length - 1)
-                    {
-                        var email = new EmailItemAkin(0, "", "", "", "");
-                        email.DeserializeFromStream(br);
-                        if (email.OutlookEntryId == mail.EntryID) return email;
-                    }
-                }
-                return null;
-            });
+            EmailItemAkin written = ReceiveMailAndReadItFromTheNewMailFile(mail);
             // The subject is cut so that it and the "-[R: sender date]" part fill the 300 characters of the value
             Assert.Equal(300, written.CurrentValue.Length);
             Assert.StartsWith(subject.Substring(0, written.CurrentValue.IndexOf("-[R: ")), written.CurrentValue);

@@ -1056,24 +1056,27 @@ namespace DorneRix.Ralvotro.Client
                 bool isRalvotroRunning = DorneRix.Ralvotro.ProcessManagement.ProcessStarter.IsProcessRunning("Ralvotro");
 
                 // When the process is not running, the search is passed as start-up arguments
-                // instead of over the pipe. Null becomes an empty string and double quotes are
-                // backslash-escaped, so the text stays one quoted argument. For example, a 12 "x"
-                // search becomes "/InitialSearch \"a 12 \\\"x\\\"\"".
+                // instead of over the pipe. Null becomes an empty string, double quotes are
+                // backslash-escaped and backslashes before a quote or at the end are doubled, so the
+                // text stays one quoted argument. For example, a 12 "x" search becomes
+                // "/InitialSearch \"a 12 \\\"x\\\"\"".
                 if (!isRalvotroRunning)
                 {
+                    bool result = false;
                     try
                     {
                         string quotedSearchText = Regex.Replace(Regex.Replace(searchText ?? string.Empty, @"(\\*)""", @"$1$1\"""), @"(\\+)\z", "$1$1");
-                        bool result = DorneRix.Ralvotro.ProcessManagement.ProcessStarter.StartProcess("Ralvotro", "/InitialSearch \"" + quotedSearchText + "\" /NEWLOC \"" + newLocationX + "," + newLocationY + "\"");
+                        result = DorneRix.Ralvotro.ProcessManagement.ProcessStarter.StartProcess("Ralvotro", "/InitialSearch \"" + quotedSearchText + "\" /NEWLOC \"" + newLocationX + "," + newLocationY + "\"");
                         // Mono finds no program by its bare name; it is started from the folder the add-in runs from.
                         if (!result)
                             result = DorneRix.Ralvotro.ProcessManagement.ProcessStarter.StartProcess(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Ralvotro.exe"), "/InitialSearch \"" + quotedSearchText + "\" /NEWLOC \"" + newLocationX + "," + newLocationY + "\"");
-                        if (!result)
-                            return "The Ralvotro service was not running, so we tried starting it, and we were unable. If Ralvotro is not running, please start it manually. If it is running, please shut it down and re-start it manually.";
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        // The same message is returned when starting the process throws.
+                        // A start that throws counts as one that failed.
+                    }
+                    if (!result)
+                    {
                         return "The Ralvotro service was not running, so we tried starting it, and we were unable. If Ralvotro is not running, please start it manually. If it is running, please shut it down and re-start it manually.";
                     }
                 }

@@ -78,10 +78,11 @@ namespace DorneRix.Ralvotro.Engine
         {
             get { return methodToTellHostUIToDisplayItem; }
             // Subscribes the delegate to the static DataAccess event, so data code can ask the
-            // host to open an item. Each assignment adds a subscription, and one made by an
-            // earlier assignment stays attached; assigning null adds nothing.
+            // host to open an item. Each assignment replaces the subscription made by an
+            // earlier assignment; assigning null leaves none.
             set
             {
+                Data.DataAccess.OpenItemInUICallback -= methodToTellHostUIToDisplayItem;
                 methodToTellHostUIToDisplayItem = value;
                 Data.DataAccess.OpenItemInUICallback += methodToTellHostUIToDisplayItem;
             }
@@ -92,6 +93,7 @@ namespace DorneRix.Ralvotro.Engine
             get { return methodToTellHostUIToShowItself; }
             set
             {
+                Data.DataAccess.ShowUICallback -= methodToTellHostUIToShowItself;
                 methodToTellHostUIToShowItself = value;
                 Data.DataAccess.ShowUICallback += methodToTellHostUIToShowItself;
             }
@@ -104,6 +106,8 @@ namespace DorneRix.Ralvotro.Engine
             // FileOperations event, so a keyword change raised by either reaches the host.
             set
             {
+                DataManager.Instance.AlertKeywordsChangedCallback -= methodToTellHostKeywordsHaveChanged;
+                DorneRix.Ralvotro.Engine.Data.FileSystem.FileOperations.AlertKeywordsChangedCallback -= methodToTellHostKeywordsHaveChanged;
                 methodToTellHostKeywordsHaveChanged = value;
                 DataManager dataM = DataManager.Instance;
                 dataM.AlertKeywordsChangedCallback += methodToTellHostKeywordsHaveChanged;
@@ -116,6 +120,7 @@ namespace DorneRix.Ralvotro.Engine
             get { return methodToTellHostToClearAnyProcessingQueues; }
             set
             {
+                DataManager.Instance.ClearWCFServiceProcessingQueuesCallback -= methodToTellHostToClearAnyProcessingQueues;
                 methodToTellHostToClearAnyProcessingQueues = value;
                 // The subscription is made on the object DataManager.Instance returns at the
                 // moment of assignment, so that object must be obtainable before the host assigns
@@ -130,6 +135,7 @@ namespace DorneRix.Ralvotro.Engine
             get { return methodToTellHostNameOfActiveDatabase; }
             set
             {
+                DataManager.Instance.SetActiveDatabaseNameCallback -= methodToTellHostNameOfActiveDatabase;
                 methodToTellHostNameOfActiveDatabase = value;
                 DataManager dataManager = DataManager.Instance;
                 dataManager.SetActiveDatabaseNameCallback += methodToTellHostNameOfActiveDatabase;
@@ -141,6 +147,7 @@ namespace DorneRix.Ralvotro.Engine
             get { return methodToTellUIHostToCreateDesktopShortcut; }
             set
             {
+                DataManager.Instance.CreateShortCutCallback -= methodToTellUIHostToCreateDesktopShortcut;
                 methodToTellUIHostToCreateDesktopShortcut = value;
                 DataManager dataM = DataManager.Instance;
                 dataM.CreateShortCutCallback += methodToTellUIHostToCreateDesktopShortcut;
@@ -152,6 +159,7 @@ namespace DorneRix.Ralvotro.Engine
             get { return methodToTellHostToSaveItsStateForShutdown; }
             set
             {
+                DataManager.Instance.SaveHostStateCallback -= methodToTellHostToSaveItsStateForShutdown;
                 methodToTellHostToSaveItsStateForShutdown = value;
                 DataManager dataM = DataManager.Instance;
                 dataM.SaveHostStateCallback += methodToTellHostToSaveItsStateForShutdown;
@@ -167,6 +175,8 @@ namespace DorneRix.Ralvotro.Engine
             // same two sources.
             set
             {
+                DataManager.Instance.StopAppBusyWithOperationBockingCallback -= methodToTellHostToStopBlockingOperations;
+                ProductUpdate.StopAppBusyWithOperationBlockingCallback -= methodToTellHostToStopBlockingOperations;
                 methodToTellHostToStopBlockingOperations = value;
                 DataManager dataM = DataManager.Instance;
                 dataM.StopAppBusyWithOperationBockingCallback += methodToTellHostToStopBlockingOperations;
@@ -179,6 +189,8 @@ namespace DorneRix.Ralvotro.Engine
             get { return methodToTellHostToTempBlockOperations; }
             set
             {
+                DataManager.Instance.StartAppBusyWithOperationBlockingCallback -= methodToTellHostToTempBlockOperations;
+                ProductUpdate.StartAppBusyWithOperationBlockingCallback -= methodToTellHostToTempBlockOperations;
                 methodToTellHostToTempBlockOperations = value;
                 DataManager dataM = DataManager.Instance;
                 dataM.StartAppBusyWithOperationBlockingCallback += methodToTellHostToTempBlockOperations;
@@ -194,6 +206,7 @@ namespace DorneRix.Ralvotro.Engine
             // event, so the two host methods are never confused.
             set
             {
+                ScanManager.ResetHostWCFServiceInterfaceCallback -= methodToTellHostToResetWCFService;
                 methodToTellHostToResetWCFService = value;
                 ScanManager.ResetHostWCFServiceInterfaceCallback += methodToTellHostToResetWCFService;
             }
@@ -204,6 +217,7 @@ namespace DorneRix.Ralvotro.Engine
             get { return methodToTellHostToCancelWCFOperations; }
             set
             {
+                ScanManager.CancelWCFOperationsCallback -= methodToTellHostToCancelWCFOperations;
                 methodToTellHostToCancelWCFOperations = value;
                 ScanManager.CancelWCFOperationsCallback += methodToTellHostToCancelWCFOperations;
             }
@@ -214,6 +228,7 @@ namespace DorneRix.Ralvotro.Engine
             get { return methodToSendHostAScanProcessSynchronizer; }
             set
             {
+                ScanManager.SetScanProcessSynchronizerCallback -= methodToSendHostAScanProcessSynchronizer;
                 methodToSendHostAScanProcessSynchronizer = value;
                 ScanManager.SetScanProcessSynchronizerCallback += methodToSendHostAScanProcessSynchronizer;
             }
@@ -226,6 +241,9 @@ namespace DorneRix.Ralvotro.Engine
             // client proxy, and all three events get this same delegate.
             set
             {
+                ScanManager.SendUIMessageToUserCallback -= methodToSendHostAUIUserMessage;
+                DataManager.Instance.SendUIMessageToUserCallback -= methodToSendHostAUIUserMessage;
+                OutlookClientProxy.SendUIMessageToUserFromEngineCallback -= methodToSendHostAUIUserMessage;
                 methodToSendHostAUIUserMessage = value;
                 ScanManager.SendUIMessageToUserCallback += methodToSendHostAUIUserMessage;
                 DataManager dataM = DataManager.Instance;
@@ -241,6 +259,7 @@ namespace DorneRix.Ralvotro.Engine
             // have three sources.
             set
             {
+                ScanManager.SendMessageTransientToUICallback -= methodToSendHostATransientUIMessage;
                 methodToSendHostATransientUIMessage = value;
                 ScanManager.SendMessageTransientToUICallback += methodToSendHostATransientUIMessage;
             }
@@ -253,6 +272,7 @@ namespace DorneRix.Ralvotro.Engine
             // the host's delegate when it needs the value.
             set
             {
+                ScanManager.GetLastUIActivityTicksCallback -= methodToAskHostForLastUIActivityInTicks;
                 methodToAskHostForLastUIActivityInTicks = value;
                 ScanManager.GetLastUIActivityTicksCallback += methodToAskHostForLastUIActivityInTicks;
             }
@@ -262,6 +282,7 @@ namespace DorneRix.Ralvotro.Engine
             get { return methodToNotifyHostOfScanActivity; }
             set
             {
+                ScanManager.NotifyScanActivityCallback -= methodToNotifyHostOfScanActivity;
                 methodToNotifyHostOfScanActivity = value;
                 ScanManager.NotifyScanActivityCallback += methodToNotifyHostOfScanActivity;
             }

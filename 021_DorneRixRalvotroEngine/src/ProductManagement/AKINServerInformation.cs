@@ -45,8 +45,12 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
 
             // The whole body is read into memory before parsing; network errors here propagate to
             // the caller.
-            Stream strm = Client.OpenRead(sURL);
-            StreamReader sr = new StreamReader(strm);
+            Stream strm = null;
+            StreamReader sr = null;
+            try
+            {
+            strm = Client.OpenRead(sURL);
+            sr = new StreamReader(strm);
             string sXML = sr.ReadToEnd();
 
             
@@ -84,9 +88,13 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
                 ret.NewDocumentLocation = sNewDocURL;   
             }
 
-            sr.Close();
-            strm.Close();
-            Client.Dispose();
+            }
+            finally
+            {
+                if (sr != null) sr.Close();
+                if (strm != null) strm.Close();
+                Client.Dispose();
+            }
             return ret;
         }
 
@@ -157,6 +165,8 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
                 Stream dataStream = response.GetResponseStream();
                 StreamReader reader = new StreamReader(dataStream);
                 string responseFromServer = reader.ReadToEnd();
+                reader.Close();
+                response.Close();
             }
             catch (Exception exc)
             {
@@ -169,6 +179,8 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
             // Stays empty unless a schedule is found, and is also the value returned on any
             // failure.
             string sFreq=string.Empty;
+            WebResponse response = null;
+            StreamReader reader = null;
 
             try
             {
@@ -197,17 +209,17 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
                 dataStream.Close();
 
                 // Get the response.
-                WebResponse response = request.GetResponse();
+                response = request.GetResponse();
                 // Display the status.
                 Console.WriteLine(((HttpWebResponse)response).StatusDescription);
                 // Get the stream containing content returned by the server.
                 dataStream = response.GetResponseStream();
                 // Open the stream using a StreamReader for easy access.
-                StreamReader reader = new StreamReader(dataStream);
+                reader = new StreamReader(dataStream);
                 // Read the content.
                 string responseFromServer = reader.ReadToEnd();
 
-                if (!string.IsNullOrEmpty(responseFromServer))
+                if (!string.IsNullOrEmpty(responseFromServer) && responseFromServer.Contains("<CheckSchedule>"))
                 {
                     // 15 is the length of "<CheckSchedule>", so iStart lands on the first
                     // character after the tag. For the reply
@@ -221,17 +233,20 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
                     sFreq = responseFromServer.Substring(iStart, 6);
                 }
 
-                // Clean up the streams.
-                reader.Close();
-                response.Close();
             }
             catch (Exception)
             {
                 //suppress exceptions
             }
+            finally
+            {
+                // Clean up the streams.
+                if (reader != null) reader.Close();
+                if (response != null) response.Close();
+            }
 
-            // An empty string means no schedule was read: the reply was empty, or a step threw,
-            // which includes a null or invalid URL.
+            // An empty string means no schedule was read: the reply was empty or had no schedule
+            // tag, or a step threw, which includes a null or invalid URL.
             return sFreq;
 
 

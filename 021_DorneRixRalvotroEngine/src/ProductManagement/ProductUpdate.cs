@@ -69,6 +69,16 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
         /// To specify if update process is already active
         /// </summary>
         public static volatile bool updateProcessing = false;
+
+        /// <summary>
+        /// Guards the check and claim of updateProcessing
+        /// </summary>
+        private static readonly object updateProcessingLock = new object();
+
+        /// <summary>
+        /// File name of the updater last placed in the download folder
+        /// </summary>
+        private static volatile string downloadedUpdaterFileName = @"RalvotroUpdater.exe";
         #endregion
         #region Public Methods
         /// <summary>
@@ -79,6 +89,8 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
         public static void CheckForUpdates(bool showBusy, bool userRequest)
         {
             // if already processing, let user know update already in progress
+            lock (updateProcessingLock)
+            {
             if (updateProcessing)
             {
                 // A message is shown only for an interactive call when the host supplied the
@@ -97,6 +109,7 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
             {
                 // set the flag to indicate that an update check is already on
                 updateProcessing = true;
+            }
             }
 
             // Any exception before the background call starts clears the flag and stops the busy
@@ -317,7 +330,6 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
                     }
 
                     //Check Version and then download file
-                    bool download = true;
                     string systemDrive = Environment.GetEnvironmentVariable("SystemDrive");
                     // The download folder is the user profile's Downloads folder (SystemDrive is not
                     // set under Mono); InstallProductUpdate builds the same string and launches the
@@ -327,26 +339,15 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
                     {
                         Directory.CreateDirectory(downLoadfilePath);
                     }
-                    else if (File.Exists(downLoadfilePath + updateFileName))
+                    // An updater already on disk goes through DownLoadFile too, which reuses it only
+                    // when its hash matches. Only a FileCorrupted result stops the sequence here; a
+                    // download that still fails after its retries throws and is caught below.
+                    UpdateStatusResultTypes downResult = DownLoadFile(downLoadLocation + updateFileName, downLoadfilePath + updateFileName, updateFileHash);
+                    if (downResult == UpdateStatusResultTypes.FileCorrupted)
                     {
-                        Version myVer = System.Reflection.Assembly.GetEntryAssembly().GetName().Version;
-                        Version updaterVer = new Version(updaterVersion);
-                        if (myVer >= updaterVer)
-                        {
-                            download = false;
-                        }
+                        return UpdateStatusResultTypes.FileCorrupted;
                     }
-                    UpdateStatusResultTypes downResult = UpdateStatusResultTypes.NoUpdateAvailable;
-                    if (download)
-                    {
-                        // Only a FileCorrupted result stops the sequence here; a download that
-                        // still fails after its retries throws and is caught below.
-                        downResult = DownLoadFile(downLoadLocation + updateFileName, downLoadfilePath + updateFileName, updateFileHash);
-                        if (downResult == UpdateStatusResultTypes.FileCorrupted)
-                        {
-                            return UpdateStatusResultTypes.FileCorrupted;
-                        }
-                    }
+                    downloadedUpdaterFileName = updateFileName;
 
                     // The MSI and settings file go into SetupFiles\ under the download folder and
                     // are requested on every qualifying check; DownLoadFile skips the transfer
@@ -703,7 +704,8 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
                     }
                 }
                 // executable file name launching the update process
-                if (File.Exists(downLoadfilePath + @"RalvotroUpdater.exe"))
+                string updaterFileName = downloadedUpdaterFileName;
+                if (File.Exists(downLoadfilePath + updaterFileName))
                 {
                     // The "runas" verb asks Windows for elevation and takes effect only with
                     // UseShellExecute set. If the user refuses the prompt, Start throws and the
@@ -712,7 +714,7 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
                     {
                         StartInfo =
                         {
-                            FileName =downLoadfilePath+@"RalvotroUpdater.exe", WorkingDirectory = downLoadfilePath, Arguments = "", UseShellExecute = true, Verb = "runas", CreateNoWindow = true
+                            FileName =downLoadfilePath+updaterFileName, WorkingDirectory = downLoadfilePath, Arguments = "", UseShellExecute = true, Verb = "runas", CreateNoWindow = true
                         }
                     };
                     process.Start();

@@ -300,7 +300,7 @@ namespace OutlookAddIn
                 }
 
                 //get position of search textbox
-                Point location = txtFindaKin.PointToScreen(txtFindaKin.Location);
+                Point location = txtFindaKin.PointToScreen(Point.Empty);
                 //adds some offset
                 location = new Point(location.X + 100, location.Y + 100);
                 string resultErrorMessage = Globals.ThisAddIn.AkinClient.SendSearchQueryToAkinUI(query, location.X, location.Y);

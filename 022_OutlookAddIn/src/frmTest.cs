@@ -223,6 +223,8 @@ namespace OutlookAddIn
             string inputAddInsPath = @"C:\Users\devuser\Documents\Visual Studio 2010\Projects\aKin_2012\Ralvotro\bin\Debug\OutlookEmailSerialized.gem";
 
             System.IO.BinaryWriter binWriter = new System.IO.BinaryWriter(System.IO.File.Open(inputAddInsPath, System.IO.FileMode.Create));
+            try
+            {
 
             System.Collections.Generic.Stack<Outlook.MAPIFolder> outlookFolders = new System.Collections.Generic.Stack<Outlook.MAPIFolder>
             (100); // initialize the stack with the capacity of 100 folders
@@ -234,9 +236,9 @@ namespace OutlookAddIn
             // push the inbox to the stack
             outlookFolders.Push(outlookFolder);
 
-            // The loop body runs once, with p = 2, and pushes the session's second top-level
-            // folder (Folders is 1-based) as the second root.
-            for (int p = 2; p <= 2; p++)
+            // The loop body runs at most once, with p = 2, and pushes the session's second top-level
+            // folder (Folders is 1-based) as the second root when the session has one.
+            for (int p = 2; p <= numFolders && p <= 2; p++)
             {
 
                 outlookFolder = Globals.ThisAddIn.Application.ActiveExplorer().Session.Folders[p];
@@ -282,7 +284,11 @@ namespace OutlookAddIn
             // Overwrites the header with the number of mail records counted across both roots.
             binWriter.BaseStream.Seek(0, System.IO.SeekOrigin.Begin);
             binWriter.Write(newEmailItemsCount);
+            }
+            finally
+            {
             binWriter.Close();
+            }
             MessageBox.Show("finished writing " + newEmailItemsCount.ToString() + " email items to file");            
         }
 
@@ -296,6 +302,7 @@ namespace OutlookAddIn
         private bool SerializeTaskItemToFile(Outlook.TaskItem taskItem, System.IO.BinaryWriter binWriter, Outlook.MAPIFolder folder)
         {
             bool rtnValue = false;
+            long startPosition = binWriter.BaseStream.Position;
 
             try
             {
@@ -329,6 +336,7 @@ namespace OutlookAddIn
             }
             catch (System.Runtime.InteropServices.SEHException)
             {                 
+                binWriter.BaseStream.SetLength(startPosition);
             }
             return rtnValue;
 
@@ -407,6 +415,7 @@ namespace OutlookAddIn
         private bool SerializeEmailItemToFile(Outlook.MailItem emailItem, System.IO.BinaryWriter binWriter, Outlook.MAPIFolder folder)
         {
             bool rtnValue = false;
+            long startPosition = binWriter.BaseStream.Position;
 
             try
             {
@@ -428,6 +437,7 @@ namespace OutlookAddIn
             }
             catch (System.Runtime.InteropServices.SEHException)
             {                 
+                binWriter.BaseStream.SetLength(startPosition);
             }
             return rtnValue;
         }

@@ -38,8 +38,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 // LinearGradientBrush rejects an empty rectangle.
                 bounds.Width = (int)(bounds.Width * ((double)Value / Maximum));
                 if (bounds.Width == 0) bounds.Width = 1;
-                LinearGradientBrush brush = new LinearGradientBrush(bounds, BackColor, ForeColor, LinearGradientMode.Vertical);
-                g.FillRectangle(brush, 3, 3, bounds.Width, bounds.Height);
+                using (LinearGradientBrush brush = new LinearGradientBrush(bounds, BackColor, ForeColor, LinearGradientMode.Vertical))
+                    g.FillRectangle(brush, 3, 3, bounds.Width, bounds.Height);
                 e.Graphics.DrawImage(backgroundImage, 0, 0);
                 backgroundImage.Dispose();
             }

@@ -114,7 +114,13 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     gp.AddLine(Width, lineWidth, 0, Height);                                        
                     break;
             }
+            Region oldRegion = Region;
             Region = new Region(gp);
+            gp.Dispose();
+            if (oldRegion != null)
+            {
+                oldRegion.Dispose();
+            }
         }
 
         protected override void Dispose(bool disposing)

@@ -101,6 +101,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             }
             finally
             {
+                graphics.Dispose();
                 target.Dispose();
                 target = null;
                 graphics = null;               

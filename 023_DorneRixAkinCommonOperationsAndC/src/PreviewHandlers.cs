@@ -92,6 +92,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 {
                     // Only for .msg files, compared case-insensitively through ToUpperInvariant, a
                     // second lookup is made under SystemFileAssociations.
+                    if (prevHandlerReg != null)
+                        prevHandlerReg.Close();
                     prevHandlerReg = Registry.ClassesRoot.OpenSubKey(@"SystemFileAssociations\.msg\shellex\{8895b1c6-b41f-4c1c-a562-0d564250836f}");
                     if (prevHandlerReg != null)
                         lstGuids.Add(new Guid(Convert.ToString(prevHandlerReg.GetValue(null))));
@@ -103,6 +105,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 if (extensionProgId != null)
                 {
                     //HKEY_CLASSES_ROOT\{ProgID}\shellex\{8895b1c6-b41f-4c1c-a562-0d564250836f}
+                    if (prevHandlerReg != null)
+                        prevHandlerReg.Close();
                     prevHandlerReg = Registry.ClassesRoot.OpenSubKey(extensionProgId + @"\shellex\{8895b1c6-b41f-4c1c-a562-0d564250836f}");
 
                     if (prevHandlerReg != null)
@@ -110,6 +114,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 }
 
                 //HKEY_CLASSES_ROOT\.msg\PersistentHandler
+                if (prevHandlerReg != null)
+                    prevHandlerReg.Close();
                 prevHandlerReg = bextReg.OpenSubKey("PersistentHandler");
                 if (prevHandlerReg != null)
                 {
@@ -120,12 +126,16 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     if (extensionProgId != null)
                     {
                         //HKEY_CLASSES_ROOT\clsid\{89BCB740-6119-101A-BCB7-00DD010655AF}
+                        prevHandlerReg.Close();
                         prevHandlerReg = Registry.ClassesRoot.OpenSubKey(@"clsid\" + extensionProgId + @"\PersistentAddinsRegistered\" +
                            "{89BCB740-6119-101A-BCB7-00DD010655AF}");
                         if (prevHandlerReg != null)
                             lstGuids.Add(new Guid(Convert.ToString(prevHandlerReg.GetValue(null))));
                     }
                 }
+                if (prevHandlerReg != null)
+                    prevHandlerReg.Close();
+                bextReg.Close();
             }
             return lstGuids;
         }
@@ -166,10 +176,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                             //IInitializeWithStream - http://msdn.microsoft.com/en-in/library/windows/desktop/bb774741(v=vs.85).aspx
                             if (pobj is IInitializeWithStream)
                             {
-                                // File.Open with only a mode requests read-write access with no
-                                // sharing. StreamWrapper then copies the whole file into memory
+                                // The file is opened for reading only, sharing access with other
+                                // programs. StreamWrapper then copies the whole file into memory
                                 // and closes this stream, so the handler works on the copy.
-                                FileStream fs = File.Open(fileName, FileMode.Open);
+                                FileStream fs = File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                                 StreamWrapper wrapper = new StreamWrapper(fs);
                                 ((IInitializeWithStream)pobj).Initialize(wrapper, 0u);
                             }
@@ -233,6 +243,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             // wrapper owns its data and the caller's stream is finished once construction returns.
             innerStream = new MemoryStream();
             setInnerStream.CopyTo(innerStream, 0x4000);
+            innerStream.Seek(0, SeekOrigin.Begin);
             setInnerStream.Close();
         }
 
@@ -262,7 +273,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             // the end, is written to pcbRead only when the caller supplied a pointer.
             long valread = (long)this.innerStream.Read(pv, 0, cb);
             if (pcbRead != System.IntPtr.Zero)
-                System.Runtime.InteropServices.Marshal.WriteInt64(pcbRead, valread);
+                System.Runtime.InteropServices.Marshal.WriteInt32(pcbRead, (int)valread);
         }
 
         public void Revert()
@@ -305,7 +316,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             // count is always cb.
             this.innerStream.Write(pv, 0, cb);
             if (pcbWritten != System.IntPtr.Zero)
-                System.Runtime.InteropServices.Marshal.WriteInt64(pcbWritten, (long)cb);
+                System.Runtime.InteropServices.Marshal.WriteInt32(pcbWritten, cb);
         }
     }
 }

@@ -160,12 +160,12 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             if (! this.IsDisposed)
             {
                 // The timer is stopped first so it fires once per leave. The window then closes
-                // only if the global mouse position lies outside the screen rectangle computed
-                // from its bounds.
+                // only if the global mouse position lies outside its bounds, which a form holds
+                // in screen coordinates.
                 closeTimer.Stop();
                 //**Set control not to set focus on load - then don't need this check if mouse is within form bounds to
                 //**keep from forcing close when tabbing through forms.  All other user actions close form on MouseLeave
-                if (! GlobalFormOperations.PointIsWithinBounds(GlobalMouseHandler.Instance.MousePosition, this.RectangleToScreen(this.Bounds)))
+                if (! GlobalFormOperations.PointIsWithinBounds(GlobalMouseHandler.Instance.MousePosition, this.Bounds))
                     this.Close();
             }
         }
@@ -220,7 +220,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                     {                                       
                                         //Get the source image from the file.  Can only manipulate an in memory image stream
                                         //with an image object.  
-                                        Image img = Image.FromStream(fs);
+                                        Image source = Image.FromStream(fs);
+                                        Image img = new Bitmap(source);
+                                        source.Dispose();
                                         fs.Close(); //Causes OOM error if on unclosed filestream
                                         
                                         // The target is the picture box's client area;
@@ -233,11 +235,18 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                         // destroyed meanwhile. Invoke moves the assignment to the
                                         // UI thread, since controls must not be touched from this
                                         // worker thread.
+                                        if(!this.IsHandleCreated)
+                                            img.Dispose();
                                         if(this.IsHandleCreated)
                                         {
                                             imagePreview.Invoke(new MethodInvoker(() => 
                                             {
-                                                imagePreview.Image = ImageProcessing.GetScaledImage(img, newRect);                                    
+                                                Image oldImage = imagePreview.Image;
+                                                imagePreview.Image = ImageProcessing.GetScaledImage(img, newRect);
+                                                if (oldImage != null && oldImage != imagePreview.Image)
+                                                    oldImage.Dispose();
+                                                if (img != imagePreview.Image)
+                                                    img.Dispose();
                                             }));
                                         }                                                                                                                                                         
                                     }
@@ -248,15 +257,15 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                             //be loaded.
                             catch(System.UnauthorizedAccessException) 
                             { 
-                                this.Close();
+                                CloseFromWorker();
                             }
                             catch(System.OutOfMemoryException) 
                             {
-                                this.Close();
+                                CloseFromWorker();
                             }
                             catch(System.ArgumentException) 
                             {
-                                this.Close();
+                                CloseFromWorker();
                             }
                             catch(DirectoryNotFoundException)
                             {
@@ -269,7 +278,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
                                 dataAccess.DeleteItemFromTopic(previewObject, true);
 
-                                this.Close();
+                                CloseFromWorker();
                             }
                             catch(FileNotFoundException)
                             {
@@ -277,7 +286,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                     + "The file may have been moved or deleted.", true, false);
                                 dataAccess.DeleteItemFromTopic(previewObject, true);
 
-                                this.Close();
+                                CloseFromWorker();
                             }
                             catch(Exception e)
                             {
@@ -305,6 +314,18 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             // The size follows the same rule: both dimensions must be non-zero.
             if (newSize.Width != 0 && newSize.Height != 0)
                 Size = newSize;
+        }
+
+        private void CloseFromWorker()
+        {
+            try
+            {
+                if (this.IsHandleCreated && ! this.IsDisposed)
+                    this.BeginInvoke(new MethodInvoker(Close));
+            }
+            catch (InvalidOperationException)
+            {
+            }
         }
 
         private void lblClose_Click(object sender, EventArgs e)
@@ -393,9 +414,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 catch(System.ComponentModel.Win32Exception we)
                 {
                     string message = null;
-                    // One specific error code selects the missing-file message; every other
+                    // A file that no longer exists selects the missing-file message; every other
                     // Win32Exception is reported as a missing file association.
-                    if (we.ErrorCode == -2147467259)
+                    if (! File.Exists(previewObject.FilePath))
                     {
                         message = "The file was not found. Did you move or delete the file?";
                     }
@@ -418,6 +439,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             {
                 components.Dispose();
             }
+            if (disposing && closeTimer != null)
+                closeTimer.Dispose();
             base.Dispose(disposing);
         }
 

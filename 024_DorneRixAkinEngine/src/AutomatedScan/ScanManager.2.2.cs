@@ -655,7 +655,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 						}
 					}
 				}
-				// OptDir6 to OptDir9 use optDirScanDir5 to optDirScanDir8 on every host type.
+				// OptDir6 to OptDir10 use optDirScanDir5 to optDirScanDir9 on every host type.
 				// Their flags are only true when loaded under SuspendEncapsulation or GrabProxy.
 				if (scanOptDir6 == true)
 				{
@@ -690,6 +690,15 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 					if (scanOptDir9Content == true)
 					{
 						objScanSettings.FileScanContentDirectories.Add(optDirScanDir8);
+					}
+				}
+
+				if (scanOptDir10 == true)
+				{
+					objScanSettings.FileScanDirectories.Add(optDirScanDir9);
+					if (scanOptDir10Content == true)
+					{
+						objScanSettings.FileScanContentDirectories.Add(optDirScanDir9);
 					}
 				}
 
@@ -1243,6 +1252,11 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 				DataManager.Instance.WriteDatabaseSettingValueToKey("LastAppRunningTimeLogged", lastAppRunningTimeLogged.ToString(CultureInfo.InvariantCulture.DateTimeFormat));
 				// Each call that gets past the state check creates and enables a new timer with
 				// appRunningLogTimerInterval, which drives the periodic heartbeat.
+				if (appRunningLogTimer != null)
+				{
+					appRunningLogTimer.Stop();
+					appRunningLogTimer.Dispose();
+				}
 				appRunningLogTimer = new System.Timers.Timer();
 				appRunningLogTimer.Interval = appRunningLogTimerInterval;
 				appRunningLogTimer.Elapsed += new ElapsedEventHandler(appRunningLogTimer_Elapsed);

@@ -792,9 +792,14 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                     {
                         if (doFullIndexRebuild || doIncrementalScan)
                         {
-                            // On a rebuild or incremental scan only ScanFileDirs is set in this
-                            // block; ScanFileContent is set only in the date-based branches below.
+                            // On a rebuild or incremental scan ScanFileDirs is set, and
+                            // ScanFileContent too when doContentScan is on.
                             settings.ScanFileDirs = true;
+
+                            if (doContentScan)
+                            {
+                                settings.ScanFileContent = true;
+                            }
                         }
                         else if (lastFullFileDirsScanDateTime != null)
                         {
@@ -1314,7 +1319,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                     {
                         scanStatus.StatusType = ScanStatusTypes.NoScans;
                     }
-                    else if (doIncrementalScan)
+
+                    if (doIncrementalScan && !scanResult.Cancelled && !scanResult.Error)
                     {
                         //If complete no errors detected then save the last incremental scan schedule date
                         lastIncrementalScanScheduleRun = DateTime.Now;
@@ -1352,6 +1358,11 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                 // System.Timers.Timer repeats by default and raises Elapsed on a thread-pool
                 // thread every appRunningLogTimerInterval milliseconds, calling
                 // appRunningLogTimer_Elapsed each time.
+                if (appRunningLogTimer != null)
+                {
+                    appRunningLogTimer.Dispose();
+                }
+
                 appRunningLogTimer = new System.Timers.Timer();
                 appRunningLogTimer.Interval = appRunningLogTimerInterval;
                 appRunningLogTimer.Elapsed += new System.Timers.ElapsedEventHandler(appRunningLogTimer_Elapsed);

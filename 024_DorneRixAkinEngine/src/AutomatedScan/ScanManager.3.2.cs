@@ -82,8 +82,9 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                     {
                         lock (queuedScanJobs)
                         {
-                            // The queue is rebuilt from the snapshot, so any job enqueued by
-                            // another thread between the two locks is dropped here.
+                            // The snapshot is re-taken under this lock, so any job enqueued by
+                            // another thread between the two locks is kept.
+                            oldQueuedScanJobs = queuedScanJobs.ToList();
                             queuedScanJobs.Clear();
 
                             foreach (QueuedScanJob currentScanJob in oldQueuedScanJobs)
@@ -140,10 +141,9 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                                             // removed from this same list inside the loop.
                                             foreach (string scanJobPath in queuedScanJob.ScanSettings.FileScanDirectories.ToList())
                                             {
-                                                // Contains is a plain substring test, not a
-                                                // path-prefix test, so "C:\Doc" also matches
+                                                // A path-prefix test, so "C:\Doc" does not match
                                                 // "C:\Docs".
-                                                if (!string.IsNullOrEmpty(scanJobPath) && scanJobPath.Contains(item))
+                                                if (!string.IsNullOrEmpty(scanJobPath) && IsSameOrSubPath(scanJobPath, item))
                                                 {
                                                     if (queuedScanJob.ScanSettings.FileScanDirectories != null && queuedScanJob.ScanSettings.FileScanDirectories.Count > 0)
                                                     {
@@ -162,7 +162,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                                                 }
                                                 else
                                                 {
-                                                    if (!string.IsNullOrEmpty(scanJobPath) && item.Contains(scanJobPath))
+                                                    if (!string.IsNullOrEmpty(scanJobPath) && IsSameOrSubPath(item, scanJobPath))
                                                     {
                                                         // The same new folder can be added more than once;
                                                         // Remove below then runs again harmlessly on an
@@ -344,6 +344,24 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
             // Any local progress report is taken as proof a scan is running; the progress content
             // itself is not used.
             scanStatus.StatusType = ScanStatusTypes.SCANNING;
+        }
+
+        /// <summary>
+        /// True when path equals parent or lies below it
+        /// </summary>
+        private static bool IsSameOrSubPath(string path, string parent)
+        {
+            if (path.Equals(parent, StringComparison.Ordinal))
+            {
+                return true;
+            }
+
+            char last = parent[parent.Length - 1];
+            string prefix = (last == System.IO.Path.DirectorySeparatorChar || last == System.IO.Path.AltDirectorySeparatorChar)
+                ? parent
+                : parent + System.IO.Path.DirectorySeparatorChar;
+
+            return path.StartsWith(prefix, StringComparison.Ordinal);
         }
 
         #endregion

@@ -35,6 +35,14 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan {
 			return returnable;
 		}
 
+		private static bool IsPathWithin(string path, string parent) {
+			string p = path.TrimEnd('\\', '/');
+			string b = parent.TrimEnd('\\', '/');
+			if (p.Equals(b, StringComparison.OrdinalIgnoreCase))
+				return true;
+			return p.StartsWith(b + "\\", StringComparison.OrdinalIgnoreCase) || p.StartsWith(b + "/", StringComparison.OrdinalIgnoreCase);
+		}
+
 		/// <summary>
 		/// A null job is ignored.
 		/// </summary>
@@ -65,6 +73,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan {
 
 					if (scanJobsToDelete.Count > 0) {
 						lock (queuedScanJobs) {
+							allScanJobs = queuedScanJobs.ToList();
 							queuedScanJobs.Clear();
 
 							foreach (QueuedScanJob existingScanJob in allScanJobs) {
@@ -98,11 +107,11 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan {
 								if (scanJob.ScanSettings.FileScanDirectories != null && scanJob.ScanSettings.FileScanDirectories.Count > 0) {
 									lock (lockObj) {
 										foreach (String dir in scanJob.ScanSettings.FileScanDirectories.ToList()) {
-											// Uses a substring test, not a path-prefix test. With
+											// Uses a path-prefix test that ignores case. With
 											// queued "C:\Docs\Work" and new "C:\Docs", the queued
 											// job loses "C:\Docs\Work", and it is marked for
 											// deletion if it has nothing else to scan.
-											if (!String.IsNullOrEmpty(dir) && dir.Contains(newDir)) {
+											if (!String.IsNullOrEmpty(dir) && IsPathWithin(dir, newDir)) {
 												if (scanJob.ScanSettings.FileScanDirectories != null && scanJob.ScanSettings.FileScanDirectories.Count > 0)
 													scanJob.ScanSettings.FileScanDirectories.Remove(dir);
 
@@ -111,7 +120,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan {
 												if (!jobHasTasksToRun) {
 													scanJob.MarkedForDelete = true; //This job doesn't have any scans left
 												}
-											} else if (!String.IsNullOrEmpty(dir) && newDir.Contains(dir)) {
+											} else if (!String.IsNullOrEmpty(dir) && IsPathWithin(newDir, dir)) {
 												scannedDirsToRemoveFromQueue.Add(newDir);
 											}
 										}

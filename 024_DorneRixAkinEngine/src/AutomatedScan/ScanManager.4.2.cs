@@ -47,6 +47,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                     // then deleted.
                     FileStream fs = new FileStream(newEmailFilePath, FileMode.Open, FileAccess.Read, FileShare.None);
                     BinaryReader br = new BinaryReader(fs);
+                    try
+                    {
                     // The loop stops one byte before the end. A final single byte is never read as
                     // an item.
                     while (br.BaseStream.Position < br.BaseStream.Length - 1)
@@ -77,8 +79,12 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                         DataManager.Instance.EntryIdOfLastOutlookEmailRead = newEmailItem.OutlookEntryId;
                         DataManager.Instance.IndexOfLastOutlookEmailRead = newEmailItem.OutlookFolderItemIndex;
                     }
-                    br.Close();
-                    fs.Close();
+                    }
+                    finally
+                    {
+                        br.Close();
+                        fs.Close();
+                    }
                     File.Delete(newEmailFilePath); 
                 }
                 return true;
@@ -248,11 +254,10 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
             retVal = true;
             long streamPosBeforeRead = -1;
             long fileSizeAtStart = 0;
-            // The content index is dereferenced here, before the null check below. If ContentIndex
-            // is null this line throws.
-            SearchIndexManager.ContentIndex.ScanProcessSynchronizer = scanProcessSynchronizer;
+            // The content index is dereferenced only after the null check below.
             if (SearchIndexManager.ContentIndex != null)
             {
+                SearchIndexManager.ContentIndex.ScanProcessSynchronizer = scanProcessSynchronizer;
                 if (SearchIndexManager.ContentIndex.IndexStatusType == IndexStatusTypes.DiskBasedFullIndex ||
                     SearchIndexManager.ContentIndex.IndexStatusType == IndexStatusTypes.DiskBasedFullIndex)
                 {
@@ -262,6 +267,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
             if (File.Exists(filePath))
             {
                 FileStream localFileStream = new System.IO.FileStream(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, FileShare.ReadWrite);
+                try
+                {
                 MemoryStream PrimaryMemStream = new MemoryStream(100000);
                 // The whole file is copied into memory, and the file is opened with
                 // FileShare.ReadWrite so the writer is not blocked. After this point the file can
@@ -564,7 +571,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 
                     // Closes the last partial batch so that fewer than MaxNumDocsBatchSize items
                     // are still indexed.
-                    if (SearchIndexManager.ContentIndex.ThreadBatches[threadIndex].ItemsToIndex.Count > 0)
+                    if (SearchIndexManager.ContentIndex != null &&
+                        SearchIndexManager.ContentIndex.ThreadBatches[threadIndex].ItemsToIndex.Count > 0)
                     {
                         SearchIndexManager.ContentIndex.EndBatchAddOnThread(threadIndex, topNTermsLimit);
                     }
@@ -612,7 +620,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                 // header, which gives the file offset where the bad record begins.
                 if (needToRebuildCachFile && !buildNewCacheFile)
                 {
-                    RepairOutlookContentFile(filePath, (streamPosBeforeRead - streamPosAt4thItem));
+                    RepairOutlookContentFile(filePath, (streamPosBeforeRead + streamPosAt4thItem));
                 }
                 else if (needToCreateNewCacheFile)
                 {
@@ -629,6 +637,11 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                     AddScanJob(scanSettingsClone, 0, 0, false);
                 }
                 return retVal;
+                }
+                finally
+                {
+                    localFileStream.Close();
+                }
             }
             retVal = false;
             return retVal;

@@ -51,6 +51,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                     FileStream fs = new FileStream(newEmailFilePath, FileMode.Open, FileAccess.Read, FileShare.None);
                     BinaryReader br = new BinaryReader(fs);
                     
+                    try
+                    {
                     // Each pass reads one whole serialized email; the loop ends once fewer than
                     // two bytes remain past the current position.
                     while (br.BaseStream.Position < br.BaseStream.Length - 1)
@@ -89,11 +91,14 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                         DataManager.Instance.EntryIdOfLastOutlookEmailRead = newEmail.OutlookEntryId;
                         DataManager.Instance.IndexOfLastOutlookEmailRead = newEmail.OutlookFolderItemIndex;
                     }
-
-                    // The reader and stream must be closed before File.Delete, since the file was
-                    // opened with FileShare.None.
-                    br.Close();
-                    fs.Close();
+                    }
+                    finally
+                    {
+                        // The reader and stream must be closed before File.Delete, since the file was
+                        // opened with FileShare.None.
+                        br.Close();
+                        fs.Close();
+                    }
                     File.Delete(newEmailFilePath);
                 }
 
@@ -326,7 +331,14 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                     MemoryStream indexBufferStream = new MemoryStream(100000);
                     // The whole file is copied into memory in 40960-byte chunks so the record
                     // reads below do not touch the disk.
-                    fs.CopyTo(indexBufferStream, 40960);
+                    try
+                    {
+                        fs.CopyTo(indexBufferStream, 40960);
+                    }
+                    finally
+                    {
+                        fs.Close();
+                    }
                     indexBufferStream.Position = 0;
 
                     // Use BinaryReader to read from the memory stream...
@@ -754,6 +766,10 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                             { }
                             catch (Exception)
                             {
+                                recStartDetected = outlookCacheFileRecord.RecStartDetected;
+                                RecEndDetected = outlookCacheFileRecord.RecEndDetected;
+                                currFileCacheStreamPos = outlookCacheFileRecord.RecStartStreamPos;
+
                                 // Errors thrown after both markers were read, such as from the
                                 // store or the keyword index, leave both flags true, so the loop
                                 // stops without flagging corruption. Otherwise the same 98 percent
@@ -786,7 +802,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 
                         // Items left in an unfilled batch are sent to the index before it is
                         // finalized.
-                        if (SearchIndexManager.ContentIndex.ThreadBatches[threadIndex].ItemsToIndex.Count > 0)
+                        if (SearchIndexManager.ContentIndex != null &&
+                            SearchIndexManager.ContentIndex.ThreadBatches[threadIndex].ItemsToIndex.Count > 0)
                         {
                             SearchIndexManager.ContentIndex.EndBatchAddOnThread(threadIndex, topNTermsLimit);
                         }
@@ -895,7 +912,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
             {
                 // The previous status is saved before it is changed, so the index returns to
                 // exactly that state after the wait.
-                IndexStatusTypes indexStatusType = SearchIndexManager.ContentIndex.IndexStatusType;
+                IndexStatusTypes indexStatusType = SearchIndexManager.ContentIndex != null ? SearchIndexManager.ContentIndex.IndexStatusType : default(IndexStatusTypes);
 
                 if (SearchIndexManager.ContentIndex != null)
                 {

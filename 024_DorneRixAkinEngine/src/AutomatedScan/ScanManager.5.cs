@@ -34,7 +34,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
         /// Truncates filePath to its first stopAtStreamPos bytes by copying them into a sibling
         /// file with a .TMP suffix and then swapping that file in. Returns false if a leftover temp
         /// file cannot be removed or if the delete-and-rename swap throws. The open and copy steps
-        /// sit outside any try block, so their exceptions reach the caller.
+        /// have no catch, so their exceptions reach the caller once both streams are closed.
         /// </summary>
         private bool RepairOutlookContentFile(string filePath, long stopAtStreamPos)
         {
@@ -56,10 +56,14 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 
             // The original is opened read-only, and the temp file is opened with FileMode.Create,
             // which truncates any file of that name.
-            FileStream oldFile = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+            FileStream oldFile = null;
+            FileStream newFile = null;
+            try
+            {
+            oldFile = new FileStream(filePath, FileMode.Open, FileAccess.Read);
             BinaryReader oldReader = new BinaryReader(oldFile);
 
-            FileStream newFile = new FileStream(newFilePath, FileMode.Create, FileAccess.Write);
+            newFile = new FileStream(newFilePath, FileMode.Create, FileAccess.Write);
             BinaryWriter newFileWriter = new BinaryWriter(newFile);
 
             // The copy runs in chunks of at most 2000 bytes, so a large file is never read into
@@ -94,6 +98,12 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
             newFileWriter.Flush();
             newFile.Flush();
             newFile.Close();
+            }
+            finally
+            {
+                if (oldFile != null) oldFile.Close();
+                if (newFile != null) newFile.Close();
+            }
 
             // At this point the copy is complete, and only the swap below can still turn the
             // result into false.
@@ -350,6 +360,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 
                     contactOrg.IsFromScan = true;
                     DataManager.Instance.AddInfoObject(contactOrg);
+
+                    result = true;
                 }
             }
 

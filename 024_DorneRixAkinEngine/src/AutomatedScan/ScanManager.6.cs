@@ -86,6 +86,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
             string dataFile = Globals.AppDirectory + "\\OutlookTasksSerialized.gem";
 
             BinaryReader br = new BinaryReader(File.Open(dataFile, FileMode.Open));
+            try
+            {
             // The file starts with a record count, and every later read depends on that exact
             // layout, so the field order below must match the format the file was written in.
             int numLines = br.ReadInt32();
@@ -179,7 +181,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                     }
                     outlookTaskObj.OutlookEntryId = entryId;
                     outlookTaskObj.ObjPreview = obj;
-                    outlookTaskObj.IsNote = true;
+                    outlookTaskObj.IsNote = taskIsNote;
                     outlookTaskObj.HasInversions = true;
 
                     RelationMemberOfTopic to_root_tag_Relation = null;
@@ -224,8 +226,11 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                 // the count read at the start.
                 this.scanProgress.AddStepsComplete(1);
             }
-
-            br.Close();
+            }
+            finally
+            {
+                br.Close();
+            }
 
             cancelToken.ThrowIfCancellationRequested();
         }
@@ -297,6 +302,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
             string dataFile = Globals.AppDirectory + "\\OutlookEmailSerialized.gem";
 
             BinaryReader br = new BinaryReader(File.Open(dataFile, FileMode.Open));
+            try
+            {
             int numLines = br.ReadInt32();
 
             this.scanProgress.AddSteps(numLines);
@@ -351,8 +358,11 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 
                 this.scanProgress.AddStepsComplete(1);
             }
-
-            br.Close();
+            }
+            finally
+            {
+                br.Close();
+            }
 
             cancelToken.ThrowIfCancellationRequested();
         }

@@ -83,6 +83,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                 appRunningLogTimer.Elapsed += new ElapsedEventHandler(appRunningLogTimer_Elapsed);
             }
 
+			try
+			{
 			lastAppRunningTimeLogged = DateTime.Now;
 			// Stored with the invariant culture so the saved time parses the same way under any
 			// regional settings.
@@ -102,6 +104,9 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 
 			}
 			Trace.Flush();
+			}
+			finally
+			{
 			try { appRunningLogTimer.Start(); }
             catch (Exception ex) 
             { 
@@ -112,6 +117,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                 appRunningLogTimer.Elapsed += new ElapsedEventHandler(appRunningLogTimer_Elapsed);
                 appRunningLogTimer.Enabled = true; 
             }
+			}
 		}
 	
 		#endregion

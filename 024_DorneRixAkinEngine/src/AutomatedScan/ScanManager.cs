@@ -546,6 +546,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                 // cannot undo an earlier positive result.
                 if (outlookAddinKey != null)
                 {
+                    outlookAddinKey.Close();
                     GlobalsAkin.OutlookAkinAddinInstalled = true;
                     GlobalsAkin.OutlookInstallIsGood = true;
                     if (GlobalsAkin.TracingEnabled) FileOperationsCommon.TraceOperation(DateTime.Now, "Checking Outlook Addin Present. Is Present.", true);
@@ -611,6 +612,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 
                 if (officeKey != null)
                 {
+                    officeKey.Close();
                     GlobalsAkin.OutlookInstalled = true;
                     GlobalsAkin.OfficeVersionInstalled = "14.0";
 
@@ -621,6 +623,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                         // A "Bitness" value of exactly "x86" sets OutlookIs32Bit. Any other value,
                         // or no value, leaves the flag as it was.
                         object outlookKeyValue = officeKey.GetValue("Bitness");
+                        officeKey.Close();
                         if (outlookKeyValue != null)
                         {
                             if (outlookKeyValue.ToString() == "x86")
@@ -640,6 +643,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 
                 if (officeKey != null)
                 {
+                    officeKey.Close();
                     GlobalsAkin.OutlookInstalled = true;
                     GlobalsAkin.OfficeVersionInstalled = "14.0";
 
@@ -648,6 +652,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                     if (officeKey != null)
                     {
                         object outlookKeyValue = officeKey.GetValue("Bitness");
+                        officeKey.Close();
                         if (outlookKeyValue != null)
                         {
                             if (outlookKeyValue.ToString() == "x86")
@@ -666,6 +671,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 
                 if (officeKey != null)
                 {
+                    officeKey.Close();
 
                     if (System.IO.File.Exists(pathRoot + @"Program Files\Microsoft Office 15\root\office15\OUTLOOK.EXE") ||
                         System.IO.File.Exists(pathRoot + @"Program Files\Microsoft Office\Office15\OUTLOOK.EXE") ||
@@ -677,11 +683,12 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                         GlobalsAkin.OutlookInstalled = true;
                         GlobalsAkin.OfficeVersionInstalled = "15.0";
 
-                        officeKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Wow6432Node\Microsoft\Office\15.0\Outlook", false);
+                        officeKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Office\15.0\Outlook", false);
 
                         if (officeKey != null)
                         {
                             object outlookKeyValue = officeKey.GetValue("Bitness");
+                            officeKey.Close();
                             if (outlookKeyValue != null)
                             {
                                 if (outlookKeyValue.ToString() == "x86")
@@ -700,6 +707,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 
                 if (officeKey != null)
                 {
+                    officeKey.Close();
                     if (System.IO.File.Exists(pathRoot + @"Program Files\Microsoft Office 15\root\office15\OUTLOOK.EXE") ||
                         System.IO.File.Exists(pathRoot + @"Program Files\Microsoft Office\Office15\OUTLOOK.EXE") ||
                         System.IO.File.Exists(pathRoot + @"Program Files\Office 15\OUTLOOK.EXE") ||
@@ -714,6 +722,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                         if (officeKey != null)
                         {
                             object outlookKeyValue = officeKey.GetValue("Bitness");
+                            officeKey.Close();
                             if (outlookKeyValue != null)
                             {
                                 if (outlookKeyValue.ToString() == "x86")
@@ -735,6 +744,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                 // "root\office16" layouts.
                 if (officeKey != null)
                 {
+                    officeKey.Close();
                     if (System.IO.File.Exists(pathRoot + @"Program Files\Microsoft Office 16\root\office16\OUTLOOK.EXE") ||
                         System.IO.File.Exists(pathRoot + @"Program Files\Microsoft Office\root\office16\OUTLOOK.EXE") ||
                         System.IO.File.Exists(pathRoot + @"Program Files\Microsoft Office\Office16\OUTLOOK.EXE") ||
@@ -746,11 +756,12 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                     {
                         GlobalsAkin.OutlookInstalled = true;
                         GlobalsAkin.OfficeVersionInstalled = "16.0";
-                        officeKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Wow6432Node\Microsoft\Office\16.0\Outlook", false);
+                        officeKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Office\16.0\Outlook", false);
 
                         if (officeKey != null)
                         {
                             object outlookKeyValue = officeKey.GetValue("Bitness");
+                            officeKey.Close();
                             if (outlookKeyValue != null)
                             {
                                 if (outlookKeyValue.ToString() == "x86")
@@ -770,6 +781,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 
                 if (officeKey != null)
                 {
+                    officeKey.Close();
                     if (System.IO.File.Exists(pathRoot + @"Program Files\Microsoft Office 16\root\office16\OUTLOOK.EXE") ||
                         System.IO.File.Exists(pathRoot + @"Program Files\Microsoft Office\root\office16\OUTLOOK.EXE") ||
                         System.IO.File.Exists(pathRoot + @"Program Files\Microsoft Office\Office16\OUTLOOK.EXE") ||
@@ -787,6 +799,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                         if (officeKey != null)
                         {
                             object outlookKeyValue = officeKey.GetValue("Bitness");
+                            officeKey.Close();
                             if (outlookKeyValue != null)
                             {
                                 if (outlookKeyValue.ToString() == "x86")
@@ -829,6 +842,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
         {
             // Stop timer in case scanning takes longer than interval
             processScanJobsTimer.Stop();
+            try
+            {
 
             long ticksNow = DateTime.Now.Ticks;
             int numToLoopProcess = 1;
@@ -958,8 +973,12 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                 }
             }
 
-            // Restart the timer for the next loop
-            processScanJobsTimer.Start();
+            }
+            finally
+            {
+                // Restart the timer for the next loop
+                processScanJobsTimer.Start();
+            }
         }
 
         /// <summary>

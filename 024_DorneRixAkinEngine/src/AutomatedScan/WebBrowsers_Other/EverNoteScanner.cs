@@ -7,8 +7,9 @@
  * ContentItemsToUpdate through AddContentUpdateItem. CheckForPausedProcess runs between steps and
  * reads the synchronizer that ScanEverNote stores in a static field, so ScanEverNote must set it
  * before any pause check. The index batch for slot ThreadIndex is opened before the loop, ended
- * whenever MaxNumDocsBatchSize items pile up, and ended once more after the loop; then every file
- * in the data directory whose name was not recorded during the pass is deleted.
+ * whenever MaxNumDocsBatchSize items pile up, and ended once more after the loop; then, when the
+ * export was written and the pass not cancelled, every file in the data directory whose name was
+ * not recorded during the pass is deleted.
  */
 using System;
 using System.Collections.Generic;
@@ -298,7 +299,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other {
                                 // element, so a pause takes effect between fields and not only
                                 // between notes.
                                 CheckForPausedProcess();
-                                progress.AddSteps(notesList.Count);
+                                progress.AddSteps(1);
 
                                 if (GlobalsAkin.TracingEnabled) {
                                     FileOperationsCommon.TraceOperation(DateTime.Now, "Scanning new Evernote export XML node.");
@@ -429,12 +430,14 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other {
                                                     // The file name is the normalized title, an
                                                     // underscore and the raw created text. The path is
                                                     // built only when that name has no directory
-                                                    // separator, so a title containing "/" or "\" leaves
+                                                    // separator or other character invalid in file names,
+                                                    // so a title containing "/", "\" or ":" leaves
                                                     // noteFilePath null and the note gets no item or
                                                     // file below; a created text that does not parse
                                                     // also leaves the path null.
                                                     noteFileName = noteTitle + "_" + noteCreateDate + ".html";
-                                                    if (IsFileNameWithoutDirectory(noteFileName)) {
+                                                    if (IsFileNameWithoutDirectory(noteFileName) &&
+                                                        noteFileName.IndexOfAny(Path.GetInvalidFileNameChars()) < 0) {
                                                         noteFilePath = evernoteDataDirPath + @"\" + noteFileName;
                                                     }
                                                 }
@@ -527,15 +530,12 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other {
                                                     // If node keywords are not empty, append to existing InfoObject keywords and save to DB
                                                     if (!string.IsNullOrEmpty(noteKeyWords)) {
 
-                                                        // The note's tags are appended to the stored
-                                                        // keywords with a comma between them on every scan
-                                                        // that finds the item, and the item is saved; stored
-                                                        // "work" plus tags "red,blue" gives "work,red,blue".
+                                                        // The note's tags not already in the stored
+                                                        // keywords are appended with a comma between them on
+                                                        // every scan that finds the item, and the item is saved;
+                                                        // stored "work" plus tags "red,blue" gives "work,red,blue".
                                                         // A failed save is only traced.
-                                                        if (!string.IsNullOrEmpty(akinItem.KeyWords)) {
-                                                            akinItem.KeyWords += ",";
-                                                        }
-                                                        akinItem.KeyWords += noteKeyWords;
+                                                        akinItem.KeyWords = MergeKeyWords(akinItem.KeyWords, noteKeyWords);
 
                                                         UpdateInfoObjectResult result = DataManager.Instance.UpdateInfoObject(akinItem,
                                                                                                                                 ToDoDeadlineTypes.NoToDoAndNoDeadline,
@@ -633,7 +633,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other {
                                                         writeStream.Flush();
                                                         fileStream.Flush();
                                                         fileStream.Close();
-                                                    } catch { }
+                                                    } catch { throw; }
 
                                                 }
 
@@ -764,7 +764,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other {
                         string[] existingEvernoteFiles = Directory.GetFiles(evernoteDataDirPath);
 
                         // DO NOT DELETE if error occurs. Evernote file could not have actually been deleted.
-                        if (existingEvernoteFiles != null && existingEvernoteFiles.Length > 0) {
+                        if (existingEvernoteFiles != null && existingEvernoteFiles.Length > 0 &&
+                            File.Exists(evernoteExportFilePath) && !cancelToken.IsCancellationRequested) {
                             // Only the top level of the data directory is listed, and only file
                             // names are compared. Any file whose name was not recorded is deleted:
                             // notes gone from the export, notes without title or content, and
@@ -892,6 +893,22 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other {
         private static bool IsFileNameWithoutDirectory(string fileName) {
             return !string.IsNullOrEmpty(fileName) &&
                    fileName.IndexOfAny(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }) < 0;
+        }
+
+        /// <summary>
+        /// Appends to the comma-separated existing keywords each added keyword not already present.
+        /// </summary>
+        private static string MergeKeyWords(string existing, string added) {
+            if (string.IsNullOrEmpty(existing)) {
+                return added;
+            }
+            List<string> keyWords = new List<string>(existing.Split(','));
+            foreach (string keyWord in added.Split(',')) {
+                if (!keyWords.Contains(keyWord)) {
+                    keyWords.Add(keyWord);
+                }
+            }
+            return string.Join(",", keyWords);
         }
 
         /// <summary>

@@ -211,8 +211,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
                             var id = 0;
                             var fk = 0;
                             var title = string.Empty;
-                            // dateAdded and lastModified are read by the query but never taken
-                            // from the reader, so every item gets the scan time for both.
+                            // The scan time is kept for dateAdded and lastModified when a row has
+                            // no value for them.
                             var dateAdded = DateTime.Now;
                             var lastModified = DateTime.Now;
 
@@ -231,6 +231,16 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
                             if (!reader.IsDBNull(2))
                             {
                                 title = reader.GetString(2);
+                            }
+
+                            if (!reader.IsDBNull(3))
+                            {
+                                dateAdded = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddTicks(reader.GetInt64(3) * 10).ToLocalTime();
+                            }
+
+                            if (!reader.IsDBNull(4))
+                            {
+                                lastModified = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddTicks(reader.GetInt64(4) * 10).ToLocalTime();
                             }
 
                             var newItem = new FirefoxBookmarksItem(id, fk, title);
@@ -304,8 +314,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
                             webSiteItem.WebUrl = bookMarkUrl;
                             webSiteItem.IsWebSite = true;
                             webSiteItem.IsFromScan = true;
-                            // These dates come from the bookmark item, which is set to the scan
-                            // time when the rows are read.
+                            // These dates come from the bookmark row, or the scan time when the
+                            // row has none.
                             webSiteItem.CreateDateTime = bookmarkItem.DateAdded; // get date added
                             webSiteItem.ModifiedDateTime = bookmarkItem.LastModified; // get last modified
                             webLinksList.Add(webSiteItem);

@@ -840,8 +840,8 @@ namespace DorneRix.Ralvotro.Engine.Data
                     {
                         if (drSourceTemp.DeserializedAsSourceRelations == null || drSourceTemp.DeserializedAsSourceRelations.Count == 0)
                         {
-                            // Unlike the other removals, this one does not wait for a database
-                            // save first.
+                            // DeleteDataReference waits for any database save itself, as the
+                            // other removals do before theirs.
                             DeleteDataReference(drSourceTemp);
                         }
                     }
@@ -1089,6 +1089,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                 {
                     // This is a ToList snapshot, because UpdateOrDeleteRelationInDictionaries may
                     // change the collection this reference exposes.
+                    if (drFromDictionary.Relations != null)
                     foreach (var x in drFromDictionary.Relations.ToList())
                     {
                         if (x.RelationId == objectToUpdateFrom.ContextRelationId)

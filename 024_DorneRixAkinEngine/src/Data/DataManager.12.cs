@@ -242,7 +242,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                             {
                                 secondTempCollection = new List<Relation>();
                                 secondTempCollection.Add(childRel);
-                                relationsByParentContextIdDict.Add(childRel.ParentContextRelationId, secondTempCollection);
+                                relationsByParentContextIdDict[childRel.ParentContextRelationId] = secondTempCollection;
                             }
                             else
                             {
@@ -375,11 +375,11 @@ namespace DorneRix.Ralvotro.Engine.Data
                 // remove topic directory path from list 
                 if (relationToDeleteTopicDiredtoryPathFrom != null)
                 {
-                    relationToDeleteTopicDiredtoryPathFrom.Source.TopicDirectoryPaths.Remove(directoryPathToDelete);
+                    success = relationToDeleteTopicDiredtoryPathFrom.Source.TopicDirectoryPaths.Remove(directoryPathToDelete);
                 }
                 else if (desRel != null)
                 {
-                    desRel.TopicDirectoryPaths.Remove(directoryPathToDelete);
+                    success = desRel.TopicDirectoryPaths.Remove(directoryPathToDelete);
                 }
 
                 this.deletingData = false;
@@ -988,7 +988,10 @@ namespace DorneRix.Ralvotro.Engine.Data
                             WaitForDatabaseSaveToComplete();
                         }
 
-                        SearchIndexManager.DeleteObjectFromSearchIndex(dataRef.Name, rel.SourceId, rel.IsTopicRelation, rel.IsItem);
+                        if (dataRef != null)
+                        {
+                            SearchIndexManager.DeleteObjectFromSearchIndex(dataRef.Name, rel.SourceId, rel.IsTopicRelation, rel.IsItem);
+                        }
                         SearchIndexManager.DeleteObjectFromKeyWordSearchIndex(rel.SourceId, rel.KeyWords, rel.IsTopicRelation, rel.IsItem);
                         if (this.savingDatabase)
                         {

@@ -245,9 +245,9 @@ namespace DorneRix.Ralvotro.Engine.Data
             DataReference ref1 = null;
             if (dataRefsByIdDict.TryGetValue(infoObjectId, out ref1))
             {
-                // A reference with no live relations is dropped; DeleteDataReference still throws
-                // if deserialized relations remain.
-                if (ref1.Relations == null || ref1.Relations.Count == 0) //This means that dataRef will return no relations and so we get rid of it to save memory, as it is not needed anymore
+                // A reference with no live and no deserialized relations is dropped, as
+                // DeleteDataReference throws while either remains.
+                if ((ref1.Relations == null || ref1.Relations.Count == 0) && (ref1.DeserializedAsSourceRelations == null || ref1.DeserializedAsSourceRelations.Count == 0)) //This means that dataRef will return no relations and so we get rid of it to save memory, as it is not needed anymore
                 {
                     DeleteDataReference(ref1);
                 }
@@ -849,6 +849,11 @@ namespace DorneRix.Ralvotro.Engine.Data
                         var nextNodeUpPath = srcContextPath.Substring(0, srcContextPath.Length - (relation.Source.CurrentValue.Length + 1));
                         if (deletingData)
                             WaitForDataDeleteToFinish();
+                        // A parent whose relations are still in their saved form gets its context
+                        // relation populated first, as GetContextRelationForObject does.
+                        if (!dataRef.RelationsArePopulated)
+                            PopulateRelationsForDataReferenceOrObject(dataRef, 0, null, false, relation.ParentContextRelationId, false, true);
+                        var foundParentRelation = false;
                         foreach (var descRelation in dataRef.GetRelationsAsListCopy())
                         {
                             // Only the relation whose ContextPath equals the computed parent path
@@ -858,9 +863,12 @@ namespace DorneRix.Ralvotro.Engine.Data
                             {
                                 relation = descRelation;
                                 retList.Push(descRelation.Source); //best solution, pushing is fast
+                                foundParentRelation = true;
                                 break;
                             }
                         }
+                        if (!foundParentRelation)
+                            nextLevelUp = false;
                     }
                     else
                     {

@@ -189,6 +189,10 @@ namespace DorneRix.Ralvotro.Engine.Data
                                 if (!sourceContainsNameInContextPath && !wasSourceRepaired
                                     || !relationContainsNameInContextPath && !wasRelationRepaired)
                                 {
+                                    if (isUserRequestingData)
+                                    {
+                                        DataManager.Instance.DecramentUserDataRequests();
+                                    }
                                     //error out ... there should not be... ever
                                     throw new Exception("The ContextPath of an object MUST contain it's name. InfoObjectId: " + relation.Source.InfoObjectId +
                                         " RelationId:" + relation.RelationId + " did not, and could not be auto-repaired.");

@@ -657,8 +657,12 @@ namespace DorneRix.Ralvotro.Engine.Data
                         {
                             // The streams are closed on failure as well, so the file is not left
                             // open. The exception is only traced and does not reach the caller.
-                            if (writer != null) { writer.Flush(); }
-                            if (outStream != null) { outStream.Flush(); outStream.Close(); }
+                            try { if (writer != null) { writer.Flush(); } } catch (Exception) { }
+                            if (outStream != null)
+                            {
+                                try { outStream.Flush(); } catch (Exception) { }
+                                try { outStream.Close(); } catch (Exception) { }
+                            }
 
                             FileOperationsCommon.TraceException(ex, "Trapped in CheckObjectForKeywordsToTransferAndAutoRepair trying to write file.",
                                 null, false, GlobalsAkin.ProductVersion);

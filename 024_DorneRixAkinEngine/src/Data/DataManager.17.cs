@@ -32,6 +32,8 @@ namespace DorneRix.Ralvotro.Engine.Data
                     (deepRepairUsingEntireFile && keywordAutoRepairFileInUse == false))
                 {
                     keywordAutoRepairRunning = true;
+                    try
+                    {
                     HashSet<AkinString> alreadyProcessedSet = new HashSet<AkinString>();
 
                     if (savingDatabase)
@@ -77,8 +79,8 @@ namespace DorneRix.Ralvotro.Engine.Data
                         {
                             ScanManager.Instance.WaitForScanOrFileOperationsToComplete();
 
-                            FileStream fs = new FileStream(filePathToWriteTo, FileMode.Open, FileAccess.Read);
-
+                            using (FileStream fs = new FileStream(filePathToWriteTo, FileMode.Open, FileAccess.Read))
+                            {
                             BinaryReader br = new BinaryReader(fs);
                             while (br.BaseStream.Position < (Int64)(br.BaseStream.Length - 1))
                             {
@@ -95,6 +97,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                             }
 
                             fs.Close();
+                            }
                         }
                     }
 
@@ -474,8 +477,16 @@ namespace DorneRix.Ralvotro.Engine.Data
                     }
                   
                     GC.Collect();
+                    }
+                    finally
+                    {
+                        if (deepRepairUsingEntireFile)
+                        {
+                            keywordAutoRepairFileInUse = false;
+                        }
 
-                    keywordAutoRepairRunning = false;
+                        keywordAutoRepairRunning = false;
+                    }
 
                     if (keywordRepairItemQueue.Count > 0)
                     {
@@ -500,6 +511,8 @@ namespace DorneRix.Ralvotro.Engine.Data
                 fs = new FileStream(filePathToWriteTo, FileMode.Append, FileAccess.Write);
             }
 
+            try
+            {
             BinaryWriter bw = new BinaryWriter(fs);
 
             //*** RE-ADD REMAINING TO FILE
@@ -520,7 +533,11 @@ namespace DorneRix.Ralvotro.Engine.Data
 
             bw.Flush();
             fs.Flush();
-            fs.Close();
+            }
+            finally
+            {
+                fs.Close();
+            }
         }
 
         private KeywordsTransferMapping GetLastChangeMappingFromKeywordTransferFile(string directoryPath, string originalItemPath)
@@ -548,7 +565,7 @@ namespace DorneRix.Ralvotro.Engine.Data
         private KeywordsTransferMapping GetKeywordTransferMappingFromFileLines(ref string lines, string sourcePath, int searchStartPos)
         {
             KeywordsTransferMapping result = null;
-            int locatedIndex = lines.IndexOf(sourcePath, searchStartPos);
+            int locatedIndex = FindOriginalPathIndex(lines, sourcePath, searchStartPos);
 
             if (locatedIndex > -1)
             {
@@ -580,13 +597,20 @@ namespace DorneRix.Ralvotro.Engine.Data
 
                     for (int i = startPos; i < lines.Length; i++)
                     {
-                        if (lines.Substring(i, 2) != "\r\n")
+                        if (i == lines.Length - 1 || lines.Substring(i, 2) != "\r\n")
                         {
                             currentCharacter = lines.Substring(i, 1);
 
                             if (currentCharacter != "\t")
                             {
                                 sb.Append(currentCharacter);
+
+                                if (i == lines.Length - 1)
+                                {
+                                    lineParts.Add(sb.ToString());
+
+                                    startPos = i;
+                                }
                             }
                             else
                             {
@@ -642,6 +666,25 @@ namespace DorneRix.Ralvotro.Engine.Data
             }
 
             return result;
+        }
+
+        private int FindOriginalPathIndex(string lines, string sourcePath, int searchStartPos)
+        {
+            string pattern = "\t" + sourcePath + "\t";
+            int index = lines.IndexOf(pattern, searchStartPos);
+
+            while (index > -1)
+            {
+                int lineStart = lines.LastIndexOf('\n', index) + 1;
+                if (lines.IndexOf('\t', lineStart) == index)
+                {
+                    return index + 1;
+                }
+
+                index = lines.IndexOf(pattern, index + 1);
+            }
+
+            return -1;
         }
 
         private void ProcessQueuedKeywordTransfersShallow()

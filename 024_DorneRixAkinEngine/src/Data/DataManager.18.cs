@@ -41,10 +41,9 @@ namespace DorneRix.Ralvotro.Engine.Data
                     // Emails keep the name taken from their value and are not auto-numbered. An
                     // existing entry with the same path is deleted fully, and its Outlook entry id
                     // is returned so the caller can tell which earlier copy was replaced.
+                    filePath += @"Email\" + FileOperations.StripUnallowedFilePathCharacters(infoObject.CurrentValue) + fileExt + defaultExt;
                     if (createUniqueInstance)
                     {
-                        filePath += @"Email\" + FileOperations.StripUnallowedFilePathCharacters(infoObject.CurrentValue) + fileExt + defaultExt;
-
                         DataReference replacedDataReference = null;
                         if (this.dataRefsByNameOrPathDict.TryGetValue(new AkinString(filePath), out replacedDataReference))
                         {
@@ -159,20 +158,20 @@ namespace DorneRix.Ralvotro.Engine.Data
                     return name;
                 }
 
-                // Only the ".AKN" extension is stripped and re-added, so a name ending in any
-                // other extension gets " N.AKN" appended after its own extension.
-                name = name.Replace(".AKN", string.Empty);
+                // The name's own extension is stripped and re-added after the counter.
+                string ext = name.Substring(name.LastIndexOf('.'));
+                name = name.Substring(0, name.Length - ext.Length);
                 string counterStr = counter.ToString();
                 // Looks for the previous counter near the end of the name so that "Plan 2" becomes
-                // "Plan 3" rather than "Plan 2 3". The check is on the text, so a name that itself
-                // ends in that digit also loses it.
-                if (name.IndexOf(counterStr, name.Length - 1 - counterStr.Length) > 0)
+                // "Plan 3" rather than "Plan 2 3". Only a counter added by an earlier pass is
+                // removed, so a name that itself ends in a digit keeps it.
+                if (counter > 1 && name.IndexOf(counterStr, name.Length - 1 - counterStr.Length) > 0)
                 {
                     // Removes the counter digits plus the space before them.
                     name = name.Substring(0, name.Length - (counterStr.Length + 1));
                 }
                 counter++;
-                name = name + " " + counter + ".AKN";
+                name = name + " " + counter + ext;
             }
 
             return name;
@@ -310,8 +309,7 @@ namespace DorneRix.Ralvotro.Engine.Data
         private string GetObjPreviewTextForEmail(EmailItemAkin email)
         {
             // RTF header with a Calibri font table, left-to-right paragraphs and 11 pt text (fs22
-            // is in half-points). Field values are inserted without escaping, so braces or
-            // backslashes in them reach the RTF as-is.
+            // is in half-points). Braces and backslashes in field values are escaped.
             string objPrev = @"{\rtf1\fbidis\ansi\ansicpg1252\deff0\deflang1033{\fonttbl{\f0\fswiss\fprq2\fcharset0 Calibri;}{\f1\fnil\fcharset0 Microsoft Sans Serif;}}" + "\r\n" + @"\viewkind4\uc1\pard\ltrpar\sl276\slmult1\f0\fs22";
 
             string from = email.FromName;
@@ -328,8 +326,17 @@ namespace DorneRix.Ralvotro.Engine.Data
                 to = to.Substring(0, 200);
             }
 
-            objPrev = objPrev + @"---------------------------" + "Email" + @"-------------------------\par[From: " + from + @"]\par" + "[Sent: " + email.SentOn.ToString() + @"]\par[To: " + to + @"]\par" + "\r\n" + @"[Subject: " + email.Subject + @"]\par" + "\r\n" + @"\par" + "\r\n" + @"\par";
+            objPrev = objPrev + @"---------------------------" + "Email" + @"-------------------------\par[From: " + EscapeRtfText(from) + @"]\par" + "[Sent: " + email.SentOn.ToString() + @"]\par[To: " + EscapeRtfText(to) + @"]\par" + "\r\n" + @"[Subject: " + EscapeRtfText(email.Subject) + @"]\par" + "\r\n" + @"\par" + "\r\n" + @"\par";
             return objPrev;
+        }
+
+        private static string EscapeRtfText(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                return text;
+            }
+            return text.Replace(@"\", @"\\").Replace("{", @"\{").Replace("}", @"\}");
         }
 
         /// <summary>
@@ -499,7 +506,7 @@ namespace DorneRix.Ralvotro.Engine.Data
         /// <summary>
         /// Rebuilds a relation from stored data, copying the stored per-relation flags onto the
         /// source object and registering the relation with both ends. It returns null for deleted
-        /// relations, missing sources and deleted sources.
+        /// relations, missing sources, deleted sources and missing targets.
         /// </summary>
         private Relation GetInfoObjectRelationFromDeserializedRelation(DeserializedRelation dsRel, bool tryPopulateRelations, bool isUserRequestingData)
         {
@@ -565,11 +572,13 @@ namespace DorneRix.Ralvotro.Engine.Data
 
                         InfoObjectRalvotro targetObject = null;
                         // Resolves a separate target unless the relation points from an object to
-                        // itself with no parent context. The target lookup result is not checked,
-                        // so a missing target id reaches GetInfoObjectFromDataReference as null.
+                        // itself with no parent context. A missing target id yields no relation.
                         if (dsRel.ParentContextRelationId != 0 || dsRel.TargetId != dsRel.SourceId)
                         {
-                            this.dataRefsByIdDict.TryGetValue(dsRel.TargetId, out targetDataRef);
+                            if (!this.dataRefsByIdDict.TryGetValue(dsRel.TargetId, out targetDataRef))
+                            {
+                                return null;
+                            }
                             targetObject = GetInfoObjectFromDataReference(targetDataRef, 0, dsRel.ParentContextRelationId, true, tryPopulateRelations, isUserRequestingData);
                             // If the target built with the parent context has no context id, it is
                             // rebuilt using the parent context id as its own context.

@@ -539,6 +539,9 @@ namespace DorneRix.Ralvotro.Engine.Data
                                     }
                                 }
                                 var relation = GetInfoObjectRelationFromDeserializedRelation(drSrc, false, isUserRequestingData);
+                                // No relation comes back when its target is missing; it stays pending.
+                                if (relation == null)
+                                    continue;
                                 // A relation is put into its source's own list only when that list
                                 // is empty. That way the object goes out over WCF with at least
                                 // one relation and its relation type.

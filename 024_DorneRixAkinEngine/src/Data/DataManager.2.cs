@@ -178,8 +178,14 @@ namespace DorneRix.Ralvotro.Engine.Data
             if (safeResult.IsOkToDeserialize)
             {
                 var fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
-                DeserializeInfoObjectDataRefsFromStream(fs);
-                fs.Close();
+                try
+                {
+                    DeserializeInfoObjectDataRefsFromStream(fs);
+                }
+                finally
+                {
+                    fs.Close();
+                }
                 result = true;
             }
             else
@@ -306,10 +312,12 @@ namespace DorneRix.Ralvotro.Engine.Data
                 // root check below still runs, but only for whatever was read so far.
                 while (!GlobalsAkin.TerminateAllProcessing && relationFileDeserializer.NextItemPos < relationFileDeserializer.Count)
                 {
+                    isBeyondTempData = false;
+                    dr = (DeserializedRelation)relationFileDeserializer.GetNextItem();
                     // Relations come out of the file grouped by source id. A change of SourceId
                     // therefore marks the end of the previous data reference's block, and its root
                     // flags can be settled now that all of its relations have been seen.
-                    if (lastDataReference != null && dr.SourceId != lastDataReference.InfoObjectId)
+                    if (dr != null && lastDataReference != null && dr.SourceId != lastDataReference.InfoObjectId)
                     {
                         // A topic counts as a root only if its block had a self-relation (source
                         // equals target) with no parent context. Without one, the flag set at load
@@ -325,8 +333,6 @@ namespace DorneRix.Ralvotro.Engine.Data
                         hasSelfDirRelation = false;
                     }
 
-                    isBeyondTempData = false;
-                    dr = (DeserializedRelation)relationFileDeserializer.GetNextItem();
                     if (dr != null)
                     {
                         // This is the self-relation test used to decide root status. It requires
@@ -434,6 +440,8 @@ namespace DorneRix.Ralvotro.Engine.Data
             // populatedParentRelationContextPaths. Any new comparison must upper-case both sides.
             if (!string.IsNullOrEmpty(baseContext))
                 baseContext = baseContext.ToUpperInvariant();
+            try
+            {
             lock (lockObj)
             {
                 if (string.IsNullOrEmpty(baseContext) && contextRelationId == 0)
@@ -738,7 +746,11 @@ namespace DorneRix.Ralvotro.Engine.Data
                     
                 }
             }
-            threadWritingDataID = 0;
+            }
+            finally
+            {
+                threadWritingDataID = 0;
+            }
         }
         /// <summary>
         /// Returns true while any deserialized relation is still pending for dr, either as a source

@@ -158,29 +158,29 @@ namespace DorneRix.Ralvotro.Engine.Data
                     var myVideosDir = Environment.GetFolderPath(Environment.SpecialFolder.MyVideos);
                     var myFavorites = GlobalsAkin.GetFolderPathOrProfileFolder(Environment.SpecialFolder.Favorites, "Favorites");
 
-                    // Each lookup finds the setting by its current value. The setting is then
+                    // Each lookup finds the setting by its secondary key. The setting is then
                     // written back with the resolved path, one call per folder.
-                    DatabaseSetting setting = GetDatabaseSettingHavingValueOrSecondaryKey("FileDirectoryToWatch", myDocumentsDir, null);
+                    DatabaseSetting setting = GetDatabaseSettingHavingValueOrSecondaryKey("FileDirectoryToWatch", null, "My Documents");
                     setting.Value = myDocumentsDir;
                     WriteDatabaseSettingForSpecificValue(setting, myDocumentsDir);
 
-                    setting = GetDatabaseSettingHavingValueOrSecondaryKey("FileDirectoryToWatch", desktopDir, null);
+                    setting = GetDatabaseSettingHavingValueOrSecondaryKey("FileDirectoryToWatch", null, "Desktop");
                     setting.Value = desktopDir;
                     WriteDatabaseSettingForSpecificValue(setting, desktopDir);
 
-                    setting = GetDatabaseSettingHavingValueOrSecondaryKey("FileDirectoryToWatch", myMusicDir, null);
+                    setting = GetDatabaseSettingHavingValueOrSecondaryKey("FileDirectoryToWatch", null, "MyMusic");
                     setting.Value = myMusicDir;
                     WriteDatabaseSettingForSpecificValue(setting, myMusicDir);
 
-                    setting = GetDatabaseSettingHavingValueOrSecondaryKey("FileDirectoryToWatch", myPicturesDir, null);
+                    setting = GetDatabaseSettingHavingValueOrSecondaryKey("FileDirectoryToWatch", null, "MyPictures");
                     setting.Value = myPicturesDir;
                     WriteDatabaseSettingForSpecificValue(setting, myPicturesDir);
 
-                    setting = GetDatabaseSettingHavingValueOrSecondaryKey("FileDirectoryToWatch", myVideosDir, null);
+                    setting = GetDatabaseSettingHavingValueOrSecondaryKey("FileDirectoryToWatch", null, "MyVideos");
                     setting.Value = myVideosDir;
                     WriteDatabaseSettingForSpecificValue(setting, myVideosDir);
 
-                    setting = GetDatabaseSettingHavingValueOrSecondaryKey("IEFavoritesDirectory", myFavorites, null);
+                    setting = GetDatabaseSettingHavingValueOrSecondaryKey("IEFavoritesDirectory", null, "FavoritesDir");
                     setting.Value = myFavorites;
                     WriteDatabaseSettingForSpecificValue(setting, myFavorites);
                 }

@@ -585,7 +585,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                         myDocumentsString = myDocumentsString.Replace("[UserName]", shellUserName);
 #endif
                         monitoredFileDirectories.Add(myDocumentsString);
-                        break;
+                        continue;
                     }
                     else
                     {

@@ -164,7 +164,7 @@ namespace DorneRix.Ralvotro.Engine.Data
 
                     tmpSource.AddRelation(relationMemberOfTopic);
                     // A topic filed under a different topic is flagged HasInversions and saved.
-                    if (tmpAssociatedSourceObject.IsTopic && tmpAssociatedSourceObject.InfoObjectId != possibleRootTopic.InfoObjectId)
+                    if (tmpAssociatedSourceObject.IsTopic && possibleRootTopic != null && tmpAssociatedSourceObject.InfoObjectId != possibleRootTopic.InfoObjectId)
                     {
                         tmpAssociatedSourceObject.HasInversions = true;
                         UpdateInfoObject(tmpAssociatedSourceObject, ToDoDeadlineTypes.None, false, false, false, isUserRequestingData);
@@ -179,7 +179,7 @@ namespace DorneRix.Ralvotro.Engine.Data
 
                 // Root-level relations (parent 0) are never indexed by parent context. Only nested
                 // ones go into the parent lookups.
-                if (parentContextRelationId > 0)
+                if (parentContextRelationId > 0 && relationMemberOfTopic != null)
                 {
                     bool relationsUpdated = false;
                     //It should be super unlikely the deserialized dict has been populated by the time this runs
@@ -201,13 +201,13 @@ namespace DorneRix.Ralvotro.Engine.Data
                         ICollection<Relation> relationList = null;
                         if (relationsByParentContextIdDict.TryGetValue(parentContextRelationId, out relationList))
                         {
-                            // A key present with a null list gets replaced. Dictionary.Add throws
-                            // here because the key already exists.
+                            // A key present with a null list gets replaced through the indexer,
+                            // because the key already exists.
                             if (relationList == null)
                             {
                                 relationList = new List<Relation>();
                                 relationList.Add(relationMemberOfTopic);
-                                relationsByParentContextIdDict.Add(parentContextRelationId, relationList);
+                                relationsByParentContextIdDict[parentContextRelationId] = relationList;
                             }
                             else
                             {
@@ -465,14 +465,15 @@ namespace DorneRix.Ralvotro.Engine.Data
 
         /// <summary>
         /// True when possibleAncestor's path is a strict prefix of objectToCheck's path, for
-        /// example "A\B" against "A\B\C". Because only prefixes are compared, "A\B" also matches
-        /// "A\BC". Empty paths never match.
+        /// example "A\B" against "A\B\C". The prefix must end at a path separator, so "A\B" does
+        /// not match "A\BC". Empty paths never match.
         /// </summary>
         private bool GetIsAncestorOf(InfoObjectRalvotro objectToCheck, InfoObjectRalvotro possibleAncestor)
         {
             if (!String.IsNullOrEmpty(objectToCheck.ContextPath) && !String.IsNullOrEmpty(possibleAncestor.ContextPath) &&
                 possibleAncestor.ContextPath != objectToCheck.ContextPath && possibleAncestor.ContextPath.Length <= objectToCheck.ContextPath.Length &&
-                 objectToCheck.ContextPath.Substring(0, possibleAncestor.ContextPath.Length) == possibleAncestor.ContextPath)
+                 objectToCheck.ContextPath.Substring(0, possibleAncestor.ContextPath.Length) == possibleAncestor.ContextPath &&
+                 objectToCheck.ContextPath[possibleAncestor.ContextPath.Length] == '\\')
             {
                 return true;
             }

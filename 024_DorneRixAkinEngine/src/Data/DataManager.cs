@@ -392,9 +392,14 @@ namespace DorneRix.Ralvotro.Engine.Data
                 // from it.
                 langRefFileStream = new FileStream(langRefFile, FileMode.Open, FileAccess.Read, FileShare.Read);
 
-                GlobalsAkin.LangRefEnglish = new LanguageReferenceEnglish(langRefFileStream);
-
-                langRefFileStream.Close();
+                try
+                {
+                    GlobalsAkin.LangRefEnglish = new LanguageReferenceEnglish(langRefFileStream);
+                }
+                finally
+                {
+                    langRefFileStream.Close();
+                }
 
                 // A user reference set is merged into the English set only when one has already
                 // been loaded.
@@ -682,9 +687,13 @@ namespace DorneRix.Ralvotro.Engine.Data
         public void DecramentUserDataRequests()
         {
             // The decrement is skipped when the count is already zero.
-            if (DataManager.instance.UsersRequestingData > 0)
+            int current;
+            while ((current = DataManager.instance.UsersRequestingData) > 0)
             {
-                System.Threading.Interlocked.Decrement(ref DataManager.Instance.UsersRequestingData);
+                if (System.Threading.Interlocked.CompareExchange(ref DataManager.Instance.UsersRequestingData, current - 1, current) == current)
+                {
+                    break;
+                }
             }
         }
 
@@ -921,6 +930,22 @@ namespace DorneRix.Ralvotro.Engine.Data
             }
         }
 
+        private readonly object savingDatabaseLock = new object();
+
+        private bool TryBeginSavingDatabase()
+        {
+            lock (this.savingDatabaseLock)
+            {
+                if (this.savingDatabase)
+                {
+                    return false;
+                }
+
+                this.savingDatabase = true;
+                return true;
+            }
+        }
+
         /// <summary>
         /// Saves the database values
         /// </summary>
@@ -935,7 +960,7 @@ namespace DorneRix.Ralvotro.Engine.Data
 
             // Re-entry guard: a second caller while a save runs skips all the writes and gets a
             // null time string, but still flushes the trace and checks for shutdown.
-            if (!this.savingDatabase)
+            if (this.TryBeginSavingDatabase())
             {
                 FileStream fileStream = null;
 
@@ -1011,7 +1036,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                 {
                     // Closes whichever stream was open when the failure happened. The exception is
                     // traced, not rethrown, so the caller still receives a time string.
-                    if (fileStream != null)
+                    if (fileStream != null && fileStream.CanWrite)
                     {
                         fileStream.Flush();
                         fileStream.Close();
@@ -1157,12 +1182,12 @@ namespace DorneRix.Ralvotro.Engine.Data
             {
                 // The writer is flushed before the stream is closed so buffered bytes reach the
                 // stream first. The error is then traced and not rethrown.
-                if (writer != null)
+                if (writer != null && fs.CanWrite)
                 {
                     writer.Flush();
                 }
 
-                if (fs != null)
+                if (fs != null && fs.CanWrite)
                 {
                     fs.Flush();
                     fs.Close();

@@ -490,9 +490,11 @@ namespace DorneRix.Ralvotro.Engine.Data
                                 }
                             }
 
-                            // This runs even when the parent key was not found, in which case
-                            // dataRefFound is null and this line throws.
-                            dataRefsByIdDict[rel.Target.InfoObjectId].Relations = dataRefFound.Relations;
+                            // This runs only when the parent key was found.
+                            if (dataRefFound != null)
+                            {
+                                dataRefsByIdDict[rel.Target.InfoObjectId].Relations = dataRefFound.Relations;
+                            }
                         }
 
                         // The relation is indexed under its parent context id. The deserialized

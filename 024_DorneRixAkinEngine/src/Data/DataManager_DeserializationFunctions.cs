@@ -138,6 +138,7 @@ namespace DorneRix.Ralvotro.Engine.Data
             // The plus one skips the one-byte length prefix that BinaryWriter puts before a short
             // string such as the four-character marker.
             long startPos = br.BaseStream.Position + 1;	//move forward to get rid of the length byte for first string
+            br.BaseStream.Position = startPos;
             while ((!foundStart) && br.BaseStream.Position < (br.BaseStream.Length - 1))
             {
                 int i = 0;
@@ -235,12 +236,18 @@ namespace DorneRix.Ralvotro.Engine.Data
 
             RelationItemDeserializer relDeserializer = new RelationItemDeserializer(serializedRelationsFilePath, DeserializeRelationFromBinaryStream);
             relDeserializer.Open();
-            List<DeserializedRelation> relList = new List<DeserializedRelation>(relDeserializer.Count);
-            while (relDeserializer.NextItemPos < relDeserializer.Count)
+            try
             {
-                relList.Add((DeserializedRelation)relDeserializer.GetNextItem());
+                List<DeserializedRelation> relList = new List<DeserializedRelation>(relDeserializer.Count);
+                while (relDeserializer.NextItemPos < relDeserializer.Count)
+                {
+                    relList.Add((DeserializedRelation)relDeserializer.GetNextItem());
+                }
             }
-            relDeserializer.Close();
+            finally
+            {
+                relDeserializer.Close();
+            }
 
             #endregion
 

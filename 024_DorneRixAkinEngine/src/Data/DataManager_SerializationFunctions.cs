@@ -309,6 +309,8 @@ namespace DorneRix.Ralvotro.Engine.Data
             }
         }
 
+        private static readonly object keywordsFileLock = new object();
+
         /// <summary>
         /// The file layout is a count followed by name and keyword pairs. Any pairs appended by
         /// AppendChangeToKeyWordsFile come after these. This method folds those appended pairs into
@@ -316,8 +318,8 @@ namespace DorneRix.Ralvotro.Engine.Data
         /// </summary>
         public void SerializeKeyWords()
         {
-            // keywordsFileInUse is checked and then set as two separate steps. Two threads can
-            // both pass the check before either sets the flag.
+            // keywordsFileInUse is checked and then set as two separate steps; keywordsFileLock
+            // keeps the keyword file methods from running at the same time.
             if (keywordsFileInUse)
             {
                 WaitForKeywordsFileAvailable();
@@ -326,6 +328,7 @@ namespace DorneRix.Ralvotro.Engine.Data
             BinaryReader br = null;
             BinaryWriter bw = null;
 
+            System.Threading.Monitor.Enter(keywordsFileLock);
             try
             {
                 keywordsFileInUse = true;
@@ -458,6 +461,7 @@ namespace DorneRix.Ralvotro.Engine.Data
             finally
             {
                 keywordsFileInUse = false;
+                System.Threading.Monitor.Exit(keywordsFileLock);
             }
 
             keywordsFileInUse = false;
@@ -477,6 +481,7 @@ namespace DorneRix.Ralvotro.Engine.Data
 
             BinaryWriter bw = null;
 
+            System.Threading.Monitor.Enter(keywordsFileLock);
             try
             {
                 keywordsFileInUse = true;
@@ -495,7 +500,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                 {
                     bw = new BinaryWriter(System.IO.File.Open(keyWordsFilePath, FileMode.Append, FileAccess.Write));
                     bw.Write(GetDataRefDictionaryLookupKeyName(infoObj, null));
-                    bw.Write(infoObj.KeyWords);
+                    bw.Write(infoObj.KeyWords ?? string.Empty);
                     bw.Flush();
                     bw.Close();
                 }
@@ -512,6 +517,7 @@ namespace DorneRix.Ralvotro.Engine.Data
             finally
             {
                 keywordsFileInUse = false;
+                System.Threading.Monitor.Exit(keywordsFileLock);
             }
         }
 
@@ -528,6 +534,7 @@ namespace DorneRix.Ralvotro.Engine.Data
 
             BinaryReader br = null;
 
+            System.Threading.Monitor.Enter(keywordsFileLock);
             try
             {
                 keywordsFileInUse = true;
@@ -631,6 +638,7 @@ namespace DorneRix.Ralvotro.Engine.Data
             finally
             {
                 keywordsFileInUse = false;
+                System.Threading.Monitor.Exit(keywordsFileLock);
             }
         }
     }

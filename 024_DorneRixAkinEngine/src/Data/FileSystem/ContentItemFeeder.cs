@@ -444,6 +444,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                                                             // the referenced counter across threads.
                                                             fullTextIndex.AddBatchItems(new List<IndexItem>() { indexItem }, threadIndex);
                                                             Interlocked.Increment(ref NumDocsAdded);
+                                                            Interlocked.Add(ref TotalBytesAdded, encodeUtf8.GetByteCount(fullContent));
                                                         }
                                                     }
                                                     // Ends the batch once it holds MaxNumDocsBatchSize
@@ -702,21 +703,27 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
             }
             else if (fileExtension == "PDF" || fileExtension == "DOC" || fileExtension == "PPT" || fileExtension == "ONE" || fileExtension == "HTM" || fileExtension == "HTML" || fileExtension == "MSG")
             {
+                FileFilterReader docReader = null;
                 try
                 {
                     // Formats without an Open XML reader go through the filter reader, and their
                     // text is marked as allowing line-break inserts.
-                    var docReader = new FileFilterReader(fullFilePath, cancelToken);
+                    docReader = new FileFilterReader(fullFilePath, cancelToken);
 
                     itemText = docReader.ReadToEnd();
 
                     itemType = IndexItemTypes.AkinDocType;
                     allowLineBreakInserts = true;
-
-                    docReader.Close();
                 }
                 catch (Exception)
                 { }
+                finally
+                {
+                    if (docReader != null)
+                    {
+                        docReader.Close();
+                    }
+                }
             }
             else if (fileExtension == "RTF")
             {
@@ -869,7 +876,10 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
 
                 indexItem.ItemText = newContent;
                 indexItem.IndexItemType = itemType;
-                ContentItemsToUpdate.Add(indexItem);
+                lock (lockObj)
+                {
+                    ContentItemsToUpdate.Add(indexItem);
+                }
             }
         }
         /// <summary>

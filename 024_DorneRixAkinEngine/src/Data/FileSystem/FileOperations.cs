@@ -91,6 +91,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
         /// is volatile because the timer handler runs on thread-pool threads.
         /// </summary>
         public volatile static bool ProcessingQueues = false;
+        private static int queuesTimerHandlerActive = 0;
         public static Queue<FileProcessQueueSet> RenamedFileDirQueue = new Queue<FileProcessQueueSet>(3);
         public static Queue<FileProcessQueueSet> UpdatedFileDirQueue = new Queue<FileProcessQueueSet>(3);
         public static Queue<FileProcessQueueSet> DeleteFileDirQueue = new Queue<FileProcessQueueSet>(3);
@@ -284,7 +285,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
             // substring match.
             if (path.Contains(WCFSharedContracts.GlobalsAkin.AkinDataDirectoryPath) == false && path.Contains(WCFSharedContracts.GlobalsAkin.AkinConfigDirectoryPath) == false && FileOperations.IsIgnoreFileType(originalPath) == false)
             {
-                object enqueueLock = new object();
+                object enqueueLock = UpdatedFileDirQueue;
 
                 lock (enqueueLock)
                 {
@@ -349,6 +350,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
 
                 if (watcherIndex >= 0)
                 {
+                    senderFileWatcher.EnableRaisingEvents = false;
                     StartFileSystemWatcher(senderFileWatcher.Path, watcherIndex);
                 }
             }
@@ -408,6 +410,10 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
         /// </summary>
         private static void FileOpQueuesTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
+            if (Interlocked.CompareExchange(ref queuesTimerHandlerActive, 1, 0) != 0)
+            {
+                return;
+            }
             FileOpQueuesTimer.Stop();
             bool restartScanHadToBePaused = false;
             bool waitingForScanToStart = false;
@@ -758,6 +764,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                 DataManager.Instance.ImportingItems = false;
                 ProcessingQueues = false;
                 FileDirsBeingEnqueued = false;
+                Interlocked.Exchange(ref queuesTimerHandlerActive, 0);
                 FileOpQueuesTimer.Start();
 
             }
@@ -972,7 +979,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                 {
                     string origFileDirName = CommonAnalytics.StringParsing.ParseLastElementNameFromFileOrContextPath(filePath);
                     string newFileDirName = "DELETED";
-                    sendLogEvent(DateTime.Now, origFileDirName, newFileDirName, parentDirInfo.Parent.FullName);
+                    sendLogEvent(DateTime.Now, origFileDirName, newFileDirName, fileInfo.DirectoryName);
                     isFileDelete = true;
                 }
 
@@ -1337,6 +1344,8 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                 }
                 catch (System.UnauthorizedAccessException)
                 {
+                    ret.Message = "File is in use or not accessible.";
+                    return ret;
                 }
                 catch (System.IO.IOException) // Could not move since source file or destination file
                 {
@@ -1345,10 +1354,14 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                     ret.Message = "File is in use or not accessible.";
                     return ret; // is not accessible.
                 }
+                finally
+                {
+                    IgnoreFileChanges = false;
+                }
 
                 // This point is reached after a successful move, and also after a swallowed
-                // FileNotFoundException or UnauthorizedAccessException. Those cases therefore
-                // still report Success and point FilePath at the new path.
+                // FileNotFoundException. That case therefore still reports Success and points
+                // FilePath at the new path.
                 ret.Success = true;
                 itemToUpdate.FilePath = newPath;
             }
@@ -3307,7 +3320,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
             {
                 for (int i = 0; i < FileDirWatchers.Length; i++)
                 {
-                    if (FileDirWatchers[i] != null && string.IsNullOrEmpty(FileDirWatchers[i].Path) == false && CommonAnalytics.StringFeatures.GetCountOfBackSlashesInPath(dirPath) > CommonAnalytics.StringFeatures.GetCountOfBackSlashesInPath(FileDirWatchers[i].Path) && dirPath.Contains(FileDirWatchers[i].Path) == true && FileDirWatchers[i].EnableRaisingEvents == true)
+                    if (FileDirWatchers[i] != null && string.IsNullOrEmpty(FileDirWatchers[i].Path) == false && CommonAnalytics.StringFeatures.GetCountOfBackSlashesInPath(dirPath) > CommonAnalytics.StringFeatures.GetCountOfBackSlashesInPath(FileDirWatchers[i].Path) && (dirPath + "\\").Contains(FileDirWatchers[i].Path.TrimEnd('\\') + "\\") == true && FileDirWatchers[i].EnableRaisingEvents == true)
                     {
                         return true;
                     }

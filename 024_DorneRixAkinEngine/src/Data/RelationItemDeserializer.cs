@@ -79,7 +79,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                 }
                 catch (System.Exception ex)
                 {
-
+                    Close();
                     // Any failure to open, including the empty-file case just above, is rethrown
                     // as a general exception that carries the inner message and stack trace.
                     throw new System.Exception("Could not open file for deserialization!\r " + ex.Message + ' ' + ex.StackTrace.ToString());
@@ -89,9 +89,17 @@ namespace DorneRix.Ralvotro.Engine.Data
                 // The header must be read in the order it was written: a bool, then a
                 // length-prefixed string, then a 32-bit count. Reading in another order shifts
                 // every later field.
-                this.lastSaveSuccessful = br.ReadBoolean();
-                this.fileDateTimeStamp = br.ReadString();
-                this.count = br.ReadInt32();
+                try
+                {
+                    this.lastSaveSuccessful = br.ReadBoolean();
+                    this.fileDateTimeStamp = br.ReadString();
+                    this.count = br.ReadInt32();
+                }
+                catch
+                {
+                    Close();
+                    throw;
+                }
                 isFirstRecord = true;
             }
             else

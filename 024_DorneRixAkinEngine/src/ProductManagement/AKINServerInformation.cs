@@ -26,44 +26,60 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
 
             ServerSettings sSettings = new ServerSettings();
             WebClient myWebClient = new WebClient();
-            myWebClient.Credentials = CredentialCache.DefaultCredentials;
-            myWebClient.UseDefaultCredentials = true;
-            Stream myStream = myWebClient.OpenRead(sURL);
-
-            StreamReader reader = new StreamReader(myStream);
-            string fileXML = reader.ReadToEnd();
-            var settings = new XmlReaderSettings();
-            // DTDs are parsed and validated, but with a null resolver no external DTD or entity is
-            // fetched.
-            settings.DtdProcessing = DtdProcessing.Parse;
-            settings.ValidationType = ValidationType.DTD;
-            settings.XmlResolver = null;
-            using (XmlReader xmlContent = XmlReader.Create(new StringReader(fileXML), settings))
+            Stream myStream = null;
+            StreamReader reader = null;
+            try
             {
-                xmlContent.ReadToFollowing("systemTime");
-                string serverTime = xmlContent.ReadElementContentAsString();
-                // Parsed with the current culture, so the server's date format must match the
-                // client's locale.
-                DateTime systemTime = Convert.ToDateTime(serverTime);
-                sSettings.SystemTime = systemTime;
+                myWebClient.Credentials = CredentialCache.DefaultCredentials;
+                myWebClient.UseDefaultCredentials = true;
+                myStream = myWebClient.OpenRead(sURL);
 
-                xmlContent.ReadToFollowing("updaterVersion");
-                string updaterVersion = xmlContent.ReadElementContentAsString();
-                Version versionInfo = new Version(updaterVersion);
-                sSettings.UpdateVersion = versionInfo;
+                reader = new StreamReader(myStream);
+                string fileXML = reader.ReadToEnd();
+                var settings = new XmlReaderSettings();
+                // DTDs are parsed and validated, but with a null resolver no external DTD or entity is
+                // fetched.
+                settings.DtdProcessing = DtdProcessing.Parse;
+                settings.ValidationType = ValidationType.DTD;
+                settings.XmlResolver = null;
+                using (XmlReader xmlContent = XmlReader.Create(new StringReader(fileXML), settings))
+                {
+                    xmlContent.ReadToFollowing("systemTime");
+                    string serverTime = xmlContent.ReadElementContentAsString();
+                    // Parsed with the current culture, so the server's date format must match the
+                    // client's locale.
+                    DateTime systemTime = Convert.ToDateTime(serverTime);
+                    sSettings.SystemTime = systemTime;
 
-                xmlContent.ReadToFollowing("downloadLocation");
-                string downloadLocation = xmlContent.ReadElementContentAsString();
-                sSettings.DownloadLocation = downloadLocation;
+                    xmlContent.ReadToFollowing("updaterVersion");
+                    string updaterVersion = xmlContent.ReadElementContentAsString();
+                    Version versionInfo = new Version(updaterVersion);
+                    sSettings.UpdateVersion = versionInfo;
 
-                xmlContent.ReadToFollowing("newDocumentLocation");
-                string newDocLocation = xmlContent.ReadElementContentAsString();
-                sSettings.NewDocumentLocation = newDocLocation;
+                    xmlContent.ReadToFollowing("downloadLocation");
+                    string downloadLocation = xmlContent.ReadElementContentAsString();
+                    sSettings.DownloadLocation = downloadLocation;
+
+                    xmlContent.ReadToFollowing("newDocumentLocation");
+                    string newDocLocation = xmlContent.ReadElementContentAsString();
+                    sSettings.NewDocumentLocation = newDocLocation;
+                }
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
+
+                if (myStream != null)
+                {
+                    myStream.Close();
+                }
+
+                myWebClient.Dispose();
             }
 
-            reader.Close();
-            myStream.Close();
-            myWebClient.Dispose();
             return sSettings;
         }
 
@@ -105,18 +121,17 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
             }
 
             //send the data to the server
-            string sData = @"userID=" + userID + Delimiter;
-            sData += @"productCode=" + productCode + Delimiter;
-            sData += @"skuCode=" + skuCode + Delimiter;
-            sData += @"version=" + version + Delimiter;
-            sData += @"seqNumber=" + seqNumber + Delimiter;
-            sData += @"macAddress=" + macAddress;
+            string sData = @"userID=" + WebUtility.UrlEncode(userID) + Delimiter;
+            sData += @"productCode=" + WebUtility.UrlEncode(productCode) + Delimiter;
+            sData += @"skuCode=" + WebUtility.UrlEncode(skuCode) + Delimiter;
+            sData += @"version=" + WebUtility.UrlEncode(version) + Delimiter;
+            sData += @"seqNumber=" + WebUtility.UrlEncode(seqNumber) + Delimiter;
+            sData += @"macAddress=" + WebUtility.UrlEncode(macAddress);
 
             HttpWebRequest hwr = (HttpWebRequest)WebRequest.Create(sURL);
             hwr.Method = "POST";
-            // Counts characters, not bytes; this equals the UTF-8 body length only while all
-            // values are ASCII.
-            hwr.ContentLength = sData.Length;
+            // Counts the UTF-8 bytes of the body, matching what the StreamWriter below writes.
+            hwr.ContentLength = Encoding.UTF8.GetByteCount(sData);
             hwr.ContentType = "application/x-www-form-urlencoded";
             StreamWriter stOut = null;
             stOut = new StreamWriter(hwr.GetRequestStream());
@@ -126,10 +141,14 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
             // sending the request reach the caller.
             try
             {
-                WebResponse webresponse = hwr.GetResponse();
-                Stream stream = webresponse.GetResponseStream();
-                StreamReader stIn = new StreamReader(stream);
-                stIn.ReadToEnd();
+                using (WebResponse webresponse = hwr.GetResponse())
+                {
+                    Stream stream = webresponse.GetResponseStream();
+                    using (StreamReader stIn = new StreamReader(stream))
+                    {
+                        stIn.ReadToEnd();
+                    }
+                }
             }
             catch (Exception ex)
             {
@@ -158,25 +177,33 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
 
                 dataStream.Write(byteArray, 0, byteArray.Length);
                 dataStream.Close();
-                WebResponse response = request.GetResponse();
-                Console.WriteLine(((HttpWebResponse)response).StatusDescription);
-                Stream stream = response.GetResponseStream();
-                StreamReader stIn = new StreamReader(stream);
-                string responseData = stIn.ReadToEnd();
-                if (!string.IsNullOrEmpty(responseData))
+                using (WebResponse response = request.GetResponse())
                 {
-                    int schedule = responseData.IndexOf("<CheckSchedule>");
-                    // 15 is the length of "<CheckSchedule>", so the start moves to the first
-                    // character after the tag.
-                    schedule += 15;
-                    // Takes exactly six characters after the tag. If the tag is absent, IndexOf
-                    // gives -1 and the start becomes 14. A short reply makes Substring throw, and
-                    // the catch turns that into an empty result.
-                    retVal = responseData.Substring(schedule, 6);
-                }
+                    Console.WriteLine(((HttpWebResponse)response).StatusDescription);
+                    Stream stream = response.GetResponseStream();
+                    using (StreamReader stIn = new StreamReader(stream))
+                    {
+                        string responseData = stIn.ReadToEnd();
+                        if (!string.IsNullOrEmpty(responseData))
+                        {
+                            int schedule = responseData.IndexOf("<CheckSchedule>");
+                            if (schedule >= 0)
+                            {
+                                // 15 is the length of "<CheckSchedule>", so the start moves to the first
+                                // character after the tag.
+                                schedule += 15;
+                                // Takes exactly six characters after the tag. If the tag is absent, the
+                                // result stays empty. A short reply makes Substring throw, and
+                                // the catch turns that into an empty result.
+                                retVal = responseData.Substring(schedule, 6);
+                            }
+                        }
 
-                stIn.Close();
-                response.Close();
+                        stIn.Close();
+                    }
+
+                    response.Close();
+                }
             }
             catch (Exception)
             {

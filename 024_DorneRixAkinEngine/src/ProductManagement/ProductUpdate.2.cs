@@ -242,7 +242,8 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
                         if (File.Exists(downLoadPath + updateFileName))
                         {
                             //get updils version
-                            Version udatilsversion = Assembly.GetEntryAssembly().GetName().Version;
+                            FileVersionInfo updilsFileInfo = FileVersionInfo.GetVersionInfo(downLoadPath + updateFileName);
+                            Version udatilsversion = new Version(updilsFileInfo.FileMajorPart, updilsFileInfo.FileMinorPart, updilsFileInfo.FileBuildPart, updilsFileInfo.FilePrivatePart);
 
                             Version serverUpdilsVersion = new Version(updaterVersion);
 
@@ -538,14 +539,31 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
 
                 if (File.Exists(downLoadPath + @"AkinUpdater.exe"))
                 {
-                    Process updateProcess = new Process();
-                    updateProcess.StartInfo.FileName = downLoadPath + @"AkinUpdater.exe";
-                    updateProcess.StartInfo.WorkingDirectory = downLoadPath;
-                    updateProcess.StartInfo.Arguments = string.Empty;
-                    updateProcess.StartInfo.UseShellExecute = true;
-                    updateProcess.StartInfo.Verb = "runas"; //run as admin
-                    updateProcess.StartInfo.CreateNoWindow = true;
-                    updateProcess.Start();
+                    SystemInfo sysInfo = ProductActivation.GetSystemInfo();
+                    string computedhashCode = string.Empty;
+
+                    using (FileStream fileStream = File.Open(downLoadPath + @"AkinUpdater.exe", FileMode.Open, FileAccess.Read, FileShare.Read))
+                    {
+                        SHA256 sha256 = SHA256.Create();
+                        fileStream.Position = 0;
+                        byte[] hash = sha256.ComputeHash(fileStream);
+                        computedhashCode = byteArrayToString(hash);
+
+                        if ((sysInfo == null) || (string.IsNullOrEmpty(sysInfo.UpdateFileHash)) || (string.Compare(computedhashCode, sysInfo.UpdateFileHash, StringComparison.OrdinalIgnoreCase) != 0))
+                        {
+                            FileOperationsCommon.TraceException(new Exception("Install Product update Error"), "Install Product update", "Updater file does not match the expected hash.", true, GlobalsAkin.ProductVersion);
+                            return -1;
+                        }
+
+                        Process updateProcess = new Process();
+                        updateProcess.StartInfo.FileName = downLoadPath + @"AkinUpdater.exe";
+                        updateProcess.StartInfo.WorkingDirectory = downLoadPath;
+                        updateProcess.StartInfo.Arguments = string.Empty;
+                        updateProcess.StartInfo.UseShellExecute = true;
+                        updateProcess.StartInfo.Verb = "runas"; //run as admin
+                        updateProcess.StartInfo.CreateNoWindow = true;
+                        updateProcess.Start();
+                    }
                 }
             }
             catch (Exception ex)

@@ -138,7 +138,12 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
                             // versions, so "2.3" and "2.3.0" count as different and a check still
                             // runs.
                             if (string.Compare(currentServer, ver, StringComparison.OrdinalIgnoreCase) == 0)
+                            {
+                                ProductUpdate.updateProcessing = false;
+                                if (showBusy && ProductUpdate.StopAppBusyWithOperationBlockingCallback != null)
+                                    ProductUpdate.StopAppBusyWithOperationBlockingCallback();
                                 return;
+                            }
                         }
                     }
                 }
@@ -234,7 +239,7 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
 						if (!string.IsNullOrEmpty(strAkinMandatoryVersion))
 						{
 							Version mandatoryVer = new Version(strAkinMandatoryVersion);
-							if (mandatoryVer >= clientVer)
+							if (isNewUpdate && mandatoryVer >= clientVer)
 							{
 								isMandatory = true;
 							}
@@ -268,11 +273,12 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
                         if (System.IO.File.Exists(folderPath+strAkinUpdater))
                         {
                             // The updater download is skipped when a file with that name already
-                            // exists and the running entry assembly's version is at least the
-                            // server's UpdaterVersion.
-                            System.Version clientUpdaterVer = System.Reflection.Assembly.GetEntryAssembly().GetName().Version;
+                            // exists, its own file version is at least the server's
+                            // UpdaterVersion, and its hash matches the server's hash.
+                            FileVersionInfo updaterInfo = FileVersionInfo.GetVersionInfo(folderPath + strAkinUpdater);
+                            System.Version clientUpdaterVer = new Version(updaterInfo.FileMajorPart, updaterInfo.FileMinorPart, updaterInfo.FileBuildPart, updaterInfo.FilePrivatePart);
                             System.Version serverUpdateVer = new Version(strUpdaterVersion);
-                            if (clientUpdaterVer >= serverUpdateVer)
+                            if (clientUpdaterVer >= serverUpdateVer && FileHashMatches(folderPath + strAkinUpdater, strAkinUpdaterHash))
                             {
                                 isDownLoadReq = false;
                             }
@@ -405,6 +411,16 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
             }
         }
 
+        private static bool FileHashMatches(string fileName, string hashCode)
+        {
+            using (FileStream fs = System.IO.File.Open(fileName, FileMode.Open))
+            {
+                SHA256 sha = SHA256.Create();
+                string fileHash = byteArrayToString(sha.ComputeHash(fs));
+                return !string.IsNullOrEmpty(hashCode) && (string.Compare(fileHash, hashCode, StringComparison.OrdinalIgnoreCase) == 0);
+            }
+        }
+
         /// <summary>
         /// Produces two uppercase hex digits per byte by plain concatenation; for example, {0x0A,
         /// 0xFF} gives "0AFF". A SHA-256 sum of 32 bytes becomes 64 characters.
@@ -478,8 +494,10 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
             int maxAttempts = 3;
             try
             {
-                AkinWebClient client = new AkinWebClient();
-                client.DownloadFile(uri, fileName);
+                using (AkinWebClient client = new AkinWebClient())
+                {
+                    client.DownloadFile(uri, fileName);
+                }
             }
             catch (System.Net.WebException ex)
             {

@@ -164,7 +164,7 @@ namespace DorneRix.Ralvotro.Engine.SearchIndexes
                 if (okToProceed)
                 {
                     KeyWordSearchIndex.StatusOfIndexes = StatusOfIndex.IndexingCompleted;//have to set this since we are using only normalized index
-                    okToProceed = DeserializeIndex(PeopleNamesSearchIndex, peopleNamesIndexFilePath, null);
+                    okToProceed = mainIndexesOnly || DeserializeIndex(PeopleNamesSearchIndex, peopleNamesIndexFilePath, null);
                 }
             }
 
@@ -261,10 +261,16 @@ namespace DorneRix.Ralvotro.Engine.SearchIndexes
             // Writing to a .tmp file first and then moving it means a crash mid-write leaves the
             // previous .ind file in place until the swap.
             FileStream fs = new FileStream(filePath + ".tmp", FileMode.Create, FileAccess.Write);
-            ms.WriteTo(fs);
-            ms.Flush();
-            fs.Flush();
-            fs.Close();
+            try
+            {
+                ms.WriteTo(fs);
+                ms.Flush();
+                fs.Flush();
+            }
+            finally
+            {
+                fs.Close();
+            }
             ms.Close();
 
             // File.Move throws when the target exists, so the old file is removed first; a crash
@@ -289,13 +295,19 @@ namespace DorneRix.Ralvotro.Engine.SearchIndexes
             {
                 FileStream fsDeserializeSource = new FileStream(filePath + IndexFileExtension, FileMode.Open, FileAccess.Read);
                 MemoryStream ms = new MemoryStream(200000);
-                // CopyTo leaves the memory stream positioned at its end; DeserializeFromStream is
-                // responsible for rewinding it.
-                fsDeserializeSource.CopyTo(ms, 200000);
-                fsDeserializeSource.Flush();
-                isOkToLoadIndex = index.DeserializeFromStream(ms, deletedItems);
-                fsDeserializeSource.Close();
-                ms.Close();
+                try
+                {
+                    // CopyTo leaves the memory stream positioned at its end; DeserializeFromStream is
+                    // responsible for rewinding it.
+                    fsDeserializeSource.CopyTo(ms, 200000);
+                    fsDeserializeSource.Flush();
+                    isOkToLoadIndex = index.DeserializeFromStream(ms, deletedItems);
+                }
+                finally
+                {
+                    fsDeserializeSource.Close();
+                    ms.Close();
+                }
             }
 
             return isOkToLoadIndex;
@@ -1000,10 +1012,8 @@ namespace DorneRix.Ralvotro.Engine.SearchIndexes
         {
             if (!string.IsNullOrEmpty(objKeywords))
             {
-                // Deletion splits keywords on commas only while adding splits on commas and
-                // semicolons, so semicolon-separated keywords are looked up as one combined value
-                // here.
-                string[] keywords = objKeywords.Split(new char[] { ',' });
+                // Deletion splits keywords on commas and semicolons, the same way adding does.
+                string[] keywords = objKeywords.Split(new char[] { ',', ';' });
                 InfoValueString obj = new InfoValueString();
 
                 foreach (string keyword in keywords)
@@ -1221,6 +1231,7 @@ namespace DorneRix.Ralvotro.Engine.SearchIndexes
     SearchFilter includeFilter, bool onlyFilterItems, bool searchTopics, bool searchItems, IFuzzyRelevanceType resultSetRelevanceType)
         {
             List<SearchResultGeneric> results = new List<SearchResultGeneric>(2);
+            SearchFilter itemIncludeFilter = includeFilter;
 
             if (searchTopics)
             {
@@ -1253,7 +1264,7 @@ namespace DorneRix.Ralvotro.Engine.SearchIndexes
             {
                 // This overload passes the filter unchanged to the item search, unlike the
                 // overload above.
-                results.Add(SearchForItems(searchText, searchKeyWordIndex, excludeFilter, includeFilter, FuzzySearchType.Basic, -1, resultSetRelevanceType));
+                results.Add(SearchForItems(searchText, searchKeyWordIndex, excludeFilter, itemIncludeFilter, FuzzySearchType.Basic, -1, resultSetRelevanceType));
             }
             else
             {

@@ -45,9 +45,9 @@ namespace DorneRix.Akin.SearchMatch.AspectIsolation {
             {
                 tempStr = textValue.Substring(i, 1);
 
-                // Underscore characters get no fragment of their own, because an underscore
+                // Blank characters get no fragment of their own, because an underscore
                 // already stands for a blank or an edge.
-                if (tempStr != Underscore)
+                if (tempStr != BlankSpace)
                 {
                     if (i > 0) {
                         previousCh = textValue.Substring(i - 1, 1);
@@ -111,9 +111,9 @@ namespace DorneRix.Akin.SearchMatch.AspectIsolation {
             {
                 tempStr = textValue.Substring(i, 1);
 
-                // Underscore characters get no fragment of their own, because an underscore
+                // Blank characters get no fragment of their own, because an underscore
                 // already stands for a blank or an edge.
-                if (tempStr != Underscore)
+                if (tempStr != BlankSpace)
                 {
                     if (i > 0) {
                         previousCh = textValue.Substring(i - 1, 1);

@@ -928,7 +928,7 @@ namespace DorneRix.Akin.SearchMatch
             // Builds the combined name from CurrentValue. With first JOHN and last SMITH the steps
             // give JOHN, then JOHN SMITH. With only JOHN and an empty last name, the result is
             // JOHN.
-            var tCombined = firstName.CurrentValue + " " + lastName.CurrentValue;
+            var tCombined = string.Empty;
 
             if (firstName != null && !string.IsNullOrEmpty(firstName.CurrentValue))
             {
@@ -943,7 +943,7 @@ namespace DorneRix.Akin.SearchMatch
                 }
                 else
                 {
-                    tCombined = firstName.CurrentValue;
+                    tCombined = lastName.CurrentValue;
                 }
             }
 
@@ -1474,7 +1474,7 @@ namespace DorneRix.Akin.SearchMatch
 
                                                             tmpRelatedResult.CompareResult = compareResult.Copy();
 
-                                                            tmpRelatedResult.CompareResult.Similarity = 1f * ((float) tmpRelatedResult.NameFound.Length / (float) tmpNamesSearchHashFound.Key.Length);
+                                                            tmpRelatedResult.CompareResult.Similarity = 1f * ((float) tmpTermEntry.Term.Length / (float) tmpNamesSearchHashFound.Key.Length);
 
                                                             tmpRelatedResult.UniqueRecordIds = tmpNamesSearchHashFound.Value;
 

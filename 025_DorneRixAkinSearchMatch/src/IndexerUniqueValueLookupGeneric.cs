@@ -48,10 +48,11 @@ namespace DorneRix.Akin.SearchMatch {
         }
 
         /// <summary>
-        /// Only the value dictionary is replaced; the fragment map keeps its entries.
+        /// Both the value dictionary and the fragment map are replaced.
         /// </summary>
         public void ClearIndexes() {
             uniqueValuesDict = new Dictionary<int, string>(initialDictionarySize);
+            textualPartsBelongingToUniqueValuesDict = new Dictionary<int, List<int>>(initialDictionarySize);
         }
 
         public void KeepIndexesAlive() {
@@ -153,9 +154,13 @@ namespace DorneRix.Akin.SearchMatch {
             stream.Position = 0;
             BinaryReader reader = new BinaryReader(stream);
 
-            // The completion flag and time stamp are read only to move past them; the load goes
-            // ahead whatever their values are.
+            // A false completion flag means the stream is incomplete and nothing is loaded; the
+            // time stamp is read only to move past it.
             bool success = reader.ReadBoolean();
+            if (!success) {
+                reader.Close();
+                return didSucceed;
+            }
             string timeStamp = reader.ReadString();
 
             int count = reader.ReadInt32();
@@ -298,9 +303,11 @@ namespace DorneRix.Akin.SearchMatch {
                 searchSettings.SourceBasedFeaturesFoundThreshold = 0.15f;
 
             int id = 0;
+            string normalizedSource = GrappleNormalize.StringNormalization.NormalizeStringForGenericCompare(sourceValue.CurrentValue);
+            normalizedSource = GrappleNormalize.StringNormalization.NormalizeToTitleCaseLongString(normalizedSource);
 
             if (!valHashOverride.HasValue)
-                id = DorneRix.Akin.CommonTypes.Globals.ValueHasherGeneric.GetHashAsIntUnicode(sourceValue.CurrentValue.ToUpperInvariant(), sourceValue.Domain);
+                id = DorneRix.Akin.CommonTypes.Globals.ValueHasherGeneric.GetHashAsIntUnicode(normalizedSource.ToUpperInvariant(), sourceValue.Domain);
             else
                 id = valHashOverride.Value;
 
@@ -327,7 +334,7 @@ namespace DorneRix.Akin.SearchMatch {
             }
 
             // GENERATE ASPECTS FOR STRING COMPARE
-            TextualAspectGroup<int> textAspects = GetTextualAspectsFromValue(sourceValue.CurrentValue, id, sourceValue.Domain);
+            TextualAspectGroup<int> textAspects = GetTextualAspectsFromValue(normalizedSource, id, sourceValue.Domain);
 
             // CONVERT ASPECTS TO CLUSTER
             ClusterSet<int> cluster = GetClusterSetOfTextualValues(textAspects, true, searchSettings);

@@ -101,11 +101,10 @@ namespace DorneRix.Ralvotro.Engine
             }
             set
             {
-                // Each assignment adds the delegate to the event with += and never removes an
-                // earlier one. Assigning a property twice leaves both delegates subscribed, while
-                // the getter returns only the last. Assigning null stores null but keeps existing
-                // subscriptions, because combining with null changes nothing. The same holds for
-                // every setter in this region.
+                // Each assignment removes the delegate of the earlier one from the event and
+                // adds the new one, so only the delegate the getter returns stays subscribed;
+                // assigning null leaves none. The same holds for every setter in this region.
+                DorneRix.Ralvotro.Engine.Data.DataAccess.OpenItemInUICallback -= methodToTellHostUIToDisplayItem;
                 methodToTellHostUIToDisplayItem = value;
                 DorneRix.Ralvotro.Engine.Data.DataAccess.OpenItemInUICallback += methodToTellHostUIToDisplayItem;
             }
@@ -119,6 +118,7 @@ namespace DorneRix.Ralvotro.Engine
             }
             set
             {
+                DorneRix.Ralvotro.Engine.Data.DataAccess.ShowUICallback -= methodToTellHostUIToShowItself;
                 methodToTellHostUIToShowItself = value;
                 DorneRix.Ralvotro.Engine.Data.DataAccess.ShowUICallback += methodToTellHostUIToShowItself;
             }
@@ -132,6 +132,8 @@ namespace DorneRix.Ralvotro.Engine
             }
             set
             {
+                DorneRix.Ralvotro.Engine.Data.DataManager.Instance.AlertKeywordsChangedCallback -= methodToTellHostKeywordsHaveChanged;
+                DorneRix.Ralvotro.Engine.Data.FileSystem.FileOperations.AlertKeywordsChangedCallback -= methodToTellHostKeywordsHaveChanged;
                 methodToTellHostKeywordsHaveChanged = value;
                 // One delegate is subscribed to two sources, so keyword changes raised by either
                 // DataManager or FileOperations reach the host.
@@ -148,6 +150,7 @@ namespace DorneRix.Ralvotro.Engine
             }
             set
             {
+                DorneRix.Ralvotro.Engine.Data.DataManager.Instance.ClearWCFServiceProcessingQueuesCallback -= methodToTellHostToClearAnyProcessingQueues;
                 methodToTellHostToClearAnyProcessingQueues = value;
                 DorneRix.Ralvotro.Engine.Data.DataManager.Instance.ClearWCFServiceProcessingQueuesCallback += methodToTellHostToClearAnyProcessingQueues;
             }
@@ -161,6 +164,7 @@ namespace DorneRix.Ralvotro.Engine
             }
             set
             {
+                DorneRix.Ralvotro.Engine.Data.DataManager.Instance.SetActiveDatabaseNameCallback -= methodToTellHostNameOfActiveDatabase;
                 methodToTellHostNameOfActiveDatabase = value;
                 DorneRix.Ralvotro.Engine.Data.DataManager.Instance.SetActiveDatabaseNameCallback += methodToTellHostNameOfActiveDatabase;
             }
@@ -174,6 +178,7 @@ namespace DorneRix.Ralvotro.Engine
             }
             set
             {
+                DorneRix.Ralvotro.Engine.Data.DataManager.Instance.CreateShortCutCallback -= methodToTellUIHostToCreateDesktopShortcut;
                 methodToTellUIHostToCreateDesktopShortcut = value;
                 DorneRix.Ralvotro.Engine.Data.DataManager.Instance.CreateShortCutCallback += methodToTellUIHostToCreateDesktopShortcut;
             }
@@ -187,6 +192,7 @@ namespace DorneRix.Ralvotro.Engine
             }
             set
             {
+                DorneRix.Ralvotro.Engine.Data.DataManager.Instance.SaveHostStateCallback -= methodToTellHostToSaveItsStateForShutdown;
                 methodToTellHostToSaveItsStateForShutdown = value;
                 DorneRix.Ralvotro.Engine.Data.DataManager.Instance.SaveHostStateCallback += methodToTellHostToSaveItsStateForShutdown;
             }
@@ -200,6 +206,8 @@ namespace DorneRix.Ralvotro.Engine
             }
             set
             {
+                DorneRix.Ralvotro.Engine.Data.DataManager.Instance.StopAppBusyWithOperationBockingCallback -= methodToTellHostToStopBlockingOperations;
+                DorneRix.Ralvotro.Engine.ProductManagement.ProductUpdate.StopAppBusyWithOperationBlockingCallback -= methodToTellHostToStopBlockingOperations;
                 methodToTellHostToStopBlockingOperations = value;
                 // DataManager and ProductUpdate both get this delegate. The start-blocking
                 // property below subscribes to the same two classes.
@@ -216,6 +224,8 @@ namespace DorneRix.Ralvotro.Engine
             }
             set
             {
+                DorneRix.Ralvotro.Engine.Data.DataManager.Instance.StartAppBusyWithOperationBlockingCallback -= methodToTellHostToTempBlockOperations;
+                DorneRix.Ralvotro.Engine.ProductManagement.ProductUpdate.StartAppBusyWithOperationBlockingCallback -= methodToTellHostToTempBlockOperations;
                 methodToTellHostToTempBlockOperations = value;
                 DorneRix.Ralvotro.Engine.Data.DataManager.Instance.StartAppBusyWithOperationBlockingCallback += methodToTellHostToTempBlockOperations;
                 DorneRix.Ralvotro.Engine.ProductManagement.ProductUpdate.StartAppBusyWithOperationBlockingCallback += methodToTellHostToTempBlockOperations;
@@ -234,6 +244,7 @@ namespace DorneRix.Ralvotro.Engine
             }
             set
             {
+                DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.ResetHostWCFServiceInterfaceCallback -= methodToTellHostToResetWCFService;
                 methodToTellHostToResetWCFService = value;
                 DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.ResetHostWCFServiceInterfaceCallback += methodToTellHostToResetWCFService;
             }
@@ -247,6 +258,7 @@ namespace DorneRix.Ralvotro.Engine
             }
             set
             {
+                DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.CancelWCFOperationsCallback -= methodToTellHostToCancelWCFOperations;
                 methodToTellHostToCancelWCFOperations = value;
                 DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.CancelWCFOperationsCallback += methodToTellHostToCancelWCFOperations;
             }
@@ -260,6 +272,7 @@ namespace DorneRix.Ralvotro.Engine
             }
             set
             {
+                DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.SetScanProcessSynchronizerCallback -= methodToSendHostAScanProcessSynchronizer;
                 methodToSendHostAScanProcessSynchronizer = value;
                 DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.SetScanProcessSynchronizerCallback += methodToSendHostAScanProcessSynchronizer;
             }
@@ -273,6 +286,9 @@ namespace DorneRix.Ralvotro.Engine
             }
             set
             {
+                DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.SendUIMessageToUserCallback -= methodToSendHostAUIUserMessage;
+                DorneRix.Ralvotro.Engine.Data.DataManager.Instance.SendUIMessageToUserCallback -= methodToSendHostAUIUserMessage;
+                DorneRix.Ralvotro.Engine.SatelliteClients.OfficeClients.OutlookClientProxy.SendUIMessageToUserFromEngineCallback -= methodToSendHostAUIUserMessage;
                 methodToSendHostAUIUserMessage = value;
                 // One host delegate receives user messages from three senders: ScanManager,
                 // DataManager and OutlookClientProxy.
@@ -290,6 +306,7 @@ namespace DorneRix.Ralvotro.Engine
             }
             set
             {
+                DorneRix.Ralvotro.Engine.Data.DataManager.Instance.SendUIFileDirChangeLogEventCallback -= methodToSendHostUIFileDirChangeDetected;
                 methodToSendHostUIFileDirChangeDetected = value;
                 DorneRix.Ralvotro.Engine.Data.DataManager.Instance.SendUIFileDirChangeLogEventCallback += methodToSendHostUIFileDirChangeDetected;
             }
@@ -303,6 +320,7 @@ namespace DorneRix.Ralvotro.Engine
             }
             set
             {
+                DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.SendMessageTransientToUICallback -= methodToSendHostATransientUIMessage;
                 methodToSendHostATransientUIMessage = value;
                 DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.SendMessageTransientToUICallback += methodToSendHostATransientUIMessage;
             }
@@ -316,6 +334,7 @@ namespace DorneRix.Ralvotro.Engine
             }
             set
             {
+                DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.GetLastUIActivityTicksCallback -= methodToAskHostForLastUIActivityInTicks;
                 methodToAskHostForLastUIActivityInTicks = value;
                 DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.GetLastUIActivityTicksCallback += methodToAskHostForLastUIActivityInTicks;
             }
@@ -329,6 +348,7 @@ namespace DorneRix.Ralvotro.Engine
             }
             set
             {
+                DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.NotifyScanActivityCallback -= methodToNotifyHostOfScanActivity;
                 methodToNotifyHostOfScanActivity = value;
                 DorneRix.Ralvotro.Engine.AutomatedScan.ScanManager.NotifyScanActivityCallback += methodToNotifyHostOfScanActivity;
             }

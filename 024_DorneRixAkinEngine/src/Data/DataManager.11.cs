@@ -25,6 +25,7 @@ namespace DorneRix.Ralvotro.Engine.Data
 			{
 				// The relations are iterated from a copy, so the live collection can change
 				// without breaking the enumeration.
+				if (dataRef.Relations != null)
 				foreach (Relation rel in dataRef.Relations.ToList())
 				{
 					if (rel.Source.InfoObjectId == itemToUpdate.InfoObjectId)
@@ -90,7 +91,7 @@ namespace DorneRix.Ralvotro.Engine.Data
 					// The loop works on a snapshot of the relations, because
 					// UpdateOrDeleteRelationInDictionaries may change the live collection while
 					// the loop runs.
-					List<Relation> relationsContainingItemAsSource = dataRef.Relations.ToList();
+					List<Relation> relationsContainingItemAsSource = dataRef.Relations?.ToList() ?? new List<Relation>();
 					foreach (Relation rel in relationsContainingItemAsSource)
 					{
 						// dictionariesUpdated set to true means the caller has already refreshed

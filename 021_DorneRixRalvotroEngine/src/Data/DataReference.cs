@@ -69,10 +69,10 @@ namespace DorneRix.Ralvotro.Engine.Data
 				if (relations != null && relations.Count > 0)
 				{
 					int relCount = relations.Count;
-					// The count is read before the copy is made, and the loop indexes the copy, so
-					// a change to relations during the loop does not break the enumeration.
+					// The loop indexes the copy up to the copy's own count, so a change to relations
+					// during the loop does not break the enumeration.
 					List<Relation> rels = relations.ToList(); // to avoid collection modified exception, later
-					for (int i = 0; i < relCount; ++i) 
+					for (int i = 0; i < rels.Count; ++i) 
 					{
 						Relation relc = rels[i];
 						// A relation from this entry to itself matches both checks, and both of

@@ -129,22 +129,21 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
             }
 
             //package as HttpPost
-            string strContent = "userID=" + userID +
-                "&productCode=" + productCode +
-                "&skuCode=" + skuCode +
-                "&version=" + version +
-                "&seqNumber=" + seqNumber+
-                "&macAddress=" + macAddress;
+            string strContent = "userID=" + WebUtility.UrlEncode(userID) +
+                "&productCode=" + WebUtility.UrlEncode(productCode) +
+                "&skuCode=" + WebUtility.UrlEncode(skuCode) +
+                "&version=" + WebUtility.UrlEncode(version) +
+                "&seqNumber=" + WebUtility.UrlEncode(seqNumber)+
+                "&macAddress=" + WebUtility.UrlEncode(macAddress);
 
-            // Values are joined as given, without URL encoding, so callers must pass text already
-            // fit for a form body. ContentLength below counts characters while StreamWriter writes
-            // UTF-8, so the two agree only for ASCII content.
+            // Each value is URL-encoded, so an '&', '=', '+' or space in it stays inside its field.
+            // ContentLength below counts the UTF-8 bytes that StreamWriter writes.
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(sURL);
 
             // Set the Method property of the request to POST.
             request.Method = "POST";
             // Set the ContentLength property of the WebRequest.
-            request.ContentLength = strContent.Length;
+            request.ContentLength = System.Text.Encoding.UTF8.GetByteCount(strContent);
             // Set the ContentType property of the WebRequest.
             request.ContentType = "application/x-www-form-urlencoded";
 

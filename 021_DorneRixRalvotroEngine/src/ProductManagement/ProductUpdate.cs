@@ -306,7 +306,7 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
                         if (!string.IsNullOrEmpty(mandatoryVersion))
                         {
                             Version mandatorycurVer = new Version(mandatoryVersion);
-                            if (mandatorycurVer >= curVer)
+                            if (availableVersionGreater && mandatorycurVer >= curVer)
                             {
                                 forceUpdate = true;
                             }
@@ -595,8 +595,10 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
 
             try
             {
-                AkinWebClient client = new AkinWebClient();
-                client.DownloadFile(uri, fileName);
+                using (AkinWebClient client = new AkinWebClient())
+                {
+                    client.DownloadFile(uri, fileName);
+                }
             }
             catch (WebException ex)
             {

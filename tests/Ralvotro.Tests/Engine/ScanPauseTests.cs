@@ -1,6 +1,8 @@
 // Issue 28: a file added in a watched folder while the scan is held paused by another caller (the add-in's or a
 // topic window's PauseScanProcessing, the suggestion popup) is taken in and leaves the scan status free for searches.
 // Issue 45: a search that throws (text of only spaces) undoes the pause it made for an idle scan.
+// Issue 64: the update check replaces an updater that an earlier update left in the download folder, and offers no
+// mandatory update to a client that already runs the server's version.
 using System;
 using System.IO;
 using System.Linq;
@@ -9,6 +11,7 @@ using System.Threading.Tasks;
 using DorneRix.Ralvotro.CommonTypes;
 using DorneRix.Ralvotro.Engine.AutomatedScan;
 using DorneRix.Ralvotro.Engine.Data;
+using DorneRix.Ralvotro.Engine.ProductManagement;
 using DorneRix.Ralvotro.WCFSharedContracts;
 using Xunit;
 
@@ -47,6 +50,34 @@ namespace Ralvotro.Tests.Engine
             Assert.True(SpinWait.SpinUntil(() => ScanManager.Instance.ScanStatus.StatusType == ScanStatusTypes.Idle, TimeSpan.FromSeconds(60)));
             Assert.ThrowsAny<Exception>(() => data.SearchTopicsAndItemsCombinedResult("   ", null, null, false, true, true, true));
             Assert.Equal(ProcessSyncType.ContinueProcessing, ScanManager.Instance.ScanProcessSynchronizer.ProcessSyncType);
+        }
+
+        [Fact]
+        public void UpdateCheckReplacesAnUpdaterLeftFromAnEarlierUpdate()
+        {
+            StartEngine();
+            // The download folder GetProductUpdateAsync uses, with the updater an earlier update left there.
+            string folder = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + @"\Downloads\RalvotroDownLoads\";
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(folder + "RalvotroUpdater.exe", "updater of an earlier update");
+            using (LicenceServer.LicenceServer server = LicenceServer.LicenceServer.Start(8765))
+            {
+                server.ApplicationVersion = "9.0.0.0";
+                Assert.Equal(UpdateStatusResultTypes.UpdateAvailable, CheckForUpdates());
+            }
+            Assert.Equal("updater stand-in", File.ReadAllText(folder + "RalvotroUpdater.exe"));
+        }
+
+        [Fact]
+        public void UpdateCheckOffersNoMandatoryUpdateToAClientThatRunsTheServersVersion()
+        {
+            StartEngine();
+            using (LicenceServer.LicenceServer server = LicenceServer.LicenceServer.Start(8765))
+            {
+                server.MandatoryUpdate = GlobalsAkin.ProductVersion;
+                server.ApplicationVersion = GlobalsAkin.ProductVersion;
+                Assert.Equal(UpdateStatusResultTypes.NoUpdateAvailable, CheckForUpdates());
+            }
         }
     }
 }

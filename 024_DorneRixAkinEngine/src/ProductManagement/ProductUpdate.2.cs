@@ -23,10 +23,16 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
 
         public static volatile bool updateProcessing;
 
+        private static readonly object updateProcessingLock = new object();
+
+        private static volatile string downloadedUpdaterFileName = @"AkinUpdater.exe";
+
         public static void CheckForUpdates(bool showBusy, bool userRequest)
         {
             SystemInfo sysInfo = null;
 
+            lock (updateProcessingLock)
+            {
             if (updateProcessing)
             {
                 if ((showBusy) && (SendUIMessageToUserFromEngineCallback != null))
@@ -38,6 +44,7 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
             }
 
             updateProcessing = true;
+            }
 
             try
             {
@@ -210,7 +217,7 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
                         {
                             Version manVersion = new Version(mandatoryVersion);
 
-                            if (manVersion >= clientVersion)
+                            if (download && manVersion >= clientVersion)
                             {
                                 mandatory = true;
                             }
@@ -266,6 +273,7 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
                             return UpdateStatusResultTypes.FileCorrupted;
                         }
                     }
+                    downloadedUpdaterFileName = updateFileName;
 
                     if (!(Directory.Exists(downLoadPath + @"SetupFiles\")))
                     {
@@ -442,8 +450,10 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
             const int MaxAttempts = 3;
             try
             {
-                AkinWebClient webClient = new AkinWebClient();
-                webClient.DownloadFile(uri, fileName);
+                using (AkinWebClient webClient = new AkinWebClient())
+                {
+                    webClient.DownloadFile(uri, fileName);
+                }
             }
             catch (WebException exception)
             {
@@ -537,12 +547,13 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
                     }
                 }
 
-                if (File.Exists(downLoadPath + @"AkinUpdater.exe"))
+                string updaterFileName = downloadedUpdaterFileName;
+                if (File.Exists(downLoadPath + updaterFileName))
                 {
                     SystemInfo sysInfo = ProductActivation.GetSystemInfo();
                     string computedhashCode = string.Empty;
 
-                    using (FileStream fileStream = File.Open(downLoadPath + @"AkinUpdater.exe", FileMode.Open, FileAccess.Read, FileShare.Read))
+                    using (FileStream fileStream = File.Open(downLoadPath + updaterFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
                     {
                         SHA256 sha256 = SHA256.Create();
                         fileStream.Position = 0;
@@ -556,7 +567,7 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
                         }
 
                         Process updateProcess = new Process();
-                        updateProcess.StartInfo.FileName = downLoadPath + @"AkinUpdater.exe";
+                        updateProcess.StartInfo.FileName = downLoadPath + updaterFileName;
                         updateProcess.StartInfo.WorkingDirectory = downLoadPath;
                         updateProcess.StartInfo.Arguments = string.Empty;
                         updateProcess.StartInfo.UseShellExecute = true;

@@ -40,6 +40,13 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
         /// </summary>
         public static volatile bool updateProcessing = false;
 
+        private static readonly object updateProcessingLock = new object();
+
+        /// <summary>
+        /// File name of the updater last placed in the download folder
+        /// </summary>
+        private static volatile string downloadedUpdaterFileName = "AkinUpdater.exe";
+
         #endregion
 
         /// <summary>
@@ -50,6 +57,8 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
         public static void CheckForUpdates(bool showBusy, bool userRequest)
         {
 			SystemInfo sysInfo = null;
+            lock (updateProcessingLock)
+            {
             if (ProductUpdate.updateProcessing)
             {
                 // A second request only produces a message when the caller wants visible feedback;
@@ -59,6 +68,7 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
                 return;
             }
             ProductUpdate.updateProcessing = true;
+            }
             try
             {
                 if (showBusy)
@@ -294,6 +304,7 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
                         if (fileStatus == UpdateStatusResultTypes.FileCorrupted)
                             return UpdateStatusResultTypes.FileCorrupted;
                     }
+                    downloadedUpdaterFileName = strAkinUpdater;
 
                     // The MSI and settings file live in a SetupFiles subfolder under the download
                     // folder.
@@ -520,7 +531,7 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
 
         /// <summary>
         /// Rewrites the settings file so the next background check contacts the server, then
-        /// launches AkinUpdater.exe elevated. It returns 0 on success, including when the updater
+        /// launches the downloaded updater elevated. It returns 0 on success, including when the updater
         /// is absent, and -1 after logging an exception.
         /// </summary>
         public static int InstallProductUpdate() 
@@ -596,13 +607,13 @@ namespace DorneRix.Ralvotro.Engine.ProductManagement
 
 
 
-                // The updater is started by its fixed name, regardless of the UpdateFileName the
-                // server supplied at download time.
-                if (System.IO.File.Exists(downLoadfolderPath + "AkinUpdater.exe"))
+                // The updater is started by the UpdateFileName the server supplied at download time.
+                string updaterFileName = downloadedUpdaterFileName;
+                if (System.IO.File.Exists(downLoadfolderPath + updaterFileName))
                 {
                     Process process = new Process();
                     // Configure the process using the StartInfo properties.
-                    process.StartInfo.FileName = downLoadfolderPath + "AkinUpdater.exe";
+                    process.StartInfo.FileName = downLoadfolderPath + updaterFileName;
                     process.StartInfo.WorkingDirectory = downLoadfolderPath;
                     process.StartInfo.Arguments = "";
                     process.StartInfo.UseShellExecute = true;  // Requires use shell execute to read UAC

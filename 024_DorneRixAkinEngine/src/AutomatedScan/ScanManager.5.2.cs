@@ -44,7 +44,11 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                 return false;
             }
 
-            FileStream fstreamOutlookContent = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+            FileStream fstreamOutlookContent = null;
+            fstreamRepairedOutlookContent = null;
+            try
+            {
+            fstreamOutlookContent = new FileStream(filePath, FileMode.Open, FileAccess.Read);
             BinaryReader breaderOutlookContent = new BinaryReader(fstreamOutlookContent);
 
             fstreamRepairedOutlookContent = new FileStream(tempFilePath, FileMode.Create, FileAccess.Write);
@@ -80,6 +84,12 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
             bwriterOutlookRepaired.Flush();
             fstreamRepairedOutlookContent.Flush();
             fstreamRepairedOutlookContent.Close();
+            }
+            finally
+            {
+                if (fstreamOutlookContent != null) fstreamOutlookContent.Close();
+                if (fstreamRepairedOutlookContent != null) fstreamRepairedOutlookContent.Close();
+            }
             // The copy counts as done once the truncated data is flushed. From here on, only the
             // file swap can still fail.
             repairSucceeded = true;
@@ -281,9 +291,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
         }
 
         /// <summary>
-        /// Adds one contact with no duplicate check. Returns true only for a PersonItem. An
-        /// OrganizationItem is stored too, but the method still returns false. Any other type is
-        /// ignored.
+        /// Adds one contact with no duplicate check. Returns true for a PersonItem or an
+        /// OrganizationItem, which are both stored. Any other type is ignored.
         /// </summary>
         public bool AddNewContactForIndexing(InfoObjectRalvotro contact)
         {
@@ -324,6 +333,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 
                     organization.IsFromScan = true;
                     DataManager.Instance.AddInfoObject(organization);
+
+                    returnValue = true;
                 }
             }
 

@@ -231,9 +231,9 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
                                 {
                                     CheckForPausedProcess();
 
-                                    // Adds the total note count to the progress steps on every
-                                    // iteration, not just once.
-                                    progress.AddSteps(noteNodesList.Count);
+                                    // Adds one progress step for each note, the one that
+                                    // AddStepsComplete marks done after the note.
+                                    progress.AddSteps(1);
 
                                     if (GlobalsAkin.TracingEnabled) FileOperationsCommon.TraceOperation(DateTime.Now, "Scanning new Evernote export XML node.", false);
 
@@ -421,14 +421,10 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
                                                        // Update tag keywords
                                                        if (!string.IsNullOrEmpty(tags)) 
                                                        {
-                                                           // Tags are appended to any keywords already there on
-                                                           // every scan, with no check for duplicates. So a
-                                                           // note rescanned several times gets its tags added
-                                                           // again each time.
-                                                           if (!string.IsNullOrEmpty(akinItem.KeyWords))
-                                                               akinItem.KeyWords += ",";
-
-                                                           akinItem.KeyWords += tags;
+                                                           // Tags not already among the keywords are appended
+                                                           // to them on every scan, so a note rescanned several
+                                                           // times keeps each tag once.
+                                                           akinItem.KeyWords = MergeKeyWords(akinItem.KeyWords, tags);
 
                                                             // The keyword update is persisted only when the
                                                             // export has tags. A failed update is traced, but
@@ -489,9 +485,9 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
                                                        {
                                                            if (GlobalsAkin.TracingEnabled) FileOperationsCommon.TraceOperation(DateTime.Now, "Creating Evernote export node unique html file.", false);
 
-                                                           // FileMode.Create overwrites an existing copy. Write
-                                                           // failures are swallowed, so the item can stay
-                                                           // registered even when its file was not written.
+                                                           // FileMode.Create overwrites an existing copy. A write
+                                                           // failure goes to the per-note handler below, so the
+                                                           // note is not indexed and is tried again next scan.
                                                            FileStream file = new FileStream(tempFileDir + "\\" + newFileName, FileMode.Create, FileAccess.Write, FileShare.Read);
                                                            StreamWriter writer = new StreamWriter(file);
                                                            writer.Write(content);
@@ -499,7 +495,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
                                                            file.Flush();
                                                            file.Close();
                                                        }
-                                                       catch { }
+                                                       catch { throw; }
                                                    }
 
 
@@ -599,9 +595,10 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
                             }
 
 
-                                // Delete exported Evernote docs for Evernote notes that were deleted from Evernote (not found now)
+                                // Delete exported Evernote docs for Evernote notes that were deleted from Evernote (not found now),
+                                // only when the export was written and the scan was not cancelled partway
                                 string[] files = Directory.GetFiles(tempFileDir);
-                                if (files.Length > 0)
+                                if (files.Length > 0 && File.Exists(evernoteTempXmlPath) && !cancelToken.IsCancellationRequested)
                                 {
                                     for (int g = 0; g < files.Length; g++)
                                     {
@@ -714,6 +711,23 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
 
                 return;
             }
+        }
+
+        /// <summary>
+        /// Appends to the comma-separated existing keywords each added keyword not already present.
+        /// </summary>
+        private static string MergeKeyWords(string existing, string added)
+        {
+            if (string.IsNullOrEmpty(existing))
+                return added;
+
+            List<string> keyWords = new List<string>(existing.Split(','));
+            foreach (string keyWord in added.Split(','))
+            {
+                if (!keyWords.Contains(keyWord))
+                    keyWords.Add(keyWord);
+            }
+            return string.Join(",", keyWords);
         }
 
         private static string ToFileNamePart(string name)

@@ -31,7 +31,11 @@ namespace Ralvotro.Tests.Engine
             ScanSettings settings = new ScanSettings();
             settings.ScanEvernote = true;
             settings.ScanEvernoteContent = true;
+            // Issue 64: each note adds the one progress step that it completes, so the scan's progress bar ends full.
+            ProgressOfProcess progress = ScanManager.Instance.ScanProgress;
+            int stepsOpen = progress.TotalSteps - progress.StepsCompleted;
             RunScan(settings);
+            Assert.Equal(stepsOpen, progress.TotalSteps - progress.StepsCompleted);
 
             string[] notes = MemberNames(data, data.GetRootTopicByName(BuiltInTopics.Evernote.ToString(), true));
             Assert.Contains("Boiler Service", notes);

@@ -3,10 +3,12 @@
 // the update check and the activation against the licence-server stand-in (stubs/LicenceServer).
 // HOME is a temporary folder (test.sh), so the data files land under it.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using DorneRix.Ralvotro.Engine;
 using DorneRix.Ralvotro.Engine.Data;
@@ -130,6 +132,61 @@ namespace Ralvotro.Tests.Engine
             InfoObjectRalvotro shed = data.GetRootTopicByName("Shed Repairs", true);
             Assert.True(data.AssociateObject(found, shed, false, true, false, true).Validated);
             Assert.Equal(new[] { "Sand Railing" }, MemberNames(data, shed));
+        }
+
+        [Fact]
+        public void AncestorsOfAnItemAfterReloadAreReturned()
+        {
+            // Issue 64: the parent topic's relations are not loaded yet when the walk reaches it
+            DataAccess data = StartEngine();
+            AddItem(data, AddTopic(data, "Cellar Shelves"), "Stack Crates");
+
+            DataManager.Instance.SaveDatabase();
+            DataManager.Instance.SwitchActiveDatabase(GlobalsAkin.DefaultUserDatabaseName);
+            SearchIndexManager.InitializeSearchIndexes(true, false);
+
+            // As the relations compare form passes it: the object in one context, with that relation
+            InfoObjectRalvotro found = data.SearchTopicsAndItemsCombinedResult("Stack Crates", null, null, false, false, true, false).First().ResultInfoObject;
+            Relation rel = data.GetAllRelationsForObject(found.InfoObjectId, true).First();
+            found.Relations = new List<Relation> { rel };
+            found.ContextPath = rel.ContextPath;
+            Task<ICollection<InfoObjectRalvotro>> walk = Task.Run(() => data.GetAncestorsOfObject(found));
+            Assert.True(walk.Wait(TimeSpan.FromSeconds(30)));
+            Assert.Equal(new[] { "Cellar Shelves" }, walk.Result.Select(a => a.CurrentValue));
+        }
+
+        [Fact]
+        public void SecondItemOfANameEndingInOneKeepsTheNameAndGetsANumber()
+        {
+            // Issue 64: the second item's file name is made unique with a counter
+            DataAccess data = StartEngine();
+            InfoObjectRalvotro office = AddTopic(data, "Office Moves");
+            AddItem(data, office, "Room 101");
+            Item second = AddItem(data, office, "Room 101");
+
+            Assert.EndsWith(@"\Room 101 2.AKN", second.FilePath);
+        }
+
+        [Fact]
+        public void EmailPreviewShowsBracesOfTheSubject()
+        {
+            // Issue 64: the preview that the item form shows, after a restart, while Outlook cannot give the body
+            DataAccess data = StartEngine();
+            EmailItemAkin email = new EmailItemAkin(0, "Budget {Q3} review", "", "", "ENTRY-Q3-REVIEW");
+            email.Subject = "Budget {Q3} review";
+            email.FromName = "Ann";
+            email.To = "Bob";
+            email.SentOn = new DateTime(2026, 3, 2);
+            Item added = (Item)data.AddInfoObject(email).InfoObject;
+            DataManager.Instance.SaveDatabase();
+            DataManager.Instance.SwitchActiveDatabase(GlobalsAkin.DefaultUserDatabaseName);
+
+            Item stored = data.GetItemById(added.InfoObjectId, 0, true);
+            using (RichTextBox box = new RichTextBox())
+            {
+                box.Rtf = stored.ObjPreview + "\\par\r\n}";
+                Assert.Contains("[Subject: Budget {Q3} review]", box.Text);
+            }
         }
 
         [Fact]

@@ -573,7 +573,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                                         {
                                             relations = new List<Relation>();
                                             relations.Add(relation);
-                                            relationsByParentContextIdDict.Add(drSrc.ParentContextRelationId, relations); 
+                                            relationsByParentContextIdDict[drSrc.ParentContextRelationId] = relations; 
                                         }
                                         else
                                         {
@@ -691,7 +691,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                                                             {
                                                                 relations = new List<Relation>();
                                                                 relations.Add(relatedObject);
-                                                                relationsByParentContextIdDict.Add(drContextUnpopulatedInfo.ParentContextRelationId, relations);
+                                                                relationsByParentContextIdDict[drContextUnpopulatedInfo.ParentContextRelationId] = relations;
                                                             }
                                                             else
                                                             {

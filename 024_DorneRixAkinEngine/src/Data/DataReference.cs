@@ -45,12 +45,11 @@ namespace DorneRix.Ralvotro.Engine.Data
                 {
                     int relCount = relations.Count;
                     // Works on a snapshot taken under the shared lock, so other threads can add or
-                    // remove relations while the loop runs. The loop stops at relCount, read
-                    // before the snapshot was taken; if a relation is removed between the two
-                    // reads, rels[i] can run past the end of the snapshot.
+                    // remove relations while the loop runs. The loop stops at the snapshot's own
+                    // count, so rels[i] always stays inside the snapshot.
                     List<Relation> rels = this.GetRelationsAsListCopy();
 
-                    for (int i = 0; i < relCount; i++)
+                    for (int i = 0; i < rels.Count; i++)
                     {
                         Relation rel = rels[i];
 
@@ -445,11 +444,13 @@ namespace DorneRix.Ralvotro.Engine.Data
             if (relations == null)
             {
                 // A capacity of 2 suits the common case of one or two relations. The null check
-                // itself runs outside the lock, so two threads can both see null here and each
-                // create a list, and the second replaces the first.
+                // is repeated under the lock, so only one thread creates the list.
                 lock (lockObj)
                 {
-                    relations = new List<Relation>(2);
+                    if (relations == null)
+                    {
+                        relations = new List<Relation>(2);
+                    }
                 }
             }
 
@@ -1052,9 +1053,9 @@ namespace DorneRix.Ralvotro.Engine.Data
                     }
                     else if (this.relations.Count == 1 && (contextRelationId == rels[0].RelationId || parentContextRelationId == rels[0].ParentContextRelationId))
                     {
-                        // The cast assumes the relation's source end is an Item. If it is only a
+                        // The cast assumes the chosen relation end is an Item. If it is only a
                         // topic object, the cast throws InvalidCastException.
-                        item = Cob.CopyItem((Item)rels[0].Source);
+                        item = Cob.CopyItem((Item)(getTargetOfRelation ? rels[0].Target : rels[0].Source));
                         if (this.RelationsArePopulated)
                         {
                             item.RelationsArePopulated = true;

@@ -445,6 +445,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                                                             // Interlocked keeps the counter exact when other
                                                             // threads increment the same variable.
                                                             Interlocked.Increment(ref NumDocsAdded); 
+                                                            Interlocked.Add(ref TotalBytesAdded, encodeUtf8.GetByteCount(fileContent));
                                                         }
                                                     }
 

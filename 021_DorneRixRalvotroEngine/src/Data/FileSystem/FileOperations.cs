@@ -110,6 +110,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
         /// to false. Declared volatile so other threads see the latest value without taking a lock.
         /// </summary>
         public static volatile bool ProcessingQueues = false;
+        private static int queuesTimerHandlerActive = 0;
         /// <summary>
         /// Rename batches. Each FileChangeItem carries the old full path as OriginalPath and the
         /// new full path as NewPath.
@@ -339,6 +340,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
 
                 if (watcherIndex >= 0)
                 {
+                    fsw.EnableRaisingEvents = false;
                     StartFileSystemWatcher(fsw.Path, watcherIndex);
                 }
             }
@@ -394,8 +396,13 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
 
         private static void FileOpQueuesTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            // The timer is stopped at entry and restarted only in the finally block, so two drains
-            // never overlap, however long this one takes.
+            // The timer is stopped at entry and restarted only in the finally block. A watcher
+            // event can start it again during a long drain, so a tick that finds a drain running
+            // returns at once.
+            if (Interlocked.CompareExchange(ref queuesTimerHandlerActive, 1, 0) != 0)
+            {
+                return;
+            }
             FileOpQueuesTimer.Stop();
             // scanWasPausedForQueueProcessing records that the scan-status test passed.
             // scanWasPaused records that PauseProcessing was actually called. statuswasUpdated
@@ -740,6 +747,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                 DataManager.Instance.ImportingItems = false;
                 ProcessingQueues = false;
                 FileDirsBeingEnqueued = false;
+                Interlocked.Exchange(ref queuesTimerHandlerActive, 0);
                 // Restarting here also covers the tick that did nothing because an enqueue was in
                 // progress.
                 FileOpQueuesTimer.Start();
@@ -1219,6 +1227,8 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                 }
                 catch (UnauthorizedAccessException)
                 {
+                    result.Message = "File is in use or not accessible.";
+                    return result;
                 }
                 catch (IOException)
                 {
@@ -1226,6 +1236,10 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                     // keeps the old value.
                     result.Message = "File is in use or not accessible.";
                     return result;
+                }
+                finally
+                {
+                    IgnoreFileChanges = false;
                 }
 
                 result.Success = true;
@@ -3017,7 +3031,8 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
         public static bool IsAlreadyBeingMonitored(string dirPath)
         {
             // True when dirPath lies strictly inside a watcher's folder that is raising events: it
-            // must contain that watcher's Path (case-sensitive) and have more backslashes.
+            // must contain that watcher's Path followed by a backslash (case-sensitive) and have
+            // more backslashes.
             // Example: watcher X:\Docs and candidate X:\Docs\Work give 2 against 1, so true;
             // X:\Docs itself gives 1 against 1, so false.
             if (String.IsNullOrEmpty(dirPath) == false)
@@ -3030,7 +3045,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                         int backSlashCount2 = 0;
                         backSlashCount = StringFeatures.GetCountOfBackSlashesInPath(dirPath);
                         backSlashCount2 = StringFeatures.GetCountOfBackSlashesInPath(FileDirWatchers[i].Path);
-                        if (backSlashCount > backSlashCount2 && (dirPath.Contains(FileDirWatchers[i].Path)) && (FileDirWatchers[i].EnableRaisingEvents))
+                        if (backSlashCount > backSlashCount2 && ((dirPath + @"\").Contains(FileDirWatchers[i].Path.TrimEnd('\\') + @"\")) && (FileDirWatchers[i].EnableRaisingEvents))
                         {
                             return true;
                         }

@@ -138,5 +138,15 @@ namespace Ralvotro.Tests.AddInData
             InfoObjectRalvotro topic = AddTopic("Suppliers");
             Assert.Equal("You cannot associate a topic or item with itself!", data.ValidateAssociateMoveObject(topic, topic, false, false, false, true).Message);
         }
+
+        [Fact]
+        public void TopicCanBeMovedIntoATopicWhoseNameBeginsWithItsName()
+        {
+            // Issue 64: "Vendors" is no ancestor of "Vendors Archive", though its path is a prefix of the other's.
+            InfoObjectRalvotro vendors = AddTopic("Vendors");
+            InfoObjectRalvotro archive = AddTopic("Vendors Archive");
+            AssociateMoveObjectResult move = data.ValidateAssociateMoveObject(vendors, archive, true, true, false, true);
+            Assert.True(move.Validated, move.Message);
+        }
     }
 }

@@ -158,12 +158,13 @@ namespace OutlookAddIn
                         }
 
                     }
-                    catch (Exception)
+                    catch (Exception exc)
                     {
                         if (wStream != null)
                         {
                             wStream.Close();
                         }
+                        TraceException(exc, "Trapped at Add-in writeNewEmailsTimer_Elapsed", "Unknown Error");
                     }
                 }
             }
@@ -357,11 +358,12 @@ namespace OutlookAddIn
                                         }
                                         WriteContentRecordToFileSingle(contentFilePathOut, mi.EntryID, akinEmailItem.CurrentValue, akinEmailItem.KeyWords, ParseContentForIndexing(mi.Body, getTopNTerms), OutlookFullTextItemTypes.Email, folderEntryId, -1, akinEmailItem.CreateDateTime.Value, akinEmailItem.ContextPath, akinEmailItem.HasAttachements);
                                         #endregion
-                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(mi);
+                                        if (System.Runtime.InteropServices.Marshal.IsComObject(mi)) System.Runtime.InteropServices.Marshal.ReleaseComObject(mi);
                                     }
                                 }
-                                catch
+                                catch (Exception exc)
                                 {
+                                    TraceException(exc, "Trapped at Add-in Application_NewMailEx", "Unknown Error");
                                 }
                             }
                         }
@@ -492,8 +494,17 @@ namespace OutlookAddIn
                 outlookScanInProgress = true;
                 Task.Factory.StartNew((param) =>
                 {
-                    cancelToken.ThrowIfCancellationRequested();
-                    ScanContentOfItemsToFile(cancelToken, getTopNEmails, getTopNTerms, getAllAccounts, runTrace);
+                    try
+                    {
+                        cancelToken.ThrowIfCancellationRequested();
+                        ScanContentOfItemsToFile(cancelToken, getTopNEmails, getTopNTerms, getAllAccounts, runTrace);
+                    }
+                    catch (Exception exc)
+                    {
+                        runningBulkContentOutput = false;
+                        outlookScanInProgress = false;
+                        TraceException(exc, "Trapped at Add-in InitiateOutlookItemsContentFileOutput", "Unknown Error");
+                    }
                 }, cancelToken, TaskCreationOptions.LongRunning);
                 wOpResp.Successful = true;
                 return wOpResp;
@@ -527,6 +538,7 @@ namespace OutlookAddIn
                     catch (Exception exc)
                     {
                         TraceException(exc, "Trapped at Add-in InitiateContactsScanIndexing", "Unknown Error");
+                        outlookScanInProgress = false;
                     }
                 }, cancelToken, TaskCreationOptions.LongRunning);
                 wOpResp.Successful = true;
@@ -561,6 +573,7 @@ namespace OutlookAddIn
                     catch (Exception exc)
                     {
                         TraceException(exc, "Trapped at Add-in InitiateTasksScanIndexing", "Unknown Error");
+                        outlookScanInProgress = false;
                     }
                 }, cancelToken, TaskCreationOptions.LongRunning);
                 wOpResp.Successful = true;
@@ -595,6 +608,7 @@ namespace OutlookAddIn
                     catch (Exception exc)
                     {
                         TraceException(exc, "Trapped at Add-in InitiateNotesScanIndexing", "Unknown Error");
+                        outlookScanInProgress = false;
                     }
                 }, cancelToken, TaskCreationOptions.LongRunning);
                 wOpResp.Successful = true;
@@ -629,6 +643,7 @@ namespace OutlookAddIn
                     catch (Exception exc)
                     {
                         TraceException(exc, "Trapped at Add-in InitiateCalendarScanIndexing", "Unknown Error");
+                        outlookScanInProgress = false;
                     }
                 }, cancelToken, TaskCreationOptions.LongRunning);
                 wOpResp.Successful = true;
@@ -663,6 +678,7 @@ namespace OutlookAddIn
                     catch (Exception exc)
                     {
                         TraceException(exc, "Trapped at Add-in InitiateEmailScanIndexing", "Unknown Error");
+                        outlookScanInProgress = false;
                     }
                 }, cancelToken, TaskCreationOptions.LongRunning);
                 wOpResp.Successful = true;
@@ -743,6 +759,7 @@ namespace OutlookAddIn
                     oItem.FriendlyMessage = "The Outlook cache file build stopped prematurely because Outlook accounts could not be detected or read. Outlook may be busy. Please try again.";
                     TraceOperation(oItem.FriendlyMessage);
                     akinClient.NotifyOutlookSubScanComplete(SubScanTypes.EmailScan, oItem);
+                    runningBulkContentOutput = false;
                     outlookScanInProgress = false;
                     return;
                 }
@@ -852,6 +869,7 @@ namespace OutlookAddIn
                             TraceOperation(oItem.FriendlyMessage + "\r" + exc.Message + "\r" + exc.StackTrace);
                         }
                         akinClient.NotifyOutlookSubScanComplete(SubScanTypes.EmailScan, oItem);
+                        runningBulkContentOutput = false;
                         outlookScanInProgress = false;
                         return;
                     }
@@ -869,6 +887,7 @@ namespace OutlookAddIn
                     {
                         oItem.FriendlyMessage = "The Outlook cache file build stopped prematurely because the data stores could not be accessed. Outlook may be busy. Please try again.";
                         akinClient.NotifyOutlookSubScanComplete(SubScanTypes.EmailScan, oItem);
+                        runningBulkContentOutput = false;
                         outlookScanInProgress = false;
                         return;
                     }
@@ -1263,13 +1282,19 @@ namespace OutlookAddIn
             if (textToWrite != null)
             {
                 FileStream fs = new FileStream(filePath, System.IO.FileMode.Append, System.IO.FileAccess.Write, System.IO.FileShare.Read);
-                MemoryStream ms = new MemoryStream();
-                BinaryWriter msw = new BinaryWriter(ms);
-                WriteContentRecordToFileStream(msw, ms, fs, entryID, itemSubject, keyWords, textToWrite, itemType, folderEntryId, entryIndex, creationDateTime, contextPath, hasAttachments);
-                msw.Flush();
-                WriteMemoryStreamBytesToFileStream(ms, fs);
-                fs.Flush();
-                fs.Close();
+                try
+                {
+                    MemoryStream ms = new MemoryStream();
+                    BinaryWriter msw = new BinaryWriter(ms);
+                    WriteContentRecordToFileStream(msw, ms, fs, entryID, itemSubject, keyWords, textToWrite, itemType, folderEntryId, entryIndex, creationDateTime, contextPath, hasAttachments);
+                    msw.Flush();
+                    WriteMemoryStreamBytesToFileStream(ms, fs);
+                    fs.Flush();
+                }
+                finally
+                {
+                    fs.Close();
+                }
             }
         }
 

@@ -81,6 +81,8 @@ namespace OutlookAddIn
             // FileMode.Create makes a new file or truncates an existing one, so each run replaces
             // the previous export completely.
             System.IO.BinaryWriter binWriter = new System.IO.BinaryWriter(System.IO.File.Open(inputAddInsPath, System.IO.FileMode.Create));
+            try
+            {
 
             System.Collections.Generic.Stack<Outlook.MAPIFolder> outlookFolders = new System.Collections.Generic.Stack<Outlook.MAPIFolder>
             (100); // initialize the stack with the capacity of 100 folders
@@ -140,9 +142,13 @@ namespace OutlookAddIn
             // begins with the little-endian bytes 0C 00 00 00.
             binWriter.BaseStream.Seek(0, System.IO.SeekOrigin.Begin);
             binWriter.Write(newTaskItemsCount);
+            }
+            finally
+            {
             // Closing flushes the buffered bytes and closes the underlying FileStream; until then
             // the corrected count may not be on disk.
             binWriter.Close();
+            }
             MessageBox.Show("finished writing " + newTaskItemsCount.ToString() + " task items to file");            
         }
 
@@ -159,6 +165,8 @@ namespace OutlookAddIn
             string inputAddInsPath = @"C:\Users\devuser\Documents\Visual Studio 2010\Projects\aKin_2012\Ralvotro\bin\Debug\OutlookContactsSerialized.gem";
 
             System.IO.BinaryWriter binWriter = new System.IO.BinaryWriter(System.IO.File.Open(inputAddInsPath, System.IO.FileMode.Create));
+            try
+            {
 
             System.Collections.Generic.Stack<Outlook.MAPIFolder> outlookFolders = new System.Collections.Generic.Stack<Outlook.MAPIFolder>
             (100); // initialize the stack with the capacity of 100 folders
@@ -206,7 +214,11 @@ namespace OutlookAddIn
             // during the walk.
             binWriter.BaseStream.Seek(0, System.IO.SeekOrigin.Begin);
             binWriter.Write(newContactItemsCount);
+            }
+            finally
+            {
             binWriter.Close();
+            }
             MessageBox.Show("finished writing " + newContactItemsCount.ToString() + " contact items to file"); 
         }
 
@@ -349,6 +361,7 @@ namespace OutlookAddIn
         private bool SerializeContactItemToFile(Outlook.ContactItem contactItem, System.IO.BinaryWriter binWriter, Outlook.MAPIFolder folder)
         {
             bool rtnValue = false;
+            long startPosition = binWriter.BaseStream.Position;
 
             try
             {
@@ -403,6 +416,7 @@ namespace OutlookAddIn
             }
             catch (System.Runtime.InteropServices.SEHException)
             {                 
+                binWriter.BaseStream.SetLength(startPosition);
             }
             return rtnValue;
         }

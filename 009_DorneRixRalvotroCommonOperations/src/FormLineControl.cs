@@ -112,8 +112,13 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             }
             // An unrecognised type leaves path null, and constructing the Region with null would
             // throw.
+            Region oldRegion = Region;
             Region = new Region(path);						
             path.Dispose();
+            if (oldRegion != null)
+            {
+                oldRegion.Dispose();
+            }
         }
 
         protected override void Dispose(bool disposing)

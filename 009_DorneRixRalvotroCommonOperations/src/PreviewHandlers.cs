@@ -127,7 +127,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                             IInitializeWithStream streamHandlers = (IInitializeWithStream)previewHandlerObj;
                             // The stream wrapper copies the whole file into memory and closes this
                             // FileStream, so the file is not held open after this call.
-                            FileStream fileStream = File.Open(fileName, FileMode.Open, FileAccess.Read);
+                            FileStream fileStream = File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                             StreamWrapper fileStreamWrapper = new StreamWrapper(fileStream);
                             streamHandlers.Initialize(fileStreamWrapper, 0);
                         }

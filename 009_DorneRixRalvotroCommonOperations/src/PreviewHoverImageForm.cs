@@ -113,7 +113,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 closeTimer.Stop();
                 // The timer fires once; the form stays open if the mouse has moved back inside it
                 // during the delay.
-                if (!GlobalFormOperations.PointIsWithinBounds(GlobalMouseHandler.Instance.MousePosition, RectangleToScreen(Bounds)))
+                if (!GlobalFormOperations.PointIsWithinBounds(GlobalMouseHandler.Instance.MousePosition, Bounds))
                     Close();
             }
         }
@@ -156,20 +156,28 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                     {
                                         using (FileStream pictureStream = new FileStream(previewObject.FilePath, FileMode.Open, FileAccess.Read))
                                         {
-                                            System.Drawing.Image img =
+                                            System.Drawing.Image source =
                                                 System.Drawing.Image.FromStream(pictureStream);
-                                            // The image is decoded before the stream closes, but
                                             // GDI+ images may still read their source stream, so
-                                            // the closed stream is not relied on after this point.
+                                            // the image is copied before the stream closes.
+                                            System.Drawing.Image img = new Bitmap(source);
+                                            source.Dispose();
                                             pictureStream.Close();
 
                                             System.Drawing.Rectangle newRect = ImageProcessing.GetNewRectangleScaledBasedOnImage(img, imagePreview.ClientRectangle);
+                                            if (!IsHandleCreated)
+                                                img.Dispose();
                                             if (IsHandleCreated)
                                             {                                                             
                                                 //*** THIS SELF ERROR CHECKS. DO NOT CATCH ANY ERRORS HERE. ***
                                                 imagePreview.Invoke(new MethodInvoker(delegate
                                                 {
+                                                    System.Drawing.Image oldImage = imagePreview.Image;
                                                     imagePreview.Image = ImageProcessing.GetScaledImage(img, newRect);
+                                                    if (oldImage != null && oldImage != imagePreview.Image)
+                                                        oldImage.Dispose();
+                                                    if (img != imagePreview.Image)
+                                                        img.Dispose();
                                                 }));
                                             }
                                         }
@@ -177,17 +185,17 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                 }
                                 catch (UnauthorizedAccessException)
                                 {
-                                    // These handlers run on the worker thread and call Close
-                                    // directly, without marshalling to the UI thread.
-                                    Close();
+                                    // These handlers run on the worker thread, so the close is
+                                    // marshalled to the UI thread.
+                                    CloseFromWorker();
                                 }
                                 catch (OutOfMemoryException)
                                 {
-                                    Close();
+                                    CloseFromWorker();
                                 }
                                 catch (ArgumentException)
                                 {
-                                    Close();
+                                    CloseFromWorker();
                                 }
                                 catch (DirectoryNotFoundException)
                                 {
@@ -195,13 +203,13 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                     // A missing file or folder also removes the item from its
                                     // topic, not only closes the preview.
                                     dataAccess.DeleteItemFromTopic((Item)previewObject, true);
-                                    Close();
+                                    CloseFromWorker();
                                 }
                                 catch (FileNotFoundException)
                                 {
                                     new UserMessage("File Not Found!", "The specified file was not found. The file may have been moved or deleted.", true, false);
                                     dataAccess.DeleteItemFromTopic((Item)previewObject, true);
-                                    Close();
+                                    CloseFromWorker();
                                 }
                                 catch (Exception ex)
                                 {
@@ -231,6 +239,18 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 Size = newSize;
         }
 
+        private void CloseFromWorker()
+        {
+            try
+            {
+                if (IsHandleCreated && !IsDisposed)
+                    BeginInvoke(new MethodInvoker(Close));
+            }
+            catch (InvalidOperationException)
+            {
+            }
+        }
+
         // Clean up any resources being used.
         protected override void Dispose(bool disposing)
         {
@@ -238,6 +258,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             {
                 components.Dispose();
             }
+            if (disposing && closeTimer != null)
+                closeTimer.Dispose();
             base.Dispose(disposing);
         }
 
@@ -367,9 +389,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 catch (Win32Exception x)
                 {
                     String msg = null;
-                    // 0x80004005 is E_FAIL, which is treated here as a missing file; any other
+                    // A file that no longer exists selects the missing-file message; any other
                     // Win32 error is reported as a missing file association.
-                    if (x.ErrorCode == unchecked((int)0x80004005))
+                    if (!File.Exists(previewObject.FilePath))
                     {
                         msg = "The file was not found. Did you move or delete the file?";
                     }

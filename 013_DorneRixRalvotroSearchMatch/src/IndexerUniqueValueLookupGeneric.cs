@@ -426,7 +426,7 @@ namespace DorneRix.Ralvotro.SearchMatch
 
             }
 
-            TextualAspectGroup<int> sourceValueAspectGroupObj = GetTextualAspectsFromValue(sourceValue.CurrentValue, hashOfSourceValue, sourceValue.Domain);
+            TextualAspectGroup<int> sourceValueAspectGroupObj = GetTextualAspectsFromValue(normalizedSourceValue, hashOfSourceValue, sourceValue.Domain);
 
             // Passing true leaves the exact match out of the cluster, since it was already added
             // above with a similarity of 1.0.

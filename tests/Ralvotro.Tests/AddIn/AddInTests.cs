@@ -180,6 +180,30 @@ namespace Ralvotro.Tests.AddIn
         }
 
         [Fact]
+        public void NewMailIsWrittenToTheNewMailFileAfterAReCacheThatFoundNoAccounts()
+        {
+            // A profile whose accounts can't be read: the re-cache stops at once.
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            var accounts = (System.Collections.IList)typeof(Outlook.Accounts).GetField("List", flags).GetValue(f.Host.Application.Session.Accounts);
+            var saved = accounts.Cast<object>().ToList();
+            Func<bool> scanning = () => (bool)typeof(OutlookAddIn.ThisAddIn).GetField("outlookScanInProgress", flags).GetValue(f.AddIn);
+            try
+            {
+                Assert.True(SpinWait.SpinUntil(() => !scanning(), TimeSpan.FromSeconds(60)));
+                accounts.Clear();
+                Assert.Equal(new[] { "The re-cache process has been started." }, Click("btnReCache"));
+                Assert.True(SpinWait.SpinUntil(() => !scanning(), TimeSpan.FromSeconds(30)));
+            }
+            finally
+            {
+                accounts.Clear();
+                saved.ForEach(a => accounts.Add(a));
+            }
+            Outlook.MailItem mail = f.Host.NewMail("Erin Wood", "erin@example.com", "Gravel delivery", "The quarry sends the gravel on Monday.");
+            Assert.NotNull(ReceiveMailAndReadItFromTheNewMailFile(mail));
+        }
+
+        [Fact]
         public void DesktopScanRequestIsAcceptedByAddInService()
         {
             var factory = new ChannelFactory<DorneRix.Ralvotro.WCFOutlookService.IQueryService>("OutlookQueryServiceNamedPipe");

@@ -213,6 +213,35 @@ namespace Ralvotro.Tests.AddIn
         }
 
         [Fact]
+        public void ScanRequestedWhileOutlookHasNoWindowLeavesTheNextRequestAccepted()
+        {
+            // Outlook running without a window: ActiveExplorer() is null, so the contacts scan fails as it starts.
+            var explorers = (System.Collections.IList)typeof(Outlook.Explorers).GetField("list", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f.Host.Application.Explorers);
+            var saved = explorers.Cast<object>().ToList();
+            var factory = new ChannelFactory<DorneRix.Ralvotro.WCFOutlookService.IQueryService>("OutlookQueryServiceNamedPipe");
+            try
+            {
+                explorers.Clear();
+                // A scan of another test may still run: the request is made again until the add-in takes it.
+                WCFOpResponse first = factory.CreateChannel().InitiateContactsScanIndexing(false);
+                for (int i = 0; i < 60 && !first.Successful; i++)
+                {
+                    Thread.Sleep(500);
+                    first = factory.CreateChannel().InitiateContactsScanIndexing(false);
+                }
+                Assert.True(first.Successful, first.Message);
+                Thread.Sleep(2000);
+            }
+            finally
+            {
+                saved.ForEach(x => explorers.Add(x));
+            }
+            WCFOpResponse response = factory.CreateChannel().InitiateContactsScanIndexing(false);
+            factory.Close();
+            Assert.True(response.Successful, response.Message);
+        }
+
+        [Fact]
         public void RibbonSearchWithEmptyBoxSendsNothing()
         {
             Assert.Empty(WithDialogsClosed(() => ((RibbonEditBox)f.Host.RibbonControl("txtSearch")).PerformTextChange(string.Empty)));

@@ -151,7 +151,7 @@ namespace OutlookAddIn
 
                 if (numberOfItemsAdded > 0)
                 {
-                    MessageTransient messageMoved = new MessageTransient(numberOfItemsAdded.ToString() + " items added", 1800, this.PointToScreen(this.Location), new Size(0, 0));
+                    MessageTransient messageMoved = new MessageTransient(numberOfItemsAdded.ToString() + " items added", 1800, this.PointToScreen(Point.Empty), new Size(0, 0));
 
                 }
             }

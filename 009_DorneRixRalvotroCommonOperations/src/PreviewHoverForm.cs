@@ -204,7 +204,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 {
                     this.txtPreview.Invoke(new MethodInvoker(() =>
                         {
-                            if (!GlobalFormOperations.PointIsWithinBounds(GlobalMouseHandler.Instance.MousePosition, this.RectangleToScreen(this.Bounds)))
+                            if (!GlobalFormOperations.PointIsWithinBounds(GlobalMouseHandler.Instance.MousePosition, this.Bounds))
                             {
                                 this.Close();
                             }
@@ -244,7 +244,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
                 if (!GlobalFormOperations.PreviewHoverIsPinnedForKeydown)
                 {
-                    if (!GlobalFormOperations.PointIsWithinBounds(GlobalMouseHandler.Instance.MousePosition, this.RectangleToScreen(this.Bounds)))
+                    if (!GlobalFormOperations.PointIsWithinBounds(GlobalMouseHandler.Instance.MousePosition, this.Bounds))
                     {
                         this.Close();
                     }
@@ -1436,7 +1436,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 {
                     string message = null;
                     
-                    if(ex.ErrorCode == -2147467259)
+                    if(!File.Exists(this.previewObject.FilePath))
                     {
                         message = "The file was not found. The file may have been moved or deleted.";
                     }
@@ -1517,7 +1517,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 {
                     string message = null;
 
-                    if(ex.ErrorCode == -2147467259)
+                    if(!File.Exists(this.previewObject.FilePath))
                     {
                         message = "The file was not found. Did you move or delete the file?";
                     }

@@ -2481,7 +2481,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                         }
                     }
 
-                    Point locationOfPane = itemsListControl.PointToScreen(itemsListControl.Location);
+                    Point locationOfPane = itemsListControl.PointToScreen(Point.Empty);
                     FlingTopicForm flingTopicForm = new FlingTopicForm(new Point(locationOfPane.X - 100, locationOfPane.Y), dataAccess, topicControl, null, null, null, false);
                     flingTopicForm.LoadObjects(contextItems);
                     flingTopicForm.TopMost = true;
@@ -2530,7 +2530,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
 
                 if (contextItems.Count > 0)
                 {
-                    Point locationOfPane = topicControl.PointToScreen(topicControl.Location);
+                    Point locationOfPane = topicControl.PointToScreen(Point.Empty);
                     FlingTopicForm flingTopicForm = new FlingTopicForm(new Point(locationOfPane.X, locationOfPane.Y), dataAccess, topicControl, null, null, null, false);
                     flingTopicForm.LoadObjects(contextItems);
                     flingTopicForm.TopMost = true;

@@ -135,6 +135,21 @@ namespace Ralvotro.Tests.Engine
         }
 
         [Fact]
+        public void ItemFoundBySearchAfterReloadIsSavedAsTheItemFormSavesIt()
+        {
+            // Issue 64: the found item's relations are not loaded yet when its update runs
+            DataAccess data = StartEngine();
+            AddItem(data, AddTopic(data, "Loft Repairs"), "Patch Skylight");
+
+            DataManager.Instance.SaveDatabase();
+            DataManager.Instance.SwitchActiveDatabase(GlobalsAkin.DefaultUserDatabaseName);
+            SearchIndexManager.InitializeSearchIndexes(true, false);
+
+            InfoObjectRalvotro found = data.SearchTopicsAndItemsCombinedResult("Patch Skylight", null, null, false, false, true, false).First().ResultInfoObject;
+            Assert.True(data.UpdateInfoObject(found, ToDoDeadlineTypes.None, false, false, false, true).Success);
+        }
+
+        [Fact]
         public void AncestorsOfAnItemAfterReloadAreReturned()
         {
             // Issue 64: the parent topic's relations are not loaded yet when the walk reaches it

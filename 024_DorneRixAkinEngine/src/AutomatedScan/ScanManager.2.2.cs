@@ -728,11 +728,15 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 					// ScanFileDirs here.
 					if (scanMyDocuments == true || scanOptDir6 == true || scanOptDir7 == true || scanOptDir8 == true || scanOptDir9 == true)
 					{
-						// A due rebuild or scheduled incremental sets ScanFileDirs but not
-						// ScanFileContent in this path.
+						// A due rebuild or scheduled incremental sets ScanFileDirs, and
+						// ScanFileContent too when doContentScan is on.
 						if (needFullIndexRebuild == true || incrementalScanScheduleEnabled == true)
 						{
 							objScanSettings.ScanFileDirs = true;
+							if (doContentScan == true)
+							{
+								objScanSettings.ScanFileContent = true;
+							}
 						}
 						else if (lastFullFileDirectoriesScan != null)
 						{

@@ -713,7 +713,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                     }
                 }
 
-                // OptDir6 to OptDir9 apply on every host. A directory enters the content list only
+                // OptDir6 to OptDir10 apply on every host. A directory enters the content list only
                 // inside its own scan-list block, so FileScanContentDirectories never holds a
                 // directory missing from FileScanDirectories.
                 if (scanOptDir6)
@@ -750,6 +750,16 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                     if (scanOptDir9Content)
                     {
                         settings.FileScanContentDirectories.Add(optDir9);
+                    }
+                }
+
+                if (scanOptDir10)
+                {
+                    settings.FileScanDirectories.Add(optDir10);
+
+                    if (scanOptDir10Content)
+                    {
+                        settings.FileScanContentDirectories.Add(optDir10);
                     }
                 }
 

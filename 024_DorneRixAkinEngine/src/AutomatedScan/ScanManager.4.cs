@@ -859,10 +859,10 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                     scanSettings.CancelToken.ThrowIfCancellationRequested();
                     // No repair when the file was already rewritten from the records read, because
                     // the file at filePath is then the new copy. The offset passed is the failing
-                    // record's start in the decoded section minus the header length.
+                    // record's start in the decoded section plus the header length, its place in the file.
                     if (possibleCorruptFilePositionError && builtNewCacheFile == false)
                     {
-                        RepairOutlookContentFile(filePath, currFileCacheStreamPos - cacheFileStartStreamPos);
+                        RepairOutlookContentFile(filePath, currFileCacheStreamPos + cacheFileStartStreamPos);
                     }
                     else if (foundCorruption == true)
                     {

@@ -547,6 +547,9 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                         }
                         catch (Exception)
                         {
+                            streamPosBeforeRead = recToFill.RecStartStreamPos;
+                            recStartDetected = recToFill.RecStartDetected;
+                            recEndDetected = recToFill.RecEndDetected;
                             //when close to the end of the file (within 98% byte-wise), a failure there does not require a new cache file
                             if (!recStartDetected || !recEndDetected)
                             {
@@ -655,6 +658,11 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
         {
             if (this.ScanProcessSynchronizer.ProcessSyncType == ProcessSyncType.PauseOthers)
             {
+                if (SearchIndexManager.ContentIndex == null)
+                {
+                    WaitForProcessingToContinue();
+                    return;
+                }
                 IndexStatusTypes prevIndexStatus = SearchIndexManager.ContentIndex.IndexStatusType;
                 SearchIndexManager.ContentIndex.IndexStatusType = IndexStatusTypes.Paused;
                 WaitForProcessingToContinue();

@@ -174,6 +174,30 @@ namespace Ralvotro.Tests.Engine
             Assert.DoesNotContain("Dredger Survey.txt", ItemsNamedLike(data, "Dredger Survey"));
         }
 
+        [Fact]
+        public void QueuedScansOfSiblingFoldersWhoseNamesBeginAlikeBothRun()
+        {
+            // Two new folders queued as the file watcher queues them, the longer name first; the queue timer starts
+            // one job a minute.
+            StartEngine();
+            if (!ScanManager.Instance.Initialized)
+            {
+                ScanManager.Instance.InitializeScanManager("NOSCAN");
+            }
+            string folder = Home.Replace('/', '\\') + @"-Orchards";
+            Directory.CreateDirectory(folder + @"\Orchard Plans");
+            Directory.CreateDirectory(folder + @"\Orchard");
+            File.WriteAllText(folder + @"\Orchard Plans\Planting Plan.txt", "Two rows of damsons along the south wall.");
+            File.WriteAllText(folder + @"\Orchard\Pruning Diary.txt", "The old pear tree was pruned in February.");
+
+            ScanManager.Instance.AddBasicScanJobForFileDirectory(folder + @"\Orchard Plans");
+            ScanManager.Instance.AddBasicScanJobForFileDirectory(folder + @"\Orchard");
+
+            Assert.True(SpinWait.SpinUntil(() => DataManager.Instance.GetItemBasedOnFilePath(folder + @"\Orchard\Pruning Diary.txt", true, false) != null &&
+                                                 DataManager.Instance.GetItemBasedOnFilePath(folder + @"\Orchard Plans\Planting Plan.txt", true, false) != null, TimeSpan.FromSeconds(200)));
+            Assert.True(SpinWait.SpinUntil(() => ScanManager.Instance.ScanStatus.StatusType == ScanStatusTypes.None, TimeSpan.FromSeconds(60)));
+        }
+
         /// <summary>
         /// A contact as the Outlook add-in hands it over: a person with first and last name.
         /// </summary>

@@ -142,3 +142,45 @@ namespace Ralvotro.Tests.AddInScan
         }
     }
 }
+
+// The add-in's content file (OLCONTDMP.akn) after a record appended to it was cut short, read by the program's scan. A
+// process of its own: the scans that the add-in's ready notice starts keep the scanner busy for the tests after it.
+namespace Ralvotro.Tests.AddInScanRepair
+{
+    using Ralvotro.Tests.AddInScan;
+
+    public class AddInScanRepairTests
+    {
+        [Fact]
+        public void ContentFileWhoseLastRecordWasCutShortIsCutBackToItsWholeRecords()
+        {
+            AddInScanTests.StartProgram();
+            // The engine finds Outlook by a process name and the add-in the program by its own.
+            Process programName = AddInScanTests.StartNamed("Ralvotro");
+            Process outlookName = AddInScanTests.StartNamed("OUTLOOK");
+            Process outlook = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(AddInScanTests.BinDir, "OutlookHost.exe") + "\"") { UseShellExecute = false, RedirectStandardInput = true });
+            try
+            {
+                // A first scan asks the add-in for its content file; a scan after the file is ready reads it.
+                AddInScanTests.RunScan(new ScanSettings { ScanOutlookEmail = true, ScanEmailContent = true, BuildNewEmailFile = true });
+                Assert.True(SpinWait.SpinUntil(() => File.Exists(ScanManager.EmailCacheFileReadyPath) || File.Exists(ScanManager.EmailCacheFilePath), TimeSpan.FromSeconds(60)));
+                AddInScanTests.RunScan(new ScanSettings { ScanEmailContent = true });
+                Assert.True(SpinWait.SpinUntil(() => !File.Exists(ScanManager.EmailCacheFileReadyPath) && ScanManager.Instance.ScanStatus.StatusType == ScanStatusTypes.None, TimeSpan.FromSeconds(60)));
+
+                // Outlook closed while the add-in appended a record: only the record's first 18 bytes are in the file.
+                byte[] whole = File.ReadAllBytes(ScanManager.EmailCacheFilePath);
+                File.WriteAllBytes(ScanManager.EmailCacheFilePath, whole.Concat(whole.Skip(5).Take(18)).ToArray());
+                AddInScanTests.RunScan(new ScanSettings { ScanEmailContent = true });
+
+                Assert.Equal(whole, File.ReadAllBytes(ScanManager.EmailCacheFilePath));
+            }
+            finally
+            {
+                outlook.StandardInput.WriteLine();
+                outlook.WaitForExit(20000);
+                programName.Kill();
+                outlookName.Kill();
+            }
+        }
+    }
+}

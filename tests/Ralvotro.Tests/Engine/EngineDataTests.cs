@@ -73,6 +73,18 @@ namespace Ralvotro.Tests.Engine
             return data.GetAllMembersOfTopic(topic, false, true, false, out newTopicInst, true).Select(m => m.CurrentValue).ToArray();
         }
 
+        /// <summary>
+        /// Saves, then reloads the data files and the saved indexes as a start reads them, and finds the named
+        /// object as a search lists it.
+        /// </summary>
+        private static InfoObjectRalvotro SaveReloadAndFind(DataAccess data, string name)
+        {
+            DataManager.Instance.SaveDatabase();
+            DataManager.Instance.SwitchActiveDatabase(GlobalsAkin.DefaultUserDatabaseName);
+            SearchIndexManager.InitializeSearchIndexes(true, false);
+            return data.SearchTopicsAndItemsCombinedResult(name, null, null, false, false, true, false).First().ResultInfoObject;
+        }
+
         [Fact]
         public void TopicWithTwoRelatedItemsListsThemAsMembers()
         {
@@ -124,11 +136,7 @@ namespace Ralvotro.Tests.Engine
             AddItem(data, AddTopic(data, "Porch Repairs"), "Sand Railing");
             AddTopic(data, "Shed Repairs");
 
-            DataManager.Instance.SaveDatabase();
-            DataManager.Instance.SwitchActiveDatabase(GlobalsAkin.DefaultUserDatabaseName);
-            SearchIndexManager.InitializeSearchIndexes(true, false); // as a start reads the saved indexes
-
-            InfoObjectRalvotro found = data.SearchTopicsAndItemsCombinedResult("Sand Railing", null, null, false, false, true, false).First().ResultInfoObject;
+            InfoObjectRalvotro found = SaveReloadAndFind(data, "Sand Railing");
             InfoObjectRalvotro shed = data.GetRootTopicByName("Shed Repairs", true);
             Assert.True(data.AssociateObject(found, shed, false, true, false, true).Validated);
             Assert.Equal(new[] { "Sand Railing" }, MemberNames(data, shed));
@@ -141,11 +149,7 @@ namespace Ralvotro.Tests.Engine
             DataAccess data = StartEngine();
             AddItem(data, AddTopic(data, "Loft Repairs"), "Patch Skylight");
 
-            DataManager.Instance.SaveDatabase();
-            DataManager.Instance.SwitchActiveDatabase(GlobalsAkin.DefaultUserDatabaseName);
-            SearchIndexManager.InitializeSearchIndexes(true, false);
-
-            InfoObjectRalvotro found = data.SearchTopicsAndItemsCombinedResult("Patch Skylight", null, null, false, false, true, false).First().ResultInfoObject;
+            InfoObjectRalvotro found = SaveReloadAndFind(data, "Patch Skylight");
             Assert.True(data.UpdateInfoObject(found, ToDoDeadlineTypes.None, false, false, false, true).Success);
         }
 
@@ -156,12 +160,8 @@ namespace Ralvotro.Tests.Engine
             DataAccess data = StartEngine();
             AddItem(data, AddTopic(data, "Cellar Shelves"), "Stack Crates");
 
-            DataManager.Instance.SaveDatabase();
-            DataManager.Instance.SwitchActiveDatabase(GlobalsAkin.DefaultUserDatabaseName);
-            SearchIndexManager.InitializeSearchIndexes(true, false);
-
             // As the relations compare form passes it: the object in one context, with that relation
-            InfoObjectRalvotro found = data.SearchTopicsAndItemsCombinedResult("Stack Crates", null, null, false, false, true, false).First().ResultInfoObject;
+            InfoObjectRalvotro found = SaveReloadAndFind(data, "Stack Crates");
             Relation rel = data.GetAllRelationsForObject(found.InfoObjectId, true).First();
             found.Relations = new List<Relation> { rel };
             found.ContextPath = rel.ContextPath;

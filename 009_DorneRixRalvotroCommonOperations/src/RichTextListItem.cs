@@ -185,7 +185,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             return sb.ToString();
         }
 
-        private static string EscapeRtf(string text)
+        public static string EscapeRtf(string text)
         {
             if (text == null)
             {

@@ -1,3 +1,4 @@
+using DorneRix.Ralvotro.CommonOperationsAndControls;
 using DorneRix.Ralvotro.CommonTypes;
 using DorneRix.Ralvotro.Engine.Data.FileSystem;
 using DorneRix.Ralvotro.WCFSharedContracts;
@@ -326,17 +327,8 @@ namespace DorneRix.Ralvotro.Engine.Data
                 to = to.Substring(0, 200);
             }
 
-            objPrev = objPrev + @"---------------------------" + "Email" + @"-------------------------\par[From: " + EscapeRtfText(from) + @"]\par" + "[Sent: " + email.SentOn.ToString() + @"]\par[To: " + EscapeRtfText(to) + @"]\par" + "\r\n" + @"[Subject: " + EscapeRtfText(email.Subject) + @"]\par" + "\r\n" + @"\par" + "\r\n" + @"\par";
+            objPrev = objPrev + @"---------------------------" + "Email" + @"-------------------------\par[From: " + RichTextListItem.EscapeRtf(from) + @"]\par" + "[Sent: " + email.SentOn.ToString() + @"]\par[To: " + RichTextListItem.EscapeRtf(to) + @"]\par" + "\r\n" + @"[Subject: " + RichTextListItem.EscapeRtf(email.Subject) + @"]\par" + "\r\n" + @"\par" + "\r\n" + @"\par";
             return objPrev;
-        }
-
-        private static string EscapeRtfText(string text)
-        {
-            if (string.IsNullOrEmpty(text))
-            {
-                return text;
-            }
-            return text.Replace(@"\", @"\\").Replace("{", @"\{").Replace("}", @"\}");
         }
 
         /// <summary>

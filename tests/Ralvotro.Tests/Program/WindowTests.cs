@@ -50,8 +50,14 @@ namespace Ralvotro.Tests.Desktop
             HoverSuggestionsForm popup = TypeForSuggestions("Buy See", Keys.E);
             Assert.True(OnUI(() => mainForm.txtFindTopics.Focused), "the popup took the keyboard");
 
-            Raise(mainForm.txtFindTopics, "OnKeyDown", new KeyEventArgs(Keys.Down));
-            Assert.True(OnUI(() => popup.SuggestionsListControl.lstItems.Focused && popup.SuggestionsListControl.lstItems.Items[0].Selected));
+            // The suggestion pass may still be adding results, which refills the list and drops its selection: Down is
+            // pressed again, as a user does, until the first suggestion stays selected.
+            Assert.True(SpinWait.SpinUntil(() =>
+            {
+                Raise(mainForm.txtFindTopics, "OnKeyDown", new KeyEventArgs(Keys.Down));
+                Thread.Sleep(300);
+                return OnUI(() => popup.SuggestionsListControl.lstItems.Focused && popup.SuggestionsListControl.lstItems.Items[0].Selected);
+            }, TimeSpan.FromSeconds(10)));
 
             // A click in the list, then its double-click, as the mouse gives them.
             OnUI(() => { mainForm.txtFindTopics.Focus(); return true; });

@@ -329,8 +329,8 @@ namespace DorneRix.Ralvotro.SearchMatch
             br.ReadString();
             idOfLastInstanceIndexed = br.ReadInt64();
             statusOfIndexes = (StatusOfIndex)br.ReadInt32();
-            int prevD = 0;
-            int temp = 0;
+            int prevTermHash = 0;
+            int termHash = 0;
             uint dId = 0;
             uint prevDId = 0;
 
@@ -339,13 +339,13 @@ namespace DorneRix.Ralvotro.SearchMatch
 
 
             //get count of index records for textual value reference
-            int tc = br.ReadInt32();
+            int recordCount = br.ReadInt32();
             // A stored count of 0 still leaves a fresh, presized dictionary. That way lookups
             // after the load never meet a null dictionary.
-            if (tc > 0)
+            if (recordCount > 0)
             {
-                longTextualValueRefDict = new Dictionary<long, TextualValueDictionaryEntryLong>(tc);
-                for (int x = 0; x < tc; x++)
+                longTextualValueRefDict = new Dictionary<long, TextualValueDictionaryEntryLong>(recordCount);
+                for (int x = 0; x < recordCount; x++)
                 {
                     long hashOfTextVal = br.ReadInt64();
                     var tvde = new TextualValueDictionaryEntryLong(infoTypesMap);
@@ -361,17 +361,17 @@ namespace DorneRix.Ralvotro.SearchMatch
                     tvde.ItemTypes = it;
                     tvde.TextualValue = br.ReadString();
                     //now deserialize the collection of instance ids
-                    int cd = br.ReadInt32();
+                    int instanceIdCount = br.ReadInt32();
                     // When the stored count is 0, InstanceIdsOfTextualValue is left at whatever
                     // the entry constructor set. No list is built here.
-                    if (cd > 0)
+                    if (instanceIdCount > 0)
                     {
-                        tvde.InstanceIdsOfTextualValue = new List<uint>(cd);
+                        tvde.InstanceIdsOfTextualValue = new List<uint>(instanceIdCount);
                         // Consecutive equal ids are skipped while reading. This removes duplicates
                         // only when the stored list is sorted. Because prevDId starts at 0, an id
                         // of 0 at the head of a list is also skipped.
                         prevDId = 0;
-                        for (int y = 0; y < cd; y++)
+                        for (int y = 0; y < instanceIdCount; y++)
                         {
                             dId = br.ReadUInt32();
                             if (dId != prevDId)
@@ -399,11 +399,11 @@ namespace DorneRix.Ralvotro.SearchMatch
             }
 
             //get count of index records for textual part index
-            tc = br.ReadInt32();
-            if (tc > 0)
+            recordCount = br.ReadInt32();
+            if (recordCount > 0)
             {
-                textualPartsBelongingToLongTextualValuesDict = new Dictionary<int, List<long>>(tc);
-                for (int i = 0; i < tc; i++)
+                textualPartsBelongingToLongTextualValuesDict = new Dictionary<int, List<long>>(recordCount);
+                for (int i = 0; i < recordCount; i++)
                 {
                     int aspctHsh = br.ReadInt32();
                     int valFrgCnt = br.ReadInt32();
@@ -434,29 +434,29 @@ namespace DorneRix.Ralvotro.SearchMatch
                 new Dictionary<int, List<long>>(longTextualValuePartsDictSize);
             }
             //get count of index records for term entry index
-            tc = br.ReadInt32();
-            if (tc > 0)
+            recordCount = br.ReadInt32();
+            if (recordCount > 0)
             {
-                termsDictionary = new Dictionary<int, TermEntry>(tc);
-                for (int x = 0; x < tc; x++)
+                termsDictionary = new Dictionary<int, TermEntry>(recordCount);
+                for (int x = 0; x < recordCount; x++)
                 {
                     int udHash = br.ReadInt32();
                     var te = new TermEntry();
                     te.EntryType = (TermEntryType)br.ReadInt32();
                     //now deserialize the collection of related terms
-                    int cd = br.ReadInt32();
-                    if (cd > 0)
+                    int relatedTermCount = br.ReadInt32();
+                    if (relatedTermCount > 0)
                     {
-                        te.RelatedTerms = new List<int>(cd);
-                        prevD = 0;
-                        for (int y = 0; y < cd; y++)
+                        te.RelatedTerms = new List<int>(relatedTermCount);
+                        prevTermHash = 0;
+                        for (int y = 0; y < relatedTermCount; y++)
                         {
-                            temp = br.ReadInt32();
-                            if (temp != prevD)
+                            termHash = br.ReadInt32();
+                            if (termHash != prevTermHash)
                             {
-                                te.RelatedTerms.Add(temp);
+                                te.RelatedTerms.Add(termHash);
                             }
-                            prevD = temp;
+                            prevTermHash = termHash;
                         }
                     }
                     termsDictionary.Add(udHash, te);
@@ -468,11 +468,11 @@ namespace DorneRix.Ralvotro.SearchMatch
             }
 
             //get count of index records for unique term index
-            tc = br.ReadInt32();
-            if (tc > 0)
+            recordCount = br.ReadInt32();
+            if (recordCount > 0)
             {
-                textualPartsBelongingToUniqueTermsDict = new Dictionary<int, List<int>>(tc);
-                for (int x = 0; x < tc; x++)
+                textualPartsBelongingToUniqueTermsDict = new Dictionary<int, List<int>>(recordCount);
+                for (int x = 0; x < recordCount; x++)
                 {
                     int aspctHsh = br.ReadInt32();
                     int udListCount = br.ReadInt32();
@@ -481,16 +481,16 @@ namespace DorneRix.Ralvotro.SearchMatch
                     if (udListCount > 0)
                     {
                         var newUdLst = new List<int>(udListCount);
-                        prevD = 0;
+                        prevTermHash = 0;
                         int i = 0;
                         while (i < udListCount)
                         {
-                            temp = br.ReadInt32();
-                            if (temp != prevD)
+                            termHash = br.ReadInt32();
+                            if (termHash != prevTermHash)
                             {
-                                newUdLst.Add(temp);
+                                newUdLst.Add(termHash);
                             }
-                            prevD = temp;
+                            prevTermHash = termHash;
                             i++;
                         }
                         textualPartsBelongingToUniqueTermsDict.Add(aspctHsh, newUdLst);

@@ -206,8 +206,8 @@ namespace DorneRix.Ralvotro.SearchMatch
 
             // The completion flag and the timestamp are read so the reader moves past them; a
             // stream whose flag is false was never finished and is not loaded.
-            bool b1 = theReader.ReadBoolean();
-            if (!b1)
+            bool writeCompleted = theReader.ReadBoolean();
+            if (!writeCompleted)
                 return false;
             string timeStamp = theReader.ReadString();
 
@@ -233,22 +233,22 @@ namespace DorneRix.Ralvotro.SearchMatch
                 // The lists are read back in the order they were written, so if they were sorted
                 // when saved they are still sorted after loading.
                 this.textualPartsBelongingToUniqueValuesDict = new Dictionary<int, List<int>>(uniqueValuesDictCount);
-                int tempValueInt;
+                int valueListCount;
                 for (int i = 0; i < uniqueValuesDictCount; i++)
                 {
                     int key = theReader.ReadInt32();
-                    tempValueInt = theReader.ReadInt32();
+                    valueListCount = theReader.ReadInt32();
                     List<int> val = null;
-                    if (tempValueInt > 0)
+                    if (valueListCount > 0)
                     {
-                        val = new List<int>(tempValueInt);
+                        val = new List<int>(valueListCount);
                     }
                     else
                     {
                         val = new List<int>();
                     }
 
-                    for (int j = 0; j < tempValueInt; j++)
+                    for (int j = 0; j < valueListCount; j++)
                     {
                         val.Add(theReader.ReadInt32());
                     }

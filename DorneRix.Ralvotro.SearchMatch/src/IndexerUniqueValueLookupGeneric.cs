@@ -148,7 +148,7 @@ namespace DorneRix.Ralvotro.SearchMatch
             BinaryWriter theWriter = new BinaryWriter(stream);
             // A false flag is written first and changed to true only after everything else has
             // been written, so a stream that still starts with false was never finished.
-            theWriter.Write((bool)false);
+            theWriter.Write(false);
             // Layout: the finished flag, the timestamp, the number of values followed by
             // key/string pairs, then the number of aspects followed by, for each aspect, a key, a
             // list count and that many ints.
@@ -160,11 +160,11 @@ namespace DorneRix.Ralvotro.SearchMatch
             }
             else
             {
-                theWriter.Write((int)this.uniqueValuesDict.Count);
+                theWriter.Write(this.uniqueValuesDict.Count);
                 foreach (KeyValuePair<int, string> kvPair in this.uniqueValuesDict)
                 {
-                    theWriter.Write((int)kvPair.Key);
-                    theWriter.Write((string)kvPair.Value);
+                    theWriter.Write(kvPair.Key);
+                    theWriter.Write(kvPair.Value);
                 }
             }
 
@@ -174,14 +174,14 @@ namespace DorneRix.Ralvotro.SearchMatch
             }
             else
             {
-                theWriter.Write((int)this.textualPartsBelongingToUniqueValuesDict.Count);
+                theWriter.Write(this.textualPartsBelongingToUniqueValuesDict.Count);
                 foreach (KeyValuePair<int, List<int>> kvPair in this.textualPartsBelongingToUniqueValuesDict)
                 {
-                    theWriter.Write((int)kvPair.Key);
-                    theWriter.Write((int)kvPair.Value.Count);
+                    theWriter.Write(kvPair.Key);
+                    theWriter.Write(kvPair.Value.Count);
                     foreach (int element in kvPair.Value)
                     {
-                        theWriter.Write((int)element);
+                        theWriter.Write(element);
                     }
                 }
             }
@@ -189,7 +189,7 @@ namespace DorneRix.Ralvotro.SearchMatch
             // Moving back to position 0 rewrites the leading flag, so the stream must support
             // seeking and the object must start at position 0.
             theWriter.BaseStream.Position = 0;
-            theWriter.Write((bool)true);
+            theWriter.Write(true);
             theWriter.Flush();
             return;
         }

@@ -118,7 +118,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                 bw.Write(timeStamp); // A quasi-UUID from the impl and version of this WordDomainRef set.
                 // Entry layout: word, domain id (empty when none), related-word count, then that
                 // many hashes; DeserializeReferenceSet reads in this exact order.
-                bw.Write((Int32)wordsWithRelationsDict.Count);
+                bw.Write(wordsWithRelationsDict.Count);
                 foreach (WordWithRelations wwr in wordsWithRelationsDict.Values.ToList())
                 {
                     bw.Write(wwr.Word);
@@ -132,11 +132,11 @@ namespace DorneRix.Ralvotro.SearchMatch
                     }
                     if (wwr.RelatedWords != null)
                     {
-                        bw.Write((Int32)wwr.RelatedWords.Count);
+                        bw.Write(wwr.RelatedWords.Count);
                     }
                     else
                     {
-                        bw.Write((Int32)0);
+                        bw.Write(0);
                     }
                     // A null RelatedWords writes a count of zero and no hashes.
                     if (wwr.RelatedWords != null)

@@ -110,27 +110,27 @@ namespace DorneRix.Akin.SearchMatch {
             valWriter.Write(timeStamp);
 
             if (uniqueValuesDict == null)
-                valWriter.Write((int)0);
+                valWriter.Write(0);
             else {
                 valWriter.Write(uniqueValuesDict.Count);
 
                 foreach (var item in uniqueValuesDict) {
-                    valWriter.Write((int)item.Key);
+                    valWriter.Write(item.Key);
                     valWriter.Write(item.Value);
                 }
             }
 
             if (textualPartsBelongingToUniqueValuesDict == null)
-                valWriter.Write((int)0);
+                valWriter.Write(0);
             else {
                 valWriter.Write(textualPartsBelongingToUniqueValuesDict.Count);
 
                 foreach (var item in textualPartsBelongingToUniqueValuesDict) {
-                    valWriter.Write((int)item.Key);
+                    valWriter.Write(item.Key);
                     valWriter.Write(item.Value.Count);
 
                     foreach (var item2 in item.Value) {
-                        valWriter.Write((int)item2);
+                        valWriter.Write(item2);
                     }
                 }
             }

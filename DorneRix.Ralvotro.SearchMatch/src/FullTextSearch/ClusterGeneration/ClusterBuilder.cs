@@ -157,13 +157,13 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.ClusterGeneration
                     getTopNResults > 0 && 
                     getTopNResults < DocumentCluster.Count)
                 {
-                    List<FuzzyContentSearchScoredDoc> temp = new List<FuzzyContentSearchScoredDoc>(getTopNResults);
+                    List<FuzzyContentSearchScoredDoc> topResults = new List<FuzzyContentSearchScoredDoc>(getTopNResults);
                     for (int i = 0; i < getTopNResults; i++)
                     {
-                        temp.Add(DocumentCluster[i]);
+                        topResults.Add(DocumentCluster[i]);
                     }
 
-                    DocumentCluster = temp;
+                    DocumentCluster = topResults;
                 }
             }
 
@@ -418,8 +418,8 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.ClusterGeneration
                             // character.
                             int substringDividingPoint = searchTerm.Term.Length / 2;
                             string part1 = searchTerm.Term.Substring(0, substringDividingPoint);
-                            int x = substringDividingPoint;
-                            string part2 = searchTerm.Term.Substring(x, searchTerm.Term.Length - x);
+                            int part2Start = substringDividingPoint;
+                            string part2 = searchTerm.Term.Substring(part2Start, searchTerm.Term.Length - part2Start);
 
                             // Parts get their weight from their parent. For example, a 4-character
                             // half of an 8-character term with weight 0.5 gets 0.25.
@@ -450,14 +450,14 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.ClusterGeneration
                             int substringDividingPoint = searchTerm.Term.Length / 3;
                             string part1 = searchTerm.Term.Substring(0, substringDividingPoint);
 
-                            int x = substringDividingPoint;
+                            int part2Start = substringDividingPoint;
 
-                            string part2 = searchTerm.Term.Substring(x, substringDividingPoint);
+                            string part2 = searchTerm.Term.Substring(part2Start, substringDividingPoint);
 
-                            int xyz = x + substringDividingPoint;
+                            int part3Start = part2Start + substringDividingPoint;
 
 
-                            string part3 = searchTerm.Term.Substring(xyz, searchTerm.Term.Length - xyz);
+                            string part3 = searchTerm.Term.Substring(part3Start, searchTerm.Term.Length - part3Start);
 
                             SearchTerm searchTerm1 = new SearchTerm(0, part1, 0, 4);
 
@@ -778,20 +778,20 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.ClusterGeneration
             {
                 // The per-term cap on variations depends on how many terms remain after frequent
                 // ones are set aside. With 0 remaining terms the default of 14 stays.
-                int x = searchTerms.Count - smallTerms.Count;
-                if (x == 1)
+                int remainingTermCount = searchTerms.Count - smallTerms.Count;
+                if (remainingTermCount == 1)
                 {
                     maxCompaisonsAllowed = maxComboSetDepthsBySearchTermCount[0];
                 }
-                else if (x == 2)
+                else if (remainingTermCount == 2)
                 {
                     maxCompaisonsAllowed = maxComboSetDepthsBySearchTermCount[1];
                 }
-                else if (x == 3)
+                else if (remainingTermCount == 3)
                 {
                     maxCompaisonsAllowed = maxComboSetDepthsBySearchTermCount[2];
                 }
-                else if (x >= 4)
+                else if (remainingTermCount >= 4)
                 {
                     maxCompaisonsAllowed = maxComboSetDepthsBySearchTermCount[3];
                 }
@@ -842,7 +842,7 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.ClusterGeneration
 
 
                             int comparesPerformedThisSearchTerm = 0;
-                            List<TermClusterItem> temp = new List<TermClusterItem>(5);
+                            List<TermClusterItem> alreadyComparedItems = new List<TermClusterItem>(5);
                             foreach (TermClusterItem clusterItem in searchTerm.SimilarTerms.ClusterItems)
                             {
                                 // A cluster item already compared for an earlier search term is
@@ -925,13 +925,13 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.ClusterGeneration
                                 }
                                 else
                                 {
-                                    temp.Add(clusterItem);
+                                    alreadyComparedItems.Add(clusterItem);
                                 }
                             }
 
-                            if (temp.Count > 0)
+                            if (alreadyComparedItems.Count > 0)
                             {
-                                foreach (TermClusterItem t in temp)
+                                foreach (TermClusterItem t in alreadyComparedItems)
                                 {
                                     searchTerm.SimilarTerms.ClusterItems.Remove(t);
                                 }

@@ -1025,31 +1025,31 @@ namespace DorneRix.Ralvotro.SearchMatch
                         }
                         for (int j = itemStartIndex; j <= itemEndIndex; j++)
                         {
-                            var d = idb.BatchItems[j];
-                            if (d != null)
+                            var batchItem = idb.BatchItems[j];
+                            if (batchItem != null)
                             {
                                 if (threadIndex < 0)
                                 {
                                     // The last id is recorded only in single-threaded mode. After
                                     // a multithreaded build, IdOfLastInstanceIndexed is left as it
                                     // was.
-                                    idOfLastInstanceIndexed = d.InfoObjectId;
+                                    idOfLastInstanceIndexed = batchItem.InfoObjectId;
                                 }
                                 normalizedTextVal = string.Empty;
                                 if (!useKeyWordValues)
                                 {
-                                    normalizedTextVal = d.CurrentValue;
+                                    normalizedTextVal = batchItem.CurrentValue;
 
                                     //if the data value is part of an email.   Strip off the from and send information
-                                    if (d.IsEmail || d.IsEvent)
+                                    if (batchItem.IsEmail || batchItem.IsEvent)
                                     {
                                         normalizedTextVal = NormalizeEmailForIndexing(normalizedTextVal);
                                     }
 
                                     //add under the non parent join configuration
-                                    var tvde = new TextualValueDictionaryEntryLong(normalizedTextVal, idb.DomainId, d.InfoObjectId, infoTypesMap);
-                                    tvde.ItemTypes = d.GeneralItemTypes;
-                                    tvde.FileExtension = d.FileExtension;
+                                    var tvde = new TextualValueDictionaryEntryLong(normalizedTextVal, idb.DomainId, batchItem.InfoObjectId, infoTypesMap);
+                                    tvde.ItemTypes = batchItem.GeneralItemTypes;
+                                    tvde.FileExtension = batchItem.FileExtension;
                                     tempDataUnqueList.Add(tvde);
                                     AddAspectStatistic(normalizedTextVal, idb.DomainId, isCaseSensitive, currIndexAspectStatisticDict);
                                     totalItemsIndexed++;
@@ -1057,18 +1057,18 @@ namespace DorneRix.Ralvotro.SearchMatch
                                     // item is also indexed with its parent in front. For example,
                                     // a topic "Q1" under parent "Sales" adds the value "Sales Q1",
                                     // so short names can be found through their context.
-                                    if ((d.IsTopic) && (!d.IsItem) && (!string.IsNullOrEmpty(d.ContextPath)))
+                                    if ((batchItem.IsTopic) && (!batchItem.IsItem) && (!string.IsNullOrEmpty(batchItem.ContextPath)))
                                     {
-                                        if (d.CurrentValue.Length <= 6)
+                                        if (batchItem.CurrentValue.Length <= 6)
                                         {
                                             //add the immediate parent with a space delimiter too
-                                            string parentName = StringParsing.ParseParentNameFromContextPath(d.ContextPath);
-                                            if (parentName != d.CurrentValue)
+                                            string parentName = StringParsing.ParseParentNameFromContextPath(batchItem.ContextPath);
+                                            if (parentName != batchItem.CurrentValue)
                                             {
-                                                normalizedTextVal = parentName + " " + d.CurrentValue;
-                                                tvde = new TextualValueDictionaryEntryLong(normalizedTextVal, idb.DomainId, d.InfoObjectId, infoTypesMap);
-                                                tvde.ItemTypes = d.GeneralItemTypes;
-                                                tvde.FileExtension = d.FileExtension;
+                                                normalizedTextVal = parentName + " " + batchItem.CurrentValue;
+                                                tvde = new TextualValueDictionaryEntryLong(normalizedTextVal, idb.DomainId, batchItem.InfoObjectId, infoTypesMap);
+                                                tvde.ItemTypes = batchItem.GeneralItemTypes;
+                                                tvde.FileExtension = batchItem.FileExtension;
                                                 tempDataUnqueList.Add(tvde);
                                                 AddAspectStatistic(normalizedTextVal, idb.DomainId, isCaseSensitive, currIndexAspectStatisticDict);
                                                 totalItemsIndexed++;
@@ -1081,13 +1081,13 @@ namespace DorneRix.Ralvotro.SearchMatch
                                     // In keyword mode each comma-separated keyword becomes its own
                                     // entry for the same instance. The keywords are not trimmed
                                     // here; trimming happens later in AddTextualValueToIndex.
-                                    string[] keyWords = d.KeyWords.Split(',');
+                                    string[] keyWords = batchItem.KeyWords.Split(',');
                                     foreach (string keyWord in keyWords)
                                     {
                                         normalizedTextVal = keyWord;
-                                        var tvd = new TextualValueDictionaryEntryLong(normalizedTextVal, idb.DomainId, d.InfoObjectId, infoTypesMap);
-                                        tvd.ItemTypes = d.GeneralItemTypes;
-                                        tvd.FileExtension = d.FileExtension;
+                                        var tvd = new TextualValueDictionaryEntryLong(normalizedTextVal, idb.DomainId, batchItem.InfoObjectId, infoTypesMap);
+                                        tvd.ItemTypes = batchItem.GeneralItemTypes;
+                                        tvd.FileExtension = batchItem.FileExtension;
                                         tempDataUnqueList.Add(tvd);
                                         AddAspectStatistic(normalizedTextVal, idb.DomainId, isCaseSensitive, currIndexAspectStatisticDict);
                                         totalItemsIndexed++;

@@ -149,9 +149,9 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.ClusterGeneration
                         }        
                     }
 
-                    foreach(FuzzyContentSearchScoredDoc tmp in duplicateFilter.Values)
+                    foreach(FuzzyContentSearchScoredDoc scoredDoc in duplicateFilter.Values)
                     {
-                        resultCollect.Add(tmp);
+                        resultCollect.Add(scoredDoc);
                     }
                 }
                 else

@@ -211,12 +211,12 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.ClusterGeneration
                     {
                         if (i < (numThreadsToUse - 1))
                         {
-                            startListItem = (int)i;
-                            endListItem = (int)i;
+                            startListItem = i;
+                            endListItem = i;
                         }
                         else
                         {
-                            startListItem = (int)i;
+                            startListItem = i;
                             endListItem = this.ParallelIntersectSets.Count - 1;
                         }
                     }

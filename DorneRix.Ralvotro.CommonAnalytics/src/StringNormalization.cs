@@ -128,15 +128,15 @@ namespace DorneRix.Ralvotro.CommonAnalytics
 			char[] stringSplitChr = new char[] { ' ', '_', '.', '-', '(', ')', '\\', '/', '?', ':', ';' };
 			StringBuilder sb = new StringBuilder(stringToDedupe.Length);
 			string[] toks = stringToDedupe.Split(stringSplitChr);
-			HashSet<int> hsh = new HashSet<int>();
+			HashSet<int> seenTokenHashes = new HashSet<int>();
 
 			for (int ii = 0; ii < toks.Length; ii++)
 			{
 				bool dupe = false;
-				int hshc = toks[ii].ToUpper().GetHashCode();
+				int tokenHash = toks[ii].ToUpper().GetHashCode();
 
 				// The first token is always kept, even an empty one from a leading separator.
-				if (ii > 0 && hsh.Contains(hshc))
+				if (ii > 0 && seenTokenHashes.Contains(tokenHash))
 				{
 					dupe = true;
 				}
@@ -144,7 +144,7 @@ namespace DorneRix.Ralvotro.CommonAnalytics
 				if (!dupe)
 				{
 					sb.Append(toks[ii] + " ");
-					hsh.Add(hshc);
+					seenTokenHashes.Add(tokenHash);
 				}
 			}
 
@@ -293,7 +293,7 @@ namespace DorneRix.Ralvotro.CommonAnalytics
 			StringBuilder sb = new StringBuilder(inputString.Length);
 			string splitChars = BlankSpace + ",_,-,";
 			int skipIdx = -1;
-			string tc = string.Empty;
+			string separator = string.Empty;
 			string currChar = string.Empty;
 
 			//--Format should start like this:
@@ -315,16 +315,16 @@ namespace DorneRix.Ralvotro.CommonAnalytics
 					if (Char.IsLetter(u1, 0) && Char.IsLetter(u2, 0) && splitChars.Contains(c1 + ",")
 						&& splitChars.Contains(c2 + ",") && splitChars.Contains(c3) && c1 == c2 && c2 == c3)
 					{
-						tc = c1;
-						string tp = string.Empty;
+						separator = c1;
+						string charAtSeparatorPos = string.Empty;
 
 						// Steps by two over the separator positions; skipIdx marks where the
 						// pattern ends.
 						for (int jj = ii + 5; jj < inputString.Length; jj += 2)
 						{
-							tp = inputString.Substring(jj, 1);
+							charAtSeparatorPos = inputString.Substring(jj, 1);
 
-							if (tp != tc)
+							if (charAtSeparatorPos != separator)
 							{
 								skipIdx = jj;
 								break;
@@ -341,9 +341,9 @@ namespace DorneRix.Ralvotro.CommonAnalytics
 				{
 					sb.Append(currChar);
 					skipIdx = -1;
-					tc = string.Empty;
+					separator = string.Empty;
 				}
-				else if (currChar != tc)
+				else if (currChar != separator)
 				{
 					sb.Append(currChar);
 				}
@@ -366,11 +366,11 @@ namespace DorneRix.Ralvotro.CommonAnalytics
 
 		public static string StripEmailItemRelatedTokensFromString(string emailName)
 		{
-			int firstTokenIdx = 0;
+			int bracketIdx = 0;
 			int lastIdx = 0;
 
 			// Finds the last "[" after position zero; the text is cut from there on.
-			while (firstTokenIdx > -1)
+			while (bracketIdx > -1)
 			{
 				if (lastIdx + 1 >= emailName.Length)
 				{
@@ -378,11 +378,11 @@ namespace DorneRix.Ralvotro.CommonAnalytics
 				}
 				else
 				{
-					firstTokenIdx = emailName.IndexOf("[", lastIdx + 1);
+					bracketIdx = emailName.IndexOf("[", lastIdx + 1);
 
-					if (firstTokenIdx > -1)
+					if (bracketIdx > -1)
 					{
-						lastIdx = firstTokenIdx;
+						lastIdx = bracketIdx;
 					}
 				}
 			}

@@ -15,14 +15,14 @@ namespace DorneRix.Ralvotro.CommonAnalytics
 				return string.Empty;
 
 			{
-				var chrArr = new StringBuilder(str.Length);
+				var reversed = new StringBuilder(str.Length);
 
 				for (var i = str.Length - 1; i >= 0; i--)
 				{
-					chrArr.Append(str[i]);
+					reversed.Append(str[i]);
 				}
 
-				return chrArr.ToString();
+				return reversed.ToString();
 			}
 		}
 
@@ -184,7 +184,7 @@ namespace DorneRix.Ralvotro.CommonAnalytics
 
 			StringBuilder wordCharacters = new StringBuilder(text.Length);
 			StringBuilder correctedTextNew = new StringBuilder(text.Length);
-			var charsUpperedTime = 0;
+			var charsInWord = 0;
 			// Only the first character after each space is upper-cased, and the others are left as
 			// they are. Runs of spaces collapse only at the ends, through Trim.
 			for (int i = 0; i < text.Length; i++)
@@ -192,17 +192,17 @@ namespace DorneRix.Ralvotro.CommonAnalytics
 				charValue = text.Substring(i, 1);
 				if (charValue != spaceChar)
 				{
-					if (charsUpperedTime == 0)
+					if (charsInWord == 0)
 					{
 						charValue = charValue.ToUpperInvariant();
 					}
 
 					wordCharacters.Append(charValue);
-					charsUpperedTime++;
+					charsInWord++;
 				}
 				else
 				{
-					charsUpperedTime = 0;
+					charsInWord = 0;
 					correctedTextNew.Append(wordCharacters.ToString() + " ");
 					wordCharacters = new StringBuilder(text.Length);
 				}

@@ -3767,7 +3767,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                 // Each matched word adds 1/n of the search-word count, and each word that lies
                 // between two matches takes 0.015 off. With 2 search words that both match and 3
                 // words between them, the score is 0.5 * 2 - 0.015 * 3 = 0.955.
-                proximityScore = (double)((1 / (double)searchListSize) * (double)tmpProxCalc);
+                proximityScore = ((1 / (double)searchListSize) * tmpProxCalc);
                 if (proximityScore > 0 && character > 0)
                     proximityScore -= ((double)0.015 * (double)character);
 
@@ -3778,13 +3778,13 @@ namespace DorneRix.Ralvotro.SearchMatch
                 // 0.5, for n = 4 it is 0.25 * 1, and for n = 5 it is 5 * 0.25 * 0.2. Only sizes 0
                 // and 1 keep the default, which is also 0.25.
                 if (searchListSize == 2)
-                    checkSimilarityThresholdForDocResults = (((double)val * 0.5));
+                    checkSimilarityThresholdForDocResults = ((val * 0.5));
                 if (searchListSize == 3)
-                    checkSimilarityThresholdForDocResults = (((double)val * 0.75));
+                    checkSimilarityThresholdForDocResults = ((val * 0.75));
                 if (searchListSize == 4)
-                    checkSimilarityThresholdForDocResults = (((double)val));
+                    checkSimilarityThresholdForDocResults = val;
                 if (searchListSize > 4)
-                    checkSimilarityThresholdForDocResults = (((double)searchListSize * 0.25) * (double)val);
+                    checkSimilarityThresholdForDocResults = (((double)searchListSize * 0.25) * val);
 
                 // Cancel
                 if (cancelTok.IsCancellationRequested)

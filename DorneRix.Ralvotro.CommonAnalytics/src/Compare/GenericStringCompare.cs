@@ -510,7 +510,7 @@ namespace DorneRix.Ralvotro.CommonAnalytics.Compare
                     // The divisor is 0 for empty token rows, such as those after consecutive
                     // blanks. Such rows count as 0 contained in TokensContainedExact and are not
                     // fully contained.
-                    double contained = targetTokenValueActualLengths[tokenIndex] > 0 ? (double)highestPeakDetectedValue / (double)targetTokenValueActualLengths[tokenIndex] : (double)0;
+                    double contained = targetTokenValueActualLengths[tokenIndex] > 0 ? highestPeakDetectedValue / (double)targetTokenValueActualLengths[tokenIndex] : (double)0;
                     compareResult.TokensContainedExact += contained;
                     if (targetTokenValueActualLengths[tokenIndex] > 0 && highestPeakDetectedValue >= targetTokenValueActualLengths[tokenIndex])
                     {

@@ -524,8 +524,8 @@ namespace DorneRix.Ralvotro.SearchMatch
                 {
                     // Type tag 1 marks a multi-profile occurrence list: each record carries a
                     // position count and then that many UInt16 positions.
-                    Int32 junkCode = 1;
-                    streamWriter.Write(junkCode);
+                    Int32 multiProfIndicator = 1;
+                    streamWriter.Write(multiProfIndicator);
 
                     DocOccurrencesMultiProfile localMultiDocOccur = (DocOccurrencesMultiProfile)localItemDocOccurances.Value;
                     foreach (MultiProfileOccurrence localMultiPorfItem in localMultiDocOccur.ListOfOccurrences)
@@ -627,8 +627,8 @@ namespace DorneRix.Ralvotro.SearchMatch
                 // below, so the final list may be shorter.
                 List<OccurrenceProfileAbstract> localOccurrList = new List<OccurrenceProfileAbstract>(localOccurrCount);
 
-                Int32 check = streamReader.ReadInt32();
-                if (check == 0)
+                Int32 profileIndicator = streamReader.ReadInt32();
+                if (profileIndicator == 0)
                 {
                     DocOccurrencesSingleProfile localDocOccur = new DocOccurrencesSingleProfile();
                     for (Int32 ind3 = 0; ind3 < localOccurrCount; ind3++)
@@ -658,7 +658,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                     localDocOccur.ListOfOccurrences = localOccurrList;
                     this.termsWithinDocsDict.Add(localHashId, localDocOccur);
                 }
-                else if (check == 1)
+                else if (profileIndicator == 1)
                 {
                     DocOccurrencesMultiProfile localMultiOccur = new DocOccurrencesMultiProfile();
                     for (Int32 ind4 = 0; ind4 < localOccurrCount; ind4++)
@@ -2473,7 +2473,7 @@ namespace DorneRix.Ralvotro.SearchMatch
             StringBuilder tagBuilder2 = null;
             DocumentAspectTypes docType = DocumentAspectTypes.NON;
             StringBuilder localBuilder = new StringBuilder(20);
-            Boolean met = false;
+            Boolean textRunEndFound = false;
             Boolean inXMLTag = false;
             Boolean isPowerPointHall = false;
             Boolean inContents = false;
@@ -2682,7 +2682,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                 if (needsToHaveListStarted)
                 {
                     Int32 localCharIndex = 0;
-                    while (!met && ind + 1 < xmlDoc.Length)
+                    while (!textRunEndFound && ind + 1 < xmlDoc.Length)
                     {
                         {
                             if (this.ScanProcessSynchronizer != null && this.ScanProcessSynchronizer.ProcessSyncType == ProcessSyncType.WaitSecondsAndThrowInterrupt)
@@ -2699,14 +2699,14 @@ namespace DorneRix.Ralvotro.SearchMatch
                             // characters of the document.
                             if (piece == "<" && xmlDoc.Substring(ind, 6) == "</W:T>")
                             {
-                                met = true;
+                                textRunEndFound = true;
                                 needsToHaveListStarted = false;
                                 // Moves to the final ">" of "</W:T>". The outer loop's increment
                                 // then steps past it.
                                 ind = ind + 5;
                             }
 
-                            if (!met && ind < xmlDoc.Length)
+                            if (!textRunEndFound && ind < xmlDoc.Length)
                             {
                                 if (!TermDilimiters.Contains(piece))
                                 {
@@ -2809,7 +2809,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                                                         // run instead of being indexed.
                                                         if (ind + 30 < xmlDoc.Length)
                                                         {
-                                                            if (met)
+                                                            if (textRunEndFound)
                                                             {
                                                                 if (xmlDoc.Substring(ind, 30).Contains("BOOKMARKSTART"))
                                                                 {
@@ -2869,7 +2869,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                 }
 
                 // Reset so that the next run's read loop can start.
-                met = false;
+                textRunEndFound = false;
             }
 
             if (asUpdate)
@@ -3199,7 +3199,7 @@ namespace DorneRix.Ralvotro.SearchMatch
             StringBuilder tagBuilder2 = null;
             DocumentAspectTypes docType = DocumentAspectTypes.NON;
             StringBuilder localBuilder = new StringBuilder(20);
-            Boolean met = false;
+            Boolean textRunEndFound = false;
             Boolean inXMLTag = false;
             Boolean isPowerPointHall = false;
             Boolean inContents = false;
@@ -3400,7 +3400,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                 if (needsToHaveListStarted)
                 {
                     Int32 localCharIndex = 0;
-                    while (!met && ind + 1 < xmlDoc.Length)
+                    while (!textRunEndFound && ind + 1 < xmlDoc.Length)
                     {
                         {
                             if (this.ScanProcessSynchronizer != null && this.ScanProcessSynchronizer.ProcessSyncType == ProcessSyncType.WaitSecondsAndThrowInterrupt)
@@ -3415,12 +3415,12 @@ namespace DorneRix.Ralvotro.SearchMatch
                             piece = xmlDoc.Substring(ind, 1);
                             if (piece == "<" && xmlDoc.Substring(ind, 6) == "</W:T>")
                             {
-                                met = true;
+                                textRunEndFound = true;
                                 needsToHaveListStarted = false;
                                 ind = ind + 5;
                             }
 
-                            if (!met && ind < xmlDoc.Length)
+                            if (!textRunEndFound && ind < xmlDoc.Length)
                             {
                                 if (!TermDilimiters.Contains(piece))
                                 {
@@ -3548,7 +3548,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                                                         Boolean toSuppressDueToBkStart = false;
                                                         if (ind + 30 < xmlDoc.Length)
                                                         {
-                                                            if (met)
+                                                            if (textRunEndFound)
                                                             {
                                                                 if (xmlDoc.Substring(ind, 30).Contains("BOOKMARKSTART"))
                                                                 {
@@ -3657,7 +3657,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                     needsToHaveListStarted = false;
                 }
 
-                met = false;
+                textRunEndFound = false;
             }
 
             List<UniqueDocumentTerm> terms = null;

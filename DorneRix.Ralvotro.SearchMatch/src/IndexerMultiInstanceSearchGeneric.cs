@@ -1372,15 +1372,15 @@ namespace DorneRix.Ralvotro.SearchMatch
                         // The merged results are cut back to MaxResultListSize after sorting.
                         if (result.ResultItems.Count > currSearchSettings.MaxResultListSize)
                         {
-                            List<ClusterItemGenericEvaluation> cCLdef = new List<ClusterItemGenericEvaluation>(currSearchSettings.MaxResultListSize);
+                            List<ClusterItemGenericEvaluation> limitedResultItems = new List<ClusterItemGenericEvaluation>(currSearchSettings.MaxResultListSize);
                             int cnter = 0;
                             foreach (ClusterItemGenericEvaluation ciE in result.ResultItems)
                             {
-                                cCLdef.Add(ciE);
+                                limitedResultItems.Add(ciE);
                                 cnter++;
                                 if (cnter >= currSearchSettings.MaxResultListSize)
                                 {
-                                    result.ResultItems = cCLdef;
+                                    result.ResultItems = limitedResultItems;
                                     break;
                                 }
                             }
@@ -2014,9 +2014,9 @@ namespace DorneRix.Ralvotro.SearchMatch
                             }
                             if (normProcTarget != null)
                             {
-                                var iOw = new InfoValueString(resultItemCluster.TextualValueNormalized, true);
-                                normProcTarget.RunOperation(iOw);
-                                resultItemCluster.TextualValueNormalized = iOw.CurrentValue;
+                                var normalizedTarget = new InfoValueString(resultItemCluster.TextualValueNormalized, true);
+                                normProcTarget.RunOperation(normalizedTarget);
+                                resultItemCluster.TextualValueNormalized = normalizedTarget.CurrentValue;
                             }
                             resultItemCluster.Domain = tvde.DomainIdentifier;
                             resultItemCluster.HashOfNormalizedTextualValue = hash;

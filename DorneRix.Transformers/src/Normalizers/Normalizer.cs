@@ -100,11 +100,11 @@ namespace DorneRix.Transformers.Normalizers
             // Run children.
             if (ChildOperations != null && ChildOperations.Count > 0)
             {
-                foreach (Operation rule in this.ChildOperations)
+                foreach (Operation childOperation in this.ChildOperations)
                 {                    
                     // Every child gets the same input, one after another in list order, and the
                     // results they return are discarded.
-                    rule.RunOperation(input);                    
+                    childOperation.RunOperation(input);                    
                 }
             }
 

@@ -55,15 +55,15 @@ namespace DorneRix.Transformers.Normalizers
             {
                 // Inputs that are not InfoValue pass through unchanged but still reach the base
                 // run.
-                at.InfoValue issInfoValue = input as at.InfoValue;
-                if (issInfoValue != null)
+                at.InfoValue infoValue = input as at.InfoValue;
+                if (infoValue != null)
                 {
                     // A null or empty start value leaves CurrentValue as it was.
-                    if (issInfoValue.StartOrPreviousValue != null && 
-                        (string)issInfoValue.StartOrPreviousValue != string.Empty)
+                    if (infoValue.StartOrPreviousValue != null && 
+                        (string)infoValue.StartOrPreviousValue != string.Empty)
                     {
                         // Invariant casing keeps results the same on every machine culture.
-                        issInfoValue.CurrentValue = ((string)issInfoValue.StartOrPreviousValue).ToUpperInvariant();
+                        infoValue.CurrentValue = ((string)infoValue.StartOrPreviousValue).ToUpperInvariant();
                     }
                 }
             }

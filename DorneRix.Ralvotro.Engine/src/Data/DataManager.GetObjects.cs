@@ -208,7 +208,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                             }
                         }
 
-                        Item item = (Item) dataRef.AsItem(0, parentContextRelationId, false);
+                        Item item = dataRef.AsItem(0, parentContextRelationId, false);
                         bool addItemToReturnList = true;
 
                         // HasDeserializedRelations is set before the null check on item, so item
@@ -237,7 +237,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                             if (item.IsScannedFile && !FileOperationsCommon.GetFileDirPathExists(item.FilePath, true))
                             {
                                 CheckObjectForKeywordsToTransferAndAutoRepair(item, null);
-                                DeleteItemFully(GetDataRefDictionaryLookupKeyName(item, (DataReference) null), isUserRequestingData);
+                                DeleteItemFully(GetDataRefDictionaryLookupKeyName(item, null), isUserRequestingData);
                                 // Deleting writes trace output, so the trace queue is flushed once
                                 // in the finally block and not once per item.
                                 flushTraceQueue = true;
@@ -301,7 +301,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                         !dataRef.IsNote &&
                         !dataRef.IsTask && !dataRef.IsEvent && (dataRef.Relations != null || dataRef.DeserializedAsSourceRelations != null))
                     {
-                        var newItem = (Item) dataRef.AsItem(0, 0, false);
+                        var newItem = dataRef.AsItem(0, 0, false);
                         returnList.Add(newItem);
                     }
                 }

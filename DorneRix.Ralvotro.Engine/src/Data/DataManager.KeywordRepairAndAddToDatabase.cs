@@ -703,7 +703,7 @@ namespace DorneRix.Ralvotro.Engine.Data
             {
                 if (topicObj.IsItem == false)
                 {
-                    keyName = ((InfoValueString)topicObj).CurrentValue.ToUpperInvariant() + TopicIdentifier;
+                    keyName = topicObj.CurrentValue.ToUpperInvariant() + TopicIdentifier;
                 }
                 else
                 {

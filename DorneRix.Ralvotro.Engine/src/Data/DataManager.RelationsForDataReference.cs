@@ -164,8 +164,8 @@ namespace DorneRix.Ralvotro.Engine.Data
             relationSqlValues.Append("N'" + tempString + "',");
 			// Source and target IDs are written unquoted as numbers, read through the
 			// InfoObjectTextBase view of each item.
-			relationSqlValues.Append(((InfoObjectTextBase)relation.Source).InfoObjectId + ",");
-			relationSqlValues.Append(((InfoObjectTextBase)relation.Target).InfoObjectId + ",");
+			relationSqlValues.Append(relation.Source.InfoObjectId + ",");
+			relationSqlValues.Append(relation.Target.InfoObjectId + ",");
 			
             RelationMemberOfTopic rmot = relation as RelationMemberOfTopic;
             if (rmot != null)
@@ -194,7 +194,7 @@ namespace DorneRix.Ralvotro.Engine.Data
             }
 
             StringBuilder personSqlValues = new StringBuilder(200);
-			personSqlValues.Append(((InfoObjectTextBase)person).InfoObjectId + ",");
+			personSqlValues.Append(person.InfoObjectId + ",");
             // The name parts are not null-checked, so a person with any of them null throws
             // NullReferenceException; only UniqueId goes through the null-tolerant escape.
             personSqlValues.Append("N'" + person.Prefix.Replace("'", "''").Replace("\"", string.Empty) + "',");
@@ -219,7 +219,7 @@ namespace DorneRix.Ralvotro.Engine.Data
 
             StringBuilder orgSqlValues = new StringBuilder(200);
 
-			orgSqlValues.Append(((InfoObjectTextBase)org).InfoObjectId + ",");
+			orgSqlValues.Append(org.InfoObjectId + ",");
 
             orgSqlValues.Append("N'" + EscapeSqlText(org.OrgName) + "',");
             orgSqlValues.Append("N'" + EscapeSqlText(org.DbaName) + "', ");
@@ -243,7 +243,7 @@ namespace DorneRix.Ralvotro.Engine.Data
 
             StringBuilder locSqlValues = new StringBuilder(200);
 						
-			locSqlValues.Append(((InfoObjectTextBase)location).InfoObjectId + ",");
+			locSqlValues.Append(location.InfoObjectId + ",");
 
             locSqlValues.Append("N'" + EscapeSqlText(location.CountryCode) + "', ");
             locSqlValues.Append("N'" + EscapeSqlText(location.AddressLine1) + "', ");
@@ -284,7 +284,7 @@ namespace DorneRix.Ralvotro.Engine.Data
 
             StringBuilder emailAddrSqlValues = new StringBuilder(200);
 
-			emailAddrSqlValues.Append(((InfoObjectTextBase)emailAddr).InfoObjectId + ",");
+			emailAddrSqlValues.Append(emailAddr.InfoObjectId + ",");
             emailAddrSqlValues.Append("N'" + EscapeSqlText(emailAddr.EmailAddress) + "',");
             emailAddrSqlValues.Append("N'" + EscapeSqlText(emailAddr.LocalPart) + "', ");
             emailAddrSqlValues.Append("N'" + EscapeSqlText(emailAddr.DomainPart) + "'");
@@ -301,7 +301,7 @@ namespace DorneRix.Ralvotro.Engine.Data
 
             StringBuilder phoneNumSqlValues = new StringBuilder(200);
 
-			phoneNumSqlValues.Append(((InfoObjectTextBase)phoneNumber).InfoObjectId + ",");
+			phoneNumSqlValues.Append(phoneNumber.InfoObjectId + ",");
             phoneNumSqlValues.Append("N'" + EscapeSqlText(phoneNumber.PhoneNumber) + "',");
             phoneNumSqlValues.Append("N'" + EscapeSqlText(phoneNumber.CountryCode) + "',");
             phoneNumSqlValues.Append("N'" + EscapeSqlText(phoneNumber.AreaCode) + "', ");

@@ -268,7 +268,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                         bool isTopic = false;
                         bool isItem = false;
                         if(relation != null) {
-                            pathFromParent = ((RelationMemberOfTopic)relation).Source.FilePath;
+                            pathFromParent = relation.Source.FilePath;
                             isTopic = relation.Source.IsTopic;
                             isItem = relation.Source.IsItem;
                         }

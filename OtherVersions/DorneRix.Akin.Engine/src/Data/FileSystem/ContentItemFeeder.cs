@@ -1132,7 +1132,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
 
                                 // Only cell elements are loaded into memory, one at a time; cells
                                 // that are not shared strings are skipped by the check below.
-                                OpenXmlElement cr = (OpenXmlElement)reader.LoadCurrentElement();
+                                OpenXmlElement cr = reader.LoadCurrentElement();
 
                                 Cell c = cr as Cell;
                                 if (c != null && c.DataType != null && c.DataType == CellValues.SharedString)

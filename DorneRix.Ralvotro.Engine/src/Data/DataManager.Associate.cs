@@ -529,12 +529,11 @@ namespace DorneRix.Ralvotro.Engine.Data
 
                     if (relationId > 0)
                     {
-                        InfoObjectRalvotro tmp = infoObject;
-                        if (tmp != null)
+                        if (infoObject != null)
                         {
                             // Recursion uses the child as it was before the move. The child's old
                             // members are then looked up again and re-added under relationId.
-                            AddRelationsForDescendants(tmp, contextPath, relationId, isLinked, doMove, isUserRequestingData);
+                            AddRelationsForDescendants(infoObject, contextPath, relationId, isLinked, doMove, isUserRequestingData);
                         }
                     }
                 }

@@ -626,8 +626,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                         // person and an organization to be kept.
                         if (hasToAdd)
                         {
-                            var tempItem = dataRef.AsItem(0, 0, false); //Performanced killer - takes eighty seconds
-                            returnList.Add(tempItem);
+                            returnList.Add(dataRef.AsItem(0, 0, false)); //Performanced killer - takes eighty seconds
                         }
                     }
                 }

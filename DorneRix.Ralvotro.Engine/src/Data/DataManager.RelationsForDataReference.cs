@@ -434,8 +434,7 @@ namespace DorneRix.Ralvotro.Engine.Data
         /// </summary>
         ManagedConnection GetAvailableConnection(string userMethodName)
         {
-            ManagedConnection tempConnectionToUse = null;
-            return tempConnectionToUse;
+            return null;
         }
         #endregion Private Methods
 

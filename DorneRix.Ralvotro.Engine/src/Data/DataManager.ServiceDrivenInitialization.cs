@@ -640,8 +640,7 @@ namespace DorneRix.Ralvotro.Engine.Data
         /// </summary>
         private bool CheckDatabaseServerVersion(SqlConnection masterConn)
         {
-            bool isDbUpgradeRequired = false;
-            return isDbUpgradeRequired;
+            return false;
         }
 
         /// <summary>

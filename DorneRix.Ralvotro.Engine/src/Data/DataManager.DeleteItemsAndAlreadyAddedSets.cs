@@ -242,14 +242,14 @@ namespace DorneRix.Ralvotro.Engine.Data
 
         void CleanUpInfoObjectNotHavingRelations(uint infoObjectId)
         {
-            DataReference ref1 = null;
-            if (dataRefsByIdDict.TryGetValue(infoObjectId, out ref1))
+            DataReference dataRef = null;
+            if (dataRefsByIdDict.TryGetValue(infoObjectId, out dataRef))
             {
                 // A reference with no live and no deserialized relations is dropped, as
                 // DeleteDataReference throws while either remains.
-                if ((ref1.Relations == null || ref1.Relations.Count == 0) && (ref1.DeserializedAsSourceRelations == null || ref1.DeserializedAsSourceRelations.Count == 0)) //This means that dataRef will return no relations and so we get rid of it to save memory, as it is not needed anymore
+                if ((dataRef.Relations == null || dataRef.Relations.Count == 0) && (dataRef.DeserializedAsSourceRelations == null || dataRef.DeserializedAsSourceRelations.Count == 0)) //This means that dataRef will return no relations and so we get rid of it to save memory, as it is not needed anymore
                 {
-                    DeleteDataReference(ref1);
+                    DeleteDataReference(dataRef);
                 }
             }
         }

@@ -203,16 +203,16 @@ namespace DorneRix.Ralvotro.Engine.Data
                             //find out if the data reference and the relation are in the deserialized dictionary
                             //if so, add the child rel item to the dictionary otherwise just add it to the other dictionary
                             bool addedToRelationsByParentContextIdDeserializedDict = false;
-                            ICollection<DeserializedRelation> tempCollection7 = null;
+                            ICollection<DeserializedRelation> parentContextDesRels = null;
                             // When the new parent already has a deserialized bucket, the relation
                             // is stored only there, in deserialized form, and not in the live
                             // dictionary.
                             if (relationsByParentContextIdDeserializedDict != null &&
                                 relationsByParentContextIdDeserializedDict.TryGetValue(
-                                    childRel.ParentContextRelationId, out tempCollection7) && tempCollection7 != null)
+                                    childRel.ParentContextRelationId, out parentContextDesRels) && parentContextDesRels != null)
                             {
                                 DeserializedRelation desRel = GetDeserializedRelationFromRelation(childRel);
-                                tempCollection7.Add(desRel);
+                                parentContextDesRels.Add(desRel);
                                 addedToRelationsByParentContextIdDeserializedDict = true;
                             }
 

@@ -400,8 +400,8 @@ namespace DorneRix.Ralvotro.Engine.Data
                 }
             }
 
-            var tempList = new List<InfoObjectRalvotro>(100);
-            var tempList2 = new List<InfoObjectRalvotro>(100);
+            var subTopics = new List<InfoObjectRalvotro>(100);
+            var otherMembers = new List<InfoObjectRalvotro>(100);
 
             ICollection<Relation> childRelations = null;
 
@@ -429,11 +429,11 @@ namespace DorneRix.Ralvotro.Engine.Data
 
                         if (rel.Source.IsTopic && !rel.Source.IsItem)
                         {
-                            tempList.Add(rel.Source);
+                            subTopics.Add(rel.Source);
                         }
                     }
 
-                    tempList.Sort(new SortInfoObjectByNameAsc());
+                    subTopics.Sort(new SortInfoObjectByNameAsc());
                 }
 
                 // Now get either all items or both: topics and items (or everything without sorting for custom ordering)
@@ -467,12 +467,12 @@ namespace DorneRix.Ralvotro.Engine.Data
 
                             if (!doNotAddToReturnCollection)
                             {
-                                tempList2.Add(rel.Source);
+                                otherMembers.Add(rel.Source);
                             }
                         }
                         else if (getCustomOrdering && !itemsOnly)
                         {
-                            tempList2.Add(rel.Source);
+                            otherMembers.Add(rel.Source);
                         }
                     }
 
@@ -485,24 +485,24 @@ namespace DorneRix.Ralvotro.Engine.Data
 
             if (getCustomOrdering)
             {
-                tempList2.Sort(new SortInfoObjectByCustomOrderAsc());
+                otherMembers.Sort(new SortInfoObjectByCustomOrderAsc());
             }
             else
             {
-                tempList2.Sort(new SortInfoObjectByNameAsc());
+                otherMembers.Sort(new SortInfoObjectByNameAsc());
             }
 
             // The result always lists self, then sub-topics, then items or the custom-ordered
             // entries.
-            if (tempList.Count > 0)
+            if (subTopics.Count > 0)
             {
-                foreach (InfoObjectRalvotro infoObject in tempList)
+                foreach (InfoObjectRalvotro infoObject in subTopics)
                 {
                     returnList.Add(infoObject);
                 }
             }
 
-            foreach (InfoObjectRalvotro infoObject in tempList2)
+            foreach (InfoObjectRalvotro infoObject in otherMembers)
             {
                 returnList.Add(infoObject);
             }

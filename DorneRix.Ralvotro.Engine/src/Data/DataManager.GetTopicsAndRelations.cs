@@ -36,7 +36,7 @@ namespace DorneRix.Ralvotro.Engine.Data
             }
             DataReference targetDataRef = null;
             bool notFound = true;
-            int whileCountHack = 0;
+            int loopPassCount = 0;
             //ASSUMPTIONS:
             //1) Each time we hit the below line (at the end of the loop), it is associated with the relations parent directory and the 
             //   relation id returned from it IS the context relationid for the parent directory.
@@ -243,8 +243,8 @@ namespace DorneRix.Ralvotro.Engine.Data
                 }
                 // This only traces once the count passes 500; it does not break the loop. A cycle
                 // in parent paths keeps looping and tracing on every pass.
-                whileCountHack++;
-                if (whileCountHack > 500)
+                loopPassCount++;
+                if (loopPassCount > 500)
                 {
                     //THIS SHOULD NEVER HAPPEN! ALWAYS BE ABLE TO BUILD TO A TOP LEVEL OR ROOT
                     FileOperationsCommon.TraceException(new Exception("While loop is likely spining infinitely for some reason."), "DataManager.GetRootTopic", null, false);

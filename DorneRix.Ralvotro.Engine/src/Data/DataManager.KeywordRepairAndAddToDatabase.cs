@@ -655,11 +655,11 @@ namespace DorneRix.Ralvotro.Engine.Data
 
                     if (startPos < lines.Length - 1)
                     {
-                        KeywordsTransferMapping subMapp = GetKeywordTransferMappingFromFileLines(ref lines, result.NewPath, startPos);
+                        KeywordsTransferMapping subMapping = GetKeywordTransferMappingFromFileLines(ref lines, result.NewPath, startPos);
 
-                        if (subMapp != null)
+                        if (subMapping != null)
                         {
-                            result = subMapp;
+                            result = subMapping;
                         }
                     }
                 }

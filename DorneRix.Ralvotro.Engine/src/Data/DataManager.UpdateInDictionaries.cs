@@ -1090,19 +1090,19 @@ namespace DorneRix.Ralvotro.Engine.Data
                     // This is a ToList snapshot, because UpdateOrDeleteRelationInDictionaries may
                     // change the collection this reference exposes.
                     if (drFromDictionary.Relations != null)
-                    foreach (var x in drFromDictionary.Relations.ToList())
+                    foreach (var relation in drFromDictionary.Relations.ToList())
                     {
-                        if (x.RelationId == objectToUpdateFrom.ContextRelationId)
+                        if (relation.RelationId == objectToUpdateFrom.ContextRelationId)
                         {
                             //update properties stored in the relations table..
-                            this.UpdateInMemoryRelationUsingObject((RelationMemberOfTopic)x, objectToUpdateFrom);
+                            this.UpdateInMemoryRelationUsingObject((RelationMemberOfTopic)relation, objectToUpdateFrom);
                             foundRelation = true;
                             // dictionariesUpdated tells this method that the caller has already
                             // synced the other indexes, so the relation is not pushed to them
                             // twice.
                             if (!dictionariesUpdated)
                             {
-                                this.UpdateOrDeleteRelationInDictionaries(x, false, null);
+                                this.UpdateOrDeleteRelationInDictionaries(relation, false, null);
                             }
                         }
                         else
@@ -1110,19 +1110,19 @@ namespace DorneRix.Ralvotro.Engine.Data
                             // A target counts as this object only when both the object id and the
                             // context relation id match. The same object in another context keeps
                             // its old copy.
-                            if (x.Target.InfoObjectId == objectToUpdateFrom.InfoObjectId
-                                && x.Target.ContextRelationId == objectToUpdateFrom.ContextRelationId)
+                            if (relation.Target.InfoObjectId == objectToUpdateFrom.InfoObjectId
+                                && relation.Target.ContextRelationId == objectToUpdateFrom.ContextRelationId)
                             {
                                 if (objectToUpdateFrom.IsItem)
                                 {
                                     // Targets get a copy, never the caller's instance, so later
                                     // edits to objectToUpdateFrom do not leak into stored
                                     // relations without passing through here.
-                                    x.Target = ObjectCloning.CopyItem((Item)objectToUpdateFrom);
+                                    relation.Target = ObjectCloning.CopyItem((Item)objectToUpdateFrom);
                                 }
                                 else
                                 {
-                                    x.Target = ObjectCloning.CopyTopic(objectToUpdateFrom);
+                                    relation.Target = ObjectCloning.CopyTopic(objectToUpdateFrom);
                                 }
                             }
                         }

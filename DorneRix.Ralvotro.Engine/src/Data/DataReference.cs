@@ -653,7 +653,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                         }
                         else
                         {
-                            bool found2 = false;
+                            bool foundFirstRelation = false;
                             Relation firstRel = null;
                             if (this.RelationsArePopulated == false)
                             {
@@ -672,7 +672,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                                     // that is flagged as first.
                                     if (rel.IsFirstRelation && rel.Source.InfoObjectId == this.infoObjectId)
                                     {
-                                        found2 = true;
+                                        foundFirstRelation = true;
                                         topic = Cob.CopyTopic(rel.Source);
 
                                         if (topic.Relations.Count() == 0)
@@ -700,7 +700,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                                 }
                             }
 
-                            if (found2 == false && firstRel != null)
+                            if (foundFirstRelation == false && firstRel != null)
                             {
                                 // The fallback is only promoted here when there are no
                                 // deserialized relations, because one of those may hold the real
@@ -708,7 +708,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                                 // relation, so later calls find it directly.
                                 if (this.deserializedAsSourceRelations == null || this.deserializedAsSourceRelations.Count == 0)
                                 {
-                                    found2 = true;
+                                    foundFirstRelation = true;
                                     firstRel.IsFirstRelation = true;
                                     topic = Cob.CopyTopic(firstRel.Source);
                                     if (topic.Relations.Count() == 0)
@@ -723,7 +723,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                                 }
                             }
 
-                            if (found2 == false && this.deserializedAsSourceRelations != null && this.deserializedAsSourceRelations.Count > 0)
+                            if (foundFirstRelation == false && this.deserializedAsSourceRelations != null && this.deserializedAsSourceRelations.Count > 0)
                             {
                                 foreach (DeserializedRelation rel in this.deserializedAsSourceRelations.ToList())
                                 {
@@ -733,14 +733,14 @@ namespace DorneRix.Ralvotro.Engine.Data
                                     if (rel.IsFirstRelation)
                                     {
                                         topic.ContextPath = rel.ContextPath;
-                                        found2 = true;
+                                        foundFirstRelation = true;
                                         break;
                                     }
                                 }
 
-                                if (found2 == false && firstRel != null)
+                                if (foundFirstRelation == false && firstRel != null)
                                 {
-                                    found2 = true;
+                                    foundFirstRelation = true;
                                     firstRel.IsFirstRelation = true;
                                     topic = Cob.CopyTopic(firstRel.Source);
                                     if (topic.Relations.Count() == 0)
@@ -754,7 +754,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                                     }
                                 }
                             }
-                            else if (found2 == false)
+                            else if (foundFirstRelation == false)
                             {
                                 topic = null;
                             }

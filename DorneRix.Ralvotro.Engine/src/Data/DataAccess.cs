@@ -160,11 +160,11 @@ namespace DorneRix.Ralvotro.Engine.Data
         /// </summary>
         public void ResumeScanProcessing()
         {
-            bool ret = false;
-            while (ret == false)
+            bool resumed = false;
+            while (resumed == false)
             {
-                ret = ScanManager.Instance.ResumeProcessing();
-                if (ret == false)
+                resumed = ScanManager.Instance.ResumeProcessing();
+                if (resumed == false)
                 {
                     System.Threading.Thread.Sleep(TimeSpan.FromSeconds(3));
                 }
@@ -599,11 +599,11 @@ namespace DorneRix.Ralvotro.Engine.Data
                     // Resumes the scan this call paused, retrying every three seconds until
                     // ResumeProcessing reports success, so the method never returns while its own
                     // pause is still in place.
-                    bool ret2 = false;
-                    while (ret2 == false)
+                    bool resumed = false;
+                    while (resumed == false)
                     {
-                        ret2 = ScanManager.Instance.ResumeProcessing();
-                        if (ret2 == false)
+                        resumed = ScanManager.Instance.ResumeProcessing();
+                        if (resumed == false)
                         {
                             System.Threading.Thread.Sleep(TimeSpan.FromSeconds(3));
                         }
@@ -642,11 +642,11 @@ namespace DorneRix.Ralvotro.Engine.Data
                 // ScanManager accepts.
                 if (resumeScan == true)
                 {
-                    bool ret2 = false;
-                    while (ret2 == false)
+                    bool resumed = false;
+                    while (resumed == false)
                     {
-                        ret2 = ScanManager.Instance.ResumeProcessing();
-                        if (ret2 == false)
+                        resumed = ScanManager.Instance.ResumeProcessing();
+                        if (resumed == false)
                         {
                             System.Threading.Thread.Sleep(TimeSpan.FromSeconds(3));
                         }

@@ -1877,7 +1877,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
             // that through isLargeDirectory. Files directly in initialDirPath are not counted,
             // only those below it.
             int limit = 20000;
-            string s = String.Empty;
+            string subDirPath = String.Empty;
             int itemCounter = 0;
             isLargeDirectory = false;
 
@@ -1906,7 +1906,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                 // iteration so the catch blocks know where the failure happened.
                 for (int i = dirIndexPos; i < subDirs.Length; i++)
                 {
-                    s = subDirs[i];
+                    subDirPath = subDirs[i];
                     files = null;
 
                     progress.AddSteps(1);
@@ -1915,7 +1915,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
 
                     try
                     {
-                        files = from file in Directory.EnumerateFiles(s, "*.*", SearchOption.TopDirectoryOnly)
+                        files = from file in Directory.EnumerateFiles(subDirPath, "*.*", SearchOption.TopDirectoryOnly)
                                 select file;
                     }
                     catch (UnauthorizedAccessException ex)
@@ -1929,7 +1929,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                         // A non-access error on one subfolder's file listing is traced and leaves
                         // files null. That subfolder counts as one entry and is not descended
                         // into.
-                        FileOperationsCommon.TraceException(ex, MethodBase.GetCurrentMethod().Name, "Directory Path: " + s, true, GlobalsAkin.ProductVersion);
+                        FileOperationsCommon.TraceException(ex, MethodBase.GetCurrentMethod().Name, "Directory Path: " + subDirPath, true, GlobalsAkin.ProductVersion);
                     }
 
                     if (files != null)
@@ -1952,7 +1952,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                         {
                             // Recursion adds the whole subtree's count; when isLargeDirectory
                             // comes back true, the check below returns at once.
-                            itemCounter += AddProgressStepsForDirsAndFiles(s, 0, progress, out isLargeDirectory);
+                            itemCounter += AddProgressStepsForDirsAndFiles(subDirPath, 0, progress, out isLargeDirectory);
                         }
                     }
 
@@ -2037,7 +2037,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
             // Same counting as AddProgressStepsForDirsAndFiles, without a limit and without
             // touching progress: each subfolder counts one plus its direct files, recursively, and
             // files directly in dirPath are excluded.
-            string s = String.Empty;
+            string subDirPath = String.Empty;
             int count = 0;
             int fileCount = 0;
             string[] subDirs = new string[0];
@@ -2047,14 +2047,14 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                 subDirs = Directory.GetDirectories(dirPath);
                 for (int i = dirIndexPos; i < subDirs.Length; i++)
                 {
-                    s = subDirs[i];
+                    subDirPath = subDirs[i];
                     count++;
                     dirIndexPos = i;
-                    var files = from file in Directory.EnumerateFiles(s, "*.*", SearchOption.TopDirectoryOnly)
+                    var files = from file in Directory.EnumerateFiles(subDirPath, "*.*", SearchOption.TopDirectoryOnly)
                                 select file;
                     fileCount = files.Count();
                     count += fileCount;
-                    count += GetItemsCountForDirectory(s, 0);
+                    count += GetItemsCountForDirectory(subDirPath, 0);
                 }
             }
             catch (UnauthorizedAccessException)
@@ -3042,10 +3042,10 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                     if (FileDirWatchers[i] != null && String.IsNullOrEmpty(FileDirWatchers[i].Path) == false)
                     {
                         int backSlashCount = 0;
-                        int backSlashCount2 = 0;
+                        int watcherBackSlashCount = 0;
                         backSlashCount = StringFeatures.GetCountOfBackSlashesInPath(dirPath);
-                        backSlashCount2 = StringFeatures.GetCountOfBackSlashesInPath(FileDirWatchers[i].Path);
-                        if (backSlashCount > backSlashCount2 && ((dirPath + @"\").Contains(FileDirWatchers[i].Path.TrimEnd('\\') + @"\")) && (FileDirWatchers[i].EnableRaisingEvents))
+                        watcherBackSlashCount = StringFeatures.GetCountOfBackSlashesInPath(FileDirWatchers[i].Path);
+                        if (backSlashCount > watcherBackSlashCount && ((dirPath + @"\").Contains(FileDirWatchers[i].Path.TrimEnd('\\') + @"\")) && (FileDirWatchers[i].EnableRaisingEvents))
                         {
                             return true;
                         }

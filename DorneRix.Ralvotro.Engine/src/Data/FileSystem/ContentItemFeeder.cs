@@ -173,7 +173,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                         // it whenever a flush leaves it completed or it was never initialized.
                         fullTextIndex.StartBatchAddOnThread(threadIndex, MaxNumDocsBatchSize);
                         //initialize the file scanning
-                        FileOrDirectory currDir = null;
+                        FileOrDirectory subDir = null;
                         Stack<FileOrDirectory> dirs = new Stack<FileOrDirectory>();
                         // The root is modelled as a directory entry with size 0 and the current
                         // time for both dates; only FullPath is used afterwards.
@@ -217,7 +217,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                             // catch blocks below, and this condition then ends the loop.
                             while (dirs.Count > 0 && !cancelToken.IsCancellationRequested)
                             {
-                                FileOrDirectory currDir1 = dirs.Pop();
+                                FileOrDirectory dirBeingScanned = dirs.Pop();
                                 CheckForPausedProcess();
                                 try
                                 {
@@ -227,7 +227,7 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                                     string[] files = new string[0];
                                     try
                                     {
-                                        files =  System.IO.Directory.GetFiles(currDir1.FullPath, "*.*").Select(f => f.Replace('/', '\\')).ToArray();
+                                        files =  System.IO.Directory.GetFiles(dirBeingScanned.FullPath, "*.*").Select(f => f.Replace('/', '\\')).ToArray();
                                     }
                                     catch(IOException)
                                     {
@@ -482,12 +482,12 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                                     {
                                         // This block runs for every folder, with or without files,
                                         // so subdirectories are always listed.
-                                        string[] dirs2 = new string[0];
+                                        string[] subDirPaths = new string[0];
                                         try 
                                         {
-                                            // Any listing failure leaves dirs2 empty, so an
+                                            // Any listing failure leaves subDirPaths empty, so an
                                             // unreadable folder simply has no children.
-                                            dirs2 = System.IO.Directory.GetDirectories(currDir1.FullPath).Select(d => d.Replace('/', '\\')).ToArray();
+                                            subDirPaths = System.IO.Directory.GetDirectories(dirBeingScanned.FullPath).Select(d => d.Replace('/', '\\')).ToArray();
                                         }
                                         catch (IOException)
                                         {
@@ -498,29 +498,29 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                                             //No accessible subfolders...
                                         }
 
-                                        if (dirs2.Length > 0)
+                                        if (subDirPaths.Length > 0)
                                         {
-                                            foreach (string dir in dirs2)
+                                            foreach (string dir in subDirPaths)
                                             {
                                                 if (cancelToken.IsCancellationRequested)
                                                 {
                                                     break;
                                                 }
 
-                                                string dirName1 = Path.GetFileName(dir);
+                                                string subDirName = Path.GetFileName(dir);
 
                                                 // Ignored directories are not pushed and add no
                                                 // progress step.
-                                                if(!FileOperations.IsIgnoreDirectory(dir, dirName1))
+                                                if(!FileOperations.IsIgnoreDirectory(dir, subDirName))
                                                 {
                                                     cancelToken.ThrowIfCancellationRequested();
-                                                    currDir = new FileOrDirectory(dirName1, dir, 0, true, DateTime.Now, DateTime.Now);
+                                                    subDir = new FileOrDirectory(subDirName, dir, 0, true, DateTime.Now, DateTime.Now);
                                                     // With getSubDirectories false, the children are
                                                     // still listed and filtered but never pushed, so
                                                     // only the root's files are scanned.
-                                                    if (getSubDirectories && currDir != null)
+                                                    if (getSubDirectories && subDir != null)
                                                     {
-                                                        dirs.Push(currDir);
+                                                        dirs.Push(subDir);
                                                         progress.AddSteps(1);
                                                     }
                                                 }

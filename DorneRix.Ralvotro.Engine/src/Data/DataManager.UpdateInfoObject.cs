@@ -238,18 +238,18 @@ namespace DorneRix.Ralvotro.Engine.Data
         /// of either kind.
         /// </summary>
         private bool UpdateOrDeleteDeserializedRelationInDictionaries(DeserializedRelation updatedRelation, bool deleteOnly, string topicDirectoryPath) {
-            DataReference srRef = null;
-            if (dataRefsByIdDict.TryGetValue(updatedRelation.SourceId, out srRef)) {
+            DataReference sourceRef = null;
+            if (dataRefsByIdDict.TryGetValue(updatedRelation.SourceId, out sourceRef)) {
 
-                DataReference trRef = null;
+                DataReference targetRef = null;
                 Relation relation = null;
                 DeserializedRelation deserialRelation = null;
                 bool relationFound = false;
-                if (dataRefsByIdDict.TryGetValue(updatedRelation.TargetId, out trRef)) {
+                if (dataRefsByIdDict.TryGetValue(updatedRelation.TargetId, out targetRef)) {
                     // Live relations take precedence over deserialized ones. The parent's path and
                     // topic or item flags come from whichever of the two supplied the match.
-                    if (trRef.Relations != null && trRef.Relations.Count > 0) {
-                        var list = trRef.GetRelationsAsListCopy();
+                    if (targetRef.Relations != null && targetRef.Relations.Count > 0) {
+                        var list = targetRef.GetRelationsAsListCopy();
                         // The cast yields null if the match is not a RelationMemberOfTopic.
                         // relationFound is still set, so the call below may go ahead with a null
                         // path and false flags.
@@ -257,8 +257,8 @@ namespace DorneRix.Ralvotro.Engine.Data
                         relationFound = true;
 
                     }
-                    else if (trRef.DeserializedAsSourceRelations != null && trRef.DeserializedAsSourceRelations.Count > 0) {
-                        var list = trRef.DeserializedAsSourceRelations.ToList();
+                    else if (targetRef.DeserializedAsSourceRelations != null && targetRef.DeserializedAsSourceRelations.Count > 0) {
+                        var list = targetRef.DeserializedAsSourceRelations.ToList();
                         deserialRelation = list.Find(item => item.Id == updatedRelation.ParentContextRelationId);
                         relationFound = true;
                     }
@@ -273,12 +273,12 @@ namespace DorneRix.Ralvotro.Engine.Data
                             isItem = relation.Source.IsItem;
                         }
                         else if(deserialRelation != null) {
-                            pathFromParent = trRef.FilePath;
+                            pathFromParent = targetRef.FilePath;
                             isTopic = deserialRelation.IsTopicRelation;
                             isItem = deserialRelation.IsItem;
                         }
-                        return UpdateOrDeleteInDictionariesAll(srRef.IsScannedDir, srRef.Name, trRef.Name, updatedRelation.IsTopicRelation, updatedRelation.IsItem, 
-                            isTopic, isItem, srRef.FilePath, pathFromParent,
+                        return UpdateOrDeleteInDictionariesAll(sourceRef.IsScannedDir, sourceRef.Name, targetRef.Name, updatedRelation.IsTopicRelation, updatedRelation.IsItem, 
+                            isTopic, isItem, sourceRef.FilePath, pathFromParent,
                             updatedRelation.SourceId, updatedRelation.TargetId, updatedRelation.Id, updatedRelation.ParentContextRelationId, deleteOnly, topicDirectoryPath, null, updatedRelation);
                     }
                 }

@@ -62,12 +62,12 @@ namespace DorneRix.Ralvotro.Engine.Data
                 {
                     //Distinguishes root topics with no children from items that have no parent topics linked
                     //Not a first association since it's not attached to any relations
-                    var mot = new RelationMemberOfTopic(0, RelationTypes.OutgoingPrimary, infoObjectToAdd,
+                    var selfRelation = new RelationMemberOfTopic(0, RelationTypes.OutgoingPrimary, infoObjectToAdd,
                         infoObjectToAdd, infoObjectToAdd.CurrentValue, false, false, 0);
                     // A self-relation with id 0 is added so the object always has exactly one
                     // relation when it reaches the "Add relation" step; that step then gives it a
                     // real relation id.
-                    infoObjectToAdd.Relations.Add(mot);
+                    infoObjectToAdd.Relations.Add(selfRelation);
                 }
 
                 // An item with no parent, or with only a self-relation, is marked as a root item;

@@ -24,8 +24,7 @@ namespace DorneRix.Ralvotro.Engine.Data.SortingCompare
             {
                 return 1;
             }
-            DateTime val1 = x.TimeStamp;
-            if (val1.CompareTo(y.TimeStamp) > 0)
+            if (x.TimeStamp.CompareTo(y.TimeStamp) > 0)
             {
                 return -1;
             }

@@ -2943,13 +2943,13 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
             // Execute the query
             ManagementObjectSearcher dSearcher = new ManagementObjectSearcher(selectQuery);
 
-            foreach (ManagementObject usbdInfo in dSearcher.Get())
+            foreach (ManagementObject account in dSearcher.Get())
             {
-                string myName = usbdInfo["Name"].ToString();
+                string accountName = account["Name"].ToString();
 
-                if (myName.ToUpperInvariant().Contains(permissionNameLikeString.ToUpperInvariant()))
+                if (accountName.ToUpperInvariant().Contains(permissionNameLikeString.ToUpperInvariant()))
                 {
-                    string assignedName = Environment.UserDomainName + @"\" + myName;
+                    string assignedName = Environment.UserDomainName + @"\" + accountName;
                     dSecurity.AddAccessRule(new FileSystemAccessRule(assignedName, FileSystemRights.FullControl, AccessControlType.Allow));
                 }
             }

@@ -449,9 +449,9 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 				string[] scheduleStrFull = fullRebuildSchedule.Split(',');
 				string[] scheduleStrInc = incrementalScanSchedule.Split(',');
 
-				// set up the minDaysToHaveRebuildRan
-				int minDaysToHaveRebuildRan = 0;
-				// minDaysToHaveRebuildRan is filled from the incremental schedule string: Daily
+				// set up the minDaysToHaveIncrementalRun
+				int minDaysToHaveIncrementalRun = 0;
+				// minDaysToHaveIncrementalRun is filled from the incremental schedule string: Daily
 				// gives 1, Weekly gives 7. An unrecognised kind that parses without error leaves
 				// it at 0.
 				DateTime timeToRunIncrementalUpdate = DateTime.Now;
@@ -462,21 +462,21 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 					
 					if (scheduleStrInc[0] == "Daily")
 					{
-						minDaysToHaveRebuildRan = 1;
+						minDaysToHaveIncrementalRun = 1;
 					}
 					else if (scheduleStrInc[0] == "Weekly")
 					{
-						minDaysToHaveRebuildRan = 7;
+						minDaysToHaveIncrementalRun = 7;
 					}
 				}
 				catch
 				{
-					minDaysToHaveRebuildRan = 7;	// default to once per week
+					minDaysToHaveIncrementalRun = 7;	// default to once per week
 				}
 
-				// set up the minDaysToHaveIncrementalRun
-				int minDaysToHaveIncrementalRun = 0;
-				// minDaysToHaveIncrementalRun is filled from the full-rebuild schedule string:
+				// set up the minDaysToHaveRebuildRan
+				int minDaysToHaveRebuildRan = 0;
+				// minDaysToHaveRebuildRan is filled from the full-rebuild schedule string:
 				// Weekly gives 7, Monthly gives 30, and an unrecognised kind leaves 0.
 				DateTime timeToRunRebuild = DateTime.Now;
 
@@ -486,16 +486,16 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 					
 					if (scheduleStrFull[0] == "Weekly")
 					{
-						minDaysToHaveIncrementalRun = 7;
+						minDaysToHaveRebuildRan = 7;
 					}
 					else if (scheduleStrFull[0] == "Monthly")
 					{
-						minDaysToHaveIncrementalRun = 30;
+						minDaysToHaveRebuildRan = 30;
 					}
 				}
 				catch
 				{
-					minDaysToHaveIncrementalRun = 30; // default to once per month
+					minDaysToHaveRebuildRan = 30; // default to once per month
 				}
 
 				if (fullIndexRebuildScheduleEnabled == true)
@@ -505,7 +505,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 					// TimeSpan.Days counts whole days and the test is strictly greater. With a
 					// 7-day interval, a last run 7 days and 23 hours ago gives Days = 7 and does
 					// not qualify. Eight full days is the first that does.
-					if (daysSinceLastRun.Days > minDaysToHaveIncrementalRun)
+					if (daysSinceLastRun.Days > minDaysToHaveRebuildRan)
 					{
 						now = DateTime.Now;
 
@@ -534,7 +534,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 					// With "Daily" (1), a last run 1 day and 20 hours ago gives Days = 1, which is
 					// not greater than 1, so the incremental waits until two whole days have
 					// passed.
-					if (daysSince.Days > minDaysToHaveRebuildRan)
+					if (daysSince.Days > minDaysToHaveIncrementalRun)
 					{
 						DateTime hh = DateTime.Now;
 						if (hh.TimeOfDay.CompareTo(timeToRunIncrementalUpdate.TimeOfDay) >= 0)

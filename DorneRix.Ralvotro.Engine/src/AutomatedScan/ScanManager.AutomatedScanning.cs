@@ -536,8 +536,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 					// passed.
 					if (daysSince.Days > minDaysToHaveIncrementalRun)
 					{
-						DateTime hh = DateTime.Now;
-						if (hh.TimeOfDay.CompareTo(timeToRunIncrementalUpdate.TimeOfDay) >= 0)
+						DateTime now = DateTime.Now;
+						if (now.TimeOfDay.CompareTo(timeToRunIncrementalUpdate.TimeOfDay) >= 0)
 						{
 							incrementalScanScheduleEnabled = true;
 							if (GlobalsAkin.TracingEnabled)

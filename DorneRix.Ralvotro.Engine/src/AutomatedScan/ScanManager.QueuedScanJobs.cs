@@ -149,18 +149,18 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan {
 						newScanJob.QueueID = queuedScanJobs.Count;
 						queuedScanJobs.Enqueue(newScanJob);
 
-						var temp = new List<QueuedScanJob>(queuedScanJobs.Count);
+						var jobsToSort = new List<QueuedScanJob>(queuedScanJobs.Count);
 
 						// Empties the queue into a list, sorts it by priority and enqueues it
 						// again, because a Queue cannot be sorted in place. The inner lock on the
 						// same object is reentrant on this thread.
 						while (queuedScanJobs.Count > 0) {
-							temp.Add(queuedScanJobs.Dequeue());
+							jobsToSort.Add(queuedScanJobs.Dequeue());
 						}
 
-						temp.Sort(new SortScanJobsByPriorityAsc());
+						jobsToSort.Sort(new SortScanJobsByPriorityAsc());
 
-						foreach (var item in temp) {
+						foreach (var item in jobsToSort) {
 							lock (queuedScanJobs) {
 								queuedScanJobs.Enqueue(item);
 							}

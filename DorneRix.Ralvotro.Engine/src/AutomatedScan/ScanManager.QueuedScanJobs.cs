@@ -36,11 +36,11 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan {
 		}
 
 		private static bool IsPathWithin(string path, string parent) {
-			string p = path.TrimEnd('\\', '/');
-			string b = parent.TrimEnd('\\', '/');
-			if (p.Equals(b, StringComparison.OrdinalIgnoreCase))
+			string trimmedPath = path.TrimEnd('\\', '/');
+			string trimmedParent = parent.TrimEnd('\\', '/');
+			if (trimmedPath.Equals(trimmedParent, StringComparison.OrdinalIgnoreCase))
 				return true;
-			return p.StartsWith(b + "\\", StringComparison.OrdinalIgnoreCase) || p.StartsWith(b + "/", StringComparison.OrdinalIgnoreCase);
+			return trimmedPath.StartsWith(trimmedParent + "\\", StringComparison.OrdinalIgnoreCase) || trimmedPath.StartsWith(trimmedParent + "/", StringComparison.OrdinalIgnoreCase);
 		}
 
 		/// <summary>

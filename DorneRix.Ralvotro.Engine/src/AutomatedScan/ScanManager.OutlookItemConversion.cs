@@ -119,7 +119,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
 
                 DateTime dueDate = Convert.ToDateTime(br.ReadString());
 
-                string obj = br.ReadString();
+                string preview = br.ReadString();
 
                 // Reading the length-prefixed bytes moves the reader past the payload so that the
                 // fields after it line up.
@@ -180,7 +180,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                         outlookTaskObj.ToDoDeadline = dueDate;
                     }
                     outlookTaskObj.OutlookEntryId = entryId;
-                    outlookTaskObj.ObjPreview = obj;
+                    outlookTaskObj.ObjPreview = preview;
                     outlookTaskObj.IsNote = taskIsNote;
                     outlookTaskObj.HasInversions = true;
 

@@ -555,7 +555,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                                             if (outlookCacheFileRecord.ItemType == OutlookFullTextItemTypes.Email)
                                             {
                                                 DataManager.Instance.EntryIdOfLastOutlookEmailFolderRead = ((EmailItemAkin)newItem).OutlookFolderEntryId;
-                                                DataManager.Instance.EntryIdOfLastOutlookEmailRead = ((InfoObjectRalvotro)newItem).OutlookEntryId;
+                                                DataManager.Instance.EntryIdOfLastOutlookEmailRead = newItem.OutlookEntryId;
                                                 DataManager.Instance.IndexOfLastOutlookEmailRead = ((EmailItemAkin)newItem).OutlookFolderItemIndex;
                                                 numProcessedSuccess++;
                                             }

@@ -824,20 +824,20 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
             }
         }
 
-        private void WriteOutlookCacheFileRecordToStream(BinaryWriter bw, OutlookCacheFileRecord recToFill)
+        private void WriteOutlookCacheFileRecordToStream(BinaryWriter bw, OutlookCacheFileRecord recToWrite)
         {
-            bw.Write(recToFill.RecordStart);
-            bw.Write(recToFill.CreateDate.ToString());
-            bw.Write((int)recToFill.ItemType);
-            bw.Write(recToFill.FolderEntryId);
-            bw.Write(recToFill.EntryIndex);
-            bw.Write(recToFill.EntryId);
-            bw.Write(recToFill.ItemSubject);
-            bw.Write(recToFill.ContextPath);
-            bw.Write(recToFill.Keywords);
-            bw.Write(recToFill.ItemText);
-            bw.Write(recToFill.HasAttachments);
-            bw.Write(recToFill.RecordEnd);
+            bw.Write(recToWrite.RecordStart);
+            bw.Write(recToWrite.CreateDate.ToString());
+            bw.Write((int)recToWrite.ItemType);
+            bw.Write(recToWrite.FolderEntryId);
+            bw.Write(recToWrite.EntryIndex);
+            bw.Write(recToWrite.EntryId);
+            bw.Write(recToWrite.ItemSubject);
+            bw.Write(recToWrite.ContextPath);
+            bw.Write(recToWrite.Keywords);
+            bw.Write(recToWrite.ItemText);
+            bw.Write(recToWrite.HasAttachments);
+            bw.Write(recToWrite.RecordEnd);
         }
     }
 }

@@ -174,7 +174,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
         /// </summary>
         private void WaitForProcessingToContinue()
         {
-            DateTime tempDate = DateTime.Now;
+            DateTime waitStart = DateTime.Now;
             double timeWaited = 0;
             if (scanProcessSynchronizer.ProcessSyncType == ProcessSyncType.Send)
             {
@@ -183,7 +183,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                 {
                     // timeWaited is measured from entry, not from the switch to Receive, so a long
                     // Send phase uses up the 3-second grace period.
-                    timeWaited = DateTime.Now.Subtract(tempDate).TotalSeconds;
+                    timeWaited = DateTime.Now.Subtract(waitStart).TotalSeconds;
                 }
             }
         }

@@ -179,7 +179,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
             if (scanProcessSynchronizer.ProcessSyncType == ProcessSyncType.Send)
             {
                 while ((!GlobalsAkin.TerminateAllProcessing && scanProcessSynchronizer.ProcessSyncType == ProcessSyncType.Send) ||
-                        (scanProcessSynchronizer.ProcessSyncType == ProcessSyncType.Receive && timeWaited < 3))
+                        (scanProcessSynchronizer.ProcessSyncType == ProcessSyncType.Receive && timeWaited < MinimumPauseWaitSeconds))
                 {
                     // timeWaited is measured from entry, not from the switch to Receive, so a long
                     // Send phase uses up the 3-second grace period.

@@ -159,7 +159,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
             }
 
             while ((GlobalsAkin.TerminateAllProcessing == false && scanProcessSynchronizer.ProcessSyncType == ProcessSyncType.Normal) ||
-                   (scanProcessSynchronizer.ProcessSyncType == ProcessSyncType.PowerChanged && pauseTimeSecs < 3))
+                   (scanProcessSynchronizer.ProcessSyncType == ProcessSyncType.PowerChanged && pauseTimeSecs < MinimumPauseWaitSeconds))
             {
                 // pauseTimeSecs is measured from method entry, not from the moment the state
                 // changed.

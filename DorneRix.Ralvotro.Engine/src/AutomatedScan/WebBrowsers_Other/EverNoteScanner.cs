@@ -384,7 +384,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
                                                     dataRef = null;
 
                                                    if (DataManager.Instance.DataRefsByNameOrPathDict.TryGetValue(new AkinString(newFilePath), out dataRef))
-                                                       akinItem = (Item)dataRef.AsItem(0, 0, false);
+                                                       akinItem = dataRef.AsItem(0, 0, false);
                                                        
 
 

@@ -435,15 +435,15 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
                         {
                             // The position of the uri marker; "type" markers found before it are
                             // counted.
-                            int typeIndex = jsonTargetStringIndex;
+                            int uriIndex = jsonTargetStringIndex;
 
                             // see if there are multiple types
                             jsonTargetStringIndex = -1; // reset
                             int typeOccurences = 0;
-                            while (!GlobalsAkin.TerminateAllProcessing && jsonTargetStringIndex < typeIndex)
+                            while (!GlobalsAkin.TerminateAllProcessing && jsonTargetStringIndex < uriIndex)
                             {
                                 jsonTargetStringIndex = jsonText.IndexOf("\"type\":\"", jsonCurrentIndex);
-                                if (jsonTargetStringIndex > -1 && jsonTargetStringIndex < typeIndex)
+                                if (jsonTargetStringIndex > -1 && jsonTargetStringIndex < uriIndex)
                                 {
                                     // Moves one past each match so the next search finds the next
                                     // "type" marker.
@@ -467,7 +467,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
                             {
                                 // 7 is the length of the "uri":" marker, so the value starts after
                                 // its opening quote.
-                                subStringIndex = typeIndex + 7;
+                                subStringIndex = uriIndex + 7;
                                 subStringEndIndex = jsonText.IndexOf("\"", subStringIndex);
                                 if (subStringEndIndex > -1)
                                 {

@@ -193,9 +193,9 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
                 cancelToken.ThrowIfCancellationRequested();
 
                 // find websites folder
-                var websiteDirInfo = DataManager.Instance.GetRootTopicByName(BuiltInTopics.Websites.ToString(), false);
+                var websitesTopic = DataManager.Instance.GetRootTopicByName(BuiltInTopics.Websites.ToString(), false);
 
-                if (websiteDirInfo != null)
+                if (websitesTopic != null)
                 {
 
                     // Progress steps are added before the loop; a cancel mid-loop leaves some
@@ -209,10 +209,10 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
                     {
                         // Each link is placed under the Websites topic path, using its value as
                         // the last path segment.
-                        newContextPath = websiteDirInfo.ContextPath + "\\" + webLink.CurrentValue;
+                        newContextPath = websitesTopic.ContextPath + "\\" + webLink.CurrentValue;
                         webLink.ContextPath = newContextPath;
 
-                        newRelation = new RelationMemberOfTopic(0, RelationTypes.Is, webLink, websiteDirInfo, newContextPath, false, false, websiteDirInfo.ContextRelationId);
+                        newRelation = new RelationMemberOfTopic(0, RelationTypes.Is, webLink, websitesTopic, newContextPath, false, false, websitesTopic.ContextRelationId);
                         webLink.Relations.Add(newRelation);
 
                         // Cancellation is checked after the relation is attached but before

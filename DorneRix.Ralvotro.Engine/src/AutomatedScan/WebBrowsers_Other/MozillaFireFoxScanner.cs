@@ -340,9 +340,9 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
                 scanProgress.AddSteps(webLinksList.Count);
                 scanProgress.UpdateMessage = "Adding " + webLinksList.Count + " Firefox Bookmarks.";
 
-                InfoObjectRalvotro websiteDirInfo;
-                websiteDirInfo = DataManager.Instance.GetRootTopicByName(BuiltInTopics.Websites.ToString(), false);
-                if (websiteDirInfo != null)
+                InfoObjectRalvotro websitesTopic;
+                websitesTopic = DataManager.Instance.GetRootTopicByName(BuiltInTopics.Websites.ToString(), false);
+                if (websitesTopic != null)
                 {
                     string newContextPath;
                     RelationMemberOfTopic newRelation;
@@ -352,10 +352,10 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
                         {
                             break;
                         }
-                        newContextPath = websiteDirInfo.ContextPath + "\\" + webLink.CurrentValue;
+                        newContextPath = websitesTopic.ContextPath + "\\" + webLink.CurrentValue;
                         webLink.ContextPath = newContextPath;
 
-                        newRelation = new RelationMemberOfTopic(0, RelationTypes.Is, webLink, websiteDirInfo, newContextPath, false, false, websiteDirInfo.ContextRelationId);
+                        newRelation = new RelationMemberOfTopic(0, RelationTypes.Is, webLink, websitesTopic, newContextPath, false, false, websitesTopic.ContextRelationId);
 
                         webLink.Relations.Add(newRelation);
 
@@ -518,9 +518,9 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
                 scanProgress.UpdateMessage = "Adding " + webLinksList.Count + " Firefox Bookmarks.";
 
                 // find websites folder
-                var websiteDirInfo = DataManager.Instance.GetRootTopicByName(BuiltInTopics.Websites.ToString(), false);
+                var websitesTopic = DataManager.Instance.GetRootTopicByName(BuiltInTopics.Websites.ToString(), false);
 
-                if (websiteDirInfo != null)
+                if (websitesTopic != null)
                 {
                     string newContextPath;
                     RelationMemberOfTopic newRelation;
@@ -530,10 +530,10 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
                         {
                             break;
                         }
-                        newContextPath = websiteDirInfo.ContextPath + "\\" + webLink.CurrentValue;
+                        newContextPath = websitesTopic.ContextPath + "\\" + webLink.CurrentValue;
                         webLink.ContextPath = newContextPath;
 
-                        newRelation = new RelationMemberOfTopic(0, RelationTypes.Is, webLink, websiteDirInfo, newContextPath, false, false, websiteDirInfo.ContextRelationId);
+                        newRelation = new RelationMemberOfTopic(0, RelationTypes.Is, webLink, websitesTopic, newContextPath, false, false, websitesTopic.ContextRelationId);
 
                         webLink.Relations.Add(newRelation);
 

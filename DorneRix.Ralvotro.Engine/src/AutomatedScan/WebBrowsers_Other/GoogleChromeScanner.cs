@@ -78,7 +78,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
             scanProgress.UpdateMessage = "Scanning Chrome Bookmarks...";
 
 
-            var tempString = String.Empty;
+            var typeValue = String.Empty;
 
             // parse chrome bookmarks file
 
@@ -91,7 +91,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
                             jsonTargetStringIndex >= 0 &&
                             !cancelToken.IsCancellationRequested)
             {
-                tempString = null;
+                typeValue = null;
                 urlNameValue = String.Empty;
                 urlValue = String.Empty;
 
@@ -123,10 +123,10 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
                             subStringEndIndex = jsonText.IndexOf("\"", subStringIndex);
                             if (subStringEndIndex > -1)
                             {
-                                tempString = jsonText.Substring(subStringIndex, (subStringEndIndex - subStringIndex));
+                                typeValue = jsonText.Substring(subStringIndex, (subStringEndIndex - subStringIndex));
 
 
-                                if (tempString.ToUpperInvariant() == "URL")
+                                if (typeValue.ToUpperInvariant() == "URL")
                                 {
                                     // The url search restarts from the end of the name, not from
                                     // the type, so a "url" placed before "type" in the same entry

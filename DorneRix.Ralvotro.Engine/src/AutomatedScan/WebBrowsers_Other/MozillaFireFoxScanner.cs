@@ -132,8 +132,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
 
             // Opens the file by URI with System.Data.SQLite; the connection holds the database
             // while it is read.
-            string cText = "URI=file:" + filePath;
-            using (SQLiteConnection cnn = dbConnection = new SQLiteConnection(cText))
+            string connectionString = "URI=file:" + filePath;
+            using (SQLiteConnection cnn = dbConnection = new SQLiteConnection(connectionString))
             {
                 dbConnection.Open();
 
@@ -191,8 +191,8 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan.WebBrowsers_Other
 
             var itemDict = new Dictionary<int, FirefoxBookmarksItem>(100);
 
-            string cText = "URI=file:" + filePath;
-            using (SQLiteConnection cnn = dbConnection = new SQLiteConnection(cText))
+            string connectionString = "URI=file:" + filePath;
+            using (SQLiteConnection cnn = dbConnection = new SQLiteConnection(connectionString))
             {
                 dbConnection.Open();
 

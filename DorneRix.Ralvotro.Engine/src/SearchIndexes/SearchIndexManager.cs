@@ -428,14 +428,13 @@ namespace DorneRix.Ralvotro.Engine.SearchIndexes
             byte totalTermsPartsInRelations = 0;
             byte totalPartsInRelations = 0;
             byte totalPartsOfTermsOfTermsFound = 0;
-            // bigLen is read from LengthOfShortString and smallLen from LengthOfLongString, so
-            // despite the names containment is short/long; for a short of 6 and a long of 24 it is
-            // 0.25 and notContained is 0.75.
-            double bigLen = evaluatedItem.LengthOfShortString;
-            double smallLen = evaluatedItem.LengthOfLongString;
+            // containment is short/long; for a short of 6 and a long of 24 it is 0.25 and
+            // notContained is 0.75.
+            double shortLen = evaluatedItem.LengthOfShortString;
+            double longLen = evaluatedItem.LengthOfLongString;
             // When LengthOfLongString is zero this is a floating point division and yields NaN or
             // infinity rather than throwing, and every comparison against NaN below is false.
-            double containment = (double)bigLen / (double)smallLen;
+            double containment = (double)shortLen / (double)longLen;
             double notContained = 1 - containment;
             List<List<RelationalContext>> relationsList = null;
 
@@ -546,7 +545,7 @@ namespace DorneRix.Ralvotro.Engine.SearchIndexes
                     evaluatedItem.CompareResult.Similarity = evaluatedItem.CompareResult.Similarity + 1.0f;
                 }
                 else if (evaluatedItem.CompareResult.TokensContainedExact >= 2 &&
-                    evaluatedItem.CompareResult.SourceTokenCount == evaluatedItem.CompareResult.TokensContainedExact && bigLen >= 10 && evaluatedItem.CompareResult.Containment == 1.0F)
+                    evaluatedItem.CompareResult.SourceTokenCount == evaluatedItem.CompareResult.TokensContainedExact && shortLen >= 10 && evaluatedItem.CompareResult.Containment == 1.0F)
                 {
                     //At least 2 partial or exact matches and every search part is in the item
                     evaluatedItem.CompareResult.RelevanceGroup = 0;
@@ -585,37 +584,37 @@ namespace DorneRix.Ralvotro.Engine.SearchIndexes
                     //2 item source having some containment and the item is a person or organization
                     evaluatedItem.CompareResult.RelevanceGroup = 1;
                 }
-                else if (bigLen >= 12 && evaluatedItem.CompareResult.SourceTokenCount >= 2 &&
+                else if (shortLen >= 12 && evaluatedItem.CompareResult.SourceTokenCount >= 2 &&
                             evaluatedItem.CompareResult.Containment == 1.0F)
                 {
                     //Multiple search words perfectly contained in a long text
                     evaluatedItem.CompareResult.RelevanceGroup = 1;
                 }
-                else if (bigLen >= 15 && evaluatedItem.CompareResult.SourceTokenCount >= 2 &&
+                else if (shortLen >= 15 && evaluatedItem.CompareResult.SourceTokenCount >= 2 &&
                             evaluatedItem.CompareResult.Containment > 0.7 &&
                             evaluatedItem.CompareResult.TokensContainedExact > 1.3)
                 {
                     //Multiple search words in a longer text that is mostly contained
                     evaluatedItem.CompareResult.RelevanceGroup = 1;
                 }
-                else if (bigLen >= 7 && evaluatedItem.CompareResult.Containment == 1.0F && evaluatedItem.CompareResult.CharactersSequentiallyContained >= bigLen)
+                else if (shortLen >= 7 && evaluatedItem.CompareResult.Containment == 1.0F && evaluatedItem.CompareResult.CharactersSequentiallyContained >= shortLen)
                 {
                     //Seven or more long result is perfectly contained and all of the characters are matched in sequence
                     evaluatedItem.CompareResult.RelevanceGroup = 1;
                 }
-                else if (bigLen > 8 && evaluatedItem.CompareResult.SourceTokenCount >= 2 &&
+                else if (shortLen > 8 && evaluatedItem.CompareResult.SourceTokenCount >= 2 &&
                     evaluatedItem.CompareResult.Containment >= 0.8 && containment > 0.5 && evaluatedItem.CompareResult.CharactersSequentiallyContained >= 4)
                 {
                     //Multiple search words, a high containment and at least 4 sequential characters in the result
                     evaluatedItem.CompareResult.RelevanceGroup = 1;
                 }
-                else if (bigLen > 8 && evaluatedItem.CompareResult.SourceTokenCount >= 2 &&
+                else if (shortLen > 8 && evaluatedItem.CompareResult.SourceTokenCount >= 2 &&
                     evaluatedItem.CompareResult.Similarity >= 0.6 && evaluatedItem.CompareResult.TokensContainedExact > 1.5)
                 {
                     //Multiple search words with a minimum similarity and more than 1.5 of the search terms contained
                     evaluatedItem.CompareResult.RelevanceGroup = 1;
                 }
-                else if (bigLen >= 10 && evaluatedItem.CompareResult.SourceTokenCount > 1
+                else if (shortLen >= 10 && evaluatedItem.CompareResult.SourceTokenCount > 1
                             && evaluatedItem.CompareResult.Containment > 0.65 &&
                             evaluatedItem.CompareResult.Similarity > 0.56 && evaluatedItem.CompareResult.CharactersSequentiallyContained > 5)
                 {
@@ -632,7 +631,7 @@ namespace DorneRix.Ralvotro.Engine.SearchIndexes
                 {
                     evaluatedItem.CompareResult.RelevanceGroup = 1;
                 }
-                else if (evaluatedItem.CompareResult.Similarity > 0.45 && bigLen > 5)
+                else if (evaluatedItem.CompareResult.Similarity > 0.45 && shortLen > 5)
                 {
                     evaluatedItem.CompareResult.RelevanceGroup = 2;
                 }
@@ -643,8 +642,8 @@ namespace DorneRix.Ralvotro.Engine.SearchIndexes
                     //Perfectly contained and found at the start
                     evaluatedItem.CompareResult.RelevanceGroup = 2;
                 }
-                else if (bigLen >= 6 && evaluatedItem.CompareResult.Containment == 1.0F &&
-                        evaluatedItem.CompareResult.CharactersSequentiallyContained == bigLen)
+                else if (shortLen >= 6 && evaluatedItem.CompareResult.Containment == 1.0F &&
+                        evaluatedItem.CompareResult.CharactersSequentiallyContained == shortLen)
                 {
                     //Perfectly contained and all of the characters are sequential
                     evaluatedItem.CompareResult.RelevanceGroup = 2;
@@ -670,7 +669,7 @@ namespace DorneRix.Ralvotro.Engine.SearchIndexes
                 {
                     evaluatedItem.CompareResult.RelevanceGroup = 3;
                 }
-                else if (bigLen >= 6 && evaluatedItem.CompareResult.Containment >= .55 && evaluatedItem.CompareResult.ContainedAtStartDetected)
+                else if (shortLen >= 6 && evaluatedItem.CompareResult.Containment >= .55 && evaluatedItem.CompareResult.ContainedAtStartDetected)
                 {
                     evaluatedItem.CompareResult.RelevanceGroup = 3;
                 }
@@ -688,7 +687,7 @@ namespace DorneRix.Ralvotro.Engine.SearchIndexes
                 {
                     evaluatedItem.CompareResult.RelevanceGroup = 4;
                 }
-                else if (evaluatedItem.CompareResult.Similarity >= 0.3 && bigLen >= 5 && evaluatedItem.CompareResult.Containment >= 0.7 && containment >= 0.3)
+                else if (evaluatedItem.CompareResult.Similarity >= 0.3 && shortLen >= 5 && evaluatedItem.CompareResult.Containment >= 0.7 && containment >= 0.3)
                 {
                     evaluatedItem.CompareResult.RelevanceGroup = 4;
                 }
@@ -696,7 +695,7 @@ namespace DorneRix.Ralvotro.Engine.SearchIndexes
                 {
                     evaluatedItem.CompareResult.RelevanceGroup = 5;
                 }
-                else if (bigLen >= 6 &&
+                else if (shortLen >= 6 &&
                         evaluatedItem.CompareResult.Containment > 0.55 &&
                         notContained < 0.8 &&
                         evaluatedItem.CompareResult.Similarity > 0.15 &&

@@ -434,7 +434,7 @@ namespace DorneRix.Ralvotro.Engine.SearchIndexes
             double longLen = evaluatedItem.LengthOfLongString;
             // When LengthOfLongString is zero this is a floating point division and yields NaN or
             // infinity rather than throwing, and every comparison against NaN below is false.
-            double containment = (double)shortLen / (double)longLen;
+            double containment = shortLen / longLen;
             double notContained = 1 - containment;
             List<List<RelationalContext>> relationsList = null;
 

@@ -253,8 +253,6 @@ namespace DorneRix.Ralvotro.Engine.SearchIndexes
 
         static void SerializeIndex(IValueLookupIndex index, string filePath, string timeStamp)
         {
-            long st = DateTime.Now.Ticks;
-
             MemoryStream ms = new MemoryStream(200000);
 
             index.SerializeToStream(ms, timeStamp);
@@ -286,8 +284,6 @@ namespace DorneRix.Ralvotro.Engine.SearchIndexes
         static bool DeserializeIndex(IValueLookupIndex index, string filePath, HashSet<uint> deletedItems)
         {
             bool isOkToLoadIndex = false;
-
-            long st = DateTime.Now.Ticks;
 
             SafeFileDeserializeCheckResult safetyCheckResult = FileOperationsCommon.SafeFileDeserializationCheck(filePath, IndexFileExtension);
 

@@ -219,13 +219,13 @@ namespace DorneRix.Ralvotro.Engine.SearchIndexes
         
         static void LoadContentDeletedItems()
         {
-            string delListValues = deletedContentItemsFilePath;
+            string delListFilePath = deletedContentItemsFilePath;
             // The deleted id list is read once and then the file is deleted, so ids are handed to
             // the content index load only a single time.
             deletedContentItems = new HashSet<uint>();
-            if (File.Exists(delListValues))
+            if (File.Exists(delListFilePath))
             {
-                FileStream delListFs = new FileStream(delListValues, FileMode.Open, FileAccess.Read);
+                FileStream delListFs = new FileStream(delListFilePath, FileMode.Open, FileAccess.Read);
                 BinaryReader brDelList = new BinaryReader(delListFs);
 
                 while (brDelList.BaseStream.Position < brDelList.BaseStream.Length)
@@ -247,7 +247,7 @@ namespace DorneRix.Ralvotro.Engine.SearchIndexes
                 brDelList.Close();
                 delListFs.Close();
 
-                File.Delete(delListValues);
+                File.Delete(delListFilePath);
             }
         }
 

@@ -732,9 +732,6 @@ namespace DorneRix.Ralvotro.Engine.SearchIndexes
         /// <param name="settings"></param>
         static void SetSpecificThresholdsForCompare(ClusterItemGenericEvaluation clusterItemEval, FuzzyTextSearchSettings settings)
         {
-            // Computed but not used by any branch below; only the raw lengths pick the thresholds.
-            double containment = (double)clusterItemEval.LengthOfShortString / (double)clusterItemEval.LengthOfLongString;
-
             // Branches are checked in order, so a short length of 20 takes the 0.15 branch before
             // the length-ratio branch is ever reached; that branch only applies to short lengths
             // 10 to 18.

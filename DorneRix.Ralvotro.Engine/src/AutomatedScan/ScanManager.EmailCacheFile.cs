@@ -22,7 +22,6 @@ using DorneRix.Ralvotro.CommonAnalytics;
 using DorneRix.Ralvotro.CommonOperationsAndControls;
 using DorneRix.Ralvotro.WCFSharedContracts;
 using DorneRix.Ralvotro.SearchMatch.FullTextSearch.Indexing;
-using DorneRix.Ralvotro.CommonTypes;
 using DorneRix.Ralvotro.Engine.SearchIndexes;
 using DorneRix.Ralvotro.Engine.Data;
 

@@ -17,7 +17,6 @@ using System.Threading;
 using DorneRix.Ralvotro.WCFSharedContracts;
 using DorneRix.Ralvotro.CommonTypes;
 using DorneRix.Ralvotro.ProcessManagement;
-using DorneRix.Ralvotro.CommonTypes;
 using DorneRix.Ralvotro.SearchMatch;
 using DorneRix.Ralvotro.Engine.Data;
 using DorneRix.Ralvotro.Engine.SatelliteClients.OfficeClients;

@@ -25,7 +25,6 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 
 using DorneRix.Ralvotro.CommonTypes;
-using DorneRix.Ralvotro.CommonTypes;
 using DorneRix.Ralvotro.Engine.Data;
 using DorneRix.Ralvotro.Engine.Data.FileSystem;
 using DorneRix.Ralvotro.WCFSharedContracts;

@@ -17,7 +17,6 @@ using Microsoft.WindowsAPICodePack.Taskbar;
 using DorneRix.Ralvotro.CommonOperationsAndControls;
 using DorneRix.Ralvotro.CommonTypes;
 using DorneRix.Ralvotro.WCFSharedContracts;
-using DorneRix.Ralvotro.CommonTypes;
 using DorneRix.Ralvotro.Tendril;
 
 

@@ -28,7 +28,6 @@ using System.Windows.Threading;
 using System.ServiceModel;
 using DorneRix.Ralvotro.WCFOutlookService;
 using System.IO.Compression;
-using DorneRix.Ralvotro.CommonTypes;
 using DorneRix.Ralvotro.CommonAnalytics;
 
 

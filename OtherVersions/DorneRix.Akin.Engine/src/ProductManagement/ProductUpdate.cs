@@ -14,7 +14,6 @@ using System.Linq;
 using System.Management;
 using System.Threading;
 using DorneRix.Ralvotro.CommonTypes;
-using DorneRix.Ralvotro.CommonTypes;
 using DorneRix.Ralvotro.WCFSharedContracts;
 using System.Net;
 using System.Security.Cryptography;

@@ -21,7 +21,6 @@ using System.Threading;
 using System.Xml;
 using DorneRix.Ralvotro.CommonAnalytics;
 using DorneRix.Ralvotro.CommonTypes;
-using DorneRix.Ralvotro.CommonTypes;
 using DorneRix.Ralvotro.Engine.Data;
 using DorneRix.Ralvotro.Engine.SearchIndexes;
 using DorneRix.Ralvotro.ProcessManagement;

@@ -924,7 +924,6 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                         if (!GlobalsAkin.IsIdle || queuedScanJob.ScanSettings.ReadInNewEmails)
                         {
                             bool timeThresholdMetOrIrrelevant = true;
-                            int IgnoreJobScheduledWithinLastNMinutes = queuedScanJob.IgnoreTypesScannedWithinLastNMinutes;
                             if (timeThresholdMetOrIrrelevant)
                             {
                                 bool scanStartedSuccessfully = false;

@@ -109,8 +109,7 @@ namespace DorneRix.Ralvotro.Engine
                 DataManager.Instance.AlertKeywordsChangedCallback -= methodToTellHostKeywordsHaveChanged;
                 DorneRix.Ralvotro.Engine.Data.FileSystem.FileOperations.AlertKeywordsChangedCallback -= methodToTellHostKeywordsHaveChanged;
                 methodToTellHostKeywordsHaveChanged = value;
-                DataManager dataM = DataManager.Instance;
-                dataM.AlertKeywordsChangedCallback += methodToTellHostKeywordsHaveChanged;
+                DataManager.Instance.AlertKeywordsChangedCallback += methodToTellHostKeywordsHaveChanged;
                 DorneRix.Ralvotro.Engine.Data.FileSystem.FileOperations.AlertKeywordsChangedCallback += methodToTellHostKeywordsHaveChanged;
             }
         }
@@ -125,8 +124,7 @@ namespace DorneRix.Ralvotro.Engine
                 // The subscription is made on the object DataManager.Instance returns at the
                 // moment of assignment, so that object must be obtainable before the host assigns
                 // this property.
-                DataManager dataM = DataManager.Instance;
-                dataM.ClearWCFServiceProcessingQueuesCallback += methodToTellHostToClearAnyProcessingQueues;
+                DataManager.Instance.ClearWCFServiceProcessingQueuesCallback += methodToTellHostToClearAnyProcessingQueues;
             }
         }
 
@@ -137,8 +135,7 @@ namespace DorneRix.Ralvotro.Engine
             {
                 DataManager.Instance.SetActiveDatabaseNameCallback -= methodToTellHostNameOfActiveDatabase;
                 methodToTellHostNameOfActiveDatabase = value;
-                DataManager dataManager = DataManager.Instance;
-                dataManager.SetActiveDatabaseNameCallback += methodToTellHostNameOfActiveDatabase;
+                DataManager.Instance.SetActiveDatabaseNameCallback += methodToTellHostNameOfActiveDatabase;
             }
         }
 
@@ -149,8 +146,7 @@ namespace DorneRix.Ralvotro.Engine
             {
                 DataManager.Instance.CreateShortCutCallback -= methodToTellUIHostToCreateDesktopShortcut;
                 methodToTellUIHostToCreateDesktopShortcut = value;
-                DataManager dataM = DataManager.Instance;
-                dataM.CreateShortCutCallback += methodToTellUIHostToCreateDesktopShortcut;
+                DataManager.Instance.CreateShortCutCallback += methodToTellUIHostToCreateDesktopShortcut;
             }
         }
 
@@ -161,8 +157,7 @@ namespace DorneRix.Ralvotro.Engine
             {
                 DataManager.Instance.SaveHostStateCallback -= methodToTellHostToSaveItsStateForShutdown;
                 methodToTellHostToSaveItsStateForShutdown = value;
-                DataManager dataM = DataManager.Instance;
-                dataM.SaveHostStateCallback += methodToTellHostToSaveItsStateForShutdown;
+                DataManager.Instance.SaveHostStateCallback += methodToTellHostToSaveItsStateForShutdown;
             }
         }
 
@@ -178,8 +173,7 @@ namespace DorneRix.Ralvotro.Engine
                 DataManager.Instance.StopAppBusyWithOperationBockingCallback -= methodToTellHostToStopBlockingOperations;
                 ProductUpdate.StopAppBusyWithOperationBlockingCallback -= methodToTellHostToStopBlockingOperations;
                 methodToTellHostToStopBlockingOperations = value;
-                DataManager dataM = DataManager.Instance;
-                dataM.StopAppBusyWithOperationBockingCallback += methodToTellHostToStopBlockingOperations;
+                DataManager.Instance.StopAppBusyWithOperationBockingCallback += methodToTellHostToStopBlockingOperations;
                 ProductUpdate.StopAppBusyWithOperationBlockingCallback += methodToTellHostToStopBlockingOperations;
             }
         }
@@ -192,8 +186,7 @@ namespace DorneRix.Ralvotro.Engine
                 DataManager.Instance.StartAppBusyWithOperationBlockingCallback -= methodToTellHostToTempBlockOperations;
                 ProductUpdate.StartAppBusyWithOperationBlockingCallback -= methodToTellHostToTempBlockOperations;
                 methodToTellHostToTempBlockOperations = value;
-                DataManager dataM = DataManager.Instance;
-                dataM.StartAppBusyWithOperationBlockingCallback += methodToTellHostToTempBlockOperations;
+                DataManager.Instance.StartAppBusyWithOperationBlockingCallback += methodToTellHostToTempBlockOperations;
                 ProductUpdate.StartAppBusyWithOperationBlockingCallback += methodToTellHostToTempBlockOperations;
             }
         }
@@ -246,8 +239,7 @@ namespace DorneRix.Ralvotro.Engine
                 OutlookClientProxy.SendUIMessageToUserFromEngineCallback -= methodToSendHostAUIUserMessage;
                 methodToSendHostAUIUserMessage = value;
                 ScanManager.SendUIMessageToUserCallback += methodToSendHostAUIUserMessage;
-                DataManager dataM = DataManager.Instance;
-                dataM.SendUIMessageToUserCallback += methodToSendHostAUIUserMessage;
+                DataManager.Instance.SendUIMessageToUserCallback += methodToSendHostAUIUserMessage;
                 OutlookClientProxy.SendUIMessageToUserFromEngineCallback += methodToSendHostAUIUserMessage;
             }
         }

@@ -476,8 +476,7 @@ namespace DorneRix.Ralvotro.Engine
         {
             // The work happens inside DataManager; its result is passed back as is for the host to
             // act on.
-            Data.DataInitializationResult result = DataManager.Instance.InitializeDataManager();
-            return result;
+            return DataManager.Instance.InitializeDataManager();
         }
 
         public bool GetHostHasUI()

@@ -719,10 +719,10 @@ namespace OutlookAddIn
                 TraceOperation("Starting write items to file from Outlook...");
             }
 
-            Outlook.Explorer a = this.Application.ActiveExplorer();
-            if (a != null && a.Session != null && a.Session.Accounts != null)
+            Outlook.Explorer activeExplorer = this.Application.ActiveExplorer();
+            if (activeExplorer != null && activeExplorer.Session != null && activeExplorer.Session.Accounts != null)
             {
-                foreach (Outlook.Account acc in a.Session.Accounts)
+                foreach (Outlook.Account acc in activeExplorer.Session.Accounts)
                 {
                     if (acc != null)
                     {
@@ -1916,10 +1916,10 @@ namespace OutlookAddIn
             #region Aggregate User Alias Names for Account
             currUsers = String.Empty;
             currAddresses = String.Empty;
-            Outlook.Explorer a = this.Application.ActiveExplorer();
-            if (a != null && a.Session != null && a.Session.Accounts != null)
+            Outlook.Explorer activeExplorer = this.Application.ActiveExplorer();
+            if (activeExplorer != null && activeExplorer.Session != null && activeExplorer.Session.Accounts != null)
             {
-                foreach (Outlook.Account acc in a.Session.Accounts)
+                foreach (Outlook.Account acc in activeExplorer.Session.Accounts)
                 {
                     if (acc != null)
                     {
@@ -2264,12 +2264,12 @@ namespace OutlookAddIn
                 }
                 if (!String.IsNullOrEmpty(userName))
                 {
-                    Outlook.Explorer a = this.Application.ActiveExplorer();
-                    if (a != null && a.Session != null && a.Session.Accounts != null)
+                    Outlook.Explorer activeExplorer = this.Application.ActiveExplorer();
+                    if (activeExplorer != null && activeExplorer.Session != null && activeExplorer.Session.Accounts != null)
                     {
 
                         #region Determine whether the sender is one of the account users
-                        foreach (Outlook.Account acc in a.Session.Accounts)
+                        foreach (Outlook.Account acc in activeExplorer.Session.Accounts)
                         {
                             if (acc != null)
                             {
@@ -2748,10 +2748,10 @@ namespace OutlookAddIn
                 }
                 if (!String.IsNullOrEmpty(userName))
                 {
-                    Outlook.Explorer a = this.Application.ActiveExplorer();
-                    if (a != null && a.Session != null && a.Session.Accounts != null)
+                    Outlook.Explorer activeExplorer = this.Application.ActiveExplorer();
+                    if (activeExplorer != null && activeExplorer.Session != null && activeExplorer.Session.Accounts != null)
                     {
-                        foreach (Outlook.Account acc in a.Session.Accounts)
+                        foreach (Outlook.Account acc in activeExplorer.Session.Accounts)
                         {
                             if (acc != null)
                             {

@@ -1632,22 +1632,22 @@ namespace OutlookAddIn
             {
                 try
                 {
-                    var cFolder = acc.DeliveryStore.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderTasks);
-                    var cFolder2 = acc.DeliveryStore.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderToDo);
-                    if (cFolder != null && cFolder.Items != null)
+                    var tasksFolder = acc.DeliveryStore.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderTasks);
+                    var toDoFolder = acc.DeliveryStore.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderToDo);
+                    if (tasksFolder != null && tasksFolder.Items != null)
                     {
-                        var cFoldCnt = cFolder.Items.Count;
-                        if (cFolder != null && cFoldCnt > 0)
+                        var itemsCount = tasksFolder.Items.Count;
+                        if (tasksFolder != null && itemsCount > 0)
                         {
-                            foldersToVisit.Push(cFolder);
+                            foldersToVisit.Push(tasksFolder);
                         }
                     }
-                    if (cFolder2 != null && cFolder2.Items != null)
+                    if (toDoFolder != null && toDoFolder.Items != null)
                     {
-                        var cFoldCnt = cFolder2.Items.Count;
-                        if (cFolder2 != null && cFoldCnt > 0)
+                        var itemsCount = toDoFolder.Items.Count;
+                        if (toDoFolder != null && itemsCount > 0)
                         {
-                            foldersToVisit.Push(cFolder2);
+                            foldersToVisit.Push(toDoFolder);
                         }
                     }
                 }
@@ -2390,22 +2390,22 @@ namespace OutlookAddIn
                         {
                             if (i < 5)
                             {
-                                string eU2 = StringTransformation.ParseOutPartsOfComplexOutlookEmailAddressAsKeywords(eUsers[i]).Trim();
+                                string recipientKeywords = StringTransformation.ParseOutPartsOfComplexOutlookEmailAddressAsKeywords(eUsers[i]).Trim();
                                 if (i == 0)
                                 {
-                                    eRecipient = eU2;
+                                    eRecipient = recipientKeywords;
                                     if (eUsers.Count > 1)
                                     {
                                         eRecipient = eRecipient + "...";
                                     }
                                 }
-                                if (!firstAdd && !string.IsNullOrEmpty(eU2))
+                                if (!firstAdd && !string.IsNullOrEmpty(recipientKeywords))
                                 {
                                     keyWordString.Append(", ");
                                 }
-                                if (!string.IsNullOrEmpty(eU2))
+                                if (!string.IsNullOrEmpty(recipientKeywords))
                                 {
-                                    keyWordString.Append(eU2);
+                                    keyWordString.Append(recipientKeywords);
                                 }
                                 firstAdd = false;
                             }
@@ -2785,7 +2785,7 @@ namespace OutlookAddIn
                     if (userSent)
                     {
                         StringBuilder keyNames = new StringBuilder(30);
-                        string eUsera = string.Empty;
+                        string eRecipient = string.Empty;
                         if (meeting.Recipients != null)
                         {
                             bool firstAdd = true;
@@ -2806,10 +2806,10 @@ namespace OutlookAddIn
                                     }
                                     if (firstAdd)
                                     {
-                                        eUsera = uName;
+                                        eRecipient = uName;
                                         if (meeting.Recipients.Count > 1)
                                         {
-                                            eUsera += "...";
+                                            eRecipient += "...";
                                         }
                                     }
                                     if (!firstAdd)
@@ -2835,7 +2835,7 @@ namespace OutlookAddIn
                                     firstAdd = false;
                                 }
                             }
-                            string subj = "-[S: " + eUsera;
+                            string subj = "-[S: " + eRecipient;
                             subj = subj + " " + meeting.SentOn.ToString();
                             subj = subj + "]";
                             string uTitle = string.Empty;
@@ -3091,9 +3091,9 @@ namespace OutlookAddIn
                 bool endpointFound = false;
                 if (this.queryServiceHostOutlook != null)
                 {
-                    ServiceDescription svd = queryServiceHostOutlook.Description;
-                    ServiceEndpointCollection serEC = svd.Endpoints;
-                    foreach (ServiceEndpoint se in serEC)
+                    ServiceDescription serviceDescription = queryServiceHostOutlook.Description;
+                    ServiceEndpointCollection endpoints = serviceDescription.Endpoints;
+                    foreach (ServiceEndpoint se in endpoints)
                     {
                         if (((EndpointAddress)null) != se.Address && (!String.IsNullOrEmpty(se.Address.ToString())) && (null) != newClient.ClientServiceInstance &&
                             (!String.IsNullOrEmpty(newClient.ClientServiceInstance.Address)) &&
@@ -3202,7 +3202,7 @@ namespace OutlookAddIn
             }
         }
 
-        private void OpenSearchForm(Microsoft.Office.Core.CommandBarButton sender, ref bool someBool)
+        private void OpenSearchForm(Microsoft.Office.Core.CommandBarButton sender, ref bool cancelDefault)
         {
             frmTest searchForm = new frmTest();
             searchForm.Show();

@@ -4676,7 +4676,7 @@ namespace OutlookAddIn
             }
         }
 
-        private void OpenSearchForm(Office.CommandBarButton sender, ref bool someBool)
+        private void OpenSearchForm(Office.CommandBarButton sender, ref bool cancelDefault)
         {
             frmTest form = new frmTest();
 

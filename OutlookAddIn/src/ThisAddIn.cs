@@ -2451,7 +2451,6 @@ namespace OutlookAddIn
                     }
                     else
                     {
-                        DateTime recvTime = email.ReceivedTime;
                         propertyStr = "-[R: " + eUsr + " " + email.ReceivedTime + "]";
                         akEmailItem.CreateDateTime = email.ReceivedTime;
                         akEmailItem.ModifiedDateTime = email.ReceivedTime;
@@ -2714,13 +2713,10 @@ namespace OutlookAddIn
                 else
                 {
                     aAk.ContextPath = "appointment created ";
-                    DateTime cTime = appointment.CreationTime;
                     aAk.ContextPath = appointment.CreationTime.ToString();
                 }
-                DateTime crtTime = appointment.CreationTime;
                 aAk.CreateDateTime = appointment.CreationTime;
                 aAk.ModifiedDateTime = appointment.CreationTime;
-                DateTime daDate = appointment.Start;
                 aAk.ToDoDeadline = appointment.Start;
             }
             return aAk;
@@ -2864,10 +2860,8 @@ namespace OutlookAddIn
                 else
                 {
                     aAk.ContextPath = "meeting created ";
-                    DateTime cTime = meeting.CreationTime;
                     aAk.ContextPath = meeting.CreationTime.ToString();
                 }
-                DateTime crtTime = meeting.CreationTime;
                 aAk.CreateDateTime = meeting.CreationTime;
                 aAk.ModifiedDateTime = meeting.CreationTime;
             }
@@ -2973,7 +2967,6 @@ namespace OutlookAddIn
                     bool getAll = false;
                     AkinSearchAndSuggestPaneControl searchPaneControl = new AkinSearchAndSuggestPaneControl(DataAccess.Instance, getAll);
                     Microsoft.Office.Tools.CustomTaskPane searchPane = Globals.ThisAddIn.CustomTaskPanes.Add(searchPaneControl, AkinSearchAndSuggestPaneTitle, Inspector);
-                    int x = Globals.ThisAddIn.CustomTaskPanes.Count;
 
                     searchPane.VisibleChanged += new EventHandler(rightTaskPane_VisibleChanged);
                     searchPane.DockPosition = Microsoft.Office.Core.MsoCTPDockPosition.msoCTPDockPositionRight;
@@ -3115,7 +3108,6 @@ namespace OutlookAddIn
                     }
                     this.queryServiceHostOutlook = new ServiceHost(this.outlookQueryService);
                     ServiceEndpoint endPointOut = queryServiceHostOutlook.Description.Endpoints[0];
-                    String tttxxx = endPointOut.Name;
                     try { new Action(() => queryServiceHostOutlook.SetEndpointAddress(endPointOut, this.serviceEndpointAddress))(); }
                     catch (MissingMethodException) { endPointOut.Address = new EndpointAddress(new Uri(queryServiceHostOutlook.BaseAddresses[0], this.serviceEndpointAddress)); } // Mono lacks SetEndpointAddress
                     queryServiceHostOutlook.Faulted += new EventHandler(queryServiceHostOutlook_Faulted);
@@ -3159,7 +3151,6 @@ namespace OutlookAddIn
                     {
                         this.queryServiceHostOutlook = new ServiceHost(this.outlookQueryService);
                         ServiceEndpoint endPointOut = queryServiceHostOutlook.Description.Endpoints[0];
-                        String tttxxx = endPointOut.Name;
                         try { new Action(() => queryServiceHostOutlook.SetEndpointAddress(endPointOut, this.serviceEndpointAddress))(); }
                         catch (MissingMethodException) { endPointOut.Address = new EndpointAddress(new Uri(queryServiceHostOutlook.BaseAddresses[0], this.serviceEndpointAddress)); } // Mono lacks SetEndpointAddress
                         queryServiceHostOutlook.Faulted += new EventHandler(queryServiceHostOutlook_Faulted);

@@ -3088,7 +3088,7 @@ namespace OutlookAddIn
                     ServiceEndpointCollection endpoints = serviceDescription.Endpoints;
                     foreach (ServiceEndpoint se in endpoints)
                     {
-                        if (((EndpointAddress)null) != se.Address && (!String.IsNullOrEmpty(se.Address.ToString())) && (null) != newClient.ClientServiceInstance &&
+                        if (null != se.Address && (!String.IsNullOrEmpty(se.Address.ToString())) && (null) != newClient.ClientServiceInstance &&
                             (!String.IsNullOrEmpty(newClient.ClientServiceInstance.Address)) &&
                             se.Address.ToString().Contains(newClient.ClientServiceInstance.Address))
                         {

@@ -541,7 +541,7 @@ namespace DorneRix.Ralvotro.WCFOutlookService
                         cont.PhoneNumbers = new List<PhoneNumberItem>();
                     }
                     PhoneNumberItem phItem = new PhoneNumberItem(0, contactItem.PrimaryTelephoneNumber);
-                    phItem.TypeWithinContextCode = 3;
+                    phItem.TypeWithinContextCode = (int)PhoneNumberItem.PhoneNumberTypes.Home;
                     cont.PhoneNumbers.Add(phItem);
                 }
 
@@ -552,7 +552,7 @@ namespace DorneRix.Ralvotro.WCFOutlookService
                         cont.PhoneNumbers = new List<PhoneNumberItem>();
                     }
                     PhoneNumberItem phItem = new PhoneNumberItem(0, contactItem.HomeTelephoneNumber);
-                    phItem.TypeWithinContextCode = 3;
+                    phItem.TypeWithinContextCode = (int)PhoneNumberItem.PhoneNumberTypes.Home;
                     cont.PhoneNumbers.Add(phItem);
                 }
 
@@ -563,7 +563,7 @@ namespace DorneRix.Ralvotro.WCFOutlookService
                         cont.PhoneNumbers = new List<PhoneNumberItem>();
                     }
                     PhoneNumberItem phItem = new PhoneNumberItem(0, contactItem.Home2TelephoneNumber);
-                    phItem.TypeWithinContextCode = 3;
+                    phItem.TypeWithinContextCode = (int)PhoneNumberItem.PhoneNumberTypes.Home;
                     cont.PhoneNumbers.Add(phItem);
                 }
 
@@ -574,7 +574,7 @@ namespace DorneRix.Ralvotro.WCFOutlookService
                         cont.PhoneNumbers = new List<PhoneNumberItem>();
                     }
                     PhoneNumberItem phItem = new PhoneNumberItem(0, contactItem.MobileTelephoneNumber);
-                    phItem.TypeWithinContextCode = 6;
+                    phItem.TypeWithinContextCode = (int)PhoneNumberItem.PhoneNumberTypes.Mobile;
                     cont.PhoneNumbers.Add(phItem);
                 }
 
@@ -585,7 +585,7 @@ namespace DorneRix.Ralvotro.WCFOutlookService
                         cont.PhoneNumbers = new List<PhoneNumberItem>();
                     }
                     PhoneNumberItem phItem = new PhoneNumberItem(0, contactItem.BusinessTelephoneNumber);
-                    phItem.TypeWithinContextCode = 4;
+                    phItem.TypeWithinContextCode = (int)PhoneNumberItem.PhoneNumberTypes.Business;
                     cont.PhoneNumbers.Add(phItem);
                 }
 
@@ -596,7 +596,7 @@ namespace DorneRix.Ralvotro.WCFOutlookService
                         cont.PhoneNumbers = new List<PhoneNumberItem>();
                     }
                     PhoneNumberItem phItem = new PhoneNumberItem(0, contactItem.AssistantTelephoneNumber);
-                    phItem.TypeWithinContextCode = 5;
+                    phItem.TypeWithinContextCode = (int)PhoneNumberItem.PhoneNumberTypes.Work;
                     cont.PhoneNumbers.Add(phItem);
                 }
 
@@ -607,7 +607,7 @@ namespace DorneRix.Ralvotro.WCFOutlookService
                         cont.LocationAddresses = new List<LocationItem>();
                     }
                     LocationItem locItem = new LocationItem(0, contactItem.HomeAddress.Replace("\r", " ").Replace("\r\n", " ").Replace("\n", string.Empty));
-                    locItem.TypeWithinContextCode = 11;
+                    locItem.TypeWithinContextCode = (int)LocationTypes.Home;
                     cont.LocationAddresses.Add(locItem);
                 }
 
@@ -620,9 +620,9 @@ namespace DorneRix.Ralvotro.WCFOutlookService
                     LocationItem locItem = new LocationItem(0, contactItem.MailingAddress.Replace("\r", " ").Replace("\r\n", " ").Replace("\n", string.Empty));
                     if (string.IsNullOrEmpty(contactItem.CompanyName))
                     {
-                        locItem.TypeWithinContextCode = 12;
+                        locItem.TypeWithinContextCode = (int)LocationTypes.Mailing;
                     } else {
-                        locItem.TypeWithinContextCode = 14;
+                        locItem.TypeWithinContextCode = (int)LocationTypes.BusinessMailing;
                     }
                     cont.LocationAddresses.Add(locItem);
                 }
@@ -634,7 +634,7 @@ namespace DorneRix.Ralvotro.WCFOutlookService
                         cont.LocationAddresses = new List<LocationItem>();
                     }
                     LocationItem locItem = new LocationItem(0, contactItem.BusinessAddress.Replace("\r", " ").Replace("\r\n", " ").Replace("\n", string.Empty));
-                    locItem.TypeWithinContextCode = 13;
+                    locItem.TypeWithinContextCode = (int)LocationTypes.Business;
                     cont.LocationAddresses.Add(locItem);
                 }
             }

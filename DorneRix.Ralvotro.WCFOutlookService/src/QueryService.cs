@@ -300,13 +300,13 @@ namespace DorneRix.Ralvotro.WCFOutlookService
             try
             {
                 object evtItem = ((Office.NameSpace)(this.outlookExplorer.Session)).GetItemFromID(entryId);
-                Office.AppointmentItem apptlItem = evtItem as Office.AppointmentItem;
+                Office.AppointmentItem apptItem = evtItem as Office.AppointmentItem;
                 Office.MeetingItem meetItem = evtItem as Office.MeetingItem;
-                if (apptlItem != null)
+                if (apptItem != null)
                 {
-                    retEvtItem = GetAkinEventItemFromOutlookAppointmentItem(apptlItem);
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(apptlItem);
-                    apptlItem = null;
+                    retEvtItem = GetAkinEventItemFromOutlookAppointmentItem(apptItem);
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(apptItem);
+                    apptItem = null;
                 } else if (meetItem != null) {
                     retEvtItem = GetAkinEventItemFromOutlookMeetingItem(meetItem);
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(meetItem);
@@ -464,19 +464,19 @@ namespace DorneRix.Ralvotro.WCFOutlookService
 
             if ((null != mailItem.Parent) && ((null != mailItem.Parent as Office.Folder) || (null != mailItem.Parent as Office.MAPIFolder)))
             {
-                Office.Folder fItem = null;
-                Office.MAPIFolder fMapiF = null;
-                fItem = mailItem.Parent as Office.Folder;
-                fMapiF = mailItem.Parent as Office.MAPIFolder;
-                if (fItem != null)
+                Office.Folder parentFolder = null;
+                Office.MAPIFolder parentMapiFolder = null;
+                parentFolder = mailItem.Parent as Office.Folder;
+                parentMapiFolder = mailItem.Parent as Office.MAPIFolder;
+                if (parentFolder != null)
                 {
-                    email.OutlookFolderEntryId = fItem.EntryID;
-                    email.OutlookFolderName = fItem.Name;
-                    email.OutlookFolderStoreId = fItem.StoreID;
-                } else if (fMapiF != null) {
-                    email.OutlookFolderEntryId = fMapiF.EntryID;
-                    email.OutlookFolderName = fMapiF.Name;
-                    email.OutlookFolderStoreId = fMapiF.StoreID;
+                    email.OutlookFolderEntryId = parentFolder.EntryID;
+                    email.OutlookFolderName = parentFolder.Name;
+                    email.OutlookFolderStoreId = parentFolder.StoreID;
+                } else if (parentMapiFolder != null) {
+                    email.OutlookFolderEntryId = parentMapiFolder.EntryID;
+                    email.OutlookFolderName = parentMapiFolder.Name;
+                    email.OutlookFolderStoreId = parentMapiFolder.StoreID;
                 }
             }
             

@@ -198,8 +198,8 @@ namespace DorneRix.Ralvotro.WCFOutlookService
             try
             {
                 Office.MailItem emlItem = string.IsNullOrEmpty(storeId)
-                    ? ((Office.NameSpace)(this.outlookExplorer.Session)).GetItemFromID(entryId)
-                    : ((Office.NameSpace)(this.outlookExplorer.Session)).GetItemFromID(entryId, storeId);
+                    ? this.outlookExplorer.Session.GetItemFromID(entryId)
+                    : this.outlookExplorer.Session.GetItemFromID(entryId, storeId);
                 retItem = GetAkinEmailItemFromOutlookMailItem(emlItem);
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(emlItem);
                 emlItem = null;
@@ -221,7 +221,7 @@ namespace DorneRix.Ralvotro.WCFOutlookService
         {
             if (this.outlookExplorer != null)
             {
-                Office.MAPIFolder itemMapiFolder = ((Office.NameSpace)(this.outlookExplorer.Session)).GetFolderFromID(folderEntryId);
+                Office.MAPIFolder itemMapiFolder = this.outlookExplorer.Session.GetFolderFromID(folderEntryId);
                 if (itemMapiFolder != null)
                 {
                     this.outlookExplorer.Activate();
@@ -234,7 +234,7 @@ namespace DorneRix.Ralvotro.WCFOutlookService
                         selectAfterFolder = this.outlookExplorer.Session.GetDefaultFolder(Office.OlDefaultFolders.olFolderInbox);
                     }
 
-                    Office.MailItem itemMailItem = ((Office.NameSpace)(this.outlookExplorer.Session)).GetItemFromID(itemEntryId);
+                    Office.MailItem itemMailItem = this.outlookExplorer.Session.GetItemFromID(itemEntryId);
                     if (itemMailItem != null)
                     {
                         this.outlookExplorer.ClearSelection();
@@ -260,7 +260,7 @@ namespace DorneRix.Ralvotro.WCFOutlookService
             ContactComplete retContactItem = null;
             try
             {
-                Office.ContactItem contItem = ((Office.NameSpace)(this.outlookExplorer.Session)).GetItemFromID(entryId);
+                Office.ContactItem contItem = this.outlookExplorer.Session.GetItemFromID(entryId);
                 retContactItem = GetAkinContactItemFromOutlookContactItem(contItem);
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(contItem);
                 contItem = null;
@@ -273,7 +273,7 @@ namespace DorneRix.Ralvotro.WCFOutlookService
             TaskItem retTaskItem = null;
             try
             {
-                Office.TaskItem taskItem = ((Office.NameSpace)(this.outlookExplorer.Session)).GetItemFromID(entryId);
+                Office.TaskItem taskItem = this.outlookExplorer.Session.GetItemFromID(entryId);
                 retTaskItem = GetAkinTaskItemFromOutlookTaskItem(taskItem);
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(taskItem);
                 taskItem = null;
@@ -286,7 +286,7 @@ namespace DorneRix.Ralvotro.WCFOutlookService
             NoteItem retNoteItem = null;
             try
             {
-                Office.NoteItem outNoteItem = ((Office.NameSpace)(this.outlookExplorer.Session)).GetItemFromID(entryId);
+                Office.NoteItem outNoteItem = this.outlookExplorer.Session.GetItemFromID(entryId);
                 retNoteItem = GetAkinNoteItemFromOutlookNoteItem(outNoteItem);
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(outNoteItem);
                 outNoteItem = null;
@@ -299,7 +299,7 @@ namespace DorneRix.Ralvotro.WCFOutlookService
             EventItem retEvtItem = null;
             try
             {
-                object evtItem = ((Office.NameSpace)(this.outlookExplorer.Session)).GetItemFromID(entryId);
+                object evtItem = this.outlookExplorer.Session.GetItemFromID(entryId);
                 Office.AppointmentItem apptItem = evtItem as Office.AppointmentItem;
                 Office.MeetingItem meetItem = evtItem as Office.MeetingItem;
                 if (apptItem != null)
@@ -363,7 +363,7 @@ namespace DorneRix.Ralvotro.WCFOutlookService
                 object itemObject = null;
                 try
                 {
-                    itemObject = ((Office.NameSpace)(this.outlookExplorer.Session)).GetItemFromID(entryId);
+                    itemObject = this.outlookExplorer.Session.GetItemFromID(entryId);
                 }
                 catch (Exception ex)
                 {

@@ -170,12 +170,12 @@ namespace DorneRix.Ralvotro
             string traceFile = Application.StartupPath + @"\tracedata.log";
             if (File.Exists(traceFile))
             {
-                FileInfo tR = new FileInfo(traceFile);
+                FileInfo traceFileInfo = new FileInfo(traceFile);
                 // A creation time earlier than now minus four months compares below zero: a log
                 // created five months ago is deleted, one created three months ago is kept.
-                if (tR.CreationTime.CompareTo(DateTime.Now.AddMonths(-4)) < 0)
+                if (traceFileInfo.CreationTime.CompareTo(DateTime.Now.AddMonths(-4)) < 0)
                 {
-                    try { tR.Delete(); }
+                    try { traceFileInfo.Delete(); }
                     catch { }
                 }
             }

@@ -613,9 +613,9 @@ namespace DorneRix.Ralvotro.Forms
                 // The origin moves 50 pixels up and left while the size grows by 50, so the right
                 // and bottom edges stay put; e.g. a 200x100 pop-up at (400,300) becomes 250x150 at
                 // (350,250).
-                var poss = suggestHover.Location;
-                poss.X = poss.X - iAddEachSide;
-                poss.Y = poss.Y - iAddEachSide;
+                var origin = suggestHover.Location;
+                origin.X = origin.X - iAddEachSide;
+                origin.Y = origin.Y - iAddEachSide;
                 var sizes = suggestHover.Size;
                 sizes.Height = sizes.Height + iAddEachSide;
                 sizes.Width = sizes.Width + iAddEachSide;
@@ -637,7 +637,7 @@ namespace DorneRix.Ralvotro.Forms
                     sizes.Width = sizes.Width + additionalSuggestHover2.Width + suggestHoverSeparation;
                 }
 
-                Rectangle suggestHoverBounds = new Rectangle(poss, sizes);
+                Rectangle suggestHoverBounds = new Rectangle(origin, sizes);
 
                 if (GlobalFormOperations.PointIsWithinBounds(currMousePos, suggestHoverBounds))
                 {

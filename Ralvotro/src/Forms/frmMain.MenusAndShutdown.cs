@@ -562,14 +562,14 @@ namespace DorneRix.Ralvotro.Forms
       ScanManager.Instance.PauseProcessing();
       try
       {
-      SampleAnalysisResult nar = SearchIndexManager.SearchIndex.RunNoiseAnalysis(true);
+      SampleAnalysisResult noiseAnalysis = SearchIndexManager.SearchIndex.RunNoiseAnalysis(true);
 
       // Each copy is preceded by a message box, so the user can paste the high-frequency results
       // before the second copy overwrites the clipboard.
       MessageBox.Show("Copying high feq results to clipboard.");
       StringBuilder sb = new StringBuilder(100000);
       sb.Append("TEXT\tDOMAIN\tNoise Score\tOccurrCount\r\n");
-      foreach (var sample in nar.HighFrequencyLongTextSamples)
+      foreach (var sample in noiseAnalysis.HighFrequencyLongTextSamples)
       {
         // Quotes are replaced before spaces and the tokens contain neither, so each sample stays
         // one tab-separated field; for example, a b "c" becomes
@@ -583,7 +583,7 @@ namespace DorneRix.Ralvotro.Forms
       // and row format.
       sb.Clear();
       sb.Append("TEXT\tDOMAIN\tNoise Score\tOccurrCount\r\n");
-      foreach (var sample in nar.LowFrequencyShortTextSamples)
+      foreach (var sample in noiseAnalysis.LowFrequencyShortTextSamples)
       {
         sb.Append(sample.Text.Replace("\"", "[{DBLQTE}]").Replace(" ", "[{SPCE}]") + "\t" + sample.SampleDomain + "\t" + sample.ProbableNoiseScore + "\t" + sample.Occurrences.Count + "\r\n");
       }
@@ -599,9 +599,9 @@ namespace DorneRix.Ralvotro.Forms
     {
       // SaveSettingsHandler is passed in so the settings window can persist database settings when
       // it saves.
-      ScanItemsNew ssf = new ScanItemsNew(false, false, DataManager.Instance.CoreSettings, Program.AppUISettings, Program.OutlookSettings, Program.webBrowserSettings, null, SaveSettingsHandler);
+      ScanItemsNew scanSettingsForm = new ScanItemsNew(false, false, DataManager.Instance.CoreSettings, Program.AppUISettings, Program.OutlookSettings, Program.webBrowserSettings, null, SaveSettingsHandler);
 
-      ssf.Show();
+      scanSettingsForm.Show();
     }
 
     private void SaveSettingsHandler()

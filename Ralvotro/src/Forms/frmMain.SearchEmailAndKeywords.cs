@@ -267,8 +267,8 @@ namespace DorneRix.Ralvotro.Forms
                     responses = new List<SearchResultGeneric>(4); finalSet = new List<List<KeyValuePair<uint, double?>>>(2);
                     // Spaces become commas so DoMultiKeywordTagSearch queries each word. Double
                     // spaces give empty pieces, which it skips.
-                    string searchText2 = searchText.Replace(" ", ",");
-                    responses = DoMultiKeywordTagSearch(searchText2, overrideExcludeFilter, null, searchTopics);
+                    string commaSeparatedText = searchText.Replace(" ", ",");
+                    responses = DoMultiKeywordTagSearch(commaSeparatedText, overrideExcludeFilter, null, searchTopics);
                     // The phrase query's first two results are appended after the per-word pairs,
                     // so the merge sees the whole phrase as one more term.
                     responses.Add(responsesKeyWords.ElementAt(0)); responses.Add(responsesKeyWords.ElementAt(1));

@@ -158,11 +158,11 @@ namespace DorneRix.Ralvotro.Forms
                     {
                         if (nameInfo.ExactFound || (nameInfo.HighestScoreFound > 0.55))
                         {
-                            InformationTypesSpecification types2 = new InformationTypesSpecification(GlobalsAkin.InfoTypesMap);
-                            types2.SetType(GlobalsAkin.Person);
+                            InformationTypesSpecification personTypes = new InformationTypesSpecification(GlobalsAkin.InfoTypesMap);
+                            personTypes.SetType(GlobalsAkin.Person);
                             // The include filter limits this lookup to the Person type only, with
                             // no exclude filter.
-                            SearchFilter includeFilter = new SearchFilter(types2, null, GlobalsAkin.InfoTypesMap);
+                            SearchFilter includeFilter = new SearchFilter(personTypes, null, GlobalsAkin.InfoTypesMap);
 
 
                             string nameToUse = searchText;
@@ -178,7 +178,7 @@ namespace DorneRix.Ralvotro.Forms
                             {
                                 List<InfoObjectSearchCompareResult> searchResultItems = responsesPerson.ToList();
 
-                                List<InfoObjectSearchCompareResult> searchResultItems2 = new List<InfoObjectSearchCompareResult>(5);
+                                List<InfoObjectSearchCompareResult> firstPeople = new List<InfoObjectSearchCompareResult>(5);
                                 // Keeps at most the first five people, in the order the search
                                 // returned them.
                                 int j = 0;
@@ -192,14 +192,14 @@ namespace DorneRix.Ralvotro.Forms
                                             break;
                                         }
 
-                                        searchResultItems2.Add(res);
+                                        firstPeople.Add(res);
 
                                         j++;
                                     }
                                 }
 
                                 // Runs outside Invoke, unlike the list updates above it.
-                                nameSearchResultsControl.ItemsControl.AddPeopleToTopOfSearchResultItems(searchResultItems2, true);
+                                nameSearchResultsControl.ItemsControl.AddPeopleToTopOfSearchResultItems(firstPeople, true);
                             }
                         }
                     }

@@ -6,7 +6,7 @@
  * or a dialog with a stronger prompt. On Yes it optionally shows the main form's blocking notice,
  * waits for DataManager to finish saving, finalizes shutdown, runs the installer and reports a
  * nonzero result. The two busy-notice methods share busyWithOperationFrm and
- * cancelBusyOperationFrom.
+ * cancelBusyOperationForm.
  */
 using DorneRix.Ralvotro.CommonOperationsAndControls;
 using DorneRix.Ralvotro.CommonTypes;
@@ -33,7 +33,7 @@ namespace DorneRix.Ralvotro.ProductManagement
         /// Set by CloseBusyWithOperationForm and never cleared in this class, so after the first
         /// close StartBusyWithOperationForm never opens a notice again.
         /// </summary>
-        private bool cancelBusyOperationFrom;
+        private bool cancelBusyOperationForm;
 
         #region Singleton
 
@@ -80,7 +80,7 @@ namespace DorneRix.Ralvotro.ProductManagement
                     // The pause runs inside the invoked delegate, so the caller is held for the
                     // full second before the notice appears or is skipped.
                     Thread.Sleep(TimeSpan.FromSeconds(1));
-                    if (!cancelBusyOperationFrom)
+                    if (!cancelBusyOperationForm)
                     {
                         busyWithOperationFrm = new BusyWithOperationForm(caption, message);
                         this.Enabled = false;
@@ -113,7 +113,7 @@ namespace DorneRix.Ralvotro.ProductManagement
                 {
                     closeBusyWithOperationFormInvoker = new MethodInvoker(() =>
                     {
-                        cancelBusyOperationFrom = true;
+                        cancelBusyOperationForm = true;
 
                         if (busyWithOperationFrm != null && !busyWithOperationFrm.IsDisposed)
                         {
@@ -169,8 +169,8 @@ namespace DorneRix.Ralvotro.ProductManagement
                                 // all.
                                 if (blockUIWhileUpdating)
                                 {
-                                    UserMessage us = new UserMessage("RALVOTRO Update Status", "RALVOTRO is up-to-date.", true, false);
-                                    us.Dispose();
+                                    UserMessage userMessage = new UserMessage("RALVOTRO Update Status", "RALVOTRO is up-to-date.", true, false);
+                                    userMessage.Dispose();
                                 }
                             }
                             else
@@ -269,7 +269,7 @@ namespace DorneRix.Ralvotro.ProductManagement
 
             MethodInvoker showMessageInvoker = new MethodInvoker(() =>
             {
-                UserMessage us = new UserMessage(title, message, true, false);
+                UserMessage userMessage = new UserMessage(title, message, true, false);
             });
             // As in StartUpdateDialog: under Mono the handle may still belong to an ended thread.
             if (this.InvokeRequired) showMessageInvoker(); else this.Invoke(showMessageInvoker);

@@ -76,9 +76,9 @@ namespace RalvotroClean
                         if (File.Exists(filePath))
                         {
                             File.Delete(filePath);
-                            var countFiles = Directory.GetFiles(Environment.GetFolderPath(Environment.SpecialFolder.StartMenu) 
+                            var files = Directory.GetFiles(Environment.GetFolderPath(Environment.SpecialFolder.StartMenu) 
                                 + @"\Programs\DorneRix");
-                            if (countFiles.Length == 0)
+                            if (files.Length == 0)
                                 Directory.Delete(Environment.GetFolderPath(Environment.SpecialFolder.StartMenu) + @"\Programs\DorneRix");
 
                         }

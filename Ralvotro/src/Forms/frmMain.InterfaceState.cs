@@ -386,31 +386,31 @@ namespace DorneRix.Ralvotro.Forms
         private void DrawTabHeader(DrawItemEventArgs e)
         {
 
-            Brush alphaBrush = new SolidBrush(Color.LightGreen);
-            Brush whiteBrush = new SolidBrush(Color.LightGray);
+            Brush greenBrush = new SolidBrush(Color.LightGreen);
+            Brush grayBrush = new SolidBrush(Color.LightGray);
 
 
-            Point pi;
-            Font f1 = new Font("Bell MT", 12);
+            Point textOrigin;
+            Font tabFont = new Font("Bell MT", 12);
             Rectangle rect = e.Bounds;
             // Text starts 6 pixels inside the tab's left edge, at the tab's top.
-            pi = new Point(rect.Location.X + 6, e.Bounds.Y);
+            textOrigin = new Point(rect.Location.X + 6, e.Bounds.Y);
 
             switch (e.Index)
             {
                 case 0:
-                    e.Graphics.FillRectangle(alphaBrush, e.Bounds);
+                    e.Graphics.FillRectangle(greenBrush, e.Bounds);
                     e.Graphics.DrawString("Home",
-                        f1, Brushes.Black,
-                        pi);
+                        tabFont, Brushes.Black,
+                        textOrigin);
                     break;
                 case 1:
                     e.Graphics.DrawString("Browse Topics",
-                        f1, Brushes.Black,
-                        pi);
+                        tabFont, Brushes.Black,
+                        textOrigin);
                     break;
                 case 2:
-                    e.Graphics.FillRectangle(whiteBrush, e.Bounds);
+                    e.Graphics.FillRectangle(grayBrush, e.Bounds);
                     break;
                 case 3:
                     break;
@@ -419,9 +419,9 @@ namespace DorneRix.Ralvotro.Forms
                 default:
                     break;
             }
-            alphaBrush.Dispose();
-            whiteBrush.Dispose();
-            f1.Dispose();
+            greenBrush.Dispose();
+            grayBrush.Dispose();
+            tabFont.Dispose();
         }
 
         private void tabControl1_DrawItem(object sender, DrawItemEventArgs e)

@@ -1,4 +1,4 @@
-// Issue 30: mail bodies reach the content index through the add-in's content file (OLCONTDMPREADY, then the records it
+// Mail bodies reach the content index through the add-in's content file (OLCONTDMPREADY, then the records it
 // appends to OLCONTDMP.akn for mails received or sent), with the program and scan helpers of AddInScanTests. A process of
 // its own (one add-in per process: its Globals take one factory), with the add-in in the test's host.
 using System;
@@ -53,7 +53,7 @@ namespace Ralvotro.Tests.AddInContent
                 Outlook.MailItem sent = host.NewMail("Ann User", "ann@example.com", "Hedge trimming", "Please trim the marrowfield hedge by the old oak");
                 sent.To = "Erin Wood";
                 host.Application.SendMail(sent);
-                // Issue 36: so is a received mail's, whose item replaces the one the job adds first from NMAIL.akn.
+                // So is a received mail's, whose item replaces the one the job adds first from NMAIL.akn.
                 long contentFileLength = new FileInfo(ScanManager.EmailCacheFilePath).Length;
                 host.Application.ReceiveMail(host.NewMail("Dave Brown", "dave@example.com", "Invoice 42", "Please pay the tamarind invoice"));
                 Assert.True(SpinWait.SpinUntil(() => File.Exists(GlobalsAkin.AkinDataDirectoryPath + @"\NMAIL.akn") && new FileInfo(ScanManager.EmailCacheFilePath).Length > contentFileLength, TimeSpan.FromSeconds(30)));
@@ -66,7 +66,7 @@ namespace Ralvotro.Tests.AddInContent
                 // The add-in's own search (over the wire, the first instance of each name) finds each mail once.
                 Assert.All(new[] { "Hedge trimming", "Invoice 42" }, name => Assert.Single(OutlookAddIn.DataAccess.Instance.SearchTopicsAndItemsCombinedResult(name, null, null, false, true, true, true)));
 
-                // Issue 36: Rebuild Indexes (Scan Settings) drops the items; its scan reads the content file's records again.
+                // Rebuild Indexes (Scan Settings) drops the items; its scan reads the content file's records again.
                 frmMain.MainForm.BeginInvoke(new MethodInvoker(() => frmMain.MainForm.OpenScanSettings(false, false, false)));
                 ScanItemsForm scan = null;
                 Assert.True(SpinWait.SpinUntil(() => (scan = Application.OpenForms.OfType<ScanItemsForm>().FirstOrDefault()) != null && scan.Visible, TimeSpan.FromSeconds(30)));

@@ -1,6 +1,6 @@
-// Issue 9, the add-in's DataAccess: its calls reach the desktop program's data over the program's query
+// The add-in's DataAccess: its calls reach the desktop program's data over the program's query
 // service (netTcp on 127.0.0.1). The add-in runs in the example host; the program is the real Ralvotro.exe,
-// started by the add-in itself (ShowAkin) in this test process's HOME. Issue 18: that program finds Outlook and the
+// started by the add-in itself (ShowAkin) in this test process's HOME. That program finds Outlook and the
 // add-in at its start, so its own scan and the mail sent from Outlook reach its index.
 using System;
 using System.IO;
@@ -142,7 +142,7 @@ namespace Ralvotro.Tests.AddInData
         [Fact]
         public void TopicCanBeMovedIntoATopicWhoseNameBeginsWithItsName()
         {
-            // Issue 64: "Vendors" is no ancestor of "Vendors Archive", though its path is a prefix of the other's.
+            // "Vendors" is no ancestor of "Vendors Archive", though its path is a prefix of the other's.
             InfoObjectRalvotro vendors = AddTopic("Vendors");
             InfoObjectRalvotro archive = AddTopic("Vendors Archive");
             AssociateMoveObjectResult move = data.ValidateAssociateMoveObject(vendors, archive, true, true, false, true);

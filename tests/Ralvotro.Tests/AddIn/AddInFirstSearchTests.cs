@@ -1,4 +1,4 @@
-// Issue 18: the add-in's first ribbon search after the program's start, and after a restart of the program while the
+// The add-in's first ribbon search after the program's start, and after a restart of the program while the
 // add-in keeps running, reaches the program. A namespace of its own, so the add-in runs in a process of its own
 // (test.sh) where no earlier call has made or failed its channel to the program.
 using System;

@@ -1,4 +1,4 @@
-// Issue 9, scan side: the desktop program (AkinApplication with its engine and query service, started in this process
+// The add-in, scan side: the desktop program (AkinApplication with its engine and query service, started in this process
 // as Program.Main starts it) takes Outlook items from the add-in. The engine looks for Outlook by process name, so for
 // the scan the add-in runs in the example host as a process of its own (OutlookHost.exe, with the host's sample items).
 // A new mail raised in the stand-in reaches the index through the NMAIL file that the engine's timer job reads.

@@ -1,4 +1,4 @@
-// Issue 10: RalvotroClean.exe run as its own process under Mono. SystemDrive points at a temporary
+// RalvotroClean.exe run as its own process under Mono. SystemDrive points at a temporary
 // folder standing for the system drive; HKCU (Mono's registry) and the data folder are under the test's HOME.
 using System;
 using System.Diagnostics;

@@ -2,12 +2,12 @@
  * Tests of the shared controls in DorneRix.Ralvotro.CommonOperationsAndControls (009), used the way the main
  * window does: search responses to results, the items list's sorting, the items menu's associate with an open item,
  * the associate hover's drop as a move, the person detail control's save, the item type column, the phone and address kinds, and the empty rename request;
- * and the mouse as Mono delivers it (issues 14 and 16): right-button clicks on the items list, the global mouse-up after a
+ * and the mouse as Mono delivers it: right-button clicks on the items list, the global mouse-up after a
  * press off the topics, the topics menu's New Topic box; a pointer move after a drop has refilled the items list and a key
  * read as Alt+key after the topics menu closed from its New Topic box, the item menu's Open File Location with nothing to
- * open the folder, and its Change Name box's refused name and Copy Item Info with no row selected (issue 24); a row flung out of the items list (issue 23);
- * a press after the items list was refilled, and a click outside the item menu after its Change Name box refused a name (issue 31);
- * a root topic without sub-topics double-clicked in the topics tree (issue 35); the Context Viewer's find box (issue 46), and its Return on a blank box and close right after typing (issue 51), and its suggestions popup at close (issue 56).
+ * open the folder, and its Change Name box's refused name and Copy Item Info with no row selected; a row flung out of the items list;
+ * a press after the items list was refilled, and a click outside the item menu after its Change Name box refused a name;
+ * a root topic without sub-topics double-clicked in the topics tree; the Context Viewer's find box, and its Return on a blank box and close right after typing, and its suggestions popup at close.
  */
 using System;
 using System.Collections.Generic;
@@ -25,7 +25,7 @@ namespace Ralvotro.Tests.Controls
 {
     public class ControlsTests
     {
-        // Issue 62: people added on top of the name results keep the results that were there.
+        // People added on top of the name results keep the results that were there.
         [Fact]
         public void PeopleAddedOnTopOfTheResultsKeepEveryResultThatWasListed()
         {
@@ -44,7 +44,7 @@ namespace Ralvotro.Tests.Controls
             }
         }
 
-        // Issue 62: a new person typed as "Last, First" in the people list's New Person box.
+        // A new person typed as "Last, First" in the people list's New Person box.
         [Fact]
         public void NewPersonTypedAsLastCommaFirstGetsItsFirstAndLastName()
         {
@@ -60,7 +60,7 @@ namespace Ralvotro.Tests.Controls
             }
         }
 
-        // Issue 62: an item result that holds two of the search's keywords is listed once.
+        // An item result that holds two of the search's keywords is listed once.
         [Fact]
         public void ResultHoldingTwoSearchKeywordsIsRankedOnce()
         {

@@ -1,4 +1,4 @@
-// Issue 5, data side: topics, items and relations through EngineManager.InitializeEngine +
+// The engine, data side: topics, items and relations through EngineManager.InitializeEngine +
 // InitializeData and DataAccess as the program calls them; saving and reloading the data files;
 // the update check and the activation against the licence-server stand-in (stubs/LicenceServer).
 // HOME is a temporary folder (test.sh), so the data files land under it.
@@ -131,7 +131,7 @@ namespace Ralvotro.Tests.Engine
         [Fact]
         public void ItemFoundBySearchAfterReloadIsAssociatedWithATopic()
         {
-            // Issue 40: a search result row dropped on a topic after a restart, as the topic tree's drop calls it
+            // A search result row dropped on a topic after a restart, as the topic tree's drop calls it
             DataAccess data = StartEngine();
             AddItem(data, AddTopic(data, "Porch Repairs"), "Sand Railing");
             AddTopic(data, "Shed Repairs");
@@ -145,7 +145,7 @@ namespace Ralvotro.Tests.Engine
         [Fact]
         public void ItemFoundBySearchAfterReloadIsSavedAsTheItemFormSavesIt()
         {
-            // Issue 64: the found item's relations are not loaded yet when its update runs
+            // The found item's relations are not loaded yet when its update runs
             DataAccess data = StartEngine();
             AddItem(data, AddTopic(data, "Loft Repairs"), "Patch Skylight");
 
@@ -156,7 +156,7 @@ namespace Ralvotro.Tests.Engine
         [Fact]
         public void AncestorsOfAnItemAfterReloadAreReturned()
         {
-            // Issue 64: the parent topic's relations are not loaded yet when the walk reaches it
+            // The parent topic's relations are not loaded yet when the walk reaches it
             DataAccess data = StartEngine();
             AddItem(data, AddTopic(data, "Cellar Shelves"), "Stack Crates");
 
@@ -173,7 +173,7 @@ namespace Ralvotro.Tests.Engine
         [Fact]
         public void SecondItemOfANameEndingInOneKeepsTheNameAndGetsANumber()
         {
-            // Issue 64: the second item's file name is made unique with a counter
+            // The second item's file name is made unique with a counter
             DataAccess data = StartEngine();
             InfoObjectRalvotro office = AddTopic(data, "Office Moves");
             AddItem(data, office, "Room 101");
@@ -185,7 +185,7 @@ namespace Ralvotro.Tests.Engine
         [Fact]
         public void EmailPreviewShowsBracesOfTheSubject()
         {
-            // Issue 64: the preview that the item form shows, after a restart, while Outlook cannot give the body
+            // The preview that the item form shows, after a restart, while Outlook cannot give the body
             DataAccess data = StartEngine();
             EmailItemAkin email = new EmailItemAkin(0, "Budget {Q3} review", "", "", "ENTRY-Q3-REVIEW");
             email.Subject = "Budget {Q3} review";

@@ -1,4 +1,4 @@
-// Issue 5, scan side: a folder of text files and the Firefox/Chrome bookmark files scanned into
+// The engine, scan side: a folder of text files and the Firefox/Chrome bookmark files scanned into
 // topics and items through ScanManager.StartNewScan (the call the program's scan queue makes),
 // content and people-name search as the main form calls SearchIndexManager. The engine is
 // started once by EngineDataTests' StartEngine; HOME is a temporary folder (test.sh).

@@ -1,4 +1,4 @@
-// Issue 19: the Evernote scan through ScanManager.StartNewScan, with the ENScript.exe stand-in (stubs/ENScript) put
+// The Evernote scan through ScanManager.StartNewScan, with the ENScript.exe stand-in (stubs/ENScript) put
 // where GlobalsAkin.GetEverNoteENScriptDirPath looks (Program Files, the user profile under Mono; README step) and
 // two notes in its stand-in notebook. The engine is started once by EngineDataTests' StartEngine.
 using System;
@@ -31,7 +31,7 @@ namespace Ralvotro.Tests.Engine
             ScanSettings settings = new ScanSettings();
             settings.ScanEvernote = true;
             settings.ScanEvernoteContent = true;
-            // Issue 64: each note adds the one progress step that it completes, so the scan's progress bar ends full.
+            // Each note adds the one progress step that it completes, so the scan's progress bar ends full.
             ProgressOfProcess progress = ScanManager.Instance.ScanProgress;
             int stepsOpen = progress.TotalSteps - progress.StepsCompleted;
             RunScan(settings);

@@ -1,7 +1,7 @@
-// Issue 28: a file added in a watched folder while the scan is held paused by another caller (the add-in's or a
+// A file added in a watched folder while the scan is held paused by another caller (the add-in's or a
 // topic window's PauseScanProcessing, the suggestion popup) is taken in and leaves the scan status free for searches.
-// Issue 45: a search that throws (text of only spaces) undoes the pause it made for an idle scan.
-// Issue 64: the update check replaces an updater that an earlier update left in the download folder, and offers no
+// A search that throws (text of only spaces) undoes the pause it made for an idle scan.
+// The update check replaces an updater that an earlier update left in the download folder, and offers no
 // mandatory update to a client that already runs the server's version.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// Issue 2: CommonTypes, CommonAnalytics and Transformers - string similarity, normalizers, hashing and
+// CommonTypes, CommonAnalytics and Transformers - string similarity, normalizers, hashing and
 // an information-type specification over an empty map.
 using DorneRix.Ralvotro.CommonAnalytics;
 using DorneRix.Ralvotro.CommonAnalytics.Compare;

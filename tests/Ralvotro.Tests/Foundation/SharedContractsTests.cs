@@ -1,4 +1,4 @@
-// Issue 2: WCFSharedContracts - cloning a topic with its members and typing an item by its file extension.
+// WCFSharedContracts - cloning a topic with its members and typing an item by its file extension.
 using DorneRix.Ralvotro.WCFSharedContracts;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Issue 16: an item of the search results dragged onto a topic node of the topics tree, in the program that
+// An item of the search results dragged onto a topic node of the topics tree, in the program that
 // ProgramTests starts; named C7_ so it runs after the item "Buy Seeds" is made (C_) and the window tests (C1..C6).
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Issue 8: more of the main window's menus and screens, clicked as the user does in the program
+// More of the main window's menus and screens, clicked as the user does in the program
 // that ProgramTests starts (same start and helpers); named D5..DN so they run before its shutdown (Z_).
 using System;
 using System.Collections.Generic;
@@ -415,7 +415,7 @@ namespace Ralvotro.Tests.Desktop
             }
         }
 
-        // Issue 25: Help > Troubleshooting Topics > ... > Hangs when clicking document shows the note that ships beside the
+        // Help > Troubleshooting Topics > ... > Hangs when clicking document shows the note that ships beside the
         // program (the runner's folder stands for the program's here).
         [Fact]
         public void DU_HangsWhenClickingDocumentShowsTheNoteShippedWithTheProgram()
@@ -449,7 +449,7 @@ namespace Ralvotro.Tests.Desktop
         [System.Runtime.InteropServices.DllImport("libX11")]
         private static extern int XGetWindowAttributes(IntPtr display, IntPtr window, byte[] attributes);
 
-        // Issue 16: the topics menu that a right-click opens on a node stays open for Cut/Copy/Paste. Mono raises the
+        // The topics menu that a right-click opens on a node stays open for Cut/Copy/Paste. Mono raises the
         // tree's NodeMouseClick after the menu is shown; it shows the node's popup. Xvfb has no window manager here: a
         // window manager focuses each window it maps (the main window then loses the focus and the menu closes) but
         // leaves an override-redirect window alone, which the test reads from the X server.

@@ -1,4 +1,4 @@
-// Issue 7: the desktop program as Program.Main starts it (AkinApplication with the start search of
+// The desktop program as Program.Main starts it (AkinApplication with the start search of
 // /INITIALSEARCH, engine, main window) on its own UI thread under Xvfb, HOME a temporary folder (test.sh), and its searches
 // typed into the search box. The tests run in name order: the last one shuts the program down
 // through its menu and reloads the data files the shutdown wrote.
@@ -295,7 +295,7 @@ namespace Ralvotro.Tests.Desktop
         [Fact]
         public void Z_SavedItemIsFoundBySearchAfterTwoRegistrationsAtOnce()
         {
-            // Issue 52: the add-in's client registers on two threads at once (its service's presence signal starts a
+            // The add-in's client registers on two threads at once (its service's presence signal starts a
             // registration, as a failed call's Closing or Faulted does) while a batch of its scan holds the channel's
             // gate, then searches; a hang fails the search's wait.
             WithProgramAndAddInClient((program, client) =>

@@ -1,6 +1,6 @@
-// Issue 16: an item and a topic renamed through their menus' Change Name box in the program that ProgramTests starts,
+// An item and a topic renamed through their menus' Change Name box in the program that ProgramTests starts,
 // with Return as Mono delivers it (the open menu turning Return into the box's click), and a relation deleted by a cut
-// and paste through the topics menu; named DR_ so they run before Z_. Issue 47: topics renamed through that menu after
+// and paste through the topics menu; named DR_ so they run before Z_. Topics renamed through that menu after
 // their parent's rename or a change of their keyword tag.
 using System.Linq;
 using System.Reflection;

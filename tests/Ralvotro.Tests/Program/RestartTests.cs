@@ -1,4 +1,4 @@
-// Issue 29: what the shutdown of ProgramTests (Z_DataSaved...) saved, read back as the next start reads its data
+// What the shutdown of ProgramTests (Z_DataSaved...) saved, read back as the next start reads its data
 // files; named Z_R so they run after that shutdown and before the new process of Z_SavedItem...
 using System.IO;
 using System.Linq;

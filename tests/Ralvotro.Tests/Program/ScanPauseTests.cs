@@ -1,4 +1,4 @@
-// Issue 28: the scan pause the search box's suggestion popup makes is lifted by the main window's resume timer, in
+// The scan pause the search box's suggestion popup makes is lifted by the main window's resume timer, in
 // the program that ProgramTests starts (same start and helpers); named C8 so it runs after the item "Buy Seeds" is made.
 using System;
 using System.Collections.Generic;

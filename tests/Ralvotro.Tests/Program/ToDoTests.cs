@@ -1,7 +1,7 @@
-// Issue 8: the main window's to-do lists (the "To-Do Items" results tab), filled through the menu of each
-// list as the user adds a to-do, in the program that ProgramTests starts; named DT_ so they run before Z_. Issue 16: the box
-// typed into with the pointer and Return as Mono delivers them. Issue 34: a search started with that tab shown.
-// Issue 48: a name of spaces typed into the to-do, New Topic and Change Name boxes.
+// The main window's to-do lists (the "To-Do Items" results tab), filled through the menu of each
+// list as the user adds a to-do, in the program that ProgramTests starts; named DT_ so they run before Z_. The box
+// typed into with the pointer and Return as Mono delivers them. A search started with that tab shown.
+// A name of spaces typed into the to-do, New Topic and Change Name boxes.
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;

@@ -1,4 +1,4 @@
-// Issues 14 and 17: the main window's search box, suggestion popup, tooltips, menu headers and playlists with the
+// The main window's search box, suggestion popup, tooltips, menu headers and playlists with the
 // input as Mono delivers it, in the program that ProgramTests starts (same start and helpers); named C1..C6 so they
 // run after the item "Buy Seeds" is made (C_) and before the Recent list test (D1_).
 using System;

@@ -1,4 +1,4 @@
-// Issue 6: the program's query service (015), the add-in's client of it (004) and the add-in's query
+// The program's query service (015), the add-in's client of it (004) and the add-in's query
 // service (002), over netTcp on 127.0.0.1 with the endpoints of the test App.config. The client
 // only talks while a process named "Ralvotro" runs: a mono process of an assembly copied as
 // Ralvotro.exe (the C# shell, waiting on its input) stands in for the program.

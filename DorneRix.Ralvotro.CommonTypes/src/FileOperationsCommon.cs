@@ -188,11 +188,11 @@ namespace DorneRix.Ralvotro.CommonTypes
         public static string GetTextFromFileSimple(string filePath)
         {
             string fileText = null;
-            FileStream DStream = File.OpenRead(filePath);
-            StreamReader DR = new StreamReader(DStream);
-            fileText = DR.ReadToEnd();
-            DR.Close();
-            DStream.Close();
+            FileStream fileStream = File.OpenRead(filePath);
+            StreamReader streamReader = new StreamReader(fileStream);
+            fileText = streamReader.ReadToEnd();
+            streamReader.Close();
+            fileStream.Close();
             return fileText;
         }
 
@@ -370,19 +370,19 @@ namespace DorneRix.Ralvotro.CommonTypes
         public static bool CheckDataFileSavedSuccessfully(string filePath, out string dateTimeStamp)
         {
             Boolean checkState = false;
-            FileStream sr = null;
-            BinaryReader tw = null;
+            FileStream fileStream = null;
+            BinaryReader reader = null;
             dateTimeStamp = string.Empty;
             try
             {
                 // Reads only the header: a leading bool written by BinaryWriter, then a
                 // length-prefixed string with the save date. Any error is traced and rethrown, so
                 // callers must catch it.
-                sr = new FileStream(filePath, FileMode.Open, FileAccess.Read);
-                tw = new BinaryReader(sr);
-                checkState = tw.ReadBoolean();
-                dateTimeStamp = tw.ReadString();
-                sr.Close();
+                fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+                reader = new BinaryReader(fileStream);
+                checkState = reader.ReadBoolean();
+                dateTimeStamp = reader.ReadString();
+                fileStream.Close();
             }
             catch (Exception ex)
             {
@@ -392,8 +392,8 @@ namespace DorneRix.Ralvotro.CommonTypes
             }
             finally
             {
-                if (sr != null)
-                    sr.Close();
+                if (fileStream != null)
+                    fileStream.Close();
             }
             return checkState;
         }
@@ -978,12 +978,12 @@ namespace DorneRix.Ralvotro.CommonTypes
             {
                 try
                 {
-                    FileStream DStream = new FileStream(fullFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                    FileStream fileStream = new FileStream(fullFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                     // Reads as UTF-8 unless a byte-order mark says otherwise.
-                    StreamReader DR = new StreamReader(DStream, FileOperationsCommon.EncoderUTF8, true);
-                    fileText = DR.ReadToEnd();
-                    DR.Close();
-                    DStream.Close();
+                    StreamReader streamReader = new StreamReader(fileStream, FileOperationsCommon.EncoderUTF8, true);
+                    fileText = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    fileStream.Close();
                 }
                 catch
                 {
@@ -1027,15 +1027,15 @@ namespace DorneRix.Ralvotro.CommonTypes
             // ("\r\n\r\n"). When both occur, space wins. Trailing whitespace is dropped. Example:
             // "a \r\n b" gives "a b".
             StringBuilder consolidateText = new StringBuilder(text.Length);
-            string lastChar = string.Empty;
+            string currentChar = string.Empty;
             bool lastCharWasCR = false;
             bool lastCharWasSP = false;
             for (int i = 0; i < text.Length; i++)
             {
-                lastChar = text.Substring(i, 1);
-                if (lastChar == " ")
+                currentChar = text.Substring(i, 1);
+                if (currentChar == " ")
                     lastCharWasSP = true;
-                else if (lastChar == "\r" || lastChar == "\n")
+                else if (currentChar == "\r" || currentChar == "\n")
                     lastCharWasCR = true;
                 else
                 {
@@ -1043,7 +1043,7 @@ namespace DorneRix.Ralvotro.CommonTypes
                         consolidateText.Append(" ");
                     else if (lastCharWasCR)
                         consolidateText.Append("\r\n\r\n");
-                    consolidateText.Append(lastChar);
+                    consolidateText.Append(currentChar);
                     lastCharWasSP = false;
                     lastCharWasCR = false;
                 }

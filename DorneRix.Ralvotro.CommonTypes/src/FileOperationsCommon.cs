@@ -759,8 +759,7 @@ namespace DorneRix.Ralvotro.CommonTypes
 
             // Combines the two 32-bit halves, e.g. high 1, low 5 gives 4294967301 bytes. A failed
             // attribute query returns 0, which is indistinguishable from an empty file.
-            long retVal = (long)fileAttributes.nFileSizeHigh << 32 | fileAttributes.nFileSizeLow;
-            return retVal;
+            return (long)fileAttributes.nFileSizeHigh << 32 | fileAttributes.nFileSizeLow;
         }
 
         public static FileInfoRalvotro GetFileInfoLongPath(string filePath)
@@ -791,8 +790,7 @@ namespace DorneRix.Ralvotro.CommonTypes
             uint low = fileTime.dwLowDateTime;
             high <<= 32;
             // FILETIME is 100-ns ticks since 1601 UTC. FromFileTime converts it to local time.
-            var returnTime = DateTime.FromFileTime((long)(high | low));
-            return returnTime;
+            return DateTime.FromFileTime((long)(high | low));
         }
 
         private static class Win32Native

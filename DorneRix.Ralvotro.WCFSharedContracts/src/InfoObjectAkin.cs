@@ -1071,9 +1071,9 @@ namespace DorneRix.Ralvotro.WCFSharedContracts
         /// <param name="context"></param>
         public bool ContextIsParentContext(string context)
         {
-            foreach (string str in ParentsContexts)
+            foreach (string parentContext in ParentsContexts)
             {
-                if (context == str)
+                if (context == parentContext)
                 {
                     return true;
                 }
@@ -1120,18 +1120,18 @@ namespace DorneRix.Ralvotro.WCFSharedContracts
         private string ParseParentContextFromTopicContext(string topicContext)
         {
             StringBuilder returnStr = new StringBuilder(topicContext.Length); //response string
-            string[] filters = topicContext.Split(new char[] { '\\' });
+            string[] pathParts = topicContext.Split(new char[] { '\\' });
             int i = 0;
-            foreach (string strItem in filters)
+            foreach (string pathPart in pathParts)
             {
                 i = i + 1;
-                if (i < filters.Length)
+                if (i < pathParts.Length)
                 {
                     if (i > 1) //PREFIX \\ if not first item
                     {
                         returnStr.Append("\\");
                     }
-                    returnStr.Append(strItem);
+                    returnStr.Append(pathPart);
                 }
             }
             return returnStr.ToString();

@@ -95,12 +95,12 @@ namespace DorneRix.Ralvotro.CommonTypes
                         IFilterReturnCode rc = this.filter.GetChunk(out this.thisChunk);
                         // A chunk counts only if GetChunk succeeded and the chunk is flagged as
                         // text. Otherwise the next loop pass asks for another chunk.
-                        this.thisIsValidChunk = (rc == 0 && (this.thisChunk.flags & CHUNKSTATE.CHUNK_TEXT) != 0);
+                        this.thisIsValidChunk = (rc == IFilterReturnCode.S_OK && (this.thisChunk.flags & CHUNKSTATE.CHUNK_TEXT) != 0);
                         if (rc == IFilterReturnCode.FILTER_E_END_OF_CHUNKS)
                         {
                             noMoreText++;
                         }
-                        else if (rc != 0 && rc != IFilterReturnCode.FILTER_E_EMBEDDING_UNAVAILABLE && rc != IFilterReturnCode.FILTER_E_LINK_UNAVAILABLE)
+                        else if (rc != IFilterReturnCode.S_OK && rc != IFilterReturnCode.FILTER_E_EMBEDDING_UNAVAILABLE && rc != IFilterReturnCode.FILTER_E_LINK_UNAVAILABLE)
                         {
                             noMoreText++;
                         }
@@ -126,7 +126,7 @@ namespace DorneRix.Ralvotro.CommonTypes
                         char[] buffer = new char[nCharsBuffer];
                         IFilterReturnCode rc = this.filter.GetText(ref nCharsBuffer, buffer);
 
-                        if (rc == 0 || rc == IFilterReturnCode.FILTER_S_LAST_TEXT)
+                        if (rc == IFilterReturnCode.S_OK || rc == IFilterReturnCode.FILTER_S_LAST_TEXT)
                         {
                             int toCopy = (int)nCharsBuffer;
 
@@ -153,7 +153,7 @@ namespace DorneRix.Ralvotro.CommonTypes
                         // FILTER_S_LAST_TEXT still delivers text but ends the chunk, while
                         // FILTER_E_NO_MORE_TEXT delivers none. Either one, or any other failure,
                         // makes the next pass fetch a new chunk.
-                        if (rc == IFilterReturnCode.FILTER_S_LAST_TEXT || rc == IFilterReturnCode.FILTER_E_NO_MORE_TEXT || rc != 0)
+                        if (rc == IFilterReturnCode.FILTER_S_LAST_TEXT || rc == IFilterReturnCode.FILTER_E_NO_MORE_TEXT || rc != IFilterReturnCode.S_OK)
                         {
                             this.thisIsValidChunk = false;
                         }

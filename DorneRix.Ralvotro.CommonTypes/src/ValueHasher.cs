@@ -128,8 +128,8 @@ namespace DorneRix.Ralvotro.CommonTypes
                 {
                     char2 = 1;
                 }
-                char1mult = (uint)(char1 * Powers.TenPowers[1]);
-                char2mult = (uint)(char2 * Powers.TenPowers[2]);
+                char1mult = char1 * Powers.TenPowers[1];
+                char2mult = char2 * Powers.TenPowers[2];
                 // Bytes are folded in blocks of 6; each block's result is weighted by the next
                 // TenPowers entry, cycling back to the first.
                 int cycle = 6;
@@ -150,16 +150,16 @@ namespace DorneRix.Ralvotro.CommonTypes
                         {
                             if (cycleNumIsOdd == false)
                             {
-                                cycleResult = (uint)(cycleResult * char3);
+                                cycleResult = cycleResult * char3;
                                 cycleNumIsOdd = true;
                             }
                             else
                             {
-                                cycleResult = (uint)(cycleResult * char3);
+                                cycleResult = cycleResult * char3;
                                 cycleNumIsOdd = false;
                             }
                             //Now just for added persnickity-ness...  Hope it doesn't overflow too much!
-                            cycleResult = (uint)(cycleResult - prevChar - (prevPrevChar * byteIndex) + (char1mult + char2mult + char1 + char2));
+                            cycleResult = cycleResult - prevChar - (prevPrevChar * byteIndex) + (char1mult + char2mult + char1 + char2);
                             prevChar = char3;
                             if (prevValOdd == false)
                             {
@@ -226,8 +226,8 @@ namespace DorneRix.Ralvotro.CommonTypes
                 {
                     char2 = 1;
                 }
-                char1mult = (uint)(char1 * Powers.TenPowers[1]);
-                char2mult = (uint)(char2 * Powers.TenPowers[2]);
+                char1mult = char1 * Powers.TenPowers[1];
+                char2mult = char2 * Powers.TenPowers[2];
                 int cycle = 6;
                 uint cycleResult = 1;
                 bool cycleNumIsOdd = false;
@@ -242,16 +242,16 @@ namespace DorneRix.Ralvotro.CommonTypes
                         {
                             if (cycleNumIsOdd == false)
                             {
-                                cycleResult = (uint)(cycleResult * char3);
+                                cycleResult = cycleResult * char3;
                                 cycleNumIsOdd = true;
                             }
                             else
                             {
-                                cycleResult = (uint)(cycleResult * char3);
+                                cycleResult = cycleResult * char3;
                                 cycleNumIsOdd = false;
                             }
                             //Now just for added persnickity-ness...  Hope it doesn't overflow too much!
-                            cycleResult = (uint)(cycleResult - prevChar - (prevPrevChar * byteIndex) + (char1mult + char2mult + char1 + char2));
+                            cycleResult = cycleResult - prevChar - (prevPrevChar * byteIndex) + (char1mult + char2mult + char1 + char2);
                             prevChar = char3;
                             if (prevValOdd == false)
                             {
@@ -307,8 +307,8 @@ namespace DorneRix.Ralvotro.CommonTypes
                 {
                     char2 = 1;
                 }
-                char1mult = (UInt64)(char1 * Powers.TwentyPowers[1]);
-                char2mult = (UInt64)(char2 * Powers.TwentyPowers[2]);
+                char1mult = char1 * Powers.TwentyPowers[1];
+                char2mult = char2 * Powers.TwentyPowers[2];
                 int cycle = 6;
                 UInt64 cycleResult = 1;
                 bool cycleNumIsOdd = false;
@@ -323,16 +323,16 @@ namespace DorneRix.Ralvotro.CommonTypes
                         {
                             if (cycleNumIsOdd == false)
                             {
-                                cycleResult = (UInt64)(cycleResult * char3);
+                                cycleResult = cycleResult * char3;
                                 cycleNumIsOdd = true;
                             }
                             else
                             {
-                                cycleResult = (UInt64)(cycleResult * char3);
+                                cycleResult = cycleResult * char3;
                                 cycleNumIsOdd = false;
                             }
                             //Now just for added persnickity-ness...  Hope it doesn't overflow too much!
-                            cycleResult = (UInt64)(cycleResult - prevChar - (prevPrevChar * byteIndex) + (char1mult + char2mult + char1 + char2));
+                            cycleResult = cycleResult - prevChar - (prevPrevChar * byteIndex) + (char1mult + char2mult + char1 + char2);
                             prevChar = char3;
                             if (prevValOdd == false)
                             {

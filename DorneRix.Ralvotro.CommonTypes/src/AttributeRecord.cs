@@ -290,8 +290,8 @@ namespace DorneRix.Ralvotro.CommonTypes
                     // Otherwise both current values are cast to decimal and added, so 2.5 and 3
                     // give 5.5. EntityRecord.GetBestNumericAttributeValueTypeForValue then chooses
                     // the value object that holds the result.
-                    decimal previousValue = Convert.ToDecimal(subTotal.CurrentValue) + Convert.ToDecimal(this.entityRecords[0].Value.CurrentValue);
-                    this.value = EntityRecord.GetBestNumericAttributeValueTypeForValue(previousValue);
+                    decimal calcValue = Convert.ToDecimal(subTotal.CurrentValue) + Convert.ToDecimal(this.entityRecords[0].Value.CurrentValue);
+                    this.value = EntityRecord.GetBestNumericAttributeValueTypeForValue(calcValue);
                 }
 
                 #endregion Evaluate add new value to previous value and set value.

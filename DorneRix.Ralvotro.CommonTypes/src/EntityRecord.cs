@@ -270,11 +270,11 @@ namespace DorneRix.Ralvotro.CommonTypes
             {
                 var attIndex = 0;
 
-                foreach(AttributeRecordString sourceEntRec in this.AttributeRecords)
+                foreach(AttributeRecordString sourceAttRec in this.AttributeRecords)
                 {
                     // ElementAt on an ICollection that is not a list walks it each time, which
                     // makes the comparison O(n²).
-                    if(sourceEntRec.GetIsSameAttributeAs((AttributeRecordString)System.Linq.Enumerable.ElementAt(targEnt.AttributeRecords, attIndex)) == false)
+                    if(sourceAttRec.GetIsSameAttributeAs((AttributeRecordString)System.Linq.Enumerable.ElementAt(targEnt.AttributeRecords, attIndex)) == false)
                     {
                         return false;
                     }

@@ -43,10 +43,10 @@ namespace DorneRix.Ralvotro.CommonTypes.Settings
             {
                 this.ItemType = ScanItemTypes.FileOneNote;
                 
-                var contSee = new ContentScanSettingFile("ONE");
-                contSee.Title = "OneNote Settings";
-                contSee.IndexTopNTerms = 500; // Big for OneNote because it's like a book of random data and most of it is noise.
-                this.ContentScanSettings = contSee;
+                var conSettings = new ContentScanSettingFile("ONE");
+                conSettings.Title = "OneNote Settings";
+                conSettings.IndexTopNTerms = 500; // Big for OneNote because it's like a book of random data and most of it is noise.
+                this.ContentScanSettings = conSettings;
             }
         }
 
@@ -99,13 +99,13 @@ namespace DorneRix.Ralvotro.CommonTypes.Settings
             }
             else
             {
-                var arr = this.FileExtensions.Split(',');
+                var exts = this.FileExtensions.Split(',');
 
-                if (arr.Length > 0)
+                if (exts.Length > 0)
                 {
-                    for (var i = 0; i < arr.Length; i++)
+                    for (var i = 0; i < exts.Length; i++)
                     {
-                        var cleanExt = arr[i].Trim().Replace(" ", string.Empty);
+                        var cleanExt = exts[i].Trim().Replace(" ", string.Empty);
                         
                         if (string.IsNullOrEmpty(cleanExt) == false)
                         {

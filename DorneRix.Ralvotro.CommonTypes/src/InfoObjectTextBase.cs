@@ -44,8 +44,7 @@ namespace DorneRix.Ralvotro.CommonTypes
             {
                 foreach (var id in FieldOrDomainIds)
                 {
-                    var numStr = id.ToString();
-                    buff.Append(numStr);
+                    buff.Append(id.ToString());
                 }
                 domain = buff.ToString();
             }

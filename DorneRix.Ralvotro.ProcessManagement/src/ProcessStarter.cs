@@ -16,18 +16,18 @@ namespace DorneRix.Ralvotro.ProcessManagement
                 
                 // The name must be given without the ".exe" extension, as GetProcessesByName
                 // compares against ProcessName.
-                Process[] pblist = Process.GetProcessesByName(processName);
+                Process[] procs = Process.GetProcessesByName(processName);
                 
-                if (pblist.Length > 0)
+                if (procs.Length > 0)
                 {
                     
                     // An exception from one Kill, such as access denied or the process already
                     // exiting, is skipped so the remaining instances are still killed.
-                    for (int i = 0; i < pblist.Length; i++)
+                    for (int i = 0; i < procs.Length; i++)
                     {
                         try
                         {
-                            pblist[i].Kill();
+                            procs[i].Kill();
                         }
                         catch
                         {

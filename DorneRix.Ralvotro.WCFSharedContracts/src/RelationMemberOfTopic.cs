@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using DorneRix.Ralvotro.CommonTypes;
 
 namespace DorneRix.Ralvotro.WCFSharedContracts
 {
@@ -177,8 +176,8 @@ namespace DorneRix.Ralvotro.WCFSharedContracts
             }
             else
             {
-                throw new Exception("Error creating relation between " + ((InfoValueString)this.source).CurrentValue + " InfoObjectId:" + this.source.InfoObjectId + " and " +
-                    ((InfoValueString)this.target).CurrentValue + " InfoObjectId:" + this.target.InfoObjectId + ". The Target of the relation has a ContextRelationId of " + target.ContextRelationId.ToString() +
+                throw new Exception("Error creating relation between " + this.source.CurrentValue + " InfoObjectId:" + this.source.InfoObjectId + " and " +
+                    this.target.CurrentValue + " InfoObjectId:" + this.target.InfoObjectId + ". The Target of the relation has a ContextRelationId of " + target.ContextRelationId.ToString() +
                     " which does not match the Relation constructor parameter setParentContextRelationId value of " + setParentContextRelationId.ToString());
             }
         }

@@ -896,10 +896,10 @@ namespace DorneRix.Ralvotro.CommonTypes
                 /// Must match MAX_PATH above for marshalling. With CharSet.Auto this is 1000 wide
                 /// characters, not the native 260.
                 /// </summary>
-                [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 1000)]
+                [MarshalAs(UnmanagedType.ByValTStr, SizeConst = MAX_PATH)]
                 public string cFileName;
 
-                [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 100)]
+                [MarshalAs(UnmanagedType.ByValTStr, SizeConst = MAX_ALT_SIZE)]
                 public string cAlternateFileName;
             }
         }

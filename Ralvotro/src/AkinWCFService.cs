@@ -1,5 +1,5 @@
 /*
- * The desktop program's side of the WCF query service (015): the service instance and its host,
+ * The desktop program's side of the WCF query service (WCFAkinService): the service instance and its host,
  * which AkinApplication creates and opens, and the items the Outlook add-in has registered as open,
  * which the result panes and sticky surfaces ask for.
  */

@@ -1,4 +1,4 @@
-// The Outlook add-in (022/008) loaded by the example host (stubs/OutlookHost) into the stand-in Outlook,
+// The Outlook add-in loaded by the example host (stubs/OutlookHost) into the stand-in Outlook,
 // driven through its ribbon and its query service over netTcp on 127.0.0.1 (endpoints of the test App.config).
 // VSTO allows one add-in object per process (Globals), so one host serves every test.
 using System;

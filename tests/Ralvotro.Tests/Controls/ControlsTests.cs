@@ -1,5 +1,5 @@
 /*
- * Tests of the shared controls in DorneRix.Ralvotro.CommonOperationsAndControls (009), used the way the main
+ * Tests of the shared controls in DorneRix.Ralvotro.CommonOperationsAndControls, used the way the main
  * window does: search responses to results, the items list's sorting, the items menu's associate with an open item,
  * the associate hover's drop as a move, the person detail control's save, the item type column, the phone and address kinds, and the empty rename request;
  * and the mouse as Mono delivers it: right-button clicks on the items list, the global mouse-up after a

@@ -1,5 +1,5 @@
 /*
- * Tests of the fuzzy indexes in DorneRix.Ralvotro.SearchMatch (013), called the way the engine's
+ * Tests of the fuzzy indexes in DorneRix.Ralvotro.SearchMatch, called the way the engine's
  * SearchIndexManager and ScanManager and the program's Main call them.
  */
 using System;

@@ -1,5 +1,5 @@
-// The program's query service (015), the add-in's client of it (004) and the add-in's query
-// service (002), over netTcp on 127.0.0.1 with the endpoints of the test App.config. The client
+// The program's query service (WCFAkinService), the add-in's client of it (Client) and the add-in's query
+// service (WCFOutlookService), over netTcp on 127.0.0.1 with the endpoints of the test App.config. The client
 // only talks while a process named "Ralvotro" runs: a mono process of an assembly copied as
 // Ralvotro.exe (the C# shell, waiting on its input) stands in for the program.
 using System;

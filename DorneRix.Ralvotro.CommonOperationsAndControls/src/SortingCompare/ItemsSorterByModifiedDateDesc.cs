@@ -6,24 +6,24 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.SortingCompare
 {
     /// <summary>
     /// Newest ModifiedDateTime first. Items without a date go last, and two undated items compare
-    /// as equal. Every Item must cast to InfoObjectRalvotro.
+    /// as equal.
     /// </summary>
     public class ItemsSorterByModifiedDateDesc : IComparer<Item>
     {
 
         public int Compare(Item x, Item y)
         {
-            if (((InfoObjectRalvotro)x).ModifiedDateTime != null)
+            if (x.ModifiedDateTime != null)
             {
-                if (((InfoObjectRalvotro)y).ModifiedDateTime == null)
+                if (y.ModifiedDateTime == null)
                 {
                     return (-1);
                 }
             }
 
-            if (((InfoObjectRalvotro)x).ModifiedDateTime == null)
+            if (x.ModifiedDateTime == null)
             {
-                if (((InfoObjectRalvotro)y).ModifiedDateTime != null)
+                if (y.ModifiedDateTime != null)
                 {
                     return (1);
                 }
@@ -31,16 +31,16 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.SortingCompare
 
             // The two checks above handle one null. This one handles both null, so .Value below is
             // only read when both dates exist.
-            if (((InfoObjectRalvotro)x).ModifiedDateTime == null && ((InfoObjectRalvotro)y).ModifiedDateTime == null)
+            if (x.ModifiedDateTime == null && y.ModifiedDateTime == null)
             {
                 return (0);
             }
 
-            if (DateTime.Compare(((InfoObjectRalvotro)x).ModifiedDateTime.Value, ((InfoObjectRalvotro)y).ModifiedDateTime.Value) == -1)
+            if (DateTime.Compare(x.ModifiedDateTime.Value, y.ModifiedDateTime.Value) == -1)
             {
                 return (1);
             }
-            else if (DateTime.Compare(((InfoObjectRalvotro)x).ModifiedDateTime.Value, ((InfoObjectRalvotro)y).ModifiedDateTime.Value) == 1)
+            else if (DateTime.Compare(x.ModifiedDateTime.Value, y.ModifiedDateTime.Value) == 1)
             {
                 return (-1);
             }

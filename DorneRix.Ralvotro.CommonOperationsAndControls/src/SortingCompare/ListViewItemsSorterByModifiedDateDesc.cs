@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using DorneRix.Ralvotro.CommonTypes;
 
 namespace DorneRix.Ralvotro.CommonOperationsAndControls.SortingCompare
 {
@@ -41,11 +40,11 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.SortingCompare
             {
                 // The specifier is a single upper-case letter taken from "/R" or "/S" when the
                 // search text was parsed.
-                if (((InfoValueString) infoX).CurrentValue.Contains("[" + emailReceivedOrSentSpecifier + ":") && !((InfoValueString)infoY).CurrentValue.Contains("[" + emailReceivedOrSentSpecifier + ":"))
+                if (infoX.CurrentValue.Contains("[" + emailReceivedOrSentSpecifier + ":") && !infoY.CurrentValue.Contains("[" + emailReceivedOrSentSpecifier + ":"))
                 {
                     return -1;
                 }
-                else if (!((InfoValueString)infoX).CurrentValue.Contains("[" + emailReceivedOrSentSpecifier + ":") && ((InfoValueString)infoY).CurrentValue.Contains("[" + emailReceivedOrSentSpecifier + ":"))
+                else if (!infoX.CurrentValue.Contains("[" + emailReceivedOrSentSpecifier + ":") && infoY.CurrentValue.Contains("[" + emailReceivedOrSentSpecifier + ":"))
                 {
                     return 1;
                 }

@@ -28,11 +28,11 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.SortingCompare
 
             // Only exact 1 or -1 results from CompareTo are acted on. Any other non-zero result
             // counts as equal.
-            if (((CommonTypes.InfoValueString)infoX).CurrentValue.CompareTo(((CommonTypes.InfoValueString)infoY).CurrentValue) == 1)
+            if (infoX.CurrentValue.CompareTo(infoY.CurrentValue) == 1)
             {
                 return 1;
             }
-            else if (((CommonTypes.InfoValueString)infoX).CurrentValue.CompareTo(((CommonTypes.InfoValueString)infoY).CurrentValue) == -1)
+            else if (infoX.CurrentValue.CompareTo(infoY.CurrentValue) == -1)
             {
                 return -1;
             }

@@ -16,16 +16,15 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.SortingCompare
 		/// <returns>int value representing whether it is less than, greater than or equal to.</returns>
 		public int Compare(WCFSharedContracts.InfoObjectRalvotro x, WCFSharedContracts.InfoObjectRalvotro y)
 			{
-			// Both objects must be InfoValueString instances, otherwise the cast throws. Only
-			// results of exactly 1 or -1 are mapped, so any other positive or negative CompareTo
-			// result falls through to 0 and counts as equal.
-			if (((CommonTypes.InfoValueString)x).CurrentValue.CompareTo(
-				((CommonTypes.InfoValueString)y).CurrentValue) == 1)
+			// Only results of exactly 1 or -1 are mapped, so any other positive or negative
+			// CompareTo result falls through to 0 and counts as equal.
+			if (x.CurrentValue.CompareTo(
+				y.CurrentValue) == 1)
 				{
 				return 1;
 				}
-			else if (((CommonTypes.InfoValueString)x).CurrentValue.CompareTo(
-				((CommonTypes.InfoValueString)y).CurrentValue) == -1)
+			else if (x.CurrentValue.CompareTo(
+				y.CurrentValue) == -1)
 				{
 				return -1;
 				}

@@ -148,24 +148,24 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.Calendar
 
             DayOfWeek todayDayOfWeek = DateTime.Now.DayOfWeek;
 
-            DateTime fridayDate;
+            DateTime saturdayDate;
 
             // On Saturday the offset would be zero anyway; the explicit branch keeps today as the
             // result rather than moving a week ahead.
             if (todayDayOfWeek == DayOfWeek.Saturday)
             {
-                fridayDate = DateTime.Now;
+                saturdayDate = DateTime.Now;
             }
             else
             {
                 // Sunday (0) gives +6 and Friday (5) gives +1, so the result always falls in the
                 // Sunday-to-Saturday week containing today.
-                fridayDate = DateTime.Now.AddDays(dayOfWeek - (int)todayDayOfWeek);
+                saturdayDate = DateTime.Now.AddDays(dayOfWeek - (int)todayDayOfWeek);
             }
 
-            dayOfMonth = fridayDate.Day;
-            month = fridayDate.Month;
-            year = fridayDate.Year;
+            dayOfMonth = saturdayDate.Day;
+            month = saturdayDate.Month;
+            year = saturdayDate.Year;
 
             return new DateTime(year, month, dayOfMonth, 23, 59, 59);
         }
@@ -219,11 +219,11 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.Calendar
             DayOfWeek todayDayOfWeek = DateTime.Now.DayOfWeek;
 
             // Always 7 to 13 days ahead: Sunday gives +13, Saturday gives +7.
-            DateTime fridayDate = DateTime.Now.AddDays(7 + dayOfWeekThreshold - (int)todayDayOfWeek);
+            DateTime saturdayDate = DateTime.Now.AddDays(7 + dayOfWeekThreshold - (int)todayDayOfWeek);
 
-            dayOfMonth = fridayDate.Day;
-            month = fridayDate.Month;
-            year = fridayDate.Year;
+            dayOfMonth = saturdayDate.Day;
+            month = saturdayDate.Month;
+            year = saturdayDate.Year;
 
             return new DateTime(year, month, dayOfMonth, 23, 59, 59);
         }

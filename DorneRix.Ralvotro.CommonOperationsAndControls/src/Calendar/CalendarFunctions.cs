@@ -115,7 +115,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.Calendar
             int year = 0;
             // Five is DayOfWeek.Friday as an int, so the offset counts days forward to Friday; on
             // Sunday (0) that is +5.
-            int dayOfWeekThreshold = 5;
+            int dayOfWeekThreshold = (int)DayOfWeek.Friday;
 
             DayOfWeek todayDayOfWeek = DateTime.Now.DayOfWeek;
 
@@ -144,7 +144,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.Calendar
             int dayOfMonth = 0;
             int month = 0;
             int year = 0;
-            int dayOfWeek = 6;
+            int dayOfWeek = (int)DayOfWeek.Saturday;
 
             DayOfWeek todayDayOfWeek = DateTime.Now.DayOfWeek;
 
@@ -190,7 +190,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.Calendar
             int dayOfMonth = 0;
             int month = 0;
             int year = 0;
-            int dayOfWeekThreshold = 5;
+            int dayOfWeekThreshold = (int)DayOfWeek.Friday;
 
             DayOfWeek todayDayOfWeek = DateTime.Now.DayOfWeek;            
 
@@ -214,7 +214,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.Calendar
             int dayOfMonth = 0;
             int month = 0;
             int year = 0;
-            int dayOfWeekThreshold = 6;
+            int dayOfWeekThreshold = (int)DayOfWeek.Saturday;
 
             DayOfWeek todayDayOfWeek = DateTime.Now.DayOfWeek;
 
@@ -250,7 +250,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.Calendar
             DateTime monthToDoDate = DateTime.Now.AddDays(daysInMonth - daysToEnd);
 
             //Backdate to Friday if it's Sunday or Saturday
-            if ((int)monthToDoDate.DayOfWeek == 0) //Is Sunday
+            if (monthToDoDate.DayOfWeek == DayOfWeek.Sunday) //Is Sunday
             {
                 // Sunday goes back two days and Saturday one, so the deadline never falls on a
                 // weekend and may end up before today only if today is that weekend day at month

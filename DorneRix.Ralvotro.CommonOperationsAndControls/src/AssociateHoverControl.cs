@@ -14,7 +14,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using DorneRix.Ralvotro.WCFSharedContracts;
-using DorneRix.Ralvotro.CommonTypes;
 
 namespace DorneRix.Ralvotro.CommonOperationsAndControls
 {
@@ -200,7 +199,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                             // A list dropped on a target whose string value is "Summary Items"
                             // skips the dialog, leaving both child flags false, which later
                             // becomes a plain associate.
-                            if ((draggingObject == null) && (itemsList != null) && (((InfoValueString)objectMouseIsDraggingOver).CurrentValue == "Summary Items"))
+                            if ((draggingObject == null) && (itemsList != null) && (objectMouseIsDraggingOver.CurrentValue == "Summary Items"))
                             {
                                 // Do nothing
                             }

@@ -1076,7 +1076,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     {
                         foreach (InfoObjectRalvotro i in topics)
                         {
-                            if (!foundIds.Contains(i.InfoObjectId) && (uint)i.InfoObjectId == searchId)
+                            if (!foundIds.Contains(i.InfoObjectId) && i.InfoObjectId == searchId)
                             {
                                 retTopics.Add(i);
                                 foundIds.Add(i.InfoObjectId);
@@ -1101,7 +1101,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 {
                     foreach (InfoObjectRalvotro i in topics)
                     {
-                        if (!foundIds.Contains(i.InfoObjectId) && (uint)i.InfoObjectId == searchId)
+                        if (!foundIds.Contains(i.InfoObjectId) && i.InfoObjectId == searchId)
                         {
                             retTopics.Add(i);
                             foundIds.Add(i.InfoObjectId);
@@ -1437,14 +1437,14 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                         // replaces the Tag object, so the tree-only flags are copied back over.
                         if (!io.RelationsArePopulated) //if this was not loaded in FillInInfoObjectFromDatabase better to do here so we don't have to do for every topic in general but only when in use
                         {
-                            dataAccess.PopulateRelationsForObject(io.InfoObjectId, ((InfoObjectRalvotro)io).ContextPath, io.ContextRelationId, true, true); 
-                            io = (InfoObjectRalvotro)dataAccess.GetObjectByKeyOrId(((InfoObjectRalvotro)io).InfoObjectId, null, io.ContextRelationId, true, true);
+                            dataAccess.PopulateRelationsForObject(io.InfoObjectId, io.ContextPath, io.ContextRelationId, true, true); 
+                            io = (InfoObjectRalvotro)dataAccess.GetObjectByKeyOrId(io.InfoObjectId, null, io.ContextRelationId, true, true);
                             io.IsRootTopic = isRootTopic;
                             io.HasInversions = hasInversions;
                             io.IsInversion = wasInversion;
                             node.Tag = io;
                         }
-                        aChildTopics = dataAccess.GetChildTopics(io.ContextRelationId, io.UseCustomChildOrdering, ((InfoObjectRalvotro)io).ContextPath, true).ToList();                                                
+                        aChildTopics = dataAccess.GetChildTopics(io.ContextRelationId, io.UseCustomChildOrdering, io.ContextPath, true).ToList();                                                
                     }
                     if(node.Nodes.Count == 1 && node.Nodes[0].Text == "placeholder")
                     {
@@ -2182,7 +2182,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 // and unsaved nodes (id 0) do nothing.
                 if (t.ContextRelationId > 0)
                 {
-                    List<InfoObjectRalvotro> children = dataAccess.GetChildTopics(t.ContextRelationId, false, ((InfoObjectRalvotro) t).ContextPath, true).ToList();
+                    List<InfoObjectRalvotro> children = dataAccess.GetChildTopics(t.ContextRelationId, false, t.ContextPath, true).ToList();
                     if (children != null && children.Count > 0)
                     {
                         InfoObjectRalvotro lastChild = children[children.Count - 1];
@@ -2324,7 +2324,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 if (treeViewTopics.SelectedNode != null)
                 {
                     parentTopic = (InfoObjectRalvotro) treeViewTopics.SelectedNode.Tag;
-                    contextPath = ((InfoObjectRalvotro) parentTopic).ContextPath;
+                    contextPath = parentTopic.ContextPath;
                 }
                 InfoObjectRalvotro newObject = null;
                 for (int i = 0; i < topicsFromTextSplit.Length; i++)

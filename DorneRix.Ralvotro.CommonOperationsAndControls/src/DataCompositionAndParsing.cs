@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using DorneRix.Ralvotro.CommonAnalytics;
-using DorneRix.Ralvotro.CommonTypes;
 using DorneRix.Ralvotro.WCFSharedContracts;
 
 namespace DorneRix.Ralvotro.CommonOperationsAndControls
@@ -57,7 +56,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         /// </summary>
         public static ICollection<KeyValuePair<string,string>> ParseNameForPersonItem(PersonItem person, IDataAccess dataAccess)
         {
-            var nameParts = ParsePersonNameEnglishGeneric(((InfoValueString)person).CurrentValue, dataAccess);
+            var nameParts = ParsePersonNameEnglishGeneric(person.CurrentValue, dataAccess);
             person.Prefix = nameParts[0];
             person.FirstName = nameParts[1];
             person.MiddleName = nameParts[2];
@@ -66,7 +65,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             person.LastName3 = nameParts[5];
             person.Suffix = nameParts[6];
             var name = ComposePersonName(person);
-            ((InfoValueString)person).CurrentValue = name;
+            person.CurrentValue = name;
             var contactItems = new List<KeyValuePair<string,string>>(2);
             if (!string.IsNullOrEmpty(nameParts[7]))
             {
@@ -401,7 +400,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         /// </summary>
         public static void ParseEmailParts(EmailAddressItem emailAddr)
         {
-            var possibleSplitParts = ((InfoValueString)emailAddr).CurrentValue.Split(new [] { '@' });
+            var possibleSplitParts = emailAddr.CurrentValue.Split(new [] { '@' });
             if (possibleSplitParts.Length == 2)
             {
                 emailAddr.LocalPart = possibleSplitParts[0];

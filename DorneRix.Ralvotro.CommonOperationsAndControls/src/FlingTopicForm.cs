@@ -604,7 +604,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                         // Only the first group of ids is used, with a limit of 100. This assumes
                         // the responses produce at least one group.
                         List<List<uint>> ItemIds = GlobalFormOperations.GetTopicItemSearchResponseIds(searchResponses, 100).ToList();
-                        IEnumerable<InfoObjectRalvotro> topics = dataAccess.GetTopicsFiltered((ICollection<uint>)ItemIds[0], false, true);
+                        IEnumerable<InfoObjectRalvotro> topics = dataAccess.GetTopicsFiltered(ItemIds[0], false, true);
                         foreach (InfoObjectRalvotro topic in topics)
                         {
                             topicControl.AddInfoObjectToRootView(topic);
@@ -812,8 +812,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             
             ICollection<SearchResultGeneric> searchResponses = dataAccess.SearchTopicsAndItems(searchString, false, null, null, false, true, true);
             GlobalFormOperations.LoadTopicItemSearchResultsIntoControls(
-                searchResponses, topicControl, itemsListControl, (ICollection<InfoObjectRalvotro>)null, 
-                dataAccess, (string)null, (ICollection<string>)null, (string)null, false, 
+                searchResponses, topicControl, itemsListControl, null, 
+                dataAccess, null, null, null, false, 
                 new InformationTypesSpecification(GlobalsAkin.InfoTypesMap), 100);
             splitPaneControl.LblItems.Text = "Items having names like search";
             splitPaneControl.LblTopics.Text = "Topics having names like search";

@@ -550,7 +550,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     {
                         // Keywords are compared with upper-cased text, so only upper-case keywords
                         // can match. A result containing several keywords is added only once.
-                        if (((InfoObjectSearchResult)searchResult).ResultInfoObject.KeyWords.ToUpperInvariant().Contains(keyword))
+                        if (searchResult.ResultInfoObject.KeyWords.ToUpperInvariant().Contains(keyword))
                         {
                             // This keyword is within this result.
                             results.Add(searchResult);
@@ -559,10 +559,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     }
                     else
                     {
-                        if (((InfoObjectSearchResult)searchResult).ResultInfoObject.IsEmail)
+                        if (searchResult.ResultInfoObject.IsEmail)
                         {
                             // Assemble the email first and last names and look to stipulate another match to adjust priority as necessary.
-                            string[] fullnames = ((InfoObjectSearchResult)searchResult).ResultInfoObject.KeyWords.ToUpperInvariant().Split(new char[] { ',', ';' });
+                            string[] fullnames = searchResult.ResultInfoObject.KeyWords.ToUpperInvariant().Split(new char[] { ',', ';' });
                             
                             if (fullnames != null && fullnames.Length > 0)
                             {
@@ -586,10 +586,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                     // 0.73, or when the keyword appears anywhere in the full
                                     // upper-cased KeyWords text.
                                     if (pssc.Similarity >= 0.73 
-                                        || ((InfoObjectSearchResult)searchResult).ResultInfoObject.KeyWords.ToUpperInvariant().Contains(keyword))
+                                        || searchResult.ResultInfoObject.KeyWords.ToUpperInvariant().Contains(keyword))
                                     {
                                         // This keyword is within this result.
-                                        if (((InfoObjectSearchResult)searchResult).ResultInfoObject.CurrentValue.ToUpperInvariant().Contains(emailSpecifier))
+                                        if (searchResult.ResultInfoObject.CurrentValue.ToUpperInvariant().Contains(emailSpecifier))
                                         {
                                             // This is an outgoing email, and contains name keywords from the search.
                                             results.Add(searchResult);
@@ -602,10 +602,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                             else
                             {
                                 // No split entries.
-                                if (((InfoObjectSearchResult)searchResult).ResultInfoObject.KeyWords.ToUpperInvariant().Contains(keyword))
+                                if (searchResult.ResultInfoObject.KeyWords.ToUpperInvariant().Contains(keyword))
                                 {
                                     // This keyword is within this result.
-                                    if (((InfoObjectSearchResult)searchResult).ResultInfoObject.CurrentValue.ToUpperInvariant().Contains(emailSpecifier))
+                                    if (searchResult.ResultInfoObject.CurrentValue.ToUpperInvariant().Contains(emailSpecifier))
                                     {
                                         // This is an outgoing email, and contains name keywords from the search.
                                         results.Add(searchResult);
@@ -623,9 +623,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     // that basis alone.
                     if (relevantKeywords == null || relevantKeywords.Count == 0)
                     {
-                        if (((InfoObjectSearchResult)searchResult).ResultInfoObject.IsEmail)
+                        if (searchResult.ResultInfoObject.IsEmail)
                         {
-                            if (((InfoObjectSearchResult)searchResult).ResultInfoObject.CurrentValue.ToUpperInvariant().Contains(emailSpecifier))
+                            if (searchResult.ResultInfoObject.CurrentValue.ToUpperInvariant().Contains(emailSpecifier))
                             {
                                 results.Add(searchResult);
                                 addedResult = true;
@@ -2210,7 +2210,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             foreach (KeyValuePair<long, TreeNode> idnp in idNodePair)
             {
                 addedToExpandList = false;
-                TreeNode tn = (TreeNode)idnp.Value;
+                TreeNode tn = idnp.Value;
                 InfoObjectRalvotro ioc = (InfoObjectRalvotro)tn.Tag;
 
                 foreach (Relation rel in ioc.Relations)

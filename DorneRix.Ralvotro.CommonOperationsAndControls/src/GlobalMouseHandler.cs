@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using DorneRix.Ralvotro.CommonOperationsAndControls.MouseKeyboard;
-using DorneRix.Ralvotro.CommonTypes;
 using DorneRix.Ralvotro.WCFSharedContracts;
 
 namespace DorneRix.Ralvotro.CommonOperationsAndControls
@@ -527,7 +526,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                             && mouseIsOverDragSurface.DragSurfaceType == DragSurfaceTypes.TopicsTree
                             && mouseIsOverDragSurface.ObjectMouseIsDraggingOver == null
                             && mouseIsOverDragSurface != sourceControl
-                            && ((sourceControl is ItemsListControl && ((ItemsListControl)sourceControl).PairedTopicControl != mouseIsOverDragSurface) || ( !(sourceControl is ItemsListControl) || (sourceControl is ItemsListControl &&( ((InfoObjectRalvotro)sourceControl.ClickedInfoObjects.ToList()[0]).IsTopic || (sourceControl is ItemsListControl && clickDownTicks > GlobalsAkin.FlingDragTicksThreshold))) ))
+                            && ((sourceControl is ItemsListControl && ((ItemsListControl)sourceControl).PairedTopicControl != mouseIsOverDragSurface) || ( !(sourceControl is ItemsListControl) || (sourceControl is ItemsListControl &&( sourceControl.ClickedInfoObjects.ToList()[0].IsTopic || (sourceControl is ItemsListControl && clickDownTicks > GlobalsAkin.FlingDragTicksThreshold))) ))
                             )
                         {
                             TopicControl destControl = (TopicControl)mouseIsOverDragSurface;
@@ -540,7 +539,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                 // Duplicates are detected by top-level node key equal to the
                                 // object's current string value; existing matches are skipped.
                                 TreeNode[] matchingNodes = topicsTreeView.Nodes.Find(
-                                    ((InfoValueString)sourceInfoObjectRalvotro).CurrentValue,
+                                    sourceInfoObjectRalvotro.CurrentValue,
                                     false
                                     );
 

@@ -71,7 +71,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         {
             
             Bitmap b = new Bitmap(scaledBounds.Width, scaledBounds.Height);
-            Graphics g = Graphics.FromImage((System.Drawing.Image)b);
+            Graphics g = Graphics.FromImage(b);
 
             
             try

@@ -2190,7 +2190,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                     //No more than one grouptopic in a multi-selection
                                     return;
                                 }
-                                if (previousContextRelationId > 0 && thisItem.ParentContextRelationId > 0 && (long)thisItem.ParentContextRelationId != previousContextRelationId)
+                                if (previousContextRelationId > 0 && thisItem.ParentContextRelationId > 0 && thisItem.ParentContextRelationId != previousContextRelationId)
                                 {
                                     //Do not select more than one group's topic and its to do items
                                     return;
@@ -2614,7 +2614,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                 }
                                 else
                                 {
-                                    this.dataAccess.OpenItemInAkin((InfoObjectRalvotro)selItem2);
+                                    this.dataAccess.OpenItemInAkin(selItem2);
                                 }
                             }
                             else if (selItem2.IsOrganization)
@@ -2629,7 +2629,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                 }
                                 else
                                 {
-                                    this.dataAccess.OpenItemInAkin((InfoObjectRalvotro)selItem2);
+                                    this.dataAccess.OpenItemInAkin(selItem2);
                                 }
                             }
                             else if (selItem2.IsLocation)
@@ -2641,7 +2641,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                 }
                                 else
                                 {
-                                    this.dataAccess.OpenItemInAkin((InfoObjectRalvotro)selItem2);
+                                    this.dataAccess.OpenItemInAkin(selItem2);
                                 }
                             }
                             else if (selItem2.IsEvernote)

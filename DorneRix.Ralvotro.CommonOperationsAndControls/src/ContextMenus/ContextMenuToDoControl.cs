@@ -149,7 +149,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.ContextMenus
                             // For an item that is not a group topic, the target of its first
                             // relation is looked up as its topic. With no relations, the topic
                             // stays null.
-                            topic = dataAccess.GetTopicById(((InfoObjectTextBase)groupTopicOrTopic.Relations.ToList()[0].Target).InfoObjectId, groupTopicOrTopic.Relations.ToList()[0].Target.ContextRelationId, 0, false, true, true);
+                            topic = dataAccess.GetTopicById(groupTopicOrTopic.Relations.ToList()[0].Target.InfoObjectId, groupTopicOrTopic.Relations.ToList()[0].Target.ContextRelationId, 0, false, true, true);
                         }
                     }
                 }

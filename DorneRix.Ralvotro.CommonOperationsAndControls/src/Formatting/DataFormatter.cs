@@ -1,6 +1,5 @@
 namespace DorneRix.Ralvotro.CommonOperationsAndControls.Formatting
 {
-    using DorneRix.Ralvotro.CommonTypes;
     using DorneRix.Ralvotro.WCFSharedContracts;
     using System.Drawing;
     using System.Windows.Forms;
@@ -12,8 +11,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.Formatting
             // Without turning this off, Windows Forms draws every subitem with the row's own
             // colour and font, so the silver 9-point styling below would be ignored.
             listViewItem.UseItemStyleForSubItems = false;
-            // The cast throws when dataObject is not an InfoObjectTextBase.
-            ListViewItem.ListViewSubItem item = listViewItem.SubItems.Add(GlobalFormOperations.GetItemTypeByExtension(((InfoObjectTextBase) dataObject).FileExtension));
+            ListViewItem.ListViewSubItem item = listViewItem.SubItems.Add(GlobalFormOperations.GetItemTypeByExtension(dataObject.FileExtension));
             item.ForeColor = Color.Silver;
             Font font = listViewItem.Font;
             // Keeps the row's font family, fixed at 9 points.

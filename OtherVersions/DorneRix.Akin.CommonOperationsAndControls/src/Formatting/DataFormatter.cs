@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.Windows.Forms;
-using DorneRix.Ralvotro.CommonTypes;
 using DorneRix.Ralvotro.WCFSharedContracts;
 
 namespace DorneRix.Ralvotro.CommonOperationsAndControls.Formatting
@@ -10,7 +9,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.Formatting
         public static void ListViewItemTypeFormat(InfoObjectRalvotro dataObject, ListViewItem listViewItem)
         {
             listViewItem.UseItemStyleForSubItems = false;
-            var type = listViewItem.SubItems.Add(GlobalFormOperations.GetItemTypeByExtension(((InfoObjectTextBase) dataObject).FileExtension));
+            var type = listViewItem.SubItems.Add(GlobalFormOperations.GetItemTypeByExtension(dataObject.FileExtension));
             type.ForeColor = Color.Silver;
             var listFont = listViewItem.Font;
             type.Font = new Font(listFont.FontFamily, 9F, FontStyle.Regular);

@@ -2004,7 +2004,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
             string delim = @"\";
 
-            string temp = String.Empty;
+            string pathChar = String.Empty;
             StringBuilder topicBuilder = new StringBuilder(25);
             StringBuilder contextBuilder = new StringBuilder(contextPath.Length);
             bool foundParentTopic = false;
@@ -2012,11 +2012,11 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             int numDelims = 0;
             for (int i = 0; i < contextPath.Length; i++)
             {
-                temp = contextPath.Substring(i, 1);
+                pathChar = contextPath.Substring(i, 1);
 
-                if (temp != delim)
+                if (pathChar != delim)
                 {
-                    topicBuilder.Append(temp);
+                    topicBuilder.Append(pathChar);
                 }
                 else
                 {
@@ -2026,7 +2026,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     }
                     contextBuilder.Append(topicBuilder.ToString());
 
-                    // Topic is at temp's position.
+                    // Topic is at pathChar's position.
                     if (ignoreTopicsPriorToParent && foundParentTopic != false)
                     {
                         InfoObjectRalvotro topic = new InfoObjectRalvotro(0, topicBuilder.ToString(), String.Empty, String.Empty, contextBuilder.ToString(), InfoObjectTypes.Topic);
@@ -2084,17 +2084,17 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             List<InfoObjectRalvotro> mergedTopics = new List<InfoObjectRalvotro>(10);
             Dictionary<string, InfoObjectRalvotro> dictOfContexts = new Dictionary<string, InfoObjectRalvotro>(10);
             
-            InfoObjectRalvotro seeker;
+            InfoObjectRalvotro existingTopic;
             foreach (ICollection<InfoObjectRalvotro> listOfTopics in topicCollections)
             {
                 foreach (InfoObjectRalvotro topic in listOfTopics)
                 {
-                    seeker = null;
+                    existingTopic = null;
                     if (topic != null)
                     {
                         // The first topic seen for each context path is kept. Null topics are
                         // skipped.
-                        if (!dictOfContexts.TryGetValue(topic.ContextPath, out seeker))
+                        if (!dictOfContexts.TryGetValue(topic.ContextPath, out existingTopic))
                         {
                             dictOfContexts.Add(topic.ContextPath, topic);
                         }
@@ -2119,30 +2119,30 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             Dictionary<long, TreeNode> idNodePair = new Dictionary<long, TreeNode>(GlobalFormOperations.TopNItemInstanceLimit);
             Dictionary<long, TreeNode> inBetweenNodes = new Dictionary<long, TreeNode>(GlobalFormOperations.TopNItemInstanceLimit);
 
-            TreeNode temp1, seeker = null;
+            TreeNode topicNode, existingNode = null;
             foreach (InfoObjectRalvotro io in topics)
             {
-                temp1 = new TreeNode(io.CurrentValue);
-                temp1.Tag = io;
+                topicNode = new TreeNode(io.CurrentValue);
+                topicNode.Tag = io;
 
                 // Inversion icon 1 is only used when the parent node's icon is not 0, 2 or 6.
                 // Otherwise the node gets the plain folder icon 0.
                 if (io.IsInversion && (refParentTreeNode.ImageIndex != 0 && refParentTreeNode.ImageIndex != 2 && refParentTreeNode.ImageIndex != 6))
                 {
-                    temp1.ImageIndex = 1;
+                    topicNode.ImageIndex = 1;
                 }
                 else
                 {
-                    temp1.ImageIndex = 0;
+                    topicNode.ImageIndex = 0;
                 }
 
                 // Multi-instance check.  Add uniquely.
-                seeker = null;
+                existingNode = null;
                 // The first node for an id wins. Later topics with the same id still get attached
                 // to in-between nodes below.
-                if (!idNodePair.TryGetValue(io.InfoObjectId, out seeker))
+                if (!idNodePair.TryGetValue(io.InfoObjectId, out existingNode))
                 {
-                    idNodePair.Add(io.InfoObjectId, temp1);
+                    idNodePair.Add(io.InfoObjectId, topicNode);
                 }
 
                 foreach (Relation rel in io.Relations)
@@ -2158,19 +2158,19 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                         if (TargetIsSameAsRelationContextRoot(source.CurrentValue, target.CurrentValue, rel.ContextPath))
                         { break; }
 
-                        TreeNode temp2 = null;
+                        TreeNode existingInBetweenNode = null;
                         // In-between nodes group topics by their relation target. Children are
                         // later moved onto the real node of that target when it is in the list.
-                        if (!inBetweenNodes.TryGetValue(target.InfoObjectId, out temp2))
+                        if (!inBetweenNodes.TryGetValue(target.InfoObjectId, out existingInBetweenNode))
                         {                            
                             TreeNode inBetweenNode = new TreeNode(target.CurrentValue);
-                            inBetweenNode.Nodes.Add(temp1);
+                            inBetweenNode.Nodes.Add(topicNode);
                             inBetweenNodes.Add(target.InfoObjectId, inBetweenNode);
                         }
                         else
                         {
                             // In between node exists already.
-                            temp2.Nodes.Add(temp1);
+                            existingInBetweenNode.Nodes.Add(topicNode);
                         }
                         break;
                     }
@@ -2178,30 +2178,30 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             }
 
             // Ensure that all tree nodes with a relation higher up in the pairings list end up in the tree view root node.
-            TreeNode seeker1;
+            TreeNode targetNode;
             foreach (KeyValuePair<long, TreeNode> idnp in inBetweenNodes)
             {
-                seeker1 = null;
-                if (idNodePair.TryGetValue(idnp.Key, out seeker1))
+                targetNode = null;
+                if (idNodePair.TryGetValue(idnp.Key, out targetNode))
                 {
                     foreach (TreeNode inBetweenChild in idnp.Value.Nodes)
                     {
                         // Adding a node to another collection removes it from its old one. The
                         // foreach therefore runs over a collection that this call shrinks.
-                        seeker1.Nodes.Add(inBetweenChild);
+                        targetNode.Nodes.Add(inBetweenChild);
                     }                    
                 }
             }
 
             // Give empty nodes a placeholder child so they still show as folders.
-            foreach (KeyValuePair<long, TreeNode> seeker20 in idNodePair)
+            foreach (KeyValuePair<long, TreeNode> idNode in idNodePair)
             {
                 // Childless nodes get a placeholder child so the tree still shows an expand marker
                 // for them.
-                if (seeker20.Value.Nodes.Count < 1)
+                if (idNode.Value.Nodes.Count < 1)
                 {
                     TreeNode ph = new TreeNode(GlobalFormOperations.PlaceHoderText);
-                    seeker20.Value.Nodes.Add(ph);
+                    idNode.Value.Nodes.Add(ph);
                 }
             }
             

@@ -638,11 +638,11 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 while (pos < rtfText.Length && (foundRedGreenBlueColor != false))
                 {
                     /** get the rgb value **/
-                    int r = rtfText.IndexOf(@"\red", pos);
+                    int redPos = rtfText.IndexOf(@"\red", pos);
                     int red = 0;
-                    if (r > -1)
+                    if (redPos > -1)
                     {
-                        pos = r + 4;
+                        pos = redPos + 4;
                         red = GetColorValueFromRtfColorElement(pos, rtfText);
                     }
                     else
@@ -654,11 +654,11 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     // A red component without a matching green or blue means the table cannot be
                     // read as triples, so parsing stops with an exception instead of mismatching
                     // colours.
-                    int g = rtfText.IndexOf(@"\green", pos);
+                    int greenPos = rtfText.IndexOf(@"\green", pos);
                     int green = 0;
-                    if (g > -1)
+                    if (greenPos > -1)
                     {
-                        pos = g + 6;
+                        pos = greenPos + 6;
                         green = GetColorValueFromRtfColorElement(pos, rtfText);
                     }
                     else
@@ -667,11 +667,11 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                         throw new Exception("Inconsistent Colors found in Rtf Text");
                     }
 
-                    int b = rtfText.IndexOf(@"\blue", pos);
+                    int bluePos = rtfText.IndexOf(@"\blue", pos);
                     int blue = 0;
-                    if (b > -1)
+                    if (bluePos > -1)
                     {
-                        pos = b + 5;
+                        pos = bluePos + 5;
                         blue = GetColorValueFromRtfColorElement(pos, rtfText);
                     }
                     else
@@ -1606,20 +1606,20 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             {
                 // The indent value ends at whichever comes first, the next backslash or the next
                 // space.
-                int i1 = rtfLine.IndexOf(@"\", startLeft + 1);
-                int i2 = rtfLine.IndexOf(" ", startLeft + 1);
+                int backslashPos = rtfLine.IndexOf(@"\", startLeft + 1);
+                int spacePos = rtfLine.IndexOf(" ", startLeft + 1);
                 int indexEnd = -1;
-                if (i2 < 0 || (i1 > -1 && i1 < i2))
+                if (spacePos < 0 || (backslashPos > -1 && backslashPos < spacePos))
                 {
-                    indexEnd = i1;
+                    indexEnd = backslashPos;
                 }
                 else
-                    indexEnd = i2;
+                    indexEnd = spacePos;
 
                 string liStr = rtfLine.Substring(startLeft, indexEnd - startLeft);
                 string li = liStr.Replace(@"\li", string.Empty);
-                int myIndex = System.Convert.ToInt32(li);
-                string newLiStr = @"\li" + (myIndex + 720).ToString();
+                int leftIndent = System.Convert.ToInt32(li);
+                string newLiStr = @"\li" + (leftIndent + 720).ToString();
 
                 rtfLine = rtfLine.Replace(liStr, newLiStr);
 
@@ -1666,25 +1666,25 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             bool rtfHasBullet = rtfLine.Contains(@"\'b7");
             if (startLeft > -1)
             {
-                int i1 = rtfLine.IndexOf(@"\", startLeft + 1);
-                int i2 = rtfLine.IndexOf(" ", startLeft + 1);
+                int backslashPos = rtfLine.IndexOf(@"\", startLeft + 1);
+                int spacePos = rtfLine.IndexOf(" ", startLeft + 1);
                 int indexEnd = -1;
-                if (i1 < i2)
+                if (backslashPos < spacePos)
                 {
-                    indexEnd = i1;
+                    indexEnd = backslashPos;
                 }
                 else
-                    indexEnd = i2;
+                    indexEnd = spacePos;
 
                 if (indexEnd >= startLeft)
                 {
                     string liStr = rtfLine.Substring(startLeft, indexEnd - startLeft);
                     string li = liStr.Replace(@"\li", string.Empty);
-                    int myIndex = System.Convert.ToInt32(li);
-                    if (myIndex > 0)
+                    int leftIndent = System.Convert.ToInt32(li);
+                    if (leftIndent > 0)
                     {
-                        int newIndex = myIndex - 720;
-                        if (newIndex == 0 && !rtfHasBullet)
+                        int newLeftIndent = leftIndent - 720;
+                        if (newLeftIndent == 0 && !rtfHasBullet)
                         {
                             int txtStart = rtfLine.IndexOf(" ");
                             if (txtStart > -1)
@@ -1694,9 +1694,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                             }
                         }
                         else
-                            if (newIndex >= 0)
+                            if (newLeftIndent >= 0)
                             {
-                                string newLiStr = @"\li" + newIndex.ToString();
+                                string newLiStr = @"\li" + newLeftIndent.ToString();
 
                                 rtfLine = rtfLine.Replace(liStr, newLiStr);
                             }

@@ -582,15 +582,15 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     if (tree.Nodes.Count > treeNum && (tree.Nodes.Count == 1 || (expandPathList != null && expandPathList.Count > 0)))
                     {
                         tree.Nodes[treeNum].Expand();
-                        foreach (TreeNode x in tree.Nodes[treeNum].Nodes)
+                        foreach (TreeNode childNode in tree.Nodes[treeNum].Nodes)
                         {
-                            InfoObjectRalvotro t2 = (InfoObjectRalvotro)x.Tag;
+                            InfoObjectRalvotro childTopic = (InfoObjectRalvotro)childNode.Tag;
                             // Finds the child that matches the first path entry by context
                             // relation id and value, then continues the expansion from there.
-                            if ((expandPathTopics != null) && (expandPathList.Count > 0) && (t2.ContextRelationId == expandPathList[0].ContextRelationId) && (t2.CurrentValue == expandPathList[0].CurrentValue))
+                            if ((expandPathTopics != null) && (expandPathList.Count > 0) && (childTopic.ContextRelationId == expandPathList[0].ContextRelationId) && (childTopic.CurrentValue == expandPathList[0].CurrentValue))
                             {
-                                tree.SelectedNode = x;
-                                ExpandNode(x, expandPathList, tree, true, t2);
+                                tree.SelectedNode = childNode;
+                                ExpandNode(childNode, expandPathList, tree, true, childTopic);
                                 break;
                             }
                         }
@@ -976,30 +976,30 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             {
                 bool treeNodeLevelExpanded = false;
                 currNode.Expand();                
-                foreach (TreeNode n in currNode.Nodes)
+                foreach (TreeNode childNode in currNode.Nodes)
                 {                    
-                    InfoObjectRalvotro t2 = (InfoObjectRalvotro)n.Tag;
+                    InfoObjectRalvotro childTopic = (InfoObjectRalvotro)childNode.Tag;
                     // Stops once every path entry has been consumed. currNode then stays set, and
                     // the while loop only ends when no child matched at a level.
                     if (nextIndex >= expandPathList.Count)
                     {
                         break;
                     }                    
-                    if (t2.ContextRelationId == expandPathList[nextIndex].ContextRelationId)
+                    if (childTopic.ContextRelationId == expandPathList[nextIndex].ContextRelationId)
                     {
-                        currNode = n;
+                        currNode = childNode;
                         if (!selectedNodeFound)
                         {
-                            tree.SelectedNode = n;
-                            if (selectedTopic != null && t2.ContextRelationId == selectedTopic.ContextRelationId)
+                            tree.SelectedNode = childNode;
+                            if (selectedTopic != null && childTopic.ContextRelationId == selectedTopic.ContextRelationId)
                             { 
                                 selectedNodeFound = true;
                             }
-                            n.EnsureVisible();                            
+                            childNode.EnsureVisible();                            
                         }
                         // The matched node is selected even after selectedNodeFound is set, so the
                         // last node on the path always ends up selected.
-                        tree.SelectedNode = n;
+                        tree.SelectedNode = childNode;
                         treeNodeLevelExpanded = true;
                         break;
                     }                    

@@ -2816,8 +2816,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         private void lstItems_DragDrop(object sender, DragEventArgs e)
         {
             List<InfoObjectRalvotro> foundObjects = new List<InfoObjectRalvotro>();
-            object obj = e.Data.GetData(foundObjects.GetType());
-            foundObjects = (List<InfoObjectRalvotro>)obj;
+            foundObjects = (List<InfoObjectRalvotro>)e.Data.GetData(foundObjects.GetType());
             bool alreadyContainsObject = false;
             //Check to see if we actually dropped onto the same topic - means the item is already associated
             if (this.pairedTopicControl != null && this.pairedTopicControl.GetTreeViewTopics().Nodes.Count == 1 && this.pairedTopicControl.GetTreeViewTopics().SelectedNode == null)
@@ -3680,7 +3679,6 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                         {
                             if (GlobalFormOperations.ActivePreviewHoverForm == null || GlobalFormOperations.ActivePreviewHoverForm.IsDisposed == true)
                             {
-                                Control c = this;
                                 Rectangle bds = this.Parent.RectangleToScreen(this.Bounds);
                                 if (GlobalsAkin.MainAppWindowIsMaximized && this.pairedTopicControl != null)
                                 {
@@ -3689,7 +3687,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                     TreeView tv = this.pairedTopicControl.GetTreeViewTopics();
                                     bds = tv.RectangleToScreen(tv.Bounds);
                                 }
-                                GlobalFormOperations.ShowPreviewHover(c, tagAikInfoObj, bds, myHeadOffSet, this.dataAccess, false);
+                                GlobalFormOperations.ShowPreviewHover(this, tagAikInfoObj, bds, myHeadOffSet, this.dataAccess, false);
                                 hoveformUsedForPreview = true;
                             }
                         }
@@ -3735,7 +3733,6 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                             GlobalFormOperations.OpenedPreviewHovers.Add(GlobalFormOperations.ActivePreviewHoverForm);
                             GlobalFormOperations.ActivePreviewHoverForm.StartClose();
                         }
-                        Control c = this;
                         Rectangle bds = this.Parent.RectangleToScreen(this.Bounds);
                         if (GlobalsAkin.MainAppWindowIsMaximized && this.pairedTopicControl != null)
                         {
@@ -3744,7 +3741,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                             TreeView tv = this.pairedTopicControl.GetTreeViewTopics();
                             bds = tv.RectangleToScreen(tv.Bounds);
                         }
-                        GlobalFormOperations.ShowPreviewHover(c, tagAikInfoObj, bds, myHeadOffSet, this.dataAccess, false);
+                        GlobalFormOperations.ShowPreviewHover(this, tagAikInfoObj, bds, myHeadOffSet, this.dataAccess, false);
                         hoveformUsedForPreview = true;
                     }
                 }

@@ -36,8 +36,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
         public static Bitmap GetBitmapFromFile(string filePath)
         {
-            Bitmap bmp = new Bitmap(filePath);
-            return bmp;
+            return new Bitmap(filePath);
         }
 
         /// <summary>

@@ -1648,17 +1648,17 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
         public static bool PointIsWithinBounds(Point point, Rectangle bounds)
         {
-            bool r = true;
+            bool isWithinBounds = true;
 
             // Right and Bottom count as inside, unlike Rectangle.Contains, so a point on the far
             // edge still matches.
             if (point.X < bounds.Left || point.X > bounds.Right
                 || point.Y < bounds.Top || point.Y > bounds.Bottom)
             {
-                r = false;
+                isWithinBounds = false;
             }
 
-            return r;
+            return isWithinBounds;
         }
 
         #endregion

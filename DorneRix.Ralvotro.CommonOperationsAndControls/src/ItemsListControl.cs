@@ -1176,8 +1176,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                         if (currItemsVals != null)
                         {
                             SearchListValueItem svi = new SearchListValueItem(suggestion, -1);
-                            int svil = currItemsVals.BinarySearch(svi, new CompareSearchListValueItemByValueAsc());
-                            if (svil > -1 && currItemsVals[svil].OrigPosition < 6)
+                            int foundIndex = currItemsVals.BinarySearch(svi, new CompareSearchListValueItemByValueAsc());
+                            if (foundIndex > -1 && currItemsVals[foundIndex].OrigPosition < 6)
                             {
                                 containsItem = true;
                             }
@@ -2720,11 +2720,11 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                         this.dataAccess.AddRecentObject(selItem2, true);
                         return;
                     }
-                    InfoObjectRalvotro io2 = this.lstItems.SelectedItems[0].Tag as InfoObjectRalvotro;
+                    InfoObjectRalvotro selectedObject = this.lstItems.SelectedItems[0].Tag as InfoObjectRalvotro;
                     // Suggestion rows (ids at or above the start value) never open topics.
-                    if (io2 != null && io2.InfoObjectId < SuggestionInfoObjectIdStart)
+                    if (selectedObject != null && selectedObject.InfoObjectId < SuggestionInfoObjectIdStart)
                     {
-                        if (this.pairedTopicControl != null && io2.IsTopic == true && this.isStickyWorkSurfaceItemsControl == false)
+                        if (this.pairedTopicControl != null && selectedObject.IsTopic == true && this.isStickyWorkSurfaceItemsControl == false)
                         {
                             TreeView topicsTree = this.pairedTopicControl.GetTreeViewTopics();
                             TreeNode parentNode = topicsTree.SelectedNode;
@@ -2738,7 +2738,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                             }
                             // Tree nodes are found by Name equal to the topic value, searching
                             // only the selected node's direct children.
-                            TreeNode[] foundNodes = parentNode.Nodes.Find(io2.CurrentValue, false);
+                            TreeNode[] foundNodes = parentNode.Nodes.Find(selectedObject.CurrentValue, false);
                             if (foundNodes.Length > 0)
                             {
                                 this.pairedTopicControl.SelectedTreeNodes.Clear();
@@ -2753,7 +2753,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                             //Show topic windows here
                             Point thisScreenLocation = this.PointToScreen(this.Location);
                             FlingTopicForm ftForm = new FlingTopicForm(new Point(thisScreenLocation.X - 100, thisScreenLocation.Y + 100), this.dataAccess, this, null, null, null, false);
-                            ftForm.LoadObjects(new List<InfoObjectRalvotro>() { io2 });
+                            ftForm.LoadObjects(new List<InfoObjectRalvotro>() { selectedObject });
                             ftForm.TopMost = true;
                         }
                     }

@@ -891,7 +891,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 bool isBold = txtTextBody.SelectionFont.Bold;
                 bool isItalic = txtTextBody.SelectionFont.Italic;
                 bool isUnderline = txtTextBody.SelectionFont.Underline;
-                fontFamily = txtTextBody.SelectionFont.Name.ToString();
+                fontFamily = txtTextBody.SelectionFont.Name;
             }
             catch
             {
@@ -976,7 +976,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 isBold = txtTextBody.SelectionFont.Bold;
                 isItalic = txtTextBody.SelectionFont.Italic;
                 isUnderline = txtTextBody.SelectionFont.Underline;
-                fontFamily = txtTextBody.SelectionFont.Name.ToString();
+                fontFamily = txtTextBody.SelectionFont.Name;
             }
             catch
             {
@@ -1059,7 +1059,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 isBold = txtTextBody.SelectionFont.Bold;
                 isItalic = txtTextBody.SelectionFont.Italic;
                 isUnderline = txtTextBody.SelectionFont.Underline;
-                fontFamily = txtTextBody.SelectionFont.Name.ToString();
+                fontFamily = txtTextBody.SelectionFont.Name;
             }
             catch
             {
@@ -1102,7 +1102,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                         txtTextBody.SelectedRtf = @"{\rtf1\ansi\deff0{\fonttbl{\f0\froman\fprq2\fcharset0 " + fontFamily + ";}}" +
                             @"{\colortbl ;\red255\green255\blue255;}" +
                             @"\uc1\pard\highlight1\lang1033\f0\fs" + sFontSize + " " +
-                            txtTextBody.SelectedText.ToString() + @"}";
+                            txtTextBody.SelectedText + @"}";
                         // Reapplying the saved font can fail when it is null, so a font is rebuilt
                         // from the toolbar family and the doubled size.
                         try

@@ -55,10 +55,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         {
             // Candidates come back in registry priority order; an empty list means nothing usable
             // was found for the extension.
-            List<Guid> lst = GetPreviewHandlerGUIDs(fileName);          
-            if (lst != null && lst.Count > 0)
+            List<Guid> handlerGuids = GetPreviewHandlerGUIDs(fileName);          
+            if (handlerGuids != null && handlerGuids.Count > 0)
             {
-                return InitializePreviewHandler(lst, fileName);
+                return InitializePreviewHandler(handlerGuids, fileName);
             }
             return null;
         }
@@ -74,18 +74,18 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             string extension = Path.GetExtension(fileName);
             // Path.GetExtension keeps the leading dot, for example ".png", which matches the
             // extension key names under HKEY_CLASSES_ROOT.
-            RegistryKey bextReg = Registry.ClassesRoot.OpenSubKey(extension);
-            List<Guid> lstGuids = new List<Guid>(3);
+            RegistryKey extensionKey = Registry.ClassesRoot.OpenSubKey(extension);
+            List<Guid> handlerGuids = new List<Guid>(3);
 
-            if (bextReg != null)
+            if (extensionKey != null)
             {
                 //HKEY_CLASSES_ROOT\.msg\shellex\{8895b1c6-b41f-4c1c-a562-0d564250836f}
-                RegistryKey prevHandlerReg = bextReg.OpenSubKey(@"shellex\{8895b1c6-b41f-4c1c-a562-0d564250836f}");
+                RegistryKey prevHandlerReg = extensionKey.OpenSubKey(@"shellex\{8895b1c6-b41f-4c1c-a562-0d564250836f}");
 
                 // First candidate: the handler registered directly under the extension's shellex
                 // subkey.
                 if (prevHandlerReg != null)
-                    lstGuids.Add(new Guid(Convert.ToString(prevHandlerReg.GetValue(null))));
+                    handlerGuids.Add(new Guid(Convert.ToString(prevHandlerReg.GetValue(null))));
 
                 //http://stackoverflow.com/questions/4665835/preview-handler-for-msg-files
                 if (extension.ToUpperInvariant() == ".MSG")
@@ -96,12 +96,12 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                         prevHandlerReg.Close();
                     prevHandlerReg = Registry.ClassesRoot.OpenSubKey(@"SystemFileAssociations\.msg\shellex\{8895b1c6-b41f-4c1c-a562-0d564250836f}");
                     if (prevHandlerReg != null)
-                        lstGuids.Add(new Guid(Convert.ToString(prevHandlerReg.GetValue(null))));
+                        handlerGuids.Add(new Guid(Convert.ToString(prevHandlerReg.GetValue(null))));
                 }
 
                 // The extension key's default value names its ProgID, and that ProgID's own
                 // shellex subkey may register a further handler.
-                string extensionProgId = Convert.ToString(bextReg.GetValue(null));
+                string extensionProgId = Convert.ToString(extensionKey.GetValue(null));
                 if (extensionProgId != null)
                 {
                     //HKEY_CLASSES_ROOT\{ProgID}\shellex\{8895b1c6-b41f-4c1c-a562-0d564250836f}
@@ -110,19 +110,19 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     prevHandlerReg = Registry.ClassesRoot.OpenSubKey(extensionProgId + @"\shellex\{8895b1c6-b41f-4c1c-a562-0d564250836f}");
 
                     if (prevHandlerReg != null)
-                        lstGuids.Add(new Guid(Convert.ToString(prevHandlerReg.GetValue(null))));
+                        handlerGuids.Add(new Guid(Convert.ToString(prevHandlerReg.GetValue(null))));
                 }
 
                 //HKEY_CLASSES_ROOT\.msg\PersistentHandler
                 if (prevHandlerReg != null)
                     prevHandlerReg.Close();
-                prevHandlerReg = bextReg.OpenSubKey("PersistentHandler");
+                prevHandlerReg = extensionKey.OpenSubKey("PersistentHandler");
                 if (prevHandlerReg != null)
                 {
                     // The persistent handler's default value is itself added as a candidate. It is
                     // then used to look up the add-in registered for it under clsid.
                     extensionProgId = Convert.ToString(prevHandlerReg.GetValue(null)); // "{bf03d803-e762-11ce-90ce-00aa0051e510}"
-                    lstGuids.Add(new Guid(extensionProgId));
+                    handlerGuids.Add(new Guid(extensionProgId));
                     if (extensionProgId != null)
                     {
                         //HKEY_CLASSES_ROOT\clsid\{89BCB740-6119-101A-BCB7-00DD010655AF}
@@ -130,14 +130,14 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                         prevHandlerReg = Registry.ClassesRoot.OpenSubKey(@"clsid\" + extensionProgId + @"\PersistentAddinsRegistered\" +
                            "{89BCB740-6119-101A-BCB7-00DD010655AF}");
                         if (prevHandlerReg != null)
-                            lstGuids.Add(new Guid(Convert.ToString(prevHandlerReg.GetValue(null))));
+                            handlerGuids.Add(new Guid(Convert.ToString(prevHandlerReg.GetValue(null))));
                     }
                 }
                 if (prevHandlerReg != null)
                     prevHandlerReg.Close();
-                bextReg.Close();
+                extensionKey.Close();
             }
-            return lstGuids;
+            return handlerGuids;
         }
 
         /// <summary>
@@ -152,44 +152,44 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             // propagates to the caller.
             try
             {
-                object pobj = null;
+                object previewHandlerObj = null;
 
                 if (guids != null && guids.Count > 0)
                 {
                     // The loop stops at the first CLSID that instantiates, so later candidates are
                     // not tried even if initializing this one fails.
-                    foreach (Guid outlookHandler in guids)
+                    foreach (Guid handlerGuid in guids)
                     {
-                        pobj = TryCreatePreviewHandlerInst(outlookHandler);
-                        if (pobj != null)
+                        previewHandlerObj = TryCreatePreviewHandlerInst(handlerGuid);
+                        if (previewHandlerObj != null)
                             break;
                     }
 
-                    if (pobj != null)
+                    if (previewHandlerObj != null)
                     {
                         // Initialization interfaces are checked in a fixed order: file path, then
                         // stream, then shell item. An object supporting none of them is still
                         // returned, uninitialized, if it implements IPreviewHandler.
-                        if (pobj is IInitializeWithFile)
-                            ((IInitializeWithFile)pobj).Initialize(fileName, 0u);
+                        if (previewHandlerObj is IInitializeWithFile)
+                            ((IInitializeWithFile)previewHandlerObj).Initialize(fileName, 0u);
                         else
                             //IInitializeWithStream - http://msdn.microsoft.com/en-in/library/windows/desktop/bb774741(v=vs.85).aspx
-                            if (pobj is IInitializeWithStream)
+                            if (previewHandlerObj is IInitializeWithStream)
                             {
                                 // The file is opened for reading only, sharing access with other
                                 // programs. StreamWrapper then copies the whole file into memory
                                 // and closes this stream, so the handler works on the copy.
                                 FileStream fs = File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                                 StreamWrapper wrapper = new StreamWrapper(fs);
-                                ((IInitializeWithStream)pobj).Initialize(wrapper, 0u);
+                                ((IInitializeWithStream)previewHandlerObj).Initialize(wrapper, 0u);
                             }
-                            else if (pobj is IInitializeWithItem)
+                            else if (previewHandlerObj is IInitializeWithItem)
                             {
                                 IShellItem item;
                                 // PreserveSig = false on the import makes a failing HRESULT
                                 // surface as an exception instead of a return code.
                                 SHCreateItemFromParsingName(fileName, IntPtr.Zero, new Guid(GUID_ISHELLITEM), out item);
-                                ((IInitializeWithItem)pobj).Initialize(item, (uint)0);
+                                ((IInitializeWithItem)previewHandlerObj).Initialize(item, (uint)0);
                             }
 
                     }
@@ -197,7 +197,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
                 // The as-cast yields null when the created object does not implement
                 // IPreviewHandler, or when no candidate could be created.
-                return (pobj as IPreviewHandler);
+                return (previewHandlerObj as IPreviewHandler);
             }
             catch (System.Runtime.InteropServices.COMException) { }
             catch (System.IO.IOException) { }
@@ -212,14 +212,14 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         /// <returns></returns>
         private static object TryCreatePreviewHandlerInst(Guid guid)
         {
-            Type tPrevHandlerInst; 
+            Type previewHandlerType; 
             try
             {
                 // GetTypeFromCLSID does not check whether the class is registered. A missing or
                 // failing class shows up when Activator.CreateInstance throws COMException, and
                 // that yields null so the caller moves to the next CLSID.
-                tPrevHandlerInst = Type.GetTypeFromCLSID(guid);
-                return Activator.CreateInstance(tPrevHandlerInst); 
+                previewHandlerType = Type.GetTypeFromCLSID(guid);
+                return Activator.CreateInstance(previewHandlerType); 
             }
             catch (System.Runtime.InteropServices.COMException) { }
             catch (System.IO.IOException) { }
@@ -271,9 +271,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         {
             // Reads at most cb bytes from the current position; the actual count, which is zero at
             // the end, is written to pcbRead only when the caller supplied a pointer.
-            long valread = (long)this.innerStream.Read(pv, 0, cb);
+            long bytesRead = this.innerStream.Read(pv, 0, cb);
             if (pcbRead != System.IntPtr.Zero)
-                System.Runtime.InteropServices.Marshal.WriteInt32(pcbRead, (int)valread);
+                System.Runtime.InteropServices.Marshal.WriteInt32(pcbRead, (int)bytesRead);
         }
 
         public void Revert()
@@ -285,9 +285,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         {
             // dwOrigin is cast straight to SeekOrigin, which works because the COM seek origins
             // and SeekOrigin share the values 0, 1 and 2 for start, current and end.
-            long pos = innerStream.Seek(dlibMove, (SeekOrigin)dwOrigin);
+            long newPosition = innerStream.Seek(dlibMove, (SeekOrigin)dwOrigin);
             if (plibNewPosition != IntPtr.Zero)
-                Marshal.WriteInt64(plibNewPosition, pos);
+                Marshal.WriteInt64(plibNewPosition, newPosition);
         }
 
         public void SetSize(long libNewSize)

@@ -337,13 +337,13 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                 // Only the first child whose relation id and value match the head
                                 // of the path is expanded. ExpandNode then follows the rest of
                                 // parentsList down from there.
-                                foreach (TreeNode cn in treeViewTopics.Nodes[topicSelectedNodeIndex].Nodes)
+                                foreach (TreeNode childNode in treeViewTopics.Nodes[topicSelectedNodeIndex].Nodes)
                                 {
-                                    InfoObjectRalvotro n = (InfoObjectRalvotro)cn.Tag;
-                                    if (parentsList.Count > 0 && n.ContextRelationId == parentsList[0].ContextRelationId && n.CurrentValue == parentsList[0].CurrentValue)
+                                    InfoObjectRalvotro childTopic = (InfoObjectRalvotro)childNode.Tag;
+                                    if (parentsList.Count > 0 && childTopic.ContextRelationId == parentsList[0].ContextRelationId && childTopic.CurrentValue == parentsList[0].CurrentValue)
                                     {
-                                        treeViewTopics.SelectedNode = cn;
-                                        CommonTopicControlHandlers.ExpandNode(cn, parentsList, treeViewTopics, true, n);
+                                        treeViewTopics.SelectedNode = childNode;
+                                        CommonTopicControlHandlers.ExpandNode(childNode, parentsList, treeViewTopics, true, childTopic);
                                         break;
                                     }
                                 }

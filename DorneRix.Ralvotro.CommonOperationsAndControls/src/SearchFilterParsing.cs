@@ -23,7 +23,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             // Everything below matches upper-case tokens such as "[R:", "/S", "RE:" and the type
             // names, so the case is folded once here.
             searchText = searchText.ToUpperInvariant();
-            string x = String.Empty;
+            string token = String.Empty;
             StringBuilder searchTextForSearch = new StringBuilder(searchText.Length);
             bool hasFilters = false;
             bool onlyHasRelevanceFilters = false;
@@ -32,9 +32,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 // Parse the base search text out of the whole.
                 for (int i = 0; i < searchText.Length; i++)
                 {
-                    x = searchText.Substring(i, 1);
+                    token = searchText.Substring(i, 1);
                     // Check for filter characters.
-                    if ("*,/,!,".Contains(x + ","))
+                    if ("*,/,!,".Contains(token + ","))
                     {
                         // Cycle through the next few characters to look for keywords before applying the filters.
                         for (int j = i + 1; j < i + 4 && j < searchText.Length; j++)
@@ -46,9 +46,9 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                 break;
                             }
 
-                            x = searchText.Substring(j, 3);
+                            token = searchText.Substring(j, 3);
                             // Look for a filter keywords that define step in the after email protocol.
-                            if (x == "[R:" || x == "[S:")
+                            if (token == "[R:" || token == "[S:")
                             {
                                 origSearchTextIsForSearchAfterEmailParsed = true;
                             }
@@ -70,7 +70,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     else
                     {
                         // Append text character.
-                        searchTextForSearch.Append(x);
+                        searchTextForSearch.Append(token);
                     }
                 }
 
@@ -87,7 +87,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 {
                     // Collect the actual filter keyword or phrase.
                     searchTextForSearch = new StringBuilder(searchText.Length);
-                    x = string.Empty;
+                    token = string.Empty;
 
                     bool hasRelevanceFilters = false;
                     
@@ -99,29 +99,29 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                         // EmailReceivedOrSentSpecifier and " WORD" is collected.
                         for (int i = 0; i < searchText.Length; i++)
                         {
-                            x = searchText.Substring(i, 1);
-                            if (hasRelevanceFilters && !"-,!,*,".Contains(x + ","))
+                            token = searchText.Substring(i, 1);
+                            if (hasRelevanceFilters && !"-,!,*,".Contains(token + ","))
                             {
                                 // Filters are close to special characters.
                                 // Check for akin specific "from" and "to" filtering.
                                 if ((i - 1 >= 0) && ((i + 1 < searchText.Length && (searchText.Substring(i - 1, 3) == "/S " || searchText.Substring(i - 1, 3) == "/R ")) || (i + 1 >= searchText.Length && (searchText.Substring(i - 1, 2) == "/S" || searchText.Substring(i - 1, 2) == "/R"))))
                                 {
                                     // Save the "received" or "sent" email specifier.
-                                    searchFilterRelevanceParsed.EmailReceivedOrSentSpecifier = x;
+                                    searchFilterRelevanceParsed.EmailReceivedOrSentSpecifier = token;
                                 }
                                 else
                                 {
-                                    searchTextForSearch.Append(x);
+                                    searchTextForSearch.Append(token);
                                 }
                             }
-                            else if ("/,".Contains(x + ","))
+                            else if ("/,".Contains(token + ","))
                             {
                                 // "/" indicates a Relevance filter is forthcoming.
                                 hasRelevanceFilters = true;
                             }
                             else
                             {
-                                // Reaching here with hasRelevanceFilters set means x is '-', '!'
+                                // Reaching here with hasRelevanceFilters set means token is '-', '!'
                                 // or '*', so the keyword run ends. The flag is then set so that any
                                 // '*' or '!' section is still parsed below.
                                 if (hasRelevanceFilters)
@@ -130,7 +130,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                     onlyHasRelevanceFilters = true;
                                     break;
                                 }
-                                else if ("*,!,".Contains(x + ","))
+                                else if ("*,!,".Contains(token + ","))
                                 {
                                     onlyHasRelevanceFilters = true;
                                 }
@@ -161,21 +161,21 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     {
                         // Prepare to parse the filters before they are sent to the service depending on their place in the string (prepended with "*=include" or "!=exclude").
                         searchTextForSearch = new StringBuilder(searchText.Length);
-                        x = string.Empty;
+                        token = string.Empty;
                         bool parsedIncludeOrExcludeChars = false;
                         // Collects text from the first '*' or '!' up to the next '/'. Later '*' or
                         // '!' characters are kept in the collected text.
                         for (int i = 0; i < searchText.Length; i++)
                         {
-                            x = searchText.Substring(i, 1);
-                            if (parsedIncludeOrExcludeChars && !"/,".Contains(x + ","))
+                            token = searchText.Substring(i, 1);
+                            if (parsedIncludeOrExcludeChars && !"/,".Contains(token + ","))
                             {
-                                searchTextForSearch.Append(x);
+                                searchTextForSearch.Append(token);
                             }
-                            else if ("*,!,".Contains(x + ","))
+                            else if ("*,!,".Contains(token + ","))
                             {
                                 parsedIncludeOrExcludeChars = true;
-                                searchTextForSearch.Append(x);
+                                searchTextForSearch.Append(token);
                             }
                             else if (parsedIncludeOrExcludeChars)
                             {

@@ -3844,7 +3844,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                 Rectangle itemBounds = lstItems.RectangleToScreen(item.Bounds);
                                 if (itemBounds.Top >= mainBounds.Top && itemBounds.Top <= mainBounds.Bottom)
                                 {
-                                    h2 = new HoverObjectInfoForm(string.Empty, displayText, lstItems.PointToScreen(new Point(item.Bounds.Left + DragScrollTimerInterval, item.Bounds.Top)), false, true, 225, 12, backColor, foreColor, false);
+                                    h2 = new HoverObjectInfoForm(string.Empty, displayText, lstItems.PointToScreen(new Point(item.Bounds.Left + 200, item.Bounds.Top)), false, true, 225, 12, backColor, foreColor, false);
                                     h2.Opacity = 1.0;
                                     this.sameNameInfoHovers.Add(h2);
                                 }

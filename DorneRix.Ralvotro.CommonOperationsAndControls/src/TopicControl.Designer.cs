@@ -206,7 +206,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
         private bool dragDropIsDeactivated = false;
 
-        private int pageSize = ObjInfoHoverTimerInterval;
+        private int pageSize = 1000;
         public int PageSize
         {
             get { return this.pageSize; }

@@ -215,7 +215,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         /// <summary>
         /// Gets a collection of idlists for the topics and items in the response list passed in.
         /// 
-        /// Note that if only a certain number of instances up to TopNItemInstanceLimitConstant should be
+        /// Note that if only a certain number of instances up to TopNItemInstanceLimit should be
         /// returned, pass the number to get
         /// into the final parameter.  All instances will be returned when less than 1 is passed into this
         /// parameter instead.
@@ -278,7 +278,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         /// <summary>
         /// Convert response information into information that is passable to the user controls (topic tree and items list) for loading the controls.
         /// 
-        /// Note that if only a certain number of instances up to TopNItemInstanceLimitConstant should be
+        /// Note that if only a certain number of instances up to TopNItemInstanceLimit should be
         /// returned, pass the number to get
         /// into the final parameter.  All instances will be returned when less than 1 is passed into this
         /// parameter instead.
@@ -380,7 +380,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
         /// 
         /// Note that this method is for the Term Intersection Model Retrieval.
         /// 
-        /// Note that if only a certain number of instances up to TopNItemInstanceLimitConstant should be
+        /// Note that if only a certain number of instances up to TopNItemInstanceLimit should be
         /// returned, pass the number to get
         /// into the final parameter.  All instances will be returned when less than 1 is passed into this
         /// parameter instead.

@@ -1402,7 +1402,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                                     foreach (TermEntryPosition wordPosition in wordEntry.OccurrencePositions)
                                     {
                                         if (wordPosition.DocId == docId && wordPosition.StartCharPos == wordStartPos)
-                                            countForDoc = (uint)wordPosition.WordPos + 1;
+                                            countForDoc = wordPosition.WordPos + 1;
                                     }
                                 }
                                 // If the words don't match the previous words being added, and the new word isn't empty, combine the new word with the previous word

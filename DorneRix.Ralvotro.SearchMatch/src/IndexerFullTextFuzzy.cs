@@ -43,7 +43,7 @@ namespace DorneRix.Ralvotro.SearchMatch
         /// The setter requires a List&lt;ThreadBatch&gt;; other collections throw
         /// InvalidCastException.
         /// </summary>
-        public List<ThreadBatch> ThreadBatches { get { return this.threadBatches; } set { this.threadBatches = (List<ThreadBatch>)value; } }
+        public List<ThreadBatch> ThreadBatches { get { return this.threadBatches; } set { this.threadBatches = value; } }
         public Dictionary<Int32, String> TermsDict { get { return this.termsDict; } set { this.termsDict = value; } }
         internal Dictionary<Int32, DocOccurrencesAbstract> TermsWithinDocsDict { get { return this.termsWithinDocsDict; } set { this.termsWithinDocsDict = value; } }
         public Dictionary<UInt16, List<Int32>> TermAspectToTermsDict { get { return this.termAspectToTermsDict; } set { this.termAspectToTermsDict = value; } }
@@ -3790,7 +3790,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                 String aspectAsString = aspectBuilder.ToString();
 
                 // Hashed to 16 bits, so unrelated trigrams can share one list.
-                UInt16 termAspectHash = (UInt16)ValueHasherGeneric.GetHashAsUShortEnglish(aspectAsString);
+                UInt16 termAspectHash = ValueHasherGeneric.GetHashAsUShortEnglish(aspectAsString);
 
                 if (this.ScanProcessSynchronizer != null && this.ScanProcessSynchronizer.ProcessSyncType == ProcessSyncType.WaitSecondsAndThrowInterrupt)
                 {

@@ -459,8 +459,8 @@ namespace DorneRix.Ralvotro.SearchMatch
                     prospectiveFuzzyMatchObj.HashOfNormalizedTextualValue = clusterSetObj.ClusterItems[i].HashOfValue;
 
                     CompareReferenceSetAttributeValueString theCompareReferenceSetAttributeValueString = new CompareReferenceSetAttributeValueString(false);
-                    theCompareReferenceSetAttributeValueString.Source = (InfoValueString)sourceValue;
-                    theCompareReferenceSetAttributeValueString.Target = (InfoValueString)targetInfoValue;
+                    theCompareReferenceSetAttributeValueString.Source = sourceValue;
+                    theCompareReferenceSetAttributeValueString.Target = targetInfoValue;
 
                     GenericStringCompareResult tempCompareResult = this.CompareTextualValues(theCompareReferenceSetAttributeValueString, false);
                     prospectiveFuzzyMatchObj.TextualValueNormalized = theCompareReferenceSetAttributeValueString.Target.CurrentValue;

@@ -59,9 +59,9 @@ namespace DorneRix.Ralvotro.CommonAnalytics.Compare
             else
             {
                 if (this.source != null)
-                    ((InfoValue)this.source).Clear();
+                    this.source.Clear();
                 if (this.target != null)
-                    ((InfoValue)this.target).Clear();
+                    this.target.Clear();
             }
             // AreSame has to be reset by hand because the fields were written without going
             // through the setters.

@@ -220,7 +220,7 @@ namespace DorneRix.Ralvotro.CommonTypes.Settings
             this.UseRalvotroFuzzyContentSearch = true;
 
             // Miscellanous.
-            FileScanSetting fileScanSettingAllTypes = new FileScanSetting((string)null);
+            FileScanSetting fileScanSettingAllTypes = new FileScanSetting(null);
             // Only the Personal folder entry gets the generic all-types file setting.
             dirSetting.FileScanSettingsAllTypesGeneric = fileScanSettingAllTypes;
 

@@ -977,7 +977,7 @@ namespace DorneRix.Ralvotro.Engine.AutomatedScan
                 // The placeholder header keeps the file marked not written successfully until the
                 // final header write; it must stay exactly 5 bytes so the later overwrite does not
                 // touch record bytes.
-                brOut.Write((Int32)0);
+                brOut.Write(0);
                 brOut.Write(false); // FALSE -meaning 'not finished writing'                    
                 brOut.Flush();
                 WriteMemoryStreamBytesToFileStream(indexBufferStreamOut, fsOut, false);

@@ -82,7 +82,7 @@ namespace DorneRix.Ralvotro.Engine.Data
                             using (FileStream fs = new FileStream(filePathToWriteTo, FileMode.Open, FileAccess.Read))
                             {
                             BinaryReader br = new BinaryReader(fs);
-                            while (br.BaseStream.Position < (Int64)(br.BaseStream.Length - 1))
+                            while (br.BaseStream.Position < br.BaseStream.Length - 1)
                             {
                                 KeywordRepairItem tempItem = 
                                     new KeywordRepairItem(br.ReadString(), br.ReadBoolean(), br.ReadString(),

@@ -1283,27 +1283,27 @@ namespace DorneRix.Ralvotro.Engine.Data
             else if(this.IsEmailAddress)
             {
                 EmailAddressItem emailAddressItem = GetEmailAddressLightWeightItemFromDataReference();
-                item = emailAddressItem as Item;
+                item = emailAddressItem;
             }
             else if (this.IsPerson)
             {
                 PersonItem personItem = GetPersonLightWeightItemFromDataReference();
-                item = personItem as Item;
+                item = personItem;
             }
             else if (this.IsOrganization)
             {
                 OrganizationItem orgItem = GetOrgLightWeightItemFromDataReference();
-                item = orgItem as Item;
+                item = orgItem;
             }
             else if (this.IsLocation)
             {
                 LocationItem locItem = GetLocationLightWeightItemFromDataReference();
-                item = locItem as Item;
+                item = locItem;
             }
             else if (this.IsPhoneNumber)
             {
                 PhoneNumberItem phoneNumItem = GetPhoneNumberLightWeightItemFromDataReference();
-                item = phoneNumItem as Item;
+                item = phoneNumItem;
             }
             else
             {

@@ -163,7 +163,7 @@ namespace DorneRix.Ralvotro.Forms
       var promptResults = DialogResult.Yes;
       if (this.noPromptOnShutdown == false)
       {
-        promptResults = (DialogResult)MessageBox.Show("The RALVOTRO process is meant to run constantly in order to monitor file directories and Outlook item changes. Shutting it down may cause it to miss some of these changes until the next time it runs an index scan.", "Are you sure?", System.Windows.Forms.MessageBoxButtons.YesNo);
+        promptResults = MessageBox.Show("The RALVOTRO process is meant to run constantly in order to monitor file directories and Outlook item changes. Shutting it down may cause it to miss some of these changes until the next time it runs an index scan.", "Are you sure?", System.Windows.Forms.MessageBoxButtons.YesNo);
       }
 
       if (promptResults == DialogResult.Yes)

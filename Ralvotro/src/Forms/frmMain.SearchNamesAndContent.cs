@@ -375,7 +375,7 @@ namespace DorneRix.Ralvotro.Forms
                     {
                         // Batch display capped at 5000, scored by the content-index score passed
                         // into each result.
-                        contentSearchResultsControl.ItemsControl.ShowSearchResultItems((ICollection<InfoObjectSearchCompareResult>)searchResultItems, parsedFilterRelevance.SearchText, true, true, 5000);
+                        contentSearchResultsControl.ItemsControl.ShowSearchResultItems(searchResultItems, parsedFilterRelevance.SearchText, true, true, 5000);
                     }
                 }));
             }
@@ -460,7 +460,7 @@ namespace DorneRix.Ralvotro.Forms
                             // If the content-index pass already showed a batch, searchResultItems
                             // still holds those entries, so this call receives them again together
                             // with the new file hits.
-                            contentSearchResultsControl.ItemsControl.ShowSearchResultItems((ICollection<InfoObjectSearchCompareResult>)searchResultItems, parsedFilterRelevance.SearchText, true, true, 5000);
+                            contentSearchResultsControl.ItemsControl.ShowSearchResultItems(searchResultItems, parsedFilterRelevance.SearchText, true, true, 5000);
                         }
                     }
                 }));

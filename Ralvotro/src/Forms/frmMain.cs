@@ -45,7 +45,7 @@ namespace DorneRix.Ralvotro.Forms
         private const int FocusFilterRecentTimerInterval = 400;
         private const int MenuTempSelectTimerInterval = 400;
         private const int MenuCommitSelectTimerInterval = 400;       
-        private const int MenusCloseTimerInterval = (int)1000;        
+        private const int MenusCloseTimerInterval = 1000;        
         private const double SearchTimerInterval = 260;
         private const double ScanUnPauseTimerInterval = 3000;
 

@@ -3773,7 +3773,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                         }
                     }
                     string loc = string.Empty + fromRelsCount.ToString() + " Context(s)";
-                    HoverObjectInfoForm hif = new HoverObjectInfoForm(string.Empty, loc, this.lstItems.PointToScreen(new Point(e.X + 20, e.Y - 20)), false, true, DragScrollTimerInterval, 12, Color.White, Color.Black, true);
+                    HoverObjectInfoForm hif = new HoverObjectInfoForm(string.Empty, loc, this.lstItems.PointToScreen(new Point(e.X + 20, e.Y - 20)), false, true, 200, 12, Color.White, Color.Black, true);
                     hif.Show();
                 }
                 else if (this.parentHoverSuggest == null)
@@ -3794,7 +3794,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                 }
                                 // The sibling count excludes the clicked item itself.
                                 string nItems = (allItems.Count - 1).ToString() + " Sibling Items";
-                                HoverObjectInfoForm hi = new HoverObjectInfoForm(string.Empty, nItems, lstItems.PointToScreen(new Point(e.X + 20, e.Y - 20)), false, true, DragScrollTimerInterval, 12, Color.White, Color.Black, true);
+                                HoverObjectInfoForm hi = new HoverObjectInfoForm(string.Empty, nItems, lstItems.PointToScreen(new Point(e.X + 20, e.Y - 20)), false, true, 200, 12, Color.White, Color.Black, true);
                                 hi.Show();
                             }
                             else

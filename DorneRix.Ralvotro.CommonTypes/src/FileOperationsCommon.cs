@@ -893,7 +893,7 @@ namespace DorneRix.Ralvotro.CommonTypes
                 public uint dwReserved1;
 
                 /// <summary>
-                /// Must match MAX_PATH above for marshalling. With CharSet.Auto this is 1000 wide
+                /// Sized by MAX_PATH above. With CharSet.Auto this is 1000 wide
                 /// characters, not the native 260.
                 /// </summary>
                 [MarshalAs(UnmanagedType.ByValTStr, SizeConst = MAX_PATH)]

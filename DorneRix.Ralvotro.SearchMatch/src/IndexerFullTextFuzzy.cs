@@ -39,10 +39,6 @@ namespace DorneRix.Ralvotro.SearchMatch
         public Int32 TotalTermsIndexed { get { return this.totalTermsIndexed; } set { this.totalTermsIndexed = value; } }
 
         public IndexStatusTypes IndexStatusType { get { return this.indexStatusType; } set { this.indexStatusType = value; } }
-        /// <summary>
-        /// The setter requires a List&lt;ThreadBatch&gt;; other collections throw
-        /// InvalidCastException.
-        /// </summary>
         public List<ThreadBatch> ThreadBatches { get { return this.threadBatches; } set { this.threadBatches = value; } }
         public Dictionary<Int32, String> TermsDict { get { return this.termsDict; } set { this.termsDict = value; } }
         internal Dictionary<Int32, DocOccurrencesAbstract> TermsWithinDocsDict { get { return this.termsWithinDocsDict; } set { this.termsWithinDocsDict = value; } }

@@ -113,8 +113,8 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls.Calendar
             int dayOfMonth = 0;
             int month = 0;
             int year = 0;
-            // Five is DayOfWeek.Friday as an int, so the offset counts days forward to Friday; on
-            // Sunday (0) that is +5.
+            // DayOfWeek.Friday is 5, so the offset counts days forward to Friday; on Sunday (0)
+            // that is +5.
             int dayOfWeekThreshold = (int)DayOfWeek.Friday;
 
             DayOfWeek todayDayOfWeek = DateTime.Now.DayOfWeek;

@@ -50,6 +50,31 @@ namespace Ralvotro.Tests.Engine
             return DataAccess.Instance;
         }
 
+        [Fact]
+        public void RenamedScannedFileIsMovedAndOneWhoseFileIsGoneIsRefused()
+        {
+            // A folder scanned once and not watched (as on a drive that is unplugged later), renamed
+            // as the change-name box of the item list sends it
+            DataAccess data = StartEngine();
+            string folder = Path.Combine(Path.GetTempPath(), "RenameScan" + Guid.NewGuid().ToString("N")).Replace('/', '\\');
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(folder + @"\Boat Log.txt", "Sailed at dawn.");
+            File.WriteAllText(folder + @"\Crew List.txt", "Ann and Bob.");
+            ScanFolderWithContent(folder);
+            File.Delete(folder + @"\Crew List.txt");
+
+            InfoObjectRalvotro boat = DataManager.Instance.GetItemBasedOnFilePath(folder + @"\Boat Log.txt", true, false);
+            boat.CurrentValue = "Ship Log.txt";
+            Assert.True(data.UpdateInfoObject(boat, ToDoDeadlineTypes.None, true, false, false, true).Success);
+            Assert.True(File.Exists(folder + @"\Ship Log.txt"));
+
+            InfoObjectRalvotro crew = DataManager.Instance.GetItemBasedOnFilePath(folder + @"\Crew List.txt", true, false);
+            crew.CurrentValue = "Deck Crew.txt";
+            Assert.False(data.UpdateInfoObject(crew, ToDoDeadlineTypes.None, true, false, false, true).Success);
+            Assert.Equal(folder + @"\Crew List.txt", crew.FilePath);
+            Assert.NotNull(DataManager.Instance.GetItemBasedOnFilePath(folder + @"\Crew List.txt", true, false));
+        }
+
         private static InfoObjectRalvotro AddTopic(DataAccess data, string name)
         {
             InfoObjectRalvotro topic = new InfoObjectRalvotro(0, name, string.Empty, string.Empty, name, InfoObjectTypes.Topic);

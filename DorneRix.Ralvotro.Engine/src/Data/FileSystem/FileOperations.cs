@@ -1224,6 +1224,13 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                 }
                 catch (FileNotFoundException)
                 {
+                    // Items the program keeps itself have no file to move; a scanned file that is
+                    // missing or cannot be reached fails, so FilePath keeps the old value.
+                    if (itemToUpdate.IsScannedFile)
+                    {
+                        result.Message = "File is missing or not accessible.";
+                        return result;
+                    }
                 }
                 catch (UnauthorizedAccessException)
                 {

@@ -1340,7 +1340,13 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                 }
                 catch (System.IO.FileNotFoundException)
                 {
-                    //Nothing really here because we moved it already.
+                    // Items the program keeps itself have no file to move; a scanned file that is
+                    // missing or cannot be reached fails, so FilePath keeps the old value.
+                    if (itemToUpdate.IsScannedFile == true)
+                    {
+                        ret.Message = "File is missing or not accessible.";
+                        return ret;
+                    }
                 }
                 catch (System.UnauthorizedAccessException)
                 {
@@ -1359,9 +1365,9 @@ namespace DorneRix.Ralvotro.Engine.Data.FileSystem
                     IgnoreFileChanges = false;
                 }
 
-                // This point is reached after a successful move, and also after a swallowed
-                // FileNotFoundException. That case therefore still reports Success and points
-                // FilePath at the new path.
+                // This point is reached after a successful move, and also after a
+                // FileNotFoundException for an item that is not a scanned file, which has no file
+                // of its own; FilePath then points at the new path.
                 ret.Success = true;
                 itemToUpdate.FilePath = newPath;
             }

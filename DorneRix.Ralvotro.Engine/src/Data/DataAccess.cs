@@ -107,11 +107,18 @@ namespace DorneRix.Ralvotro.Engine.Data
             {
                 DataManager.Instance.WaitWhileUsersGetData();
             }
-            DataManager.Instance.PopulateRelationsForDataReferenceOrObject(null, infoObjectId, contextPath, false, contextRelationId, getAllChildRelationsExplicit, isUserRequestingData);
-            if (isUserRequestingData)
+            try
             {
-                // Releases the counter taken above so that waiting background work can proceed.
-                DataManager.Instance.DecramentUserDataRequests();
+                DataManager.Instance.PopulateRelationsForDataReferenceOrObject(null, infoObjectId, contextPath, false, contextRelationId, getAllChildRelationsExplicit, isUserRequestingData);
+            }
+            finally
+            {
+                if (isUserRequestingData)
+                {
+                    // Releases the counter taken above, also when population throws, so that
+                    // waiting background work can proceed.
+                    DataManager.Instance.DecramentUserDataRequests();
+                }
             }
         }
 

@@ -727,9 +727,9 @@ namespace DorneRix.Ralvotro.Engine.Data
                             {
                                 foreach (DeserializedRelation rel in this.deserializedAsSourceRelations.ToList())
                                 {
-                                    // A deserialized first relation only supplies a context path.
-                                    // Topic is still null at this point when no live first
-                                    // relation was found, so this assignment throws.
+                                    // A deserialized first relation only supplies a context path,
+                                    // set on the placeholder topic built above, as there is no
+                                    // live relation side to copy.
                                     if (rel.IsFirstRelation)
                                     {
                                         topic.ContextPath = rel.ContextPath;
@@ -889,8 +889,8 @@ namespace DorneRix.Ralvotro.Engine.Data
                         {
                             if (rels != null && relations != null && rels.Count > 0)
                             {
-                                // topic is still null when this line is reached, so this condition
-                                // throws NullReferenceException before the repair runs.
+                                // topic is still the placeholder built above, which carries no
+                                // relations, so the repair runs.
                                 if (topic.Relations == null || topic.Relations.Count == 0)
                                 {
                                     if (DataManager.Instance.LoadingData == false)

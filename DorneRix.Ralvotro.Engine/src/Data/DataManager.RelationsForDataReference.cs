@@ -170,16 +170,13 @@ namespace DorneRix.Ralvotro.Engine.Data
             RelationMemberOfTopic rmot = relation as RelationMemberOfTopic;
             if (rmot != null)
             {
-                // A topic-membership relation writes two flag columns (summary item, topic
-                // relation) while other relations write only one 'FALSE'; the column count
-                // therefore differs by relation kind, so the INSERT that uses this list must match
-                // the kind being stored.
+                // A topic-membership relation writes its two flag columns (summary item, topic
+                // relation); other relations write 'FALSE' for both.
                 relationSqlValues.Append("'" + rmot.IsSummaryItem.ToString().ToUpper() + "'" + ", '" + rmot.IsTopicRelation.ToString().ToUpper() + "', ");
             }
             else
             {
-                // Only one value is written here, against two in the branch above.
-                relationSqlValues.Append("'FALSE', ");
+                relationSqlValues.Append("'FALSE', 'FALSE', ");
             }
             relationSqlValues.Append(relation.ParentContextRelationId + ", ");
             relationSqlValues.Append(GetObjectPropertyValuesForRelationSql(sourceObject));

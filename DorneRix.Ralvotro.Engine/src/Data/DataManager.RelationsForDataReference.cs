@@ -100,14 +100,12 @@ namespace DorneRix.Ralvotro.Engine.Data
             objectSqlValues.Append("'" + infoObject.IsExcel.ToString().ToUpper() + "',");
             objectSqlValues.Append("'" + infoObject.IsPowerPoint.ToString().ToUpper() + "',");
             objectSqlValues.Append("'" + infoObject.IsTask.ToString().ToUpper() + "',");
-            // WebUrl is escaped on the object itself, so each call doubles its quotes again; a URL
-            // holding one quote gains another pair on every call. A null WebUrl is written as an
-            // empty literal N''.
+            // A null WebUrl is written as an empty literal N''.
             if (infoObject.WebUrl != null)
             {
-                infoObject.WebUrl = infoObject.WebUrl.Replace("'", "''").Replace("\"", string.Empty);
+                tempString = infoObject.WebUrl.Replace("'", "''").Replace("\"", string.Empty);
             }
-            objectSqlValues.Append("N'" + infoObject.WebUrl + "',");
+            objectSqlValues.Append("N'" + tempString + "',");
 
             // Dates are written with the current culture's ToString, so the stored text changes
             // with the machine's regional settings; a missing date becomes SQL NULL instead of a

@@ -77,8 +77,7 @@ namespace DorneRix.Ralvotro.Engine.Data
             }
             else
             {
-                // Unlike the other text columns, the preview is written without the N prefix.
-                objectSqlValues.Append("'" + EscapeSqlText(infoObject.ObjPreview) + "',");
+                objectSqlValues.Append("N'" + EscapeSqlText(infoObject.ObjPreview) + "',");
             }
 
             objectSqlValues.Append("'" + infoObject.IsPerson.ToString().ToUpper() + "',");

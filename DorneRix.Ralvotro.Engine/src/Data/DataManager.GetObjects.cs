@@ -632,6 +632,7 @@ namespace DorneRix.Ralvotro.Engine.Data
         {
             InfoObjectRalvotro infoObject = null;
             DataReference dataRef = null;
+            DataReference keyDataRef = null;
 
             if (id > 0)
             {
@@ -639,8 +640,7 @@ namespace DorneRix.Ralvotro.Engine.Data
             }
 
             // When both are given, the lookup key wins over the id whenever it finds an entry; if
-            // the key finds nothing, TryGetValue sets dataRef to null, so the result of the id
-            // lookup is lost as well.
+            // the key finds nothing, the result of the id lookup is kept.
             if (!String.IsNullOrEmpty(lookupKey))
             {
                 if (isTopicOnly)
@@ -648,12 +648,13 @@ namespace DorneRix.Ralvotro.Engine.Data
                     // Topic keys are the upper-case name with TopicIdentifier appended.
                     dataRefsByNameOrPathDict.TryGetValue(
                         new AkinString(lookupKey.ToUpperInvariant() + TopicIdentifier),
-                        out dataRef);
+                        out keyDataRef);
                 }
                 else
                 {
-                    dataRefsByNameOrPathDict.TryGetValue(new AkinString(lookupKey), out dataRef);
+                    dataRefsByNameOrPathDict.TryGetValue(new AkinString(lookupKey), out keyDataRef);
                 }
+                dataRef = keyDataRef ?? dataRef;
             }
 
             if (dataRef != null)

@@ -295,5 +295,16 @@ namespace Ralvotro.Tests.Engine
             StartEngine();
             Assert.Throws<ArgumentNullException>(() => DataManager.Instance.GetAkinItem(null, null, true));
         }
+
+        [Fact]
+        public void ItemReReadByItsIdIsFoundWhenThePathTheTreeHoldsIsGone()
+        {
+            // As the topic tree re-reads a clicked item: its id, with the file path the node held before a rename
+            DataAccess data = StartEngine();
+            Item burners = AddItem(data, AddTopic(data, "Stove Repairs"), "Clean Burners");
+
+            InfoObjectRalvotro found = data.GetObjectByKeyOrId(burners.InfoObjectId, @"C:\Notes\Old Burners.AKN", burners.ContextRelationId, false, true);
+            Assert.Equal("Clean Burners", found?.CurrentValue);
+        }
     }
 }

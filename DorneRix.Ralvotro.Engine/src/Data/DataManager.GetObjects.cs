@@ -549,9 +549,10 @@ namespace DorneRix.Ralvotro.Engine.Data
                     foreach (Relation relation in topicDataRef.GetRelationsAsListCopy())
                     {
                         // Names are compared with the case ignored, and only relations whose
-                        // source is this same object are considered.
+                        // source is this same object, with a directory path list, are considered.
                         if (relation.Source.CurrentValue.ToUpperInvariant() == pathNameNorm.ToUpperInvariant()
-                            && relation.Source.InfoObjectId == topicDataRef.InfoObjectId)
+                            && relation.Source.InfoObjectId == topicDataRef.InfoObjectId
+                            && relation.Source.TopicDirectoryPaths != null)
                         {
                             if (deletingData)
                             {

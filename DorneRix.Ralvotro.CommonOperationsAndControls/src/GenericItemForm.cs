@@ -372,12 +372,13 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 if (this.localSuggestionsControl.AssociateHoverControl.QueuedAssociations.Count > 0)
                 {
                     // Enumerates a snapshot of the hover control's queue rather than the live
-                    // collection. This queue is not cleared here.
+                    // collection, then clears the queue so a second Save does not repeat it.
                     List<KeyValuePair<InfoObjectRalvotro, InfoObjectRalvotro>>  currentQueueCopy = new List<KeyValuePair<InfoObjectRalvotro, InfoObjectRalvotro>>(this.localSuggestionsControl.AssociateHoverControl.QueuedAssociations);
                     foreach (KeyValuePair<InfoObjectRalvotro, InfoObjectRalvotro> kvp in currentQueueCopy)
                             {
                                 this.dataAccess.AssociateObject(this.editItem, kvp.Value, false, true, true, true);
                             }
+                    this.localSuggestionsControl.AssociateHoverControl.QueuedAssociations.Clear();
                 }
             }
         }

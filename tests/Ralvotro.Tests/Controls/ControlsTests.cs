@@ -207,6 +207,51 @@ namespace Ralvotro.Tests.Controls
             }
         }
 
+        // A suggestion associated with a new item is written once, though the item is saved and then saved and closed.
+        [Fact]
+        public void SuggestionAssociatedWithANewItemIsWrittenOnceOverSaveThenSaveAndClose()
+        {
+            var data = new FakeDataAccess();
+            data.Answers["AddInfoObject"] = args => { ((InfoObjectRalvotro)args[0]).InfoObjectId = 9; return new AddInfoObjectResult { InfoObject = (InfoObjectRalvotro)args[0], WasAdded = true }; };
+            var form = new GenericItemForm(null, null, null, data.Instance, null, null, false);
+            form.Show();
+            using (form)
+            {
+                Application.DoEvents();
+                form.txtTitle.Text = "Seed List";
+                // The user drags the item's associate label onto a local suggestion and picks Associate
+                typeof(GenericItemForm).GetMethod("AssociateControlDragStartHandler", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
+                var label = (AssociateLabelControl)typeof(GenericItemForm).GetField("associateLabelControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                var hover = ((ItemsListControl)typeof(GenericItemForm).GetField("localSuggestionsControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).AssociateHoverControl;
+                var suggestion = NewItem(4, "Seed Catalog", 0);
+                suggestion.ContextRelationId = 5;
+                hover.ObjectMouseIsDraggingOver = suggestion;
+                AnswerAssociateMoveDialog("btnAssociate");
+                typeof(AssociateHoverControl).GetMethod("lblAssociateAll_DragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(hover,
+                    new object[] { hover, new DragEventArgs(new DataObject(label.ObjectsRepresentedByLabel.ToList()), 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move) });
+
+                foreach (var button in new[] { "btnSave", "btnSaveAndClose" })
+                    ((Button)typeof(GenericItemForm).GetField(button, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).PerformClick();
+
+                var association = data.Calls.Where(c => c.Key == "AssociateObject").Select(c => c.Value).Single();
+                Assert.Equal(9u, ((InfoObjectRalvotro)association[0]).InfoObjectId);
+                Assert.Same(suggestion, association[1]);
+            }
+        }
+
+        static void AnswerAssociateMoveDialog(string button)
+        {
+            var answer = new Timer { Interval = 50 };
+            answer.Tick += (s, e) =>
+            {
+                var dialog = Application.OpenForms.OfType<AssociateMoveDialog>().FirstOrDefault();
+                if (dialog == null) return;
+                answer.Stop();
+                ((Button)typeof(AssociateMoveDialog).GetField(button, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).PerformClick();
+            };
+            answer.Start();
+        }
+
         [Fact]
         public void PersonDetailsSavesAnEditedName()
         {

@@ -306,7 +306,16 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 locItem.StreetDirection = this.txtStreetDirection.Text;
                 locItem.StreetName = this.txtStreetName.Text;
                 locItem.StreetType = this.txtStreetType.Text;
-                locItem.CountryCode = this.txtCountry.Text;
+                // As on the edit path, up to 3 characters are a country code and longer text a
+                // country name.
+                if (this.txtCountry.Text.Length < 4)
+                {
+                    locItem.CountryCode = this.txtCountry.Text;
+                }
+                else
+                {
+                    locItem.CountryName = this.txtCountry.Text;
+                }
                 dataAccess.AddInfoObject(locItem);
                 // This runs after AddInfoObject, so the item already exists when the set-aside
                 // relation's Target is linked back to it.

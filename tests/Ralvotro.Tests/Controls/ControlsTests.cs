@@ -298,6 +298,35 @@ namespace Ralvotro.Tests.Controls
             Assert.Equal("PrevHome", GlobalFormOperations.GetItemType(address));
         }
 
+        // A new address typed with a country's full name keeps it as the country's name, as an edited address does.
+        [Fact]
+        public void NewAddressTypedWithACountryNameStoresItAsTheName()
+        {
+            var data = new FakeDataAccess();
+            var person = new PersonItem(3, "Ann Lee");
+            var addresses = new InfoObjectRalvotro(6, "Addresses", "", "", @"Ann Lee\ContactInfo\Addresses", InfoObjectTypes.Topic);
+            data.Answers["CreateNewLocationItem"] = args =>
+            {
+                var location = new LocationItem(0, (string)args[0]);
+                location.Relations.Add(new RelationMemberOfTopic(0, RelationTypes.MemberOf, location, addresses, addresses.ContextPath + "\\" + args[0], false, false, 0));
+                location.Relations.Add(new RelationMemberOfTopic(0, RelationTypes.MemberOf, location, person, "Ann Lee\\" + args[0], false, false, 0));
+                return location;
+            };
+            var list = new ItemsListControl(data.Instance, null, false, false, null, false, null, null, false);
+            using (Show(list))
+            using (var form = new LocationDetailsForm(data.Instance, null, person, list))
+            {
+                form.Show();
+                form.txtLocationName.Text = "Home";
+                form.txtCountry.Text = "Canada";
+                ((Button)typeof(LocationDetailsForm).GetField("btnSave", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).PerformClick();
+
+                var added = (LocationItem)data.Calls.Single(c => c.Key == "AddInfoObject").Value[0];
+                Assert.Equal("Canada", added.CountryName);
+                Assert.Equal(string.Empty, added.CountryCode);
+            }
+        }
+
         [Fact]
         public void EmptyRenameRequestTouchesNothing()
         {

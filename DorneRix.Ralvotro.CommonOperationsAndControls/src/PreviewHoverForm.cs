@@ -429,7 +429,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                         // function to get the scaled image
                                         using (var stream = new FileStream(this.previewObject.FilePath, FileMode.Open, FileAccess.Read))
                                         {
-                                            Image img = Image.FromStream(stream);
+                                            // GDI+ may still read the stream, so the image is copied before it closes.
+                                            Image source = Image.FromStream(stream);
+                                            Image img = new Bitmap(source);
+                                            source.Dispose();
                                             stream.Close();
 
                                             Rectangle newRect = ImageProcessing.GetNewRectangleScaledBasedOnImage(img, this.imagePreview.ClientRectangle);
@@ -441,6 +444,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                                     this.imagePreview.Image = ImageProcessing.GetScaledImage(img, newRect);
                                                 }));
                                             }
+                                            img.Dispose();
                                         }
                                     }
                                 }

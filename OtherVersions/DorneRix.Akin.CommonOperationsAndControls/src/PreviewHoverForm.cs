@@ -391,7 +391,10 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                     {
                         using (var imageTemp = new FileStream(previewObject.FilePath, FileMode.Open, FileAccess.Read))
                         {
-                            Image img = Image.FromStream(imageTemp);
+                            // GDI+ may still read the stream, so the image is copied before it closes.
+                            Image source = Image.FromStream(imageTemp);
+                            Image img = new Bitmap(source);
+                            source.Dispose();
                             imageTemp.Close();
 
                             Rectangle newRect = ImageProcessing.GetNewRectangleScaledBasedOnImage(img, this.imagePreview.ClientRectangle);
@@ -403,6 +406,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                                                                                       this.imagePreview.Image = ImageProcessing.GetScaledImage(img, newRect);
                                                                                   }));
                             }
+                            img.Dispose();
                         }
                     }
                 }

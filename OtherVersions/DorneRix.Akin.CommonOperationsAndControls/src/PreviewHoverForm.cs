@@ -173,7 +173,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             {
                 txtPreview.Invoke(new MethodInvoker(delegate
                 {
-                    if (!GlobalFormOperations.PointIsWithinBounds(GlobalMouseHandler.Instance.MousePosition, RectangleToScreen(Bounds)))
+                    if (!GlobalFormOperations.PointIsWithinBounds(GlobalMouseHandler.Instance.MousePosition, Bounds))
                     {
                         this.Close();
                     }
@@ -216,7 +216,7 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
 
                 if (!GlobalFormOperations.PreviewHoverIsPinnedForKeydown)
                 {
-                    if (!GlobalFormOperations.PointIsWithinBounds(GlobalMouseHandler.Instance.MousePosition, RectangleToScreen(Bounds)))
+                    if (!GlobalFormOperations.PointIsWithinBounds(GlobalMouseHandler.Instance.MousePosition, Bounds))
                     {
                         Close();
                     }

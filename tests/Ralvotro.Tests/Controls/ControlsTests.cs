@@ -1,7 +1,8 @@
 /*
  * Tests of the shared controls in DorneRix.Ralvotro.CommonOperationsAndControls, used the way the main
  * window does: search responses to results, the items list's sorting, the items menu's associate with an open item,
- * the associate hover's drop as a move, the person detail control's save, the item type column, the phone and address kinds, and the empty rename request;
+ * the associate hover's drop as a move, the item form's suggestion association over two saves, the person detail control's save, the item type column, the phone and address kinds,
+ * a new address's country name, and the empty rename request;
  * and the mouse as Mono delivers it: right-button clicks on the items list, the global mouse-up after a
  * press off the topics, the topics menu's New Topic box; a pointer move after a drop has refilled the items list and a key
  * read as Alt+key after the topics menu closed from its New Topic box, the item menu's Open File Location with nothing to

@@ -1,6 +1,6 @@
 /*
- * Mirrors the native property identifier structure with explicit offsets so it marshals field for
- * field.
+ * Mirrors the native property identifier structure so it marshals field for field: ulKind, then the
+ * union at the pointer's alignment (offset 4 in a 32-bit process, 8 in a 64-bit one).
  */
 using System;
 using System.Runtime.InteropServices;
@@ -14,17 +14,22 @@ namespace DorneRix.Ralvotro.CommonTypes
     /// Documentation for PROPSPEC:
     /// http://msdn.microsoft.com/en-us/library/windows/desktop/aa380518(v=vs.85).aspx
     /// </remarks>
-    [StructLayoutAttribute(LayoutKind.Explicit)]
+    [StructLayoutAttribute(LayoutKind.Sequential)]
     public struct PROPSPEC
     {
-        [FieldOffset(0)]
         public Int32 ulKind;        // One of PRSPEC_xx
-        /// <summary>
-        /// propid and lpwstr overlap at offset 4, and ulKind tells which of the two is meaningful.
-        /// </summary>
-        [FieldOffset(4)]
+        public PROPSPECUNION union;
+    }
+
+    /// <summary>
+    /// propid and lpwstr overlap, and ulKind tells which of the two is meaningful.
+    /// </summary>
+    [StructLayoutAttribute(LayoutKind.Explicit)]
+    public struct PROPSPECUNION
+    {
+        [FieldOffset(0)]
         public Int32 propid;
-        [FieldOffset(4)]
+        [FieldOffset(0)]
         public IntPtr lpwstr;
     }
 }

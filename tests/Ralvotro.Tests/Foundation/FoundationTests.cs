@@ -1,5 +1,7 @@
 // CommonTypes, CommonAnalytics and Transformers - string similarity, normalizers, hashing and
-// an information-type specification over an empty map.
+// an information-type specification over an empty map, and the layout of a content filter's chunk.
+using System;
+using System.Runtime.InteropServices;
 using DorneRix.Ralvotro.CommonAnalytics;
 using DorneRix.Ralvotro.CommonAnalytics.Compare;
 using DorneRix.Ralvotro.CommonTypes;
@@ -100,6 +102,31 @@ namespace Ralvotro.Tests.Foundation
         {
             // As a scan merges an item's keywords: stored keywords, ",", then the item's (here none).
             Assert.Equal("budget, plan", StringTransformation.DeduplicateAndSortKeyWordsText("plan, budget" + "," + string.Empty));
+        }
+
+        [Fact]
+        public void FilterChunkReadsThePropertyIdTheFilterWrote()
+        {
+            // As GetChunk hands FileFilterReader a chunk in the native layout: four 32-bit fields, the attribute's
+            // Guid and kind, its identifier (or name pointer) at the pointer's alignment, then three 32-bit fields.
+            int size = IntPtr.Size == 8 ? 64 : 52;
+            IntPtr native = Marshal.AllocHGlobal(size);
+            try
+            {
+                Marshal.Copy(new byte[size], 0, native, size);
+                Marshal.WriteInt32(native, 32, 1);                   // PRSPEC_PROPID
+                Marshal.WriteInt32(native, 32 + IntPtr.Size, 19);    // PID_STG_CONTENTS
+                Marshal.WriteInt32(native, 32 + 2 * IntPtr.Size, 7); // idChunkSource
+                var chunk = (STAT_CHUNK)Marshal.PtrToStructure(native, typeof(STAT_CHUNK));
+
+                Assert.Equal(19, chunk.attribute.psProperty.union.propid);
+                Assert.Equal(7, chunk.idChunkSource);
+                Assert.Equal(size, Marshal.SizeOf(typeof(STAT_CHUNK)));
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(native);
+            }
         }
     }
 }

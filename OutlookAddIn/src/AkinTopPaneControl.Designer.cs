@@ -588,6 +588,9 @@ namespace OutlookAddIn
             this.Controls.Add(this.chkEmail);
             this.Name = "AkinTopPaneControl";
             this.Size = new System.Drawing.Size(1144, 28);
+            this.DragDrop += new System.Windows.Forms.DragEventHandler(this.lblSelectedTopic_DragDrop);
+            this.DragEnter += new System.Windows.Forms.DragEventHandler(this.lblSelectedTopic_DragEnter);
+            this.DragOver += new System.Windows.Forms.DragEventHandler(this.lblSelectedTopic_DragOver);
             this.contextMenuStrip1.ResumeLayout(false);
             this.ResumeLayout(false);
             this.PerformLayout();

@@ -62,6 +62,18 @@ namespace Ralvotro.Tests.SearchMatch
             return new IndexItem((docId, hasContent, updateModified) => { }) { DocID = id, ItemText = text, IndexItemType = IndexItemTypes.OutlookItem };
         }
 
+        static IndexerFullTextFuzzy Indexed(IndexerFullTextFuzzy index, params string[] texts)
+        {
+            index.StartBatchAddOnThread(0, 100);
+            index.AddBatchItems(texts.Select((text, i) => Doc((uint)(i + 1), text)).ToList(), 0);
+            index.EndBatchAddOnThread(0, -1);
+            index.FinalizeIndex(false);
+            return index;
+        }
+
+        const string Gardening = "The gardening club met on Tuesday to plant tomatoes and discuss watering schedules for the summer.";
+        const string Engineering = "The engineering team reviewed the quarterly revenue forecast and the hiring budget for next year.";
+
         [Fact]
         public void TitleIndexFindsTitleByMisspeltWord()
         {
@@ -86,6 +98,21 @@ namespace Ralvotro.Tests.SearchMatch
             Assert.Equal(IndexStatusTypes.IndexingCompleted, index.IndexStatusType);
             ICollection<FuzzyContentSearchScoredDoc> results = index.SearchFullTextIndex("quartely revenue forcast", -1, 3, true, true, 4100, 1000, 10, true);
             Assert.Equal(2u, results.First().DocId);
+        }
+
+        [Theory]
+        [InlineData(new[] { 18, 52 }, new[] { 48, 51 })]
+        [InlineData(new[] { 1, 4, 19, 52 }, new[] { 32, 37, 40, 54 })]
+        [InlineData(new[] { 7, 23, 25, 56, 58 }, new[] { 9, 13, 29, 30, 38 })]
+        [InlineData(new[] { 5, 13, 21, 29, 37, 45, 53, 61, 92, 104, 112, 120, 128, 136 }, new[] { 1, 9, 17, 25, 33, 41, 49, 57, 90, 100, 108, 116, 124, 132 })]
+        public void ContentSearchScoresTwoWordsOnceNearEachOtherAsProximate(int[] harbourAt, int[] lanternAt)
+        {
+            // Each word stands at the given word positions (from 1); one harbour lies within three words of one lantern.
+            string[] filler = { "meadow", "copper", "violin", "summit", "breeze", "candle", "orchard", "pebble" };
+            string text = string.Join(" ", Enumerable.Range(1, 140).Select(p => harbourAt.Contains(p) ? "harbour" : lanternAt.Contains(p) ? "lantern" : filler[p % 8])) + ".";
+            IndexerFullTextFuzzy index = Indexed(ContentIndex(), text, Gardening);
+
+            Assert.Equal(1.0, index.SearchFullTextIndex("harbour lantern", -1, 3, true, true, 4100, 1000, 10, true).First(r => r.DocId == 1).PrimaryProximityScore);
         }
 
         [Fact]

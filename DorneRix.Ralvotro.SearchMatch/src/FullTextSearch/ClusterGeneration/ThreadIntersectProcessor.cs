@@ -483,8 +483,8 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.ClusterGeneration
                             }
 
                             endPos = startPos - 1;
-                            startPos = (endPos) / 2;
-                            if (startPos <= bottomRange)
+                            startPos = bottomRange + ((endPos - bottomRange) / 2);
+                            if (startPos < bottomRange)
                             {
                                 return false;
                             }
@@ -499,7 +499,7 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.ClusterGeneration
                     }
                     else if (listToSearch.PositionsInDoc[startPos] < refPos - proximityDistanceThreshold)
                     {
-                        if (startPos + 1 < endPos)
+                        if (startPos + 1 <= endPos)
                         {
                             foundProx = GetIsPositionProximate(refPos, listToSearch.PositionsInDoc[startPos + 1],
                                 ref proximityDistanceThreshold);
@@ -509,7 +509,7 @@ namespace DorneRix.Ralvotro.SearchMatch.FullTextSearch.ClusterGeneration
                             }
 
                             bottomRange = startPos + 1;
-                            startPos = bottomRange + ((endPos - bottomRange) / 2);
+                            startPos = bottomRange + ((endPos - bottomRange + 1) / 2);
                             if (startPos == bottomRange || startPos > endPos)
                             {
                                 return false;

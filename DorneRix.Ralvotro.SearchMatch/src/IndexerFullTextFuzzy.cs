@@ -2166,7 +2166,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                                     // styled as an allowed heading. Plain text never sets
                                     // isHeading, so in practice only the numeric limits apply
                                     // here.
-                                    if (this.limitToTopNTerms == 0 || getTopNTermsOverride == 0 || termsIndexedInDoc <= this.limitToTopNTerms || termsIndexedInDoc <= getTopNTermsOverride || (this.allowHeadings && isHeading != false))
+                                    if (this.limitToTopNTerms <= 0 || getTopNTermsOverride == 0 || termsIndexedInDoc <= this.limitToTopNTerms || termsIndexedInDoc <= getTopNTermsOverride || (this.allowHeadings && isHeading != false))
                                     {
                                         AddTermToIndex(term, termHash, threadIndex, posInDoc, docId, false, false, isHeading, false, false, false, false, false,
                                             false, asMultiThread, asUpdate, sortListsImmediately);
@@ -2210,7 +2210,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                                             return;
                                         }
 
-                                        if (this.limitToTopNTerms == 0 || getTopNTermsOverride == 0 || termsIndexedInDoc <= this.limitToTopNTerms || termsIndexedInDoc <= getTopNTermsOverride || (this.allowHeadings && isHeading != false))
+                                        if (this.limitToTopNTerms <= 0 || getTopNTermsOverride == 0 || termsIndexedInDoc <= this.limitToTopNTerms || termsIndexedInDoc <= getTopNTermsOverride || (this.allowHeadings && isHeading != false))
                                         {
                                             AddTermToIndex(term, termHash, threadIndex, posInDoc, docId, false, false, isHeading, false, false, false, false, false,
                                                 false, asMultiThread, asUpdate, sortListsImmediately);
@@ -2748,7 +2748,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                                                         return;
                                                     }
 
-                                                    if (this.limitToTopNTerms == 0 || getTopNTermsOverride == 0 || termsIndexedInDoc <= this.limitToTopNTerms || termsIndexedInDoc <= getTopNTermsOverride ||
+                                                    if (this.limitToTopNTerms <= 0 || getTopNTermsOverride == 0 || termsIndexedInDoc <= this.limitToTopNTerms || termsIndexedInDoc <= getTopNTermsOverride ||
                                                         ((this.allowSubTitles && isTitle != false) || (this.allowSubTitles && isSubTitle != false) || (this.allowHeadings && isHeading != false) ||
                                                         (this.allowHighlighted && isHighlightedTextBlock != false) || (this.allowBold && isBoldText != false) || (this.allowItalic && isItalicText != false)))
                                                     {
@@ -2793,7 +2793,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                                                         return;
                                                     }
 
-                                                    if (this.limitToTopNTerms == 0 || getTopNTermsOverride == 0 || termsIndexedInDoc <= this.limitToTopNTerms || termsIndexedInDoc <= getTopNTermsOverride ||
+                                                    if (this.limitToTopNTerms <= 0 || getTopNTermsOverride == 0 || termsIndexedInDoc <= this.limitToTopNTerms || termsIndexedInDoc <= getTopNTermsOverride ||
                                                         ((this.allowSubTitles && isTitle != false) || (this.allowSubTitles && isSubTitle != false) || (this.allowHeadings && isHeading != false) ||
                                                         (this.allowHighlighted && isHighlightedTextBlock != false) || (this.allowBold && isBoldText != false) || (this.allowItalic && isItalicText != false)))
                                                     {
@@ -2900,7 +2900,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                         return false;
                     }
 
-                    if (this.limitToTopNTerms == 0 || getTopNTermsOverride == 0 || termsIndexedThisDoc <= this.limitToTopNTerms || termsIndexedThisDoc <= getTopNTermsOverride ||
+                    if (this.limitToTopNTerms <= 0 || getTopNTermsOverride == 0 || termsIndexedThisDoc <= this.limitToTopNTerms || termsIndexedThisDoc <= getTopNTermsOverride ||
                         ((this.allowSubTitles && inSubTitle != false) || (this.allowHeadings && inHeading != false) ||
                         (this.allowHighlighted && isHighlighted != false) || (this.allowBold && isBold != false) || (this.allowItalic && isItalic != false)))
                     {

@@ -100,6 +100,16 @@ namespace Ralvotro.Tests.SearchMatch
             Assert.Equal(2u, results.First().DocId);
         }
 
+        [Fact]
+        public void ContentIndexLeftWithoutTermLimitFindsDocument()
+        {
+            // An index whose term limit was never set (-1, no limit), fed as a batch is fed.
+            IndexerFullTextFuzzy index = Indexed(new IndexerFullTextFuzzy(1, 15, 1, "ContentIndex", () => false, id => { },
+                new LanguageReferenceEnglish(new MemoryStream())), Gardening, Engineering);
+
+            Assert.Equal(2u, index.SearchFullTextIndex("quartely revenue forcast", -1, 3, true, true, 4100, 1000, 10, true).First().DocId);
+        }
+
         [Theory]
         [InlineData(new[] { 18, 52 }, new[] { 48, 51 })]
         [InlineData(new[] { 1, 4, 19, 52 }, new[] { 32, 37, 40, 54 })]

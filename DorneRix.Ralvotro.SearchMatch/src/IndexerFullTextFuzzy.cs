@@ -759,10 +759,11 @@ namespace DorneRix.Ralvotro.SearchMatch
                 for (Int32 ind = 0; ind < searchText.Length; ind++)
                 {
                     piece = searchText.Substring(ind, 1);
-                    // A delimiter only ends a token when at least two characters are buffered;
-                    // otherwise it is kept inside the token. Example: "A B,CAT" yields "A B" and
-                    // "CAT", because the space after the lone "A" is appended.
-                    if (termDilimiters.Contains(piece) && localBuilder.Length > 1)
+                    // A delimiter only ends a token when at least two characters are buffered; after
+                    // a lone character it is kept inside the token, and with nothing buffered it is
+                    // dropped. Example: "A B,CAT" yields "A B" and "CAT", because the space after
+                    // the lone "A" is appended.
+                    if (termDilimiters.Contains(piece) && localBuilder.Length != 1)
                     {
                         {
                             term = localBuilder.ToString();

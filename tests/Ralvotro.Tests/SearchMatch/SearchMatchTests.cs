@@ -111,6 +111,17 @@ namespace Ralvotro.Tests.SearchMatch
         }
 
         [Theory]
+        [InlineData("quarterly, revenue")]
+        [InlineData("quarterly  revenue")]
+        public void ContentSearchScoresWordsAfterCommaAndSpaceOrTwoSpacesAsAfterOneSpace(string searchText)
+        {
+            IndexerFullTextFuzzy index = Indexed(ContentIndex(), Gardening, Engineering);
+
+            Assert.Equal(index.SearchFullTextIndex("quarterly revenue", -1, 3, true, true, 4100, 1000, 10, true).Single().Score,
+                index.SearchFullTextIndex(searchText, -1, 3, true, true, 4100, 1000, 10, true).Single().Score);
+        }
+
+        [Theory]
         [InlineData(new[] { 18, 52 }, new[] { 48, 51 })]
         [InlineData(new[] { 1, 4, 19, 52 }, new[] { 32, 37, 40, 54 })]
         [InlineData(new[] { 7, 23, 25, 56, 58 }, new[] { 9, 13, 29, 30, 38 })]

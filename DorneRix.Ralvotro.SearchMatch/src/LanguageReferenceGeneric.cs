@@ -95,7 +95,8 @@ namespace DorneRix.Ralvotro.SearchMatch
         
         /// <summary>
         /// Writes a false flag first and rewrites it as true only after all entries are written, so
-        /// a partial write reads back as invalid. The stream must be seekable and is left open.
+        /// a partial write reads back as invalid. The stream must be seekable; it is written from its
+        /// start and is left open.
         /// </summary>
         public SerializationResult SerializeReferenceSet(Stream stream, String timeStamp)
         {
@@ -113,6 +114,8 @@ namespace DorneRix.Ralvotro.SearchMatch
             }
             try
             {
+                // A stream that a load has read is left at its end.
+                stream.Position = 0;
                 BinaryWriter bw = new BinaryWriter(stream);
                 bw.Write(false); // Indicates if there is a valid file, is true at the very end after file is done writing.
                 bw.Write(timeStamp); // A quasi-UUID from the impl and version of this WordDomainRef set.
@@ -169,8 +172,8 @@ namespace DorneRix.Ralvotro.SearchMatch
         //              Word.DomainId if it is *not* the same as the Domain of this Set, we also ignore it.
         public SerializationResult DeserializeReferenceSet(Stream stream, bool ignoreMergedDomains)
         {
-            // Reads the format written by SerializeReferenceSet; the reader is closed at the end,
-            // which also closes the stream.
+            // Reads the format written by SerializeReferenceSet; the reader is closed at the end
+            // but leaves the stream open, so that the set can be saved to it.
             SerializationResult op = new SerializationResult();
             // De-serializing merged words that are the same as the CurrentDomainId causes duplication, so we don't want this to
             //  happen as this set will no longer be used independently.
@@ -203,7 +206,7 @@ namespace DorneRix.Ralvotro.SearchMatch
                 BinaryReader br = null;
                 try
                 {
-                    br = new BinaryReader(stream);
+                    br = new BinaryReader(stream, new System.Text.UTF8Encoding(), true);
                     Boolean successfulWrite = br.ReadBoolean(); // Verify the serialized file was successfully written.
                     // A false flag means the last save did not finish, so the load fails rather
                     // than reading partial data.

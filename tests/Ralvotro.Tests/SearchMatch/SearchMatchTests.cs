@@ -244,6 +244,35 @@ namespace Ralvotro.Tests.SearchMatch
         }
 
         [Fact]
+        public void UserLanguageReferenceSavesToTheStreamItWasReadFrom()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "WordRelationsUser.akn");
+            using (var stream = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.Read))
+            {
+                var langRef = new LanguageReferenceGeneric(stream, "User", "User", new GeoLinguisticCulture(), false);
+                langRef.AddWordWithRelations("Automobile", new List<string> { "Car", "Vehicle" }, null);
+                langRef.SerializeReferenceSet(stream, DateTime.Now.ToString());
+            }
+            using (var stream = new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.Read))
+            {
+                var langRef = new LanguageReferenceGeneric(stream, "User", "User", new GeoLinguisticCulture(), false);
+                langRef.AddWordWithRelations("Bicycle", new List<string> { "Bike" }, null);
+                // No stream given: the one the set was read from.
+                Assert.Null(langRef.SerializeReferenceSet(null, DateTime.Now.ToString()).Exception);
+            }
+
+            LanguageReferenceGeneric readBack;
+            using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                readBack = new LanguageReferenceGeneric(stream, "User", "User", new GeoLinguisticCulture(), false);
+            }
+            File.Delete(path);
+
+            Assert.Equal(2, readBack.GetRelationsForWord("automobile").RelatedWords.Count);
+            Assert.Single(readBack.GetRelationsForWord("bicycle").RelatedWords);
+        }
+
+        [Fact]
         public void TitleEndingInASpaceIsNotFoundOnceDeleted()
         {
             IndexerMultiInstanceSearchGeneric index = TitleIndex("Quarterly Budget Report ", "Holiday Photos Greece");

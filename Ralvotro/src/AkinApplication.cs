@@ -143,7 +143,8 @@ namespace DorneRix.Ralvotro
             qs.AppQueryHandlerGetTopicById = (id, contextRelationId, parentId, isTarget, populate) => data.GetTopicById(id, contextRelationId, parentId, isTarget, populate, true);
 
             qs.AppOperationHandlerShowAkin = data.ShowAkin;
-            qs.AppOperationHandlerAddEmailItem = dm.AddEmailItemToTopic;
+            // The add-in's pane holds no topic of its own: a mail dropped on it goes to the topic selected here.
+            qs.AppOperationHandlerAddEmailItem = (topic, emailItem) => dm.AddEmailItemToTopic(topic ?? Program.SelectedTopic, emailItem);
             qs.AppOperationHandlerUpdateInfoObject = (obj, todoType, updateName, isItemToTopic, updateKeyWords) => data.UpdateInfoObject(obj, todoType, updateName, isItemToTopic, updateKeyWords, true);
             qs.AppOperationHandlerOpenItemInAkin = data.OpenItemInAkin;
             qs.AppOperationHandlerAssociateObject = (source, target, doMove, isLinked, children) => data.AssociateObject(source, target, doMove, isLinked, children, true);

@@ -308,6 +308,8 @@ namespace DorneRix.Ralvotro.Engine.Data
                 return result;
             }
             emailItem.ContextPath = topic.ContextPath + @"\" + emailItem.CurrentValue;
+            // Relations received from the service are a fixed-size array.
+            emailItem.Relations = new List<Relation>(emailItem.Relations);
             emailItem.AddUniqueRelation(new RelationMemberOfTopic(0, RelationTypes.CommonMemberOfTopicRelation, emailItem, topic,
                 emailItem.ContextPath, false, false, topic.ContextRelationId));
             AddInfoObjectResult addResult = AddInfoObject(emailItem);

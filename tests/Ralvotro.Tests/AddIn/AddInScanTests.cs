@@ -184,3 +184,52 @@ namespace Ralvotro.Tests.AddInScanRepair
         }
     }
 }
+
+// A mail dragged from the explorer onto the add-in's pane, in a process of its own (one add-in per process).
+namespace Ralvotro.Tests.AddInDrop
+{
+    using Ralvotro.Tests.AddInScan;
+
+    public class AddInDropTests
+    {
+        [Fact]
+        public void MailDroppedOnThePaneIsAddedToTheTopicSelectedInTheProgram()
+        {
+            AddInScanTests.StartProgram();
+            // The add-in finds the program by its process name.
+            Process programName = AddInScanTests.StartNamed("Ralvotro");
+            OutlookHost host = new OutlookHost();
+            host.Start(Path.Combine(AddInScanTests.BinDir, "OutlookAddIn.dll"));
+            OutlookAddIn.ThisAddIn addIn = (OutlookAddIn.ThisAddIn)host.AddIn;
+            try
+            {
+                Assert.True(SpinWait.SpinUntil(() => addIn.AkinClient != null && addIn.GetWCFServiceState() == "Opened", TimeSpan.FromSeconds(20)));
+                InfoObjectRalvotro topic = new InfoObjectRalvotro(0, "Garden Works", string.Empty, string.Empty, "Garden Works", InfoObjectTypes.Topic) { IsRootTopic = true };
+                topic.Relations.Add(new RelationMemberOfTopic(0, RelationTypes.Simple, topic, topic, "Garden Works", false, true, 0));
+                topic = DataAccess.Instance.AddInfoObject(topic).InfoObject;
+                typeof(AkinApplication).Assembly.GetType("DorneRix.Ralvotro.Program").GetField("SelectedTopic").SetValue(null, topic);
+
+                // The user selects a mail in the explorer and drags it onto the pane, as Outlook offers it: a file group
+                // descriptor, moved or copied. The pane accepts it and the drop hands it to the program.
+                host.Application.ActiveExplorer().Select(host.NewMail("Erin Wood", "erin@example.com", "Seed order", "Two packets of beans"));
+                object pane = host.Factory.TaskPanes.Single(p => p.Title == "Ralvotro").Control;
+                foreach (string raise in new[] { "OnDragEnter", "OnDragOver", "OnDragDrop" })
+                {
+                    var e = new DragEventArgs(new DataObject("FileGroupDescriptor", new MemoryStream()), 1, 10, 10, DragDropEffects.Copy | DragDropEffects.Move, DragDropEffects.None);
+                    pane.GetType().GetMethod(raise, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(pane, new object[] { e });
+                    Assert.True(raise == "OnDragDrop" || (e.Effect & e.AllowedEffect) != DragDropEffects.None);
+                }
+
+                InfoObjectRalvotro newTopicInst;
+                Assert.Contains(DataAccess.Instance.GetAllMembersOfTopic(topic, false, true, false, out newTopicInst, true), m => m.CurrentValue.StartsWith("Seed order"));
+            }
+            finally
+            {
+                host.Quit();
+                ServiceHost addInService = ((OutlookAddIn.ThisAddIn)host.AddIn).WCFServiceHostOutlook;
+                if (addInService != null) addInService.Close();
+                programName.Kill();
+            }
+        }
+    }
+}

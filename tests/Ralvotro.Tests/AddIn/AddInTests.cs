@@ -301,19 +301,5 @@ namespace Ralvotro.Tests.AddIn
             Assert.Equal(@"C:\Reports\", args[Array.IndexOf(args, "/InitialSearch") + 1]);
             Assert.Equal("/NEWLOC", args[Array.IndexOf(args, "/InitialSearch") + 2]);
         }
-
-        [Fact]
-        public void MailDraggedFromTheExplorerOntoThePaneIsAccepted()
-        {
-            // As Outlook's explorer offers selected mails: a file group descriptor, moved or copied.
-            object pane = f.Host.Factory.TaskPanes.Single(p => p.Title == "Ralvotro").Control;
-            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-            foreach (string raise in new[] { "OnDragEnter", "OnDragOver" })
-            {
-                var e = new DragEventArgs(new DataObject("FileGroupDescriptor", new MemoryStream()), 1, 10, 10, DragDropEffects.Copy | DragDropEffects.Move, DragDropEffects.None);
-                pane.GetType().GetMethod(raise, flags).Invoke(pane, new object[] { e });
-                Assert.NotEqual(DragDropEffects.None, e.Effect & e.AllowedEffect);
-            }
-        }
     }
 }

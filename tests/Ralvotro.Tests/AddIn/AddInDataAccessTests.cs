@@ -106,7 +106,7 @@ namespace Ralvotro.Tests.AddInData
             Assert.True(FoundWithin(60, "Venue contract signed"));
         }
 
-        private InfoObjectRalvotro AddTopic(string name)
+        internal static InfoObjectRalvotro AddTopic(IDataAccess data, string name)
         {
             InfoObjectRalvotro topic = new InfoObjectRalvotro(0, name, string.Empty, string.Empty, name, InfoObjectTypes.Topic);
             topic.IsRootTopic = true;
@@ -123,7 +123,7 @@ namespace Ralvotro.Tests.AddInData
             InfoObjectRalvotro added = data.AddInfoObject(person).InfoObject;
             Assert.Equal("Ann Smith", data.GetObjectByKeyOrId(added.InfoObjectId, null, 0, false, true).CurrentValue);
 
-            InfoObjectRalvotro clients = AddTopic("Clients");
+            InfoObjectRalvotro clients = AddTopic(data, "Clients");
             // Search results (cluster items) cross the wire too.
             Assert.Contains("Clients", data.SearchTopicsAndItems("Clients", false, null, null, false, true, false).First().ResultItems.Select(c => c.OriginalTextualValue));
             Assert.True(data.MoveObject(added, clients, false, true).ItemsMoved);
@@ -135,7 +135,7 @@ namespace Ralvotro.Tests.AddInData
         [Fact]
         public void TopicCannotBeAssociatedWithItself()
         {
-            InfoObjectRalvotro topic = AddTopic("Suppliers");
+            InfoObjectRalvotro topic = AddTopic(data, "Suppliers");
             Assert.Equal("You cannot associate a topic or item with itself!", data.ValidateAssociateMoveObject(topic, topic, false, false, false, true).Message);
         }
 
@@ -143,8 +143,8 @@ namespace Ralvotro.Tests.AddInData
         public void TopicCanBeMovedIntoATopicWhoseNameBeginsWithItsName()
         {
             // "Vendors" is no ancestor of "Vendors Archive", though its path is a prefix of the other's.
-            InfoObjectRalvotro vendors = AddTopic("Vendors");
-            InfoObjectRalvotro archive = AddTopic("Vendors Archive");
+            InfoObjectRalvotro vendors = AddTopic(data, "Vendors");
+            InfoObjectRalvotro archive = AddTopic(data, "Vendors Archive");
             AssociateMoveObjectResult move = data.ValidateAssociateMoveObject(vendors, archive, true, true, false, true);
             Assert.True(move.Validated, move.Message);
         }

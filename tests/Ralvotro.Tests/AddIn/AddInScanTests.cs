@@ -188,6 +188,7 @@ namespace Ralvotro.Tests.AddInScanRepair
 // A mail dragged from the explorer onto the add-in's pane, in a process of its own (one add-in per process).
 namespace Ralvotro.Tests.AddInDrop
 {
+    using Ralvotro.Tests.AddInData;
     using Ralvotro.Tests.AddInScan;
 
     public class AddInDropTests
@@ -204,9 +205,7 @@ namespace Ralvotro.Tests.AddInDrop
             try
             {
                 Assert.True(SpinWait.SpinUntil(() => addIn.AkinClient != null && addIn.GetWCFServiceState() == "Opened", TimeSpan.FromSeconds(20)));
-                InfoObjectRalvotro topic = new InfoObjectRalvotro(0, "Garden Works", string.Empty, string.Empty, "Garden Works", InfoObjectTypes.Topic) { IsRootTopic = true };
-                topic.Relations.Add(new RelationMemberOfTopic(0, RelationTypes.Simple, topic, topic, "Garden Works", false, true, 0));
-                topic = DataAccess.Instance.AddInfoObject(topic).InfoObject;
+                InfoObjectRalvotro topic = AddInDataAccessTests.AddTopic(DataAccess.Instance, "Garden Works");
                 typeof(AkinApplication).Assembly.GetType("DorneRix.Ralvotro.Program").GetField("SelectedTopic").SetValue(null, topic);
 
                 // The user selects a mail in the explorer and drags it onto the pane, as Outlook offers it: a file group
@@ -226,8 +225,7 @@ namespace Ralvotro.Tests.AddInDrop
             finally
             {
                 host.Quit();
-                ServiceHost addInService = ((OutlookAddIn.ThisAddIn)host.AddIn).WCFServiceHostOutlook;
-                if (addInService != null) addInService.Close();
+                if (addIn.WCFServiceHostOutlook != null) addIn.WCFServiceHostOutlook.Close();
                 programName.Kill();
             }
         }

@@ -203,13 +203,13 @@ namespace DorneRix.Ralvotro.CommonTypes
                 float floatMaxVal = float.MaxValue;
                 double doubleMaxVal = double.MaxValue;
                 
-                // Every decimal is below float.MaxValue, so fractional values always become floats
-                // and lose precision beyond about seven significant digits.
-                if ((double)numVal < floatMaxVal)
+                // Every decimal is below float.MaxValue, so a type is taken only when it keeps
+                // every digit: about seven significant digits for float, fifteen for double.
+                if ((double)numVal < floatMaxVal && (decimal)(float)numVal == numVal)
                 {
                     resultInfoValue = new InfoValueFloat((float)numVal, true);
                 }
-                else if ((double)numVal < doubleMaxVal)
+                else if ((double)numVal < doubleMaxVal && (decimal)(double)numVal == numVal)
                 {
                     resultInfoValue = new InfoValueDouble((double)numVal, true);
                 }

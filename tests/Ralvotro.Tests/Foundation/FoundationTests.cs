@@ -1,5 +1,6 @@
 // CommonTypes, CommonAnalytics and Transformers - string similarity, normalizers, hashing and
-// an information-type specification over an empty map, and the layout of a content filter's chunk.
+// an information-type specification over an empty map, the type a numeric value is stored as, and the layout of a
+// content filter's chunk.
 using System;
 using System.Runtime.InteropServices;
 using DorneRix.Ralvotro.CommonAnalytics;
@@ -102,6 +103,14 @@ namespace Ralvotro.Tests.Foundation
         {
             // As a scan merges an item's keywords: stored keywords, ",", then the item's (here none).
             Assert.Equal("budget, plan", StringTransformation.DeduplicateAndSortKeyWordsText("plan, budget" + "," + string.Empty));
+        }
+
+        [Fact]
+        public void NumericValueKeepsDigitsAFloatCannotHold()
+        {
+            // As a numeric sum of attribute records is stored: 2.5 fits a float, 1234.5678 has a digit too many for one.
+            Assert.IsType<InfoValueFloat>(EntityRecord.GetBestNumericAttributeValueTypeForValue(2.5m));
+            Assert.Equal(1234.5678m, Convert.ToDecimal(EntityRecord.GetBestNumericAttributeValueTypeForValue(1234.5678m).CurrentValue));
         }
 
         [Fact]

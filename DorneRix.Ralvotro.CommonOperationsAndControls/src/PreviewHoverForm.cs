@@ -1463,7 +1463,25 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
                 {
                     FileName = this.previewObject.FilePath
                 };
-                Process.Start(startInfo);
+                try
+                {
+                    Process.Start(startInfo);
+                }
+                catch (Win32Exception)
+                {
+                    string message = null;
+
+                    if(!File.Exists(this.previewObject.FilePath))
+                    {
+                        message = "The file was not found. The file may have been moved or deleted.";
+                    }
+                    else
+                    {
+                        message = "There does not appear to be an application associated with this file type on your system. Associate an application with this file type and then try again.";
+                    }
+
+                    new UserMessage("Operation Cancelled!", message, false, false);
+                }
             }
 
             this.Close();

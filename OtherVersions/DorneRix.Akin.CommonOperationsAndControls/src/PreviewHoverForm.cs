@@ -1465,7 +1465,24 @@ namespace DorneRix.Ralvotro.CommonOperationsAndControls
             {
                 ProcessStartInfo procStart = new ProcessStartInfo();
                 procStart.FileName = previewObject.FilePath;
-                Process.Start(procStart);
+                try
+                {
+                    Process.Start(procStart);
+                }
+                catch (Win32Exception win32Exception)
+                {
+                    string message = null;
+                    if (win32Exception.ErrorCode == -2147467259)
+                    {
+                        message = "The file was not found. The file may have been moved or deleted.";
+                    }
+                    else
+                    {
+                        message = "There does not appear to be an application associated with this file type on your system. Associate an application with this file type and then try again.";
+                    }
+
+                    new UserMessage("Operation Cancelled!", message);
+                }
             }
 
             this.Close();

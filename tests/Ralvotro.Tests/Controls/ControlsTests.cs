@@ -6,7 +6,8 @@
  * and the mouse as Mono delivers it: right-button clicks on the items list, the global mouse-up after a
  * press off the topics, the topics menu's New Topic box; a pointer move after a drop has refilled the items list and a key
  * read as Alt+key after the topics menu closed from its New Topic box, the item menu's Open File Location with nothing to
- * open the folder, and its Change Name box's refused name and Copy Item Info with no row selected; a row flung out of the items list;
+ * open the folder, the preview's View More on a file that is gone, and the item menu's Change Name box's refused name and Copy Item
+ * Info with no row selected; a row flung out of the items list;
  * a press after the items list was refilled, and a click outside the item menu after its Change Name box refused a name;
  * a root topic without sub-topics double-clicked in the topics tree; the Context Viewer's find box, and its Return on a blank box and close right after typing, and its suggestions popup at close.
  */
@@ -561,6 +562,25 @@ namespace Ralvotro.Tests.Controls
                 Menus(pane).contextMenuItems.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "openFileLocationToolStripMenuItem").PerformClick();
 
                 Assert.Equal("Ralvotro could not open " + folder.Replace('/', '\\') + ".", told);
+            }
+        }
+
+        [Fact]
+        public void ViewMoreOnAScannedFileThatIsGoneSaysSoAndTheProgramGoesOn()
+        {
+            var item = NewItem(1, "Gone.txt", 0);
+            item.IsScannedFile = true;
+            item.FileExtension = "TXT";
+            item.FilePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ControlsTestsGone", "Gone.txt").Replace('/', '\\');
+            using (var preview = new PreviewHoverForm(item, new FakeDataAccess().Instance, new Panel()))
+            {
+                // The shell start finds no file, and its Win32Exception closed the program
+                Raise(preview.Controls["lblViewMore"], "OnClick", EventArgs.Empty);
+
+                var shown = Application.OpenForms.OfType<UserMessage>().Single();
+                string told = shown.Message;
+                shown.Close();
+                Assert.Equal("The file was not found. The file may have been moved or deleted.", told);
             }
         }
 

@@ -353,6 +353,8 @@ namespace DorneRix.Ralvotro.Engine.Data
                 throw exc;
             }
 
+            try
+            {
             // After relations are populated the caller's topic may hold stale context ids, so a
             // fresh instance is fetched by id, by relation id or by context path, and handed back
             // through newTopicInst.
@@ -513,6 +515,16 @@ namespace DorneRix.Ralvotro.Engine.Data
             }
 
             return returnList;
+            }
+            catch
+            {
+                // A throw on the way releases the user request count taken on entry too.
+                if (isUserRequestingData)
+                {
+                    Instance.DecramentUserDataRequests();
+                }
+                throw;
+            }
         }
 
         /// <summary>
@@ -702,6 +714,8 @@ namespace DorneRix.Ralvotro.Engine.Data
                 Instance.WaitWhileUsersGetData();
             }
 
+            try
+            {
             if (deletingData)
             {
                 WaitForDataDeleteToFinish();
@@ -782,6 +796,16 @@ namespace DorneRix.Ralvotro.Engine.Data
             }
 
             return infoObject;
+            }
+            catch
+            {
+                // A throw on the way releases the user request count taken on entry too.
+                if (isUserRequestingData)
+                {
+                    Instance.DecramentUserDataRequests();
+                }
+                throw;
+            }
         }
 
         /// <summary>
@@ -886,6 +910,8 @@ namespace DorneRix.Ralvotro.Engine.Data
                 Instance.WaitWhileUsersGetData();
             }
 
+            try
+            {
             // Only topic keys are looked up; subContext is matched as a substring of the context
             // path and not compared for equality.
             if (dataRefsByNameOrPathDict.TryGetValue(new AkinString(name.ToUpperInvariant() + TopicIdentifier), out dataRef))
@@ -982,6 +1008,16 @@ namespace DorneRix.Ralvotro.Engine.Data
             }
 
             return infoObject;
+            }
+            catch
+            {
+                // A throw on the way releases the user request count taken on entry too.
+                if (isUserRequestingData)
+                {
+                    Instance.DecramentUserDataRequests();
+                }
+                throw;
+            }
         }
 
         /// <summary>

@@ -2767,7 +2767,7 @@ namespace OutlookAddIn
                                         break;
                                     }
                                 }
-                                if (!String.IsNullOrEmpty(lAddress))
+                                if (!String.IsNullOrEmpty(lAddress) && !String.IsNullOrEmpty(addressName))
                                 {
                                     if (addressName.ToUpperInvariant() == lAddress.ToUpperInvariant())
                                     {

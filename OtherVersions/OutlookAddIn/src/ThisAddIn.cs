@@ -4110,7 +4110,7 @@ namespace OutlookAddIn
                                             }
                                         }
 
-                                        if (!string.IsNullOrEmpty(tmpAccountAddress))
+                                        if (!string.IsNullOrEmpty(tmpAccountAddress) && !string.IsNullOrEmpty(strAddEmailInfo))
                                         {
                                             if (strAddEmailInfo.ToUpperInvariant() == tmpAccountAddress.ToUpperInvariant())
                                             {

@@ -231,3 +231,43 @@ namespace Ralvotro.Tests.AddInDrop
         }
     }
 }
+
+// A calendar scan with a meeting whose sender has a name but no address, with the add-in in the test's host (a process of
+// its own: one add-in per process).
+namespace Ralvotro.Tests.AddInScanMeeting
+{
+    using Ralvotro.Tests.AddInScan;
+    using Outlook = Microsoft.Office.Interop.Outlook;
+
+    public class AddInScanMeetingTests
+    {
+        [Fact]
+        public void CalendarScanGoesOnPastAMeetingWhoseSenderHasNoAddress()
+        {
+            AddInScanTests.StartProgram();
+            // The engine finds Outlook by a process name and the add-in the program by its own.
+            Process programName = AddInScanTests.StartNamed("Ralvotro");
+            Process outlookName = AddInScanTests.StartNamed("OUTLOOK");
+            OutlookHost host = new OutlookHost();
+            Outlook.MeetingItem meeting = new Outlook.MeetingItem(host.Application.Session);
+            meeting.Subject = "Supplier visit";
+            meeting.SenderName = "Bob Miller";
+            meeting.Save();
+            host.Start(Path.Combine(AddInScanTests.BinDir, "OutlookAddIn.dll"));
+            try
+            {
+                AddInScanTests.RunScan(new ScanSettings { ScanOutlookCalendar = true });
+
+                Assert.NotEmpty(AddInScanTests.Found("Budget meeting"));
+            }
+            finally
+            {
+                host.Quit();
+                ServiceHost addInService = ((OutlookAddIn.ThisAddIn)host.AddIn).WCFServiceHostOutlook;
+                if (addInService != null) addInService.Close();
+                programName.Kill();
+                outlookName.Kill();
+            }
+        }
+    }
+}

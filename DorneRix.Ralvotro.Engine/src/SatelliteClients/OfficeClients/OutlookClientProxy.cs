@@ -71,6 +71,11 @@ namespace DorneRix.Ralvotro.Engine.SatelliteClients.OfficeClients
                     outlookPipeQueryServiceProxy = null;
                     OutlookCommHasError = true;
                 }
+                catch (System.TimeoutException)
+                {
+                    outlookPipeQueryServiceProxy = null;
+                    OutlookCommHasError = true;
+                }
             }
         }
 

@@ -232,3 +232,44 @@ namespace Ralvotro.Tests.Engine
         }
     }
 }
+
+// The engine's probe of the Outlook add-in when the add-in takes the connection but does not answer (busy or hung). A
+// process of its own: the probe's channel factory is shared, and its send timeout is shortened before its first use.
+namespace Ralvotro.Tests.OutlookProbe
+{
+    using System.Net;
+    using System.Net.Sockets;
+    using System.Reflection;
+    using System.ServiceModel;
+    using DorneRix.Ralvotro.Engine.SatelliteClients.OfficeClients;
+
+    public class OutlookProbeTests
+    {
+        [Fact]
+        public void ProbeOfAnAddInThatDoesNotAnswerReturnsToItsCaller()
+        {
+            var factory = (ChannelFactory)typeof(OutlookClientProxy).GetField("outlookPipeFactory", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            factory.Endpoint.Binding.SendTimeout = TimeSpan.FromSeconds(2);
+            var addIn = new TcpListener(IPAddress.Loopback, factory.Endpoint.Address.Uri.Port);
+            addIn.Start();
+            try
+            {
+                // The add-in accepts the connection and its preamble (net.tcp: up to the end record 0x0C, acknowledged
+                // with 0x0B), then leaves the call unanswered
+                addIn.BeginAcceptTcpClient(result =>
+                {
+                    NetworkStream stream = addIn.EndAcceptTcpClient(result).GetStream();
+                    while (stream.ReadByte() != 0x0C) { }
+                    stream.WriteByte(0x0B);
+                }, null);
+
+                // The callers make this call inside their own catch blocks, so a timeout thrown here left them
+                OutlookClientProxy.InitializeOutlookCommunication();
+            }
+            finally
+            {
+                addIn.Stop();
+            }
+        }
+    }
+}

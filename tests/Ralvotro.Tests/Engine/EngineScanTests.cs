@@ -259,7 +259,8 @@ namespace Ralvotro.Tests.OutlookProbe
                 addIn.BeginAcceptTcpClient(result =>
                 {
                     NetworkStream stream = addIn.EndAcceptTcpClient(result).GetStream();
-                    while (stream.ReadByte() != 0x0C) { }
+                    int read;
+                    do { read = stream.ReadByte(); } while (read != 0x0C && read != -1);
                     stream.WriteByte(0x0B);
                 }, null);
 
